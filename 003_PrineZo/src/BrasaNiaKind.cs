@@ -1,0 +1,11 @@
+namespace PrineZo;
+
+/// <summary>
+/// Missing is 0, so a default kind reads as Missing.
+/// </summary>
+public enum BrasaNiaKind
+{
+    Missing,
+    Application,
+    Url
+}

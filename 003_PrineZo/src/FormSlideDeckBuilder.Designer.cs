@@ -1,0 +1,454 @@
+using System.Drawing;
+using System.Windows.Forms;
+using PrineZo.UI;
+
+namespace PrineZo
+{
+    // Layout of the Slide Deck Builder. A sermon deck shows the button that opens the Sermon Format designer;
+    // a montage also shows how long a slide shows and what music plays under it.
+    public partial class FormSlideDeckBuilder
+    {
+        private System.ComponentModel.IContainer components;
+
+        private RockHeaderBar RockHeaderBar;
+        private Label LabelBrand, LabelPageTitle;
+
+        private Panel PanelBody;
+        private Label LabelType;
+        private ComboBox ComboDeckType;
+        private Label LabelSaveFolder;
+        private ComboBox ComboSaveFolder;
+        private RockPillButton ButtonNewSaveFolder;
+        private Label LabelFolder;
+        private ComboBox ComboFolders;
+        private RockPillButton ButtonNewFolder;
+        private Label LabelTemplate;
+        private ComboBox ComboTemplates;
+        private RockPillButton ButtonFromTemplate;
+        private Label LabelFormatNote;
+        private RockPillButton ButtonOpenFormatDesigner;
+
+        private Label LabelSlides;
+        private ListBox ListSlides;
+        private Label LabelTitle;
+        private TextBox TextBoxTitle;
+        private Label LabelBody;
+        private TextBox TextBoxBody;
+        private RockPillButton ButtonAdd, ButtonRemove, ButtonUp, ButtonDown, ButtonPicture,
+            ButtonSaveTemplate, ButtonExportPptx, ButtonExportPdf, ButtonSaveFile, ButtonEmail;
+        private Label LabelSeconds;
+        private NumericUpDown NumericSeconds;
+        private Label LabelMusic;
+        private Label LabelMusicName;
+        private Label LabelStatus;
+
+        private RockBottomBar RockBottomBar;
+        private RockPillButton ButtonSave, ButtonHelp, ButtonClose;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null) components.Dispose();
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            RockHeaderBar = new RockHeaderBar();
+            LabelBrand = new Label();
+            LabelPageTitle = new Label();
+
+            PanelBody = new Panel();
+            LabelType = new Label();
+            ComboDeckType = new ComboBox();
+            LabelSaveFolder = new Label();
+            ComboSaveFolder = new ComboBox();
+            ButtonNewSaveFolder = new RockPillButton();
+            LabelFolder = new Label();
+            ComboFolders = new ComboBox();
+            ButtonNewFolder = new RockPillButton();
+            LabelTemplate = new Label();
+            ComboTemplates = new ComboBox();
+            ButtonFromTemplate = new RockPillButton();
+            LabelFormatNote = new Label();
+            ButtonOpenFormatDesigner = new RockPillButton();
+
+            LabelSlides = new Label();
+            ListSlides = new ListBox();
+            LabelTitle = new Label();
+            TextBoxTitle = new TextBox();
+            LabelBody = new Label();
+            TextBoxBody = new TextBox();
+            ButtonAdd = new RockPillButton();
+            ButtonRemove = new RockPillButton();
+            ButtonUp = new RockPillButton();
+            ButtonDown = new RockPillButton();
+            ButtonPicture = new RockPillButton();
+            ButtonSaveTemplate = new RockPillButton();
+            ButtonExportPptx = new RockPillButton();
+            ButtonExportPdf = new RockPillButton();
+            ButtonSaveFile = new RockPillButton();
+            ButtonEmail = new RockPillButton();
+            LabelSeconds = new Label();
+            NumericSeconds = new NumericUpDown();
+            LabelMusic = new Label();
+            LabelMusicName = new Label();
+            LabelStatus = new Label();
+
+            RockBottomBar = new RockBottomBar();
+            ButtonSave = new RockPillButton();
+            ButtonHelp = new RockPillButton();
+            ButtonClose = new RockPillButton();
+
+            RockHeaderBar.SuspendLayout();
+            PanelBody.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(NumericSeconds)).BeginInit();
+            RockBottomBar.SuspendLayout();
+            SuspendLayout();
+
+            // Header
+            RockHeaderBar.BackColor = RockTheme.Header;
+            RockHeaderBar.Controls.Add(LabelBrand);
+            RockHeaderBar.Controls.Add(LabelPageTitle);
+            RockHeaderBar.Dock = DockStyle.Top;
+            RockHeaderBar.Name = "RockHeaderBar";
+            RockHeaderBar.Size = new Size(1320, 64);
+
+            LabelBrand.Font = new Font("Segoe UI Semibold", 16F);
+            LabelBrand.ForeColor = RockTheme.HeaderText;
+            LabelBrand.Location = new Point(20, 16);
+            LabelBrand.Name = "LabelBrand";
+            LabelBrand.Size = new Size(220, 32);
+            LabelBrand.Text = Strings.Get("SlideDeckBuilder_Brand");
+
+            LabelPageTitle.Font = new Font("Segoe UI Semibold", 18F);
+            LabelPageTitle.ForeColor = RockTheme.HeaderText;
+            LabelPageTitle.Location = new Point(260, 14);
+            LabelPageTitle.Name = "LabelPageTitle";
+            LabelPageTitle.Size = new Size(1030, 36);
+            LabelPageTitle.Text = Strings.Get("SlideDeckBuilder_LabelPageTitle_Text");
+            LabelPageTitle.TextAlign = ContentAlignment.MiddleRight;
+
+            // Body
+            PanelBody.BackColor = RockTheme.Page;
+            PanelBody.Controls.Add(LabelType);
+            PanelBody.Controls.Add(ComboDeckType);
+            PanelBody.Controls.Add(LabelSaveFolder);
+            PanelBody.Controls.Add(ComboSaveFolder);
+            PanelBody.Controls.Add(ButtonNewSaveFolder);
+            PanelBody.Controls.Add(LabelFolder);
+            PanelBody.Controls.Add(ComboFolders);
+            PanelBody.Controls.Add(ButtonNewFolder);
+            PanelBody.Controls.Add(LabelTemplate);
+            PanelBody.Controls.Add(ComboTemplates);
+            PanelBody.Controls.Add(ButtonFromTemplate);
+            PanelBody.Controls.Add(LabelFormatNote);
+            PanelBody.Controls.Add(ButtonOpenFormatDesigner);
+            PanelBody.Controls.Add(LabelSlides);
+            PanelBody.Controls.Add(ListSlides);
+            PanelBody.Controls.Add(LabelTitle);
+            PanelBody.Controls.Add(TextBoxTitle);
+            PanelBody.Controls.Add(LabelBody);
+            PanelBody.Controls.Add(TextBoxBody);
+            PanelBody.Controls.Add(ButtonAdd);
+            PanelBody.Controls.Add(ButtonRemove);
+            PanelBody.Controls.Add(ButtonUp);
+            PanelBody.Controls.Add(ButtonDown);
+            PanelBody.Controls.Add(ButtonPicture);
+            PanelBody.Controls.Add(ButtonSaveTemplate);
+            PanelBody.Controls.Add(ButtonExportPptx);
+            PanelBody.Controls.Add(ButtonExportPdf);
+            PanelBody.Controls.Add(ButtonSaveFile);
+            PanelBody.Controls.Add(ButtonEmail);
+            PanelBody.Controls.Add(LabelSeconds);
+            PanelBody.Controls.Add(NumericSeconds);
+            PanelBody.Controls.Add(LabelMusic);
+            PanelBody.Controls.Add(LabelMusicName);
+            PanelBody.Controls.Add(LabelStatus);
+            PanelBody.Dock = DockStyle.Fill;
+            PanelBody.Name = "PanelBody";
+
+            LabelType.Font = new Font("Segoe UI", 14F);
+            LabelType.ForeColor = RockTheme.Label;
+            LabelType.Location = new Point(16, 16);
+            LabelType.Name = "LabelType";
+            LabelType.Size = new Size(70, 32);
+            LabelType.Text = Strings.Get("SlideDeckBuilder_LabelType_Text");
+            ComboDeckType.DropDownStyle = ComboBoxStyle.DropDownList;
+            ComboDeckType.Font = new Font("Segoe UI", 14F);
+            ComboDeckType.Location = new Point(90, 12);
+            ComboDeckType.Name = "ComboDeckType";
+            ComboDeckType.Size = new Size(220, 33);
+            ComboDeckType.SelectedIndexChanged += new System.EventHandler(ComboDeckType_SelectedIndexChanged);
+            LabelSaveFolder.Font = new Font("Segoe UI", 14F);
+            LabelSaveFolder.ForeColor = RockTheme.Label;
+            LabelSaveFolder.Location = new Point(324, 16);
+            LabelSaveFolder.Name = "LabelSaveFolder";
+            LabelSaveFolder.Size = new Size(90, 32);
+            LabelSaveFolder.Text = Strings.Get("SlideDeckBuilder_LabelSaveFolder_Text");
+            ComboSaveFolder.DropDownStyle = ComboBoxStyle.DropDownList;
+            ComboSaveFolder.Font = new Font("Segoe UI", 14F);
+            ComboSaveFolder.Location = new Point(420, 12);
+            ComboSaveFolder.Name = "ComboSaveFolder";
+            ComboSaveFolder.Size = new Size(280, 33);
+            ComboSaveFolder.SelectedIndexChanged += new System.EventHandler(ComboSaveFolder_SelectedIndexChanged);
+            ButtonNewSaveFolder.CenterText = true;
+            ButtonNewSaveFolder.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonNewSaveFolder.Location = new Point(716, 8);
+            ButtonNewSaveFolder.Name = "ButtonNewSaveFolder";
+            ButtonNewSaveFolder.Size = new Size(220, 48);
+            ButtonNewSaveFolder.Text = Strings.Get("SlideDeckBuilder_ButtonNewSaveFolder_Text");
+            ButtonNewSaveFolder.Click += new System.EventHandler(ButtonNewSaveFolder_Click);
+
+            LabelFolder.Font = new Font("Segoe UI", 14F);
+            LabelFolder.ForeColor = RockTheme.Label;
+            LabelFolder.Location = new Point(16, 72);
+            LabelFolder.Name = "LabelFolder";
+            LabelFolder.Size = new Size(90, 32);
+            LabelFolder.Text = Strings.Get("SlideDeckBuilder_LabelFolder_Text");
+            ComboFolders.DropDownStyle = ComboBoxStyle.DropDownList;
+            ComboFolders.Font = new Font("Segoe UI", 14F);
+            ComboFolders.Location = new Point(110, 72);
+            ComboFolders.Name = "ComboFolders";
+            ComboFolders.Size = new Size(280, 33);
+            ComboFolders.SelectedIndexChanged += new System.EventHandler(ComboFolders_SelectedIndexChanged);
+            ButtonNewFolder.CenterText = true;
+            ButtonNewFolder.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonNewFolder.IsPrimary = true;
+            ButtonNewFolder.Location = new Point(404, 68);
+            ButtonNewFolder.Name = "ButtonNewFolder";
+            ButtonNewFolder.Size = new Size(220, 48);
+            ButtonNewFolder.Text = Strings.Get("SlideDeckBuilder_ButtonNewFolder_Text");
+            ButtonNewFolder.Click += new System.EventHandler(ButtonNewFolder_Click);
+
+            LabelTemplate.Font = new Font("Segoe UI", 14F);
+            LabelTemplate.ForeColor = RockTheme.Label;
+            LabelTemplate.Location = new Point(640, 72);
+            LabelTemplate.Name = "LabelTemplate";
+            LabelTemplate.Size = new Size(100, 32);
+            LabelTemplate.Text = Strings.Get("SlideDeckBuilder_LabelTemplate_Text");
+            ComboTemplates.DropDownStyle = ComboBoxStyle.DropDownList;
+            ComboTemplates.Font = new Font("Segoe UI", 14F);
+            ComboTemplates.Location = new Point(748, 72);
+            ComboTemplates.Name = "ComboTemplates";
+            ComboTemplates.Size = new Size(240, 33);
+            ButtonFromTemplate.CenterText = true;
+            ButtonFromTemplate.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonFromTemplate.Location = new Point(1000, 68);
+            ButtonFromTemplate.Name = "ButtonFromTemplate";
+            ButtonFromTemplate.Size = new Size(300, 48);
+            ButtonFromTemplate.Text = Strings.Get("SlideDeckBuilder_ButtonFromTemplate_Text");
+            ButtonFromTemplate.Click += new System.EventHandler(ButtonFromTemplate_Click);
+            ComboTemplates.SelectedIndexChanged += new System.EventHandler(ComboTemplates_SelectedIndexChanged);
+            LabelFormatNote.Font = new Font("Segoe UI", 12F);
+            LabelFormatNote.ForeColor = RockTheme.Label;
+            LabelFormatNote.Location = new Point(620, 120);
+            LabelFormatNote.Name = "LabelFormatNote";
+            LabelFormatNote.Size = new Size(390, 48);
+            LabelFormatNote.Text = Strings.Get("SlideDeckBuilder_FormatNote");
+            LabelFormatNote.Visible = false;
+            ButtonOpenFormatDesigner.CenterText = true;
+            ButtonOpenFormatDesigner.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonOpenFormatDesigner.Location = new Point(1020, 116);
+            ButtonOpenFormatDesigner.Name = "ButtonOpenFormatDesigner";
+            ButtonOpenFormatDesigner.Size = new Size(280, 48);
+            ButtonOpenFormatDesigner.Text = Strings.Get("SlideDeckBuilder_ButtonOpenFormatDesigner_Text");
+            ButtonOpenFormatDesigner.Visible = false;
+            ButtonOpenFormatDesigner.Click += new System.EventHandler(ButtonOpenFormatDesigner_Click);
+
+            LabelSlides.Font = new Font("Segoe UI", 14F);
+            LabelSlides.ForeColor = RockTheme.Label;
+            LabelSlides.Location = new Point(16, 200);
+            LabelSlides.Name = "LabelSlides";
+            LabelSlides.Size = new Size(360, 28);
+            LabelSlides.Text = Strings.Get("SlideDeckBuilder_LabelSlides_Text");
+            ListSlides.Font = new Font("Segoe UI", 14F);
+            ListSlides.IntegralHeight = false;
+            ListSlides.Location = new Point(16, 232);
+            ListSlides.Name = "ListSlides";
+            ListSlides.Size = new Size(360, 440);
+            ListSlides.SelectedIndexChanged += new System.EventHandler(ListSlides_SelectedIndexChanged);
+
+            LabelTitle.Font = new Font("Segoe UI", 14F);
+            LabelTitle.ForeColor = RockTheme.Label;
+            LabelTitle.Location = new Point(400, 200);
+            LabelTitle.Name = "LabelTitle";
+            LabelTitle.Size = new Size(880, 28);
+            LabelTitle.Text = Strings.Get("SlideDeckBuilder_LabelTitle_Text");
+            TextBoxTitle.Font = new Font("Segoe UI", 14F);
+            TextBoxTitle.Location = new Point(400, 232);
+            TextBoxTitle.Name = "TextBoxTitle";
+            TextBoxTitle.Size = new Size(888, 32);
+            LabelBody.Font = new Font("Segoe UI", 14F);
+            LabelBody.ForeColor = RockTheme.Label;
+            LabelBody.Location = new Point(400, 280);
+            LabelBody.Name = "LabelBody";
+            LabelBody.Size = new Size(880, 28);
+            LabelBody.Text = Strings.Get("SlideDeckBuilder_LabelBody_Text");
+            TextBoxBody.Font = new Font("Segoe UI", 14F);
+            TextBoxBody.Location = new Point(400, 312);
+            TextBoxBody.Multiline = true;
+            TextBoxBody.Name = "TextBoxBody";
+            TextBoxBody.ScrollBars = ScrollBars.Vertical;
+            TextBoxBody.Size = new Size(888, 140);
+
+            ButtonAdd.CenterText = true;
+            ButtonAdd.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonAdd.Location = new Point(400, 468);
+            ButtonAdd.Name = "ButtonAdd";
+            ButtonAdd.Size = new Size(200, 48);
+            ButtonAdd.Text = Strings.Get("SlideDeckBuilder_ButtonAdd_Text");
+            ButtonAdd.Click += new System.EventHandler(ButtonAdd_Click);
+            ButtonRemove.CenterText = true;
+            ButtonRemove.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonRemove.Location = new Point(612, 468);
+            ButtonRemove.Name = "ButtonRemove";
+            ButtonRemove.Size = new Size(220, 48);
+            ButtonRemove.Text = Strings.Get("SlideDeckBuilder_ButtonRemove_Text");
+            ButtonRemove.Click += new System.EventHandler(ButtonRemove_Click);
+            ButtonUp.CenterText = true;
+            ButtonUp.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonUp.Location = new Point(844, 468);
+            ButtonUp.Name = "ButtonUp";
+            ButtonUp.Size = new Size(160, 48);
+            ButtonUp.Text = Strings.Get("SlideDeckBuilder_ButtonUp_Text");
+            ButtonUp.Click += new System.EventHandler(ButtonUp_Click);
+            ButtonDown.CenterText = true;
+            ButtonDown.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonDown.Location = new Point(1016, 468);
+            ButtonDown.Name = "ButtonDown";
+            ButtonDown.Size = new Size(180, 48);
+            ButtonDown.Text = Strings.Get("SlideDeckBuilder_ButtonDown_Text");
+            ButtonDown.Click += new System.EventHandler(ButtonDown_Click);
+            ButtonPicture.CenterText = true;
+            ButtonPicture.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonPicture.Location = new Point(400, 528);
+            ButtonPicture.Name = "ButtonPicture";
+            ButtonPicture.Size = new Size(260, 48);
+            ButtonPicture.Text = Strings.Get("SlideDeckBuilder_ButtonPicture_Text");
+            ButtonPicture.Click += new System.EventHandler(ButtonPicture_Click);
+            ButtonSaveTemplate.CenterText = true;
+            ButtonSaveTemplate.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonSaveTemplate.Location = new Point(672, 528);
+            ButtonSaveTemplate.Name = "ButtonSaveTemplate";
+            ButtonSaveTemplate.Size = new Size(260, 48);
+            ButtonSaveTemplate.Text = Strings.Get("SlideDeckBuilder_ButtonSaveTemplate_Text");
+            ButtonSaveTemplate.Click += new System.EventHandler(ButtonSaveTemplate_Click);
+
+            ButtonExportPptx.CenterText = true;
+            ButtonExportPptx.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonExportPptx.Location = new Point(400, 588);
+            ButtonExportPptx.Name = "ButtonExportPptx";
+            ButtonExportPptx.Size = new Size(260, 48);
+            ButtonExportPptx.Text = Strings.Get("SlideDeckBuilder_ButtonExportPptx_Text");
+            ButtonExportPptx.Click += new System.EventHandler(ButtonExportPptx_Click);
+            ButtonExportPdf.CenterText = true;
+            ButtonExportPdf.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonExportPdf.Location = new Point(672, 588);
+            ButtonExportPdf.Name = "ButtonExportPdf";
+            ButtonExportPdf.Size = new Size(180, 48);
+            ButtonExportPdf.Text = Strings.Get("SlideDeckBuilder_ButtonExportPdf_Text");
+            ButtonExportPdf.Click += new System.EventHandler(ButtonExportPdf_Click);
+            ButtonSaveFile.CenterText = true;
+            ButtonSaveFile.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonSaveFile.Location = new Point(864, 588);
+            ButtonSaveFile.Name = "ButtonSaveFile";
+            ButtonSaveFile.Size = new Size(200, 48);
+            ButtonSaveFile.Text = Strings.Get("SlideDeckBuilder_ButtonSaveFile_Text");
+            ButtonSaveFile.Click += new System.EventHandler(ButtonSaveFile_Click);
+            ButtonEmail.CenterText = true;
+            ButtonEmail.Font = new Font("Segoe UI Semibold", 13F);
+            ButtonEmail.Location = new Point(1076, 588);
+            ButtonEmail.Name = "ButtonEmail";
+            ButtonEmail.Size = new Size(220, 48);
+            ButtonEmail.Text = Strings.Get("SlideDeckBuilder_ButtonEmail_Text");
+            ButtonEmail.Click += new System.EventHandler(ButtonEmail_Click);
+            LabelSeconds.Font = new Font("Segoe UI", 14F);
+            LabelSeconds.ForeColor = RockTheme.Label;
+            LabelSeconds.Location = new Point(400, 644);
+            LabelSeconds.Name = "LabelSeconds";
+            LabelSeconds.Size = new Size(110, 32);
+            LabelSeconds.Text = Strings.Get("SlideDeckBuilder_LabelSeconds_Text");
+            LabelSeconds.Visible = false;
+            NumericSeconds.Font = new Font("Segoe UI", 14F);
+            NumericSeconds.Location = new Point(516, 644);
+            NumericSeconds.Name = "NumericSeconds";
+            NumericSeconds.Size = new Size(90, 32);
+            NumericSeconds.Visible = false;
+            LabelMusic.Font = new Font("Segoe UI", 14F);
+            LabelMusic.ForeColor = RockTheme.Label;
+            LabelMusic.Location = new Point(624, 644);
+            LabelMusic.Name = "LabelMusic";
+            LabelMusic.Size = new Size(90, 32);
+            LabelMusic.Text = Strings.Get("SlideDeckBuilder_LabelMusic_Text");
+            LabelMusic.Visible = false;
+            LabelMusicName.Font = new Font("Segoe UI", 14F);
+            LabelMusicName.ForeColor = RockTheme.Label;
+            LabelMusicName.Location = new Point(720, 644);
+            LabelMusicName.Name = "LabelMusicName";
+            LabelMusicName.Size = new Size(560, 32);
+            LabelMusicName.Visible = false;
+            LabelStatus.Font = new Font("Segoe UI", 12F);
+            LabelStatus.ForeColor = RockTheme.Label;
+            LabelStatus.Location = new Point(16, 684);
+            LabelStatus.Name = "LabelStatus";
+            LabelStatus.Size = new Size(1272, 36);
+
+            // Bottom bar: Save, Help, Close.
+            RockBottomBar.BackColor = RockTheme.Header;
+            RockBottomBar.Controls.Add(ButtonSave);
+            RockBottomBar.Controls.Add(ButtonHelp);
+            RockBottomBar.Controls.Add(ButtonClose);
+            RockBottomBar.Dock = DockStyle.Bottom;
+            RockBottomBar.Name = "RockBottomBar";
+            RockBottomBar.Size = new Size(1320, 72);
+
+            ButtonSave.CenterText = true;
+            ButtonSave.Font = new Font("Segoe UI Semibold", 15F);
+            ButtonSave.IsPrimary = true;
+            ButtonSave.Location = new Point(736, 12);
+            ButtonSave.Name = "ButtonSave";
+            ButtonSave.Size = new Size(280, 48);
+            ButtonSave.Text = Strings.Get("SlideDeckBuilder_ButtonSave_Text");
+            ButtonSave.Click += new System.EventHandler(ButtonSave_Click);
+            ButtonHelp.CenterText = true;
+            ButtonHelp.Font = new Font("Segoe UI Semibold", 15F);
+            ButtonHelp.IsDanger = true;
+            ButtonHelp.Location = new Point(1028, 12);
+            ButtonHelp.Name = "ButtonHelp";
+            ButtonHelp.Size = new Size(120, 48);
+            ButtonHelp.Text = Strings.Get("SlideDeckBuilder_ButtonHelp_Text");
+            ButtonHelp.Click += new System.EventHandler(ButtonHelp_Click);
+            ButtonClose.CenterText = true;
+            ButtonClose.Font = new Font("Segoe UI Semibold", 15F);
+            ButtonClose.IsLight = true;
+            ButtonClose.Location = new Point(1160, 12);
+            ButtonClose.Name = "ButtonClose";
+            ButtonClose.Size = new Size(140, 48);
+            ButtonClose.Text = Strings.Get("SlideDeckBuilder_ButtonClose_Text");
+            ButtonClose.Click += new System.EventHandler(ButtonClose_Click);
+
+            // Form
+            AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+            AutoScaleMode = AutoScaleMode.Dpi;
+            BackColor = RockTheme.Page;
+            ClientSize = new Size(1320, 880);
+            Controls.Add(PanelBody);
+            Controls.Add(RockBottomBar);
+            Controls.Add(RockHeaderBar);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MaximizeBox = false;
+            MinimizeBox = false;
+            Name = "FormSlideDeckBuilder";
+            ShowIcon = false;
+            StartPosition = FormStartPosition.CenterParent;
+            Text = Strings.Get("SlideDeckBuilder_Form_Text");
+
+            RockHeaderBar.ResumeLayout(false);
+            PanelBody.ResumeLayout(false);
+            PanelBody.PerformLayout();
+            ((System.ComponentModel.ISupportInitialize)(NumericSeconds)).EndInit();
+            RockBottomBar.ResumeLayout(false);
+            ResumeLayout(false);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace PrineZo;
+
+/// <summary>
+/// One read-only flag.
+/// </summary>
+public interface IHasUnsavedWork
+{
+    bool HasUnsavedWork { get; }
+}

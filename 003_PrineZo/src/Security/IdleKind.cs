@@ -1,0 +1,11 @@
+namespace PrineZo.Security;
+
+/// <summary>
+/// None comes first, so a default IdleKind is None.
+/// </summary>
+public enum IdleKind
+{
+    None,
+    Kiosk,
+    Office
+}
