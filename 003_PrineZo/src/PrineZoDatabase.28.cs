@@ -634,14 +634,6 @@ WHERE TABLE_SCHEMA = DATABASE()
             public PeopleDatabase.Person Person { get; init; }
         }
 
-        private enum ChurchOpen
-        {
-            Ready,
-            Again,
-            Stop,
-            Silent
-        }
-
         public enum CoupleSaveResult
         {
             Saved,

@@ -1,0 +1,287 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace PrineZo
+{
+    /// <summary>
+    /// Shows message boxes and dialogs over a form that can own them (see
+    /// <see cref="ModalDialogOwner"/>), on that form's thread, so a dialog never opens behind the
+    /// window that asked for it or over a hidden, disabled or closed one.
+    /// </summary>
+    public static class OwnedDialog
+    {
+        public static DialogResult ShowMessage(string text)
+        {
+            return ShowMessage(null, text, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.None);
+        }
+
+        public static DialogResult ShowMessage(string text, string caption)
+        {
+            return ShowMessage(null, text, caption, MessageBoxButtons.OK, MessageBoxIcon.None);
+        }
+
+        public static DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons)
+        {
+            return ShowMessage(null, text, caption, buttons, MessageBoxIcon.None);
+        }
+
+        public static DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            return ShowMessage(null, text, caption, buttons, icon);
+        }
+
+        public static DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
+        {
+            return ShowMessage(null, text, caption, buttons, icon, defaultButton);
+        }
+
+        public static DialogResult ShowMessage(IWin32Window owner, string text, string caption)
+        {
+            return ShowMessage(owner, text, caption, MessageBoxButtons.OK, MessageBoxIcon.None);
+        }
+
+        public static DialogResult ShowMessage(IWin32Window owner, string text, string caption, MessageBoxButtons buttons)
+        {
+            return ShowMessage(owner, text, caption, buttons, MessageBoxIcon.None);
+        }
+
+        public static DialogResult ShowMessage(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            return ShowMessage(owner, text, caption, buttons, icon, MessageBoxDefaultButton.Button1);
+        }
+
+        public static DialogResult ShowMessage(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
+        {
+            Form form = OwnerFor(owner);
+            if (form != null && form.InvokeRequired)
+            {
+                return (DialogResult)form.Invoke(new Func<DialogResult>(
+                    () => ShowMessage(form, text, caption, buttons, icon, defaultButton)));
+            }
+            return form != null
+                ? MessageBox.Show(form, text ?? string.Empty, caption ?? string.Empty, buttons, icon, defaultButton)
+                : MessageBox.Show(text ?? string.Empty, caption ?? string.Empty, buttons, icon, defaultButton);
+        }
+
+        /// <summary>Modal, owned by the given window (or the best one open), brought to the front.</summary>
+        public static DialogResult ShowDialogInFront(IWin32Window owner, Form dialog)
+        {
+            return ShowModal(owner, dialog, true);
+        }
+
+        /// <summary>Modal, owned by the given window (or the best one open).</summary>
+        public static DialogResult Show(IWin32Window owner, Form dialog)
+        {
+            return ShowModal(owner, dialog, false);
+        }
+
+        public static DialogResult ShowForOwner(IWin32Window owner, Form dialog)
+        {
+            return ShowModal(owner, dialog, false);
+        }
+
+        public static DialogResult ShowFront(IWin32Window owner, Form dialog)
+        {
+            return ShowModal(owner, dialog, true);
+        }
+
+        /// <summary>
+        /// For a UI thread that no longer answers: the dialog runs on the calling thread with no
+        /// owner, on top of every window.
+        /// </summary>
+        public static DialogResult ShowAboveFrozenUi(Form dialog)
+        {
+            if (dialog == null || dialog.IsDisposed)
+            {
+                return DialogResult.Cancel;
+            }
+            dialog.TopMost = true;
+            dialog.StartPosition = FormStartPosition.CenterScreen;
+            return dialog.ShowDialog();
+        }
+
+        public static DialogResult ShowFileDialog(IWin32Window owner, CommonDialog dialog)
+        {
+            if (dialog == null)
+            {
+                return DialogResult.Cancel;
+            }
+            Form form = OwnerFor(owner);
+            if (form != null && form.InvokeRequired)
+            {
+                return (DialogResult)form.Invoke(new Func<DialogResult>(() => ShowFileDialog(form, dialog)));
+            }
+            return form != null ? dialog.ShowDialog(form) : dialog.ShowDialog();
+        }
+
+        /// <summary>Modeless, owned by the given window, in front of it.</summary>
+        public static void ShowOwnedInFront(IWin32Window owner, Form form)
+        {
+            if (form == null || form.IsDisposed)
+            {
+                return;
+            }
+            ShowModeless(owner, form);
+            form.BringToFront();
+            form.Activate();
+        }
+
+        /// <summary>Modeless, owned by the given window, without taking the focus.</summary>
+        public static void ShowNoActivate(IWin32Window owner, Form form)
+        {
+            if (form == null || form.IsDisposed)
+            {
+                return;
+            }
+            ShowModeless(owner, form);
+        }
+
+        /// <summary>
+        /// A question with buttons of the caller's own wording. Returns the text of the button
+        /// chosen; closing the window counts as the last button.
+        /// </summary>
+        public static string ShowChoice(IWin32Window owner, string text, string caption, params string[] choices)
+        {
+            if (choices == null || choices.Length == 0)
+            {
+                choices = new[] { "OK" };
+            }
+            string answer = choices[choices.Length - 1];
+            using (Form dialog = new Form())
+            {
+                dialog.Text = caption ?? string.Empty;
+                dialog.FormBorderStyle = FormBorderStyle.FixedDialog;
+                dialog.MinimizeBox = false;
+                dialog.MaximizeBox = false;
+                dialog.ShowInTaskbar = false;
+                dialog.StartPosition = FormStartPosition.CenterParent;
+                dialog.ClientSize = new Size(460, 150);
+                Label label = new Label
+                {
+                    Text = text ?? string.Empty,
+                    Location = new Point(16, 16),
+                    Size = new Size(428, 72)
+                };
+                dialog.Controls.Add(label);
+                int right = dialog.ClientSize.Width - 16;
+                for (int index = choices.Length - 1; index >= 0; index--)
+                {
+                    string choice = choices[index];
+                    Button button = new Button { Text = choice, AutoSize = true, Height = 30 };
+                    button.Width = Math.Max(96, TextRenderer.MeasureText(choice, button.Font).Width + 24);
+                    button.Location = new Point(right - button.Width, 104);
+                    right = button.Left - 8;
+                    button.Click += delegate
+                    {
+                        answer = choice;
+                        dialog.DialogResult = DialogResult.OK;
+                    };
+                    dialog.Controls.Add(button);
+                    if (index == 0)
+                    {
+                        dialog.AcceptButton = button;
+                    }
+                }
+                ShowModal(owner, dialog, true);
+            }
+            return answer;
+        }
+
+        private static DialogResult ShowModal(IWin32Window owner, Form dialog, bool inFront)
+        {
+            if (dialog == null || dialog.IsDisposed)
+            {
+                return DialogResult.Cancel;
+            }
+            Form form = OwnerFor(owner);
+            if (form == dialog)
+            {
+                form = null;
+            }
+            if (form != null && form.InvokeRequired)
+            {
+                return (DialogResult)form.Invoke(new Func<DialogResult>(() => ShowModal(form, dialog, inFront)));
+            }
+            if (dialog.Visible)
+            {
+                // A form already on screen cannot become modal; bring it forward instead.
+                dialog.BringToFront();
+                dialog.Activate();
+                return DialogResult.None;
+            }
+            if (inFront && form == null)
+            {
+                dialog.StartPosition = FormStartPosition.CenterScreen;
+                dialog.Shown += BringForward;
+            }
+            return form != null ? dialog.ShowDialog(form) : dialog.ShowDialog();
+        }
+
+        private static void ShowModeless(IWin32Window owner, Form form)
+        {
+            Form ownerForm = OwnerFor(owner);
+            if (ownerForm == form)
+            {
+                ownerForm = null;
+            }
+            if (ownerForm != null && ownerForm.InvokeRequired)
+            {
+                ownerForm.Invoke(new Action(() => ShowModeless(ownerForm, form)));
+                return;
+            }
+            if (form.Visible)
+            {
+                return;
+            }
+            if (ownerForm != null)
+            {
+                form.Show(ownerForm);
+            }
+            else
+            {
+                form.Show();
+            }
+        }
+
+        private static void BringForward(object sender, EventArgs e)
+        {
+            Form form = (Form)sender;
+            form.Shown -= BringForward;
+            form.BringToFront();
+            form.Activate();
+        }
+
+        // The form that will own a dialog: the given window's form if it can own one, otherwise
+        // the active or last usable open form. Null when none is open.
+        private static Form OwnerFor(IWin32Window owner)
+        {
+            Form form = owner as Form ?? (owner as Control)?.FindForm();
+            if (form != null && form.IsDisposed)
+            {
+                form = null;
+            }
+            if (form == null)
+            {
+                try
+                {
+                    form = Form.ActiveForm;
+                }
+                catch (InvalidOperationException)
+                {
+                    form = null;
+                }
+                if (form == null || form.IsDisposed || form.InvokeRequired)
+                {
+                    return null;
+                }
+            }
+            if (form.InvokeRequired)
+            {
+                return form;
+            }
+            Form resolved = ModalDialogOwner.Resolve(form);
+            return resolved != null && !resolved.IsDisposed && resolved.Visible ? resolved : null;
+        }
+    }
+}
