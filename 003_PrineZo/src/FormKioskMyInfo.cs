@@ -511,7 +511,7 @@ namespace PrineZo
             // timeout setting.
             var seconds = IdleSignOutPolicy.SecondsFor(roles, new[] { _session.RoleName }, _session.IsAdmin);
             IdleDecision decision = IdleSignOutPolicy.Decide(true, false, true, IdleSignOutPolicy.IsStaffRole(_session.RoleName, _session.IsAdmin), seconds, 0, global::PrineZo.Properties.Settings.Default.KioskIdleWarningSeconds, 0);
-            if (decision.Kind == IdleDecisionKind.DoNothing) { return; }
+            if (decision.Kind == IdleKind.None) { return; }
             int idle = (int)(DateTime.UtcNow - _last).TotalSeconds;
             // The warning starts at the timeout minus the warning time. For example, with 300 s
             // and 30 s, the dialog appears after 270 s idle.

@@ -112,7 +112,7 @@ public static class TestWalkRunner
             var state = new RolesDatabase().ReadFirstAdminState(computerId, out _, out _);
             // Reported as a pass with a note, so a second run against the same database does not
             // fail on this step.
-            if (state == FirstAdminState.AdminExists)
+            if (state == FirstAdminState.HasUsers)
             {
                 step.Result = "pass";
                 step.Error = "The sample database already has an account.";

@@ -334,16 +334,16 @@ public sealed class AuthService
                 grantedByDatabase, grantedByChurchName, grantedByGrokAccount);
         }
         return new CurrentUser(
-            UserId: user.UserId,
-            PersonId: user.PersonId,
-            Username: user.Username,
-            RoleId: roleId,
-            RoleName: roleName,
-            IsAdmin: isAdmin,
-            GrantedModules: grantedPermissions,
-            MustChangePassword: user.MustChangePassword,
-            IsDeveloper: isDeveloper,
-            GrokAccount: user.GrokAccount);
+            userId: user.UserId,
+            personId: user.PersonId,
+            username: user.Username,
+            roleId: roleId,
+            roleName: roleName,
+            isAdmin: isAdmin,
+            moduleUpdatePermissions: grantedPermissions,
+            mustChangePassword: user.MustChangePassword,
+            isDeveloper: isDeveloper,
+            grokAccount: user.GrokAccount);
     }
 
     // A setting that cannot be read counts as off, so sign-in still works.
