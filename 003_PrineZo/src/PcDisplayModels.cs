@@ -2,21 +2,6 @@ using System.Text.Json.Serialization;
 
 namespace PrineZo;
 
-/// <summary>
-/// Software roles for the monitors attached to one PC.
-/// </summary>
-public enum PcDisplayRole
-{
-    /// <summary>
-    /// Config files store these as the text from RoleName, not as numbers, so renaming a member
-    /// does not change saved files.
-    /// </summary>
-    Staff,
-    Kiosk,
-    Calendar,
-    Presentation
-}
-
 /// <summary>User-facing role/setup and monitor-command problems with stable UI text.</summary>
 public static class PcDisplayIssues
 {

@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
 using MySqlConnector;
-using static LorleVel.HostedDb.HostedDb;
 
 namespace PrineZo
 {

@@ -54,35 +54,6 @@ namespace PrineZo
         /// </summary>
         public const string MemberPrayerOwnerSql = "(((p.class_id IS NULL OR p.class_id = 0) AND (p.notification_id IS NULL OR p.notification_id = 0)) OR (p.class_id > 0 AND (p.notification_id IS NULL OR p.notification_id = 0) AND c.is_active <> 0) OR (p.notification_id > 0 AND (p.class_id IS NULL OR p.class_id = 0) AND g.IsActive <> 0))";
 
-        public const string MissedWeeksSettingsSql = @"
-            CREATE TABLE IF NOT EXISTS missed_weeks_settings (
-                id INT NOT NULL PRIMARY KEY,
-                missed_weeks INT NOT NULL DEFAULT 3,
-                regular_at_least INT NOT NULL DEFAULT 4,
-                regular_window INT NOT NULL DEFAULT 8,
-                include_child TINYINT(1) NOT NULL DEFAULT 1,
-                include_adult TINYINT(1) NOT NULL DEFAULT 1,
-                include_sunday_school TINYINT(1) NOT NULL DEFAULT 1,
-                include_worship TINYINT(1) NOT NULL DEFAULT 1,
-                include_group TINYINT(1) NOT NULL DEFAULT 1
-            )";
-
-        public const string MissedWeeksHoldSql = @"
-            CREATE TABLE IF NOT EXISTS missed_weeks_hold (
-                person_id INT NOT NULL PRIMARY KEY,
-                dismissed TINYINT(1) NOT NULL DEFAULT 0,
-                until_date DATE NULL,
-                updated_at DATETIME NOT NULL
-            )";
-
-        public const string GroupAttendanceSql = @"
-            CREATE TABLE IF NOT EXISTS group_attendance (
-                attendance_id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-                person_id INT NOT NULL,
-                attended_on DATETIME NOT NULL,
-                group_name VARCHAR(200) NOT NULL DEFAULT '',
-                KEY idx_group_attendance_person (person_id, attended_on)
-            )";
 
         private const int NotificationPrimarySlotId = 1;
         private const int OverdueClaimMinutes = 15;

@@ -5,22 +5,6 @@ using Standard.Licensing.Validation;
 
 namespace PrineZo;
 
-/// <summary>What the installed license, or its absence, is right now.</summary>
-public enum PrineZoLicenseKind
-{
-    /// <summary>This build has no public key, so no purchased license can be checked.</summary>
-    NotArmed,
-
-    /// <summary>A paid license is installed and signed by a trusted seller key.</summary>
-    Licensed,
-
-    /// <summary>Inside the trial. <see cref="PrineZoLicenseState.DaysRemaining"/>.</summary>
-    Trial,
-
-    /// <summary>No proven purchase and the trial is past its last day.</summary>
-    Expired
-}
-
 /// <summary>
 /// The signed license installed on this machine, for showing the church its own details.
 /// </summary>

@@ -524,7 +524,6 @@ namespace PrineZo
                 OwnedDialog.ShowMessage(textMessage);
         }
 
-        public enum TextDelivery { Sent, NoInternet, Failed }
 
         public TextDelivery TrySendText(string numberToText, string textMessage)
         {

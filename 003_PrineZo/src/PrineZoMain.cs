@@ -412,8 +412,8 @@ namespace PrineZo
         private System.Drawing.Rectangle _roleMonitor;
         private bool _hasRoleMonitor;
 
-        private PrineZo.Forms.FormKioskMyInfo _myInformation;
-        private PrineZo.Forms.FormMemberPrayerList _memberPrayerList;
+        private FormKioskMyInfo _myInformation;
+        private FormMemberPrayerList _memberPrayerList;
 
         private System.Windows.Forms.Label _labelUpdateAvailable;
         private bool _updateNoteHooked;
