@@ -296,14 +296,3 @@ public sealed class UiFreezeClock
         _lastPingUtc = default;
     }
 }
-
-/// <summary>What the clock wants reported on one watchdog tick.</summary>
-public enum UiFreezeNotice
-{
-    None,
-    Frozen,
-    StillFrozen,
-    Recovered
-}
-
-public readonly record struct UiFreezeTick(UiFreezeNotice Notice, TimeSpan Unresponsive);

@@ -212,9 +212,3 @@ public static class WorshipDeckPageLayout
         return result;
     }
 }
-
-/// <summary>
-/// A stacked page's pane-local rectangle in DIPs, <see cref="Index"/> the page's position in the
-/// stack.
-/// </summary>
-public readonly record struct DeckPageBox(int Index, int X, int Y, int Width, int Height);
