@@ -18,6 +18,7 @@ namespace PrineZo.UI
         private static readonly ConditionalWeakTable<Control, object> Ready = new();
         private static readonly ConditionalWeakTable<ListView, object> ListHeadersWired = new();
         private static readonly ConditionalWeakTable<Control, string> Pending = new();
+        private static readonly ConditionalWeakTable<Control, object> Centered = new();
 
         // Called after a form or user control is populated. New controls may be revisited later.
         public static void Attach(Control root)
@@ -48,9 +49,12 @@ namespace PrineZo.UI
         }
 
         // Set one tooltip; if the control has no form yet, it is applied once it joins one.
-        public static void Set(Control control, string resourceKey, bool replace = false)
+        // centerTooltip shows it centred under the control, for small round buttons whose tip
+        // would otherwise open off to the side of the pointer.
+        public static void Set(Control control, string resourceKey, bool replace = false, bool centerTooltip = false)
         {
             if (control == null || string.IsNullOrEmpty(resourceKey) || IsInfoPopup(control)) return;
+            if (centerTooltip) CenterUnder(control);
             // ConditionalWeakTable.Add throws on an existing key, so the old key is removed first;
             // the newest key wins.
             Pending.Remove(control);
@@ -96,6 +100,28 @@ namespace PrineZo.UI
                 // Apply.
                 Pending.Remove(control);
             }
+        }
+
+        private static void CenterUnder(Control control)
+        {
+            // Wired once per control; the text is read when the pointer arrives, so a later Set
+            // or SetWords is what shows.
+            if (!Centered.TryAdd(control, Marker)) return;
+            control.MouseEnter += (_, _) =>
+            {
+                if (control.FindForm() == null) return;
+                ToolTip tip = For(control);
+                string text = tip.GetToolTip(control);
+                if (string.IsNullOrEmpty(text)) return;
+                Size measured = TextRenderer.MeasureText(text, SystemFonts.MessageBoxFont,
+                    new Size(420, 4000), TextFormatFlags.WordBreak);
+                int width = Math.Min(440, Math.Max(measured.Width + 16, 80));
+                tip.Show(text, control, (control.Width - width) / 2, control.Height + 4, tip.AutoPopDelay);
+            };
+            control.MouseLeave += (_, _) =>
+            {
+                if (control.FindForm() != null) For(control).Hide(control);
+            };
         }
 
         // Use for dynamic status text; the current text becomes hoverable until it changes again.
