@@ -1,0 +1,238 @@
+using System.Drawing;
+using System.Windows.Forms;
+using PrineZo.UI;
+using RENDAVIA;
+using Xunit;
+using Pill = PrineZo.UI.RockBottomBarLayout.BarPill;
+
+namespace PrineZo.Tests;
+
+// The shared controls and the layout rules the screens build their look from.
+public class UiKitTests
+{
+    // A drag panel used the way a window uses it: the press, the moves and the release reach the
+    // panel's own mouse handlers, and the cursor is really moved on the display in between.
+    private sealed class DragPanel : SG71DragPanel
+    {
+        public void Press() => OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+        public void Drag() => OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, 5, 5, 0));
+        public void Release() => OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+    }
+
+    [Fact]
+    public void Drag_panel_moves_its_window_by_the_cursor_offset_until_released()
+    {
+        using var form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(100, 80), Size = new Size(300, 200) };
+        var panel = new DragPanel { Dock = DockStyle.Top, Height = 24 };
+        form.Controls.Add(panel);
+        form.Show();
+        try
+        {
+            Cursor.Position = new Point(200, 100);
+            panel.Press();
+            Cursor.Position = new Point(230, 90);
+            panel.Drag();
+            Assert.Equal(new Point(130, 70), form.Location);
+
+            // Moves are measured from the press, not added up step by step.
+            Cursor.Position = new Point(250, 140);
+            panel.Drag();
+            Assert.Equal(new Point(150, 120), form.Location);
+
+            panel.Release();
+            Cursor.Position = new Point(400, 400);
+            panel.Drag();
+            Assert.Equal(new Point(150, 120), form.Location);
+
+            // With dragging off, a press does not pick the window up.
+            panel.DragEnabled = false;
+            panel.Press();
+            Cursor.Position = new Point(300, 300);
+            panel.Drag();
+            Assert.Equal(new Point(150, 120), form.Location);
+        }
+        finally
+        {
+            form.Close();
+        }
+    }
+
+    [Fact]
+    public void Card_panel_draws_its_title_in_the_title_band_only_when_it_has_one()
+    {
+        using var card = new RockCardPanel { Size = new Size(300, 120), Title = "Backup schedule" };
+        using var titled = new Bitmap(300, 120);
+        card.DrawToBitmap(titled, new Rectangle(0, 0, 300, 120));
+        card.Title = string.Empty;
+        using var plain = new Bitmap(300, 120);
+        card.DrawToBitmap(plain, new Rectangle(0, 0, 300, 120));
+
+        Assert.True(DarkPixels(titled, new Rectangle(16, 12, 268, 30)) > 20);
+        Assert.Equal(0, DarkPixels(plain, new Rectangle(16, 12, 268, 30)));
+        // The face is the card colour, not the page it sits on.
+        Assert.Equal(RockTheme.Card.ToArgb(), plain.GetPixel(150, 80).ToArgb());
+    }
+
+    private static int DarkPixels(Bitmap bitmap, Rectangle area)
+    {
+        int dark = 0;
+        for (int x = area.Left; x < area.Right; x++)
+            for (int y = area.Top; y < area.Bottom; y++)
+                if (bitmap.GetPixel(x, y).GetBrightness() < 0.5f) dark++;
+        return dark;
+    }
+
+    // Bottom bar: pills keep their designed row while it fits, wrap when it does not (with Close
+    // kept bottom-right), slide the right-hand pill when the bar grows, and scale with DPI.
+    [Fact]
+    public void Bottom_bar_keeps_a_fitting_row_and_wraps_a_crowded_one_with_close_last()
+    {
+        Pill[] pills =
+        {
+            new(12, 12, 120, 36, 100, false),
+            new(144, 12, 120, 36, 100, false),
+            new(276, 12, 120, 36, 100, false, Close: true),
+        };
+
+        var fits = RockBottomBarLayout.Plan(500, 96, pills);
+        Assert.Equal(new[] { 12, 144, 276 }, fits.Bounds.Select(b => b.X).ToArray());
+        Assert.Equal(12 + 36 + 12, fits.Height);
+
+        var wrapped = RockBottomBarLayout.Plan(300, 96, pills);
+        Rectangle close = wrapped.Bounds[2];
+        Assert.Equal(300 - 12, close.Right);
+        Assert.True(wrapped.Bounds.All(b => b.Left >= 12 && b.Right <= 288));
+        Assert.True(close.Top >= wrapped.Bounds[0].Top && close.Top >= wrapped.Bounds[1].Top);
+        Assert.False(wrapped.Bounds[0].IntersectsWith(wrapped.Bounds[1]) || wrapped.Bounds[1].IntersectsWith(close));
+        Assert.Equal(wrapped.Bounds.Max(b => b.Bottom) + 12, wrapped.Height);
+
+        // A caption wider than the designed pill widens it rather than clipping the words.
+        var wide = RockBottomBarLayout.Plan(500, 96, new[] { new Pill(12, 12, 120, 36, 180, false) });
+        Assert.Equal(180, wide.Bounds[0].Width);
+    }
+
+    [Fact]
+    public void Bottom_bar_slides_the_right_edge_pill_with_a_wider_bar_and_scales_by_dpi()
+    {
+        Pill[] pills =
+        {
+            new(12, 12, 100, 36, 80, false),
+            new(388, 12, 100, 36, 80, true),
+        };
+
+        var grown = RockBottomBarLayout.Plan(700, 96, pills, designBarWidth: 500);
+        Assert.Equal(12, grown.Bounds[0].X);
+        Assert.Equal(700 - 12, grown.Bounds[1].Right);
+
+        var scaled = RockBottomBarLayout.Plan(900, 144, pills);
+        Assert.Equal(new Rectangle(18, 18, 150, 54), scaled.Bounds[0]);
+        Assert.Equal(18 + 54 + 18, scaled.Height);
+    }
+
+    [Fact]
+    public void Row_layout_wraps_a_row_that_no_longer_fits_and_pushes_later_rows_down()
+    {
+        Pill[] items =
+        {
+            new(8, 8, 200, 30, 200, false),
+            new(216, 8, 200, 30, 200, false),
+            new(8, 46, 200, 30, 200, false),
+        };
+
+        var roomy = RockRowLayout.Plan(440, 96, items, 440);
+        Assert.Equal(new[] { 8, 8, 46 }, roomy.Bounds.Select(b => b.Y).ToArray());
+
+        var narrow = RockRowLayout.Plan(300, 96, items, 440);
+        Assert.Equal(8, narrow.Bounds[0].Y);
+        Assert.Equal(8 + 30 + 8, narrow.Bounds[1].Y);
+        Assert.Equal(8, narrow.Bounds[1].X);
+        // The next row moves down by what the wrap cost, so nothing overlaps.
+        Assert.True(narrow.Bounds[2].Top >= narrow.Bounds[1].Bottom);
+        Assert.Equal(narrow.Bounds.Max(b => b.Bottom) + 8, narrow.Height);
+    }
+
+    [Fact]
+    public void Approval_window_fits_the_screen_and_its_edge_pills_never_overlap()
+    {
+        Assert.Equal(new Size(1904, 1001), ApprovalQueueLayout.FittedClient(new Size(2000, 1200), new Size(16, 39), new Rectangle(0, 0, 1920, 1040)));
+        Assert.Equal(new Size(800, 600), ApprovalQueueLayout.FittedClient(new Size(800, 600), new Size(16, 39), new Rectangle(0, 0, 1920, 1040)));
+        Assert.Equal(new Size(800, 600), ApprovalQueueLayout.FittedClient(new Size(800, 600), new Size(16, 39), Rectangle.Empty));
+
+        var roomy = ApprovalQueueLayout.PlaceHelpAndClose(1000, 60, 120, 120);
+        Assert.Equal(1000 - 12, roomy.Close.Right);
+        Assert.Equal(roomy.Close.Left - 12, roomy.Help.Right);
+        Assert.Equal(48, roomy.Close.Height);
+
+        foreach (int width in new[] { 300, 200, 120 })
+        {
+            var tight = ApprovalQueueLayout.PlaceHelpAndClose(width, 44, 160, 160);
+            Assert.True(tight.Help.Right + 12 <= tight.Close.Left, "pills touch at width " + width);
+            Assert.True(tight.Close.Right <= width - 12);
+        }
+    }
+
+    [Fact]
+    public void Main_menu_window_is_borderless_full_screen_in_kiosk_and_centred_within_the_work_area_at_a_desk()
+    {
+        var screen = new Rectangle(0, 0, 1920, 1080);
+        var work = new Rectangle(0, 0, 1920, 1040);
+
+        var kiosk = MainMenuKioskLayout.Decide(true, screen, work, new Size(1300, 1050));
+        Assert.True(kiosk.Borderless);
+        Assert.Equal(screen, kiosk.Bounds);
+
+        var desk = MainMenuKioskLayout.Decide(false, screen, work, new Size(1000, 1200));
+        Assert.False(desk.Borderless);
+        Assert.Equal(new Rectangle(460, 0, 1000, 1040), desk.Bounds);
+
+        Assert.True(MainMenuKioskLayout.Decide(false, screen, Rectangle.Empty, new Size(1000, 800)).IsEmpty);
+
+        float scale = MainMenuKioskLayout.ContentScale(new Size(1920, 1080), new Size(MainMenuKioskLayout.DesignClientWidth, MainMenuKioskLayout.DesignClientHeight));
+        Assert.InRange(scale, 1.07f, 1.08f);
+        Assert.Equal(0.5f, MainMenuKioskLayout.ClampContentScale(0.2f));
+        Assert.Equal(4f, MainMenuKioskLayout.ClampContentScale(9f));
+        Assert.Equal(1f, MainMenuKioskLayout.ClampContentScale(float.NaN));
+    }
+
+    [Fact]
+    public void Login_card_closes_up_when_the_code_row_is_hidden_and_its_hint_stays_clear_when_scaled()
+    {
+        var full = LoginCodeFieldLayout.Place(showCode: true, showRemember: true, showSetup: true, showChurch: true);
+        Assert.Equal(500, full.ButtonY);
+        Assert.True(full.SetupY >= full.ButtonY + LoginCodeFieldLayout.ButtonHeight);
+        Assert.True(full.ChurchY >= full.SetupY + LoginCodeFieldLayout.ButtonHeight);
+        Assert.Equal(full.ChurchY + LoginCodeFieldLayout.ChurchHeight + LoginCodeFieldLayout.BottomPad, full.CardHeight);
+
+        var noCode = LoginCodeFieldLayout.Place(showCode: false, showRemember: true, showSetup: false, showChurch: false);
+        Assert.Equal(315, noCode.RememberY);
+        Assert.Equal(363, noCode.ButtonY);
+        Assert.Equal(363 + 48 + 14, noCode.CardHeight);
+        Assert.True(noCode.CardHeight < full.CardHeight);
+
+        foreach (float dpiScale in new[] { 1f, 1.25f, 1.5f, 1.75f, 2f })
+            Assert.True(LoginCodeFieldLayout.HintClears(dpiScale), "hint collides at " + dpiScale);
+        Assert.False(LoginCodeFieldLayout.HintClears(0f));
+    }
+
+    [Fact]
+    public void Stream_cards_keep_their_buttons_inside_the_margins_at_any_width()
+    {
+        var design = SaveStreamLayout.ThumbnailButtons(450, 10, 40);
+        Assert.Equal(new[] { 16, 158, 300 }, new[] { design.Generate.X, design.FileOpen.X, design.ShowImages.X });
+        Assert.Equal(134, design.Generate.Width);
+
+        foreach (int width in new[] { 300, 450, 900 })
+        {
+            int margin = SaveStreamLayout.Margin(width, SaveStreamLayout.ThumbnailCardWidth);
+            var row = SaveStreamLayout.ThumbnailButtons(width, 10, 40);
+            Assert.True(SaveStreamLayout.Inside(row.Generate, width, margin));
+            Assert.True(SaveStreamLayout.Inside(row.ShowImages, width, margin));
+            Assert.True(row.Generate.Right < row.FileOpen.Left && row.FileOpen.Right < row.ShowImages.Left);
+
+            Rectangle open = SaveStreamLayout.AnnouncementsOpenButton(width, 10, 36);
+            Rectangle path = SaveStreamLayout.PathBesideButton(width, SaveStreamLayout.AnnouncementsCardWidth, 10, 36, open);
+            Assert.True(path.Right < open.Left);
+            Assert.Equal(width - SaveStreamLayout.Margin(width, SaveStreamLayout.AnnouncementsCardWidth), open.Right);
+        }
+    }
+}
