@@ -2,15 +2,6 @@ using System.Text.RegularExpressions;
 
 namespace PrineZo;
 
-/// <summary>How sure the parser is about one column.</summary>
-public enum MembershipGuessConfidence
-{
-    None,
-    Low,
-    Medium,
-    High,
-}
-
 /// <summary>One column and the field the parser thinks it is.</summary>
 public sealed class ImportColumnGuess
 {

@@ -1,5 +1,5 @@
 using System.Globalization;
-using PrineZo.Database.ChurchMembers;
+using static PrineZo.Database.ChurchMembers;
 
 namespace PrineZo;
 

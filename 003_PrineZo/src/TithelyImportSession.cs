@@ -3,7 +3,7 @@ namespace PrineZo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PeopleDatabase;
+using static PrineZo.PeopleDatabase;
 
 /// <summary>
 /// Deterministic Tithely import preview class. It does not

@@ -8,7 +8,7 @@ namespace PrineZo.Forms
     using System.Linq;
     using System.Windows.Forms;
     using PrineZo.Security;
-    using PrineZo.Utilities;
+    using static PrineZo.Utilities;
 
     public partial class FormPeople : Form
     {

@@ -5,11 +5,10 @@ using System.Linq;
 using System.Net.Mail;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using FamilyDatabase;
-using PeopleDatabase;
+using static PrineZo.FamilyDatabase;
+using static PrineZo.PeopleDatabase;
 using PrineZo.CustomControls;
 using PrineZo.Database;
-using PrineZo.Support;
 using PrineZo.UI;
 
 namespace PrineZo.Forms;

@@ -1,8 +1,6 @@
 using PrineZo.Database;
 using PrineZo.Forms;
-using PrineZo.Helpers;
 using PrineZo.HelpForms;
-using PrineZo.Logging;
 using LorleVel.HostedDb;
 using LorleVel.Tithely;
 using System;

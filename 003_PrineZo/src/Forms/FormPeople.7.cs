@@ -1,6 +1,5 @@
 using System;
 using PrineZo.UI;
-using PrineZo.Common;
 using System.Drawing;
 using System.Globalization;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using System.Security.Cryptography;
-using PrineZo.Forms.People;
-using PrineZo.Help;
 using PrineZo.UI;
 using LorleVel.HostedDb;
 using LorleVel.Tithely;
