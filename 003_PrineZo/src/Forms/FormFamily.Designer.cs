@@ -1,0 +1,163 @@
+namespace PrineZo.Forms
+{
+    partial class FormFamily
+    {
+        private System.ComponentModel.IContainer components = null;
+        private Label LabelSearch;
+        private TextBox TextBoxSearch;
+        private ListBox ListBoxHouseholds;
+        private Label LabelPending;
+        private Label LabelFamilyName;
+        private TextBox TextBoxFamilyName;
+        private Label LabelAddress;
+        private TextBox TextBoxAddress;
+        private Label LabelApartment;
+        private TextBox TextBoxApartment;
+        private Label LabelCity;
+        private TextBox TextBoxCity;
+        private Label LabelState;
+        private TextBox TextBoxState;
+        private Label LabelZip;
+        private TextBox TextBoxZip;
+        private Label LabelHomePhone;
+        private TextBox TextBoxHomePhone;
+        private Label LabelPeople;
+        private ListBox ListBoxPeople;
+        private Button ButtonNewHousehold;
+        private Button ButtonSaveHousehold;
+        private Button ButtonAddPerson;
+        private Button ButtonCouples;
+        private Button ButtonLastNames;
+        private Button ButtonHelp;
+        private Button ButtonClose;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            LabelSearch = new Label();
+            TextBoxSearch = new TextBox();
+            ListBoxHouseholds = new ListBox();
+            LabelPending = new Label();
+            LabelFamilyName = new Label();
+            TextBoxFamilyName = new TextBox();
+            LabelAddress = new Label();
+            TextBoxAddress = new TextBox();
+            LabelApartment = new Label();
+            TextBoxApartment = new TextBox();
+            LabelCity = new Label();
+            TextBoxCity = new TextBox();
+            LabelState = new Label();
+            TextBoxState = new TextBox();
+            LabelZip = new Label();
+            TextBoxZip = new TextBox();
+            LabelHomePhone = new Label();
+            TextBoxHomePhone = new TextBox();
+            LabelPeople = new Label();
+            ListBoxPeople = new ListBox();
+            ButtonNewHousehold = new Button();
+            ButtonSaveHousehold = new Button();
+            ButtonAddPerson = new Button();
+            ButtonCouples = new Button();
+            ButtonLastNames = new Button();
+            ButtonHelp = new Button();
+            ButtonClose = new Button();
+            SuspendLayout();
+
+            LabelSearch.Name = "LabelSearch";
+            LabelSearch.Text = "Find a household";
+            LabelSearch.Location = new Point(20, 16);
+            LabelSearch.Size = new Size(340, 26);
+            TextBoxSearch.Name = "TextBoxSearch";
+            TextBoxSearch.Location = new Point(20, 44);
+            TextBoxSearch.Size = new Size(340, 30);
+            TextBoxSearch.TextChanged += TextBoxSearch_TextChanged;
+            ListBoxHouseholds.Name = "ListBoxHouseholds";
+            ListBoxHouseholds.Location = new Point(20, 82);
+            ListBoxHouseholds.Size = new Size(340, 470);
+            ListBoxHouseholds.IntegralHeight = false;
+            ListBoxHouseholds.SelectedIndexChanged += ListBoxHouseholds_SelectedIndexChanged;
+
+            LabelPending.Name = "LabelPending";
+            LabelPending.Location = new Point(390, 16);
+            LabelPending.Size = new Size(500, 26);
+
+            int top = 50;
+            void Row(Label label, TextBox box, string name, string caption)
+            {
+                label.Name = "Label" + name;
+                label.Text = caption;
+                label.Location = new Point(390, top + 4);
+                label.Size = new Size(140, 26);
+                box.Name = "TextBox" + name;
+                box.Location = new Point(540, top);
+                box.Size = new Size(350, 30);
+                top += 40;
+                Controls.Add(label);
+                Controls.Add(box);
+            }
+            Row(LabelFamilyName, TextBoxFamilyName, "FamilyName", "Household name");
+            Row(LabelAddress, TextBoxAddress, "Address", "Street address");
+            Row(LabelApartment, TextBoxApartment, "Apartment", "Apartment");
+            Row(LabelCity, TextBoxCity, "City", "City");
+            Row(LabelState, TextBoxState, "State", "State");
+            Row(LabelZip, TextBoxZip, "Zip", "ZIP code");
+            Row(LabelHomePhone, TextBoxHomePhone, "HomePhone", "Home phone");
+
+            LabelPeople.Name = "LabelPeople";
+            LabelPeople.Text = "People in this household";
+            LabelPeople.Location = new Point(390, top + 4);
+            LabelPeople.Size = new Size(500, 26);
+            ListBoxPeople.Name = "ListBoxPeople";
+            ListBoxPeople.Location = new Point(390, top + 32);
+            ListBoxPeople.Size = new Size(500, 552 - (top + 32));
+            ListBoxPeople.IntegralHeight = false;
+
+            Button[] buttons = { ButtonSaveHousehold, ButtonAddPerson, ButtonNewHousehold, ButtonCouples, ButtonLastNames, ButtonHelp, ButtonClose };
+            string[] names = { "ButtonSaveHousehold", "ButtonAddPerson", "ButtonNewHousehold", "ButtonCouples", "ButtonLastNames", "ButtonHelp", "ButtonClose" };
+            string[] captions = { "Save Family / Continue", "Add person to this household", "Clear Form", "Couples", "Household names", "Help", "Close" };
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                buttons[i].Name = names[i];
+                buttons[i].Text = captions[i];
+                buttons[i].Size = new Size(280, 40);
+                buttons[i].Location = new Point(20 + (i % 3) * 296, 570 + (i / 3) * 50);
+                Controls.Add(buttons[i]);
+            }
+            ButtonNewHousehold.Click += ButtonNewHousehold_Click;
+            ButtonSaveHousehold.Click += ButtonSaveHousehold_Click;
+            ButtonAddPerson.Click += ButtonAddPerson_Click;
+            ButtonCouples.Click += ButtonCouples_Click;
+            ButtonLastNames.Click += ButtonLastNames_Click;
+            ButtonHelp.Click += ButtonHelp_Click;
+            ButtonClose.DialogResult = DialogResult.Cancel;
+
+            CancelButton = ButtonClose;
+            AutoScaleMode = AutoScaleMode.Dpi;
+            ClientSize = new Size(910, 730);
+            Controls.Add(LabelSearch);
+            Controls.Add(TextBoxSearch);
+            Controls.Add(ListBoxHouseholds);
+            Controls.Add(LabelPending);
+            Controls.Add(LabelPeople);
+            Controls.Add(ListBoxPeople);
+            Font = new Font("Segoe UI", 11F);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MaximizeBox = false;
+            MinimizeBox = false;
+            Name = "FormFamily";
+            ShowInTaskbar = false;
+            StartPosition = FormStartPosition.CenterParent;
+            Text = "Household";
+            ResumeLayout(false);
+            PerformLayout();
+        }
+    }
+}

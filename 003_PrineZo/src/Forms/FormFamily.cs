@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using PrineZo.HelpForms;
+
+namespace PrineZo.Forms
+{
+    /// <summary>
+    /// Choose a household: find one on file or type a new one, and save it. After OK,
+    /// <see cref="_selectedFamilyId"/> is the household that was saved, and
+    /// <see cref="StartPersonEntry"/> says People should start a new person in it.
+    /// </summary>
+    public partial class FormFamily : Form
+    {
+        public int _selectedFamilyId;
+        private int _loadedFamilyId;
+        private int _pendingPersonId;
+        private List<FamilyDatabase.Family> _families = new List<FamilyDatabase.Family>();
+        private bool _filling;
+
+        /// <summary>True when the staff asked to add a new person to the chosen household.</summary>
+        public bool StartPersonEntry { get; private set; }
+
+        public FormFamily()
+        {
+            InitializeComponent();
+            try
+            {
+                _families = FamilyDatabase.Instance.GetAllFamilies()
+                    .OrderBy(family => family.FamilyName ?? string.Empty, StringComparer.CurrentCultureIgnoreCase)
+                    .ToList();
+            }
+            catch (Exception exception)
+            {
+                SimpleFileLogger.LogError("Households could not be listed", exception);
+            }
+            FillList();
+            ShowHousehold(new FamilyDatabase.Family());
+        }
+
+        /// <summary>Loads a household on file; false when no household has that id.</summary>
+        public bool SelectHousehold(int familyId)
+        {
+            int index = _families.FindIndex(family => family.FamilyId == familyId);
+            if (index < 0) return false;
+            TextBoxSearch.Text = string.Empty;
+            FillList();
+            ListBoxHouseholds.SelectedIndex = _families.FindIndex(family => family.FamilyId == familyId);
+            ShowHousehold(_families[index]);
+            return true;
+        }
+
+        /// <summary>Puts a name in the household name box when it is still empty.</summary>
+        public void FillEmptyFamilyName(string familyName)
+        {
+            if (TextBoxFamilyName.Text.Trim().Length == 0) TextBoxFamilyName.Text = (familyName ?? string.Empty).Trim();
+        }
+
+        /// <summary>Names the person the household is being chosen for.</summary>
+        public void SetPendingPerson(int personId, string name)
+        {
+            _pendingPersonId = personId;
+            LabelPending.Text = string.IsNullOrWhiteSpace(name) ? string.Empty : "Household for " + name.Trim();
+        }
+
+        private void FillList()
+        {
+            string search = TextBoxSearch.Text.Trim();
+            _filling = true;
+            ListBoxHouseholds.BeginUpdate();
+            ListBoxHouseholds.Items.Clear();
+            foreach (FamilyDatabase.Family family in _families)
+            {
+                if (search.Length > 0 && (family.FamilyName ?? string.Empty).IndexOf(search, StringComparison.CurrentCultureIgnoreCase) < 0)
+                    continue;
+                ListBoxHouseholds.Items.Add(new HouseholdItem(family));
+            }
+            ListBoxHouseholds.EndUpdate();
+            _filling = false;
+        }
+
+        private void ShowHousehold(FamilyDatabase.Family family)
+        {
+            _loadedFamilyId = family.FamilyId;
+            TextBoxFamilyName.Text = family.FamilyName ?? string.Empty;
+            TextBoxAddress.Text = family.Address ?? string.Empty;
+            TextBoxApartment.Text = family.ApartmentNumber ?? string.Empty;
+            TextBoxCity.Text = family.City ?? string.Empty;
+            TextBoxState.Text = family.State ?? string.Empty;
+            TextBoxZip.Text = family.Zip ?? string.Empty;
+            TextBoxHomePhone.Text = family.HomePhone ?? string.Empty;
+            ListBoxPeople.Items.Clear();
+            if (family.FamilyId > 0)
+            {
+                foreach (PeopleDatabase.Person person in PeopleDatabase.Instance.GetPeopleByFamilyId(family.FamilyId))
+                    ListBoxPeople.Items.Add((person.FirstName + " " + person.LastName).Trim());
+            }
+            ButtonCouples.Enabled = family.FamilyId > 0;
+        }
+
+        private void TextBoxSearch_TextChanged(object sender, EventArgs e)
+        {
+            FillList();
+        }
+
+        private void ListBoxHouseholds_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (_filling || ListBoxHouseholds.SelectedItem is not HouseholdItem item) return;
+            ShowHousehold(item.Family);
+        }
+
+        private void ButtonNewHousehold_Click(object sender, EventArgs e)
+        {
+            ListBoxHouseholds.ClearSelected();
+            ShowHousehold(new FamilyDatabase.Family());
+        }
+
+        private void ButtonSaveHousehold_Click(object sender, EventArgs e)
+        {
+            if (SaveHousehold()) Finish(startPerson: false);
+        }
+
+        private void ButtonAddPerson_Click(object sender, EventArgs e)
+        {
+            if (SaveHousehold()) Finish(startPerson: true);
+        }
+
+        private void Finish(bool startPerson)
+        {
+            StartPersonEntry = startPerson;
+            DialogResult = DialogResult.OK;
+            Close();
+        }
+
+        /// <summary>
+        /// Saves the household on screen: the loaded one is updated, otherwise a new one is added.
+        /// </summary>
+        private bool SaveHousehold()
+        {
+            string name = TextBoxFamilyName.Text.Trim();
+            if (name.Length == 0)
+            {
+                OwnedDialog.ShowMessage(this, "Type a household name.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
+            string phone = TextBoxHomePhone.Text.Trim();
+            if (phone.Length > 0)
+            {
+                if (!PersonValidator.TryFormatPhone(phone, out string formatted, out string problem))
+                {
+                    OwnedDialog.ShowMessage(this, problem, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return false;
+                }
+                phone = formatted;
+            }
+
+            FamilyDatabase.Family family = _loadedFamilyId > 0
+                ? FamilyDatabase.Instance.GetFamilyById(_loadedFamilyId)
+                : new FamilyDatabase.Family();
+            family.FamilyName = name;
+            family.Address = TextBoxAddress.Text.Trim();
+            family.ApartmentNumber = TextBoxApartment.Text.Trim();
+            family.City = TextBoxCity.Text.Trim();
+            family.State = TextBoxState.Text.Trim();
+            family.Zip = TextBoxZip.Text.Trim();
+            family.HomePhone = phone;
+
+            if (_loadedFamilyId > 0 && family.FamilyId > 0)
+            {
+                if (!FamilyDatabase.Instance.UpdateFamily(family))
+                {
+                    OwnedDialog.ShowMessage(this, "The household could not be saved.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return false;
+                }
+                _selectedFamilyId = family.FamilyId;
+                return true;
+            }
+
+            // Two households may share a name; only picking one from the list updates it.
+            int familyId = FamilyDatabase.Instance.AddFamily(family, out _, allowDuplicateName: true);
+            if (familyId <= 0)
+            {
+                OwnedDialog.ShowMessage(this, "The household could not be saved.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
+            _selectedFamilyId = familyId;
+            return true;
+        }
+
+        private void ButtonCouples_Click(object sender, EventArgs e)
+        {
+            if (_loadedFamilyId <= 0) return;
+            using (FormHouseholdCouples form = new FormHouseholdCouples(_loadedFamilyId, TextBoxFamilyName.Text.Trim()))
+                OwnedDialog.ShowDialogInFront(this, form);
+        }
+
+        private void ButtonLastNames_Click(object sender, EventArgs e)
+        {
+            using (FormHouseholdLastNameReport form = new FormHouseholdLastNameReport())
+                OwnedDialog.ShowDialogInFront(this, form);
+        }
+
+        private void ButtonHelp_Click(object sender, EventArgs e)
+        {
+            using (FormFamilyHelp form = new FormFamilyHelp())
+                OwnedDialog.ShowDialogInFront(this, form);
+        }
+
+        private sealed class HouseholdItem
+        {
+            public HouseholdItem(FamilyDatabase.Family family)
+            {
+                Family = family;
+            }
+
+            public FamilyDatabase.Family Family { get; }
+
+            public override string ToString()
+            {
+                string place = string.Join(", ", new[] { Family.City, Family.State }.Where(part => !string.IsNullOrWhiteSpace(part)));
+                return place.Length == 0 ? Family.FamilyName ?? string.Empty : (Family.FamilyName ?? string.Empty) + " — " + place;
+            }
+        }
+    }
+}
