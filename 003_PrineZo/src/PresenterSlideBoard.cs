@@ -660,7 +660,7 @@ internal sealed class PresenterSlideBoard : Control
         // PresenterCover.Kind maps zero to no cover.
         var alpha = _solid ? 255 : _veilAlpha;
         var color = _solid ? _solidColor : _veil;
-        if (PresenterCover.Kind(alpha) == PresenterCoverKind.None
+        if (PresenterCover.Kind(alpha) == PresenterCoverKind.Clear
             || !IsHandleCreated
             || Width < 2
             || Height < 2)

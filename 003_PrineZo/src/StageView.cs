@@ -1,0 +1,141 @@
+using System.Globalization;
+
+namespace PrineZo;
+
+/// <summary>What the projector window knows about its slides, read by the stage display.</summary>
+public interface IStageSlideSource
+{
+    event EventHandler? SlidesChanged;
+
+    int SlideIndex { get; }
+    int SlideCount { get; }
+    bool SlidesReady { get; }
+    IReadOnlyList<string> TextSlides { get; }
+    string CurrentSlideWords { get; }
+    string CurrentSection { get; }
+    string SectionAt(int index);
+    string StageChordsAt(int index);
+}
+
+/// <summary>One second of the stage display: everything it paints, built by value from the cues.</summary>
+public sealed class StageViewSnapshot
+{
+    public bool ShowsSlide { get; init; }
+    public string CurrentTitle { get; init; } = string.Empty;
+    public string CurrentKind { get; init; } = string.Empty;
+    public int CurrentSlideIndex { get; init; }
+    public int CurrentSlideCount { get; init; }
+    public bool CurrentSlidesReady { get; init; }
+    public string CurrentLyrics { get; init; } = string.Empty;
+    public string CurrentSection { get; init; } = string.Empty;
+    public string CurrentStageChords { get; init; } = string.Empty;
+
+    public bool HasNextSlide { get; init; }
+    public bool NextSlideSameItem { get; init; }
+    public string NextSlideTitle { get; init; } = string.Empty;
+    public int NextSlideIndex { get; init; }
+    public int NextSlideCount { get; init; }
+    public string NextSlideWords { get; init; } = string.Empty;
+    public string NextStageChords { get; init; } = string.Empty;
+    public string NextSongTitle { get; init; } = string.Empty;
+
+    public string ClockText { get; init; } = string.Empty;
+    public bool HasServiceStart { get; init; }
+    public bool ServiceHasStarted { get; init; }
+    public string CountdownClock { get; init; } = string.Empty;
+    public string OperatorMessage { get; init; } = string.Empty;
+    public bool ProjectorBlack { get; init; }
+    public bool ProjectorCleared { get; init; }
+}
+
+/// <summary>Builds the stage snapshot from the order, the current and next cues and the projector's slides.</summary>
+public static class StageView
+{
+    public static StageViewSnapshot Build(
+        IReadOnlyList<PresenterLine> lines,
+        PresenterCue? current,
+        PresenterCue? next,
+        IStageSlideSource? slides,
+        DateTime? serviceStart,
+        DateTime now,
+        string operatorMessage,
+        CultureInfo culture)
+    {
+        culture ??= CultureInfo.CurrentCulture;
+        lines ??= Array.Empty<PresenterLine>();
+        bool shows = current is not null && current.ItemIndex >= 0;
+        bool ready = shows && (slides?.SlidesReady ?? current!.SlidesReady);
+        int count = shows ? (ready && slides is not null ? slides.SlideCount : current!.SlideCount) : 0;
+        int index = shows ? current!.SlideIndex : 0;
+
+        bool hasNext = next is not null && next.ItemIndex >= 0;
+        bool sameItem = hasNext && shows && next!.ItemIndex == current!.ItemIndex;
+
+        bool started = serviceStart.HasValue && now >= serviceStart.Value;
+        return new StageViewSnapshot
+        {
+            ShowsSlide = shows,
+            CurrentTitle = current?.Title ?? string.Empty,
+            CurrentKind = current?.Kind ?? string.Empty,
+            CurrentSlideIndex = index,
+            CurrentSlideCount = count,
+            CurrentSlidesReady = ready,
+            CurrentLyrics = shows && ready ? WordsAt(slides, index) : string.Empty,
+            CurrentSection = shows && ready ? Text(slides?.SectionAt(index)) : string.Empty,
+            CurrentStageChords = shows && ready ? Text(slides?.StageChordsAt(index)) : string.Empty,
+            HasNextSlide = hasNext,
+            NextSlideSameItem = sameItem,
+            NextSlideTitle = hasNext ? next!.Title : string.Empty,
+            NextSlideIndex = hasNext ? next!.SlideIndex : 0,
+            NextSlideCount = hasNext ? (sameItem ? count : next!.SlideCount) : 0,
+            // Words of the next slide are only known while it is in the item on the projector.
+            NextSlideWords = sameItem && ready ? WordsAt(slides, next!.SlideIndex) : string.Empty,
+            NextStageChords = sameItem && ready ? Text(slides?.StageChordsAt(next!.SlideIndex)) : string.Empty,
+            NextSongTitle = NextSong(lines, shows ? current!.ItemIndex : -1),
+            ClockText = now.ToString("t", culture),
+            HasServiceStart = serviceStart.HasValue,
+            ServiceHasStarted = started,
+            CountdownClock = serviceStart.HasValue && !started ? Countdown(serviceStart.Value - now, culture) : string.Empty,
+            OperatorMessage = operatorMessage ?? string.Empty,
+            ProjectorBlack = current?.Black ?? false,
+            ProjectorCleared = current?.Cleared ?? false,
+        };
+    }
+
+    /// <summary>Time left as m:ss, or h:mm:ss from an hour up; part seconds count as a whole second.</summary>
+    public static string Countdown(TimeSpan left, CultureInfo culture)
+    {
+        long seconds = Math.Max(0, (long)Math.Ceiling(left.TotalSeconds));
+        long hours = seconds / 3600;
+        long minutes = seconds % 3600 / 60;
+        long rest = seconds % 60;
+        return hours > 0
+            ? string.Format(culture, "{0}:{1:00}:{2:00}", hours, minutes, rest)
+            : string.Format(culture, "{0}:{1:00}", minutes, rest);
+    }
+
+    static string WordsAt(IStageSlideSource? slides, int index)
+    {
+        if (slides is null) return string.Empty;
+        var words = slides.TextSlides;
+        if (words is null || index < 0 || index >= words.Count) return string.Empty;
+        return words[index] ?? string.Empty;
+    }
+
+    static string NextSong(IReadOnlyList<PresenterLine> lines, int currentIndex)
+    {
+        for (int i = Math.Max(0, currentIndex + 1); i < lines.Count; i++)
+        {
+            var line = lines[i];
+            if (line is null || line.Header) continue;
+            if (string.Equals(line.Kind, "song", StringComparison.OrdinalIgnoreCase)
+                || string.Equals(line.Model?.Kind, "song", StringComparison.OrdinalIgnoreCase))
+            {
+                return line.Title ?? string.Empty;
+            }
+        }
+        return string.Empty;
+    }
+
+    static string Text(string? value) => value ?? string.Empty;
+}
