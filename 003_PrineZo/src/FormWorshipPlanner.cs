@@ -220,12 +220,6 @@ namespace PrineZo
         readonly HashSet<string> _chosenPlaced = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         Form _insertActor;
 
-        /// <summary>The form that actions open over: the one set aside for them, else the planner itself.</summary>
-        Form ActionForm
-        {
-            get { return _actionForm ?? this; }
-        }
-
         /// <summary>Opens the Chosen clips picker; each clip picked is stored and placed in the order at
         /// the given slot.</summary>
         void OpenChosenClips(int slot)

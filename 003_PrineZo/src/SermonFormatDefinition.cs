@@ -3,11 +3,6 @@ using System.Text.Json.Serialization;
 namespace PrineZo;
 
 /// <summary>
-/// The section type decides the kind of slide AddBlock builds.
-/// </summary>
-public enum SermonSectionType { FreeText, Scene, Point, Verse, SubPoint }
-
-/// <summary>
 /// The shape an operator can design before choosing content. Key is the stable name;
 /// Label is the operator's own wording.
 /// </summary>

@@ -6,9 +6,6 @@ using PrineZo.UI;
 
 namespace PrineZo;
 
-// One editable part of a sermon as the pastor formats it on screen.
-public enum SermonFormatRowKind { Passage, Topical, Scene, Slide }
-
 /// <summary>
 /// One editable sermon part whose child controls depend on the kind passed to the constructor. Fit
 /// later replaces every hand-set location with bounds computed by SermonFormatRowLayout.

@@ -46,16 +46,6 @@ public sealed class SermonTopicalPassage
     public string Note { get; set; } = string.Empty;
 }
 
-/// <summary>One saved custom-format answer.</summary>
-public sealed class SermonSectionAnswer
-{
-    public string Key { get; set; } = string.Empty;
-    public int Number { get; set; }
-    public string Text { get; set; } = string.Empty;
-    public int MediaId { get; set; }
-    public string PictureTitle { get; set; } = string.Empty;
-}
-
 /// <summary>One rendered devotional slide or short paragraph.</summary>
 public sealed class SermonDevotionalSlide
 {
