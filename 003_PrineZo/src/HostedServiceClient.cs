@@ -89,12 +89,12 @@ public static class HostedServiceClient
         return SendAsync<HostedSignupResult>(HttpMethod.Get, $"/v1/signups/{Uri.EscapeDataString(churchId)}", signupToken, null, cancellationToken);
     }
 
-    public static Task<HostedSubscriptionInfo?> GetSubscriptionAsync(string apiKey, CancellationToken cancellationToken)
+    public static Task<HostedSubscriptionInfo?> GetSubscriptionAsync(string apiKey, CancellationToken cancellationToken = default)
     {
         return SendAsync<HostedSubscriptionInfo>(HttpMethod.Get, "/v1/subscription", apiKey, null, cancellationToken);
     }
 
-    public static async Task<IReadOnlyList<HostedBackupItem>> ListBackupsAsync(string apiKey, CancellationToken cancellationToken)
+    public static async Task<IReadOnlyList<HostedBackupItem>> ListBackupsAsync(string apiKey, CancellationToken cancellationToken = default)
     {
         var response = await SendAsync<BackupList>(HttpMethod.Get, "/v1/backups", apiKey, null, cancellationToken).ConfigureAwait(false);
         // A null, empty or undecodable response yields an empty list, so callers cannot tell "no
@@ -147,12 +147,12 @@ public static class HostedServiceClient
         return SendAsync<HostedResticRestore>(HttpMethod.Post, "/v1/restic/restores", apiKey, new { snapshotId, confirmation }, cancellationToken);
     }
 
-    public static Task<HostedRestoreInfo?> StartRestoreAsync(string apiKey, string backupId, string confirmation, CancellationToken cancellationToken)
+    public static Task<HostedRestoreInfo?> StartRestoreAsync(string apiKey, string backupId, string confirmation, CancellationToken cancellationToken = default)
     {
         return SendAsync<HostedRestoreInfo>(HttpMethod.Post, "/v1/restores", apiKey, new { backupId, confirmation }, cancellationToken);
     }
 
-    public static Task<HostedRestoreInfo?> GetRestoreAsync(string apiKey, string restoreId, CancellationToken cancellationToken)
+    public static Task<HostedRestoreInfo?> GetRestoreAsync(string apiKey, string restoreId, CancellationToken cancellationToken = default)
     {
         return SendAsync<HostedRestoreInfo>(HttpMethod.Get, $"/v1/restores/{Uri.EscapeDataString(restoreId)}", apiKey, null, cancellationToken);
     }
@@ -230,7 +230,7 @@ public static class HostedServiceClient
         }
     }
 
-    public static async Task<byte[]?> DownloadExportAsync(string apiKey, CancellationToken cancellationToken)
+    public static async Task<byte[]?> DownloadExportAsync(string apiKey, CancellationToken cancellationToken = default)
     {
         using var client = Create(apiKey);
         using var response = await client.PostAsync($"{HostedDatabaseSettings.ServiceBaseUrl}/v1/exports", new ByteArrayContent(Array.Empty<byte>()), cancellationToken).ConfigureAwait(false);
