@@ -17,3 +17,5 @@ namespace LorleVel.Shared { }
 namespace PrineZo.Models { }
 namespace PrineZo.Support { }
 namespace PrineZo.Modules.Videos.ViewModels { }
+namespace PrineZo_2026.CustomScripts.ExtendedMethods { }
+namespace PrineZo_Resources { }
