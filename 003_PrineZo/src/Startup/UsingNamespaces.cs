@@ -19,3 +19,6 @@ namespace PrineZo.Support { }
 namespace PrineZo.Modules.Videos.ViewModels { }
 namespace PrineZo_2026.CustomScripts.ExtendedMethods { }
 namespace PrineZo_Resources { }
+namespace Serve.Logs { }
+namespace Serve.Sql { }
+namespace TestBasedWindowsFormsUI.sqlConnectorLib { }
