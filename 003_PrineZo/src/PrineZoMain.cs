@@ -751,7 +751,7 @@ namespace PrineZo
                 {
                     try
                     {
-                        PrineZo.Security.InstalledProgramAccess.OfferAccessAfterActivation(this);
+                        OfferInstalledPrograms();
                     }
                     catch (Exception ex)
                     {
