@@ -24,7 +24,7 @@ namespace PrineZo
 
         private readonly Label _message;
         private readonly ProgressBar _progress;
-        private readonly Timer _timer;
+        private readonly System.Windows.Forms.Timer _timer;
 
         private int _attempt;        // probes dispatched; the first one is number 1
         private int _failures;       // probes that did not answer; drives the back-off
@@ -226,7 +226,7 @@ namespace PrineZo
 
             // At 200 ms, the countdown and the bar refresh five times a second. This interval is
             // not the retry delay.
-            _timer = new Timer { Interval = 200 };
+            _timer = new System.Windows.Forms.Timer { Interval = 200 };
             _timer.Tick += OnTick;
 
             LorleVelToolTips.Attach(this);

@@ -57,7 +57,7 @@ namespace PrineZo
         /// This ticks once a second while a kiosk session is signed in. The idle time itself is
         /// measured from _last.
         /// </summary>
-        private readonly Timer _idle = new Timer { Interval = 1000 };
+        private readonly System.Windows.Forms.Timer _idle = new System.Windows.Forms.Timer { Interval = 1000 };
         /// <summary>
         /// This is the UTC time of the last activity. It is reset at sign-in, on form mouse moves
         /// and key downs, and when the person confirms they are still there.

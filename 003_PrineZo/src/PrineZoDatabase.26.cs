@@ -41,7 +41,7 @@ public partial class PrineZoDatabase
         {
             // The connection is closed before the deceased list is read, so the people lookup runs
             // with this connection already released.
-            PrineZoDatabase.DisconnectFromMySqlDatabase();
+            DisconnectFromMySqlDatabase();
         }
         // The activity filter runs in memory after the query, so the count equals the rows that
         // pass PersonStatus.IsActive, not the number of rows the query returned.
@@ -98,7 +98,7 @@ public partial class PrineZoDatabase
         }
         finally
         {
-            PrineZoDatabase.DisconnectFromMySqlDatabase();
+            DisconnectFromMySqlDatabase();
         }
     }
     public bool MarkVisitorFollowUpCall(int followUpId, string byName, string note, System.DateTime now)
@@ -136,7 +136,7 @@ public partial class PrineZoDatabase
         }
         finally
         {
-            PrineZoDatabase.DisconnectFromMySqlDatabase();
+            DisconnectFromMySqlDatabase();
         }
     }
     public bool AssignVisitorFollowUp(int followUpId, int? userId, string name)
@@ -174,7 +174,7 @@ public partial class PrineZoDatabase
         }
         finally
         {
-            PrineZoDatabase.DisconnectFromMySqlDatabase();
+            DisconnectFromMySqlDatabase();
         }
     }
     public bool RemoveVisitorFollowUp(int followUpId)
@@ -230,7 +230,7 @@ public partial class PrineZoDatabase
         }
         finally
         {
-            PrineZoDatabase.DisconnectFromMySqlDatabase();
+            DisconnectFromMySqlDatabase();
         }
     }
     public System.Collections.Generic.List<VisitorFollowUpHistoryRow> ListVisitorFollowUpHistory(int followUpId)
@@ -275,7 +275,7 @@ public partial class PrineZoDatabase
         }
         finally
         {
-            PrineZoDatabase.DisconnectFromMySqlDatabase();
+            DisconnectFromMySqlDatabase();
         }
         return list;
     }
@@ -488,7 +488,7 @@ public partial class PrineZoDatabase
         }
         finally
         {
-            PrineZoDatabase.DisconnectFromMySqlDatabase();
+            DisconnectFromMySqlDatabase();
         }
     }
     /// <summary>
@@ -570,7 +570,7 @@ public partial class PrineZoDatabase
         }
         finally
         {
-            PrineZoDatabase.DisconnectFromMySqlDatabase();
+            DisconnectFromMySqlDatabase();
         }
     }
     /// <summary>
@@ -744,7 +744,7 @@ public partial class PrineZoDatabase
         }
         finally
         {
-            PrineZoDatabase.DisconnectFromMySqlDatabase();
+            DisconnectFromMySqlDatabase();
         }
         return list;
     }
