@@ -490,7 +490,7 @@ public static class RestoreStateMachine
 
         switch (job.State, signal)
         {
-            case (RestoreState.Requested, RestoreSignal.StartCopy):
+            case (RestoreState.Requested, RestoreSignal.BeginCopy):
                 next.State = RestoreState.Copying;
                 return next;
             case (RestoreState.Copying, RestoreSignal.CopySucceeded):

@@ -83,7 +83,7 @@ public static class StripeWebhooks
         var setupTrial = update.FromCheckout
             && update.Status == HostedSubscriptionStatus.Trialing
             && church.Status is not (HostedSubscriptionStatus.Trialing
-                or HostedSubscriptionStatus.Established);
+                or HostedSubscriptionStatus.Active);
         // Zero-amount invoices never set HasPaid, even when they come with an Active status.
         var payingCharge = !update.ZeroAmount
             && (update.MarkPaid || update.Status == HostedSubscriptionStatus.Active)

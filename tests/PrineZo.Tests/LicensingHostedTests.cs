@@ -1,0 +1,325 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using LorleVel.HostedDb;
+using LorleVel.Licensing;
+using LorleVel.Tithely;
+using Xunit;
+
+namespace PrineZo.Tests;
+
+// The licensing, hosted-database and Tithe.ly parts (001, 002, 005): member-field encryption, the
+// presentation service package, support numbers, the Tithe.ly import plan and Stripe webhooks.
+public class LicensingHostedTests
+{
+    private static readonly MemberFieldKeys Keys = MemberFieldKeys.Generate();
+
+    // ---- Member-field encryption ------------------------------------------------------------
+
+    [Fact]
+    public void Member_field_round_trips_through_an_envelope_and_its_blind_index_ignores_case()
+    {
+        var sealedText = MemberFieldCipher.Encrypt("ann@example.org", Keys);
+
+        Assert.StartsWith(MemberFieldCipher.TextPrefix, sealedText);
+        Assert.True(MemberFieldCipher.IsEnvelope(sealedText));
+        Assert.Equal("ann@example.org", MemberFieldCipher.Decrypt(sealedText, Keys));
+        // Encrypting an envelope again leaves it as it is.
+        Assert.Equal(sealedText, MemberFieldCipher.Encrypt(sealedText, Keys));
+        // The same logical value gives the same index; another column gives another.
+        Assert.Equal(
+            MemberFieldCipher.BlindIndex(Keys, "Email", MemberFieldCipher.Canonical("Email", " ANN@example.org")),
+            MemberFieldCipher.BlindIndex(Keys, "`email`", MemberFieldCipher.Canonical("email", "ann@example.org")));
+        Assert.NotEqual(
+            MemberFieldCipher.BlindIndex(Keys, "Email", "ann@example.org"),
+            MemberFieldCipher.BlindIndex(Keys, "AltEmail", "ann@example.org"));
+    }
+
+    [Fact]
+    public void Member_field_envelopes_that_were_changed_or_sealed_under_another_key_are_refused()
+    {
+        var sealedText = MemberFieldCipher.Encrypt("555-0100", Keys)!;
+        var raw = Convert.FromBase64String(sealedText.Substring(MemberFieldCipher.TextPrefix.Length));
+        raw[raw.Length - 1] ^= 0x01;
+        var tampered = MemberFieldCipher.TextPrefix + Convert.ToBase64String(raw);
+
+        Assert.Throws<MemberFieldException>(() => MemberFieldCipher.Decrypt(tampered, Keys));
+        Assert.Throws<MemberFieldException>(() => MemberFieldCipher.Decrypt(sealedText, MemberFieldKeys.Generate()));
+        var bytes = MemberFieldCipher.EncryptBytes(new byte[] { 1, 2, 3 }, Keys)!;
+        bytes[bytes.Length - 1] ^= 0x01;
+        Assert.Throws<MemberFieldException>(() => MemberFieldCipher.DecryptBytes(bytes, Keys));
+    }
+
+    [Fact]
+    public void Member_field_envelope_detection_passes_plain_and_short_values_through()
+    {
+        Assert.False(MemberFieldCipher.IsEnvelope("plain text"));
+        Assert.False(MemberFieldCipher.IsEnvelope(MemberFieldCipher.TextPrefix + "not base64!"));
+        // Shorter than nonce and tag together.
+        Assert.False(MemberFieldCipher.IsEnvelope(MemberFieldCipher.TextPrefix + Convert.ToBase64String(new byte[27])));
+        // Rows not yet migrated still read as their plain text.
+        Assert.Equal("Ann", MemberFieldCipher.Decrypt("Ann", Keys));
+        Assert.Equal(string.Empty, MemberFieldCipher.Decrypt(null, Keys));
+        var plainBytes = new byte[] { 9, 8, 7 };
+        Assert.Same(plainBytes, MemberFieldCipher.DecryptBytes(plainBytes, Keys));
+    }
+
+    [Fact]
+    public void Sql_rewrite_seals_written_member_values_and_looks_them_up_by_blind_index()
+    {
+        var schema = MemoryMemberSchema.Of(
+            ("people", "PersonID", "int"),
+            ("people", "Email", "varchar"),
+            ("people", "bidx_Email", "char"));
+
+        var insert = MemberFieldSql.Rewrite(
+            "INSERT INTO people (PersonID, Email) VALUES (@id, @email)",
+            new Dictionary<string, object> { ["id"] = 7, ["@email"] = "Ann@Example.org" },
+            schema, Keys);
+
+        Assert.Equal("INSERT INTO people (PersonID, Email, bidx_Email) VALUES (@id, @email, @bidx_Email)", insert.Sql);
+        Assert.Equal(7, insert.Parameters["@id"]);
+        Assert.Equal("Ann@Example.org", MemberFieldCipher.Decrypt((string)insert.Parameters["@email"], Keys));
+
+        var select = MemberFieldSql.Rewrite(
+            "SELECT PersonID FROM people WHERE Email = @email",
+            new Dictionary<string, object> { ["@email"] = "ann@example.org" },
+            schema, Keys);
+
+        Assert.Equal("SELECT PersonID FROM people WHERE bidx_Email = @bidx_Email", select.Sql);
+        // The lookup finds the row the insert wrote.
+        Assert.Equal(insert.Parameters["@bidx_Email"], select.Parameters["@bidx_Email"]);
+    }
+
+    [Fact]
+    public void Sql_rewrite_turns_a_member_like_into_a_filter_and_refuses_what_it_cannot_do()
+    {
+        var schema = MemoryMemberSchema.Of(("people", "LastName", "varchar"));
+
+        var select = MemberFieldSql.Rewrite(
+            "SELECT * FROM people WHERE LastName LIKE @name",
+            new Dictionary<string, object> { ["@name"] = "Le%" }, schema, Keys);
+
+        Assert.Equal("SELECT * FROM people WHERE 1=1", select.Sql);
+        var filter = Assert.Single(select.LikeFilters);
+        Assert.Equal("LastName", filter.Column);
+        Assert.True(MemberFieldSql.Like("Lee", filter.Pattern));
+        Assert.False(MemberFieldSql.Like("Ale", filter.Pattern));
+
+        Assert.Throws<MemberFieldException>(() => MemberFieldSql.Rewrite(
+            "DELETE FROM people WHERE LastName LIKE 'Le%'", null, schema, Keys));
+        Assert.Throws<MemberFieldException>(() => MemberFieldSql.Rewrite("SELECT 1", null, schema, null));
+        // Schema statements pass through untouched.
+        Assert.Equal("ALTER TABLE people ADD Email TEXT",
+            MemberFieldSql.Rewrite("ALTER TABLE people ADD Email TEXT", null, schema, Keys).Sql);
+    }
+
+    // ---- Presentation service package -------------------------------------------------------
+
+    [Fact]
+    public void Service_package_is_zipped_sealed_opened_and_unzipped_back()
+    {
+        var work = Path.Combine(Path.GetTempPath(), "lic-pkg-" + Guid.NewGuid().ToString("N"));
+        var source = Path.Combine(work, "source");
+        var target = Path.Combine(work, "target");
+        Directory.CreateDirectory(source);
+        try
+        {
+            File.WriteAllText(Path.Combine(source, "order.txt"), "Welcome\nHymn 12");
+            var manifest = new ServicePackageManifest { PlanId = 4, ServiceDate = "2026-12-13", ServiceName = "Morning" };
+            Assert.True(ServicePackageArchive.TryZipFolder(source, manifest, out var zip, out var zipError), zipError);
+
+            var churchKey = ServicePackageCrypto.NewKey();
+            var sealedPackage = ServicePackageCrypto.Seal(zip, churchKey);
+            Assert.Equal(ServicePackageCrypto.Sha256Hex(sealedPackage.Blob), sealedPackage.Sha256);
+
+            Assert.True(ServicePackageCrypto.TryOpen(sealedPackage.Blob, sealedPackage.WrappedKey, churchKey, out var plain, out var openError), openError);
+            Assert.True(ServicePackageArchive.TryUnzip(plain, target, out var opened, out var unzipError), unzipError);
+            Assert.Equal("Morning", opened!.ServiceName);
+            Assert.Equal("Welcome\nHymn 12", File.ReadAllText(Path.Combine(target, "order.txt")));
+        }
+        finally
+        {
+            Directory.Delete(work, true);
+        }
+    }
+
+    [Fact]
+    public void Service_package_refuses_a_changed_blob_another_church_key_and_a_foreign_file()
+    {
+        var churchKey = ServicePackageCrypto.NewKey();
+        var sealedPackage = ServicePackageCrypto.Seal(Encoding.UTF8.GetBytes("zip bytes"), churchKey);
+
+        var changed = (byte[])sealedPackage.Blob.Clone();
+        changed[changed.Length - 1] ^= 0x01;
+        Assert.False(ServicePackageCrypto.TryOpen(changed, sealedPackage.WrappedKey, churchKey, out var plain, out var error));
+        Assert.Empty(plain);
+        Assert.Equal("The package was changed or the key is wrong.", error);
+
+        Assert.False(ServicePackageCrypto.TryOpen(sealedPackage.Blob, sealedPackage.WrappedKey, ServicePackageCrypto.NewKey(), out _, out error));
+        Assert.Equal("The package key does not match this church.", error);
+
+        var notOurs = (byte[])sealedPackage.Blob.Clone();
+        notOurs[0] = (byte)'X';
+        Assert.False(ServicePackageCrypto.TryOpen(notOurs, sealedPackage.WrappedKey, churchKey, out _, out error));
+        Assert.Equal("The package is not a LorleVel service package.", error);
+    }
+
+    // ---- Support numbers --------------------------------------------------------------------
+
+    [Fact]
+    public void Support_numbers_are_created_and_pasted_forms_normalized()
+    {
+        var created = SupportNumbers.Create();
+        Assert.Matches("^SW-[0-9]{4}-[0-9]{4}$", created);
+        Assert.Equal(created, SupportNumbers.Normalize(created.ToLowerInvariant().Replace('-', ' ')));
+        Assert.Equal("SW-4827-9153", SupportNumbers.Normalize("48279153"));
+        Assert.Null(SupportNumbers.Normalize("SW-4827-915"));
+        Assert.Null(SupportNumbers.Normalize("XX-4827-9153"));
+        Assert.Null(SupportNumbers.Normalize("SW-4827-91A3"));
+    }
+
+    // ---- Tithe.ly ---------------------------------------------------------------------------
+
+    private static readonly TithelyPersonRef[] People =
+    {
+        new TithelyPersonRef { PersonId = 1, FirstName = "Ann", LastName = "Lee", Email = "ann@example.org" },
+    };
+
+    private static readonly TithelyFundRef[] Funds =
+    {
+        new TithelyFundRef { FundId = 10, Name = "General" },
+        new TithelyFundRef { FundId = 11, Name = "Building" },
+    };
+
+    private static TithelyCharge Gift(string id, string status = "charged", decimal amount = 25m, string fund = "General", string email = "ann@example.org")
+        => new TithelyCharge { ChargeId = id, Status = status, Amount = amount, GiftDate = new DateTime(2026, 12, 6), FundName = fund, Email = email, DonorName = "" };
+
+    [Fact]
+    public void Tithely_plan_imports_new_gifts_once_and_reverses_earlier_imports()
+    {
+        var plan = TithelySyncPlanner.Plan(
+            new[] { Gift("ch_1"), Gift("ch_1"), Gift("ch_2", fund: "Building Fund"), Gift("ch_0", status: "refunded"), Gift("ch_9", status: "voided") },
+            People, new[] { "ch_0" }, Array.Empty<string>(), Funds);
+
+        Assert.Equal(string.Empty, plan.Error);
+        Assert.Equal(new[] { "ch_1", "ch_2" }, plan.Imports.Select(i => i.Charge.ChargeId));
+        Assert.All(plan.Imports, i => Assert.Equal(1, i.PersonId));
+        Assert.Equal(11, plan.Imports[1].FundId);
+        var reversal = Assert.Single(plan.Reversals);
+        Assert.Equal("ch_0", reversal.ChargeId);
+        Assert.Equal("Refunded", reversal.GiftStatus);
+        // The second ch_1 and the void of a gift never imported are skipped.
+        Assert.Equal(2, plan.Skipped);
+
+        // The same pull again, with its gifts now stored, imports nothing.
+        var again = TithelySyncPlanner.Plan(new[] { Gift("ch_1"), Gift("ch_2") }, People, new[] { "CH_1", "ch_2" }, Array.Empty<string>(), Funds);
+        Assert.Empty(again.Imports);
+    }
+
+    [Fact]
+    public void Tithely_plan_flags_unknown_funds_and_donors_and_stops_without_a_general_fund()
+    {
+        var plan = TithelySyncPlanner.Plan(
+            new[] { Gift("", fund: "Missions", email: "who@example.org"), Gift("", fund: "Missions", email: "who@example.org"), Gift("ch_3", amount: 0m) },
+            People, Array.Empty<string>(), Array.Empty<string>(), Funds);
+
+        var import = Assert.Single(plan.Imports);
+        // No transaction id: the fingerprint is the duplicate key and is kept with the gift.
+        Assert.NotEqual(string.Empty, import.Fingerprint);
+        Assert.True(import.UnknownFund);
+        Assert.Equal(10, import.FundId);
+        Assert.Null(import.PersonId);
+        Assert.Equal("who@example.org", import.GiverName);
+        Assert.Equal(1, plan.Unmatched);
+        Assert.Equal(1, plan.UnknownFunds);
+        Assert.Equal(2, plan.Skipped);
+
+        var noGeneral = TithelySyncPlanner.Plan(new[] { Gift("ch_4", fund: "Missions") }, People,
+            Array.Empty<string>(), Array.Empty<string>(), new[] { new TithelyFundRef { FundId = 11, Name = "Building" } });
+        Assert.Empty(noGeneral.Imports);
+        Assert.Equal("Add a General fund before syncing Tithe.ly gifts.", noGeneral.Error);
+    }
+
+    [Fact]
+    public void Tithely_schedule_windows_follow_eastern_time()
+    {
+        // 07:05 UTC in December is 02:05 Eastern standard time; in July it is 03:05 daylight time.
+        Assert.True(TithelySchedule.IsTimerWindow(new DateTimeOffset(2026, 12, 13, 7, 5, 0, TimeSpan.Zero)));
+        Assert.False(TithelySchedule.IsFallbackWindow(new DateTimeOffset(2026, 12, 13, 7, 5, 0, TimeSpan.Zero)));
+        Assert.False(TithelySchedule.IsTimerWindow(new DateTimeOffset(2026, 7, 13, 7, 5, 0, TimeSpan.Zero)));
+        Assert.True(TithelySchedule.IsTimerWindow(new DateTimeOffset(2026, 7, 13, 6, 5, 0, TimeSpan.Zero)));
+        Assert.True(TithelySchedule.IsFallbackWindow(new DateTimeOffset(2026, 12, 13, 7, 15, 0, TimeSpan.Zero)));
+        Assert.False(TithelySchedule.IsFallbackWindow(new DateTimeOffset(2026, 12, 13, 7, 20, 0, TimeSpan.Zero)));
+        Assert.Equal("2026-03-01", TithelySchedule.EasternDate(new DateTimeOffset(2026, 3, 2, 1, 30, 0, TimeSpan.Zero)));
+        Assert.True(TithelySchedule.ShouldNotifyAdmin(2, false));
+        Assert.False(TithelySchedule.ShouldNotifyAdmin(2, true));
+        Assert.False(TithelySchedule.ShouldNotifyAdmin(3, false));
+    }
+
+    // ---- Stripe webhooks --------------------------------------------------------------------
+
+    private static readonly DateTime Now = new DateTime(2026, 12, 13, 12, 0, 0, DateTimeKind.Utc);
+    private const string Secret = "whsec_test";
+
+    [Fact]
+    public void Stripe_webhook_signed_paid_invoice_becomes_an_active_paid_update()
+    {
+        var payload = "{\"id\":\"evt_1\",\"type\":\"invoice.paid\",\"data\":{\"object\":{\"customer\":\"cus_1\",\"subscription\":\"sub_1\",\"amount_paid\":6000,\"metadata\":{\"church_id\":\"c1\",\"product\":\"hosting\"}}}}";
+
+        var decision = StripeWebhooks.Decide(payload, StripeWebhooks.Sign(payload, Secret, Now), Secret, Now);
+
+        Assert.True(decision.Accepted, decision.Rejection);
+        Assert.Equal("c1", decision.Update!.ChurchId);
+        Assert.Equal("sub_1", decision.Update.SubscriptionId);
+        Assert.Equal(HostedSubscriptionStatus.Active, decision.Update.Status);
+        Assert.True(decision.Update.MarkPaid);
+        Assert.Equal("evt_1", decision.Update.EventId);
+
+        var church = new ChurchRecord { Id = "c1", Status = HostedSubscriptionStatus.PastDue, LapsedAtUtc = Now.AddDays(-3), ReadOnlyApplied = true };
+        StripeWebhooks.Apply(church, decision.Update, Now);
+        Assert.Equal(HostedSubscriptionStatus.Active, church.Status);
+        Assert.True(church.HasPaid);
+        Assert.Null(church.LapsedAtUtc);
+        Assert.False(church.ReadOnlyApplied);
+    }
+
+    [Fact]
+    public void Stripe_webhook_refuses_bad_signatures_stale_times_and_a_missing_secret()
+    {
+        const string payload = "{\"id\":\"evt_2\",\"type\":\"invoice.payment_failed\"}";
+        var header = StripeWebhooks.Sign(payload, Secret, Now);
+
+        Assert.Equal("Webhook secret is not configured.", StripeWebhooks.Decide(payload, header, " ", Now).Rejection);
+        Assert.Equal("Stripe signature does not match.", StripeWebhooks.Decide(payload + " ", header, Secret, Now).Rejection);
+        Assert.Equal("Stripe signature does not match.", StripeWebhooks.Decide(payload, header, "whsec_other", Now).Rejection);
+        Assert.Equal("Stripe signature is outside the allowed time.", StripeWebhooks.Decide(payload, header, Secret, Now.AddMinutes(6)).Rejection);
+        Assert.Equal("Stripe signature is not complete.", StripeWebhooks.Decide(payload, "v1=abc", Secret, Now).Rejection);
+        Assert.Equal("Stripe signature is missing.", StripeWebhooks.Decide(payload, "", Secret, Now).Rejection);
+        // A correct signature over text that is not JSON is refused too.
+        Assert.Equal("Webhook body is not JSON.", StripeWebhooks.Decide("not json", StripeWebhooks.Sign("not json", Secret, Now), Secret, Now).Rejection);
+        // A signed event type that is not used is accepted with no update.
+        var other = "{\"id\":\"evt_3\",\"type\":\"charge.updated\",\"data\":{\"object\":{}}}";
+        var ignored = StripeWebhooks.Decide(other, StripeWebhooks.Sign(other, Secret, Now), Secret, Now);
+        Assert.True(ignored.Accepted);
+        Assert.Null(ignored.Update);
+    }
+
+    [Fact]
+    public void Stripe_webhook_lapse_keeps_its_first_time_and_a_zero_invoice_marks_nothing_paid()
+    {
+        var church = new ChurchRecord { Id = "c1", Status = HostedSubscriptionStatus.Active, HasPaid = true };
+        StripeWebhooks.Apply(church, new SubscriptionUpdate("c1", "", "", HostedSubscriptionStatus.PastDue, false), Now);
+        StripeWebhooks.Apply(church, new SubscriptionUpdate("c1", "", "", HostedSubscriptionStatus.Canceled, false), Now.AddDays(5));
+        Assert.Equal(HostedSubscriptionStatus.Canceled, church.Status);
+        Assert.Equal(Now, church.LapsedAtUtc);
+
+        var trial = new ChurchRecord { Id = "c2", Status = HostedSubscriptionStatus.Trialing };
+        StripeWebhooks.Apply(trial, new SubscriptionUpdate("c2", "", "", null, false) { ZeroAmount = true }, Now);
+        Assert.False(trial.HasPaid);
+        Assert.Equal(HostedSubscriptionStatus.Trialing, trial.Status);
+    }
+}
