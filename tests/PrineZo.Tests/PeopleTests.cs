@@ -1,0 +1,138 @@
+using Xunit;
+
+namespace PrineZo.Tests;
+
+// People, households, Church Directory, Visitor, membership import and canvass: the rules each
+// screen rests on, through the project's own classes.
+public class PeopleTests
+{
+    // --- People: households and the same-person check -------------------------------------------
+
+    private static readonly FamilyPersonRow[] Household =
+    {
+        new FamilyPersonRow { PersonId = 7, FamilyId = 2, First = "Jennifer", Last = "Smith", Preferred = "Jen" },
+        new FamilyPersonRow { PersonId = 3, FamilyId = 9, First = "Jennifer", Last = "Smith" },
+        new FamilyPersonRow { PersonId = 4, FamilyId = 2, First = "Mikel", Last = "Smith" },
+    };
+
+    [Fact]
+    public void Adding_a_person_finds_the_same_name_with_this_household_first()
+    {
+        List<FamilyPersonHit> hits = FamilyPersonMatch.Find("jennifer", " SMITH ", 2, Household);
+        Assert.Equal(new[] { 7, 3 }, hits.Select(hit => hit.Person.PersonId));
+        Assert.True(hits[0].InHousehold);
+        Assert.False(hits[1].InHousehold);
+    }
+
+    [Fact]
+    public void Same_person_check_takes_a_preferred_name_but_never_a_near_name()
+    {
+        Assert.Single(FamilyPersonMatch.Find("Jen", "Smith", 2, Household));
+        // Mike is not Mikel, and a missing last name never matches.
+        Assert.Empty(FamilyPersonMatch.Find("Mike", "Smith", 2, Household));
+        Assert.Empty(FamilyPersonMatch.Find("Jennifer", "", 2, Household));
+        // Choosing "use existing" keeps the person the staff picked, when it was one of the hits.
+        FamilyAddPlan plan = FamilyPersonMatch.Plan("AddAdult", FamilyPersonMatch.Find("Jennifer", "Smith", 2, Household),
+            FamilyAddDecision.UseExisting, 3);
+        Assert.Equal(3, plan.ExistingPersonId);
+        Assert.False(plan.WillInsert);
+    }
+
+    [Fact]
+    public void Phone_numbers_are_formatted_and_bad_ones_refused()
+    {
+        Assert.True(PersonValidator.TryFormatPhone("555.123.4567", out string local, out _));
+        Assert.Equal("(555) 123-4567", local);
+        Assert.True(PersonValidator.TryFormatPhone("1 555 123 4567", out string withOne, out _));
+        Assert.Equal("+1 (555) 123-4567", withOne);
+        Assert.False(PersonValidator.TryFormatPhone("12345", out _, out _));
+        Assert.False(PersonValidator.TryValidateContact(string.Empty, "not an address", out _));
+    }
+
+    // --- Church Directory ----------------------------------------------------------------------
+
+    [Fact]
+    public void Directory_preview_places_the_phone_list_after_the_cover_or_before_the_back()
+    {
+        // 3 households and a 2-page phone list: cover, 3 households, 2 list pages, ending.
+        Assert.Equal(7, ChurchDirectoryBook.PreviewPageCount(3, 2));
+        Assert.Equal(DirectoryPreviewPart.PhoneList, ChurchDirectoryBook.PreviewPartOf(1, 3, 2, true));
+        Assert.Equal(DirectoryPreviewPart.Household, ChurchDirectoryBook.PreviewPartOf(1, 3, 2, false));
+        Assert.Equal(DirectoryPreviewPart.PhoneList, ChurchDirectoryBook.PreviewPartOf(5, 3, 2, false));
+        Assert.Equal(DirectoryPreviewPart.Ending, ChurchDirectoryBook.PreviewPartOf(6, 3, 2, false));
+        Assert.Equal(3, ChurchDirectoryBook.PreviewPageOfHousehold(0, 2, true));
+    }
+
+    [Fact]
+    public void Directory_household_picture_falls_back_only_for_a_household_of_one()
+    {
+        byte[] family = { 1 };
+        byte[] portrait = { 2 };
+        Assert.Same(family, ChurchDirectorySheet.HouseholdPicture(true, family, 4, portrait));
+        Assert.Same(portrait, ChurchDirectorySheet.HouseholdPicture(false, family, 1, portrait));
+        Assert.Null(ChurchDirectorySheet.HouseholdPicture(false, family, 2, portrait));
+        Assert.Null(ChurchDirectorySheet.HouseholdPicture(true, new byte[0], 2, portrait));
+    }
+
+    // --- Visitor ---------------------------------------------------------------------------------
+
+    [Fact]
+    public void A_visitor_card_is_opened_merged_reopened_or_left_alone()
+    {
+        Assert.Equal(VisitorFollowUpPolicy.Opened, VisitorFollowUpPolicy.Decide(false, null, false));
+        Assert.Equal(VisitorFollowUpPolicy.Skipped, VisitorFollowUpPolicy.Decide(true, "open", false));
+        Assert.Equal(VisitorFollowUpPolicy.Merged, VisitorFollowUpPolicy.Decide(true, "Snoozed", true));
+        Assert.Equal(VisitorFollowUpPolicy.Reopened, VisitorFollowUpPolicy.Decide(true, "closed", true));
+        Assert.Equal(VisitorFollowUpPolicy.Reopened, VisitorFollowUpPolicy.Decide(true, null, true));
+    }
+
+    // --- Membership import -------------------------------------------------------------------
+
+    [Fact]
+    public void Import_reads_names_dates_and_phones_the_way_spreadsheets_write_them()
+    {
+        Assert.Equal(("John", "A.", "Smith"), MembershipText.SplitFullName("Smith, John A."));
+        Assert.Equal(("John", "A.", "Smith"), MembershipText.SplitFullName("  John  A. Smith "));
+        Assert.Equal(("Cher", "", ""), MembershipText.SplitFullName("Cher"));
+        Assert.Equal(new[] { "Ann", "Ben", "Cara Lee" }, MembershipText.SplitChildren("Ann; Ben and Cara Lee"));
+
+        Assert.Equal("stmarks", MembershipText.MatchKey("St. Mark's"));
+        Assert.Equal(MembershipText.MatchKey("José"), MembershipText.MatchKey("jose"));
+        Assert.Equal("email", MembershipText.HeaderKey(" E-Mail "));
+
+        Assert.True(ImportDates.TryParse("3/17/1980", out DateTime slash));
+        Assert.Equal(new DateTime(1980, 3, 17), slash);
+        Assert.True(ImportDates.TryParse("2024-05-01 14:30", out DateTime withTime));
+        Assert.Equal(new DateTime(2024, 5, 1, 14, 30, 0), withTime);
+        Assert.False(MembershipText.TryParseDate("12345678", out _));
+
+        Assert.True(MembershipText.SamePhone("+1 (555) 123-4567", "555.123.4567"));
+        Assert.False(MembershipText.SamePhone("123-4567", "555-123-4568"));
+        Assert.False(MembershipText.SamePhone("", ""));
+    }
+
+    [Fact]
+    public void A_birthday_without_a_year_is_kept_with_the_unknown_year_mark()
+    {
+        Assert.True(MembershipText.TryParsePartialDate("June 12", out DateTime noYear));
+        Assert.False(CalendarDay.YearKnown(noYear));
+        Assert.Equal((6, 12), (noYear.Month, noYear.Day));
+        Assert.True(MembershipText.TryParsePartialDate("6/12/1990", out DateTime full));
+        Assert.Equal(new DateTime(1990, 6, 12), full);
+        Assert.False(MembershipText.TryParsePartialDate("sometime", out _));
+    }
+
+    // --- Canvass -------------------------------------------------------------------------------
+
+    [Fact]
+    public void Canvass_wizard_opens_at_the_step_the_area_has_reached()
+    {
+        Assert.Equal(1, CanvassSteps.ForArea(false, false, 0, 0, 0));
+        Assert.Equal(3, CanvassSteps.ForArea(false, true, 0, 0, 0));
+        Assert.Equal(4, CanvassSteps.ForArea(true, true, 0, 0, 0));
+        Assert.Equal(5, CanvassSteps.ForArea(true, true, 4, 3, 40));
+        Assert.Equal(CanvassSteps.Count, CanvassSteps.ForArea(true, true, 4, 4, 40));
+        Assert.False(CanvassSteps.AllowNext(2, false, true, true));
+        Assert.False(CanvassSteps.AllowNext(CanvassSteps.Count, true, true, true));
+    }
+}
