@@ -64,7 +64,7 @@ namespace PrineZo.Forms
 
         private void ButtonHelp_Click(object sender, EventArgs e)
         {
-            FormGeneralHelp.Show(this, Text, Strings.GroupPosts_LabelExplanation_Text, "Notification groups");
+            FormGeneralHelp.Show(this, Text, Strings.GroupPosts_LabelExplanation_Text, "Groups");
         }
     }
 }
