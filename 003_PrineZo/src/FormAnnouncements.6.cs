@@ -14,7 +14,7 @@ using PrineZo.Forms;
 using PrineZo.UI;
 using A = DocumentFormat.OpenXml.Drawing;
 using PowerPointApp = Microsoft.Office.Interop.PowerPoint.Application;
-using PowerPointMsoTriState = Microsoft.Office.Interop.PowerPoint.MsoTriState;
+using PowerPointMsoTriState = Microsoft.Office.Core.MsoTriState;
 using QuestPDF.Fluent;
 using QuestPDF.Helpers;
 using QuestPDF.Infrastructure;

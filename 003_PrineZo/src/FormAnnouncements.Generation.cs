@@ -1,4 +1,10 @@
 using PpSlideLayout = Microsoft.Office.Interop.PowerPoint.PpSlideLayout;
+using MsoTriState = Microsoft.Office.Core.MsoTriState;
+using PpApplication = Microsoft.Office.Interop.PowerPoint.Application;
+using PpParagraphAlignment = Microsoft.Office.Interop.PowerPoint.PpParagraphAlignment;
+using PpPresentation = Microsoft.Office.Interop.PowerPoint.Presentation;
+using PpShape = Microsoft.Office.Interop.PowerPoint.Shape;
+using PpSlide = Microsoft.Office.Interop.PowerPoint.Slide;
 
 namespace PrineZo;
 

@@ -308,8 +308,8 @@ public partial class FormWallCalendarSettings : Form
         var choice = await MediaLibraryPicture.ChooseAsync(
             this,
             sender as Button,
-            allowNone: false,
-            okOnPick: true);
+            false,
+            true);
         // Null means the picker was cancelled, so the current wallpaper stays.
         if (choice is null)
         {

@@ -13,7 +13,7 @@ namespace PrineZo
         private const string OpeningCaption = "Opening…";
 
         /// <summary>Runs <paramref name="whileLoading"/> (e.g. hide a docked card) behind busy glass, then shows the library.</summary>
-        public static async Task ShowAsync(Form owner, Button button, Action whileLoading = null)
+        public static async Task ShowAsync(Form owner, Button button = null, Action whileLoading = null)
         {
             if (owner == null) { throw new ArgumentNullException(nameof(owner)); }
             if (!UserContext.RequireAccess("MediaLibrary")) { return; }

@@ -35,6 +35,10 @@ namespace PrineZo
             return new MediaLibraryPictureChoice { Id = item.Id, Path = file };
         }
 
+        /// <summary>Picks a worship background from the library: a picture, or also a video when <paramref name="includeVideos"/> is set.</summary>
+        public static Task<MediaLibraryPictureChoice> ChooseAsync(Form owner, Button button, bool includeVideos)
+            => ChooseAsync(owner, button, true, !includeVideos);
+
         /// <summary>Picks one picture from the library and returns its bytes, or null if cancelled.</summary>
         public static async Task<byte[]> ChooseBytesAsync(Form owner, Button button, bool worship)
         {

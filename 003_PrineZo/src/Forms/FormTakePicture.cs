@@ -211,7 +211,7 @@ namespace PrineZo.Forms
         private async Task<bool> GetImageFromFile() // Made async to allow awaiting the picker
         {
             // Ask for a choice from the picture library instead of a plain file browser here.
-            MediaLibraryPictureChoice choice = await MediaLibraryPicture.ChooseAsync(this);
+            MediaLibraryPictureChoice choice = await MediaLibraryPicture.ChooseAsync(this, null, false, true);
             if (choice == null)
             {
                 return false;
