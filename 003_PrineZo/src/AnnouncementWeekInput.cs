@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PrineZo.Media;
 
 namespace PrineZo;
 

@@ -8,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Line = DocumentFormat.OpenXml.Drawing.Line;
 using P = DocumentFormat.OpenXml.Presentation;
 using PrineZo.Forms;
 using PrineZo.UI;

@@ -86,11 +86,6 @@ namespace PrineZo
 
         private System.DateTime? _createdAnnouncementSunday;
         private string _createdDeckPath;
-        private int _reviewTotal;
-        private string _sermonTitle;
-        private string _sermonScripture;
-        private string _sermonSpeaker;
-        private string _sermonDate;
 
         /// <summary>
         /// Shows a prompt, owned by the progress window while it is open.

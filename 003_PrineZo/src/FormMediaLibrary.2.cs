@@ -10,7 +10,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using PrineZo.HelpForms;
-using PrineZo.Live;
 using PrineZo.UI;
 using PrineZo.Security;
 

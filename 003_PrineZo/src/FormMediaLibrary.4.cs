@@ -5,12 +5,8 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using PrineZo.Background;
-using PrineZo.Boot;
 using PrineZo.Security;
-using PrineZo.Tagging;
 using PrineZo.UI;
-using PrineZo.Worship.MediaPlan;
 
 namespace PrineZo
 {

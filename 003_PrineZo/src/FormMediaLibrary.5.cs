@@ -13,7 +13,6 @@ namespace PrineZo;
 
 public partial class FormMediaLibrary : Form
 {
-	private System.Windows.Forms.Label LabelLinkRequired;
 
 	/// <summary>
 	/// Makes the card list match items in their given order, reusing existing cards and creating

@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using PrineZo.Integrations;
 using PrineZo.UI;
 
 namespace PrineZo

@@ -1,5 +1,4 @@
 using PrineZo;
-using PrineZo.HolidayRestore;
 using PrineZo.UI;
 
 namespace PrineZo

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using PrineZo.HolidayRestore;
 using PrineZo.Security;
 using PrineZo.UI;
 
