@@ -4,55 +4,6 @@ using System.Text.RegularExpressions;
 
 namespace PrineZo;
 
-/// <summary>One titled block of speaker notes.</summary>
-public sealed class SermonPoint
-{
-    public int Number { get; set; }
-    public string Text { get; set; } = string.Empty;
-    public string Verse { get; set; } = string.Empty;
-    public List<SermonSubPoint> SubPoints { get; } = new();
-}
-
-/// <summary>One short note under a major point.</summary>
-public sealed class SermonSubPoint
-{
-    public int Number { get; set; }
-    public string Text { get; set; } = string.Empty;
-}
-
-/// <summary>One service-planning scripture passage.</summary>
-public sealed class SermonPassage
-{
-    public int Number { get; set; }
-    public string Reference { get; set; } = string.Empty;
-    public string Explanation { get; set; } = string.Empty;
-    public string CrossReference { get; set; } = string.Empty;
-}
-
-/// <summary>A Big Picture scriptural scene.</summary>
-public sealed class SermonScene
-{
-    public int Number { get; set; }
-    public string Text { get; set; } = string.Empty;
-    public int MediaId { get; set; }
-    public string PictureTitle { get; set; } = string.Empty;
-}
-
-/// <summary>One topical passage with an optional note.</summary>
-public sealed class SermonTopicalPassage
-{
-    public int Number { get; set; }
-    public string Reference { get; set; } = string.Empty;
-    public string Note { get; set; } = string.Empty;
-}
-
-/// <summary>One rendered devotional slide or short paragraph.</summary>
-public sealed class SermonDevotionalSlide
-{
-    public int Number { get; set; }
-    public string Text { get; set; } = string.Empty;
-}
-
 /// <summary>
 /// Converts a prepared-sermon email into a single-date slide outline.
 ///
