@@ -53,7 +53,7 @@ namespace PrineZo
             {
                 BackupManifest manifest;
                 await using (MySqlConnection connection = Open(connectionString))
-                await using (var sql = new StreamWriter(sqlPath, false, new UTF8Encoding(false)))
+                using (var sql = new StreamWriter(sqlPath, false, new UTF8Encoding(false)))
                 {
                     // The connection and the writer are both closed before the .swbak step reads
                     // the temp file back, so the file is flushed and no longer held open when it
@@ -70,7 +70,7 @@ namespace PrineZo
 
                 // The settings file rides along as-is, so a rebuilt install opens with the same later options.
                 byte[] settings = SettingsBackup.Capture();
-                await using (var sql = File.OpenRead(sqlPath))
+                using (var sql = File.OpenRead(sqlPath))
                 {
                     await SwbakFormat.WriteAsync(destinationPath, password, manifest, sql, iterations, cancellationToken, settings).ConfigureAwait(false);
                 }
@@ -162,7 +162,7 @@ namespace PrineZo
                     // Settings are taken while the file is open, because opened is disposed at the
                     // end of this block and its contents may not be readable afterwards.
                     settings = opened.Settings;
-                    await using var copy = new FileStream(sqlPath, FileMode.Create, FileAccess.Write, FileShare.None);
+                    using var copy = new FileStream(sqlPath, FileMode.Create, FileAccess.Write, FileShare.None);
                     await opened.Sql.CopyToAsync(copy, cancellationToken).ConfigureAwait(false);
                 }
 
@@ -282,7 +282,7 @@ namespace PrineZo
                 // folder and needs no creation.
                 if (!string.IsNullOrEmpty(folder)) Directory.CreateDirectory(folder);
                 await using MySqlConnection connection = Open(connectionString!);
-                await using (var sql = new StreamWriter(destinationPath, false, new UTF8Encoding(false)))
+                using (var sql = new StreamWriter(destinationPath, false, new UTF8Encoding(false)))
                 {
                     await ChurchSqlDump.WriteAsync(connection, sql, progress, cancellationToken).ConfigureAwait(false);
                 }
@@ -564,7 +564,7 @@ namespace PrineZo
         private static async Task<BackupWorkResult> UploadHostedAsync(
             string apiKey, string sqlPath, string safetyPath, CancellationToken cancellationToken)
         {
-            await using FileStream sql = File.OpenRead(sqlPath);
+            using FileStream sql = File.OpenRead(sqlPath);
             HostedRestoreInfo? info =
                 await HostedServiceClient.RestoreSqlAsync(apiKey, sql, "RESTORE", cancellationToken).ConfigureAwait(false);
 

@@ -61,7 +61,7 @@ namespace PrineZo
             _searchSongSelect = searchSongSelect;
             _people = people;
             _arrangements = arrangements;
-            var label = WorshipItemDisplay.TypeLabel(existing ?? new WorshipPlanItem { Kind = _kind });
+            var label = WorshipItemDisplay.TypeLabel(existing ?? new WorshipPlanItem { Kind = _kind }, null, null);
             Text = string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.Get("Worship_FieldsTitle"), label);
             Name = "FormWorshipItemFields";
 

@@ -565,7 +565,7 @@ namespace PrineZo
                     Strings.Get("Worship_SongUnsavedCancel"),
                     "Worship_SongUnsavedSave_ToolTip", "Worship_SongUnsavedDiscard_ToolTip",
                     "Worship_SongUnsavedCancel_ToolTip");
-                if (answer == WorshipUnsavedChoice.Cancel)
+                if (answer == WorshipUnsavedChoice.Stay)
                     return false;
                 // Choosing Save keeps the form open when the save fails, for example because of a
                 // missing title, a refused CCLI conflict or a database error. The status line then
@@ -1367,7 +1367,7 @@ namespace PrineZo
                     Strings.Get("Worship_SongUnsavedCancel"),
                     "Worship_SongSwitchSave_ToolTip", "Worship_SongSwitchDiscard_ToolTip",
                     "Worship_SongSwitchCancel_ToolTip");
-                if (answer == WorshipUnsavedChoice.Cancel)
+                if (answer == WorshipUnsavedChoice.Stay)
                     return false;
                 // Discard allows the switch. Save allows it only when the commit succeeds.
                 return answer != WorshipUnsavedChoice.Save || Commit(false);
@@ -1637,7 +1637,7 @@ namespace PrineZo
                 {
                     string incomingTitle = string.IsNullOrWhiteSpace(fill.Title) ? previousTitle : fill.Title;
                     SongCcliAnswer pick = SongCcliPrompt.Ask(this, holder.Title, incomingTitle, number);
-                    if (pick == SongCcliAnswer.Existing)
+                    if (pick == SongCcliAnswer.UseExisting)
                     {
                         if (!TryRestoreEditorSong(holder))
                         {

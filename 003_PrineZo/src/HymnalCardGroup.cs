@@ -153,7 +153,7 @@ namespace PrineZo
         private void Save(bool? turnOn = null)
         {
             bool on = turnOn ?? _cardsOn;
-            HymnalCardSettings settings = HymnalCardEditor.Commit(_path.Text, _words.Text, HymnalCardEditor.ReadAlign(_align), on);
+            HymnalCardSettings settings = HymnalCardEditor.Commit(_path.Text, _words.Text, HymnalCardEditor.ReadAlign(_align), on, null);
             // Only an enabled card set is checked for problems; turning cards off never raises a
             // warning.
             if (on) { HymnalCardEditor.Warn(FindForm(), settings); }

@@ -20,8 +20,8 @@ public sealed class SermonVerseRow
     /// <summary>
     /// Parsed rows must carry a Reference, or this throws.
     /// </summary>
-    public string Display => Parsed ? Reference!.Display : Written;
+    public string Display => Parsed ? Reference!.Value.Display : Written;
 
     /// <summary>Stable identity of the row.</summary>
-    public string Key => Parsed ? Reference!.Key : "RAW|" + Written.ToUpperInvariant();
+    public string Key => Parsed ? Reference!.Value.Key : "RAW|" + Written.ToUpperInvariant();
 }

@@ -98,7 +98,7 @@ namespace PrineZo
                 // Content-Length header falls through to the counted read below.
                 if (response.Content.Headers.ContentLength is long length && length > cap)
                     return (null, "Recap_MakeBackupTooLarge");
-                await using (System.IO.Stream stream = await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false))
+                using (System.IO.Stream stream = await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false))
                 using (var memory = new System.IO.MemoryStream())
                 {
                     var buffer = new byte[81920];

@@ -72,6 +72,65 @@ namespace PrineZo
             return newest;
         }
 
+        /// <summary>
+        /// Copies a line's own files into the folder, named with the order prefix and the line's
+        /// title ("04-Welcome.jpg"): the file its fields name, its video, or a note that is a path.
+        /// Returns the names written; empty when the line has no file on this PC.
+        /// </summary>
+        public static IReadOnlyList<string> Place(WorshipPlanItem item, string folder, string prefix)
+        {
+            List<string> placed = new List<string>();
+            if (item == null || string.IsNullOrWhiteSpace(folder) || !Directory.Exists(folder))
+            {
+                return placed;
+            }
+
+            List<string> sources = new List<string>();
+            string file = FieldFile(item.ItemJson);
+            if (file.Length > 0) sources.Add(file);
+            string video = (item.Video?.Reference ?? string.Empty).Trim();
+            if (video.Length > 0) sources.Add(video);
+            if (LooksLikePath(item.Note)) sources.Add(item.Note.Trim());
+
+            HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            foreach (string source in sources)
+            {
+                if (!seen.Add(source) || !File.Exists(source))
+                {
+                    continue;
+                }
+                string suffix = placed.Count == 0 ? string.Empty : " " + (placed.Count + 1).ToString(CultureInfo.InvariantCulture);
+                string name = prefix + "-" + Safe(item.Title) + suffix + Path.GetExtension(source);
+                try
+                {
+                    File.Copy(source, Path.Combine(folder, name), true);
+                    placed.Add(name);
+                }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                {
+                    SimpleFileLogger.LogWarning("A plan file was not copied to the EasyWorship folder. " + ex.Message);
+                }
+            }
+            return placed;
+        }
+
+        private static string FieldFile(string json)
+        {
+            if (string.IsNullOrWhiteSpace(json))
+            {
+                return string.Empty;
+            }
+            try
+            {
+                Dictionary<string, string> values = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(json);
+                return values != null && values.TryGetValue("file", out string value) ? (value ?? string.Empty).Trim() : string.Empty;
+            }
+            catch (System.Text.Json.JsonException)
+            {
+                return string.Empty;
+            }
+        }
+
         private static bool LooksLikePath(string note)
         {
             string text = (note ?? string.Empty).Trim();

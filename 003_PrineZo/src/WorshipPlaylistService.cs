@@ -34,7 +34,7 @@ public static class WorshipPlaylistService
                     : PresentationSoftware.IsFreeShow ? "FreeShow" : "EasyWorship";
         WorshipBuildOutcome outcome = new()
         {
-            Route = useProPresenter ? PlaylistRoute.ProFile : PlaylistRoute.EasyFolder,
+            Route = useProPresenter ? PlaylistRoute.ProFile : PlaylistRoute.EasyWorship,
             Missing = assembly.Missing.ToList(),
             Included = assembly.Included.Select(slot => slot.Name).ToList(),
             Notes = WorshipProgramSupport.NotesFor(plan, program)
@@ -246,7 +246,7 @@ public static class WorshipPlaylistService
             // document; songs and media are skipped.
             if (!(slot.IsDeck && WorshipPowerPoint.IsDeck(slot.SourcePath))) continue;
             string note = string.Format(CultureInfo.CurrentCulture, Strings.Get("Worship_ProPlaceholderNote"), slot.SourcePath);
-            byte[] doc = ProPresenterProFile.Presentation(slot.Name, note);
+            byte[] doc = ProPresenterProFile.Presentation(slot.Name, note, string.Empty, 0, string.Empty);
             // The first failed write stops the loop. Files already written stay, and one drag-in
             // line joins the missing list without a duplicate.
             if (!ProPresenterProFile.TryWrite(normalized, slot.Name, doc, out _, out string error))

@@ -1,4 +1,4 @@
-namespace PrineZo;
+namespace System;
 
 // net48 has no string.Concat over spans (it came with .NET Core 3.0).
 internal static class StringConcatSpansCompat

@@ -1,4 +1,4 @@
-namespace PrineZo;
+namespace System;
 
 // net48 has no Task.IsCompletedSuccessfully (it came with .NET Core 2.0).
 internal static class TaskIsCompletedSuccessfullyCompat

@@ -118,7 +118,7 @@ namespace PrineZo.Forms
                     return;
                 }
 
-                if (result != WorshipTemplateSaveResult.Success)
+                if (result != WorshipTemplateSaveResult.Saved)
                 {
                     OwnedDialog.ShowMessage(
                         this,
