@@ -1,0 +1,155 @@
+using System.IO;
+using Xunit;
+
+namespace PrineZo.Tests;
+
+// The rules the start rests on: which database the program opens before sign-in, where a lost
+// setup's sign-in is taken from, the after-hours update window, the trial clock of the licence
+// gate, and the path check of the shared data folder.
+public class StartCoreTests
+{
+    [Fact]
+    public void Saved_connection_skips_the_chooser_only_when_it_opens_and_the_choice_is_finished()
+    {
+        Assert.True(LocalDatabaseChoice.SkipsDatabaseChooser("Local", false, true));
+        Assert.True(LocalDatabaseChoice.SkipsDatabaseChooser("", false, true));
+        Assert.True(LocalDatabaseChoice.SkipsDatabaseChooser("hosted", false, true));
+        Assert.False(LocalDatabaseChoice.SkipsDatabaseChooser("Local", false, false));
+        Assert.False(LocalDatabaseChoice.SkipsDatabaseChooser("LocalPending", false, true));
+        Assert.False(LocalDatabaseChoice.SkipsDatabaseChooser("HostedPending", true, true));
+        // An own-server choice whose sealed file has gone asks again even when the database opens.
+        Assert.False(LocalDatabaseChoice.SkipsDatabaseChooser("OwnServer", false, true));
+        Assert.True(LocalDatabaseChoice.SkipsDatabaseChooser("OwnServer", true, true));
+    }
+
+    [Fact]
+    public void Placement_picks_the_hosted_or_own_server_connection_and_otherwise_leaves_the_profile_in_charge()
+    {
+        Assert.Equal("hosted", LocalDatabaseChoice.ChoosePlacementConnection("Hosted", "hosted", "mine"));
+        Assert.Equal("mine", LocalDatabaseChoice.ChoosePlacementConnection(" OwnServer ", "hosted", "mine"));
+        Assert.Null(LocalDatabaseChoice.ChoosePlacementConnection("Local", "hosted", "mine"));
+        Assert.Null(LocalDatabaseChoice.ChoosePlacementConnection("", "hosted", "mine"));
+        // A hosted signup not yet provisioned has no connection of its own.
+        Assert.Null(LocalDatabaseChoice.ChoosePlacementConnection("HostedPending", "", "mine"));
+
+        // This PC's database stands in only for the built-in church that moved here.
+        Assert.True(LocalDatabaseChoice.HidesBuiltInConnection(true, 1, 1, true, false));
+        Assert.True(LocalDatabaseChoice.HidesBuiltInConnection(true, 1, 1, false, true));
+        Assert.False(LocalDatabaseChoice.HidesBuiltInConnection(true, 1, 1, false, false));
+        Assert.False(LocalDatabaseChoice.HidesBuiltInConnection(false, 1, 1, true, true));
+        Assert.False(LocalDatabaseChoice.HidesBuiltInConnection(true, 2, 1, true, true));
+    }
+
+    [Fact]
+    public void Saved_sign_in_goes_to_the_church_listed_for_its_server_before_the_profiles()
+    {
+        var churches = new[]
+        {
+            new ExistingDatabaseConfiguration.ChurchLoginFields { Id = 1, Server = "", Database = "", User = "melronor", Password = "p1" },
+            new ExistingDatabaseConfiguration.ChurchLoginFields { Id = 2, Server = "db.church.example:3306", Database = "grace", User = "grace", Password = "p2" },
+            new ExistingDatabaseConfiguration.ChurchLoginFields { Id = 3, Server = "db.church.example", Database = "hope", User = "", Password = "" },
+        };
+
+        var found = ExistingDatabaseConfiguration.Candidates(1, 1, "127.0.0.1", "melronor", churches,
+            "db.church.example", "grace", "admin", "secret");
+
+        // The settings' sign-in names church 2's server (the default port is the same server).
+        Assert.Equal("ChurchProfile", found[0].Source);
+        Assert.Equal(2, found[0].ChurchId);
+        Assert.Equal("admin", found[0].User);
+        // Then the active (built-in) church with the built-in defaults, then church 2's own sign-in.
+        Assert.Equal(1, found[1].ChurchId);
+        Assert.Equal("127.0.0.1", found[1].Server);
+        Assert.Equal(2, found[2].ChurchId);
+        Assert.Equal("grace", found[2].User);
+        // Church 3 has no sign-in, so it is not tried.
+        Assert.Equal(3, found.Count);
+
+        var unlisted = ExistingDatabaseConfiguration.Candidates(2, 1, "", "", churches,
+            "other.example:3307", "grace", "admin", "secret");
+        Assert.Equal("UserSettings", unlisted[0].Source);
+        Assert.Equal(2, unlisted[0].ChurchId);
+    }
+
+    [Theory]
+    [InlineData("db.example:3307", "db.example", 3307)]
+    [InlineData(" db.example ", "db.example", 3306)]
+    [InlineData("db.example:99999", "db.example", 3306)]
+    [InlineData("[::1]:3310", "::1", 3310)]
+    [InlineData("::1", "::1", 3306)]
+    public void Server_text_splits_into_host_and_port(string server, string host, int port)
+    {
+        ExistingDatabaseConfiguration.SplitHostAndPort(server, out string actualHost, out int actualPort);
+        Assert.Equal(host, actualHost);
+        Assert.Equal(port, actualPort);
+    }
+
+    [Fact]
+    public void This_pc_button_opens_a_saved_sign_in_asks_for_a_missing_one_or_installs()
+    {
+        Assert.Equal(ExistingLocalDatabaseUse.ThisPcStep.Install, ExistingLocalDatabaseUse.AfterThisPcClick(false, false, "Use this database"));
+        Assert.Equal(ExistingLocalDatabaseUse.ThisPcStep.OpenSavedLogin, ExistingLocalDatabaseUse.AfterThisPcClick(true, false, "Use this database"));
+        Assert.Equal(ExistingLocalDatabaseUse.ThisPcStep.ReportMissingLogin, ExistingLocalDatabaseUse.AfterThisPcClick(false, true, "Use this database"));
+        Assert.Equal(ExistingLocalDatabaseUse.ThisPcStep.LeaveUnchanged, ExistingLocalDatabaseUse.AfterThisPcClick(true, true, "Cancel"));
+    }
+
+    [Fact]
+    public void After_hours_window_runs_over_midnight_and_an_equal_start_and_end_is_empty()
+    {
+        TimeSpan start = UpdateWindow.ParseOr("23:00", "02:00");
+        TimeSpan end = UpdateWindow.ParseOr("bad", "01:30");
+        Assert.Equal(TimeSpan.FromHours(1.5), end);
+        Assert.True(UpdateWindow.Contains(start, end, TimeSpan.FromHours(23.5)));
+        Assert.True(UpdateWindow.Contains(start, end, TimeSpan.FromHours(1)));
+        Assert.False(UpdateWindow.Contains(start, end, TimeSpan.FromHours(1.5)));
+        Assert.False(UpdateWindow.Contains(start, end, TimeSpan.FromHours(12)));
+        Assert.False(UpdateWindow.Contains(start, start, start));
+        Assert.Equal("01:30", UpdateWindow.Format(end));
+        Assert.Equal(48, UpdateWindow.Choices().Count());
+    }
+
+    [Fact]
+    public void Trial_days_do_not_come_back_by_setting_the_clock_back_or_deleting_a_copy()
+    {
+        var start = new DateTime(2026, 1, 1);
+        var marks = new[]
+        {
+            new TrialMark(start, new DateTime(2026, 1, 20)),
+            new TrialMark(new DateTime(2026, 1, 10), new DateTime(2026, 1, 12)),
+        };
+
+        int left = TrialClock.Observe(new DateTime(2026, 1, 5), marks, out DateTime trialStart, out DateTime seen);
+
+        Assert.Equal(start, trialStart);
+        Assert.Equal(new DateTime(2026, 1, 20), seen);
+        Assert.Equal(TrialClock.TrialDays - 19, left);
+        Assert.Equal(0, TrialClock.Observe(new DateTime(2026, 6, 1), marks, out _, out _));
+        Assert.Equal(TrialClock.TrialDays, TrialClock.Observe(new DateTime(2026, 6, 1), Array.Empty<TrialMark>(), out _, out _));
+    }
+
+    [Fact]
+    public void Shared_folder_check_refuses_a_linked_folder_and_a_path_outside_the_root()
+    {
+        string root = Path.Combine(Path.GetTempPath(), "startcore-" + Guid.NewGuid().ToString("N"));
+        string elsewhere = root + "-elsewhere";
+        Directory.CreateDirectory(Path.Combine(root, "plain"));
+        Directory.CreateDirectory(elsewhere);
+        try
+        {
+            Assert.True(PrivilegedPathGuard.IsPlainBelow(root, Path.Combine(root, "plain", "Logs"), out _));
+            Assert.False(PrivilegedPathGuard.IsPlainBelow(root, elsewhere, out string outside));
+            Assert.Contains("not inside", outside);
+
+            var link = new System.Diagnostics.ProcessStartInfo("ln", "-s \"" + elsewhere + "\" \"" + Path.Combine(root, "linked") + "\"") { UseShellExecute = false };
+            using (var process = System.Diagnostics.Process.Start(link)) { process.WaitForExit(); }
+            Assert.False(PrivilegedPathGuard.IsPlainBelow(root, Path.Combine(root, "linked", "Logs"), out string offender));
+            Assert.Contains("linked", offender);
+        }
+        finally
+        {
+            using (var unlink = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("rm", "-f \"" + Path.Combine(root, "linked") + "\"") { UseShellExecute = false })) { unlink.WaitForExit(); }
+            Directory.Delete(root, true);
+            Directory.Delete(elsewhere, true);
+        }
+    }
+}
