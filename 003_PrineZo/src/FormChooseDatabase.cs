@@ -243,7 +243,7 @@ namespace PrineZo
                     // Closing the keep-choice dialog without OK counts as a decline, and nothing
                     // is switched.
                     if (OwnedDialog.ShowDialogInFront(this, choice) != DialogResult.OK
-                        || choice.Choice == FormHostedKeepChoice.ChoiceKind.Decline)
+                        || choice.Choice == FormHostedKeepChoice.ChoiceKind.Cancel)
                     {
                         LabelStatus.Text = Strings.DatabaseSwitch_Declined;
                         return;

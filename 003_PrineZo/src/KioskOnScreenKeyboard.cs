@@ -648,9 +648,9 @@ public static class KioskOnScreenKeyboard
             // Found by window class; the close is posted, not sent, so this call does not wait on
             // the other process.
             var tip = FindWindow("IPTip_Main_Window", null);
-            if (tip != nint.Zero)
+            if (tip != IntPtr.Zero)
             {
-                PostMessage(tip, WmSysCommand, ScClose, nint.Zero);
+                PostMessage(tip, WmSysCommand, ScClose, IntPtr.Zero);
             }
         }
         catch (Exception exception)

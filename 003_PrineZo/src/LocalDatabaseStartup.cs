@@ -40,7 +40,7 @@ public static class LocalDatabaseStartup
         // the sign-in splash finish going away first.
         StartupSplash.Close();
         SignInSplash.CloseAndWait(2000);
-        AppLanguage.EnsureSetupChoice();
+        AppLanguage.EnsureSetupChoice(null);
         bool chosen;
         using (FormChooseDatabase chooseDialog = new())
             chosen = OwnedDialog.ShowDialogInFront(null, chooseDialog) == DialogResult.OK;

@@ -580,8 +580,8 @@ namespace PrineZo
                 }
 
                 long? length = response.Content.Headers.ContentLength;
-                await using var input = await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false);
-                await using var output = new FileStream(destination, FileMode.Create, FileAccess.Write, FileShare.None);
+                using var input = await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false);
+                using var output = new FileStream(destination, FileMode.Create, FileAccess.Write, FileShare.None);
                 using var hash = IncrementalHash.CreateHash(HashAlgorithmName.SHA256);
 
                 byte[] buffer = new byte[81920];

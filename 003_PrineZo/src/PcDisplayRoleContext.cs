@@ -69,7 +69,7 @@ public sealed class PcDisplayRoleContext : ApplicationContext
             // Refresh runs on every tick.
             kiosk.FormClosed += (_, _) => ExitThread();
             MainForm = kiosk;
-            StartupSplash.DismissWhenShown(kiosk, waitForLoaded: false);
+            StartupSplash.DismissWhenShown(kiosk, activate: false);
             OwnedDialog.ShowNoActivate(null, kiosk);
         }
         PcDisplayHost.PlaceKiosk(kiosk);
@@ -84,7 +84,7 @@ public sealed class PcDisplayRoleContext : ApplicationContext
             // Closing the presentation window ends this process.
             main.FormClosed += (_, _) => ExitThread();
             MainForm = main;
-            StartupSplash.DismissWhenShown(main, waitForLoaded: true);
+            StartupSplash.DismissWhenShown(main, activate: true);
             OwnedDialog.ShowOwnedInFront(null, main);
         }
     }
@@ -98,7 +98,7 @@ public sealed class PcDisplayRoleContext : ApplicationContext
         // Closing the connecting window while it is the main form ends this process.
         connecting.FormClosed += (_, _) => { if (MainForm == connecting) ExitThread(); };
         if (MainForm == null) MainForm = _connecting;
-        StartupSplash.DismissWhenShown(_connecting, waitForLoaded: false);
+        StartupSplash.DismissWhenShown(_connecting, activate: false);
         OwnedDialog.ShowNoActivate(null, _connecting);
     }
 

@@ -712,11 +712,11 @@ namespace PrineZo
                         bool onWorshipRollRaw = roll.TryGetValue(key, out var entry);
                         // A guest row does not put the person on the list for that day, but a
                         // present guest row still counts them as seen.
-                        bool onWorshipRoll = onWorshipRollRaw && !entry.wasGuest;
+                        bool onWorshipRoll = onWorshipRollRaw && !entry.OneSundayOnly;
                         bool seen = WorshipSeenRules.Seen(
                             classFacts.Contains(key),
                             visits.Contains(key),
-                            onWorshipRollRaw && entry.present);
+                            onWorshipRollRaw && entry.Present);
                         facts.Add(new WorshipDayFact { Date = day, OnList = onClasses || onWorshipRoll, Seen = seen });
                     }
 

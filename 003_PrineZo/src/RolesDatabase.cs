@@ -475,7 +475,7 @@ namespace PrineZo
 
             // The user name is trimmed before it is stored, but the log messages show the
             // untrimmed value.
-            int userId = new UsersDatabase().CreateUser(personId, userName.Trim(), password, isAdmin: true, roleId: adminRoleId);
+            int userId = new UsersDatabase().CreateUser(personId, userName.Trim(), password, roleId: adminRoleId, showSuccessMessage: false);
             if (userId <= 0)
             {
                 problemKey = "FirstAdmin_ErrorDatabase";

@@ -657,7 +657,7 @@ namespace PrineZo.Forms
         private void ApplySecondStepChoices()
         {
             var kiosk = KioskModeOn();
-            var place = kiosk ? PrineZo.Security.SignInPlace.Kiosk : PrineZo.Security.SignInPlace.CheckIn;
+            var place = kiosk ? PrineZo.Security.SignInPlace.Kiosk : PrineZo.Security.SignInPlace.App;
             // The true argument is passed as-is to the policy. Kiosk and office-PC settings that
             // cannot be read count as off.
             CheckRemember.Visible = PrineZo.Security.SecondSignInPolicy.ShowRememberThisPc(kiosk, true, OfficePcOn());

@@ -146,7 +146,7 @@ public sealed class AuthService
             string? secret = TrustedDeviceFile.ReadToken(user.Value.UserId);
             trustedDevice = rules.TrustedDeviceMatches(user.Value.UserId, secret);
         }
-        var place = kioskMode ? SignInPlace.Kiosk : SignInPlace.Office;
+        var place = kioskMode ? SignInPlace.Kiosk : SignInPlace.App;
         int graceDays = SignInSecurityDatabase.Load().GraceDays;
         // Local time for the grace period; codes below are checked against UTC.
         var when = DateTime.Now;
