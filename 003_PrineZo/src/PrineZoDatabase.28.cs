@@ -33,7 +33,7 @@ namespace PrineZo
                     WHERE a.service_date = @date AND a.service_name = @name";
                 using var command = new MySqlCommand(sql, MelronorConnection);
                 command.Parameters.AddWithValue("@date", serviceDate.Date);
-                command.Parameters.AddWithValue("@name", DefaultServiceName);
+                command.Parameters.AddWithValue("@name", WorshipSeenRules.ServiceName);
                 using var reader = command.ExecuteReader();
                 while (reader.Read())
                 {
@@ -122,7 +122,7 @@ namespace PrineZo
         {
             var dates = new System.Collections.Generic.List<System.DateTime>();
             using var command = new MySqlCommand(sql, MelronorConnection);
-            if (named) command.Parameters.AddWithValue("@name", DefaultServiceName);
+            if (named) command.Parameters.AddWithValue("@name", WorshipSeenRules.ServiceName);
             using var reader = command.ExecuteReader();
             while (reader.Read())
             {
@@ -179,7 +179,7 @@ namespace PrineZo
                 FROM worship_attendance
                 WHERE service_name = @name AND service_date >= @oldest AND service_date <= @newest";
             using var command = new MySqlCommand(sql, MelronorConnection);
-            command.Parameters.AddWithValue("@name", DefaultServiceName);
+            command.Parameters.AddWithValue("@name", WorshipSeenRules.ServiceName);
             command.Parameters.AddWithValue("@oldest", window.Min());
             command.Parameters.AddWithValue("@newest", window.Max());
             var wanted = new System.Collections.Generic.HashSet<System.DateTime>(window);
