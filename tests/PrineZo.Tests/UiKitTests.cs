@@ -235,4 +235,21 @@ public class UiKitTests
             Assert.Equal(width - SaveStreamLayout.Margin(width, SaveStreamLayout.AnnouncementsCardWidth), open.Right);
         }
     }
+    [Fact]
+    public void Worship_add_item_panel_gives_every_palette_kind_its_fields_without_overlap()
+    {
+        foreach (string kind in WorshipItemKinds.Palette)
+        {
+            // Each kind shows its own fields before the note, time and duration every kind shares.
+            Assert.True(WorshipAddItemLayout.FieldNames(kind).Count > 3, "no fields for " + kind);
+            foreach ((int width, float scale) in new[] { (280, 1f), (600, 1.5f), (200, 1f) })
+            {
+                var boxes = WorshipAddItemLayout.Arrange(width, scale, WorshipItemKinds.DefaultMain, new[] { WorshipItemKinds.Image, WorshipItemKinds.Pdf }, kind, 40);
+                Assert.False(WorshipAddItemLayout.AnyOverlap(boxes), kind + " overlaps at " + width);
+                Assert.True(boxes.All(b => b.X >= 0 && b.X + b.Width <= Math.Max(280, width)), kind + " runs off at " + width);
+            }
+        }
+        Assert.Contains("TextWebUrl", WorshipAddItemLayout.FieldNames(WorshipItemKinds.WebPage));
+        Assert.Contains("TextSlideBody", WorshipAddItemLayout.FieldNames("TEXT"));
+    }
 }
