@@ -608,10 +608,10 @@ namespace PrineZo
                     designWidth = 220;
                     break;
             }
-            int width = designWidth;
+            int baseWidth = designWidth;
             // Example: a folder box at 420 with 15pt text has a scale of 1.25, giving 525, then
             // capped to the panel limit.
-            int maximum = Math.Max(80, (int)Math.Round(width * scale));
+            int maximum = Math.Max(80, (int)Math.Round(baseWidth * scale));
             int rowHeight = child.Name == "ListGeneratedDecks"
                 ? 120 : Math.Max(32, child.Font.Height + 14);
             return new Size(Math.Min(limit, maximum), rowHeight);
