@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using PrineZo.Speech;
 
 namespace PrineZo.UI;
 
