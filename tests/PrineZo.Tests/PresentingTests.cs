@@ -1,0 +1,146 @@
+using System.Drawing;
+using System.Windows.Forms;
+using PrineZo.Forms;
+using Xunit;
+
+namespace PrineZo.Tests;
+
+// Announcements, Media Library, presenter and PC display jobs, through the program's own code.
+public class PresentingTests
+{
+    // --- Announcements: the week's slides -------------------------------------------------
+
+    [Fact]
+    public void Slide_review_returns_the_edited_words_only_after_they_change()
+    {
+        using var review = new FormAnnouncementSlideReview(UpcomingEventSlideArt.RenderCard("Youth night\nFriday 6:30 PM"),
+            "Slide 2 of 9", "Friday 6:30 PM");
+        review.Show();
+        var edit = (Button)review.Controls["ButtonEdit"];
+        var words = (TextBox)review.Controls["TextSlideWords"];
+        Assert.Equal(AnnouncementSlideReviewAction.Cancel, review.Result.Action);
+        Assert.False(edit.Enabled);
+
+        words.Text = "Friday 7:00 PM";
+        Assert.True(edit.Enabled);
+        edit.PerformClick();
+
+        Assert.Equal(AnnouncementSlideReviewAction.Edit, review.Result.Action);
+        Assert.Equal("Friday 7:00 PM", review.Result.EditedText);
+    }
+
+    [Fact]
+    public void Attendance_prompt_reads_skip_counts_and_rejects_anything_else()
+    {
+        Assert.Equal(WorshipCountSlide.Choice.Skipped, WorshipCountSlide.Interpret("Skip", "Skip", out _));
+        Assert.Equal(WorshipCountSlide.Choice.Skipped, WorshipCountSlide.Interpret("  ", "Skip", out _));
+        Assert.Equal(WorshipCountSlide.Choice.Saved, WorshipCountSlide.Interpret(" 134 ", "Skip", out int count));
+        Assert.Equal(134, count);
+        Assert.Equal(WorshipCountSlide.Choice.Invalid, WorshipCountSlide.Interpret("-5", "Skip", out _));
+        Assert.Equal(WorshipCountSlide.Choice.Invalid, WorshipCountSlide.Interpret("about 90", "Skip", out _));
+    }
+
+    [Fact]
+    public void Attendance_slide_lists_the_last_Sundays_newest_first_with_a_dash_for_a_missing_count()
+    {
+        // A Wednesday reports back to the Sunday before it.
+        var sundays = WorshipCountSlide.SundaysEnding(new DateTime(2026, 10, 14), 3);
+        Assert.Equal(new[] { new DateTime(2026, 10, 11), new DateTime(2026, 10, 4), new DateTime(2026, 9, 27) }, sundays);
+
+        string block = WorshipCountSlide.DateBlock(new[]
+        {
+            new WorshipSundayCount(sundays[0], 134),
+            new WorshipSundayCount(sundays[1], null),
+        });
+        string[] lines = block.Split('\n');
+        Assert.Equal(2, lines.Length);
+        Assert.EndsWith("134", lines[0]);
+        Assert.EndsWith("\u2014", lines[1]);
+        // The many-line layout is used only when every line fits the text box.
+        Assert.True(WorshipCountSlide.LinesFit(200f, 28f, 4));
+        Assert.False(WorshipCountSlide.LinesFit(100f, 28f, 4));
+        Assert.False(WorshipCountSlide.LinesFit(200f, 0f, 4));
+    }
+
+    [Fact]
+    public void Event_slide_band_holds_the_caption_and_a_long_title_gets_smaller()
+    {
+        var shortTitle = UpcomingEventSlideLayout.Place(960f, 540f, "Youth night", "Friday, October 16, 6:30 PM");
+        var longTitle = UpcomingEventSlideLayout.Place(960f, 540f,
+            "Church-wide work day, lunch and afternoon games for every family in the congregation", "Saturday\nMeet at the church");
+
+        Assert.True(shortTitle.Band.Bottom >= shortTitle.Detail.Bottom);
+        Assert.True(shortTitle.Detail.Top >= shortTitle.Title.Bottom);
+        Assert.True(longTitle.TitleFont < shortTitle.TitleFont);
+        Assert.True(longTitle.Band.Bottom <= 540f);
+        Assert.True(UpcomingEventSlideLayout.IsWidescreen(960f, 540f));
+        Assert.False(UpcomingEventSlideLayout.IsWidescreen(720f, 540f));
+    }
+
+    // --- Media Library ---------------------------------------------------------------------
+
+    [Fact]
+    public void Tag_box_splits_on_commas_and_semicolons_and_drops_repeats()
+    {
+        Assert.Equal(new[] { "Easter", "sunrise", "Choir" }, MediaTagText.Parse(" Easter, sunrise;easter ,, Choir "));
+        Assert.Equal("Easter, Choir", MediaTagText.Join(new[] { " Easter ", "", null, "Choir" }));
+        Assert.False(MediaTagText.HasAny(" , ; "));
+        Assert.True(MediaTagText.HasAny(new[] { "", "logo" }));
+    }
+
+    [Fact]
+    public void Library_window_sized_for_three_columns_shows_three_columns()
+    {
+        const int scrollBar = 17;
+        int client = MediaLibraryLayout.ClientWidthForColumns(3, scrollBar);
+        int grid = client - MediaLibraryLayout.Margin * 2 - MediaLibraryLayout.EditorWidth - MediaLibraryLayout.EditorRightMargin;
+        var tile = MediaLibraryLayout.ColumnsFor(grid, 8, 12, scrollBar);
+
+        Assert.Equal(3, tile.Columns);
+        Assert.True(tile.Picture.Right <= tile.CardWidth && tile.Title.Bottom <= tile.CardHeight);
+        // The designer's 760-pixel grid holds four cards.
+        Assert.Equal(4, MediaLibraryLayout.ColumnsFor(760, 8, 12, scrollBar).Columns);
+        // The editor preview is 16:9 inside the panel's margins.
+        Assert.Equal(new Rectangle(16, 32, 368, 207), MediaLibraryLayout.PreviewPicture(400, 16, 32));
+    }
+
+    // --- Presenter -------------------------------------------------------------------------
+
+    [Fact]
+    public void Deck_page_render_loop_runs_once_and_takes_one_more_pass_for_scrolling_during_it()
+    {
+        var pace = new DeckRenderPace();
+        Assert.True(pace.NoteScroll());      // starts the loop
+        Assert.False(pace.NoteScroll());     // already running: only remembered
+        Assert.False(pace.NoteScroll());
+        Assert.True(pace.NoteFinished());    // one more pass for the scrolling
+        Assert.False(pace.NoteFinished());   // nothing new: the loop ends
+        Assert.False(pace.Busy);
+
+        Assert.True(pace.NoteScroll());
+        pace.Cancel();
+        Assert.False(pace.Busy);
+        Assert.True(pace.NoteScroll());
+    }
+
+    [Fact]
+    public void Slide_sits_letterboxed_in_the_middle_of_any_preview_area()
+    {
+        Assert.Equal(new Rectangle(160, 0, 960, 540), PresenterPreviewFrame.Slide(new Rectangle(0, 0, 1280, 540)));
+        Assert.Equal(new Rectangle(10, 130, 640, 360), PresenterPreviewFrame.Slide(new Rectangle(10, 0, 640, 620)));
+        Assert.Equal(new Rectangle(0, 0, 1, 1), PresenterPreviewFrame.Slide(Rectangle.Empty));
+    }
+
+    // --- PC displays -----------------------------------------------------------------------
+
+    [Fact]
+    public void Wall_calendar_settings_are_trimmed_and_bad_values_read_as_defaults()
+    {
+        var look = WallCalendarAppearance.FromStored(" C:\\Pictures\\hall.jpg ", "sideways", " Segoe UI ", 0, false, false,
+            " Dark ", 250, true, 5, 30, " DISPLAY2 ");
+        Assert.Equal("C:\\Pictures\\hall.jpg", look.WallpaperPath);
+        Assert.Equal(WallCalendarWallpaper.FitFill, look.WallpaperFit);
+        Assert.Equal(WallCalendarTheme.DefaultOverlayPercent, look.OverlayOpacity);
+        Assert.Equal("DISPLAY2", look.DisplayId);
+    }
+}
