@@ -6,7 +6,6 @@ using System;
 using System.Windows.Forms;
 using PrineZo;
 using static PrineZo.PrineZoMain;
-using static PrineZo.Global;
 using Tasks = System.Threading.Tasks.Task;
 using System.IO;
 using Microsoft.Office.Core;

@@ -9,7 +9,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using QRCoder;
-using PrineZo.Settings;
 using PrineZo.UI;
 
 namespace PrineZo

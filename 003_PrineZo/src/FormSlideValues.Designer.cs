@@ -2,7 +2,6 @@
 
 using PrineZo.UI;
 
-using Strings = PrineZo.Resources.Strings;
 
 namespace PrineZo;
 

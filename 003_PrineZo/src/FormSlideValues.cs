@@ -3,7 +3,6 @@
 using PrineZo.HelpForms;
 using PrineZo.UI;
 
-using Strings = PrineZo.Resources.Strings;
 
 namespace PrineZo;
 

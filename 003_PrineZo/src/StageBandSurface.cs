@@ -2,9 +2,6 @@ using System.Drawing.Drawing2D;
 
 namespace PrineZo;
 
-/// <summary>Measures text for the stage band's fit checks: the size of <paramref name="text"/> at <paramref name="size"/> pixels wrapped to <paramref name="width"/>.</summary>
-public delegate Size StageTextMeasure(string text, float size, int width);
-
 /// <summary>
 /// The band stage layouts (side by side or stacked): a top strip with title, slide count and
 /// clock, the current and next cards with chords over the words, and a bottom strip with the
