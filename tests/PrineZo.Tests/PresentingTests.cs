@@ -143,4 +143,49 @@ public class PresentingTests
         Assert.Equal(WallCalendarTheme.DefaultOverlayPercent, look.OverlayOpacity);
         Assert.Equal("DISPLAY2", look.DisplayId);
     }
+
+    [Fact]
+    public void Presentation_pc_pulls_once_after_the_pull_time_and_looks_again_until_the_service()
+    {
+        var sunday = new DateTime(2026, 10, 18);
+        var pullTime = new TimeSpan(7, 0, 0);
+        bool due = LorleVel.HostedDb.PresentationPullRules.IsPullDay(new[] { DayOfWeek.Sunday }, sunday.AddHours(8));
+        Assert.True(due);
+        Assert.False(LorleVel.HostedDb.PresentationPullRules.IsPullDay(new[] { DayOfWeek.Sunday }, sunday.AddDays(1)));
+
+        Assert.False(LorleVel.HostedDb.PresentationPullRules.DueAtClock(due, pullTime, sunday.AddHours(6.5), null));
+        Assert.True(LorleVel.HostedDb.PresentationPullRules.DueAtClock(due, pullTime, sunday.AddHours(8), sunday.AddDays(-7).AddHours(7)));
+        Assert.False(LorleVel.HostedDb.PresentationPullRules.DueAtClock(due, pullTime, sunday.AddHours(8), sunday.AddHours(7.1)));
+
+        DateTime start = sunday.AddHours(10.5);
+        Assert.True(LorleVel.HostedDb.PresentationPullRules.DueDetect(due, sunday.AddHours(9), start, sunday.AddHours(8.7)));
+        Assert.False(LorleVel.HostedDb.PresentationPullRules.DueDetect(due, sunday.AddHours(9), start, sunday.AddHours(8.9)));
+        Assert.False(LorleVel.HostedDb.PresentationPullRules.DueDetect(due, sunday.AddHours(11), start, null));
+    }
+
+    [Fact]
+    public void Presentation_pc_shows_the_running_service_then_the_next_then_the_last()
+    {
+        var sunday = new DateTime(2026, 10, 18);
+        var early = new LorleVel.HostedDb.PlannerServiceWhen("2026-10-18", "Early", sunday.AddHours(8.5));
+        var late = new LorleVel.HostedDb.PlannerServiceWhen("2026-10-18", "Late", sunday.AddHours(11));
+        var services = new[] { late, early };
+
+        Assert.Equal("Early", LorleVel.HostedDb.PresentationServiceSelection.Closest(services, sunday.AddHours(9)).Value.ServiceName);
+        Assert.Equal("Early", LorleVel.HostedDb.PresentationServiceSelection.Closest(services, sunday.AddHours(6)).Value.ServiceName);
+        Assert.Equal("Late", LorleVel.HostedDb.PresentationServiceSelection.Closest(services, sunday.AddDays(1)).Value.ServiceName);
+        Assert.Null(LorleVel.HostedDb.PresentationServiceSelection.Closest(System.Array.Empty<LorleVel.HostedDb.PlannerServiceWhen>(), sunday));
+        Assert.False(LorleVel.HostedDb.PresentationServiceSelection.InServiceWindow(sunday.AddHours(11), sunday.AddHours(14.5)));
+    }
+
+    [Fact]
+    public void Presentation_pc_program_names_fall_back_to_lorlevel_and_default_folders_follow_the_program()
+    {
+        Assert.Equal("ProPresenter", LorleVel.HostedDb.PresentationPcSoftware.Canonical(" propresenter "));
+        Assert.Equal("LorleVel", LorleVel.HostedDb.PresentationPcSoftware.Canonical("Keynote"));
+        Assert.False(LorleVel.HostedDb.PresentationPcSoftware.ShowsProgramToOpen("LorleVel"));
+        Assert.True(LorleVel.HostedDb.PresentationPcSoftware.IsAutomaticFolder(LorleVel.HostedDb.PresentationPcSoftware.DefaultFolder("EasyWorship")));
+        Assert.True(LorleVel.HostedDb.PresentationPcSoftware.IsAutomaticFolder("  "));
+        Assert.False(LorleVel.HostedDb.PresentationPcSoftware.IsAutomaticFolder("D:\\Sunday"));
+    }
 }
