@@ -1,41 +1,5 @@
 namespace PrineZo;
 
-/// <summary>
-/// Number is the one-based repeat row the passage belongs to.
-/// </summary>
-public sealed class SermonPassage
-{
-    public int Number { get; set; }
-    public string Reference { get; set; } = string.Empty;
-    public string Explanation { get; set; } = string.Empty;
-    public string CrossReference { get; set; } = string.Empty;
-}
-
-/// <summary>
-/// MediaId above zero names a Media Library item; zero means no library picture.
-/// </summary>
-public sealed class SermonScene
-{
-    public int Number { get; set; }
-    public string Text { get; set; } = string.Empty;
-    public string PictureTitle { get; set; } = string.Empty;
-    public int MediaId { get; set; }
-}
-
-public sealed class SermonTopicalPassage
-{
-    public int Number { get; set; }
-    public string Reference { get; set; } = string.Empty;
-    public string Note { get; set; } = string.Empty;
-}
-
-/// <summary>One committed short-devotional slide.</summary>
-public sealed class SermonDevotionalSlide
-{
-    public int Number { get; set; }
-    public string Text { get; set; } = string.Empty;
-}
-
 /// <summary>One picture a sermon keeps.
 /// The stored title carries the Media Library id with it (<c>5|key-title.jpg</c>) so an old file whose
 /// link has gone still opens from the Library's bytes.
