@@ -185,7 +185,7 @@ namespace PrineZo
                     if (safety.Kind != BackupWorkKind.Saved)
                     {
                         return NoteRestore(BackupWorkResult.Make(
-                            safety.Kind == BackupWorkKind.Cancelled ? BackupWorkKind.Cancelled : BackupWorkKind.SafetyFailed,
+                            safety.Kind == BackupWorkKind.Cancelled ? BackupWorkKind.Cancelled : BackupWorkKind.Failed,
                             safety.Detail, null, safetyPath), connectionString!, path, intoNewDatabase, newDatabaseName);
                     }
                 }

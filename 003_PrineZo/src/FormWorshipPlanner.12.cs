@@ -96,7 +96,7 @@ public partial class FormWorshipPlanner : Form
         }
         if (IsDeckPowerPoint(_items[index]))
         {
-            OpenDeckPowerPoint(_items[index], preview: true);
+            OpenDeckPowerPoint(_items[index], slideshow: true);
             return;
         }
         // A row marked as PowerPoint whose file is not one stops here with a message, instead of
@@ -145,7 +145,7 @@ public partial class FormWorshipPlanner : Form
         }
         else if (mode == "deck")
         {
-            OpenDeckPowerPoint(_items[index], preview: false);
+            OpenDeckPowerPoint(_items[index], slideshow: false);
         }
         else if (HasSourceScreen(_items[index]))
         {
@@ -308,12 +308,12 @@ public partial class FormWorshipPlanner : Form
         if (update)
         {
             add.Text = Strings.Get("Worship_UpdateThis");
-            LorleVelToolTips.Set(add, "Worship_UpdateThis_ToolTip", replaceExisting: true);
+            LorleVelToolTips.Set(add, "Worship_UpdateThis_ToolTip", true);
             return;
         }
         // With no kind chosen yet, the caption uses the song wording.
         add.Text = Strings.Get(AddButtonKey(_addKind.Length == 0 ? "song" : _addKind));
-        LorleVelToolTips.Set(add, "Worship_AddThis_ToolTip", replaceExisting: true);
+        LorleVelToolTips.Set(add, "Worship_AddThis_ToolTip", true);
     }
 
     private void FocusFirstField()
@@ -642,7 +642,7 @@ public partial class FormWorshipPlanner : Form
         _replaceIndex = -1;
         // Placing the item replaces the row only in memory; persist it so
         // reopening the plan keeps the edit.
-        PersistLine(index, replace: true);
+        PersistLine(index, true);
     }
 
     private bool HasSourceScreen(WorshipPlanItem item)

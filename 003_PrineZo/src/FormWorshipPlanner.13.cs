@@ -273,7 +273,7 @@ namespace PrineZo
             finally { _actionForm = null; }
         }
 
-        private void PersistStructure(int liveIndex, int slide, bool blank)
+        private void PersistStructure(int liveIndex, int slide, bool blank = false)
         {
             if (_sample)
             {
@@ -767,7 +767,7 @@ namespace PrineZo
             // Source ticks and revision are stamped only for the line's file, not for a
             // background. Both kinds get the publish sequence, so the next out-of-order check has
             // something to compare against.
-            if (attachment.Kind == PlanAssetAttachKind.Patch && localItem != null && notice.Sequence > 0)
+            if (attachment.Kind == PlanAssetAttachKind.Attach && localItem != null && notice.Sequence > 0)
             {
                 string stampedJson = attachment.ItemJson;
                 if (!background)
@@ -785,7 +785,7 @@ namespace PrineZo
             {
                 localItem.ItemJson = attachment.ItemJson;
             }
-            if (attachment.Kind == PlanAssetAttachKind.Patch)
+            if (attachment.Kind == PlanAssetAttachKind.Attach)
             {
                 int saved; bool conflict;
                 // The patch succeeds only if the stored plan is still at ExpectedRevision. On

@@ -639,7 +639,7 @@ public partial class FormWorshipPlanner : Form
         var mayWrite = _ccliStamp == SongCcliLibraryStamp.UsedExisting
             ? SongCcliOwnership.MayWritePageLyrics(SongCcliPlan.Ask, SongCcliAnswer.UseExisting)
             : SongCcliOwnership.MayWritePageLyrics(
-                _ccliStamp == SongCcliLibraryStamp.KeptWithoutNumber ? SongCcliPlan.Ask : SongCcliPlan.Save,
+                _ccliStamp == SongCcliLibraryStamp.KeptWithoutNumber ? SongCcliPlan.Ask : SongCcliPlan.StoreOnThisSong,
                 SongCcliAnswer.KeepWithoutNumber);
         // Lyrics are written only to a library song that resolves from the final line.
         if (usedSong != null && mayWrite)

@@ -273,7 +273,7 @@ namespace PrineZo
             // Without a page title, ownership cannot be compared, so the number is left to the
             // normal path.
             if (pageTitle.Length == 0) return false;
-            var holder = SongCcliOwnership.FindHolder(KnownSongRows(), number, pageTitle, songId: 0, ReadStoredCcliRows);
+            var holder = SongCcliOwnership.FindHolder(KnownSongRows(), number, pageTitle, exceptSongId: 0, ReadStoredCcliRows);
             var plan = SongCcliOwnership.Plan(holder, pageTitle);
             // False tells the caller to carry on and store the number on this page's song.
             if (holder == null || SongCcliOwnership.MayStoreNumberOnThisSong(plan)) return false;
@@ -685,6 +685,16 @@ namespace PrineZo
             KeptWithoutNumber,
             RestoreFailed,
             Closed,
+            NotChecked,
+        }
+
+        /// <summary>Where the current SongSelect number check stands.</summary>
+        private SongCcliLibraryStamp _ccliStamp = SongCcliLibraryStamp.NotChecked;
+
+        /// <summary>Starts a new number check: nothing has been decided for the library yet.</summary>
+        private void BeginCcliCheck()
+        {
+            _ccliStamp = SongCcliLibraryStamp.NotChecked;
         }
     }
 

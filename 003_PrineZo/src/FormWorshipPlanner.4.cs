@@ -517,7 +517,7 @@ namespace PrineZo
             }
 
             WorshipLibraryFolderState state = WorshipLibraryFolder.Check(_library.Text);
-            if (state != WorshipLibraryFolderState.Ok)
+            if (state != WorshipLibraryFolderState.Ready)
             {
                 SimpleFileLogger.LogWarning("The ProPresenter library folder was not saved (" + state.ToString() + ").", null);
                 Notice(WorshipLibraryFolder.Message(state));
@@ -602,7 +602,7 @@ namespace PrineZo
                 WorshipPlannerSettings plannerSettings = ReadSettingsFromForm();
                 EasyWorshipScheduleResult result = EasyWorshipScheduleBuilder.TryWrite(CurrentPlan(), decks, plannerSettings.EasyWorshipLibraryFolder, plannerSettings.OutputFolder, null);
 
-                if (result.Outcome == EasyWorshipScheduleOutcome.Written)
+                if (result.Outcome == EasyWorshipScheduleOutcome.WroteSchedule)
                 {
                     _status.Text = string.Format(CultureInfo.CurrentCulture, Strings.Get("Worship_EasyScheduleReady"), result.Path);
                 }

@@ -125,7 +125,7 @@ namespace PrineZo
                             login.Host,
                             login.Port);
                     }
-                    else if (result.Kind != LiveStreamDeckDownloadKind.Success)
+                    else if (result.Kind != LiveStreamDeckDownloadKind.Completed)
                     {
                         string reply = FormsMailboxLogin.WithoutSecret(result.Detail, login.Password);
                         SimpleFileLogger.LogWarning(
@@ -187,7 +187,7 @@ namespace PrineZo
                             livePresenterMail.Host,
                             livePresenterMail.Port);
                     }
-                    else if (liveResult.Kind != LiveStreamDeckDownloadKind.Success)
+                    else if (liveResult.Kind != LiveStreamDeckDownloadKind.Completed)
                     {
                         string reply = FormsMailboxLogin.WithoutSecret(liveResult.Detail, livePresenterMail.Password);
                         SimpleFileLogger.LogWarning(
@@ -609,7 +609,7 @@ namespace PrineZo
             }
             // The 600 ms timer is a debounce: a burst of watcher events while a deck is saved
             // leads to one recheck after the folder has been quiet for 600 ms.
-            _deckFolderTimer = new Timer { Interval = 600 };
+            _deckFolderTimer = new System.Windows.Forms.Timer { Interval = 600 };
             _deckFolderTimer.Tick += delegate {
                 // The timer is stopped on its first tick so each burst of changes gives exactly
                 // one refresh.

@@ -107,7 +107,7 @@ namespace PrineZo
 				emailLabel.UseMnemonic = false;
 				emailLabel.AutoEllipsis = false;
 			}
-			LorleVelToolTips.Set(_email, "WorshipPlanner_TextEmail_ToolTip", alsoStripToolTip: true);
+			LorleVelToolTips.Set(_email, "WorshipPlanner_TextEmail_ToolTip");
 			_status.Name = "LabelStatus";
 			_status.AutoSize = false;
 			_status.Location = new System.Drawing.Point(8, 560);
@@ -184,7 +184,7 @@ namespace PrineZo
 				BackColor = System.Drawing.Color.White
 			});
 			LorleVelToolTips.Set(palette.Controls["LabelMoreItems"],
-				"Worship_MoreItems_ToolTip", alsoStripToolTip: false);
+				"Worship_MoreItems_ToolTip");
 			AddKindButtons(palette);
 			PlaceDetail(palette, Strings.Get("Worship_SongList"), _songs, 12, 342, 220);
 			_songs.Name = "ComboSongs";

@@ -28,7 +28,7 @@ namespace PrineZo
             }
             catch (Exception ex)
             {
-                Common.SimpleFileLogger.LogError("Could not read the generated deck folders.", ex);
+                SimpleFileLogger.LogError("Could not read the generated deck folders.", ex);
             }
             List<GeneratedDeckDefinition> seeded = WorshipPlanMigrator.Seed(settings.GeneratedDecks, speakerCustom, prayerCustom, announcementCustom, speakerFolder, prayerFolder, announcementFolder);
             // Keep the seeded decks only for the first run after the change. Once the settings carry
@@ -57,7 +57,7 @@ namespace PrineZo
         {
             WorshipTypeText saved = settings.Types?.FirstOrDefault(item => string.Equals(item.Kind, kind, StringComparison.OrdinalIgnoreCase));
             string name = (saved?.Name ?? string.Empty).Trim();
-            string built = WorshipTypeCatalog.NameOf(kind);
+            string built = WorshipTypeCatalog.NameOf(kind, null);
             return string.Equals(name, built, StringComparison.Ordinal) ? string.Empty : name;
         }
         /// <summary>
@@ -129,7 +129,7 @@ namespace PrineZo
             if (WorshipPlanMigrator.Apply(plan, _generatedDecks) && !_sample)
             {
                 WorshipPlannerDatabase.Instance.SavePlan(plan);
-                Common.SimpleFileLogger.LogInfo("Worship plan lines were updated to the current item kinds.");
+                SimpleFileLogger.LogInfo("Worship plan lines were updated to the current item kinds.");
             }
             PlaceGeneratedDecks(plan);
             _plan = plan;

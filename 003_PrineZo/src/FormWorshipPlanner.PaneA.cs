@@ -83,7 +83,7 @@ namespace PrineZo
             }
             catch (Exception ex)
             {
-                Common.SimpleFileLogger.LogError("Could not save the service template.", ex);
+                SimpleFileLogger.LogError("Could not save the service template.", ex);
                 if (!IsDisposed)
                 {
                     _status.Text = Strings.Get("Worship_TemplateSaveFailed");
@@ -121,7 +121,7 @@ namespace PrineZo
             }
             catch (Exception ex)
             {
-                Common.SimpleFileLogger.LogError("Could not save the main item buttons.", ex);
+                SimpleFileLogger.LogError("Could not save the main item buttons.", ex);
                 _status.Text = Strings.Get("Worship_SaveFailed");
             }
         }
@@ -245,7 +245,7 @@ namespace PrineZo
             }
             catch (Exception ex)
             {
-                Common.SimpleFileLogger.LogError("Could not save generated decks.", ex);
+                SimpleFileLogger.LogError("Could not save generated decks.", ex);
                 _status.Text = Strings.Get("Worship_SaveFailed");
             }
         }
@@ -271,7 +271,7 @@ namespace PrineZo
             string service = _shownReady ? _shownService : _service.Text.Trim();
             DateTime sunday = _shownReady ? _shownDate : ServiceDay();
             string day = sunday.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
-            Common.SimpleFileLogger.LogInfo("Start a blank plan was clicked for " + day + " " + service + ".");
+            SimpleFileLogger.LogInfo("Start a blank plan was clicked for " + day + " " + service + ".");
             // The old lines go to undo history before being cleared, so a blank start can be
             // undone.
             RememberList();
@@ -282,16 +282,16 @@ namespace PrineZo
             if (_sample)
             {
                 _status.Text = Strings.Get("Worship_BlankReady");
-                Common.SimpleFileLogger.LogInfo("Start a blank plan stayed on the sample for " + day + " " + service + ". Nothing was saved.");
+                SimpleFileLogger.LogInfo("Start a blank plan stayed on the sample for " + day + " " + service + ". Nothing was saved.");
                 return;
             }
             bool saved = SavePlan();
             if (!saved)
             {
-                Common.SimpleFileLogger.LogError("Start a blank plan did not save for " + day + " " + service + ".");
+                SimpleFileLogger.LogError("Start a blank plan did not save for " + day + " " + service + ".");
                 return;
             }
-            Common.SimpleFileLogger.LogInfo("Start a blank plan saved plan " + _plan.PlanId.ToString(System.Globalization.CultureInfo.InvariantCulture)
+            SimpleFileLogger.LogInfo("Start a blank plan saved plan " + _plan.PlanId.ToString(System.Globalization.CultureInfo.InvariantCulture)
                 + " for " + day + " " + _plan.ServiceName + " with one heading.");
         }
         /// <summary>
@@ -346,7 +346,7 @@ namespace PrineZo
             }
             catch (Exception ex)
             {
-                Common.SimpleFileLogger.LogError("Could not open the service template.", ex);
+                SimpleFileLogger.LogError("Could not open the service template.", ex);
                 if (!IsDisposed)
                 {
                     _status.Text = Strings.Get("Worship_TemplateUnreachable");

@@ -61,7 +61,7 @@ namespace PrineZo
         private void SongNotPicked()
         {
             bool empty = _librarySongs.Count == 0;
-            Common.SimpleFileLogger.LogWarning(empty
+            SimpleFileLogger.LogWarning(empty
                 ? "Add song was used with an empty song library."
                 : "Add song was used with no song selected.");
             _status.Text = Strings.Get(empty ? "Worship_ChooseSongEmpty" : "Worship_ChooseSong");
@@ -91,7 +91,7 @@ namespace PrineZo
             }
             catch (Exception ex)
             {
-                Common.SimpleFileLogger.LogError("Add song could not show the choose-a-song prompt.", ex);
+                SimpleFileLogger.LogError("Add song could not show the choose-a-song prompt.", ex);
                 Notice(Strings.Get("Worship_ChooseSong"));
                 return;
             }

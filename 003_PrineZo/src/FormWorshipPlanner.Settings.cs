@@ -422,7 +422,7 @@ namespace PrineZo
                 _library.Text = beforeFit;
             }
             WorshipLibraryFolderState state = WorshipLibraryFolder.Check(_library.Text);
-            if (state != WorshipLibraryFolderState.Usable)
+            if (state != WorshipLibraryFolderState.Ready)
             {
                 // A blank folder is only announced when announceBlank is true; other bad states
                 // are always logged and shown.

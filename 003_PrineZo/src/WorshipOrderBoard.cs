@@ -198,6 +198,14 @@ public sealed class WorshipOrderBoard : Panel
         if (index >= 0 && index < _cards.Count) Invalidate(CardBounds(index));
     }
 
+    /// <summary>Runs work once the drag-and-drop that is under way has finished, so a dialog it opens is not blocked by the drag.</summary>
+    public void AfterDragDrop(Action work)
+    {
+        if (work == null) return;
+        if (IsHandleCreated) BeginInvoke(work);
+        else work();
+    }
+
     public void Fit(int width, int height)
     {
         UpdateScroll();
