@@ -596,7 +596,7 @@ public partial class FormWorshipPlanner : Form
             return;
         }
         // Only a link that left the stamp unchecked goes on to the library save.
-        if (_ccliStamp == SongCcliLibraryStamp.NotChecked)
+        if (_ccliStamp == SongCcliLibraryStamp.Stamped)
         {
             SaveCcliToLibrary(item, number, pageTitle);
         }
@@ -773,7 +773,7 @@ public partial class FormWorshipPlanner : Form
     private void SaveCcliToLibrary(WorshipPlanItem item, string number, string pageTitle)
     {
         // This runs only once per check, and only for lines that point at a saved library song.
-        if (_ccliStamp != SongCcliLibraryStamp.NotChecked || item.SongId <= 0)
+        if (_ccliStamp != SongCcliLibraryStamp.Stamped || item.SongId <= 0)
         {
             return;
         }

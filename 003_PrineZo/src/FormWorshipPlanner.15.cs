@@ -685,16 +685,6 @@ namespace PrineZo
             KeptWithoutNumber,
             RestoreFailed,
             Closed,
-            NotChecked,
-        }
-
-        /// <summary>Where the current SongSelect number check stands.</summary>
-        private SongCcliLibraryStamp _ccliStamp = SongCcliLibraryStamp.NotChecked;
-
-        /// <summary>Starts a new number check: nothing has been decided for the library yet.</summary>
-        private void BeginCcliCheck()
-        {
-            _ccliStamp = SongCcliLibraryStamp.NotChecked;
         }
     }
 
