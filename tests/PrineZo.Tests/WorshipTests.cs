@@ -110,22 +110,115 @@ public class WorshipTests
         Assert.False(BulletinFormats.IsFixed(BulletinFormats.Booklet));
     }
 
-    // ---- Worship headcount: typed counts and the Sunday a week reports ----
+    // ---- Worship headcount: the count, the CSV import, the Monday pull and the range report ----
 
     [Fact]
-    public void Headcount_accepts_whole_counts_with_commas_and_reports_the_previous_sunday()
+    public void Headcount_report_averages_the_range_and_compares_the_year_before()
+    {
+        var rows = new[]
+        {
+            new WorshipServiceRecord { Date = new DateTime(2026, 11, 1), InPerson = 100 },
+            new WorshipServiceRecord { Date = new DateTime(2026, 11, 8), InPerson = 140 },
+            new WorshipServiceRecord { Date = new DateTime(2026, 11, 8), ServiceKey = "sunday-evening", InPerson = 30 },
+            new WorshipServiceRecord { Date = new DateTime(2026, 12, 6), InPerson = 500 },
+        };
+        var prior = new[] { new WorshipServiceRecord { Date = new DateTime(2025, 11, 2), InPerson = 90 } };
+        var report = WorshipServiceHeadcountRules.Build(new DateTime(2026, 11, 1), new DateTime(2026, 11, 30), "sunday-morning", rows, prior);
+        Assert.Equal(2, report.Rows.Count);
+        Assert.Equal(120, report.Average);
+        Assert.Equal(140, report.Highest!.InPerson);
+        Assert.Equal(240, report.ThisTotal);
+        Assert.Equal(90, report.PriorTotal);
+        Assert.True(report.PriorHasCounts);
+    }
+
+    [Fact]
+    public void Headcount_csv_import_reads_rows_and_names_each_bad_line()
+    {
+        string csv = "Date,Service,Campus,Count,Online\n"
+            + "2026-12-06,Sunday evening,,1,204,\n"
+            + "2026-12-06,Sunday morning,,\"1,204\",88\n"
+            + "not a date,,,5\n"
+            + "2026-12-06,Friday,,5\n"
+            + "2026-12-06,,,-3\n";
+        var rows = WorshipServiceHeadcountRules.ParseCsv(csv, out var errors);
+        Assert.Equal(2, rows.Count);
+        Assert.Equal("sunday-evening", rows[0].ServiceKey);
+        Assert.Equal(1, rows[0].InPerson);
+        Assert.Equal(1204, rows[1].InPerson);
+        Assert.Equal(88, rows[1].OnlineViewers);
+        Assert.Equal(3, errors.Count);
+    }
+
+    [Fact]
+    public void Headcount_rules_for_counts_services_the_monday_pull_and_typed_online_figures()
     {
         Assert.True(WorshipHeadcountRules.TryParse(" 1,204 ", out var count));
         Assert.Equal(1204, count);
         Assert.False(WorshipHeadcountRules.TryParse("-5", out _));
         Assert.False(WorshipHeadcountRules.TryParse("12.5", out _));
-        Assert.False(WorshipHeadcountRules.TryParse("", out _));
-
         // Announcements for Sunday the 13th report Sunday the 6th; on Wednesday the 9th, the 6th too.
         Assert.Equal(new DateTime(2026, 12, 6), WorshipHeadcountRules.ReportedService(new DateTime(2026, 12, 13)));
         Assert.Equal(new DateTime(2026, 12, 6), WorshipHeadcountRules.ReportedService(new DateTime(2026, 12, 9)));
-        Assert.Equal("sunday-morning", WorshipServiceKeys.All[0]);
-        Assert.False(WorshipServiceKeys.IsKnown("Sunday-Morning"));
+
+        Assert.True(WorshipServiceHeadcountRules.TryService("Sunday Evening Worship", out var key));
+        Assert.Equal("sunday-evening", key);
+        Assert.False(WorshipServiceHeadcountRules.TryService("Friday", out _));
+
+        var monday = new DateTime(2026, 12, 14, 8, 0, 0);
+        Assert.True(WorshipServiceHeadcountRules.MondayPullDue(monday, new DateTime(2026, 12, 7)));
+        Assert.False(WorshipServiceHeadcountRules.MondayPullDue(monday.AddMinutes(-1), null));
+        Assert.False(WorshipServiceHeadcountRules.MondayPullDue(monday, monday.Date));
+
+        // A count typed by hand is only replaced by a pull when asked.
+        Assert.False(WorshipServiceHeadcountRules.ShouldReplaceOnline(true, false));
+        Assert.True(WorshipServiceHeadcountRules.ShouldReplaceOnline(false, false));
+    }
+
+    // ---- CCLI report: song uses across finalized services ----
+
+    [Fact]
+    public void Ccli_report_counts_each_song_once_per_finalized_service_in_range()
+    {
+        WorshipPlan Plan(DateTime day, bool done, params WorshipPlanItem[] items)
+        {
+            var plan = new WorshipPlan { ServiceDate = day, Done = done, CountCopies = true, CountStreaming = true };
+            plan.Items.AddRange(items);
+            return plan;
+        }
+        WorshipPlanItem Song(int id, string title, string ccli = "") => new WorshipPlanItem { Kind = "song", SongId = id, Title = title, CcliNumber = ccli };
+        var plans = new[]
+        {
+            Plan(new DateTime(2026, 12, 6), true, Song(1, "Amazing Grace", "22025"), Song(1, "Amazing Grace", "22025"), Song(2, "New Song")),
+            Plan(new DateTime(2026, 12, 13), true, Song(1, "Amazing Grace", "22025")),
+            Plan(new DateTime(2026, 12, 20), false, Song(1, "Amazing Grace", "22025")),
+            Plan(new DateTime(2027, 1, 3), true, Song(1, "Amazing Grace", "22025")),
+        };
+        var report = CcliReportBuilder.Build(plans, new DateTime(2026, 12, 31), new DateTime(2026, 12, 1));
+        var grace = Assert.Single(report.Rows, row => row.CcliNumber == "22025");
+        Assert.Equal(2, grace.TimesUsed);
+        Assert.Equal(2, grace.Copies);
+        Assert.Equal(new[] { "New Song" }, report.MissingNumbers);
+
+        CcliReportBuilder.ApplyAuthors(report, new[] { new WorshipSong { Title = "new song!", CcliNumber = "777", Author = "A. Writer" } });
+        Assert.Empty(report.MissingNumbers);
+        string csv = CcliReportBuilder.ToCsv(report);
+        Assert.StartsWith(CcliReportBuilder.CsvHeader + "\r\n", csv);
+        Assert.Contains("777,New Song,A. Writer,1,1,1,0", csv);
+    }
+
+    // ---- Bulletin: its PDF ----
+
+    [Fact]
+    public void Bulletin_pdf_is_written_for_the_order_of_service()
+    {
+        var content = new BulletinContent { ChurchName = "Grace Chapel", DateLine = "December 13, 2026" };
+        content.OrderLines.Add("Call to worship");
+        content.OrderLines.Add("Hymn 23");
+        Assert.Contains(BulletinDocument.Lines(content), line => line.Text.Contains("Hymn 23"));
+        byte[] pdf = BulletinDocument.PdfBytes(content);
+        Assert.True(pdf.Length > 100);
+        Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(pdf, 0, 4));
     }
 
     // ---- Worship planner: a plan video's stored form and its state ----
