@@ -54,7 +54,7 @@ public sealed partial class AppLicenseService
                 Step = "check signature", Alerted = alert };
         }
         AppLicenseRead read = AppLicenseCheckout.Read(payload, _prices);
-        if (read.Kind == AppLicenseReadKind.Ignore)
+        if (read.Kind == AppLicenseReadKind.NotLicense)
         {
             return new AppLicenseResult { NotOurEvent = true, Detail = "Not an app license checkout." };
         }

@@ -11,6 +11,6 @@ public interface ILicenseLog
     /// <summary>Something expected, recorded so support can see it, and not a failure.</summary>
     void Expected(string message);
 
-    /// <summary>An unexpected failure, with the exception that caused it.</summary>
-    void Unexpected(string message, Exception exception);
+    /// <summary>An unexpected failure, with the exception that caused it when there is one.</summary>
+    void Unexpected(string message, Exception? exception = null);
 }

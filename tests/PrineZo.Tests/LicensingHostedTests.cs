@@ -168,6 +168,82 @@ public class LicensingHostedTests
         Assert.Equal("The package is not a LorleVel service package.", error);
     }
 
+    // ---- Licence documents (001) -------------------------------------------------------------
+
+    private static readonly LicenseKeyMaterial KeyMaterial = LicenseKeyStore.Generate();
+
+    private static LicenseRequest Request() => new LicenseRequest
+    {
+        Church = "Grace Chapel", Email = "office@grace.example", ContactName = "Robin",
+        OrderNumber = "cs_1", SupportThrough = "2027-12-13",
+    };
+
+    [Fact]
+    public void License_is_signed_and_verifies_only_unaltered_under_its_own_key()
+    {
+        var issued = LicenseDocument.Sign(Request(), KeyMaterial);
+
+        Assert.Matches("^SW-[0-9]{4}-[0-9]{4}$", issued.SupportNumber);
+        Assert.True(LicenseDocument.TryVerify(issued.Xml, new[] { "", KeyMaterial.PublicKey }, out var failure), failure);
+        Assert.True(LicenseDocument.TryInspect(issued.Xml, out var inspection));
+        Assert.Equal("Grace Chapel", inspection!.Church);
+        Assert.Equal("2027-12-13", inspection.SupportThrough);
+
+        var altered = issued.Xml.Replace("Grace Chapel", "Other Chapel");
+        Assert.False(LicenseDocument.TryVerify(altered, new[] { KeyMaterial.PublicKey }, out failure));
+        Assert.Equal("That license is not signed for this copy of LorleVel.", failure);
+        Assert.False(LicenseDocument.TryVerify(issued.Xml, new[] { LicenseKeyStore.Generate().PublicKey }, out failure));
+        Assert.False(LicenseDocument.TryVerify("<License />", new[] { KeyMaterial.PublicKey }, out _));
+        Assert.False(LicenseDocument.TryVerify("not a license", new[] { KeyMaterial.PublicKey }, out failure));
+        Assert.Equal("That text is not a LorleVel license file.", failure);
+    }
+
+    [Fact]
+    public void License_request_rules_refuse_a_bad_date_email_or_support_number()
+    {
+        Assert.Throws<InvalidOperationException>(() => LicenseDocument.Sign(new LicenseRequest { Church = "G", Email = "g@x", SupportThrough = "13/12/2027" }, KeyMaterial));
+        Assert.Throws<InvalidOperationException>(() => LicenseDocument.Sign(new LicenseRequest { Church = "G", Email = "nobody", SupportThrough = "2027-12-13" }, KeyMaterial));
+        Assert.Throws<InvalidOperationException>(() => LicenseDocument.Sign(new LicenseRequest { Church = " ", Email = "g@x", SupportThrough = "2027-12-13" }, KeyMaterial));
+        Assert.Throws<InvalidOperationException>(() => LicenseDocument.Sign(new LicenseRequest { Church = "G", Email = "g@x", SupportThrough = "2027-12-13", SupportNumber = "SW-12" }, KeyMaterial));
+        // A support number given in any pasted form is kept, normalized.
+        Assert.Equal("SW-4827-9153", LicenseDocument.Sign(new LicenseRequest { Church = "G", Email = "g@x", SupportThrough = "2027-12-13", SupportNumber = "sw 4827 9153" }, KeyMaterial).SupportNumber);
+    }
+
+    [Fact]
+    public void Signing_key_file_opens_only_with_its_key_and_backup_only_with_its_password()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "lic-key-" + Guid.NewGuid().ToString("N"));
+        var key = new byte[32];
+        using (var random = RandomNumberGenerator.Create())
+        {
+            random.GetBytes(key);
+        }
+
+        try
+        {
+            var path = Path.Combine(folder, "license.key");
+            LicenseKeyStore.WriteEncrypted(path, KeyMaterial, key);
+            Assert.Equal(KeyMaterial.PublicKey, LicenseKeyStore.ReadEncrypted(path, key).PublicKey);
+            var otherKey = (byte[])key.Clone();
+            otherKey[0] ^= 0xFF;
+            Assert.ThrowsAny<CryptographicException>(() => LicenseKeyStore.ReadEncrypted(path, otherKey));
+
+            var backup = Path.Combine(folder, "license.bak");
+            LicenseKeyStore.WriteBackup(backup, KeyMaterial, "correct horse", 100_000);
+            Assert.Equal(KeyMaterial.PrivateKey, LicenseKeyStore.ReadBackup(backup, "correct horse").PrivateKey);
+            Assert.Throws<InvalidOperationException>(() => LicenseKeyStore.ReadBackup(backup, "wrong"));
+            Assert.Throws<InvalidOperationException>(() => LicenseKeyStore.WriteBackup(backup, KeyMaterial, "correct horse", 1_000));
+            Assert.Throws<InvalidOperationException>(() => LicenseKeyStore.KeyFromSecret(Convert.ToBase64String(new byte[16])));
+        }
+        finally
+        {
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+
     // ---- Support numbers --------------------------------------------------------------------
 
     [Fact]
