@@ -240,9 +240,9 @@ namespace PrineZo
         private AnnouncementWeekInput GatherOffTheUi(DateTime sunday)
         {
             SermonPick picked = SermonAnnouncementChoice.Evaluate(sunday, ReadSermonSources(sunday));
-            // When the sermon sources disagree, the picked text is used; otherwise the app's own
+            // When one source has the sermon, the picked text is used; otherwise the app's own
             // sermon is used. Either may be null, giving empty sermon fields.
-            SermonText chosen = picked.Kind == SermonAnnouncementKind.OutOfSync ? picked.Chosen : picked.InApp;
+            SermonText chosen = picked.Kind == SermonPickKind.Ready ? picked.Chosen : picked.InApp;
             string sermonDate = chosen == null ? string.Empty : AnnouncementSlidePhrases.MonthDayYear(
                 string.IsNullOrWhiteSpace(chosen.DateText) ? sunday.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture) : chosen.DateText);
             var deacon = AnnouncementSlideIdentity.SplitName(DeaconNameForSlide(sunday));
