@@ -77,6 +77,24 @@ public class PresentingTests
         Assert.False(UpcomingEventSlideLayout.IsWidescreen(720f, 540f));
     }
 
+    [Fact]
+    public void Week_plan_names_the_deacon_from_the_roster_or_asks_about_last_months_name()
+    {
+        var sunday = new DateTime(2026, 10, 18);
+        var fromRoster = AnnouncementWeekPlan.Build(new AnnouncementWeekInput { Sunday = sunday, DeaconFirst = "Ann", DeaconLast = "Lee" });
+        var deacon = fromRoster.Single(slide => slide.Kind == AnnouncementSlideKind.Deacon);
+        Assert.Equal("Ann Lee", deacon.Body);
+        Assert.False(deacon.Prompt);
+
+        var lastMonth = AnnouncementDeaconChoice.Choose("Deacon of the Month\nMary Ann Smith\nSeptember 2026", "", "", sunday);
+        Assert.Equal(("Mary Ann", "Smith", true), (lastMonth.First, lastMonth.Last, lastMonth.Prompt));
+        var thisMonth = AnnouncementDeaconChoice.Choose("Deacon of the Month\nBob Ray\nOctober 2026", "", "", sunday);
+        Assert.False(thisMonth.Prompt);
+
+        var empty = AnnouncementWeekPlan.Build(new AnnouncementWeekInput { Sunday = sunday });
+        Assert.True(empty.Single(slide => slide.Kind == AnnouncementSlideKind.Deacon).Prompt);
+    }
+
     // --- Media Library ---------------------------------------------------------------------
 
     [Fact]
