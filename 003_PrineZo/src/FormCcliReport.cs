@@ -128,7 +128,7 @@ public class FormCcliReport : Form
         {
             _report = CcliReportBuilder.Build(WorshipPlannerDatabase.Instance.AllPlans(), _from.Value, _to.Value);
             // Authors are filled in after the usage counts, and only from active songs.
-            CcliReportBuilder.ApplyAuthors(_report, WorshipPlannerDatabase.Instance.ListSongs(activeOnly: true));
+            CcliReportBuilder.ApplyAuthors(_report, WorshipPlannerDatabase.Instance.ListSongs(false));
         }
         foreach (var row in _report.Rows)
             _grid.Rows.Add(row.CcliNumber, row.Title, row.Author, row.TimesUsed.ToString(CultureInfo.CurrentCulture),

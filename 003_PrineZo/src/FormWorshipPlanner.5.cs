@@ -385,7 +385,7 @@ namespace PrineZo
         }
 
         /// <summary>Adds a pill button with its text and tooltip.  IsPrimary fills it for the main action.</summary>
-        private static RockPillButton AddButton(Control parent, string name, string textKey, string toolTipKey, EventHandler click, int x, int y, int width, bool primary)
+        private static RockPillButton AddButton(Control parent, string name, string textKey, string toolTipKey, EventHandler click, int x, int y, int width, bool primary = false)
         {
             RockPillButton button = new RockPillButton
             {
