@@ -53,7 +53,15 @@ public sealed class WorshipOrderBoard : Panel
         _menu.Items.Add(new ToolStripSeparator());
         foreach (string command in new[] { "show", "view", "edit", "settings", "duplicate", "moveup", "movedown", "location", "songpage", "delete" })
         {
-            _menu.Items.Add(new ToolStripMenuItem { Name = "MenuCard_" + command, Text = Strings.Get("Worship_Card_" + command), Tag = command });
+            string key = command switch
+            {
+                "edit" => "Worship_CardEdit",
+                "moveup" => "Worship_MoveUp",
+                "movedown" => "Worship_MoveDown",
+                "delete" => "Worship_RemoveItem",
+                _ => "Worship_Card_" + command
+            };
+            _menu.Items.Add(new ToolStripMenuItem { Name = "MenuCard_" + command, Text = Strings.Get(key), Tag = command });
         }
         _menu.ItemClicked += (_, e) => MenuCommand(e.ClickedItem);
         _menu.Opening += (_, _) =>
