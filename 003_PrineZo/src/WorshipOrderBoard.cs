@@ -59,7 +59,12 @@ public sealed class WorshipOrderBoard : Panel
                 "moveup" => "Worship_MoveUp",
                 "movedown" => "Worship_MoveDown",
                 "delete" => "Worship_RemoveItem",
-                _ => "Worship_Card_" + command
+                "show" => "Worship_CardShow",
+                "view" => "Worship_CardView",
+                "settings" => "Worship_CardSettings",
+                "duplicate" => "Worship_CardDuplicate",
+                "location" => "Worship_CardLocation",
+                _ => "Worship_CardSongPage"
             };
             _menu.Items.Add(new ToolStripMenuItem { Name = "MenuCard_" + command, Text = Strings.Get(key), Tag = command });
         }
