@@ -478,7 +478,7 @@ namespace PrineZo
             catch { }
         }
 
-        static bool IsSecretName(string name)
+        internal static bool IsSecretName(string name)
         {
             if (string.IsNullOrEmpty(name)) return false;
             var lower = name.ToLowerInvariant();
