@@ -286,7 +286,7 @@ public static class GranolaClient
                 request.Headers.TryAddWithoutValidation("Authorization", "Bearer " + apiKey.Trim());
                 request.Headers.TryAddWithoutValidation("Accept", "application/json");
                 using var response = await Http.SendAsync(request).ConfigureAwait(false);
-                if (response.StatusCode == HttpStatusCode.TooManyRequests)
+                if (response.StatusCode == (HttpStatusCode)429)
                 {
                     if (attempt >= limitRetries)
                     {

@@ -302,7 +302,7 @@ namespace PrineZo
 				positionTimer.Dispose();
 
 				nint window = FindChurchWebsiteWindow();
-				if (window != nint.Zero)
+				if (window != IntPtr.Zero)
 				{
 					// Puts the browser topmost at x −5, y 0, 1300×748 pixels.
 					SetWindowPos(window, HwndTopMost, -5, 0, 1300, 748, SWP_SHOWWINDOW);
@@ -321,10 +321,10 @@ namespace PrineZo
 			foreach (string title in titles)
 			{
 				nint handle = Utilities.Instance.FindWindowByPartialTitle(title);
-				if (handle != nint.Zero) return handle;
+				if (handle != IntPtr.Zero) return handle;
 			}
 
-			return nint.Zero;
+			return IntPtr.Zero;
 		}
 
 		public static string BrowserAddress(string url)

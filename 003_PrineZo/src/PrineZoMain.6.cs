@@ -692,7 +692,7 @@ namespace PrineZo
         /// The value -1 is the Win32 HWND_TOPMOST handle used to place a window above non-topmost
         /// windows.
         /// </summary>
-        private static readonly nint HwndTopMost = new(-1);
+        private static readonly nint HwndTopMost = new IntPtr(-1);
 
         public enum TextDelivery
         {

@@ -431,8 +431,8 @@ namespace PrineZo
             // presentation machine; the same check is repeated in Load for the other staff jobs.
             if (StaffMachineJobs.ShouldStart(PcDisplayHost.IsPublicRole) && !PcDisplayHost.IsPresentationRole)
                 ChurchAlertScheduler.Start();
-            if (PcDisplayHost.IsKioskRole || PrineZo.Security.KioskSinglePcGuard.SavedKioskMode())
-                PrineZo.Security.ChurchAlertBanner.Attach(this, PrineZo.Security.ChurchAlertBanner.KioskIsGuest());
+            if (PcDisplayHost.IsKioskRole || KioskSinglePcGuard.SavedKioskMode())
+                ChurchAlertBanner.Attach(this, ChurchAlertBanner.KioskIsGuest());
             RockMnemonic.Apply(this);
 
             StartPosition = FormStartPosition.CenterScreen;
@@ -485,13 +485,13 @@ namespace PrineZo
         /// </summary>
         private static bool KioskLockNow() =>
             PrineZo.Security.KioskExitPolicy.LockIsOn(
-                PrineZo.Security.KioskSinglePcGuard.SavedKioskMode(),
+                KioskSinglePcGuard.SavedKioskMode(),
                 PcDisplayHost.IsKioskRole,
                 publicDisplay: false,
                 presentationDisplay: PcDisplayHost.IsPresentationRole);
 
         private static bool SinglePcKioskNow() =>
-            PrineZo.Security.KioskSinglePcGuard.SavedKioskMode() && !PcDisplayHost.IsPublicRole;
+            KioskSinglePcGuard.SavedKioskMode() && !PcDisplayHost.IsPublicRole;
 
         public string GetSoftwareVersionInfo()
         {
@@ -573,8 +573,8 @@ namespace PrineZo
             SignInSplash.Report("SignInSplash_CheckingAccess");
             RefreshModuleButtonAccess();
             RefreshLoginButtonText();
-            if (Infrastructure.FormVirtualKeyboard.IsCreated)
-                Infrastructure.FormVirtualKeyboard.Instance.ApplySavedSize();
+            if (FormVirtualKeyboard.IsCreated)
+                FormVirtualKeyboard.Instance.ApplySavedSize();
 
             SimpleFileLogger.LogInfo("Main menu: voice preview queued.");
             // After a 500 ms delay the voice form is shown for half a second and then hidden. The

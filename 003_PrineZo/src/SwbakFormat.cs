@@ -66,14 +66,14 @@ namespace PrineZo
             var key = DeriveKey(password, salt, iterations);
             try
             {
-                await using var output = new FileStream(partial, FileMode.Create, FileAccess.Write, FileShare.None);
+                using var output = new FileStream(partial, FileMode.Create, FileAccess.Write, FileShare.None);
                 WriteHeader(output, iterations, salt, noncePrefix);
 
                 using var hash = SHA256.Create();
                 var frames = new FrameWriter(output, key, noncePrefix);
                 // Compression happens before encryption; the GZip stream writes into FrameWriter,
                 // which cuts the compressed bytes into encrypted frames.
-                await using (var gzip = new GZipStream(frames, CompressionLevel.SmallestSize, leaveOpen: true))
+                using (var gzip = new GZipStream(frames, CompressionLevel.Optimal, leaveOpen: true))
                 {
                     var buffer = new byte[64 * 1024];
                     int read;

@@ -128,7 +128,7 @@ public static class TestWalkRunner
             form.Show();
             // Lets the form finish loading before the banner is attached and the boxes are filled.
             Pump();
-            TestModeBanner.Attach(form, prominent: false);
+            TestModeBanner.Attach(form);
             step.Filled = Fill(form);
             Capture(form, output, step);
 
@@ -191,7 +191,7 @@ public static class TestWalkRunner
             form.ShowInTaskbar = false;
             form.Show();
             Pump();
-            TestModeBanner.Attach(form, prominent: false);
+            TestModeBanner.Attach(form);
 
             step.Filled = Fill(form);
             // Taken after filling and before clicking, so a button that closes the form still

@@ -37,7 +37,7 @@ public sealed class FormTestModeBanner : Form
         };
         Controls.Add(labelPage);
 
-        TestModeBanner.Attach(this, allowDragging: true);
+        TestModeBanner.Attach(this, force: true);
     }
 
     /// <summary>Opens the banner the way the live system does, for the screen check.</summary>

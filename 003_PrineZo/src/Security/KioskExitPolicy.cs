@@ -52,7 +52,7 @@ public static class KioskSecondSignIn
         SecondSignInAction action = SecondSignInPolicy.Requirement(
             state.Required, state.TotpConfirmed, state.GraceStarted, localNow, false,
             SignInPlace.Kiosk, graceDays);
-        if (action == SecondSignInAction.NoPrompt)
+        if (action == SecondSignInAction.Allow)
             return new KioskSecondSignInResult { Allowed = true };
         if (action == SecondSignInAction.MustSetUp)
             return new KioskSecondSignInResult
