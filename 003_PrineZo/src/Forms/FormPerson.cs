@@ -6,7 +6,7 @@ namespace PrineZo.Forms
 {
     /// <summary>
     /// Adds a person to People, or edits one, from another screen (check-in, pickups, unmatched
-    /// children). The person is saved with their household in one step; a new person with no
+    /// children); <c>isAdultRecord</c> is false for a child's record. The person is saved with their household in one step; a new person with no
     /// household gets a household of their last name. After OK, <see cref="PersonId"/> and
     /// <see cref="_person"/> hold what was saved.
     /// </summary>
@@ -52,8 +52,8 @@ namespace PrineZo.Forms
             LabelHousehold.Text = household.Length > 0
                 ? "Household: " + household
                 : "A new household is made with this last name.";
-            // Blockout dates belong to a saved person.
-            ButtonBlockouts.Visible = _person.PersonId > 0;
+            // Blockout dates (when someone cannot serve) belong to a saved adult.
+            ButtonBlockouts.Visible = _isAdultRecord && _person.PersonId > 0;
         }
 
         private void ButtonBlockouts_Click(object sender, EventArgs e)
@@ -88,8 +88,9 @@ namespace PrineZo.Forms
             person.CellPhone = phone;
             person.Gender = Convert.ToString(ComboBoxGender.SelectedItem) ?? string.Empty;
             person.BirthDate = DateTimePickerBirthDate.Checked ? DateTimePickerBirthDate.Value.Date : (DateTime?)null;
+            // A new adult heads a new household; a child record is filed as a child.
             if (string.IsNullOrWhiteSpace(person.FamilyRole))
-                person.FamilyRole = _isAdultRecord && person.FamilyId <= 0 ? "Head" : "Other";
+                person.FamilyRole = !_isAdultRecord ? "Child" : person.FamilyId <= 0 ? "Head" : "Other";
 
             bool createHousehold = person.FamilyId <= 0;
             FamilyDatabase.Family household = createHousehold
