@@ -41,6 +41,18 @@ public class WorshipTests
         Assert.False(SongArrangementRules.AllowedFile("chart.docx"));
     }
 
+    [Fact]
+    public void Song_key_reads_spelled_out_keys_and_keeps_an_odd_stored_one()
+    {
+        Assert.Equal("F♯/G♭", SongKeys.Normalize("Gb"));
+        Assert.Equal("C♯/D♭", SongKeys.Normalize("db"));
+        Assert.Equal("E♭m", SongKeys.Normalize("e flat minor"));
+        Assert.Equal("G", SongKeys.Normalize("G major"));
+        Assert.Equal("open tuning", SongKeys.Normalize("  open   tuning "));
+        Assert.Equal(SongKeys.Choices.Length, SongKeys.WithStored("cm").Count);
+        Assert.Equal("Capo 2", SongKeys.WithStored(" Capo 2 ").Last());
+    }
+
     // ---- Scripture: references a plan line accepts ----
 
     [Fact]
