@@ -36,6 +36,8 @@ public static class WorshipHeadcountMuxPull
         try
         {
             DateTime now = DateTime.Now;
+            // The database is asked only once the day and hour are right.
+            if (!WorshipServiceHeadcountRules.MondayPullDue(now, null)) return;
             if (!WorshipServiceHeadcountRules.MondayPullDue(now, WorshipHeadcountDatabase.Instance.LastMondayPull())) return;
             // Only the PC whose claim lands pulls; the others find the day taken.
             if (!WorshipHeadcountDatabase.Instance.TryClaimMondayPull(now.Date)) return;
