@@ -396,7 +396,7 @@ namespace PrineZo
             // closes.
             _probing = false;
 
-            if (result == ChurchProbeResult.Up)
+            if (result == ChurchProbeResult.Reached)
             {
                 // _attempt is the number of the probe that succeeded.
                 DatabaseUnreachable.LogRecovered("reconnecting", _prepared, _attempt);

@@ -35,7 +35,7 @@ namespace PrineZo.Forms
             LorleVelToolTips.Attach(this);
             // Runs after BuildLayout so both eye buttons already have their names and tags and sit
             // on the card.
-            SecretEye.Bind(this, ButtonShowPassword, ButtonShowConfirm);
+            SecretEye.Bind(this, new Button[] { ButtonShowPassword, ButtonShowConfirm });
             RockMnemonic.Apply(this);
         }
 
