@@ -311,7 +311,7 @@ namespace PrineZo
         /// </summary>
         private void ShowProPresenterPromptForScreenshot(string body, string yes, string no)
         {
-            FormPromptResponse.ShowSample(Strings.ProPresenter_Caption, body, yes, no);
+            FormPromptResponse.ShowSample(Strings.ProPresenter_Caption, body, yes, no, string.Empty, this);
         }
 
         private void ShowProPresenterSaveAnywayForScreenshot_Click(object sender, EventArgs e)

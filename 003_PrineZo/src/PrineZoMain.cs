@@ -487,8 +487,8 @@ namespace PrineZo
             PrineZo.Security.KioskExitPolicy.LockIsOn(
                 KioskSinglePcGuard.SavedKioskMode(),
                 PcDisplayHost.IsKioskRole,
-                publicDisplay: false,
-                presentationDisplay: PcDisplayHost.IsPresentationRole);
+                calendarRole: false,
+                presentationRole: PcDisplayHost.IsPresentationRole);
 
         private static bool SinglePcKioskNow() =>
             KioskSinglePcGuard.SavedKioskMode() && !PcDisplayHost.IsPublicRole;

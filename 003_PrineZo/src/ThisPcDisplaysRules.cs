@@ -98,11 +98,11 @@ public static class ThisPcDisplaysRules
         for (var i = 0; i < identities.Count; i++)
         {
             var left = identities[i];
-            if (left.Serial.Length > 0 || left.Model.Length == 0) continue;
+            if (left.Value.Serial.Length > 0 || left.Value.Model.Length == 0) continue;
             for (var j = i + 1; j < identities.Count; j++)
             {
                 var right = identities[j];
-                if (right.Serial.Length == 0 && left.SamePanel(right)) return true;
+                if (right.Value.Serial.Length == 0 && left.Value.SamePanel(right.Value)) return true;
             }
         }
         return false;

@@ -1469,7 +1469,7 @@ namespace PrineZo.Forms
       Dictionary<string, Security.ScreenAccessLevel> shown =
           read.Count > 0
               ? read
-              : Security.ScreenAccessMap.Migrate(flags, guest: false);
+              : Security.ScreenAccessMap.Migrate(flags, isAdmin: false);
 
       // The guest role is clipped on load as well as on save, so the form never shows more than it
       // could store.
