@@ -1,0 +1,127 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace PrineZo
+{
+    /// <summary>
+    /// Sunday School classes and who teaches each one. Child check-in opens it on a class's
+    /// teachers (<see cref="ShowTeachersForClass"/>).
+    /// </summary>
+    public sealed class FormSundaySchoolClass : Form
+    {
+        private static FormSundaySchoolClass _instance;
+
+        private readonly ListBox ListBoxClasses = new ListBox();
+        private readonly ListBox ListBoxTeachers = new ListBox();
+        private readonly Label LabelClasses = new Label();
+        private readonly Label LabelTeachers = new Label();
+        private readonly Button ButtonClose = new Button();
+
+        /// <summary>The one Sunday School window; a closed one is replaced.</summary>
+        public static FormSundaySchoolClass Instance
+        {
+            get
+            {
+                if (_instance == null || _instance.IsDisposed)
+                {
+                    _instance = new FormSundaySchoolClass();
+                }
+                return _instance;
+            }
+        }
+
+        private FormSundaySchoolClass()
+        {
+            Name = "FormSundaySchoolClass";
+            Text = Strings.Get("SundaySchoolClass_Form_Text");
+            StartPosition = FormStartPosition.CenterScreen;
+            ClientSize = new Size(640, 460);
+
+            LabelClasses.Text = Strings.Get("SundaySchoolClass_LabelClasses_Text");
+            LabelClasses.Location = new Point(20, 16);
+            LabelClasses.AutoSize = true;
+            ListBoxClasses.Name = "ListBoxClasses";
+            ListBoxClasses.Location = new Point(20, 40);
+            ListBoxClasses.Size = new Size(290, 350);
+            ListBoxClasses.SelectedIndexChanged += (_, _) => ShowTeachers();
+
+            LabelTeachers.Text = Strings.Get("SundaySchoolClass_LabelTeachers_Text");
+            LabelTeachers.Location = new Point(330, 16);
+            LabelTeachers.AutoSize = true;
+            ListBoxTeachers.Name = "ListBoxTeachers";
+            ListBoxTeachers.Location = new Point(330, 40);
+            ListBoxTeachers.Size = new Size(290, 350);
+
+            ButtonClose.Name = "ButtonClose";
+            ButtonClose.Text = Strings.Get("SundaySchoolClass_ButtonClose_Text");
+            ButtonClose.Location = new Point(500, 405);
+            ButtonClose.Size = new Size(120, 34);
+            ButtonClose.Click += (_, _) => Close();
+
+            Controls.AddRange(new Control[] { LabelClasses, ListBoxClasses, LabelTeachers, ListBoxTeachers, ButtonClose });
+            Load += (_, _) => ReloadClasses(0);
+        }
+
+        /// <summary>Selects the class and lists its teachers.</summary>
+        public void ShowTeachersForClass(int classId)
+        {
+            ReloadClasses(classId);
+        }
+
+        /// <summary>Reads the classes again, for a screenshot pass that changed the data underneath.</summary>
+        public void ReloadClassForCapture()
+        {
+            int selected = ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current ? current.ID : 0;
+            ReloadClasses(selected);
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            // The shared window only hides when the user closes it, so it can be shown again.
+            if (e.CloseReason == CloseReason.UserClosing && ReferenceEquals(this, _instance))
+            {
+                e.Cancel = true;
+                Hide();
+                return;
+            }
+            base.OnFormClosing(e);
+        }
+
+        private void ReloadClasses(int selectClassId)
+        {
+            ListBoxClasses.BeginUpdate();
+            try
+            {
+                ListBoxClasses.Items.Clear();
+                foreach (SundaySchoolClassesDatabase.SundaySchoolClass item in new SundaySchoolClassesDatabase().GetAllSundaySchoolClasses())
+                {
+                    int index = ListBoxClasses.Items.Add(item);
+                    if (item.ID == selectClassId)
+                    {
+                        ListBoxClasses.SelectedIndex = index;
+                    }
+                }
+            }
+            finally
+            {
+                ListBoxClasses.EndUpdate();
+            }
+            ShowTeachers();
+        }
+
+        private void ShowTeachers()
+        {
+            ListBoxTeachers.Items.Clear();
+            if (!(ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass selected))
+            {
+                return;
+            }
+            foreach ((PeopleDatabase.Person person, string role) in new SundaySchoolTeachersDatabase().GetTeachersForClass(selected.ID))
+            {
+                string name = (person.FirstName + " " + person.LastName).Trim();
+                ListBoxTeachers.Items.Add(string.IsNullOrWhiteSpace(role) ? name : name + " (" + role.Trim() + ")");
+            }
+        }
+    }
+}
