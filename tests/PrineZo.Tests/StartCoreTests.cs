@@ -152,4 +152,24 @@ public class StartCoreTests
             Directory.Delete(elsewhere, true);
         }
     }
+
+    [Fact]
+    public void Idle_sign_out_kiosk_wins_over_office_and_the_warning_ends_before_the_limit()
+    {
+        var kiosk = PrineZo.Security.IdleSignOutPolicy.Decide(true, true, true, true, new[] { 60, 180 }, 15, 90, 60);
+        Assert.Equal(PrineZo.Security.IdleKind.Kiosk, kiosk.Kind);
+        Assert.Equal(180, kiosk.TimeoutSeconds);
+        Assert.Equal(90, kiosk.WarningSeconds);
+
+        // A warning as long as the limit is cut to a tenth of it.
+        var shortKiosk = PrineZo.Security.IdleSignOutPolicy.Decide(true, false, true, false, new[] { 60 }, 0, 90, 0);
+        Assert.Equal(6, shortKiosk.WarningSeconds);
+
+        var office = PrineZo.Security.IdleSignOutPolicy.Decide(false, true, true, true, Array.Empty<int>(), 15, 0, 60);
+        Assert.Equal(PrineZo.Security.IdleKind.Office, office.Kind);
+        Assert.Equal(900, office.TimeoutSeconds);
+
+        Assert.Equal(PrineZo.Security.IdleKind.None, PrineZo.Security.IdleSignOutPolicy.Decide(false, true, true, false, Array.Empty<int>(), 15, 0, 60).Kind);
+        Assert.Equal(PrineZo.Security.IdleKind.None, PrineZo.Security.IdleSignOutPolicy.Decide(true, false, false, true, new[] { 60 }, 0, 30, 0).Kind);
+    }
 }
