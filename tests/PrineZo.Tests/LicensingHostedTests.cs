@@ -244,6 +244,59 @@ public class LicensingHostedTests
         }
     }
 
+    private sealed class SentMail : ILicenseMailer
+    {
+        public List<LicenseMailMessage> Messages { get; } = new();
+
+        public System.Threading.Tasks.Task<LicenseMailSendResult> SendAsync(LicenseMailMessage message, System.Threading.CancellationToken cancellationToken)
+        {
+            Messages.Add(message);
+            return System.Threading.Tasks.Task.FromResult(new LicenseMailSendResult(true, "sent", true));
+        }
+    }
+
+    private sealed class NoLog : ILicenseLog
+    {
+        public void Info(string message) { }
+        public void Expected(string message) { }
+        public void Unexpected(string message, Exception? exception = null) { }
+    }
+
+    [Fact]
+    public void License_sale_signs_records_sealed_and_mails_once_and_a_resend_mails_the_stored_copy()
+    {
+        var masterKey = new byte[32];
+        masterKey[0] = 7;
+        var store = new MemoryLicenseCustomerStore(masterKey);
+        var mail = new SentMail();
+        var service = new AppLicenseService(store, new MemoryAppLicenseSigner(KeyMaterial), mail, new NoLog(),
+            new AppLicensePrices(), "ops@example.org", () => Now);
+        var payload = "{\"id\":\"evt_9\",\"type\":\"checkout.session.completed\",\"data\":{\"object\":{\"id\":\"cs_9\",\"payment_status\":\"paid\","
+            + "\"amount_total\":9900,\"currency\":\"usd\",\"customer_details\":{\"email\":\"office@grace.example\"},"
+            + "\"metadata\":{\"product\":\"app-license\",\"church\":\"Grace Chapel\",\"contact\":\"Robin\"}}}}";
+        var header = StripeWebhooks.Sign(payload, Secret, Now);
+
+        var first = service.HandleCheckoutAsync(payload, header, Secret, default).GetAwaiter().GetResult();
+        var again = service.HandleCheckoutAsync(payload, header, Secret, default).GetAwaiter().GetResult();
+
+        Assert.True(first.Accepted, first.Detail);
+        Assert.Equal("Already issued.", again.Detail);
+        var record = store.FindByOrder("cs_9")!;
+        Assert.True(record.Emailed);
+        Assert.True(LicenseDocument.TryVerify(record.LicenseFile, new[] { KeyMaterial.PublicKey }, out var failure), failure);
+        // The register holds the fields sealed, never as plain text.
+        Assert.DoesNotContain("Grace Chapel", store.StoredCipher("cs_9"));
+        Assert.Equal("office@grace.example", Assert.Single(mail.Messages).ToEmail);
+
+        var resent = service.ResendAsync(record.SupportNumber, "", default).GetAwaiter().GetResult();
+        Assert.True(resent.Accepted, resent.Detail);
+        Assert.Equal(2, mail.Messages.Count);
+        var unknown = service.ResendAsync("SW-0000-0000", "nobody@example.org", default).GetAwaiter().GetResult();
+        Assert.False(unknown.Accepted);
+        // A checkout with a bad signature is refused before anything is signed.
+        Assert.False(service.HandleCheckoutAsync(payload, header, "whsec_other", default).GetAwaiter().GetResult().Accepted);
+    }
+
     // ---- Support numbers --------------------------------------------------------------------
 
     [Fact]
