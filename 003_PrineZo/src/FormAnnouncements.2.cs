@@ -546,7 +546,7 @@ namespace PrineZo
         private void ViewLatestAnnouncements()
         {
             string announcementsFile = ThisSundayAnnouncementsFile(".pptx");
-            PowerPointFileOpen.Open(this, announcementsFile, editable: true, Strings.Get("Worship_ViewMissingAnnouncements"));
+            PowerPointFileOpen.Open(this, announcementsFile, slideshow: true, Strings.Get("Worship_ViewMissingAnnouncements"));
         }
 
         private async Task EmailLatestAnnouncementsPowerPoint(string destinationEmail)

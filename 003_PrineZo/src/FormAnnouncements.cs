@@ -93,7 +93,7 @@ namespace PrineZo
         private string Ask(
             string windowText,
             string labelText,
-            string button1Text,
+            string button1Text = "Continue",
             bool displayTextBox = false,
             string defaultValue = "",
             string button2Text = "",

@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using PrineZo.Forms;
+
+namespace PrineZo
+{
+    // The buttons of the Announcements screen.
+    public partial class FormAnnouncements
+    {
+        private async void ButtonCreateAnnouncements_Click(object sender, EventArgs e)
+        {
+            // A second click while a deck is being started is ignored.
+            if (_creatingAnnouncements) { return; }
+            string folder = GetAnnouncementsFolder();
+            if (string.IsNullOrWhiteSpace(folder) || !Directory.Exists(folder))
+            {
+                Instance.Ask("Creation Error", "The announcements PowerPoint folder is not set or does not exist.");
+                return;
+            }
+            string templatePath = InstalledTemplates.AnnouncementsTemplatePath(folder);
+            _creatingAnnouncements = true;
+            ButtonCreateAnnouncements.Enabled = false;
+            try
+            {
+                await StartWeekDeckAsync(GetNextSunday(DateTime.Today), folder, templatePath);
+            }
+            catch (Exception ex)
+            {
+                SimpleFileLogger.LogError("The announcements could not be started.", ex);
+                Instance.Ask("Creation Error", Strings.Get("EditAnnouncements_OpenFailed"), "Continue", false);
+            }
+            finally
+            {
+                _creatingAnnouncements = false;
+                if (!IsDisposed) { ButtonCreateAnnouncements.Enabled = true; }
+            }
+        }
+
+        private void ButtonEditAnnouncementsPowerPoint_Click(object sender, EventArgs e)
+        {
+            PrineZoMain.Instance.OpenPowerPointForEditing(this, ThisSundayAnnouncementsFile(".pptx"),
+                Strings.Get("Worship_ViewMissingAnnouncements"));
+        }
+
+        private void ButtonChurchEmail_Click(object sender, EventArgs e)
+        {
+            string ministryEmail = EmailPrefill.MinistryEmailAddress();
+            if (ministryEmail.Length == 0)
+            {
+                Instance.Ask("Church Email",
+                    "Set Email under App Settings, Ministry Information, before using Church Email.", "Continue", false);
+                return;
+            }
+            TextBoxAnnouncementsEmail.Text = ministryEmail;
+            _emailSend.Apply();
+        }
+
+        private async void ButtonEmailAnnouncements_Click(object sender, EventArgs e)
+        {
+            if (!TryAnnouncementsDestination(out string destination)) { return; }
+            string confirm = Instance.Ask("Email PowerPoint & PDF",
+                "Email the announcements PowerPoint and PDF to " + destination + "?", "Yes", false, "", "No");
+            if (confirm == "Yes") { await EmailLatestAnnouncementsPowerPointAndPdf(destination); }
+        }
+
+        private async void ButtonEmailAnnouncementsPowerPoint_Click(object sender, EventArgs e)
+        {
+            if (!TryAnnouncementsDestination(out string destination)) { return; }
+            string confirm = Instance.Ask("Email Announcements PowerPoint",
+                "Email the announcements PowerPoint to " + destination + "?", "Yes", false, "", "No");
+            if (confirm == "Yes") { await EmailLatestAnnouncementsPowerPoint(destination); }
+        }
+
+        private async void ButtonEmailAnnouncementsPdf_Click(object sender, EventArgs e)
+        {
+            if (!TryAnnouncementsDestination(out string destination)) { return; }
+            string confirm = Instance.Ask("Email PDF",
+                "Email the announcements PDF to " + destination + "?", "Yes", false, "", "No");
+            if (confirm == "Yes") { await EmailLatestAnnouncementsPdf(destination); }
+        }
+
+        private void ButtonTeamsSchedules_Click(object sender, EventArgs e)
+        {
+            FormTeamsSchedules.ShowForCurrentUser(this, ButtonTeamsSchedules);
+            // Team slide choices can change there.
+            LoadTeamSlideToggles();
+        }
+
+        private void ButtonSlideFiles_Click(object sender, EventArgs e)
+        {
+            FormSlideFiles.Show(this);
+        }
+
+        /// <summary>
+        /// Shows what the recurring slides will say for the coming Sunday, read the same way the
+        /// deck is built: the deacon of the month, the nursery, security, trustees and staff.
+        /// </summary>
+        private void ButtonRecurringSlides_Click(object sender, EventArgs e)
+        {
+            DateTime nextSunday = GetNextSunday(DateTime.Today);
+            var lines = new List<string>();
+            void Add(string title, Func<string> read)
+            {
+                string text;
+                try { text = (read() ?? string.Empty).Trim(); }
+                catch (Exception ex)
+                {
+                    SimpleFileLogger.LogWarning(title + " could not be read for the recurring slides.", ex);
+                    text = string.Empty;
+                }
+                lines.Add(title + ": " + (text.Length == 0 ? "\u2014" : text.Replace("\r\n", "; ").Replace("\n", "; ")));
+            }
+            Add(Strings.Get("Recurring_KindDeacon"), () => DeaconNameForSlide(nextSunday));
+            Add(Strings.Get("Recurring_KindNursery"), () => NurserySlideText(nextSunday));
+            Add(Strings.Get("Recurring_KindSecurity"), () => string.Join(", ", SecuritySlide(nextSunday).Lines.Select(line => line.Name)));
+            Add("Trustees", () => string.Join(", ", TrusteeSlide().Lines.Select(line => line.Name)));
+            Add("Staff", () => string.Join(", ", StaffSlide().Lines.Select(line => line.Name)));
+            Instance.Ask(Strings.Get("Recurring_Form_Text"), string.Join(Environment.NewLine, lines), "Continue",
+                false, "", "", false, "", true);
+        }
+
+        private void ButtonUpcomingEvents_Click(object sender, EventArgs e)
+        {
+            using (FormUpcomingEvents form = new FormUpcomingEvents())
+            {
+                OwnedDialog.ShowDialogInFront(this, form);
+            }
+            // A category saved there changes the event slides, so the preview is laid out again.
+            _previewSlides = null;
+        }
+
+        private void ButtonHeadcount_Click(object sender, EventArgs e)
+        {
+            using (FormWorshipHeadcount form = new FormWorshipHeadcount())
+            {
+                OwnedDialog.ShowDialogInFront(this, form);
+            }
+        }
+
+        private void ButtonCreateBulletin_Click(object sender, EventArgs e)
+        {
+            FormBulletin bulletin = FormBulletin.Instance;
+            OwnedDialog.ShowOwnedInFront(this, bulletin);
+        }
+
+        /// <summary>
+        /// Lists the slides the next deck will have (built-in, calendar, recurring and custom, in
+        /// their saved order); the choices made there are used by the next Create.
+        /// </summary>
+        private void ButtonPreview_Click(object sender, EventArgs e)
+        {
+            DateTime nextSunday = GetNextSunday(DateTime.Today);
+            List<AnnouncementPreviewSlide> slides = _previewSlides;
+            if (slides == null)
+            {
+                IReadOnlyList<UpcomingEventSlide> events;
+                try { events = LoadUpcomingEventSlides(nextSunday); }
+                catch (Exception ex)
+                {
+                    SimpleFileLogger.LogWarning("Upcoming events could not be read for the preview.", ex);
+                    events = Array.Empty<UpcomingEventSlide>();
+                }
+                slides = AnnouncementPreviewPlan.Arrange(events,
+                    AnnouncementSlideNotesDatabase.Instance.Read(AnnouncementPreviewPlan.NotesKey),
+                    AnnouncementPreviewLabels.Current, _teamChoices,
+                    TeamsDatabase.Instance.CustomPreviewSlides());
+            }
+            using (FormAnnouncementPreview preview = new FormAnnouncementPreview(new List<AnnouncementPreviewSlide>(slides)))
+            {
+                if (OwnedDialog.ShowDialogInFront(this, preview) == DialogResult.OK)
+                {
+                    _previewSlides = preview.Slides.ToList();
+                }
+            }
+        }
+    }
+}
