@@ -68,6 +68,32 @@ public class WorshipTests
         Assert.False(ScripturePlanReference.IsValid("John 3"));
     }
 
+    [Fact]
+    public void Scripture_quotation_stores_the_pick_and_warns_past_the_publishers_limit()
+    {
+        Assert.Equal("John 3:16-18", ScriptureQuotation.Reference("John", 3, 16, 18));
+        Assert.Equal("John 3:16", ScriptureQuotation.Reference("John", 3, 16, 16));
+        Assert.Same(ScriptureQuotation.Niv, ScriptureQuotation.Find(" NIV "));
+        Assert.Same(ScriptureQuotation.Kjv, ScriptureQuotation.Find("unknown"));
+
+        string json = ScriptureQuotation.Store("{\"note\":\"x\"}", "niv", " For God so loved ", "credit", 3);
+        Assert.Equal("niv", WorshipItemCapture.Get(json, "translation"));
+        Assert.Equal("For God so loved", WorshipItemCapture.Get(json, "body"));
+        Assert.Equal("x", WorshipItemCapture.Get(json, "note"));
+
+        var plan = new List<WorshipPlanItem>
+        {
+            new WorshipPlanItem { Kind = "scripture", Scripture = "Psalm 119:1-176", ItemJson = ScriptureQuotation.Store(null, "niv", "", "", 0) },
+            new WorshipPlanItem { Kind = "scripture", Scripture = "John 1:1-5", ItemJson = ScriptureQuotation.Store(null, "kjv", "", "", 5) },
+        };
+        Assert.Equal(176, ScriptureQuotation.PlanVerses(plan, "niv"));
+        // Public-domain text has no limit; a licensed one warns past its verse limit or at a whole book.
+        Assert.Equal(string.Empty, ScriptureQuotation.Warning("kjv", 5000, 10, 31));
+        Assert.Equal(string.Empty, ScriptureQuotation.Warning("niv", 176, 10, 1000));
+        Assert.NotEqual(string.Empty, ScriptureQuotation.Warning("niv", 495, 10, 1000));
+        Assert.NotEqual(string.Empty, ScriptureQuotation.Warning("esv", 0, 25, 25));
+    }
+
     // ---- Sermon notes: which notes a service uses when there is an in-app draft and an email ----
 
     [Fact]
