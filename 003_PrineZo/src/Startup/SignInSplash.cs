@@ -20,6 +20,7 @@ public static class SignInSplash
     private static Thread? _thread;
     private static ManualResetEventSlim? _closed;
     private static volatile string _key = string.Empty;
+    private static bool _closeAsked;
 
     /// <summary>True while a splash is up or coming up.</summary>
     public static bool IsOpen
@@ -66,6 +67,8 @@ public static class SignInSplash
 
             var closed = new ManualResetEventSlim(false);
             _closed = closed;
+            // A close asked for before the new splash thread runs still counts.
+            _closeAsked = false;
             var thread = new Thread(() => Run(area, Math.Max(0, delayMilliseconds), lifetime, closed))
             {
                 IsBackground = true,
@@ -162,16 +165,10 @@ public static class SignInSplash
         }
     }
 
-    private static bool _closeAsked;
-
     private static void Run(Rectangle area, int delayMilliseconds, TimeSpan lifetime, ManualResetEventSlim closed)
     {
         try
         {
-            lock (Gate)
-            {
-                _closeAsked = false;
-            }
             if (delayMilliseconds > 0)
             {
                 Thread.Sleep(delayMilliseconds);
