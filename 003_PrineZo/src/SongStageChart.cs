@@ -224,7 +224,7 @@ public static class SongStageChart
             // no lines; other cards get one row per lyric line through Fit.
             string stageChords = wordless ? ChordOnlyRows(sections[at]) : Fit(sections[at].Rows, block);
             result[i] = wordless
-                ? new SongLyricBlock(block.Heading, System.Array.Empty<string>(), block.StartLine, LyricFree: true, stageChords)
+                ? new SongLyricBlock(block.Heading, System.Array.Empty<string>(), block.StartLine, lyricFree: true, stageChords)
                 : new SongLyricBlock(block.Heading, block.Lines, block.StartLine, block.LyricFree, stageChords);
         }
         // A chord only chart part no card claimed is placed between the cards matched before
@@ -785,13 +785,13 @@ public static class SongStageChart
         if (target >= 0)
         {
             SongLyricBlock block = list[target];
-            list[target] = new SongLyricBlock(block.Heading, System.Array.Empty<string>(), block.StartLine, LyricFree: true, rows);
+            list[target] = new SongLyricBlock(block.Heading, System.Array.Empty<string>(), block.StartLine, lyricFree: true, rows);
             return true;
         }
         if (!insertMissing) return false;
         // No card can take it: insert an instrumental where its chart section met the words.
         int insertAt = stoppedAt < 0 || stoppedAt > list.Count ? list.Count : stoppedAt;
-        list.Insert(insertAt, new SongLyricBlock(InstrumentalHeading(), System.Array.Empty<string>(), 0, LyricFree: true, rows));
+        list.Insert(insertAt, new SongLyricBlock(InstrumentalHeading(), System.Array.Empty<string>(), 0, lyricFree: true, rows));
         // Shifts the remembered positions past the insert so the next placement still bounds on
         // the right cards.
         for (int i = 0; i < matchedAt.Length; i++) if (matchedAt[i] >= insertAt) matchedAt[i]++;

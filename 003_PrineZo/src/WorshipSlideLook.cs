@@ -110,7 +110,7 @@ public sealed class WorshipSlideLook
 
     /// <summary>Church defaults, then item overrides, with legacy guesses.</summary>
     public static WorshipSlideLook Resolve(
-        WorshipSlideLook? item, WorshipSlideLook? fallback, bool scripture,
+        WorshipSlideLook? item = null, WorshipSlideLook? fallback = null, bool scripture = false,
         bool lyricCards = false)
     {
         // Unset fields are -1 flags, blank strings and sizes of zero or less. An item value wins

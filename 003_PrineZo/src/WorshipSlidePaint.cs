@@ -229,7 +229,7 @@ namespace PrineZo
             // A placeholder credit reserves a song's credit band, so that songs are measured in a
             // shorter box than verses.
             var credit = scripture ? string.Empty : "CCLI";
-            var band = CreditBand(design, credit, scripture ? null : SongCreditStyle.Resolve());
+            var band = CreditBand(design, credit, scripture ? null : SongCreditStyle.Resolve(null));
             TextBoxOf(design, caption, look, band, out var textBox, out _, out _);
             return textBox;
         }

@@ -55,7 +55,7 @@ public static class WorshipSlideText
         spacing = Math.Clamp(spacing, 0.8, 3);
         int boxHeight = WorshipSlidePaint.DesignTextBox(scripture).Height;
         // Sizes are measured on a 1080-pixel-high design, the same frame the design text box uses.
-        float pixels = WorshipSlideLook.PixelsForPoints(points, 1080f);
+        float pixels = WorshipSlideLook.PixelsForPoints(points, 1080f, 96f);
         // Line height: the font's pixel size times the spacing factor.
         float step = pixels * (float)spacing;
         // A step under one pixel would give a huge line count; one line is returned instead.
