@@ -122,6 +122,38 @@ public class PresentingTests
         Assert.Equal(new Rectangle(16, 32, 368, 207), MediaLibraryLayout.PreviewPicture(400, 16, 32));
     }
 
+    [Fact]
+    public void Media_is_cleared_for_a_use_only_with_a_known_licence_that_allows_it_and_has_not_run_out()
+    {
+        var today = new DateTime(2026, 10, 18);
+        var licensed = new MediaRights { License = "Licensed", AllowedUses = new List<string> { "Slides", "Stream" }, Expires = today };
+        Assert.True(MediaRightsRules.ClearedFor(licensed, "slides", today));
+        Assert.False(MediaRightsRules.ClearedFor(licensed, "Print", today));
+        Assert.False(MediaRightsRules.ClearedFor(licensed, "Slides", today.AddDays(1)));
+        Assert.Equal(MediaRightsRules.ExpiredKey, MediaRightsRules.BadgeKey(new MediaItem { Rights = licensed }, today.AddDays(1)));
+
+        var minor = new MediaRights { License = "Church-owned", MinorShown = true, AllowedUses = new List<string> { "Slides" } };
+        Assert.False(MediaRightsRules.ClearedFor(minor, "Slides", today));
+        Assert.Equal(MediaRightsRules.NoReleaseKey, MediaRightsRules.WarningKey(minor, today));
+        Assert.Equal(MediaRightsRules.UnknownKey, MediaRightsRules.WarningKey(new MediaRights(), today));
+    }
+
+    [Fact]
+    public void Rights_rows_read_back_in_the_licence_vocabulary_with_raw_flags()
+    {
+        var row = MediaRightsRead.Row(" church owned ", " Lightstock ", 1L, null, "true", "Slides; slides, Print", new DateTime(2027, 1, 1, 13, 0, 0));
+        Assert.Equal("Church-owned", row.License);
+        Assert.Equal("Lightstock", row.Credit);
+        Assert.True(row.PeopleShown);
+        Assert.False(row.MinorShown);
+        Assert.True(row.ReleaseOnFile);
+        Assert.Equal(new[] { "Slides", "Print" }, row.AllowedUses);
+        Assert.Equal(new DateTime(2027, 1, 1), row.Expires);
+        Assert.Equal("Unknown", MediaRightsRead.ReadBack(new MediaRights { License = "Borrowed" }).License);
+        // An abandoned pick keeps the committed licence.
+        Assert.Equal(3, MediaRightsRead.LicenseToSave(-1, 3));
+    }
+
     // --- Presenter -------------------------------------------------------------------------
 
     [Fact]
@@ -147,6 +179,61 @@ public class PresentingTests
         Assert.Equal(new Rectangle(160, 0, 960, 540), PresenterPreviewFrame.Slide(new Rectangle(0, 0, 1280, 540)));
         Assert.Equal(new Rectangle(10, 130, 640, 360), PresenterPreviewFrame.Slide(new Rectangle(10, 0, 640, 620)));
         Assert.Equal(new Rectangle(0, 0, 1, 1), PresenterPreviewFrame.Slide(Rectangle.Empty));
+    }
+
+    [Fact]
+    public void Stage_view_shows_the_next_slide_words_inside_the_item_and_the_next_song_and_countdown()
+    {
+        var lines = new[]
+        {
+            new PresenterLine { Title = "Welcome", Kind = "text" },
+            new PresenterLine { Title = "Amazing Grace", Kind = "song" },
+            new PresenterLine { Title = "Sermon", Kind = "speaker" },
+            new PresenterLine { Title = "How Great Thou Art", Kind = "song" },
+        };
+        var slides = new FakeSlides(new[] { "Verse one", "Chorus" });
+        var now = new DateTime(2026, 10, 18, 10, 20, 0);
+        var current = new PresenterCue { ItemIndex = 1, Title = "Amazing Grace", Kind = "song", SlideIndex = 0, SlideCount = 2, SlidesReady = true };
+        var next = new PresenterCue { ItemIndex = 1, Title = "Amazing Grace", Kind = "song", SlideIndex = 1, SlideCount = 2, SlidesReady = true };
+
+        var view = StageView.Build(lines, current, next, slides, now.AddMinutes(10), now, "Key change", System.Globalization.CultureInfo.InvariantCulture);
+        Assert.Equal("Verse one", view.CurrentLyrics);
+        Assert.True(view.NextSlideSameItem);
+        Assert.Equal("Chorus", view.NextSlideWords);
+        Assert.Equal("How Great Thou Art", view.NextSongTitle);
+        Assert.Equal("10:00", view.CountdownClock);
+        Assert.False(view.ServiceHasStarted);
+
+        var nextItem = new PresenterCue { ItemIndex = 2, Title = "Sermon", SlideCount = 1 };
+        var started = StageView.Build(lines, current, nextItem, slides, now.AddMinutes(-1), now, "", System.Globalization.CultureInfo.InvariantCulture);
+        Assert.Equal(string.Empty, started.NextSlideWords);
+        Assert.True(started.ServiceHasStarted);
+        Assert.Equal("1:01:05", StageView.Countdown(new TimeSpan(1, 1, 4).Add(TimeSpan.FromMilliseconds(200)), System.Globalization.CultureInfo.InvariantCulture));
+    }
+
+    private sealed class FakeSlides : IStageSlideSource
+    {
+        private readonly string[] _words;
+        public FakeSlides(string[] words) { _words = words; }
+        public event EventHandler SlidesChanged { add { } remove { } }
+        public int SlideIndex => 0;
+        public int SlideCount => _words.Length;
+        public bool SlidesReady => true;
+        public IReadOnlyList<string> TextSlides => _words;
+        public string CurrentSlideWords => _words[0];
+        public string CurrentSection => string.Empty;
+        public string SectionAt(int index) => string.Empty;
+        public string StageChordsAt(int index) => string.Empty;
+    }
+
+    [Fact]
+    public void Saved_monitor_matches_on_serial_then_connector_and_never_across_models()
+    {
+        var saved = EdidIdentity.Create("DEL", "U2720Q", "ABC123", "DP-1");
+        Assert.Equal(EdidMatchQuality.Exact, EdidMatcher.Compare(saved, EdidIdentity.Create("del", "U2720Q", "abc123", "HDMI-1")));
+        Assert.Equal(EdidMatchQuality.None, EdidMatcher.Compare(saved, EdidIdentity.Create("DEL", "U2720Q", "XYZ999", "DP-1")));
+        Assert.Equal(EdidMatchQuality.ByConnector, EdidMatcher.Compare(EdidIdentity.Create("DEL", "U2720Q", "", "DP-1"), EdidIdentity.Create("DEL", "U2720Q", "", "dp-1")));
+        Assert.Equal(EdidMatchQuality.None, EdidMatcher.Compare(saved, EdidIdentity.Create("DEL", "P2419H", "ABC123", "DP-1")));
     }
 
     // --- PC displays -----------------------------------------------------------------------
