@@ -1,4 +1,4 @@
-using SundaySchoolClassesDatabase;
+using static PrineZo.SundaySchoolClassesDatabase;
 
 namespace PrineZo
 {

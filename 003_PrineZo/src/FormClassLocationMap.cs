@@ -1,4 +1,4 @@
-using SundaySchoolClassesDatabase;
+using static PrineZo.SundaySchoolClassesDatabase;
 using PrineZo.UI;
 
 namespace PrineZo
