@@ -24,6 +24,6 @@ namespace PrineZo
         /// <summary>
         /// BenevolenceRules.SourceStaff or SourceWebsite.
         /// </summary>
-        public string Source { get; set; } = BenevolenceRules.SourceStaff;
+        public string Source { get; set; } = string.Empty;
     }
 }
