@@ -66,7 +66,7 @@ public static class TeamDirectoryCache
         lock (Gate) _current = snapshot;
     }
 
-    public static void Upsert(TeamsDatabase.TeamBundle? bundle)
+    public static void Upsert(TeamBundle? bundle)
     {
         if (bundle?.Team is null || bundle.Team.TeamId <= 0) return;
         lock (Gate)
