@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
-using Utilities = PrineZo.Parsing.Utilities;
-using SchoolGrade = PrineZo.Classes.SchoolGrade;
+using Utilities = PrineZo.Utilities;
+using SchoolGrade = PrineZo.SchoolGrade;
 using PrineZo.Forms;
-using Person = PeopleDatabase.Person;
+using Person = PrineZo.PeopleDatabase.Person;
 using PrineZo.Classes;
 using PrineZo.CustomControls;
-using PeopleDatabase;
+using static PrineZo.PeopleDatabase;
 using PrineZo.UI;
 
 namespace PrineZo

@@ -152,5 +152,66 @@ namespace PrineZo
             }
             finally { DisconnectFromMySqlDatabase(); }
         }
+
+        /// <summary>
+        /// Opens one session for this kiosk and returns its id, or 0 when it could not be stored.
+        /// Only the token's hash is kept.
+        /// </summary>
+        public int CreateSession(string tokenHash, string kioskId, string kind, int eventId, string day, long createdAt, long expiresAt)
+        {
+            EnsureTables();
+            if (!ConnectToMySqlDatabase(PrineZoDatabase.ConnectionAuthorization)) return 0;
+            try
+            {
+                using (MySqlCommand c = new MySqlCommand(
+                    "INSERT INTO phone_checkin_sessions (token_hash, kiosk_id, kind, event_id, session_date, created_at, expires_at) " +
+                    "VALUES (@hash, @kiosk, @kind, @event, @day, @created, @expires);",
+                    MelronorConnection))
+                {
+                    c.Parameters.AddWithValue("@hash", tokenHash);
+                    c.Parameters.AddWithValue("@kiosk", kioskId);
+                    c.Parameters.AddWithValue("@kind", kind);
+                    c.Parameters.AddWithValue("@event", eventId);
+                    c.Parameters.AddWithValue("@day", day ?? string.Empty);
+                    c.Parameters.AddWithValue("@created", createdAt);
+                    c.Parameters.AddWithValue("@expires", expiresAt);
+                    c.ExecuteNonQuery();
+                    return (int)c.LastInsertedId;
+                }
+            }
+            catch (Exception ex)
+            {
+                SimpleFileLogger.LogError("Phone check-in session was not opened.", ex);
+                return 0;
+            }
+            finally { DisconnectFromMySqlDatabase(); }
+        }
+
+        /// <summary>
+        /// The result the website wrote on a used session, or null while it is unused, unknown
+        /// or unreadable.
+        /// </summary>
+        public string? ReadUsedResult(int sessionId)
+        {
+            if (sessionId <= 0) return null;
+            if (!ConnectToMySqlDatabase(PrineZoDatabase.ConnectionAuthorization)) return null;
+            try
+            {
+                using (MySqlCommand c = new MySqlCommand(
+                    "SELECT result_json FROM phone_checkin_sessions WHERE id = @id AND used_at > 0 LIMIT 1;",
+                    MelronorConnection))
+                {
+                    c.Parameters.AddWithValue("@id", sessionId);
+                    object value = MemberFieldRead.Value(c);
+                    return value == null || value == DBNull.Value ? null : Convert.ToString(value);
+                }
+            }
+            catch (Exception ex)
+            {
+                SimpleFileLogger.LogError("Phone check-in session was not read.", ex);
+                return null;
+            }
+            finally { DisconnectFromMySqlDatabase(); }
+        }
     }
 }
