@@ -310,6 +310,29 @@ namespace PrineZo
             }
         }
 
+        /// <summary>
+        /// Writes one encrypted frame in the layout the readers expect: type byte, 4-byte
+        /// little-endian cipher length, ciphertext, 16-byte tag, 4-byte little-endian counter.
+        /// The counter also makes the frame's nonce, so each counter is used once per file.
+        /// </summary>
+        private static void WriteFrame(Stream output, byte[] key, byte[] noncePrefix, uint counter, byte type, ReadOnlySpan<byte> plain)
+        {
+            var cipher = new byte[plain.Length];
+            var tag = new byte[TagLength];
+            using (var gcm = new AesGcm(key, TagLength))
+            {
+                gcm.Encrypt(Nonce(noncePrefix, counter), plain, cipher, tag);
+            }
+            var four = new byte[4];
+            output.WriteByte(type);
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32LittleEndian(four, cipher.Length);
+            output.Write(four, 0, 4);
+            output.Write(cipher, 0, cipher.Length);
+            output.Write(tag, 0, tag.Length);
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32LittleEndian(four, counter);
+            output.Write(four, 0, 4);
+        }
+
         private static byte[] Nonce(byte[] noncePrefix, uint counter)
         {
             var nonce = new byte[12];
