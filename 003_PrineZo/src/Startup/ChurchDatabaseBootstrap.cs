@@ -27,6 +27,7 @@ public static class ChurchDatabaseBootstrap
         PrineZoDatabase.Instance.EnsureAllFeatureTables();
         Step("First administrator", SecurityInitializer.SeedAdminIfNeeded);
         HostedWebsiteGrantSync.TryAfterSchema();
+        SelfHostedWebsiteGrantSync.TryAfterSchema();
     }
 
     /// <summary>How many tables the active church's database holds; 0 when it cannot be read.</summary>
