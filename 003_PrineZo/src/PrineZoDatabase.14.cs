@@ -56,8 +56,8 @@ namespace PrineZo
                         // never null.
                         string json = reader.IsDBNull(2) ? "[]" : reader.GetString(2);
                         record.Sections = Newtonsoft.Json.JsonConvert
-                            .DeserializeObject<List<PrineZo.Newsletter.NewsletterSection>>(json)
-                            ?? new List<PrineZo.Newsletter.NewsletterSection>();
+                            .DeserializeObject<List<PrineZo.NewsletterSection>>(json)
+                            ?? new List<PrineZo.NewsletterSection>();
                         return record;
                     }
                 }
@@ -89,7 +89,7 @@ namespace PrineZo
             try
             {
                 string json = Newtonsoft.Json.JsonConvert.SerializeObject(
-                    record.Sections ?? new List<PrineZo.Newsletter.NewsletterSection>());
+                    record.Sections ?? new List<PrineZo.NewsletterSection>());
                 // On a matching key the existing row is updated in place and keeps its
                 // newsletter_id.
                 using (MySqlCommand command = new MySqlCommand(@"
