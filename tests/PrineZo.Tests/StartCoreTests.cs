@@ -172,4 +172,53 @@ public class StartCoreTests
         Assert.Equal(PrineZo.Security.IdleKind.None, PrineZo.Security.IdleSignOutPolicy.Decide(false, true, true, false, Array.Empty<int>(), 15, 0, 60).Kind);
         Assert.Equal(PrineZo.Security.IdleKind.None, PrineZo.Security.IdleSignOutPolicy.Decide(true, false, false, true, new[] { 60 }, 0, 30, 0).Kind);
     }
+    [Fact]
+    public void About_window_puts_each_part_of_the_version_line_on_its_own_line()
+    {
+        string lines = AboutDialogText.VersionLines("Version: 1.2.3.4 Built: 12/13/2026 File version: 1.2.3.4");
+        Assert.Equal(new[] { "Version: 1.2.3.4", "Built: 12/13/2026", "File version: 1.2.3.4" },
+            lines.Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.None));
+        Assert.Equal(string.Empty, AboutDialogText.VersionLines(null!));
+    }
+
+    [Fact]
+    public void Approval_queue_snooze_keys_match_across_casing_and_own_sources_are_not_direct_work()
+    {
+        Assert.Equal("prayer_request:12", ApprovalQueueRoster.Key(" Prayer_Request ", 12));
+        Assert.Equal(ApprovalQueueRoster.Key("visitation", 3), ApprovalQueueRoster.Key("VISITATION", 3));
+        Assert.False(ApprovalQueueRoster.IsDirectWork("approval_queue"));
+        Assert.False(ApprovalQueueRoster.IsDirectWork("facility_request"));
+        Assert.False(ApprovalQueueRoster.IsDirectWork(""));
+        Assert.True(ApprovalQueueRoster.IsDirectWork("visitor_followup"));
+        Assert.True(ApprovalQueueRoster.IsDirectWork("follow_up_tasks"));
+    }
+
+    [Fact]
+    public void Grok_account_is_set_only_by_a_developer_and_launch_settings_name_a_program_or_address()
+    {
+        Assert.True(BrasaNiaLaunch.CanEditAccount(true, 5, 5, false));
+        Assert.True(BrasaNiaLaunch.CanEditAccount(true, 5, 9, true));
+        Assert.False(BrasaNiaLaunch.CanEditAccount(true, 5, 9, false));
+        Assert.False(BrasaNiaLaunch.CanEditAccount(false, 5, 5, false));
+        Assert.False(BrasaNiaLaunch.CanEditAccount(true, 5, 0, true));
+
+        Assert.True(BrasaNiaLaunch.TryNormalizeAccount("  someone@example.org ", out string stored));
+        Assert.Equal("someone@example.org", stored);
+        Assert.True(BrasaNiaLaunch.TryNormalizeAccount("   ", out stored));
+        Assert.Equal(string.Empty, stored);
+        Assert.False(BrasaNiaLaunch.TryNormalizeAccount("two words", out _));
+
+        Assert.Equal(BrasaNiaKind.Url, BrasaNiaLaunch.KindOf("https://grok.com"));
+        Assert.Equal(BrasaNiaKind.Missing, BrasaNiaLaunch.KindOf("grok"));
+        Assert.True(BrasaNiaLaunch.IsAllowedSetting(""));
+        Assert.False(BrasaNiaLaunch.IsAllowedSetting("ftp://grok.com"));
+    }
+
+    [Fact]
+    public void Demo_capture_never_answers_its_own_consent_prompt()
+    {
+        Assert.True(CaptureConsentPrompt.IsConsentTitle(" " + Strings.Capture_DemoTitle + " "));
+        Assert.False(CaptureConsentPrompt.IsConsentTitle(""));
+        Assert.False(CaptureConsentPrompt.IsConsentTitle("Save changes?"));
+    }
 }
