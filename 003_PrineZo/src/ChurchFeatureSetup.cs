@@ -952,7 +952,7 @@ namespace PrineZo
             // area is ignored.
             return LiveStreamDeckMail.SubjectIsDeckMail(subject)
                 && LiveStreamDeckMail.AreaFromSubject(subject)
-                    != LiveStreamDeckMail.ContentArea.None;
+                    != LiveStreamDeckArea.None;
         }
     }
 }
