@@ -48,4 +48,41 @@ public static partial class DemoChurchSeed
     {
         return user != null && user.IsAdmin && OpenDatabaseIsTheDemoChurch();
     }
+
+    /// <summary>
+    /// Signs in as the demo church's first active administrator with app access, without a
+    /// password or second step. Refused unless the open database is the demo church's, so no
+    /// real church is ever entered this way. <paramref name="error"/> is empty on success.
+    /// </summary>
+    public static bool TrySignInAdmin(out string error)
+    {
+        error = string.Empty;
+        if (!OpenDatabaseIsTheDemoChurch())
+        {
+            error = Strings.Capture_DemoConnectionWrong;
+            return false;
+        }
+
+        var roles = new RolesDatabase();
+        foreach (UsersDatabase.User user in new UsersDatabase().GetAllUsers())
+        {
+            if (!user.IsActive || !user.AppAccess || user.RoleId is null)
+            {
+                continue;
+            }
+            var role = roles.GetRoleById(user.RoleId.Value);
+            if (role is null || !role.Value.IsAdmin)
+            {
+                continue;
+            }
+            CurrentUser? signedIn = AuthService.Instance.FinishAfterSetup(user.UserId, rememberThisPc: false);
+            if (signedIn != null)
+            {
+                return true;
+            }
+        }
+
+        error = Strings.Capture_DemoSignInFailed;
+        return false;
+    }
 }
