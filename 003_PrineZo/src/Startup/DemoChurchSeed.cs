@@ -85,4 +85,46 @@ public static partial class DemoChurchSeed
         error = Strings.Capture_DemoSignInFailed;
         return false;
     }
+
+    /// <summary>
+    /// The demo church's events in one month from its church_events table, as calendar lines
+    /// (<see cref="DemoCalendarSamples.EventLine"/>), in start order. Empty outside the demo
+    /// database or when the table cannot be read, so the caller falls back to the samples.
+    /// </summary>
+    public static IReadOnlyList<DemoCalendarEntry> LoadMonthEntries(int year, int month)
+    {
+        var entries = new List<DemoCalendarEntry>();
+        if (year < 2000 || month < 1 || month > 12 || !OpenDatabaseIsTheDemoChurch())
+        {
+            return entries;
+        }
+        try
+        {
+            var first = new DateTime(year, month, 1);
+            using var connection = new MySqlConnection(PrineZoDatabase.PrepareConnectionString(PrineZoDatabase.ConnectionAuthorization));
+            connection.Open();
+            using var command = new MySqlCommand(
+                "SELECT event_name, start_datetime FROM church_events " +
+                "WHERE start_datetime >= @from AND start_datetime < @to ORDER BY start_datetime", connection);
+            command.Parameters.AddWithValue("@from", first);
+            command.Parameters.AddWithValue("@to", first.AddMonths(1));
+            using MySqlDataReader reader = command.ExecuteReader();
+            while (reader.Read())
+            {
+                if (reader.IsDBNull(1))
+                {
+                    continue;
+                }
+                string name = reader.IsDBNull(0) ? string.Empty : reader.GetString(0).Trim();
+                DateTime start = reader.GetDateTime(1);
+                entries.Add(new DemoCalendarEntry { Day = start.Day, Text = DemoCalendarSamples.EventLine(name, start) });
+            }
+        }
+        catch (Exception ex)
+        {
+            SimpleFileLogger.LogError("Could not read the demo church's calendar for the preview.", ex);
+            entries.Clear();
+        }
+        return entries;
+    }
 }

@@ -107,8 +107,16 @@ namespace PrineZo
             try
             {
                 plugin = WebsiteGrantReportClient.FetchActive();
-                using MySqlConnection connection = PrineZoDatabase.OpenDedicatedConnection(
-                    ChurchTenantService.Instance.ActiveConnectionString);
+                // A plain connection: this pass may run off the UI thread, where the shared
+                // connection's reconnect prompt must not appear.
+                string authority = PrineZoDatabase.ConnectionAuthorization;
+                if (string.IsNullOrWhiteSpace(authority))
+                {
+                    pass.Failure = "No church database is chosen.";
+                    return pass;
+                }
+                using var connection = new MySqlConnection(PrineZoDatabase.PrepareConnectionString(authority));
+                connection.Open();
                 database = connection.Database ?? string.Empty;
                 account = Scalar(connection, "SELECT CURRENT_USER()");
                 List<string> appGrants = Lines(connection, "SHOW GRANTS FOR CURRENT_USER()");
