@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MySqlConnector;
-using static PeopleDatabase;
+using static PrineZo.PeopleDatabase;
 
 namespace PrineZo
 {

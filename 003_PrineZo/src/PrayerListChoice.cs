@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Text.Json;
 using System.Windows.Forms;
-using static PeopleDatabase;
+using static PrineZo.PeopleDatabase;
 using static System.Net.Mime.MediaTypeNames;
 using Control = System.Windows.Forms.Control;
 using Point = System.Drawing.Point;
