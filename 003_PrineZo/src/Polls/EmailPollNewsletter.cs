@@ -23,11 +23,6 @@ public interface INewsletterSubscriberSource
     IReadOnlyList<EmailPollPerson> Subscribers();
 }
 
-/// <summary>How a poll appears inside the newsletter mail.</summary>
-public interface INewsletterPollSection
-{
-    string Html(string question, IReadOnlyList<EmailPollLink> links);
-}
 
 /// <summary>No newsletter service is connected, so the poll reaches nobody. Replace before send.</summary>
 public sealed class UnconnectedNewsletterSubscribers : INewsletterSubscriberSource
