@@ -11,7 +11,7 @@ namespace PrineZo
     {
         private const string DismissedFile = "church-alert-dismissed.txt";
         private readonly bool _publicOnly;
-        private readonly Timer _timer;
+        private readonly System.Windows.Forms.Timer _timer;
         private readonly HashSet<int> _dismissed = new();
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace PrineZo
             LoadDismissed();
             // Once a minute the alerts are read again, so new alerts appear and ended ones go
             // without reopening the form.
-            _timer = new Timer { Interval = 60000 };
+            _timer = new System.Windows.Forms.Timer { Interval = 60000 };
             _timer.Tick += (_, _) => RefreshAlerts();
             _timer.Start();
             // The timer is disposed with the handle, so a closed form's banner stops polling.

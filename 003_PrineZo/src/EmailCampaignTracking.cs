@@ -108,7 +108,7 @@ public static class EmailCampaignMail
     {
         // A skipped message records no outcome and counts as not accepted.
         if (message.Skip) return new BrevoSendResult { Accepted = false, Detail = string.Empty };
-        var result = await BrevoEmail.Instance.SendAsync(subject, new[] { message.Email }, message.Body, message.IsHtml, null, null, null, null, message.Tags, message.Headers, trackingAlreadyApplied: true).ConfigureAwait(false);
+        var result = await BrevoEmail.Instance.SendAsync(subject, new[] { message.Email }, message.Body, message.IsHtml, null, null, null, null, message.Tags, message.Headers).ConfigureAwait(false);
         // Exactly one of the two records runs, so each recipient ends either sent or failed.
         if (result.Accepted) batch.RecordAccepted(message, result.MessageId); else batch.RecordFailed(message, result.Detail);
         return result;
@@ -148,7 +148,7 @@ public static class EmailCampaignMail
             // A whole chunk shares one provider result, so one failure marks every recipient in it
             // failed and one message id is recorded for all. For example, 650 recipients go out as
             // chunks of 300, 300 and 50.
-            var outcome = await BrevoEmail.Instance.SendAsync(subject, slice.Select(item => item.Email).ToList(), slice[0].Body, slice[0].IsHtml, null, null, null, null, tags, null, trackingAlreadyApplied: true).ConfigureAwait(false);
+            var outcome = await BrevoEmail.Instance.SendAsync(subject, slice.Select(item => item.Email).ToList(), slice[0].Body, slice[0].IsHtml, null, null, null, null, tags, null).ConfigureAwait(false);
             foreach (var message in slice)
             {
                 if (outcome.Accepted) { batch.RecordAccepted(message, outcome.MessageId); sent++; }

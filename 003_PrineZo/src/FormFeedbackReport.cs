@@ -399,7 +399,7 @@ public sealed class FormFeedbackReport : Form
             // Only this form is excluded from the shot.
             using (FormFeedbackCapture capture = new FormFeedbackCapture(Handle, false))
             {
-                if (OwnedDialog.Show(this, capture, workingArea) != DialogResult.OK)
+                if (OwnedDialog.Show(this, capture) != DialogResult.OK)
                 {
                     return;
                 }
@@ -587,7 +587,7 @@ public sealed class FormFeedbackReport : Form
         bool bug = _type.SelectedIndex != 1;
         FeedbackDraft draft = new FeedbackDraft
         {
-            Kind = bug ? FeedbackKind.BugReport : FeedbackKind.FeatureRequest,
+            Kind = bug ? FeedbackKind.Bug : FeedbackKind.Feature,
             Title = _title.Text,
             Description = _description.Text,
             Steps = bug ? _steps.Text : string.Empty,

@@ -111,7 +111,7 @@ public sealed class MemoryEmailTrackingStore : IEmailTrackingStore
             if (!Remember(providerEvent.DedupeKey)) return false;
             // With tracking off, opens and clicks are dropped. Delivery, bounce and unsubscribe
             // still apply.
-            if (providerEvent.Kind is EmailProviderEventKind.Open or EmailProviderEventKind.Click && !_enabled)
+            if (providerEvent.Kind is EmailProviderEventKind.Opened or EmailProviderEventKind.Clicked && !_enabled)
                 return false;
             var row = FindRecipient(
                 providerEvent.RecipientPublicId,
@@ -120,7 +120,7 @@ public sealed class MemoryEmailTrackingStore : IEmailTrackingStore
                 providerEvent.MessageId);
             // A provider unsubscribe suppresses the address even when no recipient row matches,
             // provided the event carries an e-mail.
-            if (providerEvent.Kind == EmailProviderEventKind.Unsubscribe)
+            if (providerEvent.Kind == EmailProviderEventKind.Unsubscribed)
             {
                 if (row != null) _suppressed[Normalize(row.Email)] = "provider";
                 else if (providerEvent.Email.Length > 0) _suppressed[Normalize(providerEvent.Email)] = "provider";
@@ -398,18 +398,18 @@ public sealed class MemoryEmailTrackingStore : IEmailTrackingStore
             return;
         }
         // A bounce always wins on status. BouncedUtc keeps the earliest report.
-        if (kind == EmailProviderEventKind.Bounce)
+        if (kind == EmailProviderEventKind.Bounced)
         {
             row.BouncedUtc ??= when;
             row.Status = "bounced";
             return;
         }
-        if (kind == EmailProviderEventKind.Open)
+        if (kind == EmailProviderEventKind.Opened)
         {
             NoteOpen(row, when);
             return;
         }
-        if (kind == EmailProviderEventKind.Click)
+        if (kind == EmailProviderEventKind.Clicked)
         {
             NoteClick(row.SendPublicId, row.PublicId, string.Empty, link, when);
         }

@@ -491,13 +491,13 @@ namespace PrineZo {
             if (!Remember(connection, providerEvent.DedupeKey)) {
                 return false;
             }
-            if ((providerEvent.Kind == EmailProviderEventKind.Open || providerEvent.Kind == EmailProviderEventKind.Click) && !ReadEnabled(connection)) {
+            if ((providerEvent.Kind == EmailProviderEventKind.Opened || providerEvent.Kind == EmailProviderEventKind.Clicked) && !ReadEnabled(connection)) {
                 return false;
             }
             // The recipient is looked up before the kind is checked because a suppression may
             // still be written without a match, using the address the provider sent.
             var recipient = Find(connection, providerEvent.RecipientPublicId, providerEvent.SendPublicId, providerEvent.Email, providerEvent.MessageId);
-            if (providerEvent.Kind == EmailProviderEventKind.Suppression) {
+            if (providerEvent.Kind == EmailProviderEventKind.Unsubscribed) {
                 var who = recipient?.Email ?? providerEvent.Email;
                 if (!string.IsNullOrEmpty(who)) {
                     WriteSuppression(connection, who, "provider", providerEvent.OccurredUtc);
@@ -508,7 +508,7 @@ namespace PrineZo {
             if (recipient == null) {
                 return false;
             }
-            if (providerEvent.Kind == EmailProviderEventKind.Delivery) {
+            if (providerEvent.Kind == EmailProviderEventKind.Delivered) {
                 using (var command = new MySqlCommand(
                     "UPDATE email_send_recipients SET delivered_utc = COALESCE(delivered_utc, @at), " +
                     "status = CASE WHEN status = 'bounced' THEN status ELSE 'delivered' END WHERE public_id = @public", connection)) {
@@ -518,7 +518,7 @@ namespace PrineZo {
                 }
                 return true;
             }
-            if (providerEvent.Kind == EmailProviderEventKind.Bounce) {
+            if (providerEvent.Kind == EmailProviderEventKind.Bounced) {
                 using (var command = new MySqlCommand(
                     "UPDATE email_send_recipients SET bounced_utc = COALESCE(bounced_utc, @at), status = 'bounced' WHERE public_id = @public", connection)) {
                     command.Parameters.AddWithValue("@at", providerEvent.OccurredUtc);
@@ -527,11 +527,11 @@ namespace PrineZo {
                 }
                 return true;
             }
-            if (providerEvent.Kind == EmailProviderEventKind.Open) {
+            if (providerEvent.Kind == EmailProviderEventKind.Opened) {
                 NoteOpen(connection, recipient.PublicId, providerEvent.OccurredUtc);
                 return true;
             }
-            if (providerEvent.Kind == EmailProviderEventKind.Click) {
+            if (providerEvent.Kind == EmailProviderEventKind.Clicked) {
                 NoteClick(connection, recipient.SendPublicId, recipient.PublicId, string.Empty, providerEvent.Link, providerEvent.OccurredUtc);
                 return true;
             }
@@ -781,7 +781,7 @@ namespace PrineZo {
                 Subject = reader.GetString(2),
                 ExternalRef = reader.GetString(3),
                 CreatedUtc = DateTime.SpecifyKind(reader.GetDateTime(4), DateTimeKind.Utc),
-                Mode = Enum.TryParse<EmailTrackingMode>(reader.GetString(5), out var mode) ? mode : EmailTrackingMode.Off,
+                Mode = Enum.TryParse<EmailTrackingMode>(reader.GetString(5), out var mode) ? mode : EmailTrackingMode.LogOnly,
                 ParentPublicId = reader.FieldCount > 6 && !reader.IsDBNull(6) ? reader.GetString(6) : string.Empty
             };
         }

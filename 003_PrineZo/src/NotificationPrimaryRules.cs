@@ -45,17 +45,6 @@ namespace PrineZo
     }
 
     //.USAGE
-    //Feature off, this PC already holds the lock, offer this PC, or leave it to another live PC.
-    // ---
-    public enum NotificationPrimaryStartup
-    {
-        FeatureOff,
-        ResumeThisPc,
-        OfferThisPc,
-        LeaveToOther
-    }
-
-    //.USAGE
     //Pure rules and sentences for which PC watches the forms mailbox.
     // ---
     public static class NotificationPrimaryRules
