@@ -11,32 +11,49 @@ namespace PrineZo
     // The buttons of the Announcements screen.
     public partial class FormAnnouncements
     {
+        /// <summary>
+        /// Builds the coming Sunday's announcements deck and its PDF behind the progress window:
+        /// the preview's slides, the headcount and viewers, the calendar events and the review of
+        /// each generated slide.
+        /// </summary>
         private async void ButtonCreateAnnouncements_Click(object sender, EventArgs e)
         {
-            // A second click while a deck is being started is ignored.
+            // A second click while a deck is being built is ignored.
             if (_creatingAnnouncements) { return; }
-            string folder = GetAnnouncementsFolder();
-            if (string.IsNullOrWhiteSpace(folder) || !Directory.Exists(folder))
-            {
-                Instance.Ask("Creation Error", "The announcements PowerPoint folder is not set or does not exist.");
-                return;
-            }
-            string templatePath = InstalledTemplates.AnnouncementsTemplatePath(folder);
             _creatingAnnouncements = true;
             ButtonCreateAnnouncements.Enabled = false;
+            DateTime nextSunday = GetNextSunday(DateTime.Today);
+            _progress = new FormAnnouncementProgress();
             try
             {
-                await StartWeekDeckAsync(GetNextSunday(DateTime.Today), folder, templatePath);
+                _progress.Report(Strings.Get("AnnouncementProgress_Reading"), 5);
+                OwnedDialog.ShowOwnedInFront(this, _progress);
+                _progress.HoldInFront();
+                // The progress window paints before the build starts.
+                await Task.Yield();
+                string path = await CreateAnnouncementsPowerPointAsync(nextSunday);
+                if (!string.IsNullOrEmpty(path))
+                {
+                    _createdAnnouncementSunday = nextSunday.Date;
+                    _createdDeckPath = path;
+                }
             }
             catch (Exception ex)
             {
-                SimpleFileLogger.LogError("The announcements could not be started.", ex);
-                Instance.Ask("Creation Error", Strings.Get("EditAnnouncements_OpenFailed"), "Continue", false);
+                SimpleFileLogger.LogError("The announcements could not be created.", ex);
+                Instance.Ask("Creation Error", "The announcements could not be created. " + ex.Message);
             }
             finally
             {
+                FormAnnouncementProgress progress = _progress;
+                _progress = null;
+                if (progress != null && !progress.IsDisposed) { progress.Close(); }
+                if (!IsDisposed)
+                {
+                    HideCreateProgress();
+                    ButtonCreateAnnouncements.Enabled = true;
+                }
                 _creatingAnnouncements = false;
-                if (!IsDisposed) { ButtonCreateAnnouncements.Enabled = true; }
             }
         }
 
