@@ -81,6 +81,8 @@ namespace PrineZo
         public string Email { get; set; } = string.Empty;
         public string Phone { get; set; } = string.Empty;
         public string RoleCode { get; set; } = string.Empty;
+        /// <summary>The day a website sign-up offered to serve, when it named one.</summary>
+        public DateTime? ServeDate { get; set; }
     }
 
     /// <summary>A volunteer serving on one day; Reminded once the reminder has gone.</summary>
