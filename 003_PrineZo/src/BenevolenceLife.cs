@@ -23,7 +23,7 @@ namespace PrineZo
             {
                 case BenevolenceStatus.Approved:
                     // An approval becomes paid once a known pay method is recorded on its aid
-                    return BenevolencePay.Label(payMethod).Length > 0 ? Paid : Approved;
+                    return IsPayMethod(payMethod) ? Paid : Approved;
                 case BenevolenceStatus.Declined:
                     return Declined;
                 case BenevolenceStatus.NeedsInfo:
@@ -33,6 +33,12 @@ namespace PrineZo
                 default:
                     return Requested;
             }
+        }
+
+        private static bool IsPayMethod(string? payMethod)
+        {
+            string method = (payMethod ?? string.Empty).Trim();
+            return method == BenevolencePay.Check || method == BenevolencePay.GiftCard || method == BenevolencePay.Vendor;
         }
 
         // Approved help has its aid logged, so it counts as given whether or not the payment is recorded yet

@@ -1,0 +1,187 @@
+using Xunit;
+
+namespace PrineZo.Tests;
+
+// Children check-in, Sunday School classes, VBS, teams and schedules, prayer requests and
+// benevolence: the rules each screen rests on, through the project's own classes.
+public class ChildrenTests
+{
+    // --- Children check-in: phone check-in slips and pickup release -------------------------------
+
+    [Fact]
+    public void Phone_check_in_reads_the_slips_the_website_wrote_back()
+    {
+        List<PhoneCheckInSlip> slips = PhoneCheckInRules.ReadSlips(
+            "[{\"kind\":\"sunday\",\"childId\":12,\"name\":\" Ada Brooks \",\"pickup\":\"Dana\",\"code\":4711,\"allergies\":\"peanuts\"}," +
+            "\"not a slip\",{\"name\":\"Eli\",\"code\":\"88\"}]");
+        Assert.Equal(2, slips.Count);
+        Assert.Equal(12, slips[0].ChildId);
+        Assert.Equal("Ada Brooks", slips[0].Name);
+        // A numeric code is read as its text, so it can become the matching number.
+        Assert.Equal("4711", slips[0].Code);
+        // A slip without a kind is a Sunday slip, and a child id it does not carry stays 0.
+        Assert.Equal("sunday", slips[1].Kind);
+        Assert.Equal(0, slips[1].ChildId);
+        // Anything unreadable prints nothing.
+        Assert.Empty(PhoneCheckInRules.ReadSlips("{\"name\":\"Ada\"}"));
+        Assert.Empty(PhoneCheckInRules.ReadSlips("[{\"name\":"));
+    }
+
+    [Fact]
+    public void Phone_check_in_code_keeps_the_token_out_of_the_server_log_and_stores_only_its_hash()
+    {
+        string token = PhoneCheckInRules.NewToken();
+        Assert.Equal("https://grace.example.org/phone-check-in/#" + token,
+            PhoneCheckInRules.PageUrl("https://grace.example.org/", token));
+        Assert.Equal(string.Empty, PhoneCheckInRules.PageUrl(" ", token));
+        Assert.Equal(64, PhoneCheckInRules.TokenHash(token).Length);
+        Assert.NotEqual(PhoneCheckInRules.TokenHash(token), PhoneCheckInRules.TokenHash(PhoneCheckInRules.NewToken()));
+        Assert.False(PhoneCheckInRules.ShouldShow(true, false));
+    }
+
+    [Fact]
+    public void A_child_is_released_on_the_matching_number_or_an_authorized_name_only()
+    {
+        string[] authorized = { "Dana  Brooks", "Sam Lee" };
+        Assert.True(VbsRules.MayCheckOut(" 0042 ", 42, string.Empty, authorized));
+        Assert.True(VbsRules.MayCheckOut("", 42, "dana brooks", authorized));
+        Assert.False(VbsRules.MayCheckOut("41", 42, "Dan Brooks", authorized));
+        // A child with no matching number is never released on a tag.
+        Assert.False(VbsRules.MayCheckOut("0", 0, string.Empty, authorized));
+    }
+
+    // --- Sunday School classes: which class fits a person -----------------------------------------
+
+    private static readonly ClassAgeOption[] Classes =
+    {
+        new ClassAgeOption(1, "Young Adults", 18, 29, true, "Room 4", "Ada Okonkwo", null, null, "Sundays 9:30"),
+        new ClassAgeOption(2, "Adult Bible Study", 18, 99, true, "Room 12", "Dana Whitfield", null, null, "Sundays 9:30"),
+        new ClassAgeOption(3, "Grades 3-5", 6, 12, true, "Room 2", "Sam Lee", "3", "5", "Sundays 9:30"),
+        new ClassAgeOption(4, "Closed Class", 18, 29, false, "Room 9", "", null, null, ""),
+    };
+
+    [Fact]
+    public void Class_suggestion_ranks_the_narrowest_fitting_class_first_and_skips_closed_ones()
+    {
+        var person = new ClassAgePerson(5, "Eli", new DateTime(2000, 6, 1), null, null);
+        ClassAgeResult result = ClassAgeRules.Suggest(person, Classes, new DateTime(2026, 1, 4));
+        Assert.Equal(25, result.Age);
+        Assert.Equal(new[] { 1, 2 }, result.Matches.Select(match => match.Option.Id));
+        Assert.Equal(1, ClassAgeRules.FirstMatchId(result));
+        // A class the person already attends is left out, and the rest keep their order.
+        ClassAgeResult enrolled = ClassAgeRules.Suggest(person, Classes, new DateTime(2026, 1, 4), new HashSet<int> { 1 });
+        Assert.Equal(new[] { 2 }, enrolled.Matches.Select(match => match.Option.Id));
+    }
+
+    [Fact]
+    public void A_grade_class_matches_by_grade_only_and_nobody_fitting_falls_back_to_adult_classes()
+    {
+        // Ten years old but in grade 6: the grade decides, so the grades 3-5 class does not fit.
+        var sixth = new ClassAgePerson(6, "Mia", new DateTime(2015, 9, 1), null, null, "6", true);
+        ClassAgeResult result = ClassAgeRules.Suggest(sixth, Classes, new DateTime(2026, 1, 4));
+        Assert.DoesNotContain(result.Matches, match => match.Option.Id == 3);
+        Assert.True(result.AdultFallback);
+        // The fallback is a list to choose from, never an automatic choice.
+        Assert.Null(ClassAgeRules.FirstMatchId(result));
+        var fourth = new ClassAgePerson(7, "Noah", null, null, null, "4", true);
+        Assert.Equal(3, ClassAgeRules.FirstMatchId(ClassAgeRules.Suggest(fourth, Classes, new DateTime(2026, 1, 4))));
+    }
+
+    // --- VBS: placement, fees and schedule conflicts ------------------------------------------------
+
+    [Fact]
+    public void Vbs_places_siblings_against_capacity_and_charges_registered_children_only()
+    {
+        var ev = new VbsEventDraft
+        {
+            FeeEnabled = true, FeeCents = 2500, FamilyMaxCents = 6000,
+            Groups = { new VbsGroupDraft { GroupId = 1, Capacity = 10 }, new VbsGroupDraft { GroupId = 2, Capacity = 0 } }
+        };
+        var draft = new VbsRegistrationDraft
+        {
+            Children =
+            {
+                new VbsChildDraft { GroupId = 1 }, new VbsChildDraft { GroupId = 1 },
+                new VbsChildDraft { GroupId = 2 }, new VbsChildDraft { GroupId = 2 }, new VbsChildDraft { GroupId = 2 },
+            }
+        };
+        var enrolled = new Dictionary<int, int> { [1] = 9 };
+        VbsRules.Place(draft, ev, enrolled);
+        Assert.Equal(new[] { "Registered", "Waitlist", "Registered", "Registered", "Registered" },
+            draft.Children.Select(child => child.Placement));
+        // Four registered children at 25.00 would be 100.00; the family maximum caps it at 60.00.
+        Assert.Equal(6000, draft.FeeCents);
+        // The caller's counts are left as they were.
+        Assert.Equal(9, enrolled[1]);
+        Assert.Equal(0, VbsRules.OwedCents(6000, 0, "waived"));
+        Assert.Equal(1000, VbsRules.OwedCents(6000, 5000, "cash"));
+    }
+
+    [Fact]
+    public void Vbs_schedule_flags_a_double_booked_room_or_teacher_but_not_back_to_back_blocks()
+    {
+        DateTime day = new DateTime(2026, 6, 15);
+        VbsBlockDraft Block(int id, int from, int to, string room, string teacher) => new VbsBlockDraft
+        {
+            BlockId = id, BlockDate = day, Start = TimeSpan.FromHours(from), End = TimeSpan.FromHours(to), RoomName = room, TeacherName = teacher
+        };
+        var blocks = new List<VbsBlockDraft> { Block(1, 9, 10, "Room 4", "Ada"), Block(2, 10, 11, "Room 4", "Ada") };
+        Assert.Empty(VbsRules.Conflicts(blocks));
+        IReadOnlyList<VbsConflict> clash = VbsRules.Conflicts(new[] { Block(1, 9, 10, "Room 4", "Ada"), Block(3, 9, 11, " room 4 ", "") });
+        Assert.Equal("room", Assert.Single(clash).Code);
+        // Moving a block within its own old slot is no conflict with itself.
+        Assert.False(VbsRules.HasConflict(blocks, Block(1, 9, 9, "Room 4", "Ada")));
+        Assert.True(VbsRules.HasConflict(blocks, Block(5, 10, 12, "Hall", "ada")));
+    }
+
+    // --- Teams and schedules: blockout dates ---------------------------------------------------------
+
+    [Fact]
+    public void Blockouts_turn_away_the_people_whose_dates_cover_the_day()
+    {
+        var spans = new[]
+        {
+            new BlockoutSpan { PersonId = 7, Start = new DateTime(2026, 3, 10), End = new DateTime(2026, 3, 8) },
+            new BlockoutSpan { PersonId = 9, Start = new DateTime(2026, 3, 15, 18, 0, 0), End = new DateTime(2026, 3, 15) },
+        };
+        // A span entered backwards still covers the days between its ends.
+        Assert.True(BlockoutRules.PersonBlocked(7, new DateTime(2026, 3, 9, 11, 0, 0), spans));
+        Assert.Equal(new[] { 7 }, BlockoutRules.BlockedIds(new[] { 7, 7, 0, 9, 3 }, new DateTime(2026, 3, 8), spans));
+        var pairs = BlockoutRules.SkippedPairs(new[] { 9, 7, 9 }, new[] { new DateTime(2026, 3, 8), new DateTime(2026, 3, 15, 9, 0, 0) }, spans);
+        Assert.Equal(new[] { (7, new DateTime(2026, 3, 8)), (9, new DateTime(2026, 3, 15)) }, pairs);
+        Assert.False(BlockoutRules.TryRange(new DateTime(1900, 1, 1), null, out _, out _));
+    }
+
+    // --- Prayer requests: screening -------------------------------------------------------------------
+
+    [Fact]
+    public void Prayer_screening_flags_links_keyboard_mash_and_repeats()
+    {
+        IReadOnlyList<string> flags = PrayerJunkFlags.Evaluate("Pray for  my Mom", "see grace-church.org today",
+            new[] { "pray for my mom" });
+        Assert.Equal(new[] { PrayerJunkFlags.Link, PrayerJunkFlags.Duplicate }, flags);
+        Assert.Equal(new[] { PrayerJunkFlags.Gibberish }, PrayerJunkFlags.Evaluate("asdfgh jkl", string.Empty, null));
+        // Short replies and blank repeats are left alone.
+        Assert.Empty(PrayerJunkFlags.Evaluate("Thanks", string.Empty, new[] { "Thanks " + "!" }));
+        Assert.False(PrayerJunkFlags.IsDuplicate("  ", new[] { "" }));
+    }
+
+    // --- Benevolence: where a request stands --------------------------------------------------------
+
+    [Fact]
+    public void Benevolence_counts_approved_help_as_given_and_marks_it_paid_once_a_method_is_recorded()
+    {
+        Assert.Equal(BenevolenceLife.Approved, BenevolenceLife.FromStored("Approved", ""));
+        Assert.Equal(BenevolenceLife.Paid, BenevolenceLife.FromStored("Approved", " check "));
+        Assert.True(BenevolenceLife.IsGiven(BenevolenceLife.FromStored("Approved", "")));
+        // An unknown pay method is no payment; stored spellings are exact.
+        Assert.Equal(BenevolenceLife.Approved, BenevolenceLife.FromStored("Approved", "cash"));
+        Assert.Equal(BenevolenceLife.Requested, BenevolenceLife.FromStored("approved", "check"));
+        Assert.False(BenevolenceLife.IsGiven(BenevolenceLife.FromStored("Declined", "check")));
+        // Only waiting requests can be decided.
+        Assert.True(BenevolenceStatus.StillWaiting("SentBack"));
+        Assert.False(BenevolenceStatus.StillWaiting("Approved"));
+        Assert.True(BenevolenceKind.IsKnown(" Rent "));
+        Assert.False(BenevolenceKind.IsKnown("car"));
+    }
+}
