@@ -55,7 +55,7 @@ namespace PrineZo
             LabelStatus.SetBounds(20, 520, 600, 60);
             Controls.Add(LabelStatus);
             PlaceButton(ButtonVisitorHelp, "ButtonVisitorHelp", "SundaySchoolVisitor_ButtonVisitorHelp_Text", 630, 530, 120, (_, _) =>
-                OwnedDialog.ShowMessage(this, Strings.Get("SundaySchoolVisitor_LabelPageTitle_Text"), Text));
+                PrineZo.HelpForms.FormGeneralHelp.Show(this, Text, Strings.Get("SundaySchoolVisitor_Help"), "Sunday School", null, null));
             ButtonVisitorHelp.AccessibleName = Strings.Get("SundaySchoolVisitor_ButtonVisitorHelp_AccessibleName");
             PlaceButton(ButtonVisitorClose, "ButtonVisitorClose", "SundaySchoolVisitor_ButtonVisitorClose_Text", 760, 530, 120, (_, _) => Close());
             AcceptButton = ButtonSearch;
