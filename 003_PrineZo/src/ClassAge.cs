@@ -73,7 +73,7 @@ namespace PrineZo
         /// Children are grade-first. When a class sets a grade range and the person has a usable grade, matching uses that grade.
         /// Birthdate and age band remain fallbacks for classes without a grade range.
         /// </remarks>
-        public static ClassAgeResult Suggest(ClassAgePerson person, IReadOnlyList<ClassAgeOption> classes, DateTime today, IReadOnlyCollection<int> enrolledClassIds = null)
+        public static ClassAgeResult Suggest(ClassAgePerson person, IReadOnlyList<ClassAgeOption> classes, DateTime today, IReadOnlySet<int> enrolledClassIds = null)
         {
             // Inactive classes and ids of zero or less are dropped before ranking and before the
             // adult fallback.

@@ -351,7 +351,7 @@ public sealed class ClassAgeSuggestBoard : Panel
     }
 
     /// <summary>The classes the person already belongs to, or null when unknown.</summary>
-    private IReadOnlyCollection<int>? EnrolledClasses(int personId)
+    private IReadOnlySet<int>? EnrolledClasses(int personId)
     {
         // A person id of 0 or less, or an id missing from the map, means the enrolled classes are
         // unknown, which is passed on as null.
