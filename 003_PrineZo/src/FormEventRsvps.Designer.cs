@@ -43,7 +43,7 @@ namespace PrineZo
             this.LabelBrand.Name = "LabelBrand";
             this.LabelBrand.Size = new System.Drawing.Size(220, 32);
             this.LabelBrand.TabIndex = 0;
-            this.LabelBrand.Text = global::PrineZo.Properties.Strings.EventRsvps_LabelBrand_Text;
+            this.LabelBrand.Text = global::PrineZo.Strings.EventRsvps_LabelBrand_Text;
             this.LabelBrand.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.LabelPageTitle.BackColor = global::PrineZo.UI.RockTheme.Header;
             this.LabelPageTitle.Font = new System.Drawing.Font("Segoe UI Semibold", 20F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
@@ -52,7 +52,7 @@ namespace PrineZo
             this.LabelPageTitle.Name = "LabelPageTitle";
             this.LabelPageTitle.Size = new System.Drawing.Size(590, 40);
             this.LabelPageTitle.TabIndex = 1;
-            this.LabelPageTitle.Text = global::PrineZo.Properties.Strings.EventRsvps_LabelPageTitle_Text;
+            this.LabelPageTitle.Text = global::PrineZo.Strings.EventRsvps_LabelPageTitle_Text;
             this.LabelPageTitle.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.PanelBody.BackColor = global::PrineZo.UI.RockTheme.Page;
             this.PanelBody.Controls.Add(this.CardRsvps);
@@ -79,7 +79,7 @@ namespace PrineZo
             this.LabelExplanation.Location = new System.Drawing.Point(16, 12);
             this.LabelExplanation.Name = "LabelExplanation";
             this.LabelExplanation.Size = new System.Drawing.Size(804, 96);
-            this.LabelExplanation.Text = global::PrineZo.Properties.Strings.EventRsvps_LabelExplanation_Text;
+            this.LabelExplanation.Text = global::PrineZo.Strings.EventRsvps_LabelExplanation_Text;
             this.ComboBoxEvents.BackColor = System.Drawing.Color.White;
             this.ComboBoxEvents.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.ComboBoxEvents.Font = new System.Drawing.Font("Segoe UI", 16F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
@@ -95,7 +95,7 @@ namespace PrineZo
             this.LabelCounts.Location = new System.Drawing.Point(16, 166);
             this.LabelCounts.Name = "LabelCounts";
             this.LabelCounts.Size = new System.Drawing.Size(800, 64);
-            this.LabelCounts.Text = global::PrineZo.Properties.Strings.EventRsvps_LabelCounts_Text;
+            this.LabelCounts.Text = global::PrineZo.Strings.EventRsvps_LabelCounts_Text;
             this.ListRsvps.BackColor = System.Drawing.Color.White;
             this.ListRsvps.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.ListRsvps.Font = new System.Drawing.Font("Segoe UI", 16F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
@@ -111,7 +111,7 @@ namespace PrineZo
             this.LabelGroup.Location = new System.Drawing.Point(16, 340);
             this.LabelGroup.Name = "LabelGroup";
             this.LabelGroup.Size = new System.Drawing.Size(140, 40);
-            this.LabelGroup.Text = global::PrineZo.Properties.Strings.EventRsvps_LabelGroup_Text;
+            this.LabelGroup.Text = global::PrineZo.Strings.EventRsvps_LabelGroup_Text;
             this.LabelGroup.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.ComboBoxGroup.BackColor = System.Drawing.Color.White;
             this.ComboBoxGroup.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
@@ -141,7 +141,7 @@ namespace PrineZo
             this.ButtonSaveGroup.Name = "ButtonSaveGroup";
             this.ButtonSaveGroup.Size = new System.Drawing.Size(200, 48);
             this.ButtonSaveGroup.TabIndex = 3;
-            this.ButtonSaveGroup.Text = global::PrineZo.Properties.Strings.EventRsvps_ButtonSaveGroup_Text;
+            this.ButtonSaveGroup.Text = global::PrineZo.Strings.EventRsvps_ButtonSaveGroup_Text;
             this.ButtonSaveGroup.UseVisualStyleBackColor = false;
             this.ButtonSaveGroup.Click += new System.EventHandler(this.ButtonSaveGroup_Click);
             this.ButtonClose.BackColor = global::PrineZo.UI.RockTheme.Header;
@@ -155,7 +155,7 @@ namespace PrineZo
             this.ButtonClose.Name = "ButtonClose";
             this.ButtonClose.Size = new System.Drawing.Size(160, 48);
             this.ButtonClose.TabIndex = 4;
-            this.ButtonClose.Text = global::PrineZo.Properties.Strings.EventRsvps_ButtonClose_Text;
+            this.ButtonClose.Text = global::PrineZo.Strings.EventRsvps_ButtonClose_Text;
             this.ButtonClose.UseVisualStyleBackColor = false;
             this.ButtonClose.Click += new System.EventHandler(this.ButtonClose_Click);
             this.ButtonHelp.BackColor = global::PrineZo.UI.RockTheme.Header;
@@ -168,7 +168,7 @@ namespace PrineZo
             this.ButtonHelp.Name = "ButtonHelp";
             this.ButtonHelp.Size = new System.Drawing.Size(120, 48);
             this.ButtonHelp.TabStop = false;
-            this.ButtonHelp.Text = global::PrineZo.Properties.Strings.EventRsvps_ButtonHelp_Text;
+            this.ButtonHelp.Text = global::PrineZo.Strings.EventRsvps_ButtonHelp_Text;
             this.ButtonHelp.UseVisualStyleBackColor = false;
             this.ButtonHelp.Click += new System.EventHandler(this.ButtonHelp_Click);
             this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
@@ -187,7 +187,7 @@ namespace PrineZo
             this.MinimizeBox = false;
             this.Name = "FormEventRsvps";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            this.Text = global::PrineZo.Properties.Strings.EventRsvps_Form_Text;
+            this.Text = global::PrineZo.Strings.EventRsvps_Form_Text;
             this.RockHeaderBar.ResumeLayout(false);
             this.PanelBody.ResumeLayout(false);
             this.CardRsvps.ResumeLayout(false);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using PrineZo.UI;
-using Strings = PrineZo.Properties.Strings;
+using Strings = PrineZo.Strings;
 
 namespace PrineZo
 {
