@@ -1,0 +1,139 @@
+using LorleVel.HostedDb;
+using PrineZo.Polls;
+using PrineZo.Signup;
+using Xunit;
+
+namespace PrineZo.Tests;
+
+// Notifications, polls, signups, texts and e-mail tracking: the rules each job rests on, through
+// the project's own classes.
+public class CommunicationTests
+{
+    // --- Notifications: requests mailed to the forms mailbox ----------------------------------------
+
+    [Fact]
+    public void Notification_request_mail_yields_requestor_pin_groups_and_message()
+    {
+        ParsedNotificationEmail parsed = NotificationEmailParser.Parse(
+            "Requestor:\r\n Dana Brooks \r\nPin:\n4711\nGroups to send notifications to:\nPrayer Chain, Deacons\n[Choose groups]\n\nMessage Text:\n\nPlease pray for the Smith family.\n  Thank you.\n--\nSubmitted on Sunday\n");
+        Assert.Equal("Dana Brooks", parsed.Requestor);
+        Assert.Equal("4711", parsed.Pin);
+        // Several groups on one line are split; the website's placeholder line is not a group.
+        Assert.Equal(new[] { "Prayer Chain", "Deacons" }, parsed.Groups);
+        // The message keeps its inner indentation and ends at the signature line.
+        Assert.Equal("Please pray for the Smith family." + Environment.NewLine + "  Thank you.", parsed.MessageText);
+    }
+
+    [Fact]
+    public void Notification_request_mail_without_fields_keeps_the_defaults()
+    {
+        // A label followed at once by the next label leaves the default, so a missing PIN can
+        // never be read as the next label's text.
+        ParsedNotificationEmail parsed = NotificationEmailParser.Parse("Requestor:\nPin:\nGroups to send notifications to:\n");
+        Assert.Equal("Unknown", parsed.Requestor);
+        Assert.Equal(string.Empty, parsed.Pin);
+        Assert.Equal("Unknown", NotificationEmailParser.Parse("   ").Requestor);
+    }
+
+    // --- Polls: the signed vote links ------------------------------------------------------------
+
+    [Fact]
+    public void Poll_vote_token_reads_back_only_under_the_key_it_was_signed_with()
+    {
+        string token = EmailPollToken.Sign(7, 42, "site-key");
+        Assert.True(EmailPollToken.TryRead(token, "site-key", out int poll, out int person));
+        Assert.Equal(7, poll);
+        Assert.Equal(42, person);
+
+        Assert.False(EmailPollToken.TryRead(token, "other-key", out _, out _));
+        // Changing the person in the token breaks the signature.
+        Assert.False(EmailPollToken.TryRead(token.Replace("7.42.", "7.43."), "site-key", out _, out _));
+        // No token is made without a key or for a person not yet saved.
+        Assert.Equal(string.Empty, EmailPollToken.Sign(7, 42, " "));
+        Assert.Equal(string.Empty, EmailPollToken.Sign(7, 0, "site-key"));
+    }
+
+    // --- Signup pages -------------------------------------------------------------------------
+
+    [Fact]
+    public void Signup_page_mail_round_trips_and_rate_limit_counts_the_last_hour()
+    {
+        var sent = new SignupSubmission { PageId = 3, ListKind = SignupPageRules.ListNewsletter, Name = "Ada Brooks", Email = "ada@example.org" };
+        SignupSubmission read = SignupPageRules.ParseMail(SignupPageRules.MailBody(sent));
+        Assert.NotNull(read);
+        Assert.Equal(3, read.PageId);
+        Assert.Equal("ada@example.org", read.Email);
+        // Without an address there is nothing to apply.
+        Assert.Null(SignupPageRules.ParseMail("Page: 3\nName: Ada\n"));
+
+        Assert.Equal("easter-brunch-12", SignupPageRules.Slug("  Easter Brunch! ", 12));
+
+        DateTime now = new DateTime(2026, 3, 1, 12, 0, 0);
+        var hits = Enumerable.Range(0, 5).Select(i => now.AddMinutes(-10 * i)).ToList();
+        Assert.True(SignupPageRules.TooMany(hits, now));
+        // Hits older than the window, or stamped in the future, do not count.
+        Assert.False(SignupPageRules.TooMany(hits.Take(4).Append(now.AddHours(-2)).Append(now.AddMinutes(5)), now));
+    }
+
+    // --- Texts: segment count shown before a text goes out ------------------------------------
+
+    [Fact]
+    public void Text_segments_follow_gsm7_and_ucs2_limits()
+    {
+        SmsSegmentCount plain = SmsSegmentCounter.Count(new string('a', 160));
+        Assert.True(plain.Gsm7);
+        Assert.Equal(1, plain.Segments);
+        Assert.Equal(2, SmsSegmentCounter.Count(new string('a', 161)).Segments);
+        // The euro sign takes two GSM-7 units.
+        Assert.Equal(2, SmsSegmentCounter.Count("€").Units);
+        // One character outside GSM-7 switches the whole text to UCS-2 with its 70 limit.
+        SmsSegmentCount unicode = SmsSegmentCounter.Count(new string('a', 70) + "ä");
+        Assert.True(unicode.Gsm7);
+        SmsSegmentCount emoji = SmsSegmentCounter.Count(new string('a', 69) + "😀");
+        Assert.False(emoji.Gsm7);
+        Assert.Equal(2, emoji.Segments);
+    }
+
+    // --- E-mail tracking: body rewriting and link tokens --------------------------------------
+
+    [Fact]
+    public void Own_tracking_wraps_web_links_adds_the_pixel_and_leaves_other_links()
+    {
+        string body = "<html><body><a href=\"https://church.example/events\">Events</a> <a href=\"mailto:office@church.example\">Mail</a></body></html>";
+        string result = EmailBodyInstrumenter.Apply(body, true, EmailTrackingMode.Own, "https://t.example/open?t=p",
+            url => "https://t.example/email-track/click?u=" + Uri.EscapeDataString(url), null, null, null, "Reply to leave.", out bool html);
+        Assert.True(html);
+        Assert.Contains("https://t.example/email-track/click?u=https%3A%2F%2Fchurch.example%2Fevents", result);
+        Assert.Contains("mailto:office@church.example", result);
+        Assert.Contains("https://t.example/open?t=p", result);
+
+        // Running it again does not wrap an already wrapped link a second time.
+        string again = EmailBodyInstrumenter.Apply(result, true, EmailTrackingMode.Own, null,
+            url => "https://t.example/email-track/click?u=" + Uri.EscapeDataString(url), null, null, null, string.Empty, out _);
+        Assert.DoesNotContain("u=https%3A%2F%2Ft.example%2Femail-track", again);
+    }
+
+    [Fact]
+    public void Log_only_plain_text_gets_just_the_footer()
+    {
+        string result = EmailBodyInstrumenter.Apply("Hello", false, EmailTrackingMode.LogOnly, null, null,
+            "https://t.example/unsubscribe?t=x", "To stop these emails:", "Unsubscribe", "Reply to leave.", out bool html);
+        Assert.False(html);
+        Assert.Equal("Hello\n\nTo stop these emails: https://t.example/unsubscribe?t=x", result);
+    }
+
+    [Fact]
+    public void Tracking_tokens_are_signed_per_secret_and_only_web_destinations_are_wrapped()
+    {
+        var claims = new EmailTrackClaims { SendPublicId = "s1", RecipientPublicId = "r1", Kind = "c", LinkPublicId = "l1", ExpiresUnix = 1900000000, Destination = "https://church.example" };
+        string one = EmailTrackToken.Sign("secret-a", claims);
+        Assert.Equal(one, EmailTrackToken.Sign("secret-a", claims));
+        Assert.NotEqual(one, EmailTrackToken.Sign("secret-b", claims));
+        Assert.DoesNotContain("+", one + EmailTrackToken.Base64Url(new byte[] { 0xfb, 0xff, 0xfe }));
+
+        Assert.True(EmailTrackToken.IsSafeDestination("https://church.example/page"));
+        Assert.False(EmailTrackToken.IsSafeDestination("javascript:alert(1)"));
+        Assert.False(EmailTrackToken.IsSafeDestination("mailto:a@b.c"));
+        Assert.False(EmailTrackToken.IsSafeDestination("/relative"));
+    }
+}
