@@ -180,14 +180,6 @@ public enum NotificationPrimaryIntent
   Release,
 }
 
-public enum NotificationPrimaryStartup
-{
-  FeatureOff,
-  ResumeThisPc,
-  LeaveToOther,
-  OfferThisPc,
-}
-
 public enum NurseryScreenPlan
 {
   Skip,
@@ -489,19 +481,6 @@ public enum SettingsExportPasswordStrength
   Strong,
 }
 
-public enum SettingsFileKind
-{
-  Opened,
-  NeedsPassword,
-  Rejected,
-  /// <summary>
-  /// Marks a settings file saved without encryption, kept apart from Invalid so it can still be
-  /// opened.
-  /// </summary>
-  LegacyPlaintext,
-  Invalid,
-}
-
 public enum SlideMatchKind
 {
   None,
@@ -578,17 +557,6 @@ public enum StageUrgentAlertSurface
   FreeShow,
   None,
   Other,
-}
-
-public enum StreamCredentialMissing
-{
-  None,
-  ServerUrl,
-  StreamKey,
-  /// <summary>
-  /// Covers both missing at once, so callers need not combine the two single-value cases.
-  /// </summary>
-  ServerUrlAndStreamKey,
 }
 
 public enum StreamToggleCommand
