@@ -1,20 +1,5 @@
 namespace PrineZo;
 
-// The kinds of line a year's budget is made of.
-public static class BudgetLineKind
-{
-    public const string Income = "Income";
-    public const string Expense = "Expense";
-}
-
-// The workflow the budget moves through.
-public static class BudgetStatus
-{
-    public const string Draft = "Draft";
-    public const string Proposed = "Proposed";
-    public const string Adopted = "Adopted";
-}
-
 public sealed class BudgetTotals
 {
     public decimal IncomeBudget { get; set; }
