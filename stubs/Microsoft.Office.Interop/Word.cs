@@ -219,6 +219,7 @@ namespace Microsoft.Office.Interop.Word
         public Range Range => throw Host.Missing();
         public float Height { get; set; }
         public float Width { get; set; }
+        public void Merge(Cell MergeTo) => throw Host.Missing();
     }
 
     public class Shapes
