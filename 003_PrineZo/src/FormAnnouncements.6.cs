@@ -8,13 +8,12 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Line = DocumentFormat.OpenXml.Drawing.Line;
 using P = DocumentFormat.OpenXml.Presentation;
 using PrineZo.Forms;
 using PrineZo.UI;
 using A = DocumentFormat.OpenXml.Drawing;
 using PowerPointApp = Microsoft.Office.Interop.PowerPoint.Application;
-using PowerPointMsoTriState = Microsoft.Office.Interop.PowerPoint.MsoTriState;
+using PowerPointMsoTriState = Microsoft.Office.Core.MsoTriState;
 using QuestPDF.Fluent;
 using QuestPDF.Helpers;
 using QuestPDF.Infrastructure;
@@ -241,9 +240,9 @@ namespace PrineZo
         private AnnouncementWeekInput GatherOffTheUi(DateTime sunday)
         {
             SermonPick picked = SermonAnnouncementChoice.Evaluate(sunday, ReadSermonSources(sunday));
-            // When the sermon sources disagree, the picked text is used; otherwise the app's own
+            // When one source has the sermon, the picked text is used; otherwise the app's own
             // sermon is used. Either may be null, giving empty sermon fields.
-            SermonText chosen = picked.Kind == SermonAnnouncementKind.OutOfSync ? picked.Chosen : picked.InApp;
+            SermonText chosen = picked.Kind == SermonPickKind.Ready ? picked.Chosen : picked.InApp;
             string sermonDate = chosen == null ? string.Empty : AnnouncementSlidePhrases.MonthDayYear(
                 string.IsNullOrWhiteSpace(chosen.DateText) ? sunday.ToString("M/d/yyyy", System.Globalization.CultureInfo.InvariantCulture) : chosen.DateText);
             var deacon = AnnouncementSlideIdentity.SplitName(DeaconNameForSlide(sunday));

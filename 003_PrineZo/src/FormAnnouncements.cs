@@ -86,11 +86,6 @@ namespace PrineZo
 
         private System.DateTime? _createdAnnouncementSunday;
         private string _createdDeckPath;
-        private int _reviewTotal;
-        private string _sermonTitle;
-        private string _sermonScripture;
-        private string _sermonSpeaker;
-        private string _sermonDate;
 
         /// <summary>
         /// Shows a prompt, owned by the progress window while it is open.
@@ -98,7 +93,7 @@ namespace PrineZo
         private string Ask(
             string windowText,
             string labelText,
-            string button1Text,
+            string button1Text = "Continue",
             bool displayTextBox = false,
             string defaultValue = "",
             string button2Text = "",

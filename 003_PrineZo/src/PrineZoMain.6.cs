@@ -311,7 +311,7 @@ namespace PrineZo
         /// </summary>
         private void ShowProPresenterPromptForScreenshot(string body, string yes, string no)
         {
-            FormPromptResponse.ShowSample(Strings.ProPresenter_Caption, body, yes, no);
+            FormPromptResponse.ShowSample(Strings.ProPresenter_Caption, body, yes, no, string.Empty, this);
         }
 
         private void ShowProPresenterSaveAnywayForScreenshot_Click(object sender, EventArgs e)
@@ -692,7 +692,7 @@ namespace PrineZo
         /// The value -1 is the Win32 HWND_TOPMOST handle used to place a window above non-topmost
         /// windows.
         /// </summary>
-        private static readonly nint HwndTopMost = new(-1);
+        private static readonly nint HwndTopMost = new IntPtr(-1);
 
         public enum TextDelivery
         {

@@ -66,14 +66,14 @@ namespace PrineZo
             var key = DeriveKey(password, salt, iterations);
             try
             {
-                await using var output = new FileStream(partial, FileMode.Create, FileAccess.Write, FileShare.None);
+                using var output = new FileStream(partial, FileMode.Create, FileAccess.Write, FileShare.None);
                 WriteHeader(output, iterations, salt, noncePrefix);
 
                 using var hash = SHA256.Create();
                 var frames = new FrameWriter(output, key, noncePrefix);
                 // Compression happens before encryption; the GZip stream writes into FrameWriter,
                 // which cuts the compressed bytes into encrypted frames.
-                await using (var gzip = new GZipStream(frames, CompressionLevel.SmallestSize, leaveOpen: true))
+                using (var gzip = new GZipStream(frames, CompressionLevel.Optimal, leaveOpen: true))
                 {
                     var buffer = new byte[64 * 1024];
                     int read;
@@ -308,6 +308,29 @@ namespace PrineZo
                 // The usual case: the wrong password.
                 throw new InvalidDataException("That password did not open the backup.");
             }
+        }
+
+        /// <summary>
+        /// Writes one encrypted frame in the layout the readers expect: type byte, 4-byte
+        /// little-endian cipher length, ciphertext, 16-byte tag, 4-byte little-endian counter.
+        /// The counter also makes the frame's nonce, so each counter is used once per file.
+        /// </summary>
+        private static void WriteFrame(Stream output, byte[] key, byte[] noncePrefix, uint counter, byte type, ReadOnlySpan<byte> plain)
+        {
+            var cipher = new byte[plain.Length];
+            var tag = new byte[TagLength];
+            using (var gcm = new AesGcm(key, TagLength))
+            {
+                gcm.Encrypt(Nonce(noncePrefix, counter), plain, cipher, tag);
+            }
+            var four = new byte[4];
+            output.WriteByte(type);
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32LittleEndian(four, cipher.Length);
+            output.Write(four, 0, 4);
+            output.Write(cipher, 0, cipher.Length);
+            output.Write(tag, 0, tag.Length);
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32LittleEndian(four, counter);
+            output.Write(four, 0, 4);
         }
 
         private static byte[] Nonce(byte[] noncePrefix, uint counter)

@@ -112,7 +112,7 @@ public static class TestWalkRunner
             var state = new RolesDatabase().ReadFirstAdminState(computerId, out _, out _);
             // Reported as a pass with a note, so a second run against the same database does not
             // fail on this step.
-            if (state == FirstAdminState.AdminExists)
+            if (state == FirstAdminState.HasUsers)
             {
                 step.Result = "pass";
                 step.Error = "The sample database already has an account.";
@@ -128,7 +128,7 @@ public static class TestWalkRunner
             form.Show();
             // Lets the form finish loading before the banner is attached and the boxes are filled.
             Pump();
-            TestModeBanner.Attach(form, prominent: false);
+            TestModeBanner.Attach(form);
             step.Filled = Fill(form);
             Capture(form, output, step);
 
@@ -191,7 +191,7 @@ public static class TestWalkRunner
             form.ShowInTaskbar = false;
             form.Show();
             Pump();
-            TestModeBanner.Attach(form, prominent: false);
+            TestModeBanner.Attach(form);
 
             step.Filled = Fill(form);
             // Taken after filling and before clicking, so a button that closes the form still

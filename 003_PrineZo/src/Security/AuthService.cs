@@ -146,7 +146,7 @@ public sealed class AuthService
             string? secret = TrustedDeviceFile.ReadToken(user.Value.UserId);
             trustedDevice = rules.TrustedDeviceMatches(user.Value.UserId, secret);
         }
-        var place = kioskMode ? SignInPlace.Kiosk : SignInPlace.Office;
+        var place = kioskMode ? SignInPlace.Kiosk : SignInPlace.App;
         int graceDays = SignInSecurityDatabase.Load().GraceDays;
         // Local time for the grace period; codes below are checked against UTC.
         var when = DateTime.Now;
@@ -334,16 +334,16 @@ public sealed class AuthService
                 grantedByDatabase, grantedByChurchName, grantedByGrokAccount);
         }
         return new CurrentUser(
-            UserId: user.UserId,
-            PersonId: user.PersonId,
-            Username: user.Username,
-            RoleId: roleId,
-            RoleName: roleName,
-            IsAdmin: isAdmin,
-            GrantedModules: grantedPermissions,
-            MustChangePassword: user.MustChangePassword,
-            IsDeveloper: isDeveloper,
-            GrokAccount: user.GrokAccount);
+            userId: user.UserId,
+            personId: user.PersonId,
+            username: user.Username,
+            roleId: roleId,
+            roleName: roleName,
+            isAdmin: isAdmin,
+            moduleUpdatePermissions: grantedPermissions,
+            mustChangePassword: user.MustChangePassword,
+            isDeveloper: isDeveloper,
+            grokAccount: user.GrokAccount);
     }
 
     // A setting that cannot be read counts as off, so sign-in still works.

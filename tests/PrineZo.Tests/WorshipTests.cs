@@ -1,0 +1,295 @@
+using Xunit;
+
+namespace PrineZo.Tests;
+
+// Worship & Media: songs, scripture, sermon notes, bulletin, headcount and plan videos.
+public class WorshipTests
+{
+    // ---- Songs: a plan title finds its library song; arrangements get their defaults ----
+
+    [Fact]
+    public void Plan_title_matches_library_song_ignoring_case_punctuation_and_spacing()
+    {
+        var library = new[] { "Great Is Thy Faithfulness", " It Is Well " };
+        Assert.Equal("It Is Well", WorshipSongMatch.Match("it is  well!", library));
+        Assert.Null(WorshipSongMatch.Match("Amazing Grace", library));
+        // Titles that are only punctuation never match each other.
+        Assert.False(WorshipSongMatch.Same("!!", "??"));
+    }
+
+    [Fact]
+    public void Arrangement_rules_cap_tempo_add_one_default_per_keyed_song_and_accept_chart_files()
+    {
+        Assert.Null(SongArrangementRules.TempoOrNull(0m));
+        Assert.Equal(120, SongArrangementRules.TempoOrNull(120.9m));
+        Assert.Equal(300, SongArrangementRules.TempoOrNull(450m));
+
+        var songs = new[]
+        {
+            new WorshipSong { SongId = 1, SongKey = " G " },
+            new WorshipSong { SongId = 2, SongKey = "D" },
+            new WorshipSong { SongId = 3, SongKey = "" },
+        };
+        var existing = new[] { new SongArrangement { SongId = 2, Name = "Acoustic" } };
+        var missing = SongArrangementRules.MissingDefaults(songs, existing);
+        var only = Assert.Single(missing);
+        Assert.Equal(1, only.SongId);
+        Assert.Equal("G", only.SongKey);
+        Assert.Equal(SongArrangementRules.DefaultName, only.Name);
+
+        Assert.True(SongArrangementRules.AllowedFile(" Chart.PDF "));
+        Assert.False(SongArrangementRules.AllowedFile("chart.docx"));
+    }
+
+    [Fact]
+    public void Song_key_reads_spelled_out_keys_and_keeps_an_odd_stored_one()
+    {
+        Assert.Equal("F♯/G♭", SongKeys.Normalize("Gb"));
+        Assert.Equal("C♯/D♭", SongKeys.Normalize("db"));
+        Assert.Equal("E♭m", SongKeys.Normalize("e flat minor"));
+        Assert.Equal("G", SongKeys.Normalize("G major"));
+        Assert.Equal("open tuning", SongKeys.Normalize("  open   tuning "));
+        Assert.Equal(SongKeys.Choices.Length, SongKeys.WithStored("cm").Count);
+        Assert.Equal("Capo 2", SongKeys.WithStored(" Capo 2 ").Last());
+    }
+
+    // ---- Scripture: references a plan line accepts ----
+
+    [Fact]
+    public void Scripture_reference_reads_book_chapter_and_verse_range()
+    {
+        Assert.True(ScripturePlanReference.TryParts("1 John 3:16-18", out var book, out var chapter, out var start, out var end));
+        Assert.Equal(("1 John", 3, 16, 18), (book, chapter, start, end));
+        Assert.True(ScripturePlanReference.TryParts("John 3:16", out _, out _, out start, out end));
+        Assert.Equal(start, end);
+        // A backwards range, verse zero and a missing verse are refused.
+        Assert.False(ScripturePlanReference.IsValid("John 3:18-16"));
+        Assert.False(ScripturePlanReference.IsValid("John 3:0"));
+        Assert.False(ScripturePlanReference.IsValid("John 3"));
+    }
+
+    [Fact]
+    public void Scripture_quotation_stores_the_pick_and_warns_past_the_publishers_limit()
+    {
+        Assert.Equal("John 3:16-18", ScriptureQuotation.Reference("John", 3, 16, 18));
+        Assert.Equal("John 3:16", ScriptureQuotation.Reference("John", 3, 16, 16));
+        Assert.Same(ScriptureQuotation.Niv, ScriptureQuotation.Find(" NIV "));
+        Assert.Same(ScriptureQuotation.Kjv, ScriptureQuotation.Find("unknown"));
+
+        string json = ScriptureQuotation.Store("{\"note\":\"x\"}", "niv", " For God so loved ", "credit", 3);
+        Assert.Equal("niv", WorshipItemCapture.Get(json, "translation"));
+        Assert.Equal("For God so loved", WorshipItemCapture.Get(json, "body"));
+        Assert.Equal("x", WorshipItemCapture.Get(json, "note"));
+
+        var plan = new List<WorshipPlanItem>
+        {
+            new WorshipPlanItem { Kind = "scripture", Scripture = "Psalm 119:1-176", ItemJson = ScriptureQuotation.Store(null, "niv", "", "", 0) },
+            new WorshipPlanItem { Kind = "scripture", Scripture = "John 1:1-5", ItemJson = ScriptureQuotation.Store(null, "kjv", "", "", 5) },
+        };
+        Assert.Equal(176, ScriptureQuotation.PlanVerses(plan, "niv"));
+        // Public-domain text has no limit; a licensed one warns past its verse limit or at a whole book.
+        Assert.Equal(string.Empty, ScriptureQuotation.Warning("kjv", 5000, 10, 31));
+        Assert.Equal(string.Empty, ScriptureQuotation.Warning("niv", 176, 10, 1000));
+        Assert.NotEqual(string.Empty, ScriptureQuotation.Warning("niv", 495, 10, 1000));
+        Assert.NotEqual(string.Empty, ScriptureQuotation.Warning("esv", 0, 25, 25));
+    }
+
+    // ---- Sermon notes: which notes a service uses when there is an in-app draft and an email ----
+
+    [Fact]
+    public void Sermon_body_prefers_the_nearer_upcoming_notes_and_asks_only_for_the_same_day()
+    {
+        var today = new DateTime(2026, 12, 9);
+        var sunday = new DateTime(2026, 12, 13);
+        var nextSunday = new DateTime(2026, 12, 20);
+        Assert.Equal(SermonBodyOrigin.InApp, SermonBodyChoice.Pick(true, sunday, true, nextSunday, true, today));
+        Assert.Equal(SermonBodyOrigin.Email, SermonBodyChoice.Pick(true, sunday, true, sunday, true, today));
+        Assert.True(SermonBodyChoice.NeedsChoice(true, sunday, true, sunday, today));
+        // A past draft never beats a current email; nothing usable gives None.
+        Assert.Equal(SermonBodyOrigin.Email, SermonBodyChoice.Pick(true, today.AddDays(-3), true, sunday, false, today));
+        Assert.Equal(SermonBodyOrigin.None, SermonBodyChoice.Pick(true, today.AddDays(-3), false, null, false, today));
+    }
+
+    // ---- Bulletin: the order of service comes from the plan, and a template back into a plan ----
+
+    [Fact]
+    public void Bulletin_order_of_service_follows_plan_sort_order_and_skips_untitled_lines()
+    {
+        var plan = new WorshipPlan
+        {
+            Items =
+            {
+                new WorshipPlanItem { SortOrder = 3, Title = "Benediction" },
+                new WorshipPlanItem { SortOrder = 1, Title = "", Scripture = "Psalm 23:1-6", Note = " Responsive " },
+                new WorshipPlanItem { SortOrder = 2, Title = "  " },
+            }
+        };
+        var lines = WorshipPlanBulletinFeed.FromPlan(plan);
+        Assert.Equal(new[] { "Psalm 23:1-6", "Benediction" }, lines.Select(line => line.Title));
+        Assert.Equal("Responsive", lines[0].FixedText);
+        Assert.Empty(WorshipPlanBulletinFeed.FromPlan(null));
+    }
+
+    [Fact]
+    public void Bulletin_template_becomes_plan_lines_with_kinds_from_their_titles()
+    {
+        var items = WorshipChurchTemplate.FromBulletin(new[]
+        {
+            new BulletinTemplateItem { Title = "Scripture prayer" },
+            new BulletinTemplateItem { Title = "", FixedText = "Welcome" },
+            new BulletinTemplateItem { Title = "Hymn of response" },
+            new BulletinTemplateItem { Title = " ", FixedText = " " },
+        });
+        Assert.Equal(new[] { 1, 2, 3 }, items.Select(item => item.SortOrder));
+        Assert.Equal(WorshipItemKinds.Scripture, items[0].Kind);
+        Assert.Equal("Welcome", items[1].Title);
+        Assert.Equal(WorshipItemKinds.Song, items[2].Kind);
+        Assert.Equal(BulletinFormats.Single, BulletinFormats.Normalize("poster"));
+        Assert.False(BulletinFormats.IsFixed(BulletinFormats.Booklet));
+    }
+
+    // ---- Worship headcount: the count, the CSV import, the Monday pull and the range report ----
+
+    [Fact]
+    public void Headcount_report_averages_the_range_and_compares_the_year_before()
+    {
+        var rows = new[]
+        {
+            new WorshipServiceRecord { Date = new DateTime(2026, 11, 1), InPerson = 100 },
+            new WorshipServiceRecord { Date = new DateTime(2026, 11, 8), InPerson = 140 },
+            new WorshipServiceRecord { Date = new DateTime(2026, 11, 8), ServiceKey = "sunday-evening", InPerson = 30 },
+            new WorshipServiceRecord { Date = new DateTime(2026, 12, 6), InPerson = 500 },
+        };
+        var prior = new[] { new WorshipServiceRecord { Date = new DateTime(2025, 11, 2), InPerson = 90 } };
+        var report = WorshipServiceHeadcountRules.Build(new DateTime(2026, 11, 1), new DateTime(2026, 11, 30), "sunday-morning", rows, prior);
+        Assert.Equal(2, report.Rows.Count);
+        Assert.Equal(120, report.Average);
+        Assert.Equal(140, report.Highest!.InPerson);
+        Assert.Equal(240, report.ThisTotal);
+        Assert.Equal(90, report.PriorTotal);
+        Assert.True(report.PriorHasCounts);
+    }
+
+    [Fact]
+    public void Headcount_csv_import_reads_rows_and_names_each_bad_line()
+    {
+        string csv = "Date,Service,Campus,Count,Online\n"
+            + "2026-12-06,Sunday evening,,1,204,\n"
+            + "2026-12-06,Sunday morning,,\"1,204\",88\n"
+            + "not a date,,,5\n"
+            + "2026-12-06,Friday,,5\n"
+            + "2026-12-06,,,-3\n";
+        var rows = WorshipServiceHeadcountRules.ParseCsv(csv, out var errors);
+        Assert.Equal(2, rows.Count);
+        Assert.Equal("sunday-evening", rows[0].ServiceKey);
+        Assert.Equal(1, rows[0].InPerson);
+        Assert.Equal(1204, rows[1].InPerson);
+        Assert.Equal(88, rows[1].OnlineViewers);
+        Assert.Equal(3, errors.Count);
+    }
+
+    [Fact]
+    public void Headcount_rules_for_counts_services_the_monday_pull_and_typed_online_figures()
+    {
+        Assert.True(WorshipHeadcountRules.TryParse(" 1,204 ", out var count));
+        Assert.Equal(1204, count);
+        Assert.False(WorshipHeadcountRules.TryParse("-5", out _));
+        Assert.False(WorshipHeadcountRules.TryParse("12.5", out _));
+        // Announcements for Sunday the 13th report Sunday the 6th; on Wednesday the 9th, the 6th too.
+        Assert.Equal(new DateTime(2026, 12, 6), WorshipHeadcountRules.ReportedService(new DateTime(2026, 12, 13)));
+        Assert.Equal(new DateTime(2026, 12, 6), WorshipHeadcountRules.ReportedService(new DateTime(2026, 12, 9)));
+
+        Assert.True(WorshipServiceHeadcountRules.TryService("Sunday Evening Worship", out var key));
+        Assert.Equal("sunday-evening", key);
+        Assert.False(WorshipServiceHeadcountRules.TryService("Friday", out _));
+
+        var monday = new DateTime(2026, 12, 14, 8, 0, 0);
+        Assert.True(WorshipServiceHeadcountRules.MondayPullDue(monday, new DateTime(2026, 12, 7)));
+        Assert.False(WorshipServiceHeadcountRules.MondayPullDue(monday.AddMinutes(-1), null));
+        Assert.False(WorshipServiceHeadcountRules.MondayPullDue(monday, monday.Date));
+
+        // A count typed by hand is only replaced by a pull when asked.
+        Assert.False(WorshipServiceHeadcountRules.ShouldReplaceOnline(true, false));
+        Assert.True(WorshipServiceHeadcountRules.ShouldReplaceOnline(false, false));
+    }
+
+    // ---- CCLI report: song uses across finalized services ----
+
+    [Fact]
+    public void Ccli_report_counts_each_song_once_per_finalized_service_in_range()
+    {
+        WorshipPlan Plan(DateTime day, bool done, params WorshipPlanItem[] items)
+        {
+            var plan = new WorshipPlan { ServiceDate = day, Done = done, CountCopies = true, CountStreaming = true };
+            plan.Items.AddRange(items);
+            return plan;
+        }
+        WorshipPlanItem Song(int id, string title, string ccli = "") => new WorshipPlanItem { Kind = "song", SongId = id, Title = title, CcliNumber = ccli };
+        var plans = new[]
+        {
+            Plan(new DateTime(2026, 12, 6), true, Song(1, "Amazing Grace", "22025"), Song(1, "Amazing Grace", "22025"), Song(2, "New Song")),
+            Plan(new DateTime(2026, 12, 13), true, Song(1, "Amazing Grace", "22025")),
+            Plan(new DateTime(2026, 12, 20), false, Song(1, "Amazing Grace", "22025")),
+            Plan(new DateTime(2027, 1, 3), true, Song(1, "Amazing Grace", "22025")),
+        };
+        var report = CcliReportBuilder.Build(plans, new DateTime(2026, 12, 31), new DateTime(2026, 12, 1));
+        var grace = Assert.Single(report.Rows, row => row.CcliNumber == "22025");
+        Assert.Equal(2, grace.TimesUsed);
+        Assert.Equal(2, grace.Copies);
+        Assert.Equal(new[] { "New Song" }, report.MissingNumbers);
+
+        CcliReportBuilder.ApplyAuthors(report, new[] { new WorshipSong { Title = "new song!", CcliNumber = "777", Author = "A. Writer" } });
+        Assert.Empty(report.MissingNumbers);
+        string csv = CcliReportBuilder.ToCsv(report);
+        Assert.StartsWith(CcliReportBuilder.CsvHeader + "\r\n", csv);
+        Assert.Contains("777,New Song,A. Writer,1,1,1,0", csv);
+    }
+
+    // ---- Bulletin: its PDF ----
+
+    [Fact]
+    public void Bulletin_pdf_is_written_for_the_order_of_service()
+    {
+        var content = new BulletinContent { ChurchName = "Grace Chapel", DateLine = "December 13, 2026" };
+        content.OrderLines.Add("Call to worship");
+        content.OrderLines.Add("Hymn 23");
+        Assert.Contains(BulletinDocument.Lines(content), line => line.Text.Contains("Hymn 23"));
+        byte[] pdf = BulletinDocument.PdfBytes(content);
+        Assert.True(pdf.Length > 100);
+        Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(pdf, 0, 4));
+    }
+
+    // ---- Worship planner: a plan video's stored form and its state ----
+
+    [Fact]
+    public void Plan_video_round_trips_and_a_flat_field_map_is_not_read_as_a_video()
+    {
+        var video = new WorshipVideo { Source = "library", Reference = @"D:\Videos\Intro.mp4", TrimStartSeconds = 5, Autoplay = false };
+        var back = WorshipVideo.FromJson(WorshipVideo.ToJson(video));
+        Assert.NotNull(back);
+        Assert.Equal(video.Reference, back.Reference);
+        Assert.Equal(5, back.TrimStartSeconds);
+        Assert.False(back.Autoplay);
+        Assert.Null(WorshipVideo.FromJson("{\"file\":\"D:\\\\Videos\\\\Intro.mp4\",\"autoplay\":\"true\"}"));
+        Assert.Null(WorshipVideo.FromJson("not json"));
+        Assert.Equal(string.Empty, WorshipVideo.ToJson(null));
+    }
+
+    [Fact]
+    public void Plan_video_state_follows_its_source()
+    {
+        var missingFile = WorshipVideoRules.DecideStatus(new WorshipVideo { Source = "library", Reference = "/no/such/file.mp4" }, false, false, true);
+        Assert.Equal("missing", missingFile.Status);
+        var permitted = WorshipVideoRules.Describe("https://example.org/clip.mp4", true, " CCLI video ");
+        Assert.Equal("download", permitted.Source);
+        Assert.Equal("CCLI video", permitted.LicenseNote);
+        Assert.Equal("downloading", WorshipVideoRules.DecideStatus(permitted, false, false, true).Status);
+        var page = WorshipVideoRules.Describe("https://www.youtube.com/watch?v=abc", false, null);
+        Assert.Equal("link", WorshipVideoRules.DecideStatus(page, false, false, true).Status);
+        Assert.Null(WorshipVideoRules.Describe("   ", true, null));
+        // Packing respects the church's choice and the size cap in MB.
+        Assert.False(WorshipVideoRules.IncludeFileInPackage(false, 500, 10));
+        Assert.False(WorshipVideoRules.IncludeFileInPackage(true, 1, 2 * 1024 * 1024));
+        Assert.Equal("03 Call to worship.mp4", WorshipVideoRules.FileName(3, "Call to worship", @"D:\x\clip.mp4"));
+    }
+}
