@@ -67,6 +67,8 @@ namespace Google.Apis.Calendar.v3
 
         public InsertRequest Insert(Data.Event body, string calendarId) => new InsertRequest(body, calendarId);
 
+        public DeleteRequest Delete(string calendarId, string eventId) => new DeleteRequest(calendarId, eventId);
+
         public PatchRequest Patch(Data.Event body, string calendarId, string eventId) => new PatchRequest(body, calendarId, eventId);
 
         public class ListRequest : CalendarRequest<Data.Events>
@@ -105,6 +107,18 @@ namespace Google.Apis.Calendar.v3
             public Data.Event Body { get; }
             public string CalendarId { get; }
             public int? SupportsAttachments { get; set; }
+        }
+
+        public class DeleteRequest : CalendarRequest<string>
+        {
+            public DeleteRequest(string calendarId, string eventId)
+            {
+                CalendarId = calendarId;
+                EventId = eventId;
+            }
+
+            public string CalendarId { get; }
+            public string EventId { get; }
         }
 
         public class PatchRequest : CalendarRequest<Data.Event>

@@ -182,7 +182,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         public PageSetup PageSetup => throw Host.Missing();
         public dynamic SlideShowSettings => throw Host.Missing();
         public dynamic SlideShowWindow => throw Host.Missing();
-        public dynamic Windows => throw Host.Missing();
+        public DocumentWindows Windows => throw Host.Missing();
         public string FullName => throw Host.Missing();
         public string Name => throw Host.Missing();
         public string Path => throw Host.Missing();
@@ -195,6 +195,28 @@ namespace Microsoft.Office.Interop.PowerPoint
         public void Export(string Path, string FilterName, int ScaleWidth = 0, int ScaleHeight = 0) => throw Host.Missing();
         public dynamic NewWindow() => throw Host.Missing();
         public void Close() => throw Host.Missing();
+    }
+
+    public class DocumentWindows : IEnumerable
+    {
+        internal DocumentWindows()
+        {
+        }
+
+        public int Count => 0;
+        public DocumentWindow this[int index] => throw Host.Missing();
+        public IEnumerator GetEnumerator() => throw Host.Missing();
+    }
+
+    public class DocumentWindow
+    {
+        internal DocumentWindow()
+        {
+        }
+
+        public dynamic View => throw Host.Missing();
+        public Selection Selection => throw Host.Missing();
+        public void Activate() => throw Host.Missing();
     }
 
     public class Slides : IEnumerable
@@ -238,6 +260,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         }
 
         public Shapes Shapes => throw Host.Missing();
+        public dynamic Parent => throw Host.Missing();
         public int SlideIndex => throw Host.Missing();
         public int SlideID => throw Host.Missing();
         public int SlideNumber => throw Host.Missing();
@@ -287,6 +310,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         public float Height { get; set; }
         public float Rotation { get; set; }
         public int Id => throw Host.Missing();
+        public dynamic Parent => throw Host.Missing();
         public Core.MsoTriState HasTextFrame => throw Host.Missing();
         public Core.MsoTriState Visible { get; set; }
         public Core.MsoTriState LockAspectRatio { get; set; }
