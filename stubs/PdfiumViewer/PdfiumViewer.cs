@@ -2,7 +2,8 @@
 // counts, page sizes, page pictures and printing. Pages are drawn by the served Docnet.Core package
 // (native pdfium) where its library loads; where it does not (no pdfium for this machine), the page
 // count and sizes come from PDFsharp and each page picture is a blank white page.
-// Mono finds Docnet's "pdfium" through Docnet.Core.dll.config (dllmap to pdfium.so) beside it.
+// Docnet's pdfium.so (soname libpdfium.so) is loaded by its full path first, so that Mono's lookup of
+// "libpdfium.so" finds the library already loaded.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -64,6 +65,7 @@ namespace PdfiumViewer
                 if (_pdfiumLoads.HasValue) return _pdfiumLoads.Value;
                 try
                 {
+                    PreloadPdfium();
                     DocLib.Instance.GetLastError();
                     _pdfiumLoads = true;
                 }
@@ -72,6 +74,34 @@ namespace PdfiumViewer
                     _pdfiumLoads = false;
                 }
                 return _pdfiumLoads.Value;
+            }
+        }
+
+        [DllImport("libdl.so.2", EntryPoint = "dlopen")]
+        private static extern IntPtr DlOpen(string fileName, int flags);
+
+        /// <summary>On Linux, loads the pdfium.so that the Docnet.Core package puts beside it.</summary>
+        private static void PreloadPdfium()
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Unix) return;
+            string folder = Path.GetDirectoryName(typeof(DocLib).Assembly.Location) ?? string.Empty;
+            string arch = RuntimeInformation.ProcessArchitecture == Architecture.Arm64 ? "linux-arm64"
+                : RuntimeInformation.ProcessArchitecture == Architecture.Arm ? "linux-arm" : "linux";
+            foreach (string candidate in new[] { Path.Combine(folder, "runtimes", arch, "native", "pdfium.so"), Path.Combine(folder, "pdfium.so") })
+            {
+                if (!File.Exists(candidate)) continue;
+                try
+                {
+                    if (DlOpen(candidate, 0x102) != IntPtr.Zero) return; // RTLD_NOW | RTLD_GLOBAL
+                }
+                catch (DllNotFoundException)
+                {
+                    return;
+                }
+                catch (EntryPointNotFoundException)
+                {
+                    return;
+                }
             }
         }
 
