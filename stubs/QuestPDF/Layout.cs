@@ -593,7 +593,25 @@ namespace QuestPDF.Layout
             }
         }
 
+        // The last layout, reused while the width, page numbers and inherited style stay the same.
+        private float _cachedWidth = -1f;
+        private int _cachedPage = -1, _cachedTotal = -1;
+        private TextStyle _cachedStyle;
+        private List<Line> _cachedLines;
+
         private List<Line> Lines(Ctx c, float width)
+        {
+            if (_cachedLines != null && _cachedWidth == width && _cachedPage == c.PageNumber && _cachedTotal == c.TotalPages && ReferenceEquals(_cachedStyle, c.Style))
+                return _cachedLines;
+            _cachedLines = Layout(c, width);
+            _cachedWidth = width;
+            _cachedPage = c.PageNumber;
+            _cachedTotal = c.TotalPages;
+            _cachedStyle = c.Style;
+            return _cachedLines;
+        }
+
+        private List<Line> Layout(Ctx c, float width)
         {
             var lines = new List<Line>();
             var line = new Line();
