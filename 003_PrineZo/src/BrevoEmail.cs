@@ -381,7 +381,7 @@ namespace PrineZo
                 ReplyToName = replyToName,
                 CopyTo = copyTo == null ? new List<string>() : copyTo.ToList(),
                 Tags = tags == null ? new List<string>() : tags.ToList(),
-                Headers = headers == null ? new Dictionary<string, string>() : new Dictionary<string, string>(headers),
+                Headers = headers == null ? new Dictionary<string, string>() : headers.ToDictionary(pair => pair.Key, pair => pair.Value),
                 Attachments = attachments == null ? new List<BrevoAttachment>() : attachments.ToList()
             };
 

@@ -130,7 +130,7 @@ namespace PrineZo
                 var code = response.StatusCode;
                 // A 429 body is still returned so the JSON reader can see the site's answer
                 // instead of an empty string.
-                if (code == HttpStatusCode.OK || code == HttpStatusCode.TooManyRequests)
+                if (code == HttpStatusCode.OK || code == (HttpStatusCode)429)
                 {
                     return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 }

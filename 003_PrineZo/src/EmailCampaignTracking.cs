@@ -198,7 +198,7 @@ public static class EmailResendRules
     /// </summary>
     public static int ClampDelayDays(int days) => days < MinimumDelayDays ? MinimumDelayDays : (days > MaximumDelayDays ? MaximumDelayDays : days);
     /// <summary>A resend may be offered only for these kinds.</summary>
-    public static bool Allows(EmailSendKind kind) => kind == EmailSendKind.SingleOrSmallGroup || kind == EmailSendKind.NewsletterAndCalendar || kind == EmailSendKind.Other;
+    public static bool Allows(EmailSendKind kind) => kind == EmailSendKind.Newsletter || kind == EmailSendKind.NewsletterAndCalendar || kind == EmailSendKind.Other;
     public static bool IsEligible(EmailRecipientRecord recipient, bool clicked, bool suppressed, EmailResendAudience audience)
     {
         // Only rows that reached sent or delivered qualify, so pending and failed recipients are

@@ -150,9 +150,9 @@ namespace PrineZo
             // With no audience chosen there is no plan, so sending goes ahead with no resend
             // scheduled.
             if (!_open.Checked && !_click.Checked) return null;
-            // DidNotOpen wins if both boxes are ticked, although Exclusive keeps that from
+            // NoOpen wins if both boxes are ticked, although Exclusive keeps that from
             // happening. The subject is trimmed, so an all-space entry becomes empty.
-            return new EmailResendPlan { Enabled = true, Audience = _open.Checked ? EmailResendAudience.DidNotOpen : EmailResendAudience.DidNotClick, DelayDays = EmailResendRules.ClampDelayDays((int)_days.Value), Subject = _subject.Text.Trim() };
+            return new EmailResendPlan { Enabled = true, Audience = _open.Checked ? EmailResendAudience.NoOpen : EmailResendAudience.NoClick, DelayDays = EmailResendRules.ClampDelayDays((int)_days.Value), Subject = _subject.Text.Trim() };
         }
 
         private void CloseWith(bool send, EmailResendPlan plan)

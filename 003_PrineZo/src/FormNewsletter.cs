@@ -687,7 +687,7 @@ public sealed class FormNewsletter : Form
         }
         // The count shown is after duplicate addresses were merged, so it is the number of emails
         // that will be attempted.
-        EmailResendDialogResult choice = FormEmailResendChoice.Show(this, string.Format(CultureInfo.CurrentCulture, Strings.Newsletter_ConfirmSend, people.Count), Strings.Newsletter_SendYes, Strings.Newsletter_SendNo);
+        EmailResendDialogResult choice = FormEmailResendChoice.Show(this, string.Format(CultureInfo.CurrentCulture, Strings.Newsletter_ConfirmSend, people.Count), Strings.Newsletter_SendYes, Strings.Newsletter_SendNo, true);
         if (!choice.Send)
         {
             return;

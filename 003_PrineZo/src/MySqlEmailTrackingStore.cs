@@ -801,7 +801,7 @@ namespace PrineZo {
             return new EmailResendSchedule {
                 SendPublicId = reader.GetString(0),
                 DueUtc = DateTime.SpecifyKind(reader.GetDateTime(1), DateTimeKind.Utc),
-                Audience = Enum.TryParse<EmailResendAudience>(reader.GetString(2), out var audience) ? audience : EmailResendAudience.None,
+                Audience = Enum.TryParse<EmailResendAudience>(reader.GetString(2), out var audience) ? audience : EmailResendRules.DefaultAudience,
                 Subject = reader.GetString(3),
                 Status = reader.GetString(4),
                 ResendPublicId = reader.GetString(5),

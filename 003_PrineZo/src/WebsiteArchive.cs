@@ -118,7 +118,7 @@ namespace PrineZo
                 if (!string.IsNullOrEmpty(folder)) Directory.CreateDirectory(folder);
                 // Unlike the backup file, this archive is written in place, so a failed download
                 // leaves a partial zip at zipPath.
-                await using var output = new FileStream(
+                using var output = new FileStream(
                     zipPath, FileMode.Create, FileAccess.Write, FileShare.None);
                 long offset = 0;
                 long total;

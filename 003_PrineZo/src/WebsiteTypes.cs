@@ -66,6 +66,8 @@ public sealed class WebsiteHostChoice
     /// <summary>False when the host is reached without an SFTP sign-in (the plugin does the work).</summary>
     public bool NeedsSignIn { get; init; }
     public bool UsesKeyFile { get; init; }
+    /// <summary>The host's own page on how to find the SFTP sign-in; empty shows the built-in help.</summary>
+    public string HelpUrl { get; init; } = string.Empty;
 }
 
 /// <summary>When the church website is backed up, what is included, where it goes and how many are kept.</summary>
