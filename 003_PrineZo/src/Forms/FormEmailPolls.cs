@@ -112,7 +112,7 @@ namespace PrineZo.Forms
                 // In Leader mode, a row is kept only if it targets a group roster and that group
                 // is one this user leads. Every other audience kind is hidden.
                 if (_mode == EmailPollScreenMode.Leader
-                    && (poll.AudienceKind != EmailPollAudienceKind.GroupRoster
+                    && (poll.AudienceKind != EmailPollAudienceKind.NotificationGroup
                     || !_leaderGroups.Contains(poll.AudienceId)))
                 {
                     continue;
