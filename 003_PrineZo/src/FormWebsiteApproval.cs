@@ -2256,7 +2256,7 @@ public sealed class FormWebsiteApproval : Form
                 var email = ChooseInviteEmail(person, pickedName, request.Email);
                 return email != null && SendMemberSignInInvite(person.PersonId, pickedName, email, request.Language);
 
-            case MemberSignInDecision.CreateNew:
+            case MemberSignInDecision.AddNew:
             case MemberSignInDecision.AddToHousehold:
                 // FamilyId is used only when adding to a household; a new person gets household
                 // zero.
