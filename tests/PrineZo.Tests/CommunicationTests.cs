@@ -136,4 +136,101 @@ public class CommunicationTests
         Assert.False(EmailTrackToken.IsSafeDestination("mailto:a@b.c"));
         Assert.False(EmailTrackToken.IsSafeDestination("/relative"));
     }
+
+    // --- Polls: votes, counts and who is asked ----------------------------------------------------
+
+    private static EmailPollDefinition ChoicePoll(bool multiple, DateTime? closes = null) => new EmailPollDefinition
+    {
+        PollId = 5,
+        Question = "Which Sunday for the picnic?",
+        Kind = EmailPollKind.MultipleChoice,
+        AllowMultiple = multiple,
+        ClosesAtUtc = closes,
+        Options = EmailPollRules.ChoiceOptions(new[] { "June 7", "June 14", "June 21" })
+    };
+
+    [Fact]
+    public void Poll_votes_are_counted_per_choice_and_percent_is_of_people()
+    {
+        EmailPollDefinition poll = ChoicePoll(multiple: true);
+        var votes = new Dictionary<int, EmailPollVote>();
+        DateTime now = new DateTime(2026, 5, 1, 12, 0, 0, DateTimeKind.Utc);
+        string first = poll.Options[0].Key, second = poll.Options[1].Key;
+
+        Assert.Equal(EmailPollVoteOutcome.Recorded, EmailPollRules.ReplaceSelection(poll, votes, 1, new[] { second, first, first }, now));
+        Assert.Equal(EmailPollVoteOutcome.Recorded, EmailPollRules.ReplaceSelection(poll, votes, 2, new[] { first }, now));
+        // The poll's own order is stored, whatever order the boxes were ticked in.
+        Assert.Equal(first + "|" + second, votes[1].OptionKey);
+
+        var counts = EmailPollRules.Counts(poll, votes.Values.ToList());
+        Assert.Equal(2, counts[0].Count);
+        Assert.Equal(1, counts[1].Count);
+        Assert.Equal(0, counts[2].Count);
+        Assert.Equal(100, EmailPollRules.Percent(counts[0].Count, votes.Count));
+        Assert.Equal(50, EmailPollRules.Percent(counts[1].Count, votes.Count));
+
+        // An unknown key refuses the whole selection and leaves the earlier answer in place.
+        Assert.Equal(EmailPollVoteOutcome.BadOption, EmailPollRules.ReplaceSelection(poll, votes, 1, new[] { first, "nope" }, now));
+        Assert.Equal(first + "|" + second, votes[1].OptionKey);
+        // An empty selection takes the vote back.
+        EmailPollRules.ReplaceSelection(poll, votes, 2, Array.Empty<string>(), now);
+        Assert.False(votes.ContainsKey(2));
+    }
+
+    [Fact]
+    public void Poll_refuses_votes_once_closed_and_single_choice_takes_one_key()
+    {
+        DateTime closes = new DateTime(2026, 5, 1, 12, 0, 0, DateTimeKind.Utc);
+        EmailPollDefinition single = ChoicePoll(multiple: false, closes);
+        var votes = new Dictionary<int, EmailPollVote>();
+        string key = single.Options[0].Key;
+        Assert.Equal(EmailPollVoteOutcome.BadOption, EmailPollRules.ReplaceSelection(single, votes, 3, new[] { key, single.Options[1].Key }, closes.AddHours(-1)));
+        Assert.Equal(EmailPollVoteOutcome.Recorded, EmailPollRules.Record(single, votes, 3, key.ToUpperInvariant(), closes.AddHours(-1)));
+        // The close instant itself is closed.
+        Assert.Equal(EmailPollVoteOutcome.Closed, EmailPollRules.Record(single, votes, 4, key, closes));
+        Assert.Equal(EmailPollVoteOutcome.BadPerson, EmailPollRules.Record(single, votes, 0, key, closes.AddHours(-1)));
+
+        Assert.Equal(EmailPollRules.StatusClosed, EmailPollRules.Lifecycle(EmailPollRules.StatusOpen, null, closes, closes));
+        Assert.Equal(EmailPollRules.StatusDraft, EmailPollRules.Lifecycle("Closed", null, closes, closes.AddDays(-1)));
+    }
+
+    [Fact]
+    public void Poll_mail_goes_only_to_opted_in_addresses_each_once()
+    {
+        var candidates = new List<EmailPollPerson>
+        {
+            new EmailPollPerson { PersonId = 1, Name = "Ada", Email = "ada@example.org", EmailOptIn = true },
+            new EmailPollPerson { PersonId = 1, Name = "Ada again", Email = "ada2@example.org", EmailOptIn = true },
+            new EmailPollPerson { PersonId = 2, Name = "Ben", Email = "ben@example.org", EmailOptIn = false },
+            new EmailPollPerson { PersonId = 3, Name = "Cy", Email = "not-an-address", EmailOptIn = true },
+        };
+        EmailPollAudienceResult result = EmailPollAudience.Select(EmailPollAudienceKind.AllMembers, false, candidates);
+        Assert.Equal(new[] { "ada@example.org" }, result.Recipients.Select(person => person.Email));
+        // A newsletter poll cannot be mailed while no newsletter service is connected.
+        Assert.True(EmailPollAudience.Select(EmailPollAudienceKind.Newsletter, false, candidates).NewsletterUnavailable);
+
+        // Non-responders are the asked people without a vote.
+        var waiting = EmailPollRules.NonResponders(candidates.Skip(1).ToList(), new[] { new EmailPollVote { PersonId = 1, OptionKey = "yes" } });
+        Assert.Equal(new[] { 2, 3 }, waiting.Select(person => person.PersonId));
+
+        // Each ballot link is signed for its own voter.
+        EmailPollDefinition poll = ChoicePoll(multiple: false);
+        var links = EmailPollMail.Links("https://church.example/wp-json/lorlevel/v1/announcements", "site-key", poll, 42);
+        Assert.Equal(3, links.Count);
+        Assert.StartsWith("https://church.example/?lorlevel_poll=", links[0].Url);
+        Assert.Contains(Uri.EscapeDataString(EmailPollToken.Sign(5, 42, "site-key")), links[0].Url);
+        Assert.Empty(EmailPollMail.Links("https://church.example", "site-key", poll, 0));
+    }
+
+    // --- Website approval queue: what the reading pane marks -----------------------------------
+
+    [Fact]
+    public void Approval_queue_marks_links_in_a_flagged_request()
+    {
+        string text = "Please pray. Visit https://spam.example/win now.";
+        var spans = ApprovalQueueBody.Highlights(text, PrayerJunkFlags.Join(new[] { PrayerJunkFlags.Link }), "Please pray.");
+        Assert.Contains(spans, span => span.Start == text.IndexOf("https://", StringComparison.Ordinal) && span.Length > 0);
+        // An unflagged request has nothing marked.
+        Assert.Empty(ApprovalQueueBody.Highlights(text, string.Empty, "Please pray."));
+    }
 }
