@@ -1,7 +1,6 @@
 using Google.Apis.Calendar.v3.Data;
 using MimeKit;
-using PeopleDatabase;
-using PrineZoDatabase;
+using static PrineZo.PeopleDatabase;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -51,7 +50,7 @@ public partial class FormCalendar : Form
         }
 
         Dictionary<int, Person> byId = new();
-        foreach (Person person in PeopleDatabase.PeopleDatabase.Instance.GetPeopleByIds(ids))
+        foreach (Person person in PeopleDatabase.Instance.GetPeopleByIds(ids))
         {
             // Records with a non-positive PersonId are dropped. A repeated id keeps the last
             // record returned.
