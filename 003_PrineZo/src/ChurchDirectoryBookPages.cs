@@ -1,6 +1,7 @@
 using QuestPDF.Fluent;
 using QuestPDF.Infrastructure;
 using QuestPDF.Helpers;
+using Color = QuestPDF.Infrastructure.Color;
 
 namespace PrineZo;
 

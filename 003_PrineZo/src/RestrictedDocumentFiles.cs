@@ -10,6 +10,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using PdfiumViewer;
 using QuestPDF.Fluent;
+using Color = System.Drawing.Color;
 using QuestPDF.Helpers;
 using QuestPDF.Infrastructure;
 
