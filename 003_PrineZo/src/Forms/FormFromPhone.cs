@@ -214,7 +214,7 @@ namespace PrineZo.Forms
             _qr.Size = new Size(300, 300);
             _qr.SizeMode = PictureBoxSizeMode.Zoom;
             _qr.BackColor = Color.White;
-            LorleVelToolTips.Set(_qr, "PhonePhoto_QrCode_ToolTip", mirrorToAccessibility: false);
+            LorleVelToolTips.Set(_qr, "PhonePhoto_QrCode_ToolTip");
 
             _status.Name = "LabelPhoneStatus";
             _status.Location = new Point(344, 88);
@@ -223,12 +223,12 @@ namespace PrineZo.Forms
             _status.ForeColor = RockTheme.Label;
             _status.Text = Strings.Get("PhonePhoto_Starting");
             _status.UseMnemonic = false;
-            LorleVelToolTips.Set(_status, "PhonePhoto_Status_ToolTip", mirrorToAccessibility: false);
+            LorleVelToolTips.Set(_status, "PhonePhoto_Status_ToolTip");
 
             _progress.Name = "ProgressPhonePhoto";
             _progress.Location = new Point(344, 300);
             _progress.Size = new Size(472, 22);
-            LorleVelToolTips.Set(_progress, "PhonePhoto_Progress_ToolTip", mirrorToAccessibility: false);
+            LorleVelToolTips.Set(_progress, "PhonePhoto_Progress_ToolTip");
 
             var note = PhoneForms.Lead(Strings.Get("PhonePhoto_Note"), new Rectangle(24, 400, 792, 76));
             note.Font = new Font("Segoe UI", 12F);
@@ -615,7 +615,7 @@ namespace PrineZo.Forms
             // The first item is selected, so Enter or Use works without a click. After sorting,
             // that item is a phone whenever there is one.
             if (_list.Items.Count > 0) _list.SelectedIndex = 0;
-            LorleVelToolTips.Set(_list, "PhoneCamera_List_ToolTip", mirrorToAccessibility: false);
+            LorleVelToolTips.Set(_list, "PhoneCamera_List_ToolTip");
 
             RockBottomBar bar = PhoneForms.Bar(this);
             RockPillButton use = PhoneForms.Pill("ButtonUseCamera", Strings.Get("PhoneCamera_ButtonUse_Text"),
