@@ -74,8 +74,7 @@ namespace PrineZo
                     inbox.Search(SearchQuery.SubjectContains("Nursery Schedule"));
                 // Uids only grow within one folder, so sorting by Id and taking the last 40 keeps
                 // the most recently added matches.
-                foreach (MailKit.UniqueId id in System.Linq.Enumerable.TakeLast(
-                    System.Linq.Enumerable.OrderBy(found, x => x.Id), 40))
+                foreach (MailKit.UniqueId id in System.Linq.Enumerable.OrderBy(found, x => x.Id).TakeLast(40))
                 {
                     MimeKit.MimeMessage message = inbox.GetMessage(id);
                     pieces.Add(new NurseryMailPiece

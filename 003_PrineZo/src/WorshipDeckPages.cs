@@ -440,7 +440,7 @@ namespace PrineZo
         {
             // Pages in view plus two spare are drawn first; the rest of the deck follows in order
             // so that later scrolling finds pages already cached.
-            var visible = WorshipDeckPageLayout.PagesToDraw(_boxes, _offset, ClientSize.Height, spare: 2);
+            var visible = WorshipDeckPageLayout.PagesToDraw(_boxes, _offset, ClientSize.Height, lookahead: 2);
             var wanted = new HashSet<int>(visible);
             foreach (int index in visible)
             {
