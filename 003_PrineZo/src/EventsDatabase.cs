@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using MySqlConnector;
-using PrineZo.Internal;
 using System.Windows.Forms;
 
 namespace PrineZo

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using PdfiumViewer;
 using PrineZo.UI;
-using PrineZo.Views;
 
 namespace PrineZo
 {

@@ -1,9 +1,7 @@
 using System.Globalization;
 using System.IO.Compression;
 using QuestPDF.Infrastructure;
-using PrineZo.Kiosk;
 using PrineZo.Properties;
-using PrineZo.Resources;
 using PrineZo.Security;
 using PrineZo.UI;
 

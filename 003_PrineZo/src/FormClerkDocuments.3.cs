@@ -1,8 +1,6 @@
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;
 using PrineZo.CustomControls;
-using PrineZo.Mac;
-using PrineZo.Speedy;
 using PrineZo.UI;
 using System.Globalization;
 using System.Text;

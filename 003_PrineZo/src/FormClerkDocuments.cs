@@ -9,9 +9,7 @@ using System.Text.Json;
 using System.Windows.Forms;
 using PrineZo.CustomControls;
 using PrineZo.HelpForms;
-using PrineZo.RepySmarty;
 using PrineZo.UI;
-using PrineZo.Utility;
 
 namespace PrineZo
 {

@@ -1,5 +1,4 @@
 using PrineZo.UI;
-using PrineZo.Windows;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

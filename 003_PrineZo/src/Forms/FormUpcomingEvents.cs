@@ -1,5 +1,3 @@
-using PrineZo.AnnouncementsWeb;
-using PrineZo.AnnouncementsApp;
 
 
 
