@@ -1,4 +1,3 @@
-using PrineZo.Cameras;
 
 namespace PrineZo.Camera;
 

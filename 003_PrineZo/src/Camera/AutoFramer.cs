@@ -2,22 +2,6 @@ using System.Globalization;
 
 namespace PrineZo.Camera;
 
-/// <summary>What the motors can be asked to do.</summary>
-public enum FramingAction
-{
-    /// <summary>No one in view. Turn around slowly looking for them.</summary>
-    Search,
-
-    /// <summary>Pulse the pan and tilt motors toward the subject.</summary>
-    Pan,
-
-    /// <summary>Change the zoom by <see cref="FramingStep.ZoomFraction"/>.</summary>
-    Zoom,
-
-    /// <summary>Framed. Stop adjusting.</summary>
-    Hold,
-}
-
 /// <summary>Where and how large the subject should sit in the picture, as fractions of the frame.</summary>
 public sealed class FramingGoal
 {

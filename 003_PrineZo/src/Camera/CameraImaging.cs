@@ -1,4 +1,3 @@
-using PrineZo.Adult.Photos;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;

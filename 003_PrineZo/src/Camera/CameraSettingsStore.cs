@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using PrineZo.Adult.Photos;
 
 namespace PrineZo.Camera;
 
