@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Application = Microsoft.Office.Interop.PowerPoint.Application;
-using PrineZo.Mail;
 using PrineZo.UI;
 
 namespace PrineZo
