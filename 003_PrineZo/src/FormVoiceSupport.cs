@@ -1262,7 +1262,7 @@ namespace PrineZo
                 return null;
             }
 
-            await using var _stream = File.OpenRead(_configPath);
+            using var _stream = File.OpenRead(_configPath);
             VoiceModel? _model = await System.Text.Json.JsonSerializer.DeserializeAsync<VoiceModel>(_stream);
 
             if (_model == null)

@@ -21,10 +21,10 @@ public sealed class PresenterFollowAudio : IDisposable
         List<string> names = new();
         try
         {
-            int count = WaveIn.DeviceCount;
+            int count = WaveInEvent.DeviceCount;
             for (int i = 0; i < count; i++)
             {
-                names.Add(WaveIn.GetCapabilities(i).ProductName);
+                names.Add(WaveInEvent.GetCapabilities(i).ProductName);
             }
         }
         catch (Exception ex)

@@ -196,8 +196,8 @@ public static class VoiceProgramDownload
         }
         using HttpResponseMessage response = await Http.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false);
         response.EnsureSuccessStatusCode();
-        await using (Stream input = await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false))
-        await using (FileStream output = File.Create(partial))
+        using (Stream input = await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false))
+        using (FileStream output = File.Create(partial))
         {
             await input.CopyToAsync(output, cancellationToken).ConfigureAwait(false);
         }

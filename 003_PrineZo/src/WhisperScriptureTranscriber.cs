@@ -68,13 +68,13 @@ public sealed class WhisperScriptureTranscriber : IScriptureTranscriber
 
         Directory.CreateDirectory(_folder);
 
-        using Stream model = await WhisperGgmlDownloader.GetGgmlModelAsync(
+        using Stream model = await WhisperGgmlDownloader.Default.GetGgmlModelAsync(
             GgmlType.Base, QuantizationType.NoQuantization, cancellationToken).ConfigureAwait(false);
 
         // Write beside the target and rename, so a dropped connection never leaves a half-written
         // file that looks like a finished model on the next check.
         string temporary = ModelPath + ".part";
-        await using (FileStream file = File.Create(temporary))
+        using (FileStream file = File.Create(temporary))
             await model.CopyToAsync(file, cancellationToken).ConfigureAwait(false);
 
         // The old file is deleted first because File.Move without overwrite throws when the target
