@@ -1,0 +1,143 @@
+using OBSWebsocketDotNet.Types;
+using PrineZo.Camera;
+using Xunit;
+
+namespace PrineZo.Tests;
+
+// Live stream, the ProPresenter and OBS services, cameras and auto-framing: the rules each job
+// rests on, through the project's own classes.
+public class StreamTests
+{
+    // --- Booth watch: what happens when ProPresenter stops answering --------------------------------
+
+    [Fact]
+    public void Booth_down_alerts_staff_with_either_switch_and_shows_the_stage_message_only_with_fallback()
+    {
+        Assert.Equal(new BoothFallbackAction(true, false), BoothFallbackRules.OnDown(boothWatchEnabled: true, fallbackEnabled: false));
+        Assert.Equal(new BoothFallbackAction(true, true), BoothFallbackRules.OnDown(boothWatchEnabled: false, fallbackEnabled: true));
+        Assert.Equal(new BoothFallbackAction(false, false), BoothFallbackRules.OnDown(boothWatchEnabled: false, fallbackEnabled: false));
+    }
+
+    // --- Live Stream: stream credentials and the start/stop button ----------------------------------
+
+    [Fact]
+    public void Stream_credentials_name_what_is_missing_and_take_the_first_saved_key()
+    {
+        Assert.Equal(StreamCredentialMissing.None, StreamCredentialCheck.Missing("rtmp://a.example/live", "key"));
+        Assert.Equal(StreamCredentialMissing.ServerUrlAndStreamKey, StreamCredentialCheck.Missing(" ", ""));
+        // With one blank, only that one is named.
+        Assert.Equal(StreamCredentialMissing.StreamKey, StreamCredentialCheck.Missing("rtmp://a.example/live", " "));
+        Assert.Equal(StreamCredentialMissing.ServerUrl, StreamCredentialCheck.Missing(null, "key"));
+
+        // The saved setting wins, trimmed; a key typed on the open form is the last resort.
+        Assert.Equal("abc", StreamCredentialCheck.ResolveStreamKey("  abc ", "secret", "typed"));
+        Assert.Equal("typed", StreamCredentialCheck.ResolveStreamKey("", "  ", " typed"));
+        Assert.Equal("", StreamCredentialCheck.ResolveStreamKey(null, null, null));
+    }
+
+    [Fact]
+    public void Stream_button_keeps_a_reconnecting_broadcast_stoppable()
+    {
+        // While the link is retried, a stream still on the air offers Stop; one not yet on offers nothing to click.
+        Assert.Equal(StreamTogglePhase.Stop, StreamToggle.FromOutput(OutputState.OBS_WEBSOCKET_OUTPUT_STOPPED, "RECONNECTING", isActive: true));
+        Assert.Equal(StreamTogglePhase.Starting, StreamToggle.FromOutput(OutputState.OBS_WEBSOCKET_OUTPUT_STARTED, "RECONNECTING", isActive: false));
+        Assert.Equal(StreamTogglePhase.Stop, StreamToggle.FromOutput(OutputState.OBS_WEBSOCKET_OUTPUT_RECONNECTED, null, isActive: false));
+        Assert.Equal(StreamTogglePhase.Stopping, StreamToggle.FromOutput(OutputState.OBS_WEBSOCKET_OUTPUT_STOPPING, "", isActive: true));
+        Assert.Equal(StreamTogglePhase.Stop, StreamToggle.FromStatus(isActive: true, isReconnecting: true));
+        Assert.Equal(StreamTogglePhase.Starting, StreamToggle.FromStatus(isActive: false, isReconnecting: true));
+    }
+
+    // --- ProPresenter: which versions the services were tested against -----------------------------
+
+    [Fact]
+    public void ProPresenter_version_gate_accepts_7_9_and_later_and_refuses_bad_json()
+    {
+        Assert.True(ProPresenterVersionGate.IsTested("{\"api_version\":1}"));
+        // The minor compares as a number: 7.10 is after 7.9, 7.8 is before it.
+        Assert.True(ProPresenterVersionGate.IsTested("{\"application_version\":\"7.10.2\"}"));
+        Assert.False(ProPresenterVersionGate.IsTested("{\"application_version\":\"7.8\"}"));
+        Assert.False(ProPresenterVersionGate.IsTested("{\"api_version\":"));
+        Assert.False(ProPresenterVersionGate.IsTested(""));
+    }
+
+    // --- Cameras: framing mode, duplicate faces, portrait crop, angles ------------------------------
+
+    [Fact]
+    public void Framing_is_single_at_check_in_whatever_is_chosen_and_group_for_a_household_by_faces()
+    {
+        Assert.Equal(FramingMode.Single, FramingModeRules.Decide(CameraPhotoContext.Child(), 3, FramingMode.Group));
+        // A household with nothing seen yet trusts the expected count.
+        Assert.Equal(FramingMode.Group, FramingModeRules.Decide(CameraPhotoContext.Household(4), 0, null));
+        Assert.Equal(FramingMode.Single, FramingModeRules.Decide(CameraPhotoContext.Household(4), 1, null));
+        // The operator's choice wins away from check-in.
+        Assert.Equal(FramingMode.Single, FramingModeRules.Decide(CameraPhotoContext.Household(4), 3, FramingMode.Single));
+        Assert.True(FramingModeRules.CountMismatch(CameraPhotoContext.Household(3), 2));
+        Assert.False(FramingModeRules.CountMismatch(CameraPhotoContext.Household(3), 0));
+        Assert.False(FramingModeRules.CountMismatch(CameraPhotoContext.Child(), 2));
+    }
+
+    [Fact]
+    public void A_face_seen_twice_by_overlapping_parts_counts_once_keeping_the_surer_one()
+    {
+        var sure = new FaceBox(0.40, 0.30, 0.10, 0.12, 0.95);
+        var again = new FaceBox(0.41, 0.31, 0.10, 0.12, 0.60);
+        var inside = new FaceBox(0.42, 0.33, 0.05, 0.05, 0.70);
+        var other = new FaceBox(0.70, 0.30, 0.10, 0.12, 0.80);
+
+        var kept = FaceMath.KeepBest(new[] { again, other, inside, sure });
+
+        Assert.Equal(2, kept.Count);
+        Assert.Same(sure, kept[0]);
+        Assert.Same(other, kept[1]);
+        // Boxes that only touch share nothing.
+        Assert.Equal(0, FaceMath.Overlap(new FaceBox(0, 0, 0.1, 0.1, 1), new FaceBox(0.1, 0, 0.1, 0.1, 1)));
+    }
+
+    [Fact]
+    public void Portrait_crop_keeps_its_shape_and_stays_inside_the_picture()
+    {
+        // A face at the very top-left corner: the cut is pushed back inside, not cut short.
+        var corner = PhotoCrop.ForPortrait(new FaceBox(0.0, 0.0, 0.1, 0.1, 1), 1920, 1080);
+        Assert.Equal(0, corner.X);
+        Assert.Equal(0, corner.Y);
+        Assert.Equal(0.8, corner.Width / (double)corner.Height, 2);
+
+        // A face too big for the picture shrinks the cut to fit, still 4:5.
+        var big = PhotoCrop.ForPortrait(new FaceBox(0.3, 0.2, 0.4, 0.7, 1), 1000, 1000);
+        Assert.True(big.Height <= 1000 && big.X + big.Width <= 1000 && big.Y + big.Height <= 1000);
+        Assert.Equal(0.8, big.Width / (double)big.Height, 2);
+    }
+
+    [Fact]
+    public void Angle_from_centre_is_zero_in_the_middle_and_half_the_field_at_the_edge()
+    {
+        Assert.Equal(0, AutoFramer.AngleFromCenter(0.5, 60), 6);
+        Assert.Equal(30, AutoFramer.AngleFromCenter(1.0, 60), 6);
+        Assert.Equal(-30, AutoFramer.AngleFromCenter(0.0, 60), 6);
+    }
+
+    // --- Reolink cameras: replies, failures and the login lease ------------------------------------
+
+    [Fact]
+    public void Reolink_reply_sorts_failures_and_asks_for_a_new_login_only_on_session_codes()
+    {
+        var ok = ReolinkProtocol.ParseReply("[{\"cmd\":\"Login\",\"code\":0,\"value\":{\"Token\":{\"name\":\"abc\",\"leaseTime\":30}}}]");
+        Assert.Equal(CameraFailure.None, ReolinkProtocol.Classify(ok));
+        // A lease no longer than the renewal margin is raised to two minutes.
+        Assert.Equal("abc", ReolinkProtocol.ParseLoginToken(ok, out var lease));
+        Assert.Equal(120, lease);
+
+        var expired = ReolinkProtocol.ParseReply("{\"cmd\":\"PtzCtrl\",\"code\":1,\"error\":{\"rspCode\":-6,\"detail\":\"please login first\"}}");
+        Assert.True(ReolinkProtocol.NeedsNewLogin(expired));
+        var busy = ReolinkProtocol.ParseReply("[{\"cmd\":\"PtzCtrl\",\"code\":1,\"error\":{\"rspCode\":-5}}]");
+        Assert.False(ReolinkProtocol.NeedsNewLogin(busy));
+        Assert.Equal(CameraFailure.Busy, ReolinkProtocol.Classify(busy));
+        // Unknown codes are a wrong password on Login and a bad answer elsewhere.
+        Assert.Equal(CameraFailure.WrongPassword, ReolinkProtocol.Classify(ReolinkProtocol.ParseReply("[{\"cmd\":\"Login\",\"code\":1,\"error\":{\"rspCode\":-99}}]")));
+        Assert.Equal(CameraFailure.BadAnswer, ReolinkProtocol.Classify(ReolinkProtocol.ParseReply("[{\"cmd\":\"GetDevInfo\",\"code\":1,\"error\":{\"rspCode\":-99}}]")));
+
+        var notJson = Assert.Throws<CameraException>(() => ReolinkProtocol.ParseReply("<html>"));
+        Assert.Equal(CameraFailure.BadAnswer, notJson.Failure);
+        Assert.Throws<CameraException>(() => ReolinkProtocol.ParseReply("[]"));
+    }
+}
