@@ -1,0 +1,205 @@
+using Xunit;
+
+namespace PrineZo.Tests;
+
+// Calendar, year plan, facilities and church clerk: the rules the screens rest on, through the
+// project's own classes (YearPlanRules, ClerkAgendaRules).
+public class CalendarTests
+{
+    // --- Year plan: copy into next year ------------------------------------------------------------
+
+    [Fact]
+    public void Year_plan_copy_keeps_the_weekday_and_length_and_comes_back_as_a_draft()
+    {
+        var source = new YearPlanCopySource
+        {
+            Title = "Easter breakfast",
+            Ministry = "Men",
+            StartsAt = new DateTime(2027, 3, 14, 8, 0, 0),   // a Sunday
+            EndsAt = new DateTime(2027, 3, 14, 10, 30, 0),
+            PlannedCost = 120m,
+            FacilityId = 2,
+            RoomId = 7,
+            ReserveRoom = true,
+            Staffing = { new YearPlanStaffNeed { TeamId = 3, TeamName = "Kitchen", RoleName = "Cook", Count = 2 } }
+        };
+
+        YearPlanItemModel copy = Assert.Single(YearPlanRules.CopyIntoYear(new[] { source }, 2026));
+
+        // The same date in 2026 is a Saturday; the closest Sunday is the 15th.
+        Assert.Equal(new DateTime(2026, 3, 15, 8, 0, 0), copy.StartsAt);
+        Assert.Equal(new DateTime(2026, 3, 15, 10, 30, 0), copy.EndsAt);
+        Assert.Equal("Draft", copy.Status);
+        Assert.Equal(7, copy.RoomId);
+        // Staffing is copied, not shared: editing the copy leaves the source alone.
+        copy.Staffing[0].Count = 9;
+        Assert.Equal(2, source.Staffing[0].Count);
+    }
+
+    [Fact]
+    public void Year_plan_shift_never_leaves_the_target_year_and_a_reversed_range_has_no_length()
+    {
+        // Thursday 31 December 2026 into 2027: 31 December 2027 is a Friday, and the next
+        // Thursday falls in 2028, so the earlier Thursday is taken.
+        Assert.Equal(new DateTime(2027, 12, 30), YearPlanRules.ShiftToMatchingWeekday(new DateTime(2026, 12, 31), 2027));
+
+        (DateTime start, DateTime end) = YearPlanRules.ShiftRange(new DateTime(2027, 3, 14, 10, 0, 0), new DateTime(2027, 3, 14, 9, 0, 0), 2026);
+        Assert.Equal(start, end);
+        Assert.Empty(YearPlanRules.CopyIntoYear(null, 2026));
+    }
+
+    // --- Year plan: approval, saving, conflicts ---------------------------------------------------
+
+    [Fact]
+    public void Year_plan_edit_of_an_approved_item_goes_back_for_approval()
+    {
+        var approved = new YearPlanItemModel { ItemId = 5, Title = "Picnic", Status = "Approved", StartsAt = new DateTime(2026, 6, 1, 12, 0, 0), EndsAt = new DateTime(2026, 6, 1, 15, 0, 0) };
+        var moved = new YearPlanItemModel { ItemId = 5, Title = "Picnic", Status = "Approved", StartsAt = new DateTime(2026, 6, 8, 12, 0, 0), EndsAt = new DateTime(2026, 6, 8, 15, 0, 0) };
+
+        Assert.Equal("Proposed", YearPlanRules.StatusAfterSave(approved, moved));
+        Assert.Equal("Draft", YearPlanRules.StatusAfterSave(new YearPlanItemModel(), moved));
+
+        var draft = new YearPlanItemModel { ItemId = 6, Status = "Draft" };
+        Assert.Equal("Draft", YearPlanRules.StatusAfterSave(draft, moved));
+
+        Assert.True(YearPlanRules.CanSubmit("SentBack"));
+        Assert.False(YearPlanRules.CanApprove("Draft"));
+        Assert.True(YearPlanRules.PublishesToFacilities("Approved", true, 2));
+        Assert.False(YearPlanRules.PublishesToFacilities("Approved", true, null));
+    }
+
+    [Fact]
+    public void Year_plan_item_published_as_an_event_cannot_be_removed()
+    {
+        Assert.True(YearPlanRules.CanRemove(new YearPlanItemModel { Status = "Draft" }));
+        Assert.False(YearPlanRules.CanRemove(new YearPlanItemModel { Status = "Draft", PublishedEventId = 44 }));
+        Assert.False(YearPlanRules.CanRemove(new YearPlanItemModel { Status = "Approved" }));
+    }
+
+    [Fact]
+    public void Year_plan_validation_reports_the_first_rule_that_fails()
+    {
+        var start = new DateTime(2026, 9, 1, 18, 0, 0);
+        Assert.Equal("NeedTitle", YearPlanRules.ValidateItem(new YearPlanItemModel { Title = " ", StartsAt = start, EndsAt = start }));
+        Assert.Equal("NeedEnd", YearPlanRules.ValidateItem(new YearPlanItemModel { Title = "Supper", StartsAt = start, EndsAt = start }));
+        Assert.Equal("NeedCost", YearPlanRules.ValidateItem(new YearPlanItemModel { Title = "Supper", StartsAt = start, EndsAt = start.AddHours(2), PlannedCost = -1m }));
+        Assert.Equal("NeedStaff", YearPlanRules.ValidateItem(new YearPlanItemModel
+        {
+            Title = "Supper", StartsAt = start, EndsAt = start.AddHours(2),
+            Staffing = { new YearPlanStaffNeed { RoleName = "Server", Count = 0 } }
+        }));
+        Assert.Null(YearPlanRules.ValidateItem(new YearPlanItemModel { Title = "Supper", StartsAt = start, EndsAt = start.AddHours(2) }));
+    }
+
+    [Fact]
+    public void Year_plan_conflict_keep_mine_takes_the_stored_version_so_the_next_save_passes()
+    {
+        var mine = new YearPlanItemModel { ItemId = 0, Title = "Mine", RowVersion = 3 };
+        var theirs = new YearPlanItemModel { ItemId = 9, PlanId = 2, Title = "Theirs", RowVersion = 4 };
+
+        Assert.True(YearPlanRules.IsConflict(3, 4));
+        Assert.False(YearPlanRules.IsConflict(3, 0));
+
+        YearPlanItemModel kept = YearPlanRules.ResolveConflict(YearPlanRules.KeepMine, mine, theirs)!;
+        Assert.Equal("Mine", kept.Title);
+        Assert.Equal(4, kept.RowVersion);
+        Assert.Equal(9, kept.ItemId);
+        Assert.False(YearPlanRules.IsConflict(kept.RowVersion, theirs.RowVersion));
+        Assert.Null(YearPlanRules.ResolveConflict("keepmine", mine, theirs));
+    }
+
+    [Fact]
+    public void Year_plan_money_groups_ministries_ignoring_case_and_spaces()
+    {
+        IReadOnlyList<YearPlanMoneyLine> totals = YearPlanRules.PlannedTotals(new[]
+        {
+            new YearPlanItemModel { Ministry = "Youth", PlannedCost = 100m },
+            new YearPlanItemModel { Ministry = " youth ", PlannedCost = 50m },
+            new YearPlanItemModel { Ministry = "Music", PlannedCost = 20m }
+        });
+        Assert.Equal(2, totals.Count);
+        Assert.Equal(150m, totals.Single(t => t.Name == "Youth").Amount);
+
+        IReadOnlyList<YearPlanMinistryComparison> compared = YearPlanRules.Compare(totals, new[] { new YearPlanMoneyLine { Name = "Missions", Amount = 75m } });
+        Assert.Equal(75m, compared.Single(c => c.Ministry == "Missions").Spent);
+        Assert.Equal(0m, compared.Single(c => c.Ministry == "Missions").Planned);
+    }
+
+    // --- Facilities: room conflicts ---------------------------------------------------------------
+
+    [Fact]
+    public void Room_bookings_clash_only_in_the_same_facility_at_overlapping_times()
+    {
+        var nine = new DateTime(2026, 5, 3, 9, 0, 0);
+        var ten = nine.AddHours(1);
+        var eleven = nine.AddHours(2);
+
+        // Back to back in the same room is no clash.
+        Assert.False(YearPlanRules.RoomsOverlap(1, 4, nine, ten, 1, 4, ten, eleven));
+        Assert.True(YearPlanRules.RoomsOverlap(1, 4, nine, eleven, 1, 4, ten, eleven));
+        // Different rooms of one facility do not clash; the whole facility clashes with any room.
+        Assert.False(YearPlanRules.RoomsOverlap(1, 4, nine, eleven, 1, 5, nine, eleven));
+        Assert.True(YearPlanRules.RoomsOverlap(1, null, nine, eleven, 1, 5, nine, eleven));
+        Assert.False(YearPlanRules.RoomsOverlap(1, 4, nine, eleven, 2, 4, nine, eleven));
+    }
+
+    [Fact]
+    public void An_approved_booking_blocks_the_room_and_a_pending_one_only_asks()
+    {
+        var pending = new YearPlanRoomHit { Status = "pending", Source = "Facilities" };
+        var approved = new YearPlanRoomHit { Status = "Approved", Source = "Plan" };
+
+        Assert.Equal(YearPlanRoomDecision.AskAboutPending, YearPlanRules.DecideRoom(true, 1, new[] { pending }));
+        Assert.Equal(YearPlanRoomDecision.BlockedByApproved, YearPlanRules.DecideRoom(true, 1, new[] { pending, approved }));
+        Assert.Equal(YearPlanRoomDecision.Clear, YearPlanRules.DecideRoom(false, 1, new[] { approved }));
+    }
+
+    // --- Church clerk: meetings, quorum, votes, calendar ------------------------------------------
+
+    [Fact]
+    public void Clerk_quorum_is_confirmed_only_from_an_approved_roll()
+    {
+        Assert.Equal(ClerkAgendaRules.QuorumMet, ClerkAgendaRules.QuorumState(true, 12, 12));
+        Assert.Equal(ClerkAgendaRules.QuorumNotMet, ClerkAgendaRules.QuorumState(true, 11, 12));
+        Assert.Equal(ClerkAgendaRules.QuorumUnconfirmed, ClerkAgendaRules.QuorumState(false, 40, 12));
+        Assert.Equal(ClerkAgendaRules.QuorumUnconfirmed, ClerkAgendaRules.QuorumState(true, 40, 0));
+    }
+
+    [Fact]
+    public void Clerk_vote_counts_may_not_exceed_the_voting_members_present()
+    {
+        Assert.True(ClerkAgendaRules.CountsExceed(10, 3, null, 12));
+        Assert.False(ClerkAgendaRules.CountsExceed(9, 3, null, 12));
+        Assert.False(ClerkAgendaRules.CountsExceed(null, null, null, 0));
+    }
+
+    [Fact]
+    public void Clerk_notice_and_financial_month_are_counted_from_the_meeting_day()
+    {
+        var meeting = new DateTime(2026, 3, 15, 19, 0, 0);
+        Assert.Equal(new DateTime(2026, 3, 1), ClerkAgendaRules.NoticeDeadline(meeting, 14));
+        Assert.Equal(meeting.Date, ClerkAgendaRules.NoticeDeadline(meeting, -3));
+        Assert.Equal(new DateTime(2026, 2, 1), ClerkAgendaRules.FinancialMonth(meeting));
+    }
+
+    [Fact]
+    public void Clerk_suggests_calendar_events_as_meetings_by_the_longest_matching_kind()
+    {
+        var today = new DateTime(2026, 4, 1);
+        var business = new ClerkAgendaRules.CalendarKind { TypeId = 1, Code = "business", Entries = new[] { "business meeting" } };
+        var deacons = new ClerkAgendaRules.CalendarKind { TypeId = 2, Code = "deacons", Entries = new[] { "meeting" } };
+        var events = new[]
+        {
+            new ClerkAgendaRules.CalendarHit { EventId = "b", When = today.AddDays(10), Title = "Quarterly Business Meeting" },
+            new ClerkAgendaRules.CalendarHit { EventId = "a", When = today.AddDays(3), Title = "Deacons meeting" },
+            new ClerkAgendaRules.CalendarHit { EventId = "used", When = today.AddDays(4), Title = "Business meeting" },
+            new ClerkAgendaRules.CalendarHit { EventId = "far", When = today.AddDays(ClerkAgendaRules.CalendarHorizonDays), Title = "Business meeting" },
+            new ClerkAgendaRules.CalendarHit { EventId = "past", When = today.AddDays(-1), Title = "Business meeting" }
+        };
+
+        List<ClerkAgendaRules.CalendarSuggestion> suggestions = ClerkAgendaRules.SuggestMeetings(events, new[] { deacons, business }, new[] { "used" }, today);
+
+        Assert.Equal(new[] { "a", "b" }, suggestions.Select(s => s.Event.EventId));
+        Assert.Equal("business", suggestions[1].Kind.Code);
+    }
+}
