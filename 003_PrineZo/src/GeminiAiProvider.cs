@@ -169,6 +169,14 @@ namespace PrineZo
             }
         }
 
+        public bool SupportsImageEdit => false;
+
+        public Task<string> TranscribeAsync(string apiKey, byte[] wav)
+            => Task.FromResult<string>(null);
+
+        public Task<byte[]> SpeakAsync(string apiKey, string text)
+            => Task.FromResult<byte[]>(null);
+
         /// <summary>Gemini offers no image edit here, so the edit is declined.</summary>
         public Task<ImagineEditResult> EditImageAsync(string apiKey, System.Drawing.Image source, string editPrompt, string savePath)
         {

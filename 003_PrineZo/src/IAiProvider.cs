@@ -6,8 +6,8 @@ namespace PrineZo;
 /// One interface every AI back end satisfies. Provider-agnostic code calls
 /// these members and gates itself on <see cref="Supports"/>.
 ///
-/// <para>Optional capabilities have a default that returns null/unsupported,
-/// so a provider only overrides what it can do.</para>
+/// <para>Optional capabilities return null/unsupported in a provider that
+/// cannot do them.</para>
 /// </summary>
 public interface IAiProvider
 {
@@ -79,23 +79,20 @@ public interface IAiProvider
     /// <summary>
     /// Empty list means no aspect choice to offer.
     /// </summary>
-    public System.Collections.Generic.IReadOnlyList<AiImageOption> ImageAspectRatios
-        => System.Array.Empty<AiImageOption>();
+    System.Collections.Generic.IReadOnlyList<AiImageOption> ImageAspectRatios { get; }
 
-    public System.Collections.Generic.IReadOnlyList<AiImageOption> ImageQualities
-        => System.Array.Empty<AiImageOption>();
+    System.Collections.Generic.IReadOnlyList<AiImageOption> ImageQualities { get; }
 
     /// <summary>
     /// False by default; a provider that implements EditImageAsync should report true here.
     /// </summary>
-    public bool SupportsImageEdit => false;
+    bool SupportsImageEdit { get; }
 
     /// <summary>Generate with explicit settings. The default ignores the
     /// settings.</summary>
-    public System.Threading.Tasks.Task<Image> GenerateImageAsync(
+    System.Threading.Tasks.Task<Image> GenerateImageAsync(
         string apiKey, string prompt, string savePath,
-        string aspectRatio, string quality)
-        => GenerateImageAsync(apiKey, prompt, savePath);
+        string aspectRatio, string quality);
 
     /// <summary>
     /// Speech to plain text.
@@ -104,11 +101,9 @@ public interface IAiProvider
     ///
     /// <para>Takes the audio already encoded as 16-bit PCM WAV.</para>
     /// </summary>
-    public System.Threading.Tasks.Task<string> TranscribeAsync(string apiKey, byte[] wav)
-        => System.Threading.Tasks.Task.FromResult<string>(null);
+    System.Threading.Tasks.Task<string> TranscribeAsync(string apiKey, byte[] wav);
 
     /// <summary>Text to speech, returning raw 16 kHz signed 16-bit little-endian mono PCM.
     /// Null when this provider cannot speak or the call failed.</summary>
-    public System.Threading.Tasks.Task<byte[]> SpeakAsync(string apiKey, string text)
-        => System.Threading.Tasks.Task.FromResult<byte[]>(null);
+    System.Threading.Tasks.Task<byte[]> SpeakAsync(string apiKey, string text);
 }

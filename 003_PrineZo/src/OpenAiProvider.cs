@@ -159,6 +159,12 @@ namespace PrineZo
             return AiProviderSupport.SaveBitmap(bytes, savePath);
         }
 
+        public Task<string> TranscribeAsync(string apiKey, byte[] wav)
+            => Task.FromResult<string>(null);
+
+        public Task<byte[]> SpeakAsync(string apiKey, string text)
+            => Task.FromResult<byte[]>(null);
+
         /// <summary>Edits an image with OpenAI's images/edits endpoint (multipart: the image and its prompt).</summary>
         public async Task<ImagineEditResult> EditImageAsync(string apiKey, System.Drawing.Image source, string editPrompt, string savePath)
         {

@@ -244,6 +244,22 @@ namespace PrineZo
             return AiProviderSupport.EditUnavailable(DisplayName);
         }
 
+        public IReadOnlyList<AiImageOption> ImageAspectRatios => System.Array.Empty<AiImageOption>();
+
+        public IReadOnlyList<AiImageOption> ImageQualities => System.Array.Empty<AiImageOption>();
+
+        public bool SupportsImageEdit => false;
+
+        public Task<System.Drawing.Image> GenerateImageAsync(string apiKey, string prompt, string savePath,
+            string aspectRatio, string quality)
+            => GenerateImageAsync(apiKey, prompt, savePath);
+
+        public Task<string> TranscribeAsync(string apiKey, byte[] wav)
+            => Task.FromResult<string>(null);
+
+        public Task<byte[]> SpeakAsync(string apiKey, string text)
+            => Task.FromResult<byte[]>(null);
+
         private async Task<AskLorleVelResult> CompleteAsync(string apiKey, string modelId, string systemPrompt,
             IReadOnlyList<AskLorleVelTurn> earlier, string userMessage, IReadOnlyList<byte[]> jpegImages,
             int maxTokens, TimeSpan timeout)
