@@ -142,7 +142,7 @@ namespace PrineZo
 
             // Any other outcome without a printer is reported. The file is removed first because
             // no printer will read it.
-            if (choice != ClerkPrint.Choice.OK || printer == null)
+            if (choice != ClerkPrint.Choice.Chosen || printer == null)
             {
                 TryDeleteFolder(tempFolder);
                 OwnedDialog.ShowMessage(this, Strings.Get("ClerkPrint_Dialog"),

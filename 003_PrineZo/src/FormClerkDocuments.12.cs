@@ -281,7 +281,7 @@ namespace PrineZo
                 // Only this one page is read, then merged into the existing roll so earlier
                 // entries are kept.
                 List<PageRead> reads = new List<PageRead> { read };
-                List<RollPerson> readPeople = ClerkRollRules.ReadSides(_signInSides, reads, _editingMeetingId);
+                List<RollHit> readPeople = ClerkRollRules.ReadSides(_signInSides, reads, _editingMeetingId);
                 List<RollPerson> merged = ClerkRollRules.Merge(_rollPeople, readPeople);
                 _rollPeople.Clear();
                 _rollPeople.AddRange(merged);

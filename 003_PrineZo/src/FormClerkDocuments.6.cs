@@ -678,7 +678,7 @@ public partial class FormClerkDocuments : Form
 			}
 			return false;
 		}
-		if (num != ClerkPrint.Choice.OK || dialog == null)
+		if (num != ClerkPrint.Choice.Chosen || dialog == null)
 		{
 			foreach (var item2 in list)
 			{
