@@ -1,6 +1,7 @@
 using Google.Apis.Calendar.v3.Data;
 using MimeKit;
 using static PrineZo.PeopleDatabase;
+using static PrineZo.PrineZoDatabase;
 using System;
 using System.Collections.Generic;
 using System.Data;
