@@ -140,4 +140,81 @@ public class StreamTests
         Assert.Equal(CameraFailure.BadAnswer, notJson.Failure);
         Assert.Throws<CameraException>(() => ReolinkProtocol.ParseReply("[]"));
     }
+
+    // --- Voice support and dictation: which engine speaks or hears, and where the words go --------
+
+    [Fact]
+    public void Announcements_speak_through_the_downloaded_voice_by_default_and_the_provider_only_with_a_key_it_can_use()
+    {
+        var piper = SpeechOutPlan.Choose(null, keyPresent: false, providerSpeaks: false);
+        Assert.True(piper.UsePiper && piper.FallBackAfterFailure);
+
+        var noKey = SpeechOutPlan.Choose(" Provider ", keyPresent: false, providerSpeaks: true);
+        Assert.False(noKey.UseProvider);
+        Assert.Equal(SpeechOutPlan.NoKeyNotice, noKey.Notice);
+        Assert.Equal(SpeechOutPlan.ProviderGapNotice, SpeechOutPlan.Choose("provider", true, false).Notice);
+        Assert.True(SpeechOutPlan.Choose("provider", true, true).UseProvider);
+
+        // Windows chosen: Windows speaks, with nothing to explain and nothing to fall back to.
+        var windows = SpeechOutPlan.Choose("windows", true, true);
+        Assert.False(windows.UsePiper || windows.UseProvider || windows.FallBackAfterFailure);
+        Assert.Equal("", windows.Notice);
+    }
+
+    [Fact]
+    public void Dictation_hears_through_the_provider_only_with_a_key_and_puts_the_words_at_the_caret()
+    {
+        Assert.Equal(DictationPlan.NoKeyNotice, DictationPlan.Choose("provider", false, false).Notice);
+        Assert.True(DictationPlan.Choose("PROVIDER", true, true).UseProvider);
+        Assert.False(DictationPlan.Choose("anything else", true, true).UseProvider);
+
+        // A bare caret after a word gets a separating space; a selection is replaced as it stands.
+        Assert.Equal(("Hello amen", 10), CaretInsert.Apply("Hello", 5, 0, " amen "));
+        Assert.Equal(("Hi there", 8), CaretInsert.Apply("Hi you", 3, 3, "there"));
+        // A selection running past the end is cut back; an empty hearing changes nothing.
+        Assert.Equal(("abcXY", 5), CaretInsert.Apply("abcde", 3, 10, "XY"));
+        Assert.Equal(("abc", 3), CaretInsert.Apply("abc", 9, 0, "  "));
+    }
+
+    [Fact]
+    public void Windows_voice_is_picked_by_language_preferring_the_exact_culture_and_skipping_disabled_voices()
+    {
+        var voices = new[]
+        {
+            new SpeechVoiceMatch.Voice("Disabled US", "en-US", false),
+            new SpeechVoiceMatch.Voice("Hazel", "en-GB", true),
+            new SpeechVoiceMatch.Voice("Zira", "en-US", true),
+            new SpeechVoiceMatch.Voice("Helena", "es-ES", true),
+        };
+        Assert.Equal("Zira", SpeechVoiceMatch.Choose(voices, ""));
+        Assert.Equal("Helena", SpeechVoiceMatch.Choose(voices, "es"));
+        Assert.Null(SpeechVoiceMatch.Choose(voices, "ko"));
+        Assert.Null(SpeechVoiceMatch.Choose(null, "en"));
+    }
+
+    [Fact]
+    public void Spoken_text_plays_as_one_stream_silence_while_more_is_coming_then_ends_when_drained()
+    {
+        var queue = new SpeechPcmQueue(new NAudio.Wave.WaveFormat(16000, 16, 1));
+        queue.Enqueue(new byte[] { 1, 2, 3, 4 });
+        var buffer = new byte[8];
+
+        // The first chunk, then silence to keep the player running while the next is made.
+        Assert.Equal(8, queue.Read(buffer, 0, 8));
+        Assert.Equal(new byte[] { 1, 2, 3, 4, 0, 0, 0, 0 }, buffer);
+        Assert.False(queue.Drained.IsCompleted);
+
+        queue.Enqueue(new byte[] { 5, 6 });
+        queue.Complete();
+        Assert.Equal(2, queue.Read(buffer, 0, 8));
+        Assert.True(queue.Drained.IsCompleted);
+        Assert.Equal(0, queue.Read(buffer, 0, 8));
+
+        // Cancel ends a stream at once and frees a speaker waiting on Drained.
+        var cancelled = new SpeechPcmQueue(new NAudio.Wave.WaveFormat(16000, 16, 1));
+        cancelled.Enqueue(new byte[] { 9, 9 });
+        cancelled.Cancel();
+        Assert.True(cancelled.Drained.IsCompleted);
+        Assert.Equal(0, cancelled.Read(buffer, 0, 8));
+    }
 }
