@@ -495,8 +495,8 @@ public sealed partial class AnnouncementLiveSession
         {
             case AnnouncementSlideKind.Deacon:
             case AnnouncementSlideKind.Nursery:
-            case AnnouncementSlideKind.Prayer:
-            case AnnouncementSlideKind.MeetingDate:
+            case AnnouncementSlideKind.PrayerEncounter:
+            case AnnouncementSlideKind.DeaconsMeeting:
                 return true;
         }
         // an event updated in place keeps its slide and takes its event tag
@@ -1218,8 +1218,8 @@ public sealed partial class AnnouncementLiveSession
             return string.Empty;
         }
 
-        if (planned.Kind == AnnouncementSlideKind.Prayer
-            || planned.Kind == AnnouncementSlideKind.MeetingDate)
+        if (planned.Kind == AnnouncementSlideKind.PrayerEncounter
+            || planned.Kind == AnnouncementSlideKind.DeaconsMeeting)
         {
             // one line carries the date
             WritePhrase(number, planned.Field1.Length > 0
@@ -1677,8 +1677,8 @@ public sealed partial class AnnouncementLiveSession
             return AnnouncementAttendance.SlideText(planned.Field1, planned.Field2);
         }
         if (planned.Kind == AnnouncementSlideKind.Nursery) return planned.Body;
-        if (planned.Kind == AnnouncementSlideKind.Prayer
-            || planned.Kind == AnnouncementSlideKind.MeetingDate)
+        if (planned.Kind == AnnouncementSlideKind.PrayerEncounter
+            || planned.Kind == AnnouncementSlideKind.DeaconsMeeting)
         {
             string joined = (planned.Field1 + " " + planned.Field2).Trim();
             if (joined.Length > 0) return planned.Title + "\r\n" + joined;
