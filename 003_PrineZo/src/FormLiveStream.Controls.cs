@@ -1,0 +1,73 @@
+using PrineZo.UI;
+
+namespace PrineZo;
+
+/// <summary>The controls FormLiveStream's InitializeComponent (FormLiveStream.2.cs) makes.</summary>
+partial class FormLiveStream
+{
+    private RockHeaderBar RockHeaderBar;
+    private Label LabelBrand;
+    private Label LabelPageTitle;
+    private RockBottomBar RockBottomBar;
+    private RockPillButton ButtonCloseLiveStream;
+    private RockPillButton ButtonLiveStreamHelp;
+    private TabControl TabsLiveStream;
+    private TabPage TabLiveStream;
+    private TabPage TabLiveRecap;
+    private Panel PanelBody;
+    private Panel PanelPresentationMissing;
+    private Label LabelPresentationMissing;
+    private FlowLayoutPanel FlowMissingActions;
+    private RockPillButton ButtonFindOpenLp;
+    private RockPillButton ButtonDownloadPresentation;
+    private RockPillButton ButtonCheckPresentationAgain;
+    private Panel PanelLeft;
+    private Panel PanelPreview;
+    private PictureBox PictureBoxChurchLogo;
+    private PictureBox PictureBoxLiveStreamingIndicator;
+    private ScriptureListenPanel ScriptureListen;
+    private Panel PanelScriptureObs;
+    private Label LabelScriptureObsScene;
+    private TextBox TextScriptureObsScene;
+    private Label LabelScriptureObsSource;
+    private TextBox TextScriptureObsSource;
+    private FlowLayoutPanel FlowScriptureObsButtons;
+    private RockPillButton ButtonScripturePrevious;
+    private RockPillButton ButtonScriptureNext;
+    private RockPillButton ButtonScriptureHide;
+    private Label LabelScriptureSlide;
+    private Label LabelScriptureSlideCharacters;
+    private NumericUpDown NumberScriptureSlideCharacters;
+    private ComboBox ComboScriptureLiveTranslation;
+    private Panel PanelRight;
+    private Label LabelLiveStreamSteps;
+    private Panel PanelServiceRow;
+    private Label LabelActiveStreamService;
+    private ComboBox ComboBoxActiveStreamProvider;
+    private Label LabelObsSyncStatusBeside;
+    private FlowLayoutPanel FlowStreamSteps;
+    private Panel PanelObsStatusGap;
+    private Label LabelObsSyncStatus;
+    private RockPillButton ButtonOpenOpenLP;
+    private RockPillButton ButtonOpenPowerPoints;
+    private RockPillButton ButtonOpenObsStudio;
+    private RockPillButton ButtonSendStreamSettings;
+    private RockPillButton ButtonStartStreaming;
+    private RockPillButton ButtonMonitorStream;
+    private RockPillButton ButtonWebsiteLiveStream;
+    private RockPillButton ButtonSaveStreamToWebsite;
+    private Panel PanelPresentationChoice;
+    private Label LabelPresentationSoftware;
+    private ComboBox ComboBoxPresentationSoftware;
+    private RockPillButton ButtonProPresenterSetup;
+    private Label LabelPresentationNote;
+    private RockPillButton ButtonShowNextService;
+    private Panel PanelPauseServiceRow;
+    private RockPillButton ButtonPauseServiceOrder;
+    private Label LabelServiceOrderPaused;
+    private ProgressBar ProgressBarOpenPowerPoints;
+    private TextBox TextBoxOpenPowerPoints;
+    private RockPillButton ButtonStopStreaming;
+    private ServiceRecapEditor RecapEditor;
+    private ToolTip ToolTipLiveStream;
+}
