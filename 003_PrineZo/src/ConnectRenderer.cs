@@ -5,16 +5,6 @@ using System.Windows.Forms;
 
 namespace PrineZo;
 
-/// <summary>Which field a text slot shows.</summary>
-public enum ConnectTextKind
-{
-    Heading,
-    Headline,
-    Description,
-    Info,
-    Event
-}
-
 /// <summary>
 /// One printed text area: where it sits, which field it shows, and how it is aligned and coloured.
 /// </summary>
