@@ -203,3 +203,31 @@ public class CalendarTests
         Assert.Equal("business", suggestions[1].Kind.Code);
     }
 }
+
+// The facility map placer edits copies of the pins; a click on the picture moves the active pin.
+public class CalendarMapPlacerTests
+{
+    [Fact]
+    public void Map_placer_moves_the_active_pin_and_leaves_the_callers_pins_alone()
+    {
+        using var picture = new Bitmap(200, 100);
+        var mine = new List<FacilityMapPin>
+        {
+            new FacilityMapPin { Id = 1, Label = "Sanctuary", X = 0.1, Y = 0.1 },
+            new FacilityMapPin { Id = 2, Label = "Fellowship Hall" }
+        };
+        using var placer = new FormFacilityMapPlacer("Fellowship Hall", "Click where it is.", picture, mine, 2);
+        var canvas = (FacilityMapCanvas)placer.Controls.Find("CanvasMapPlacer", true).Single();
+        canvas.Dock = DockStyle.None;
+        canvas.Size = new Size(200, 100);
+
+        var click = typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!;
+        click.Invoke(canvas, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 150, 25, 0) });
+
+        FacilityMapPin placed = placer.Pins.Single(p => p.Id == 2);
+        Assert.Equal(0.75, placed.X!.Value, 3);
+        Assert.Equal(0.25, placed.Y!.Value, 3);
+        Assert.Equal(0.1, placer.Pins.Single(p => p.Id == 1).X);
+        Assert.False(mine[1].IsPlaced);
+    }
+}
