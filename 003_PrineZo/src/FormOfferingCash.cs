@@ -149,7 +149,8 @@ namespace PrineZo
 			}
 			// An editor that is still null counts as an allocation failure; a blank error falls
 			// back to a generic prompt.
-			if (_allocations == null || !_allocations.TryRead(amount, out var lines, out string allocationError))
+			string allocationError = string.Empty;
+			if (_allocations == null || !_allocations.TryRead(amount, out var lines, out allocationError))
 			{
 				OwnedDialog.ShowMessage(this, string.IsNullOrWhiteSpace(allocationError) ? "Enter the funds for this gift." : allocationError, Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
 				return;

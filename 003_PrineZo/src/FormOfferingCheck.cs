@@ -57,7 +57,7 @@ namespace PrineZo
                 return;
             }
 
-            if (_allocations == null || !_allocations.TryRead(amount, out var lines, out string allocationError))
+            if (!_allocations.TryRead(amount, out var lines, out string allocationError))
             {
                 Tell(string.IsNullOrWhiteSpace(allocationError) ? "Enter the funds for this gift." : allocationError);
                 return;

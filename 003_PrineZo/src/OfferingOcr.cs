@@ -27,3 +27,76 @@ public sealed class OfferingOcrResult
     public IReadOnlyList<OfferingOcrFundLine> SuggestedFunds { get; init; } = Array.Empty<OfferingOcrFundLine>();
     public string Message { get; init; } = string.Empty;
 }
+
+/// <summary>
+/// Reads amounts from typed or recognized text of a check or envelope.
+/// </summary>
+public static class OfferingOcr
+{
+    private static readonly System.Text.RegularExpressions.Regex MoneyRegex = new(
+        @"\$\s*\d{1,3}(?:,\d{3})*(?:\.\d{2})?(?!\d)|\$\s*\d+(?:\.\d{2})?(?!\d)|(?<![\d.,])\d{1,3}(?:,\d{3})*\.\d{2}(?!\d)|(?<![\d.,])\d+\.\d{2}(?!\d)",
+        System.Text.RegularExpressions.RegexOptions.CultureInvariant);
+
+    /// <summary>
+    /// A positive dollar amount with at most two decimals: "25", "25.00", "$1,234.56". Blank,
+    /// zero, negative or other text is refused.
+    /// </summary>
+    public static bool TryParseAmount(string? text, out decimal amount)
+    {
+        amount = 0m;
+        string value = (text ?? string.Empty).Trim();
+        if (value.Length == 0)
+        {
+            return false;
+        }
+
+        if (!decimal.TryParse(value, System.Globalization.NumberStyles.Currency, System.Globalization.CultureInfo.CurrentCulture, out decimal parsed)
+            && !decimal.TryParse(value, System.Globalization.NumberStyles.Currency, System.Globalization.CultureInfo.InvariantCulture, out parsed))
+        {
+            return false;
+        }
+
+        if (parsed <= 0m || decimal.Round(parsed, 2) != parsed)
+        {
+            return false;
+        }
+
+        amount = parsed;
+        return true;
+    }
+
+    /// <summary>
+    /// Suggests the gift amount in recognized text: the first figure written with a dollar sign,
+    /// else the first figure with cents. Nothing is suggested when no figure is found.
+    /// </summary>
+    public static OfferingOcrResult InterpretRecognizedText(string? text)
+    {
+        string raw = text ?? string.Empty;
+        decimal? withSign = null;
+        decimal? withCents = null;
+        foreach (System.Text.RegularExpressions.Match match in MoneyRegex.Matches(raw))
+        {
+            if (!TryParseAmount(match.Value.Replace(" ", string.Empty), out decimal figure))
+            {
+                continue;
+            }
+
+            if (match.Value.StartsWith("$", StringComparison.Ordinal))
+            {
+                withSign ??= figure;
+            }
+            else
+            {
+                withCents ??= figure;
+            }
+        }
+
+        decimal? suggested = withSign ?? withCents;
+        return new OfferingOcrResult
+        {
+            Read = raw.Trim().Length > 0,
+            RawText = raw,
+            SuggestedAmount = suggested,
+        };
+    }
+}
