@@ -45,41 +45,9 @@ namespace PrineZo
     /// <summary>
     /// Rules for giving drives and pledges. Checks answer with a PledgeCodes string; "Ok" is success.
     /// </summary>
-    public static class PledgeRules
+    public static partial class PledgeRules
     {
         private static readonly string[] Frequencies = { "Once", "Weekly", "Biweekly", "Monthly", "Semiannual" };
-
-        /// <summary>Splits counted gifts from known people into one slice per fund line.</summary>
-        public static List<PledgeGiftSlice> Slices(IEnumerable<OfferingDatabase.OfferingGift> gifts)
-        {
-            var slices = new List<PledgeGiftSlice>();
-            if (gifts == null)
-            {
-                return slices;
-            }
-
-            foreach (OfferingDatabase.OfferingGift gift in gifts)
-            {
-                if (!gift.PersonId.HasValue || gift.PersonId.Value <= 0 || OfferingDatabase.GiftStatusSkipsTotals(gift.GiftStatus))
-                {
-                    continue;
-                }
-
-                if (gift.Allocations != null && gift.Allocations.Count > 0)
-                {
-                    foreach (OfferingDatabase.OfferingAllocation line in gift.Allocations)
-                    {
-                        slices.Add(new PledgeGiftSlice { PersonId = gift.PersonId.Value, FundId = line.FundId, Date = gift.OfferingDate.Date, Amount = line.Amount });
-                    }
-                }
-                else
-                {
-                    slices.Add(new PledgeGiftSlice { PersonId = gift.PersonId.Value, FundId = gift.FundId, Date = gift.OfferingDate.Date, Amount = gift.Amount });
-                }
-            }
-
-            return slices;
-        }
 
         /// <summary>Blank means no goal (true, null); otherwise a positive amount.</summary>
         public static bool TryParseGoal(string text, out decimal? goal)
