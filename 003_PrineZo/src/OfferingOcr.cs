@@ -44,7 +44,8 @@ public static class OfferingOcr
     public static bool TryParseAmount(string? text, out decimal amount)
     {
         amount = 0m;
-        string value = (text ?? string.Empty).Trim();
+        // Dollar signs are dropped before parsing, so "$25" reads the same on any culture.
+        string value = (text ?? string.Empty).Replace("$", string.Empty).Trim();
         if (value.Length == 0)
         {
             return false;

@@ -76,8 +76,9 @@ namespace PrineZo
                 return false;
             }
 
-            if (!decimal.TryParse(text.Trim(), NumberStyles.Currency, CultureInfo.CurrentCulture, out decimal parsed)
-                && !decimal.TryParse(text.Trim(), NumberStyles.Currency, CultureInfo.InvariantCulture, out parsed))
+            string value = text.Replace("$", string.Empty).Trim();
+            if (!decimal.TryParse(value, NumberStyles.Currency, CultureInfo.CurrentCulture, out decimal parsed)
+                && !decimal.TryParse(value, NumberStyles.Currency, CultureInfo.InvariantCulture, out parsed))
             {
                 return false;
             }
