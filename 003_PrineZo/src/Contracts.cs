@@ -54,7 +54,7 @@ public interface IServiceRecapArchive
   /// <summary>
   /// The tuple pairs a success flag with a message string.
   /// </summary>
-  Task<(bool, string)> AttachAsync(ServiceRecapRecord record, CancellationToken cancellationToken);
+  Task<(bool Saved, string Error)> AttachAsync(ServiceRecapRecord record, CancellationToken cancellationToken);
 }
 
 public interface IServiceRecapBackup
@@ -63,7 +63,7 @@ public interface IServiceRecapBackup
   /// The tuple returns a success flag and two strings, presumably text and an error; check the
   /// implementation for which is which.
   /// </summary>
-  Task<(bool, string, string)> TranscribeAsync(string provider, string apiKey, string playbackId, CancellationToken cancellationToken);
+  Task<(bool Ok, string Transcript, string Error)> TranscribeAsync(string provider, string apiKey, string playbackId, CancellationToken cancellationToken);
 }
 
 public interface IServiceRecapMux
@@ -75,7 +75,7 @@ public interface IServiceRecapMux
 
 public interface IServiceRecapWriter
 {
-  Task<(bool, string, string)> WriteAsync(string prompt, CancellationToken cancellationToken);
+  Task<(bool Ok, string Json, string Error)> WriteAsync(string prompt, CancellationToken cancellationToken);
 }
 
 public interface ISlideGroupLookup

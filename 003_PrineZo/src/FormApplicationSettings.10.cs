@@ -1,7 +1,6 @@
 using NAudio.Wave;
 using QRCoder;
 using PrineZo.Security;
-using PrineZo.Settings;
 using PrineZo.UI;
 using LorleVel.HostedDb;
 using LorleVel.Tithely;

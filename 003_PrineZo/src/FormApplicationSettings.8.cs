@@ -10,7 +10,6 @@ namespace PrineZo
 {
     public partial class FormApplicationSettings : Form
     {
-        private PcDisplaySchedule _displaySchedule;
 
         // ---- This PC's displays --------------------------------------------------
 

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using PrineZo.Properties;
 using PrineZo.UI;
-using static PrineZo.AppSettings;
 #pragma warning disable format
 namespace PrineZo
 {

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using PrineZo.Properties;
 using PrineZo.UI;
-using static PrineZo.AppSettings;
 namespace PrineZo
 {
     /// <summary>
