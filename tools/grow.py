@@ -12,7 +12,7 @@ for path in listed:
     except OSError: continue
     for name in re.findall(r"\b(?:class|struct|record|enum|interface|delegate\s+\S+)\s+(\w+)", t): defs[name].add(path)
     for name in re.findall(r"^\s*namespace\s+([\w.]+)", t, re.M): defs[name.split(".")[-1]].add(path)
-skip = {"src/ClerkMeetingCache.cs", "src/ScreenCheckScreen.cs", "src/ConnectTextKind.cs", "src/Polls/INewsletterSubscriberSource.cs",
+skip = {"src/ClerkMeetingCache.cs", "src/ScreenCheckScreen.cs", "src/Polls/INewsletterSubscriberSource.cs",
         "../006_PrineZo/src/PrineZo/LorleVelAppIcon.cs", "../006_PrineZo/src/PrineZo/PairedFileCommit.cs"}
 group = set(open(gfile).read().split()) & listed
 for rnd in range(rounds):
