@@ -149,11 +149,11 @@ public static class BudgetRules
 
     // An amendment still waiting on a decision.
     public static bool IsOpenAmendment(string status) =>
-        status == AmendmentStatus.Proposed || status == AmendmentStatus.Approved;
+        status == BudgetAmendmentStatus.Proposed || status == BudgetAmendmentStatus.Approved;
 
     // An amendment is approved, then adopted, and may be sent back at either stage.
-    public static bool CanApproveAmendment(string status) => status == AmendmentStatus.Proposed;
-    public static bool CanAdoptAmendment(string status) => status == AmendmentStatus.Approved;
+    public static bool CanApproveAmendment(string status) => status == BudgetAmendmentStatus.Proposed;
+    public static bool CanAdoptAmendment(string status) => status == BudgetAmendmentStatus.Approved;
     /// <summary>
     /// Sending back is allowed at both open stages, Proposed and Approved.
     /// </summary>

@@ -150,10 +150,10 @@ namespace PrineZo
                 // The success prompt sits inside the try, so an error raised by the dialog is
                 // reported as a failed check-in even though the row is already saved.
                 PrineZoMain.Instance.PromptForResponse(
-                    headerText: "Check-In Success",
-                    messageText: $"Child checked in (ID: {checkinId}).",
-                    buttonText: "Continue",
-                    inputRequired: false
+                    windowText: "Check-In Success",
+                    labelText: $"Child checked in (ID: {checkinId}).",
+                    button1Text: "Continue",
+                    displayTextBox: false
                 );
             }
             catch (Exception ex)
@@ -207,10 +207,10 @@ namespace PrineZo
                     }
                 }
                 PrineZoMain.Instance.PromptForResponse(
-                   headerText: "Check-Out Success",
-                   messageText: "Child checked out successfully.",
-                   buttonText: "Continue",
-                   inputRequired: false
+                   windowText: "Check-Out Success",
+                   labelText: "Child checked out successfully.",
+                   button1Text: "Continue",
+                   displayTextBox: false
                 );
                 return true;
             }

@@ -18,7 +18,7 @@ namespace PrineZo
             FormClassLocationMap.ShowMap(owner!, sheet);
         }
 
-        public static void Print(Form? owner, int classId, SundaySchoolClass? onScreen, IReadOnlyList<string> teachersOnScreen)
+        public static void Print(Form? owner, int classId, SundaySchoolClass? onScreen = null, IReadOnlyList<string> teachersOnScreen = null)
         {
             var sheet = Open(owner, classId, onScreen, teachersOnScreen);
             if (sheet == null)

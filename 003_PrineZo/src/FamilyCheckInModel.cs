@@ -141,7 +141,7 @@ public static class ErrorReportQueue
 	private static async Task<bool> Deliver(QueuedErrorReport report)
 	{
 		if (DeliverOverride != null) return await DeliverOverride(report).ConfigureAwait(false);
-		var result = await BrevoEmail.Instance.SendAsync(report.Subject, report.To, report.Body, copy: report.Copy).ConfigureAwait(false);
+		var result = await BrevoEmail.Instance.SendAsync(report.Subject, report.To, report.Body, copyTo: report.Copy).ConfigureAwait(false);
 		if (result.NetworkFailure) InternetReachability.Remember(false);
 		return result.Accepted;
 	}

@@ -69,9 +69,9 @@ namespace PrineZo
         {
             InitializeComponent();
             UI.LorleVelToolTips.Attach(this);
-            UI.LorleVelToolTips.Set(ButtonApproveAmount, "WebsiteApproval_ButtonApproveAmount_ToolTip", wrap: true);
-            UI.LorleVelToolTips.Set(ButtonDeclineNote, "WebsiteApproval_ButtonDeclineNote_ToolTip", wrap: true);
-            UI.LorleVelToolTips.Set(ButtonAskInfo, "WebsiteApproval_ButtonAskInfo_ToolTip", wrap: true);
+            UI.LorleVelToolTips.Set(ButtonApproveAmount, "WebsiteApproval_ButtonApproveAmount_ToolTip");
+            UI.LorleVelToolTips.Set(ButtonDeclineNote, "WebsiteApproval_ButtonDeclineNote_ToolTip");
+            UI.LorleVelToolTips.Set(ButtonAskInfo, "WebsiteApproval_ButtonAskInfo_ToolTip");
             UI.RockMnemonic.Apply(this);
             BuildStatusFilter();
             BuildGrid();

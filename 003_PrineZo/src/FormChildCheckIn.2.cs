@@ -55,7 +55,7 @@ namespace PrineZo
             int savedYear = 0;
             if (_linkedPersonId > 0)
             {
-                PeopleDatabase.PeopleDatabase.Instance.ReadSchoolGrade(_linkedPersonId, out savedGrade, out savedYear);
+                PeopleDatabase.Instance.ReadSchoolGrade(_linkedPersonId, out savedGrade, out savedYear);
             }
 
             // The effective grade weighs the saved grade and its school year against the birth
@@ -79,7 +79,7 @@ namespace PrineZo
             // A cleared grade is saved with school year 0; otherwise the year is today's school
             // year under the configured cutoff.
             int schoolYear = grade == null ? 0 : SchoolYear.Year(DateTime.Today, cutoffMonth, cutoffDay);
-            PeopleDatabase.PeopleDatabase.Instance.SaveSchoolGrade(_linkedPersonId, grade, schoolYear);
+            PeopleDatabase.Instance.SaveSchoolGrade(_linkedPersonId, grade, schoolYear);
         }
 
         private void ResetChildGrade()
@@ -190,12 +190,12 @@ namespace PrineZo
             _childNames.ShowPreferred = false;
 
             _childNames.AttachTo(TextBoxChildFirstName, TextBoxChildLastName,
-                                 host: null, matchList: null, addButton: null);
+                                 null, null, null);
 
             // Dock Matches in the columns the old list occupied, so the layout
             // that is already designed stays put.
             _childNames.DockMatchesUnder(GroupBoxChildName, "Matches",
-                                         keypadTop: 780, left: 390, width: 140);
+                                         left: 390, width: 140);
 
             _childNames.MatchSelected += ChildMatchSelected;
             _childNames.FillOnPick = false;
@@ -230,7 +230,7 @@ namespace PrineZo
             }
 
             List<PrineZoDatabase.AuthorizedPickup> expanded =
-                PrineZoDatabase.Instance.ReturnAuthorizedPickupsFromIDs(choice.Id.ToString(), vaultPhotos: true);
+                PrineZoDatabase.Instance.ReturnAuthorizedPickupsFromIDs(choice.Id.ToString(), includePhoto: true);
 
             if (expanded.Count == 0)
             {
@@ -308,7 +308,7 @@ namespace PrineZo
                 // dropped, so the household text lists only resolved pickups.
                 if (choice == null || choice.Id <= 0) { continue; }
                 List<PrineZoDatabase.AuthorizedPickup> list =
-                    PrineZoDatabase.Instance.ReturnAuthorizedPickupsFromIDs(choice.Id.ToString(), vaultPhotos: false);
+                    PrineZoDatabase.Instance.ReturnAuthorizedPickupsFromIDs(choice.Id.ToString(), includePhoto: false);
                 if (list.Count > 0) { pickups.Add(list[0]); }
             }
 
@@ -317,7 +317,7 @@ namespace PrineZo
 
             // The website-new prefix is put in front of the household text already built above,
             // and the clear button shows only while that prefix applies.
-            if (_linkedPersonId > 0 && PeopleDatabase.PeopleDatabase.Instance.PersonIsNewFromWebsite(_linkedPersonId))
+            if (_linkedPersonId > 0 && PeopleDatabase.Instance.PersonIsNewFromWebsite(_linkedPersonId))
             {
                 _labelLinkedPerson.Text = Strings.Get("People_WebsiteNew") + "  " + _labelLinkedPerson.Text;
                 if (_clearWebsiteNew != null) { _clearWebsiteNew.Visible = true; }
@@ -355,7 +355,7 @@ namespace PrineZo
                 // nothing.
                 if (_linkedPersonId > 0)
                 {
-                    PeopleDatabase.PeopleDatabase.Instance.ClearNewFromWebsite(_linkedPersonId);
+                    PeopleDatabase.Instance.ClearNewFromWebsite(_linkedPersonId);
                     ShowHouseholdLine();
                 }
             };
@@ -375,7 +375,7 @@ namespace PrineZo
             if (_editingChildId > 0)
             {
                 PrineZoDatabase.Child child =
-                    PrineZoDatabase.Instance.ReturnChildById(_editingChildId, returnPhoto: true);
+                    PrineZoDatabase.Instance.ReturnChildById(_editingChildId, includePhoto: true);
                 // An ID of zero means the row was not found, so the identity already held is kept.
                 if (child.ID > 0)
                 {
@@ -591,7 +591,7 @@ namespace PrineZo
                 return false;
             }
 
-            PrineZoDatabase.Child child = PrineZoDatabase.Instance.ReturnChildById(_editingChildId, returnPhoto: true);
+            PrineZoDatabase.Child child = PrineZoDatabase.Instance.ReturnChildById(_editingChildId, includePhoto: true);
 
             // A child row with no first or last name is treated as not found.
             if (child.ChildFirstName == string.Empty || child.ChildLastName == null)

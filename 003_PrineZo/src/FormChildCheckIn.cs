@@ -161,7 +161,7 @@ namespace PrineZo
 
             var people = PeopleDatabase.Instance.SearchPeopleByNamePrefix(firstPrefix, lastPrefix, "");
             var children = PrineZoDatabase.Instance.SearchChildrenByNamePrefix(firstPrefix, lastPrefix);
-            System.Collections.Generic.HashSet<int> deceased =
+            HashSet<int> deceased =
                 PeopleDatabase.Instance.ListDeceasedPersonIds();
             var matches = new System.Collections.Generic.List<ArrivalMatch>();
             var indexByPerson = new System.Collections.Generic.Dictionary<int, int>();
@@ -760,7 +760,7 @@ namespace PrineZo
             // suggestion.
             if (_classChosenByStaff)
                 return;
-            System.Collections.Generic.HashSet<int> classIds = null;
+            HashSet<int> classIds = null;
             // Existing class membership is looked up only for a linked person present in the
             // membership map; otherwise null is passed.
             if (roster[0].PersonId > 0 && membership.ContainsKey(roster[0].PersonId))

@@ -376,7 +376,7 @@ public FormGivingStatements()
                             false,
                             GivingStatementBuilder.FileName(statement),
                             pdf,
-                            detail: detail);
+                            failureDetail: detail);
                         // Queued is checked before accepted, so a queued message is counted as
                         // queued and never also as sent.
                         if (BrevoEmail.WasQueued(detail))

@@ -311,7 +311,7 @@ public sealed partial class FormPrayerRequests : Form
         // pulled from the server.
         if (id <= 0)
         {
-            PrineZoMain.Instance.PromptForResponse("Prayer Requests", "Select a prayer request before marking it answered.");
+            PrineZoMain.Instance.PromptForResponse("Prayer Requests", "Select a prayer request before marking it answered.", "OK");
             return;
         }
 
@@ -327,7 +327,7 @@ public sealed partial class FormPrayerRequests : Form
         int id = LoadedPrayerId();
         if (id <= 0)
         {
-            PrineZoMain.Instance.PromptForResponse("Prayer Requests", "Select a prayer request before reopening it.");
+            PrineZoMain.Instance.PromptForResponse("Prayer Requests", "Select a prayer request before reopening it.", "OK");
             return;
         }
 
@@ -360,7 +360,7 @@ public sealed partial class FormPrayerRequests : Form
         string prayerRequestPowerPointPath = (FormApplicationSettings.Instance.UserSettings?.PathToPrayerRequestsPowerPoints ?? string.Empty).Trim();
         if (prayerRequestPowerPointPath.Length == 0 || !Directory.Exists(prayerRequestPowerPointPath))
         {
-            PrineZoMain.Instance.PromptForResponse("No Prayer Requests PowerPoint", "Set Prayer Requests PowerPoints under App Settings, Files.");
+            PrineZoMain.Instance.PromptForResponse("No Prayer Requests PowerPoint", "Set Prayer Requests PowerPoints under App Settings, Files.", "OK");
             return;
         }
 
@@ -372,7 +372,7 @@ public sealed partial class FormPrayerRequests : Form
             string.Empty;
         if (string.IsNullOrEmpty(latestFile))
         {
-            PrineZoMain.Instance.PromptForResponse("No Prayer Requests PowerPoint", "No Prayer Requests PowerPoint found. Use Generate Prayer Requests PowerPoint first.");
+            PrineZoMain.Instance.PromptForResponse("No Prayer Requests PowerPoint", "No Prayer Requests PowerPoint found. Use Generate Prayer Requests PowerPoint first.", "OK");
             return;
         }
 
@@ -392,7 +392,7 @@ public sealed partial class FormPrayerRequests : Form
         string prayerRequestPowerPointPath = (FormApplicationSettings.Instance.UserSettings?.PathToPrayerRequestsPowerPoints ?? string.Empty).Trim();
         if (prayerRequestPowerPointPath.Length == 0 || !Directory.Exists(prayerRequestPowerPointPath))
         {
-            PrineZoMain.Instance.PromptForResponse("No Prayer Requests PowerPoint", "Set Prayer Requests PowerPoints under App Settings, Files.");
+            PrineZoMain.Instance.PromptForResponse("No Prayer Requests PowerPoint", "Set Prayer Requests PowerPoints under App Settings, Files.", "OK");
             return;
         }
 
@@ -402,7 +402,7 @@ public sealed partial class FormPrayerRequests : Form
             string.Empty;
         if (latestFile.Length == 0)
         {
-            PrineZoMain.Instance.PromptForResponse("No Prayer Requests PowerPoint", "No Prayer Requests PowerPoint found. Use Generate Prayer Requests PowerPoint first.");
+            PrineZoMain.Instance.PromptForResponse("No Prayer Requests PowerPoint", "No Prayer Requests PowerPoint found. Use Generate Prayer Requests PowerPoint first.", "OK");
             return;
         }
 
@@ -448,7 +448,7 @@ public sealed partial class FormPrayerRequests : Form
         string prayerRequestPowerPointPath = (FormApplicationSettings.Instance.UserSettings?.PathToPrayerRequestsPowerPoints ?? string.Empty).Trim();
         if (prayerRequestPowerPointPath.Length == 0)
         {
-            PrineZoMain.Instance.PromptForResponse("Prayer Requests", "Set Prayer Requests PowerPoints under App Settings, Files, before creating the PDF.");
+            PrineZoMain.Instance.PromptForResponse("Prayer Requests", "Set Prayer Requests PowerPoints under App Settings, Files, before creating the PDF.", "OK");
             return false;
         }
 
@@ -457,7 +457,7 @@ public sealed partial class FormPrayerRequests : Form
         List<PrineZoDatabase.PrayerRequest> requests = PrineZoDatabase.Instance.GetActivePrayerRequestsToIncludeInPowerPoint();
         if (requests.Count == 0)
         {
-            PrineZoMain.Instance.PromptForResponse("No Active Prayer Requests", "No Prayer Requests Found.");
+            PrineZoMain.Instance.PromptForResponse("No Active Prayer Requests", "No Prayer Requests Found.", "OK");
             return false;
         }
 
@@ -520,7 +520,7 @@ public sealed partial class FormPrayerRequests : Form
         }
         PrineZoMain.Instance.PromptForResponse(
             MinistryOutboundMail.OutcomeTitle(outcome, "Email accepted", "Email not sent"),
-            outcome.UserText);
+            outcome.UserText, "OK");
     }
     private void ComboBoxPrayerRequests_SelectedIndexChanged(object sender, EventArgs e)
     {
@@ -632,28 +632,28 @@ public sealed partial class FormPrayerRequests : Form
     {
         if (this.TextBoxPrayerRequestorFirstName.Text == "")
         {
-            PrineZoMain.Instance.PromptForResponse("Required Field", "Enter a first name.");
+            PrineZoMain.Instance.PromptForResponse("Required Field", "Enter a first name.", "OK");
             TextBoxPrayerRequestorFirstName.Focus();
             return;
         }
 
         if (TextBoxPrayerRequestorLastName.Text == "")
         {
-            PrineZoMain.Instance.PromptForResponse("Required Field", "Enter a last name.");
+            PrineZoMain.Instance.PromptForResponse("Required Field", "Enter a last name.", "OK");
             TextBoxPrayerRequestorLastName.Focus();
             return;
         }
 
         if (TextBoxPrayerRequestorEmail.Text == "")
         {
-            PrineZoMain.Instance.PromptForResponse("Required Field", "Enter an email address.");
+            PrineZoMain.Instance.PromptForResponse("Required Field", "Enter an email address.", "OK");
             TextBoxPrayerRequestorEmail.Focus();
             return;
         }
 
         if (TextBoxPrayerRequestorPhone.Text == "")
         {
-            PrineZoMain.Instance.PromptForResponse("Required Field", "Enter a phone number.");
+            PrineZoMain.Instance.PromptForResponse("Required Field", "Enter a phone number.", "OK");
             TextBoxPrayerRequestorPhone.Focus();
             return;
         }
@@ -661,7 +661,7 @@ public sealed partial class FormPrayerRequests : Form
 
         if (TextBoxSummerizedPrayerRequest.Text == "")
         {
-            PrineZoMain.Instance.PromptForResponse("Required Field", "Enter summarized prayer request.");
+            PrineZoMain.Instance.PromptForResponse("Required Field", "Enter summarized prayer request.", "OK");
             TextBoxSummerizedPrayerRequest.Focus();
             return;
         }
@@ -741,7 +741,7 @@ public sealed partial class FormPrayerRequests : Form
                 return;
             }
 
-            PrineZoMain.Instance.PromptForResponse("Database Action", "Prayer request saved.");
+            PrineZoMain.Instance.PromptForResponse("Database Action", "Prayer request saved.", "OK");
             ReloadShownRequests(existingId);
             return;
         }
@@ -759,7 +759,7 @@ public sealed partial class FormPrayerRequests : Form
             return;
         }
 
-        PrineZoMain.Instance.PromptForResponse("Database Action", "Prayer request saved.");
+        PrineZoMain.Instance.PromptForResponse("Database Action", "Prayer request saved.", "OK");
 
         // Switch to the Active view and select the new request there in one
         // step, which loads it into the fields and sets LabelPrayerRequestId.
@@ -881,7 +881,7 @@ public sealed partial class FormPrayerRequests : Form
                 emailText = prefix + " emails scanned.";
             }
 
-            PrineZoMain.Instance.PromptForResponse(ChurchTenantService.Instance.DisplayName + " Forms Emails", emailText);
+            PrineZoMain.Instance.PromptForResponse(ChurchTenantService.Instance.DisplayName + " Forms Emails", emailText, "OK");
         }
     }
     private void ClosePowerPoint()

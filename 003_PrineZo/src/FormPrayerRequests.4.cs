@@ -233,7 +233,7 @@ namespace PrineZo
                 Font = new Font("Segoe UI", 12.0F),
                 Margin = new Padding(0, 8, 8, 8)
             };
-            UI.LorleVelToolTips.Set(_peopleSearch, "PrayerRequests_TextBoxPeopleSearch_ToolTip", readingStarted: false);
+            UI.LorleVelToolTips.Set(_peopleSearch, "PrayerRequests_TextBoxPeopleSearch_ToolTip");
             _peopleSearch.KeyDown += (_, e) =>
             {
                 if (e.KeyCode == Keys.Enter)
@@ -255,7 +255,7 @@ namespace PrineZo
                 Dock = DockStyle.Fill,
                 Margin = new Padding(0, 2, 8, 2)
             };
-            UI.LorleVelToolTips.Set(search, "PrayerRequests_ButtonPeopleSearch_ToolTip", readingStarted: false);
+            UI.LorleVelToolTips.Set(search, "PrayerRequests_ButtonPeopleSearch_ToolTip");
             search.Click += (_, _) => SearchPeopleForRequestor();
             _peopleResults = new ComboBox
             {
@@ -265,7 +265,7 @@ namespace PrineZo
                 Font = new Font("Segoe UI", 12.0F),
                 Margin = new Padding(0, 8, 0, 8)
             };
-            UI.LorleVelToolTips.Set(_peopleResults, "PrayerRequests_ComboPeopleResults_ToolTip", readingStarted: false);
+            UI.LorleVelToolTips.Set(_peopleResults, "PrayerRequests_ComboPeopleResults_ToolTip");
             _peopleResults.SelectedIndexChanged += (_, _) => FillRequestorFromPeople();
             row.Controls.Add(label, 0, 0);
             row.Controls.Add(_peopleSearch, 1, 0);

@@ -253,8 +253,8 @@ namespace PrineZo
                 _allowPrinting.Checked = row.OverridePrinting ?? row.AllowPrinting;
                 _allowPrinting.Enabled = row.OverridePrinting != null;
                 _overrideAccess.Checked = row.OverrideAccess;
-                _whoAll.Checked = row.ViewerScope != RestrictedViewerScope.Roles;
-                _whoRoles.Checked = row.ViewerScope == RestrictedViewerScope.Roles;
+                _whoAll.Checked = row.ViewerScope != RestrictedDocumentRules.ViewerSelectedRoles;
+                _whoRoles.Checked = row.ViewerScope == RestrictedDocumentRules.ViewerSelectedRoles;
                 if (row.ReviewOn != null)
                 {
                     _setReview.Checked = true;
@@ -476,7 +476,7 @@ namespace PrineZo
                 OverrideAccess = _overrideAccess.Checked,
                 OverridePrinting = _useCategoryPrinting.Checked ? (bool?)null : _allowPrinting.Checked,
                 Grants = _grants.Values.ToArray(),
-                ViewerScope = _whoRoles.Checked ? RestrictedViewerScope.Roles : RestrictedViewerScope.All,
+                ViewerScope = _whoRoles.Checked ? RestrictedDocumentRules.ViewerSelectedRoles : RestrictedDocumentRules.ViewerAllMembers,
                 ViewerRoleIds = _viewerToggles.Where(pair => pair.Value.Checked).Select(pair => pair.Key).ToArray()
             };
             if (_isNew)

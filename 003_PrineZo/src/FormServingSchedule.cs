@@ -292,7 +292,7 @@ namespace PrineZo
                         row.Message,
                         false,
                         false,
-                        detail: detail);
+                        failureDetail: detail);
                     // A queued email still counts the row as reached, but it is also counted apart
                     // so the summary can say it has not gone out yet.
                     if (BrevoEmail.WasQueued(detail))

@@ -45,8 +45,9 @@ namespace PrineZo
             {
                 ComboBoxTeachers.Items.Clear();
                 var selectIndex = -1;
-                foreach (var t in teachers)
+                foreach (var teacher in teachers)
                 {
+                    var t = teacher;
                     // Each teacher's tie-breaker is rebuilt on every fill, from the name counts
                     // taken above. Only names held by more than one teacher get phone and email
                     // for telling them apart. So two "Ann Lee" rows both get one, and a lone name
@@ -92,11 +93,8 @@ namespace PrineZo
 
             _contact.DockMatchesUnder(
                 GroupBoxTeacherName,
-                headerText: "Matches",
-                heightRows: -1,
-                top: 0,
-                heightOverride: PersonEntryChrome.MatchListHeightAbove(GroupBoxTeacherName, GroupBoxTeacherContact.Top),
-                height: 0);
+                caption: "Matches",
+                height: PersonEntryChrome.MatchListHeightAbove(GroupBoxTeacherName, GroupBoxTeacherContact.Top));
             _contact.MatchSelected += TeacherMatchSelected;
 
             // _applyingTeacherName blocks matching while we reload from
@@ -104,8 +102,7 @@ namespace PrineZo
             _contact.StartPeopleLookup(
                 (first, last) => _applyingTeacherName
                     ? new List<PeopleDatabase.Person>()
-                    : PeopleDatabase.Instance.SearchPeopleByNamePrefix(first, last, ""),
-                partialMatches: false);
+                    : PeopleDatabase.Instance.SearchPeopleByNamePrefix(first, last, ""));
         }
 
         void TeacherMatchSelected(object sender, EventArgs e)
@@ -116,7 +113,7 @@ namespace PrineZo
             // The full record is read again by id, rather than using the match row, for cell phone
             // and email. A missing record or an id <= 0 leaves the form untouched.
             var full = PeopleDatabase.Instance.GetPersonById(p.PersonId, true);
-            if (full == null || full.PersonId <= 0)
+            if (full.PersonId <= 0)
                 return;
 
             // Writing the name boxes would start the lookup again for the name just picked. The
@@ -243,7 +240,7 @@ namespace PrineZo
                 "Remove Teacher",
                 DeleteConfirmText.Ask(name),
                 "Yes",
-                noButtonText: "No");
+                button2Text: "No");
 
             // Only the exact "Yes" reply deletes. Any other response, including closing the
             // prompt, cancels.

@@ -161,7 +161,7 @@ namespace PrineZo
             body.Controls.Add(_childLast);
             // The child fields take their names from people already on file, and the matches drop
             // down under the last-name box.
-            _childNames.AttachTo(_childFirst, _childLast);
+            _childNames.AttachTo(_childFirst, _childLast, null, null, null);
             _childNames.DockMatchesUnder(_childLast);
             _childNames.StartPeopleLookup();
             body.Controls.Add(_childNames);
@@ -342,7 +342,7 @@ namespace PrineZo
             // before the fee.
             int registered = _draft.Children.FindAll(child => child.Placement == "Registered").Count;
             _draft.FeeCents = VbsRules.FeeCents(_event.FeeEnabled, _event.FeeCents, _event.FamilyMaxCents, registered);
-            int id = PrineZoDatabase.Instance.InsertVbsRegistration(_draft);
+            int id = PrineZoDatabase.Instance.InsertVbsRegistration(_draft, null);
             // The insert returns zero or less when it fails. The form then stays open with the
             // draft as it was, so staff can try saving again.
             if (id <= 0)

@@ -180,12 +180,12 @@ namespace PrineZo
             {
                 // Gifts whose person is absent from the supplied map, or whose person has no
                 // positive id, are dropped silently and get no statement.
-                if (!people.TryGetValue(kvp.Key, out PeopleDatabase.Person? person) || person.PersonId <= 0)
+                if (!people.TryGetValue(kvp.Key, out PeopleDatabase.Person person) || person.PersonId <= 0)
                 {
                     continue;
                 }
 
-                FamilyDatabase.Family? family = null;
+                FamilyDatabase.Family family = default;
                 if (families != null && person.FamilyId > 0)
                 {
                     families.TryGetValue(person.FamilyId, out family);
@@ -288,7 +288,7 @@ namespace PrineZo
                     continue;
                 }
 
-                FamilyDatabase.Family? family = null;
+                FamilyDatabase.Family family = default;
                 // Families are cached by id so household members sharing a family trigger one
                 // lookup, not one per person.
                 if (person.FamilyId > 0 && !families.TryGetValue(person.FamilyId, out family))
@@ -490,10 +490,10 @@ namespace PrineZo
             return name;
         }
 
-        public static List<string> AddressLines(FamilyDatabase.Family? family)
+        public static List<string> AddressLines(FamilyDatabase.Family? familyOrNull)
         {
             List<string> lines = new();
-            if (family == null || family.FamilyId <= 0)
+            if (familyOrNull is not FamilyDatabase.Family family || family.FamilyId <= 0)
             {
                 return lines;
             }

@@ -17,7 +17,7 @@ public static class OnlineBackgroundClient
     /// </summary>
     private const string ManifestName = "manifest.json";
 
-    public static Task<OnlineBackgroundSnapshot> LoadAsync(CancellationToken cancellationToken)
+    public static Task<OnlineBackgroundSnapshot> LoadAsync(CancellationToken cancellationToken = default)
     {
         return LoadAsync(OnlineBackgroundFiles.Folder(),
             "https://backgrounds.example/wp-json/catalog/v1/backgrounds", null, cancellationToken);
@@ -75,7 +75,7 @@ public static class OnlineBackgroundClient
     }
 
     public static Task<OnlineBackgroundDownloadResult> DownloadAsync(OnlineBackgroundAsset asset,
-        string folder, IProgress<OnlineBackgroundProgress> progress, CancellationToken cancellationToken)
+        string folder, IProgress<OnlineBackgroundProgress> progress = null, CancellationToken cancellationToken = default)
     {
         return DownloadAsync(asset, folder, null, progress, cancellationToken);
     }
@@ -122,13 +122,13 @@ public static class OnlineBackgroundClient
         }
 
         // Without a checksum, any non-empty file is accepted, so the failure is reported as
-        // Incomplete rather than Checksum.
+        // Network rather than Hash.
         if (!await AcceptDownloadAsync(partPath, asset.Sha256, cancellationToken).ConfigureAwait(false))
         {
             TryDelete(partPath);
             return Failed(string.IsNullOrWhiteSpace(asset.Sha256)
-                ? OnlineBackgroundDownloadProblem.Incomplete
-                : OnlineBackgroundDownloadProblem.Checksum);
+                ? OnlineBackgroundDownloadProblem.Network
+                : OnlineBackgroundDownloadProblem.Hash);
         }
         try
         {
@@ -212,7 +212,7 @@ public static class OnlineBackgroundClient
                 .ConfigureAwait(false);
             if (response.StatusCode != HttpStatusCode.OK)
                 return null;
-            await using Stream input = await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false);
+            using Stream input = await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false);
             using MemoryStream stream = new();
             byte[] buffer = new byte[81920];
             while (stream.Length < maxBytes)
@@ -281,8 +281,8 @@ public static class OnlineBackgroundClient
             return false;
         if (!append && existing > 0)
             existing = 0;
-        await using Stream input = await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false);
-        await using FileStream output = new(partPath, append ? FileMode.Append : FileMode.Create,
+        using Stream input = await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false);
+        using FileStream output = new(partPath, append ? FileMode.Append : FileMode.Create,
             FileAccess.Write, FileShare.None, 81920, true);
         byte[] buffer = new byte[81920];
         long done = existing;
@@ -324,7 +324,7 @@ public static class OnlineBackgroundClient
     {
         if (!File.Exists(path) || string.IsNullOrWhiteSpace(expected))
             return false;
-        await using FileStream stream = new(path, FileMode.Open, FileAccess.Read, FileShare.Read, 81920, true);
+        using FileStream stream = new(path, FileMode.Open, FileAccess.Read, FileShare.Read, 81920, true);
         byte[] hash = await SHA256.HashDataAsync(stream, cancellationToken).ConfigureAwait(false);
         string actual = Convert.ToHexString(hash).ToLowerInvariant();
         return OnlineBackgroundHasher.Matches(actual, expected);

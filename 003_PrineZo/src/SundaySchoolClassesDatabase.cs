@@ -43,7 +43,7 @@ namespace PrineZo
             {
                 SimpleFileLogger.LogError("Error checking if class exists", ex);
                 OwnedDialog.ShowMessage($"Error checking if class exists: {ex.Message}", "Database Error",
-                                        icon: MessageBoxIcon.Error);
+                                        MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
@@ -68,7 +68,7 @@ namespace PrineZo
             if (DoesClassExist(ssc.ClassName))
             {
                 OwnedDialog.ShowMessage($"A class named '{ssc.ClassName}' already exists.", "Duplicate Class",
-                                        icon: MessageBoxIcon.Warning);
+                                        MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 // The same -1 is returned for a duplicate, a failed connection and a failed
                 // insert; callers cannot tell them apart except by which dialog appeared.
                 return -1;
@@ -117,7 +117,7 @@ namespace PrineZo
             {
                 SimpleFileLogger.LogError("Error adding Sunday School class", ex);
                 OwnedDialog.ShowMessage($"Error adding Sunday School class: {ex.Message}", "Database Error",
-                                        icon: MessageBoxIcon.Error);
+                                        MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
@@ -174,7 +174,7 @@ namespace PrineZo
             {
                 SimpleFileLogger.LogError("Error updating Sunday School class", ex);
                 OwnedDialog.ShowMessage($"Error updating Sunday School class: {ex.Message}", "Database Error",
-                                        icon: MessageBoxIcon.Error);
+                                        MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
             finally
@@ -213,7 +213,7 @@ namespace PrineZo
             {
                 SimpleFileLogger.LogError("Error deleting Sunday School class", ex);
                 OwnedDialog.ShowMessage($"Error deleting Sunday School class: {ex.Message}", "Database Error",
-                                        icon: MessageBoxIcon.Error);
+                                        MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
             finally
@@ -281,7 +281,7 @@ namespace PrineZo
             {
                 SimpleFileLogger.LogError("Error retrieving Sunday School classes", ex);
                 OwnedDialog.ShowMessage($"Error retrieving Sunday School classes: {ex.Message}", "Database Error",
-                                        icon: MessageBoxIcon.Error);
+                                        MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
@@ -336,7 +336,7 @@ namespace PrineZo
             {
                 SimpleFileLogger.LogError("Error finding Sunday School class by name", ex);
                 OwnedDialog.ShowMessage($"Error finding Sunday School class by name: {ex.Message}", "Database Error",
-                                        icon: MessageBoxIcon.Error);
+                                        MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
@@ -389,7 +389,7 @@ namespace PrineZo
             {
                 SimpleFileLogger.LogError("Error finding Sunday School class by ID", ex);
                 OwnedDialog.ShowMessage($"Error finding Sunday School class by ID: {ex.Message}", "Database Error",
-                                        icon: MessageBoxIcon.Error);
+                                        MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {

@@ -177,7 +177,7 @@ namespace PrineZo
                 // reported as an assignment error even though the row was already inserted.
                 PrineZoMain.Instance.PromptForResponse("Database Response",
                     "Teacher assigned to class successfully.",
-                    "Continue", acceptButton: false, showClickableLink: false);
+                    "Continue");
             }
             catch (Exception ex)
             {
@@ -216,7 +216,7 @@ namespace PrineZo
 
                 PrineZoMain.Instance.PromptForResponse("Database Response",
                     "Teacher removed from class successfully.",
-                    "Continue", acceptButton: false, showClickableLink: false);
+                    "Continue");
                 // The return inside try still runs the finally block, so the connection is closed
                 // on both paths.
                 return true;

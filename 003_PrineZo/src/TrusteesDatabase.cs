@@ -152,7 +152,7 @@ namespace PrineZo
                 // LastInsertedId is a long and the cast narrows it to int. The value is only read
                 // after a successful insert.
                 assignmentId = (int)cmd.LastInsertedId;
-                PrineZoMain.Instance.PromptForResponse("Success", $"Person assigned as trustee ({position}).");
+                PrineZoMain.Instance.PromptForResponse("Success", $"Person assigned as trustee ({position}).", "OK");
             }
             catch (Exception ex)
             {
@@ -196,7 +196,7 @@ namespace PrineZo
                     return false;
                 }
 
-                PrineZoMain.Instance.PromptForResponse("Success", "Trustee term ended.");
+                PrineZoMain.Instance.PromptForResponse("Success", "Trustee term ended.", "OK");
                 return true;
             }
             catch (Exception ex)

@@ -316,8 +316,8 @@ namespace PrineZo.Forms
 
 		private void SetupPickupNameMatches()
 		{
-			_contact.DockMatchesUnder(GroupBoxAuthorizedPickupName, matchListGap: 0,
-				maxMatchListHeight: PrineZo.CustomControls.PersonEntryChrome.MatchListHeightAbove(
+			_contact.DockMatchesUnder(GroupBoxAuthorizedPickupName, gap: 0,
+				height: PrineZo.CustomControls.PersonEntryChrome.MatchListHeightAbove(
 					GroupBoxAuthorizedPickupName, GroupBoxAuthorizedPickupContact.Top));
 			_contact.MatchSelected += PickupMatchSelected;
 			// While the name boxes are being filled in by code, or while the form is closing, the
@@ -960,7 +960,7 @@ namespace PrineZo.Forms
 			{
 				var nameKey = PersonIdentity.NameKey(pickup.FirstName, pickup.LastName);
 				bool duplicate = nameCounts[nameKey] > 1;
-				string tie = duplicate ? PersonIdentity.TieBreaker(string.Empty, pickup.Phone, pickup.Email) : string.Empty;
+				string tie = duplicate ? PersonIdentity.TieBreaker(string.Empty, pickup.Phone, pickup.Email, string.Empty) : string.Empty;
 				items.Add(new PickupListItem
 				{
 					Id = pickup.ID,

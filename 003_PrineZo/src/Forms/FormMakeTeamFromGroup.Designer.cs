@@ -52,7 +52,7 @@ namespace PrineZo.Forms
             this.LabelBrand.Location = new System.Drawing.Point(20, 16);
             this.LabelBrand.Name = "LabelBrand";
             this.LabelBrand.Size = new System.Drawing.Size(220, 32);
-            this.LabelBrand.Text = PrineZo.Properties.Strings.Teams_LabelBrand_Text;
+            this.LabelBrand.Text = PrineZo.Strings.Teams_LabelBrand_Text;
             // 
             // LabelPageTitle
             // 
@@ -61,7 +61,7 @@ namespace PrineZo.Forms
             this.LabelPageTitle.Location = new System.Drawing.Point(250, 14);
             this.LabelPageTitle.Name = "LabelPageTitle";
             this.LabelPageTitle.Size = new System.Drawing.Size(490, 36);
-            this.LabelPageTitle.Text = PrineZo.Properties.Strings.NotificationGroups_MakeTeam_Title;
+            this.LabelPageTitle.Text = PrineZo.Strings.NotificationGroups_MakeTeam_Title;
             this.LabelPageTitle.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             // 
             // PanelBody
@@ -83,7 +83,7 @@ namespace PrineZo.Forms
             this.LabelBody.Location = new System.Drawing.Point(24, 16);
             this.LabelBody.Name = "LabelBody";
             this.LabelBody.Size = new System.Drawing.Size(712, 150);
-            this.LabelBody.Text = PrineZo.Properties.Strings.NotificationGroups_MakeTeam_Body;
+            this.LabelBody.Text = PrineZo.Strings.NotificationGroups_MakeTeam_Body;
             // 
             // CheckBoxKeep
             // 
@@ -93,7 +93,7 @@ namespace PrineZo.Forms
             this.CheckBoxKeep.Location = new System.Drawing.Point(24, 164);
             this.CheckBoxKeep.Name = "CheckBoxKeep";
             this.CheckBoxKeep.Size = new System.Drawing.Size(712, 48);
-            this.CheckBoxKeep.Text = PrineZo.Properties.Strings.NotificationGroups_MakeTeam_Keep;
+            this.CheckBoxKeep.Text = PrineZo.Strings.NotificationGroups_MakeTeam_Keep;
             // 
             // CheckBoxLink
             // 
@@ -103,7 +103,7 @@ namespace PrineZo.Forms
             this.CheckBoxLink.Location = new System.Drawing.Point(24, 228);
             this.CheckBoxLink.Name = "CheckBoxLink";
             this.CheckBoxLink.Size = new System.Drawing.Size(712, 48);
-            this.CheckBoxLink.Text = PrineZo.Properties.Strings.NotificationGroups_MakeTeam_Link;
+            this.CheckBoxLink.Text = PrineZo.Strings.NotificationGroups_MakeTeam_Link;
             // 
             // ButtonMakeTeam
             // 
@@ -114,7 +114,7 @@ namespace PrineZo.Forms
             this.ButtonMakeTeam.Location = new System.Drawing.Point(408, 12);
             this.ButtonMakeTeam.Name = "ButtonMakeTeam";
             this.ButtonMakeTeam.Size = new System.Drawing.Size(160, 48);
-            this.ButtonMakeTeam.Text = PrineZo.Properties.Strings.NotificationGroups_MakeTeam_Confirm;
+            this.ButtonMakeTeam.Text = PrineZo.Strings.NotificationGroups_MakeTeam_Confirm;
             // 
             // ButtonCancel
             // 
@@ -125,7 +125,7 @@ namespace PrineZo.Forms
             this.ButtonCancel.Location = new System.Drawing.Point(584, 12);
             this.ButtonCancel.Name = "ButtonCancel";
             this.ButtonCancel.Size = new System.Drawing.Size(160, 48);
-            this.ButtonCancel.Text = PrineZo.Properties.Strings.Common_Cancel;
+            this.ButtonCancel.Text = PrineZo.Strings.Common_Cancel;
             // 
             // RockBottomBar
             // 
@@ -156,7 +156,7 @@ namespace PrineZo.Forms
             this.Name = "FormMakeTeamFromGroup";
             this.ShowIcon = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            this.Text = PrineZo.Properties.Strings.NotificationGroups_MakeTeam_Title;
+            this.Text = PrineZo.Strings.NotificationGroups_MakeTeam_Title;
             this.RockHeaderBar.ResumeLayout(false);
             this.PanelBody.ResumeLayout(false);
             this.RockBottomBar.ResumeLayout(false);

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Globalization;
+using PrineZo.UI;
 
 namespace PrineZo.Forms;
 

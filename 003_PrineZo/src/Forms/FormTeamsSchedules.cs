@@ -48,7 +48,7 @@ namespace PrineZo.Forms
                     using (form)
                         result = OwnedDialog.ShowDialogInFront(owner, form);
                 },
-                resetCursor: true, modal: true);
+                showFeedback: true);
             return result;
         }
 

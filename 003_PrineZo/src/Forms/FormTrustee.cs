@@ -59,8 +59,8 @@ namespace PrineZo.Forms
                 var trustees = new TrusteesDatabase().GetActiveTrustees();
                 foreach (var entry in trustees)
                 {
-                    PeopleDatabase.Person p = entry.Person;
-                    TrusteesDatabase.TrusteeAssignment a = entry.Assignment;
+                    PeopleDatabase.Person p = entry.person;
+                    TrusteesDatabase.TrusteeAssignment a = entry.assignment;
                     // The month name follows the current culture, which is why a language switch
                     // re-renders the list. With a start date of March 2021 and position "Chair",
                     // Term shows "March 2021 — Chair". With no start date it shows just the

@@ -94,8 +94,7 @@ public static class TeamHelp
 			title.Length == 0 ? Strings.TeamSetup_Form_Text : title,
 			fallbackBody,
 			section,
-			manualText: null,
-			operationalSummary: body.Length == 0 ? null : body);
+			beforeManual: body.Length == 0 ? null : body);
 	}
 
 	private static string SectionFor(string? builtInKey)
