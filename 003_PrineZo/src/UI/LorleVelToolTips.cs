@@ -19,6 +19,10 @@ namespace PrineZo.UI
         private static readonly ConditionalWeakTable<ListView, object> ListHeadersWired = new();
         private static readonly ConditionalWeakTable<Control, string> Pending = new();
         private static readonly ConditionalWeakTable<Control, object> Centered = new();
+        // Per-control options from Set: "locked", "larger", "nowrap", "focus".
+        private static readonly ConditionalWeakTable<Control, HashSet<string>> Flags = new();
+        private static void Mark(Control control, string flag) => Flags.GetOrCreateValue(control).Add(flag);
+        private static bool Has(Control control, string flag) => Flags.TryGetValue(control, out var flags) && flags.Contains(flag);
 
         // Called after a form or user control is populated. New controls may be revisited later.
         public static void Attach(Control root)
@@ -50,15 +54,42 @@ namespace PrineZo.UI
 
         // Set one tooltip; if the control has no form yet, it is applied once it joins one.
         // centerTooltip shows it centred under the control, for small round buttons whose tip
-        // would otherwise open off to the side of the pointer.
-        public static void Set(Control control, string resourceKey, bool replace = false, bool centerTooltip = false)
+        // would otherwise open off to the side of the pointer. Also: showWhenFocused shows the tip
+        // while the control has keyboard focus; larger allows a wider popup; wrap: false or
+        // singleLine keeps it on one line; array applies the key to the child controls too;
+        // readOnly (or localize: false) keeps this tip from later Set and Refresh calls; apply:
+        // false only records the key for the next Attach pass; readingStarted shows the tip now;
+        // speakOnEnter / mirrorToAccessibility copy it to AccessibleDescription for screen readers;
+        // richTextBody turns RTF text into plain text; isKeyText: false treats resourceKey as the
+        // text itself; force replaces any tip, even on an info popup or a locked control.
+        public static void Set(Control control, string resourceKey, bool replace = false, bool centerTooltip = false,
+            bool showWhenFocused = false, bool centerText = false, bool centered = false, bool larger = false,
+            bool array = false, bool readOnly = false, bool apply = true, bool wrap = true, bool singleLine = false,
+            bool replaceExisting = false, bool readingStarted = false, bool speakOnEnter = false,
+            bool mirrorToAccessibility = false, bool richTextBody = false, bool isKeyText = true, bool force = false,
+            bool localize = true)
         {
-            if (control == null || string.IsNullOrEmpty(resourceKey) || IsInfoPopup(control)) return;
+            if (control == null || string.IsNullOrEmpty(resourceKey) || (!force && (IsInfoPopup(control) || Has(control, "locked")))) return;
+            replace |= replaceExisting || force;
+            centerTooltip |= centerText || centered;
+            wrap &= !singleLine;
+            speakOnEnter |= mirrorToAccessibility;
+            if (array) foreach (Control child in control.Controls) Set(child, resourceKey, replace, centerTooltip, showWhenFocused, larger: larger, readOnly: readOnly, apply: apply, wrap: wrap, readingStarted: readingStarted, speakOnEnter: speakOnEnter, richTextBody: richTextBody, isKeyText: isKeyText, force: force, localize: localize);
+            if (readOnly || !localize) Mark(control, "locked");
+            if (larger) Mark(control, "larger");
+            if (!wrap) Mark(control, "nowrap");
             if (centerTooltip) CenterUnder(control);
+            if (showWhenFocused) ShowOnFocus(control);
+            if (!isKeyText)
+            {
+                SetWords(control, resourceKey);
+                return;
+            }
             // ConditionalWeakTable.Add throws on an existing key, so the old key is removed first;
             // the newest key wins.
             Pending.Remove(control);
             Pending.Add(control, resourceKey);
+            if (!apply) return;
             if (control.FindForm() == null && !(control is Form))
             {
                 // The handler stays subscribed until the control reaches a form; reparenting into
@@ -85,7 +116,14 @@ namespace PrineZo.UI
                 // echoed key or blank text means "no hint" and leaves any existing tooltip in
                 // place.
                 if (string.IsNullOrWhiteSpace(text) || text == resourceKey) return;
+                if (richTextBody && text.StartsWith(@"{\rtf", StringComparison.Ordinal))
+                {
+                    using RichTextBox rtf = new() { Rtf = text };
+                    text = rtf.Text;
+                }
+                if (speakOnEnter) control.AccessibleDescription = text;
                 ToolTip tip = For(control);
+                if (readingStarted && control.Visible) tip.Show(text, control, 0, control.Height + 4, tip.AutoPopDelay);
                 // Without replace, a tooltip already set by the designer or an earlier call is
                 // kept.
                 if (replace || string.IsNullOrEmpty(tip.GetToolTip(control))) tip.SetToolTip(control, text);
@@ -100,6 +138,22 @@ namespace PrineZo.UI
                 // Apply.
                 Pending.Remove(control);
             }
+        }
+
+        private static void ShowOnFocus(Control control)
+        {
+            if (Has(control, "focus")) return;
+            Mark(control, "focus");
+            control.Enter += (_, _) =>
+            {
+                if (control.FindForm() == null) return;
+                string text = For(control).GetToolTip(control);
+                if (!string.IsNullOrEmpty(text)) For(control).Show(text, control, 0, control.Height + 4, 5000);
+            };
+            control.Leave += (_, _) =>
+            {
+                if (control.FindForm() != null) For(control).Hide(control);
+            };
         }
 
         private static void CenterUnder(Control control)
@@ -520,11 +574,13 @@ namespace PrineZo.UI
             if (sender is not ToolTip tip || e.AssociatedControl == null) return;
             string? text = tip.GetToolTip(e.AssociatedControl);
             if (string.IsNullOrEmpty(text)) return;
+            bool oneLine = Has(e.AssociatedControl, "nowrap");
+            int max = Has(e.AssociatedControl, "larger") ? 640 : 440;
             System.Drawing.Size measured = TextRenderer.MeasureText(text, System.Drawing.SystemFonts.MessageBoxFont,
-                new System.Drawing.Size(420, 4000), TextFormatFlags.WordBreak);
-            // The width is clamped to 80 to 440 pixels with padding; text measuring 300x45 gives a
-            // 316x57 popup.
-            e.ToolTipSize = new System.Drawing.Size(System.Math.Min(440, System.Math.Max(measured.Width + 16, 80)),
+                new System.Drawing.Size(max - 20, 4000), oneLine ? TextFormatFlags.SingleLine : TextFormatFlags.WordBreak);
+            // The width is clamped to 80 to 440 pixels (640 for larger) with padding; text measuring
+            // 300x45 gives a 316x57 popup. A single-line tip keeps its full width.
+            e.ToolTipSize = new System.Drawing.Size(oneLine ? measured.Width + 16 : System.Math.Min(max, System.Math.Max(measured.Width + 16, 80)),
                                                     measured.Height + 12);
         }
 
