@@ -354,6 +354,11 @@ namespace PrineZo.Forms
                 PlannedWidth(TextBoxPersonStreetAddress, "4821 Harbor View Blvd"),
                 PlannedWidth(TextBoxPersonCity, "Ashby Falls"),
                 PlannedWidth(TextBoxPersonAptNum, "Bldg 12 Unit 4"), dpi);
+
+            // A label is measured by its caption in the label font; a field by its sample value in
+            // the value font.
+            int PlannedWidth(Control control, string? sample = null) =>
+                TextRenderer.MeasureText(sample ?? control.Text, sample == null ? labelFont : valueFont).Width;
         }
 
         /// <summary>Apply the planner's label and field sizes and the card

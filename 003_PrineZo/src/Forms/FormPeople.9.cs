@@ -137,6 +137,20 @@ public partial class FormPeople : Form {
             .Replace("\r", " ", StringComparison.Ordinal);
     }
 
+    // A More Details caption, found by its text (added when missing) and pinned to the given bounds.
+    private Label PinLabel(string caption, int x, int y, int width, int height) {
+        Label label = FindDetailLabel(caption);
+        if (label == null) {
+            label = DetailLabel(caption, x, width);
+            _moreDetailsPanel?.Controls.Add(label);
+        }
+        PinLabel(label, new Rectangle(x, y, width, height));
+        Place(label, new Rectangle(x, y, width, height));
+        return label;
+    }
+
+    private static void Place(Control control, int x, int y, int width, int height) => Place(control, new Rectangle(x, y, width, height));
+
     private static void Place(Control control, Rectangle bounds) {
         // Disposed controls and empty or negative bounds are skipped, so a failed plan leaves the
         // control where it was.

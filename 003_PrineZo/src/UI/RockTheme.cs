@@ -32,6 +32,8 @@ public static class RockTheme
     /// Used for disabled text and for disabled switch tracks.
     /// </summary>
     public static readonly Color LabelDisabled = Color.FromArgb(148, 163, 184);
+    /// <summary>Secondary text such as field captions (#64748b).</summary>
+    public static readonly Color LabelMuted = Color.FromArgb(100, 116, 139);
 
     /// <summary>Icon accent (#1e40af).</summary>
     public static readonly Color Icon = Color.FromArgb(30, 64, 175);
