@@ -161,7 +161,7 @@ public sealed class VisitorFollowUpHistoryRow {
 
 // The outcome of trying to send one message.
 public readonly struct VisitorWelcomeSendOutcome {
-   public VisitorWelcomeSendOutcome(bool accepted, string providerId, string detail, bool optedOut, bool notTextable = false) {
+   public VisitorWelcomeSendOutcome(bool accepted, string providerId, string detail, bool optedOut = false, bool notTextable = false) {
       Accepted = accepted;
       ProviderId = providerId ?? string.Empty;
       Detail = detail ?? string.Empty;

@@ -36,7 +36,7 @@ namespace PrineZo
             });
             EmailPreparedMessage message = batch.Prepare(
                 new EmailRecipientRef { PersonId = personId, Email = email, DisplayName = displayName ?? string.Empty },
-                renderedBody);
+                renderedBody, false);
             // A skipped recipient with an "@" is treated as on the unsubscribe list and reported
             // as opted out; without one, as a missing address.
             if (message.Skip)

@@ -365,7 +365,7 @@ namespace PrineZo.Forms
         {
             if (!PrineZo.Security.UserContext.CanUpdate("UserManagement"))
             {
-                PrineZo.Forms.PrineZoMain.Instance.PromptForResponse("Access Denied", "You do not have permission to access User Management.", "OK", false, "", "", false, "", false);
+                PrineZo.PrineZoMain.Instance.PromptForResponse("Access Denied", "You do not have permission to access User Management.", "OK", false, "", "", false, "", false);
                 return;
             }
 
@@ -509,7 +509,7 @@ namespace PrineZo.Forms
         {
             if (!PrineZo.Security.UserContext.CanUpdate("Members"))
             {
-                PrineZo.Forms.PrineZoMain.Instance.PromptForResponse("Access Denied", "You do not have permission to update people.", "OK", false, "", "", false, "", false);
+                PrineZo.PrineZoMain.Instance.PromptForResponse("Access Denied", "You do not have permission to update people.", "OK", false, "", "", false, "", false);
                 return;
             }
 
@@ -578,13 +578,13 @@ namespace PrineZo.Forms
         {
             if (!PrineZo.Security.UserContext.CanUpdate("Members"))
             {
-                PrineZo.Forms.PrineZoMain.Instance.PromptForResponse("Access Denied", "You do not have permission to update people.", "OK", false, "", "", false, "", false);
+                PrineZo.PrineZoMain.Instance.PromptForResponse("Access Denied", "You do not have permission to update people.", "OK", false, "", "", false, "", false);
                 return;
             }
 
             if (_currentPersonId <= 0)
             {
-                PrineZo.Forms.PrineZoMain.Instance.PromptForResponse("Remove Person", "Select a person before removing.", "OK", false, "", "", false, "", false);
+                PrineZo.PrineZoMain.Instance.PromptForResponse("Remove Person", "Select a person before removing.", "OK", false, "", "", false, "", false);
                 return;
             }
 
@@ -596,12 +596,12 @@ namespace PrineZo.Forms
 
             if (person.PersonId <= 0)
             {
-                PrineZo.Forms.PrineZoMain.Instance.PromptForResponse("Remove Person", "That person could not be found.", "OK", false, "", "", false, "", false);
+                PrineZo.PrineZoMain.Instance.PromptForResponse("Remove Person", "That person could not be found.", "OK", false, "", "", false, "", false);
                 return;
             }
 
             string name = (person.FirstName + " " + person.LastName).Trim();
-            if (PrineZo.Forms.PrineZoMain.Instance.PromptForResponse(
+            if (PrineZo.PrineZoMain.Instance.PromptForResponse(
                     "Confirm Deletion",
                     DeleteConfirmText.Ask(
                         name,
@@ -616,7 +616,7 @@ namespace PrineZo.Forms
             int oldIndex = _everyone == null ? -1 : _everyone.FindIndex(p => p.PersonId == person.PersonId);
             if (!PeopleDatabase.Instance.DeletePersonById(person.PersonId))
             {
-                PrineZo.Forms.PrineZoMain.Instance.PromptForResponse("Remove Person",
+                PrineZo.PrineZoMain.Instance.PromptForResponse("Remove Person",
                     "Could not remove this person. Another record, such as a facility reservation, may still reference them.",
                     "OK", false, "", "", false, "", false);
                 return;

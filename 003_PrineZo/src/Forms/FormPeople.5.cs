@@ -483,21 +483,21 @@ namespace PrineZo.Forms {
                 return;
             }
 
-            var candidates = new List<PrineZo.Forms.MemberInvitePerson>();
+            var candidates = new List<PrineZo.MemberInvitePerson>();
             foreach (PeopleDatabase.Person person in _everyone) {
-                candidates.Add(new PrineZo.Forms.MemberInvitePerson {
+                candidates.Add(new PrineZo.MemberInvitePerson {
                     PersonId = person.PersonId, Name = (person.FirstName + " " + person.LastName).Trim(),
                     Email = person.Email ?? string.Empty });
             }
             // The shared IsChurchMember predicate is swapped only while the dialog is open. The
             // finally block puts the previous one back even if the dialog throws.
-            var previousPredicate = PrineZo.Forms.MemberInviteDispatch.IsChurchMember;
+            var previousPredicate = PrineZo.MemberInviteDispatch.IsChurchMember;
             try {
                 if (_activeMemberIds != null) {
                     // The set is captured in a local so the predicate keeps this set even if the
                     // field is reassigned while the dialog runs.
                     var ids = _activeMemberIds;
-                    PrineZo.Forms.MemberInviteDispatch.IsChurchMember = id => ids.Contains(id);
+                    PrineZo.MemberInviteDispatch.IsChurchMember = id => ids.Contains(id);
                 }
                 using (PrineZo.Forms.FormMemberInvites invites = new PrineZo.Forms.FormMemberInvites(
                         candidates, _currentPersonId)) {
@@ -505,13 +505,13 @@ namespace PrineZo.Forms {
                 }
             }
             finally {
-                PrineZo.Forms.MemberInviteDispatch.IsChurchMember = previousPredicate;
+                PrineZo.MemberInviteDispatch.IsChurchMember = previousPredicate;
             }
         }
 
         private void ButtonImportCsv_Click(object sender, EventArgs e)
         {
-            if (PrineZo.Forms.FormMembershipImport.ShowForAdmin(this) == DialogResult.OK)
+            if (PrineZo.FormMembershipImport.ShowForAdmin(this) == DialogResult.OK)
             {
                 // After a successful import the list is reloaded to show the new rows.
                 UpdateEveryoneList();

@@ -15,7 +15,7 @@ public partial class FormContactHelp : Form
 		{
 			// This is read on every get, so the help always names the topics FormContact currently
 			// holds.
-			string[] topics = Forms.Contact.FormContact.Topics;
+			string[] topics = PrineZo.FormContact.Topics;
 			// The topic list joins with commas and puts "or" before the last one, so three topics
 			// A, B, C read "A, B, or C" and a single topic reads as just that topic. A null or
 			// empty list falls back to "a topic", so the sentence still reads correctly.
