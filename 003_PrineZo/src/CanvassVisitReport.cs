@@ -1,4 +1,5 @@
 using System.Linq;
+using QuestPDF.Fluent;
 
 namespace PrineZo;
 

@@ -1,3 +1,5 @@
+using QuestPDF.Fluent;
+
 namespace PrineZo;
 
 public sealed class CanvassWalkLine

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using QuestPDF.Fluent;
 using QuestPDF.Infrastructure;
+using Color = QuestPDF.Infrastructure.Color;
 
 namespace PrineZo;
 

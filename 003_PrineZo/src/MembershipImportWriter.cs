@@ -1,4 +1,5 @@
 using MySqlConnector;
+using System.Globalization;
 
 namespace PrineZo;
 

@@ -396,7 +396,7 @@ public static class SermonDeckLayout
         }
 
         // Preserve keeps leading and trailing spaces that Word would otherwise collapse.
-        return new Paragraph(paragraphProperties, new Run(properties, new Text(text ?? string.Empty) { Space = SpaceProcessingModeValues.Preserve }));
+        return new Paragraph(paragraphProperties, new Run(properties, new Text(text ?? string.Empty) { Space = DocumentFormat.OpenXml.SpaceProcessingModeValues.Preserve }));
     }
 
     private static void AddBlock(List<SermonDocumentBlock> blocks, string kind, string text)

@@ -150,7 +150,7 @@ namespace PrineZo.Forms
             PeopleDatabase.Instance.CreatePeopleTable();
             // Only active people get rows. Inactive people are not shown and so are never saved
             // into a group's lists.
-            var allPeople = PeopleDatabase.Instance.GetAllPeople(includeInactive: false);
+            var allPeople = PeopleDatabase.Instance.GetAllPeople();
 
             var currentGroupEmails = Array.Empty<int>();
             var currentGroupSms = Array.Empty<int>();
@@ -386,7 +386,7 @@ namespace PrineZo.Forms
             }
 
             bool anyNotInGroup = false;
-            foreach (var p in PeopleDatabase.Instance.GetAllPeople(includeInactive: false))
+            foreach (var p in PeopleDatabase.Instance.GetAllPeople())
             {
                 // Only people with a positive id count as candidates for adding.
                 if (p.PersonId > 0 && !alreadyInGroup.Contains(p.PersonId))

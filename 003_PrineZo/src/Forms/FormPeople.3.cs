@@ -506,15 +506,15 @@ public partial class FormPeople : Form
             if (person.Length > 1)
             {
                 if (!string.IsNullOrEmpty(textBox.Text))
-                    FormVoiceSupport.Instance.SayFieldPrompt(string.Format(Strings.Gen_Voice_UpdateNamed, person, name), alwaysSpeak: true);
+                    FormVoiceSupport.Instance.SayFieldPrompt(string.Format(Strings.Gen_Voice_UpdateNamed, person, name));
                 else
-                    FormVoiceSupport.Instance.SayFieldPrompt(string.Format(Strings.Gen_Voice_EnterNamed, person, name), alwaysSpeak: true);
+                    FormVoiceSupport.Instance.SayFieldPrompt(string.Format(Strings.Gen_Voice_EnterNamed, person, name));
             }
             else if (!string.IsNullOrEmpty(textBox.Text))
             {
-                FormVoiceSupport.Instance.SayFieldPrompt(string.Format(Strings.Gen_Voice_UpdateField, name), alwaysSpeak: true);
+                FormVoiceSupport.Instance.SayFieldPrompt(string.Format(Strings.Gen_Voice_UpdateField, name));
             }
-            else FormVoiceSupport.Instance.SayFieldPrompt(string.Format(Strings.Gen_Voice_EnterField, name), alwaysSpeak: true);
+            else FormVoiceSupport.Instance.SayFieldPrompt(string.Format(Strings.Gen_Voice_EnterField, name));
             textBox.SelectAll();
         }
         textBox.BackColor = Color.Yellow;

@@ -358,8 +358,7 @@ public static partial class TextBoxMic
             // that says anything at all, so that silence never looks the same as a microphone that
             // is not there.
             string message = DictationMessages.NoSpeechMic(outcome.TimedOut);
-            PrineZoMain.Instance.PromptForResponse(_title, message, "OK", asResponse: false, trueButton: "", falseButton: "", solid: true,
-                active: "", imitate: false);
+            PrineZoMain.Instance.PromptForResponse(_title, message, "OK", false, "", "", true, "", false);
         }
 
         void ContinueSession()

@@ -367,7 +367,7 @@ public static class VoiceSelect
 			var pause = 400;
 			try
 			{
-				FormVoiceSupport.Instance.Say(text, overlap: true);
+				FormVoiceSupport.Instance.Say(text, interruptIfSpeaking: true);
 				// The wait grows with the text. For example, 100 characters gives 800 + 6500 =
 				// 7300 ms, and the wait is capped at 12 s.
 				pause = Math.Min(12000, 800 + (text.Length * 65));
