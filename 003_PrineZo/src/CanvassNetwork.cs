@@ -601,7 +601,7 @@ public static class CanvassNetwork
                 SimpleFileLogger.LogWarning($"Network map place search was refused: HTTP {(int)response.StatusCode} {code}");
                 // A 429 with "busy" means try again shortly. "busy" or "unavailable" without 429
                 // is shown as the search being unavailable.
-                if (response.StatusCode == HttpStatusCode.TooManyRequests && code == "busy")
+                if (response.StatusCode == (HttpStatusCode)429 && code == "busy")
                     return (null, NetworkText.Get("SearchBusy"));
                 if (code == "busy" || code == "unavailable")
                     return (null, NetworkText.Get("SearchUnavailable"));

@@ -9,7 +9,7 @@ namespace PrineZo
             System.Collections.Generic.IReadOnlyList<PeopleDatabase.Person> people,
             System.Collections.Generic.IReadOnlySet<int> hiddenUnconfirmed = null)
         {
-            HiddenUnconfirmed = hiddenUnconfirmed ?? new System.Collections.Generic.HashSet<int>();
+            HiddenUnconfirmed = hiddenUnconfirmed ?? new HashSet<int>();
             Families = families ?? new System.Collections.Generic.List<FamilyDatabase.Family>();
             People = people ?? new System.Collections.Generic.List<PeopleDatabase.Person>();
         }
@@ -57,7 +57,7 @@ namespace PrineZo
             {
                 hidden.ExceptWith(active);
             }
-            return new DirectorySnapshot(families, people, hidden);
+            return new DirectorySnapshot(families, people, new HashSet<int>(hidden));
         }
     }
 }

@@ -656,7 +656,7 @@ namespace PrineZo
             // large to send is skipped, and PairSplitOutcome explains which one was skipped.
             if (allowPairSplit && BrevoMailSize.TryPlanPowerPointPdfSplit(subject, textBody, sizes, Strings.Get("Brevo_SubjectPowerPoint"), Strings.Get("Brevo_SubjectPdf"), out BrevoMailSize.PowerPointPdfSplit split))
             {
-                SimpleFileLogger.LogInfo(ErrorReport.Redact(split.Log));
+                SimpleFileLogger.LogInfo(ErrorReport.Redact(split.Log, null));
                 SendOutcome powerPoint = null;
                 SendOutcome pdf = null;
                 if (split.SendPowerPoint)
@@ -1064,7 +1064,7 @@ namespace PrineZo
         private static SendOutcome SendLargePowerPoint(string kind, string to, string replyTo, string subject, string textBody, OutgoingFile file, IReadOnlyList<BrevoMailSize.MailFileSize> sizes)
         {
             string reason = BrevoMailSize.OversizedFileLog(subject, textBody, sizes) ?? string.Empty;
-            SimpleFileLogger.LogInfo(ErrorReport.Redact(reason + Environment.NewLine + "Shrinking the pictures in an email copy of the PowerPoint."));
+            SimpleFileLogger.LogInfo(ErrorReport.Redact(reason + Environment.NewLine + "Shrinking the pictures in an email copy of the PowerPoint.", null));
 
             if (PowerPointEmailShrink.TryShrinkCopy(file.Path, out PowerPointEmailShrink.ShrinkResult shrunk, out string shrinkProblem))
             {
@@ -1103,14 +1103,14 @@ namespace PrineZo
             }
             else
             {
-                SimpleFileLogger.LogWarning(ErrorReport.Redact(shrinkProblem));
+                SimpleFileLogger.LogWarning(ErrorReport.Redact(shrinkProblem, null));
             }
 
             // The upload uses the original file, not the shrunk copy, because the copy is already
             // deleted by this point.
             if (!EmailFileLink.TryUpload(file.Path, out EmailFileLink.Link link, out string failureWords, out string failureCode))
             {
-                SimpleFileLogger.LogWarning(ErrorReport.Redact(failureWords));
+                SimpleFileLogger.LogWarning(ErrorReport.Redact(failureWords, null));
                 return new SendOutcome { UserText = string.Format(CultureInfo.CurrentCulture, Strings.Get("Brevo_PowerPointUploadFailed"), failureCode).Trim(), Recipient = to, ReplyTo = replyTo };
             }
 

@@ -149,7 +149,7 @@ public partial class FormPeople : Form
     {
         // Null parts of the directory leave the earlier families, members and sign-ins in place
         // instead of clearing them.
-        if (directory.Families != null) _familiesById = new Dictionary<int, FamilyDatabase.Family>(directory.Families);
+        if (directory.Families != null) _familiesById = directory.Families.ToDictionary(pair => pair.Key, pair => pair.Value);
         if (directory.ActiveMemberIds != null) _activeMemberIds = new HashSet<int>(directory.ActiveMemberIds);
         if (directory.WebsiteSignInIds != null) _websiteSignInIds = new HashSet<int>(directory.WebsiteSignInIds);
         _categoryIds = directory.Categories ?? new PeopleCategoryIds();
