@@ -152,7 +152,7 @@ namespace PrineZo
                 {
                     VisitorWelcomeSendOutcome outcome = await VisitorWelcomeTransport
                         .SendEmailAsync(_row.Email, subject, body, isHtml: true,
-                            personId: _row.PersonId, personName: who, logLabel: "follow-up")
+                            personId: _row.PersonId, displayName: who, externalRef: "follow-up")
                         .ConfigureAwait(true);
                     Finish(outcome.Accepted, outcome.Detail);
                     return;

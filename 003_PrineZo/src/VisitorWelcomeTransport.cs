@@ -13,7 +13,7 @@ namespace PrineZo
         /// </summary>
         public static async Task<VisitorWelcomeSendOutcome> SendEmailAsync(
             string to, string subject, string body,
-            bool track = true, int? personId = null, string? displayName = null, string? externalRef = null)
+            bool track = true, int? personId = null, string? displayName = null, string? externalRef = null, bool isHtml = false)
         {
             if (string.IsNullOrWhiteSpace(to))
                 return new VisitorWelcomeSendOutcome(false, string.Empty, "No email address.");
@@ -24,7 +24,7 @@ namespace PrineZo
             if (!track)
             {
                 // Staff follow-up notices go straight out, without tracking or the unsubscribe list.
-                BrevoSendResult legacy = await BrevoEmail.Instance.SendAsync(subject ?? string.Empty, new System.Collections.Generic.List<string> { email }, renderedBody).ConfigureAwait(false);
+                BrevoSendResult legacy = await BrevoEmail.Instance.SendAsync(subject ?? string.Empty, new System.Collections.Generic.List<string> { email }, renderedBody, isHtml).ConfigureAwait(false);
                 return new VisitorWelcomeSendOutcome(legacy.Accepted, legacy.MessageId, legacy.Detail);
             }
 
@@ -36,7 +36,7 @@ namespace PrineZo
             });
             EmailPreparedMessage message = batch.Prepare(
                 new EmailRecipientRef { PersonId = personId, Email = email, DisplayName = displayName ?? string.Empty },
-                renderedBody, false);
+                renderedBody, isHtml);
             // A skipped recipient with an "@" is treated as on the unsubscribe list and reported
             // as opted out; without one, as a missing address.
             if (message.Skip)

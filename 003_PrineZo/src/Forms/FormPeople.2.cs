@@ -441,7 +441,7 @@ namespace PrineZo.Forms
             // Age alone on this screen - the grade is chosen below, where its
             // effect on who is suggested makes sense.
             _classAge.ShowGrade(false);
-            _classAge.PrintRequested += (_, classId) => ClassLocationMapActions.Print(this, classId);
+            _classAge.PrintRequested += (_, classId) => ClassLocationMapActions.Print(this, classId, null, null);
             _classAge.AddRequested += PeopleAddToClass;
             if (_birthDate != null)
                 _birthDate.ValueChanged += (_, __) => RefreshClassSuggestions();
