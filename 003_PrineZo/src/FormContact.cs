@@ -1104,9 +1104,7 @@ namespace PrineZo
                     "Contact request: " + topic,
                     new List<string> { ministryEmail },
                     BuildStaffEmailBody(name, phone, email, topic, message),
-                    ipAddressStamp: false,
-                    institutionalFooter: false,
-                    outcomeDetail: detail);
+                    failureDetail: detail);
 
                 // The send can report success yet only have queued the message. Queued counts as
                 // not emailed, so the result is (false, true) and the offline title and text are

@@ -99,7 +99,7 @@ public static class MemberInviteDispatch
     private static bool DefaultSend(string to, string subject, string textBody, string htmlBody)
     {
         // Blocks on the async send because callers expect a plain bool.
-        try { return BrevoEmail.Instance.SendChurchNotificationAsync(subject, [to], htmlBody, htmlContent: true, textBody: textBody).GetAwaiter().GetResult(); }
+        try { return BrevoEmail.Instance.SendChurchNotificationAsync(subject, [to], htmlBody, isHtml: true, textAlternative: textBody).GetAwaiter().GetResult(); }
         catch (Exception exception) { SimpleFileLogger.LogError("A Member Area invite could not be sent.", exception); return false; }
     }
 }

@@ -80,7 +80,7 @@ public static class VisitorWelcomeMailbox {
       if (familyId <= 0) {
          return 0;
       }
-      var cellPhone = PhoneNumbers.ForStorage(capture.Phone, string.Empty, emailFallback: true, out var textable);
+      var cellPhone = PhoneNumbers.ForStorage(capture.Phone, string.Empty, true, out var textable);
       var personId = PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person {
          FamilyId = familyId,
          FirstName = capture.FirstName,
