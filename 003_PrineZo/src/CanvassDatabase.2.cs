@@ -1029,7 +1029,7 @@ namespace PrineZo
         /// Every mapped house with a visit or an outreach step, for the outreach network
         /// administration page; a positive stop id narrows the list to that one stop.
         /// </summary>
-        public List<CanvassNetworkRow> ListNetworkCoverage(int stopId)
+        public List<CanvassNetworkRow> ListNetworkCoverage(int stopId = 0)
         {
             List<CanvassNetworkRow> result = new List<CanvassNetworkRow>();
             Ensure();

@@ -82,7 +82,7 @@ public static class MemberInviteDispatch
     {
         try
         {
-            ChurchMember? member = ChurchMembers.Instance.GetMemberByPersonId(personId);
+            ChurchMember? member = PrineZo.Database.ChurchMembers.Instance.GetMemberByPersonId(personId);
             // Only an existing record that is active counts as a member.
             return member.HasValue && member.Value.IsActive;
         }
