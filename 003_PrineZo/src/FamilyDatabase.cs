@@ -1388,9 +1388,11 @@ public bool DoesFamilyExist(int familyId)
 
         // Adds a household, or returns the existing one with the same name.
 
-        public int AddFamily(Family family, out bool isNewlyCreated, bool allowDuplicateName = false)
+        public int AddFamily(Family family, out bool isNewlyCreated, bool allowDuplicateName = false, bool keepFamilyName = true)
         {
             isNewlyCreated = false;
+            // Without keepFamilyName the name is normalized the way AddPerson normalizes names.
+            if (!keepFamilyName) family.FamilyName = PersonIdentity.Normalize(family.FamilyName);
 
             if (!allowDuplicateName && DoesFamilyExist(family.FamilyName))
             {
