@@ -750,7 +750,7 @@ namespace PrineZo
                 0,
                 Properties.Settings.Default.KioskIdleWarningSeconds,
                 0);
-            if (decision.Kind == Security.IdleDecisionKind.None)
+            if (decision.Kind == Security.IdleKind.None)
             {
                 return;
             }
