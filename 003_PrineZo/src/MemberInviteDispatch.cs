@@ -82,7 +82,7 @@ public static class MemberInviteDispatch
     {
         try
         {
-            ChurchMember? member = ChurchMembers.Instance.GetMemberByPersonId(personId);
+            ChurchMember? member = PrineZo.Database.ChurchMembers.Instance.GetMemberByPersonId(personId);
             // Only an existing record that is active counts as a member.
             return member.HasValue && member.Value.IsActive;
         }
@@ -99,7 +99,7 @@ public static class MemberInviteDispatch
     private static bool DefaultSend(string to, string subject, string textBody, string htmlBody)
     {
         // Blocks on the async send because callers expect a plain bool.
-        try { return BrevoEmail.Instance.SendChurchNotificationAsync(subject, [to], htmlBody, htmlContent: true, textBody: textBody).GetAwaiter().GetResult(); }
+        try { return BrevoEmail.Instance.SendChurchNotificationAsync(subject, [to], htmlBody, isHtml: true, textAlternative: textBody).GetAwaiter().GetResult(); }
         catch (Exception exception) { SimpleFileLogger.LogError("A Member Area invite could not be sent.", exception); return false; }
     }
 }
