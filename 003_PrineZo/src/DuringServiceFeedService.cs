@@ -267,7 +267,7 @@ public static class DuringServiceFeedService
         {
             // Read the timers ProPresenter reports, then run each step in turn;
             // the first step that fails stops the rest.
-            var before = await client.GetAsync("/v1/timers");
+            var before = await client.GetAsync("/v1/timers", CancellationToken.None);
             var refs = ProPresenterTimerApi.Parse(before);
             foreach (var call in ServiceTimerPlan.Calls(command, refs))
             {
@@ -296,7 +296,7 @@ public static class DuringServiceFeedService
     {
         try
         {
-            var before = await client.GetAsync("/v1/timers");
+            var before = await client.GetAsync("/v1/timers", CancellationToken.None);
             var refs = ProPresenterTimerApi.Parse(before);
             // Each step's result is ignored here: stopping is best effort and always ends with the
             // signature cleared by the caller.
@@ -313,7 +313,7 @@ public static class DuringServiceFeedService
     {
         if (string.Equals(call.Method, "GET", StringComparison.OrdinalIgnoreCase))
         {
-            var got = await client.GetAsync(call.Path);
+            var got = await client.GetAsync(call.Path, CancellationToken.None);
             // A GET step counts as done when any response comes back.
             return got != null;
         }
@@ -321,7 +321,7 @@ public static class DuringServiceFeedService
         var response = await client.SendForBodyAsync(
             string.Equals(call.Method, "PUT", StringComparison.OrdinalIgnoreCase)
                 ? HttpMethod.Put : HttpMethod.Post,
-            call.Path, call.Body);
+            call.Path, call.Body, CancellationToken.None);
         if (response == null)
             return false;
 
@@ -335,11 +335,11 @@ public static class DuringServiceFeedService
         {
             // Reset first so the clock starts from its configured value rather than where it last
             // stopped.
-            var reset = await client.GetAsync(ProPresenterTimerApi.OperationPath(operateId, "reset"));
+            var reset = await client.GetAsync(ProPresenterTimerApi.OperationPath(operateId, "reset"), CancellationToken.None);
             if (reset == null)
                 return false;
         }
-        var started = await client.GetAsync(ProPresenterTimerApi.OperationPath(operateId, "start"));
+        var started = await client.GetAsync(ProPresenterTimerApi.OperationPath(operateId, "start"), CancellationToken.None);
         return started != null;
     }
 
@@ -418,7 +418,7 @@ public static class DuringServiceFeedService
             return;
         try
         {
-            var current = await client.GetAsync("/v1/stage/message");
+            var current = await client.GetAsync("/v1/stage/message", CancellationToken.None);
             var text = ProPresenterClient.ParseStageMessage(current);
             // If anything else is on screen now, a person replaced the line, and it is left alone.
             if (string.Equals(text, line, StringComparison.Ordinal))

@@ -485,7 +485,7 @@ public sealed class FormNewsletter : Form
         {
             return;
         }
-        string answer = FormPromptResponse.Show(Strings.Newsletter_RemoveTitle, DeleteConfirmText.Format(Strings.Newsletter_RemoveBody, _template.Sections[_sectionIndex].Heading), Strings.Newsletter_RemoveYes, false, string.Empty, Strings.Newsletter_RemoveNo, true, owner: this, useOwnerAccent: true);
+        string answer = FormPromptResponse.Show(Strings.Newsletter_RemoveTitle, DeleteConfirmText.Format(Strings.Newsletter_RemoveBody, _template.Sections[_sectionIndex].Heading), Strings.Newsletter_RemoveYes, false, string.Empty, Strings.Newsletter_RemoveNo, true, owner: this);
         if (!string.Equals(answer, Strings.Newsletter_RemoveYes, StringComparison.Ordinal))
         {
             return;
@@ -551,7 +551,7 @@ public sealed class FormNewsletter : Form
 
     private void ResetWording()
     {
-        string answer = FormPromptResponse.Show(Strings.Newsletter_ResetTitle, Strings.Newsletter_ResetBody, Strings.Newsletter_ResetYes, false, string.Empty, Strings.Newsletter_ResetNo, true, owner: this, useOwnerAccent: true);
+        string answer = FormPromptResponse.Show(Strings.Newsletter_ResetTitle, Strings.Newsletter_ResetBody, Strings.Newsletter_ResetYes, false, string.Empty, Strings.Newsletter_ResetNo, true, owner: this);
         if (!string.Equals(answer, Strings.Newsletter_ResetYes, StringComparison.Ordinal))
         {
             return;
@@ -582,7 +582,7 @@ public sealed class FormNewsletter : Form
     {
         // This returns true when the user saves or discards, so the caller may go on. Cancel, or
         // closing the prompt, returns false and keeps the screen.
-        string answer = FormPromptResponse.Show(Strings.Newsletter_CloseTitle, Strings.Newsletter_CloseBody, Strings.Newsletter_CloseSave, false, string.Empty, Strings.Newsletter_CloseDiscard, true, Strings.Newsletter_CloseCancel, false, this, useOwnerAccent: true);
+        string answer = FormPromptResponse.Show(Strings.Newsletter_CloseTitle, Strings.Newsletter_CloseBody, Strings.Newsletter_CloseSave, false, string.Empty, Strings.Newsletter_CloseDiscard, true, Strings.Newsletter_CloseCancel, false, this);
         if (string.Equals(answer, Strings.Newsletter_CloseSave, StringComparison.Ordinal))
         {
             WriteCurrentSection();
@@ -660,7 +660,7 @@ public sealed class FormNewsletter : Form
         // cancel.
         if (IsDirty())
         {
-            string answer = FormPromptResponse.Show(Strings.Newsletter_CloseTitle, Strings.Newsletter_CloseBody, Strings.Newsletter_CloseSave, false, string.Empty, Strings.Newsletter_SendWithoutSaving, true, Strings.Newsletter_CloseCancel, false, this, useOwnerAccent: true);
+            string answer = FormPromptResponse.Show(Strings.Newsletter_CloseTitle, Strings.Newsletter_CloseBody, Strings.Newsletter_CloseSave, false, string.Empty, Strings.Newsletter_SendWithoutSaving, true, Strings.Newsletter_CloseCancel, false, this);
             if (string.Equals(answer, Strings.Newsletter_CloseCancel, StringComparison.Ordinal) || answer.Length == 0)
             {
                 return;

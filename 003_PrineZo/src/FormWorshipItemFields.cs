@@ -379,7 +379,7 @@ namespace PrineZo
                 y = Box("translation", "Worship_LabelTranslation", "Worship_FieldTranslation_ToolTip", WorshipItemCapture.Get(_existing?.ItemJson, "translation"), y);
                 y = PeopleList(y);
                 // The scripture's own background and text look.
-                _slideLook = new WorshipSlideLookBox(requireBackground: true);
+                _slideLook = new WorshipSlideLookBox(scripture: true);
                 _scroll.Controls.Add(_slideLook);
                 _slideLook.LoadLook(WorshipSlideLook.FromItem(_existing?.ItemJson));
                 y = PlaceScriptureLook(y);

@@ -107,13 +107,13 @@ namespace PrineZo
                 return;
             }
             var urls = new List<string>(PlanBackgroundFetch.Collect(_items,
-                item => LibrarySongFor(item)?.SlideStyle));
+                item => LibrarySongFor(item)?.SlideStyle, null));
             foreach (WorshipPlanItem item in _items)
             {
                 if (item == null) continue;
                 // Each line is checked on its own, so one line that cannot be modelled does not
                 // stop backgrounds for the rest.
-                try { urls.AddRange(PlanBackgroundFetch.CollectModels(new[] { ModelFor(item) })); }
+                try { urls.AddRange(PlanBackgroundFetch.CollectModels(new[] { ModelFor(item) }, null)); }
                 catch (Exception ex) { SimpleFileLogger.LogWarning("A plan line could not be checked for backgrounds. " + ex.Message); }
             }
             PlanBackgroundFetch.Request(this, urls, ShowBackgroundStatus, BackgroundArrived);
@@ -147,8 +147,8 @@ namespace PrineZo
                 }
                 // Every fill this line asks for, including the one its background resolves to.
                 var wanted = new List<string>(PlanBackgroundFetch.Collect(new[] { item },
-                    line => LibrarySongFor(line)?.SlideStyle));
-                try { wanted.AddRange(PlanBackgroundFetch.CollectModels(new[] { ModelFor(item) })); }
+                    line => LibrarySongFor(line)?.SlideStyle, null));
+                try { wanted.AddRange(PlanBackgroundFetch.CollectModels(new[] { ModelFor(item) }, null)); }
                 catch (Exception ex) { SimpleFileLogger.LogWarning("A plan line could not be checked for backgrounds. " + ex.Message); }
                 bool usesFile = false;
                 foreach (string url in wanted)
@@ -208,7 +208,7 @@ namespace PrineZo
                 {
                     using (ProPresenterClient client = new ProPresenterClient(host, port))
                     {
-                        return await client.GetAsync("/version").ConfigureAwait(false);
+                        return await client.GetAsync("/version", System.Threading.CancellationToken.None).ConfigureAwait(false);
                     }
                 }).ConfigureAwait(true);
                 // The window may close during the version request, so it is checked before

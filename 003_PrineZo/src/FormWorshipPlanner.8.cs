@@ -410,7 +410,7 @@ public partial class FormWorshipPlanner : Form
     }
     private Panel BuildPlanningBar()
     {
-        _columns = PlannerColumns.Load();
+        _columns = PlannerColumns.Load(null);
         var bar = new Panel { Name = "PanelPlanningBar", Height = 52, BackColor = RockTheme.Page };
         AddQuick(bar, "ButtonQuickSong", "Worship_KindSong", "Worship_QuickSong_ToolTip", "song");
         AddQuick(bar, "ButtonQuickScripture", "Worship_KindScripture", "Worship_QuickScripture_ToolTip", "scripture");
@@ -514,10 +514,10 @@ public partial class FormWorshipPlanner : Form
         var length = new ToolStripMenuItem(Strings.Get("Worship_ColumnLength")) { Text = Strings.Get("Worship_ColumnLength"), Checked = _columns.Length, CheckOnClick = true, AutoToolTip = false, ToolTipText = Strings.Get("Worship_ColumnLength_ToolTip") };
         var note = new ToolStripMenuItem(Strings.Get("Worship_ColumnNote")) { Text = Strings.Get("Worship_ColumnNote"), Checked = _columns.Note, CheckOnClick = true, AutoToolTip = false, ToolTipText = Strings.Get("Worship_ColumnNote_ToolTip") };
         var type = new ToolStripMenuItem(Strings.Get("Worship_ColumnType")) { Text = Strings.Get("Worship_ColumnType"), Checked = _columns.Type, CheckOnClick = true, AutoToolTip = false, ToolTipText = Strings.Get("Worship_ColumnType_ToolTip") };
-        time.Click += (_, _) => { _columns.Time = time.Checked; PlannerColumns.Save(_columns); BindGrid(); };
-        length.Click += (_, _) => { _columns.Length = length.Checked; PlannerColumns.Save(_columns); BindGrid(); };
-        note.Click += (_, _) => { _columns.Note = note.Checked; PlannerColumns.Save(_columns); BindGrid(); };
-        type.Click += (_, _) => { _columns.Type = type.Checked; PlannerColumns.Save(_columns); BindGrid(); };
+        time.Click += (_, _) => { _columns.Time = time.Checked; PlannerColumns.Save(_columns, null); BindGrid(); };
+        length.Click += (_, _) => { _columns.Length = length.Checked; PlannerColumns.Save(_columns, null); BindGrid(); };
+        note.Click += (_, _) => { _columns.Note = note.Checked; PlannerColumns.Save(_columns, null); BindGrid(); };
+        type.Click += (_, _) => { _columns.Type = type.Checked; PlannerColumns.Save(_columns, null); BindGrid(); };
         menu.Items.Add(time);
         menu.Items.Add(length);
         menu.Items.Add(note);

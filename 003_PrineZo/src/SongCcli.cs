@@ -525,10 +525,8 @@ namespace PrineZo
                 string.Empty,
                 false,
                 owner: owner,
-                centerOnOwner: true,
-                vertical: false,
-                option1Key: "Worship_CcliUseExisting_ToolTip",
-                option2Key: "Worship_CcliKeepWithout_ToolTip");
+                button1TipKey: "Worship_CcliUseExisting_ToolTip",
+                button2TipKey: "Worship_CcliKeepWithout_ToolTip");
 
             // The choice is matched against the button text, so any other result, such as closing
             // the prompt, counts as Closed.
@@ -560,10 +558,8 @@ namespace PrineZo
                 string.Empty,
                 false,
                 owner: owner,
-                centerOnOwner: true,
-                vertical: true,
-                option1Key: "Worship_CcliDiscardEdits_ToolTip",
-                option2Key: "Worship_CcliKeepEditing_ToolTip");
+                button1TipKey: "Worship_CcliDiscardEdits_ToolTip",
+                button2TipKey: "Worship_CcliKeepEditing_ToolTip");
             // Anything other than the Discard button, including closing the prompt, keeps the
             // edits.
             return string.Equals(choice, discard, StringComparison.Ordinal);

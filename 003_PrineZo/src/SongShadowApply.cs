@@ -11,7 +11,7 @@ public static class SongShadowApply
     {
         // Resolved without the church default but with the custom background, so the values are
         // those the song's slides will show.
-        var look = WorshipSlideLook.Resolve(raw, church, useChurchDefault: false, useCustomBackground: true);
+        var look = WorshipSlideLook.Resolve(raw, church, false, true);
         // Any positive shadow value becomes 1, so the song keeps only an on/off switch; the mask
         // is held to 0 to 100.
         return (look.Shadow > 0 ? 1 : 0, Clamp(look.Mask));

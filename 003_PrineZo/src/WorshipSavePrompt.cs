@@ -23,12 +23,12 @@ namespace PrineZo
             // When an automatic answer is available, no dialog is shown and the result is true
             // only if the reply exactly matches the action text.
             if (DemoCapturePrompt.TryAutoAnswer(
-                    paused: false,
-                    capturedCheckBoxText: string.Empty,
-                    responseButton1: action,
-                    responseButton2: cancel,
-                    responseButton3: string.Empty,
-                    reply: out autoReply))
+                    displayTextBox: false,
+                    defaultValue: string.Empty,
+                    button1: action,
+                    button2: cancel,
+                    button3: string.Empty,
+                    response: out autoReply))
             {
                 return string.Equals(autoReply, action, StringComparison.Ordinal);
             }
@@ -99,12 +99,12 @@ namespace PrineZo
 
             string autoReply;
             if (DemoCapturePrompt.TryAutoAnswer(
-                    paused: false,
-                    capturedCheckBoxText: string.Empty,
-                    responseButton1: action,
-                    responseButton2: cancel,
-                    responseButton3: string.Empty,
-                    reply: out autoReply))
+                    displayTextBox: false,
+                    defaultValue: string.Empty,
+                    button1: action,
+                    button2: cancel,
+                    button3: string.Empty,
+                    response: out autoReply))
             {
                 return string.Equals(autoReply, action, StringComparison.Ordinal);
             }

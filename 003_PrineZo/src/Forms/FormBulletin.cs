@@ -120,12 +120,12 @@ namespace PrineZo.Forms
                 Text,
                 Strings.Get("Bulletin_SaveAsk"),
                 keep,
-                triState: false,
-                confirmButtonText: string.Empty,
-                cancelButtonText: Strings.Get("Bulletin_SaveNo"),
-                collapseDetailOnConfirm: false,
-                extraButtonText: string.Empty,
-                darkStyle: false,
+                displayTextBox: false,
+                defaultValue: string.Empty,
+                button2Text: Strings.Get("Bulletin_SaveNo"),
+                suppressSpeech: false,
+                button3Text: string.Empty,
+                largeWindow: false,
                 owner: this);
             // The answer is compared with the button text, so any other answer, including closing
             // the prompt, means no.
@@ -680,12 +680,12 @@ namespace PrineZo.Forms
                 Text,
                 string.Format(CultureInfo.CurrentCulture, Strings.Get("Bulletin_Overflow"), name),
                 shrink,
-                triState: false,
-                confirmButtonText: string.Empty,
-                cancelButtonText: booklet,
-                collapseDetailOnConfirm: false,
-                extraButtonText: cancel,
-                darkStyle: false,
+                displayTextBox: false,
+                defaultValue: string.Empty,
+                button2Text: booklet,
+                suppressSpeech: false,
+                button3Text: cancel,
+                largeWindow: false,
                 owner: this);
 
             if (string.Equals(answer, shrink, StringComparison.Ordinal))
@@ -697,12 +697,12 @@ namespace PrineZo.Forms
                         Text,
                         Strings.Get("Bulletin_OverflowStuck"),
                         booklet,
-                        triState: false,
-                        confirmButtonText: string.Empty,
-                        cancelButtonText: cancel,
-                        collapseDetailOnConfirm: false,
-                        extraButtonText: string.Empty,
-                        darkStyle: false,
+                        displayTextBox: false,
+                        defaultValue: string.Empty,
+                        button2Text: cancel,
+                        suppressSpeech: false,
+                        button3Text: string.Empty,
+                        largeWindow: false,
                         owner: this);
                     if (!string.Equals(response, booklet, StringComparison.Ordinal))
                     {
