@@ -235,7 +235,7 @@ namespace PrineZo
                 PrineZo.UI.LorleVelToolTips.Set(list, "NewsletterCompose_List_ToolTip");
                 foreach (NewsletterTemplate template in templates)
                 {
-                    list.Items.Add(template.Name);
+                    list.Items.Add(template.DisplayName);
                 }
                 if (list.Items.Count > 0)
                 {
@@ -258,7 +258,7 @@ namespace PrineZo
 
         private void ApplyTemplate(NewsletterTemplate template)
         {
-            _sections = template.Sections.Select(section => new NewsletterSection { Key = section.Key, Heading = section.Heading, Body = section.Body }).ToList();
+            _sections = template.Sections.Select(section => new NewsletterSection { Id = section.Id, Heading = section.Heading, Body = section.Body }).ToList();
             ShowSections();
             if (string.IsNullOrWhiteSpace(_title.Text))
             {
@@ -299,7 +299,7 @@ namespace PrineZo
                 _sections[0].Body = _body.Text;
                 return;
             }
-            _sections = new List<NewsletterSection> { new NewsletterSection { Key = "body", Heading = string.Empty, Body = _body.Text } };
+            _sections = new List<NewsletterSection> { new NewsletterSection { Id = "body", Heading = string.Empty, Body = _body.Text } };
         }
 
         private void ToggleWrite()
@@ -313,7 +313,7 @@ namespace PrineZo
             string text = NewsletterImport.FromPaste(_paste.Text);
             // Pasted or imported text replaces every section. The heading is left unset, so
             // ShowSections skips it.
-            _sections = new List<NewsletterSection> { new NewsletterSection { Key = "body", Body = text } };
+            _sections = new List<NewsletterSection> { new NewsletterSection { Id = "body", Body = text } };
             ShowSections();
             _write.Visible = false;
         }
@@ -581,7 +581,7 @@ namespace PrineZo
                     return;
                 }
             }
-            List<NewsletterRecipient> people = new List<NewsletterRecipient>();
+            List<PrineZo.Newsletter.NewsletterRecipient> people = new List<PrineZo.Newsletter.NewsletterRecipient>();
             // A test goes only to the signed-in user's own address and is never recorded as sent.
             if (test)
             {
@@ -597,13 +597,13 @@ namespace PrineZo
                     Tell(Strings.Get("Newsletter_NeedEmail"));
                     return;
                 }
-                people.Add(new NewsletterRecipient { PersonId = owner.PersonId, Email = owner.Email.Trim(), FirstName = owner.FirstName ?? string.Empty });
+                people.Add(new PrineZo.Newsletter.NewsletterRecipient { PersonId = owner.PersonId, Email = owner.Email.Trim(), FirstName = owner.FirstName ?? string.Empty });
             }
             else
             {
                 DateTime month = SelectedMonth();
                 List<string> sent = PrineZoDatabase.Instance.NewsletterAlreadySent(month.Year, month.Month);
-                IEnumerable<NewsletterRecipient> all = PeopleDatabase.Instance.ListNewsletterRecipients().Select(row => new NewsletterRecipient { PersonId = row.Item1, Email = row.Item2, FirstName = row.Item3, Token = row.Item4 });
+                IEnumerable<PrineZo.Newsletter.NewsletterRecipient> all = PeopleDatabase.Instance.ListNewsletterRecipients().Select(row => new PrineZo.Newsletter.NewsletterRecipient { PersonId = row.Item1, Email = row.Item2, FirstName = row.Item3, Token = row.Item4 });
                 // NextBatch is given the addresses already sent for this month, so a rerun
                 // continues with the people who have not yet received it.
                 people.AddRange(NewsletterMailBody.NextBatch(all, sent));
@@ -615,7 +615,7 @@ namespace PrineZo
             }
             string unsubscribe = NewsletterSite.UnsubscribeBase(ChurchTenantService.Instance.AnnouncementsApiUrl);
             int ok = 0;
-            foreach (NewsletterRecipient person in people)
+            foreach (PrineZo.Newsletter.NewsletterRecipient person in people)
             {
                 var mail = NewsletterMailBody.Compose(SelectedFormat(), Properties.Settings.Default.MinistryName, _title.Text, SelectedMonth(), _sections, _grid, person, unsubscribe);
                 // The PDF is attached only when the composed mail asks for it (Item3) and a PDF

@@ -394,7 +394,7 @@ namespace PrineZo {
         /// changes its status.
         /// </summary>
         public IReadOnlyList<EmailResendSchedule> DueResends(DateTime utcNow) {
-            return Use(c => {
+            return Use<IReadOnlyList<EmailResendSchedule>>(c => {
                 var results = new List<EmailResendSchedule>();
                 using (var command = new MySqlCommand(
                     "SELECT send_public_id, due_utc, audience, subject, status, resend_public_id, created_utc " +
@@ -412,7 +412,7 @@ namespace PrineZo {
         }
 
         public IReadOnlyList<EmailResendCopy> ResendCopies(string sendPublicId) {
-            return Use(c => LoadCopies(c, sendPublicId), Array.Empty<EmailResendCopy>());
+            return Use<IReadOnlyList<EmailResendCopy>>(c => LoadCopies(c, sendPublicId), Array.Empty<EmailResendCopy>());
         }
 
         /// <summary>
@@ -444,7 +444,7 @@ namespace PrineZo {
         }
 
         public IReadOnlyList<EmailRecipientRecord> RecipientsFor(string sendPublicId) {
-            return Use(c => LoadRecipients(c, new[] { sendPublicId }), Array.Empty<EmailRecipientRecord>());
+            return Use<IReadOnlyList<EmailRecipientRecord>>(c => LoadRecipients(c, new[] { sendPublicId }), Array.Empty<EmailRecipientRecord>());
         }
 
         /// <summary>
@@ -452,7 +452,7 @@ namespace PrineZo {
         /// however often they clicked.
         /// </summary>
         public IReadOnlyList<string> ClickedRecipientIds(string sendPublicId) {
-            return Use(c => {
+            return Use<IReadOnlyList<string>>(c => {
                 var ids = new List<string>();
                 using (var command = new MySqlCommand(
                     "SELECT DISTINCT recipient_public_id FROM email_link_clicks WHERE send_public_id = @send AND recipient_public_id <> ''", c)) {

@@ -577,7 +577,7 @@ namespace PrineZo
             // closed owner is shown from the current thread.
             if (form != null && !form.IsDisposed && form.IsHandleCreated && form.InvokeRequired)
             {
-                return form.Invoke(() => FormPromptResponse.Show("Forms mailbox", message, accept, false, "", second, true, "", false, form, false, false, "", "", "", "", false, false));
+                return (string)form.Invoke(() => FormPromptResponse.Show("Forms mailbox", message, accept, false, "", second, true, "", false, form, false, false, "", "", "", "", false, false));
             }
 
             return FormPromptResponse.Show("Forms mailbox", message, accept, false, "", second, true, "", false, form, false, false, "", "", "", "", false, false);

@@ -204,7 +204,7 @@ namespace PrineZo
             if (isEmail && !settings.EmailEnabled) return;
             if (!isEmail && !settings.SmsEnabled) return;
 
-            PeopleDatabase.Person? person = PeopleDatabase.Instance.GetPersonById(enrollment.PersonId);
+            PeopleDatabase.Person person = PeopleDatabase.Instance.GetPersonById(enrollment.PersonId);
             bool isMember = IsMember(enrollment.PersonId);
             List<VisitorConsentRow> consent = PrineZoDatabase.Instance.ReadVisitorConsent(enrollment.PersonId);
             // Consent, addresses and membership are checked again at send time, so a change made
@@ -432,7 +432,7 @@ namespace PrineZo
 
         private static void NotifyStaff(int personId, int followUpId, DateTime now)
         {
-            PeopleDatabase.Person? person = PeopleDatabase.Instance.GetPersonById(personId);
+            PeopleDatabase.Person person = PeopleDatabase.Instance.GetPersonById(personId);
             List<VisitorConsentRow> consent = PrineZoDatabase.Instance.ReadVisitorConsent(personId);
             bool callOk = OptedIn(consent, "call");
             string name = ((person.FirstName ?? string.Empty) + " " + (person.LastName ?? string.Empty)).Trim();

@@ -125,7 +125,7 @@ public static class WebsiteBackupWork
             // The archive is streamed to the temporary file first, so the encrypted backup is only
             // written once the whole download is in. A broken download never leaves a half .swbak
             // in the backup folder.
-            await using (FileStream temp_stream = new FileStream(temp_done, FileMode.Create, FileAccess.Write, FileShare.None)) {
+            using (FileStream temp_stream = new FileStream(temp_done, FileMode.Create, FileAccess.Write, FileShare.None)) {
                 for (long at = 0; ; ) {
                     cancellationToken.ThrowIfCancellationRequested();
                     if (DateTime.UtcNow > limit) {
@@ -169,7 +169,7 @@ public static class WebsiteBackupWork
                 AppVersion = DatabaseBackupService.AppVersion(),
                 Kind = "website"
             };
-            await using (FileStream input = File.OpenRead(temp_done)) {
+            using (FileStream input = File.OpenRead(temp_done)) {
                 await SwbakFormat.WriteAsync(final_path, password, manifest, input, 600_000, cancellationToken).ConfigureAwait(false);
             }
             progress?.Report(new BackupProgress { Phase = "verify", Completed = 0, Total = 1, Detail = Path.GetFileName(final_path) });
