@@ -187,7 +187,7 @@ namespace PrineZo
             // The template is applied before LoadMonth so an empty title gets the "<Month yyyy>
             // newsletter" default. A saved record for the month then overwrites both the title and
             // the sections.
-            ApplyTemplate(NewsletterTemplateCatalog.ChurchNews());
+            ApplyTemplate(NewsletterCopy.Get(NewsletterTemplateKey.Monthly, NewsletterMerge.LanguageCode()));
             ShowUrl();
             if (!sample)
             {
@@ -227,7 +227,7 @@ namespace PrineZo
 
         private void PickTemplate()
         {
-            IReadOnlyList<NewsletterTemplate> templates = NewsletterTemplateCatalog.All();
+            IReadOnlyList<NewsletterTemplate> templates = NewsletterTemplateKey.All.Select(key => NewsletterCopy.Get(key, NewsletterMerge.LanguageCode())).ToList();
             using (Form pick = new Form { Text = Strings.Get("Newsletter_ButtonPickTemplate"), FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, ClientSize = new Size(420, 320), MinimizeBox = false, MaximizeBox = false })
             using (ListBox list = new ListBox { Dock = DockStyle.Fill })
             using (RockPillButton ok = new RockPillButton { CenterText = true, Text = Strings.Get("Newsletter_ButtonPickTemplate"), Dock = DockStyle.Bottom, Height = 44 })

@@ -212,7 +212,7 @@ namespace PrineZo
             string stop = VisitorWelcomePolicy.StopReason(enrollment.Channel,
                 VisitorWelcomePolicy.EmailKey(person.Email).Length > 0,
                 VisitorWelcomePolicy.PhoneKey(person.CellPhone).Length > 0,
-                OptedIn(consent, "email"), OptedIn(consent, "sms"), isMember);
+                OptedIn(consent, "email"), OptedIn(consent, "sms"), isMember, false);
             if (stop != null)
             {
                 enrollment.Status = "stopped";
