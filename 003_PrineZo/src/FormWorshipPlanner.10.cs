@@ -1,3 +1,4 @@
+using System.IO;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;
 
@@ -773,5 +774,84 @@ namespace PrineZo
   }
   return 'none';
 })()";
+
+        /// <summary>
+        /// Follows the lyrics file SongSelect's Export > Download starts during one lyric read: where it
+        /// lands, whether it arrived, and the read made from it.
+        /// </summary>
+        private sealed class LyricDownloadWatch
+        {
+            public string expectedCcli = string.Empty;
+            public TaskCompletionSource<string> captured = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            public string downloadState = string.Empty;
+            public bool fileArrived;
+            /// <summary>True once a download has started, so the export control is not clicked again.</summary>
+            public bool judged;
+            public SongSelectLyricRead? downloaded;
+
+            public void OnDownloadStarting(object? sender, CoreWebView2DownloadStartingEventArgs e)
+            {
+                judged = true;
+                try
+                {
+                    // The file goes to a temporary path of its own; marking it handled keeps the
+                    // WebView's download UI from showing.
+                    string path = Path.Combine(Path.GetTempPath(), "songselect-lyrics-" + Guid.NewGuid().ToString("N") + ".txt");
+                    e.ResultFilePath = path;
+                    e.Handled = true;
+                    var operation = e.DownloadOperation;
+                    operation.StateChanged += (changedSender, args) => Arrive(operation.State, path);
+                    Arrive(operation.State, path);
+                }
+                catch (Exception ex)
+                {
+                    downloadState = "interrupted";
+                    SimpleFileLogger.LogWarning("SongSelect lyrics download could not start. " + ex.Message);
+                    captured.TrySetResult(string.Empty);
+                }
+            }
+
+            private void Arrive(CoreWebView2DownloadState state, string path)
+            {
+                if (state == CoreWebView2DownloadState.Interrupted)
+                {
+                    downloadState = "interrupted";
+                    captured.TrySetResult(string.Empty);
+                    return;
+                }
+                if (state != CoreWebView2DownloadState.Completed || fileArrived) return;
+                fileArrived = true;
+                try
+                {
+                    SongSelectLyricRead read = SongSelectLyrics.ParseDownload(File.ReadAllText(path));
+                    read.FileArrived = true;
+                    // A file for another song is settled as a mismatch, as a page read would be.
+                    downloaded = SongSelectSongMatch.SettlePageRead(read, expectedCcli, true, false) ? read : null;
+                    File.Delete(path);
+                }
+                catch (Exception ex)
+                {
+                    SimpleFileLogger.LogWarning("SongSelect lyrics download could not be read. " + ex.Message);
+                }
+                captured.TrySetResult(path);
+            }
+
+            /// <summary>The read made from the downloaded file, once; null while none has arrived.</summary>
+            public SongSelectLyricRead? TakeDownloaded()
+            {
+                SongSelectLyricRead? read = downloaded;
+                downloaded = null;
+                return read;
+            }
+
+            /// <summary>The read handed back, carrying what happened to the download.</summary>
+            public SongSelectLyricRead SettledFallback(SongSelectLyricRead read)
+            {
+                if (read == null) return read!;
+                read.DownloadState = downloadState;
+                read.FileArrived = read.FileArrived || fileArrived;
+                return read;
+            }
+        }
     }
 }
