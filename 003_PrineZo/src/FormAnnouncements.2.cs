@@ -218,7 +218,7 @@ namespace PrineZo
                 ButtonEmailAnnouncementsPowerPoint,
                 ButtonEmailAnnouncementsPdf,
                 ButtonEmailAnnouncements,
-                prefillEmail: EmailPrefill.MinistryEmailAddress);
+                churchEmail: EmailPrefill.MinistryEmailAddress);
             // Rights are applied once at construction and again on every visibility change, so
             // access changes take effect when the form is reshown.
             ApplyAnnouncementsAuthority();

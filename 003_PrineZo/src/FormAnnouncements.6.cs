@@ -167,12 +167,12 @@ namespace PrineZo
             {
                 string existingName = Path.GetFileName(existing);
                 AnnouncementSundayAnswer choice = FormAnnouncementSundayChoice.AskExisting(this, existingName);
-                if (choice == AnnouncementSundayAnswer.None) { start = default(AnnouncementStartPlan); return false; }
+                if (choice == AnnouncementSundayAnswer.Cancelled) { start = default(AnnouncementStartPlan); return false; }
                 reopen = choice == AnnouncementSundayAnswer.Existing;
                 if (!reopen.Value)
                 {
                     AnnouncementSundayAnswer overwrite = FormAnnouncementSundayChoice.AskReplace(this, existingName);
-                    if (overwrite == AnnouncementSundayAnswer.None) { start = default(AnnouncementStartPlan); return false; }
+                    if (overwrite == AnnouncementSundayAnswer.Cancelled) { start = default(AnnouncementStartPlan); return false; }
                     replace = overwrite == AnnouncementSundayAnswer.Replace;
                 }
             }
@@ -260,7 +260,7 @@ namespace PrineZo
                 Scripture = chosen?.Scripture ?? string.Empty,
                 Speaker = chosen?.Speaker ?? string.Empty,
                 SermonDate = sermonDate,
-                DeaconFirst = deacon.FirstName, DeaconLast = deacon.LastName,
+                DeaconFirst = deacon.First, DeaconLast = deacon.Last,
                 InPerson = inPerson,
                 SundaySchool = sundaySchool,
                 // "Calendar Available" and "no services this day" are different

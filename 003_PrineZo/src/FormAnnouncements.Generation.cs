@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using PpSlideLayout = Microsoft.Office.Interop.PowerPoint.PpSlideLayout;
 using MsoTriState = Microsoft.Office.Core.MsoTriState;
 using PpApplication = Microsoft.Office.Interop.PowerPoint.Application;

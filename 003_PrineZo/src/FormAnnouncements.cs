@@ -107,7 +107,7 @@ namespace PrineZo
         {
             //Called from a worker thread, the prompt is marshalled to the UI thread.
             if (IsHandleCreated && InvokeRequired)
-                return Invoke(new Func<string>(() => Ask(windowText, labelText, button1Text, displayTextBox,
+                return (string)Invoke(new Func<string>(() => Ask(windowText, labelText, button1Text, displayTextBox,
                     defaultValue, button2Text, suppressSpeech, button3Text, largeWindow, closingCancels,
                     button1TipKey, button2TipKey, textTipKey)));
 
@@ -687,7 +687,7 @@ namespace PrineZo
             string reviewNote = null)
         {
             if (IsHandleCreated && InvokeRequired)
-                return Invoke(new Func<AnnouncementSlideReviewResult>(() => ShowSlideReview(png, position, text, reviewNote)));
+                return (AnnouncementSlideReviewResult)Invoke(new Func<AnnouncementSlideReviewResult>(() => ShowSlideReview(png, position, text, reviewNote)));
 
             //Modal, and owned by the progress window while it is open.
             using (FormAnnouncementSlideReview dialog = new FormAnnouncementSlideReview(png, position, text, reviewNote))

@@ -174,8 +174,8 @@ namespace PrineZo
             LabelFreeShowMissing.Text = Strings.FreeShow_NotInstalled;
             ButtonDownloadFreeShow.Text = Strings.FreeShow_ButtonDownload_Text;
             ButtonCheckFreeShowAgain.Text = Strings.FreeShow_ButtonCheckAgain_Text;
-            UI.LorleVelToolTips.Set(ButtonDownloadFreeShow, "FreeShowSetup_ButtonDownloadFreeShow_ToolTip", force: true);
-            UI.LorleVelToolTips.Set(ButtonCheckFreeShowAgain, "FreeShowSetup_ButtonCheckFreeShowAgain_ToolTip", force: true);
+            UI.LorleVelToolTips.Set(ButtonDownloadFreeShow, "FreeShowSetup_ButtonDownloadFreeShow_ToolTip", replace: true);
+            UI.LorleVelToolTips.Set(ButtonCheckFreeShowAgain, "FreeShowSetup_ButtonCheckFreeShowAgain_ToolTip", replace: true);
             GrowForMissingPanel();
         }
 

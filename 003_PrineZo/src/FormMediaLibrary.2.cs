@@ -9,6 +9,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using PrineZo.HelpForms;
 using PrineZo.UI;
 using PrineZo.Security;
@@ -53,13 +54,13 @@ namespace PrineZo
         private void TextBoxSearch_TextChanged(object sender, EventArgs e)
         {
             if (_loading) { return; }
-            Reload(_selectedId, refreshCatalog: false);
+            Reload(_selectedId, force: false);
         }
 
         private void ComboKind_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (_loading) { return; }
-            Reload(_selectedId, refreshCatalog: false);
+            Reload(_selectedId, force: false);
         }
 
         private readonly MediaLibraryDatabase _database = MediaLibraryDatabase.Instance;
@@ -250,7 +251,7 @@ namespace PrineZo
                         // instead of showing stale items.
                         _catalogItems = null;
                         if (!Visible) { return; }
-                        Reload(_selectedId, refreshCatalog: false);
+                        Reload(_selectedId, force: false);
                     }));
                 }
                 catch (InvalidOperationException)
@@ -326,7 +327,7 @@ namespace PrineZo
                 ShowPrepared(prepared);
                 return;
             }
-            Reload(0, refreshCatalog: false);
+            Reload(0, force: false);
             RefreshInboxButton();
         }
         #region Grid frame and scaling
@@ -747,7 +748,7 @@ namespace PrineZo
             }
 
             PanelVideoLink.Visible = false;
-            Reload(added, refreshCatalog: true);
+            Reload(added, force: true);
         }
 
         private void ButtonCancelLink_Click(object sender, EventArgs e)

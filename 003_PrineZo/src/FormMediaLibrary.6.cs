@@ -143,7 +143,8 @@ namespace PrineZo
         {
             OnlineBackgroundCards.RemoveMissingBackgrounds(
                 rows,
-                _onlineSnapshot?.Assets);
+                _onlineSnapshot?.Assets,
+                "Background");
         }
 
         private OnlineBackgroundAsset AssetFor(MediaItem item)
@@ -260,7 +261,7 @@ namespace PrineZo
                     var bytes = offline
                         ? OnlineBackgroundClient.ReadCachedThumb(folder, asset.FileName)
                         : await OnlineBackgroundClient
-                            .FetchThumbAsync(folder, asset.FileName, asset.ThumbUrl, token: token)
+                            .FetchThumbAsync(folder, asset.FileName, asset.ThumbUrl, null, token)
                             .ConfigureAwait(false);
                     // The generation is read again after the await, because a newer batch may have
                     // started while this fetch was running.
@@ -342,7 +343,9 @@ namespace PrineZo
                             .FetchThumbAsync(
                                 folder,
                                 asset.FileName,
-                                asset.ThumbUrl)
+                                asset.ThumbUrl,
+                                null,
+                                System.Threading.CancellationToken.None)
                             .ConfigureAwait(false);
                         if (fetched != null
                             && OnlineBackgroundThumbs.IsImage(fetched))
@@ -789,7 +792,7 @@ namespace PrineZo
                 _preferredCollectionKey = "background-videos";
             }
             _scrollToKept = true;
-            QueueCatalogRefresh(dbId, purgeSearchCache: true);
+            QueueCatalogRefresh(dbId, force: true);
         }
 
         private void BeginChooseDownload()

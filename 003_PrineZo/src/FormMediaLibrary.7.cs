@@ -26,7 +26,7 @@ namespace PrineZo
             // handle was created; the picked item comes back through Invoke.
             if (IsHandleCreated && InvokeRequired)
             {
-                return Invoke(() => RunPick(owner, pick));
+                return (MediaItem)Invoke(() => RunPick(owner, pick));
             }
             Form originalOwner = owner;
             // Resolve may hand back this form itself, and a form cannot own or be modal over

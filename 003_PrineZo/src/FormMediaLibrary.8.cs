@@ -173,7 +173,7 @@ namespace PrineZo
         /// </summary>
         public static Form OpenForScreenCheck()
         {
-            FormMediaLibrary form = new FormMediaLibrary(showImports: false);
+            FormMediaLibrary form = new FormMediaLibrary(choose: false);
             form._screenSample = true;
             form._prepared = MediaSmartGridSample.Create();
             form.CardEditor.Visible = true;
@@ -217,14 +217,14 @@ namespace PrineZo
             foreach (string use in MediaRights.Uses)
                 _usedFor.Items.Add(new UseChoice(use, "Media_Use" + use));
             _usedFor.SelectedIndex = 0;
-            LorleVelToolTips.Set(_usedFor, "Media_UsedFor_ToolTip", centerText: false);
+            LorleVelToolTips.Set(_usedFor, "Media_UsedFor_ToolTip", centerTooltip: false);
             _usedFor.SelectedIndexChanged += (_, _) =>
             {
                 if (_loading) return;
                 _rightsUse = (_usedFor.SelectedItem as UseChoice)?.Use ?? string.Empty;
                 // A change of use filter starts the list from the top, since the old scroll
                 // position belongs to a different set of clips.
-                Reload(_selectedId, keepScroll: false);
+                Reload(_selectedId, force: false);
             };
             PanelBody.Controls.Add(_usedForLabel);
             PanelBody.Controls.Add(_usedFor);
@@ -258,7 +258,7 @@ namespace PrineZo
                 // -1 would leave the last committed licence in place.
                 if (_license.SelectedIndex >= 0) _committedLicenseIndex = _license.SelectedIndex;
             };
-            LorleVelToolTips.Set(_license, "Media_License_ToolTip", centerText: false);
+            LorleVelToolTips.Set(_license, "Media_License_ToolTip", centerTooltip: false);
             _labelCredit = RightsLabel("LabelMediaCredit", "Media_LabelCredit", bold);
             _credit = new TextBox
             {
@@ -269,7 +269,7 @@ namespace PrineZo
                 Visible = false
             };
             TextBoxMic.Skip(_credit);
-            LorleVelToolTips.Set(_credit, "Media_Credit_ToolTip", centerText: false);
+            LorleVelToolTips.Set(_credit, "Media_Credit_ToolTip", centerTooltip: false);
             _people = RightsToggle("ToggleMediaPeople", "Media_People", "Media_People_ToolTip");
             _minor = RightsToggle("ToggleMediaMinor", "Media_Minor", "Media_Minor_ToolTip");
             _release = RightsToggle("ToggleMediaRelease", "Media_Release", "Media_Release_ToolTip");
@@ -284,7 +284,7 @@ namespace PrineZo
                 Visible = false
             };
             TextBoxMic.Skip(_expiresMonth);
-            LorleVelToolTips.Set(_expiresMonth, "Media_ExpiresMonth_ToolTip", centerText: false);
+            LorleVelToolTips.Set(_expiresMonth, "Media_ExpiresMonth_ToolTip", centerTooltip: false);
             _expiresYear = new NumericUpDown
             {
                 Name = "MediaExpiresYear",
@@ -296,7 +296,7 @@ namespace PrineZo
                 Value = DateTime.Today.Year,
                 Visible = false
             };
-            LorleVelToolTips.Set(_expiresYear, "Media_ExpiresYear_ToolTip", centerText: false);
+            LorleVelToolTips.Set(_expiresYear, "Media_ExpiresYear_ToolTip", centerTooltip: false);
             _expiresPick = new RockPillButton
             {
                 Name = "ButtonMediaExpiresPick",
@@ -308,7 +308,7 @@ namespace PrineZo
                 Visible = false
             };
             _expiresPick.SetChromeFace(Color.White);
-            LorleVelToolTips.Set(_expiresPick, "Media_ExpiresPick_ToolTip", centerText: false);
+            LorleVelToolTips.Set(_expiresPick, "Media_ExpiresPick_ToolTip", centerTooltip: false);
             _expiresPick.Click += (_, _) => PickExpiryDate();
             _labelUses = RightsLabel("LabelMediaUses", "Media_LabelUses", bold);
             _uses = new TextBox
@@ -320,7 +320,7 @@ namespace PrineZo
                 Visible = false
             };
             TextBoxMic.Skip(_uses);
-            LorleVelToolTips.Set(_uses, "Media_Uses_ToolTip", centerText: false);
+            LorleVelToolTips.Set(_uses, "Media_Uses_ToolTip", centerTooltip: false);
             _rightsWarning = new Label
             {
                 Name = "LabelMediaRightsWarning",
@@ -343,7 +343,7 @@ namespace PrineZo
                 Location = new Point(224, 264),
                 Size = new Size(160, 28)
             };
-            LorleVelToolTips.Set(_rightsButton, "Media_ShowRights_ToolTip", centerText: false);
+            LorleVelToolTips.Set(_rightsButton, "Media_ShowRights_ToolTip", centerTooltip: false);
             _rightsButton.Click += (_, _) => SetRightsVisible(!_rightsOpen);
             CardEditor.Controls.Add(_rightsButton);
             // The editor always starts with rights closed, so the tag and notes boxes show first.
@@ -375,7 +375,7 @@ namespace PrineZo
                 BackColor = RockTheme.Card,
                 Visible = false
             };
-            LorleVelToolTips.Set(t, tipKey, centerText: false);
+            LorleVelToolTips.Set(t, tipKey, centerTooltip: false);
             return t;
         }
 
@@ -417,7 +417,7 @@ namespace PrineZo
             _rightsButton.IsLight = !show;
             _rightsButton.ForeColor = show ? Color.White : RockTheme.Label;
             LorleVelToolTips.Set(_rightsButton,
-                show ? "Media_HideRights_ToolTip" : "Media_ShowRights_ToolTip", centerText: true);
+                show ? "Media_HideRights_ToolTip" : "Media_ShowRights_ToolTip", centerTooltip: true);
             // The warning is worked out from what the form shows at the moment of opening.
             if (show) ShowRightsWarning(ReadRightsFromForm());
             PlaceRightsLayout();

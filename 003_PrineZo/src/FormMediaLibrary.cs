@@ -227,11 +227,11 @@ namespace PrineZo
                 {
                     if (id < 0) continue;
                     var current = LicenseOnly(id, license);
-                    var write = _database.WriteRights(id, current);
+                    var write = _database.WriteRights(id, current, false);
                     if (write.Saved) saved++;
                     else if (problem.Length == 0) problem = write.Error;
                 }
-                Reload(_selectedId, drawCollections: true);
+                Reload(_selectedId, force: true);
                 // Other windows are told about the change only when at least one row was written.
                 if (saved > 0) AppDataChanged.Raise(AppDataArea.Media);
             }
@@ -289,7 +289,7 @@ namespace PrineZo
                 // and not counted.
                 if (_database.UpdateDetails(id, t, item.Kind, item.Notes, tags)) saved++;
             }
-            Reload(_selectedId, drawCollections: true);
+            Reload(_selectedId, force: true);
             OwnedDialog.ShowMessage(this,
                 string.Format(CultureInfo.CurrentCulture, Strings.Get("Media_BulkTagsSaved"), saved),
                 Strings.Get("Media_BulkAddTags"), MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -318,7 +318,7 @@ namespace PrineZo
             // without anything to report.
             var reason = ApplyCollectionDrop(chosen.Collection, tag,
                 _selectedIds.ToArray(), out _, out _);
-            Reload(_selectedId, drawCollections: true);
+            Reload(_selectedId, force: true);
             if (reason.Length > 0)
                 OwnedDialog.ShowMessage(this, reason, Strings.Get("Media_BulkMove"),
                     MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -344,7 +344,7 @@ namespace PrineZo
             // deleted items; ApplyBulkSelection then hides the panel.
             _selectedId = 0;
             _selectedIds.Clear();
-            Reload(0, drawCollections: true);
+            Reload(0, force: true);
             ApplyBulkSelection();
             OwnedDialog.ShowMessage(this,
                 string.Format(CultureInfo.CurrentCulture, Strings.Get("Media_BulkDeleted"), removed),
@@ -585,7 +585,7 @@ namespace PrineZo
                     // marshalled to it would fail without one, so it is created before the first
                     // Reload.
                     form.EnsureWarmHandle();
-                    form.Reload(0, drawCollections: false);
+                    form.Reload(0, force: false);
                 }
             }
             catch (Exception ex)

@@ -417,14 +417,16 @@ namespace PrineZo
             if (clean.Length > 255)
                 clean = clean.Substring(0, 255);
 
-            PreparedMediaImage copy = new PreparedMediaImage();
-            copy.FileName = image.FileName;
-            copy.Title = clean;
-            copy.MimeType = image.MimeType;
-            copy.Width = image.Width;
-            copy.Height = image.Height;
-            copy.ImageData = image.ImageData;
-            copy.Thumbnail = image.Thumbnail;
+            PreparedMediaImage copy = new PreparedMediaImage
+            {
+                FileName = image.FileName,
+                Title = clean,
+                MimeType = image.MimeType,
+                Width = image.Width,
+                Height = image.Height,
+                ImageData = image.ImageData,
+                Thumbnail = image.Thumbnail,
+            };
             return copy;
         }
 
@@ -438,15 +440,17 @@ namespace PrineZo
             if (clean.Length > 255)
                 clean = clean.Substring(0, 255);
 
-            PreparedMediaReference copy = new PreparedMediaReference();
-            copy.FileName = reference.FileName;
-            copy.Title = clean;
-            copy.MimeType = reference.MimeType;
-            copy.FileSize = reference.FileSize;
-            copy.DurationSeconds = reference.DurationSeconds;
-            copy.Thumbnail = reference.Thumbnail;
-            copy.StorageKind = reference.StorageKind;
-            copy.StorageLocation = reference.StorageLocation;
+            PreparedMediaReference copy = new PreparedMediaReference
+            {
+                FileName = reference.FileName,
+                Title = clean,
+                MimeType = reference.MimeType,
+                FileSize = reference.FileSize,
+                DurationSeconds = reference.DurationSeconds,
+                Thumbnail = reference.Thumbnail,
+                StorageKind = reference.StorageKind,
+                StorageLocation = reference.StorageLocation,
+            };
             return copy;
         }
 

@@ -141,7 +141,7 @@ internal sealed class FormPresenterOutput : Form, IStageSlideSource
     /// title bar / resize frame and uses windowBounds when they are large enough,
     /// else a fallback rect inside the working area.
     /// </summary>
-    public void Place(Screen? screen, bool windowed, Rectangle windowBounds)
+    public void Place(Screen? screen, bool windowed, Rectangle windowBounds = default)
     {
         if (_sample)
             return; // sample board stays wherever the form was opened

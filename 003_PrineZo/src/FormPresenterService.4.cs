@@ -275,7 +275,7 @@ internal sealed partial class FormPresenterService : Form, IPresenterSurface
             _status.Text = Strings.Get("Presenter_StatusFading");
             LayoutChrome();
             // The projector and the stage both fade to the colour.
-            output.FadeCover(choice.Color, choice.Milliseconds, cutForSwitch: false);
+            output.FadeCover(choice.Color, choice.Milliseconds, reveal: false);
             if (_stage != null && !_stage.IsDisposed)
             {
                 _stage.BeginColorFade(choice.Color, choice.Milliseconds);
@@ -292,6 +292,21 @@ internal sealed partial class FormPresenterService : Form, IPresenterSurface
             ShowWindowNote("Presenter_SlideFailed");
             _status.Text = Strings.Get("Presenter_SlideFailed");
         }
+    }
+
+    /// <summary>
+    /// Mirrors the projector's fade on the live board. When the fade has run its
+    /// length, a held order fade is finished; a reveal drops the veil.
+    /// </summary>
+    void FollowFade(int alpha)
+    {
+        if (!_fading) return;
+        _liveBoard.SetVeil(_fadeColor, alpha);
+        if (_fadeReveal ? alpha > 0 : alpha < 255) return;
+        _fading = false;
+        if (_orderFadeHolding) { FinishOrderFade(); return; }
+        if (_fadeReveal) _liveBoard.ClearVeil();
+        LayoutChrome();
     }
 
     /// <summary>
@@ -613,7 +628,7 @@ internal sealed partial class FormPresenterService : Form, IPresenterSurface
         ArmDeckWatch();
         BindStage();
         LayoutChrome();
-        RefreshDeckPdfs("open", load: false);
+        RefreshDeckPdfs("open", reloadWhenFresh: false);
         QueueBackgroundFetch();
     }
 
@@ -658,7 +673,7 @@ internal sealed partial class FormPresenterService : Form, IPresenterSurface
                 // A quick preview now; the full one is painted later,
                 // off the UI thread.
                 Thumb = line.Header ? null : WorshipItemThumb.Quick(line.Model, 336, 189),
-                Look = line.Look,
+                Look = line.Model?.Look,
                 FrameLabeler = frames => WorshipOrderBoard.FrameLabel(line, frames),
                 PlayerLabeler = (frame, status) => WorshipOrderBoard.PlayerLabel(line, frame, status)
             });
@@ -703,7 +718,7 @@ internal sealed partial class FormPresenterService : Form, IPresenterSurface
         var counts = new List<int>(_lines.Count);
         for (var index = 0; index < _lines.Count; index++)
         {
-            counts.Add(Faces(index, strict: true).Count);
+            counts.Add(Faces(index, true).Count);
         }
         _order.SetSlideCounts(counts);
         _filling = false;

@@ -193,10 +193,10 @@ namespace PrineZo
             var copy = new PresenterLine {
                 Title = line.Title, Kind = line.Kind, Model = line.Model, TypeName = line.TypeName,
                 Detail = line.Detail, Badge = line.Badge, BadgeBack = line.BadgeBack, BadgeFore = line.BadgeFore,
-                Clock = line.Clock, Header = line.Header, ItemId = line.ItemId, PlanId = line.PlanId };
-            // Choosing the global wait stores null, so the song then follows later changes to the
-            // global value.
-            copy.FollowDelaySeconds = useGlobal ? null : FollowAdvanceDelay.Clamp(seconds);
+                Clock = line.Clock, Header = line.Header, ItemId = line.ItemId, PlanId = line.PlanId,
+                // Choosing the global wait stores null, so the song then follows later changes to the
+                // global value.
+                FollowDelaySeconds = useGlobal ? null : FollowAdvanceDelay.Clamp(seconds) };
             return copy;
         }
         void ConfirmClose()
@@ -209,7 +209,7 @@ namespace PrineZo
             // This flag marks the stage display's closing as expected, and the stage's place is
             // saved first.
             _closingPresenter = true;                  // the stage closing with it is expected
-            if (StageIsOpen()) RememberStage(writeNow: true);
+            if (StageIsOpen()) RememberStage(open: true);
             Close();
         }
 
@@ -660,7 +660,7 @@ namespace PrineZo
         // The decision belongs to FollowAdvanceHold; this only carries it out on the form's thread.
         void ApplyHold(FollowHold hold, FollowHoldAction action)
         {
-            if (action == FollowHoldAction.Keep) return;
+            if (action == FollowHoldAction.Ignore) return;
             if (action == FollowHoldAction.Cancel) { CancelFollowDelay(); return; }
             if (action == FollowHoldAction.FireNow)
             {

@@ -40,15 +40,15 @@ namespace PrineZo
 
         public FormSermonAiDeck()
         {
-            LorleVelToolTips.Set(_description, "SermonAiDeck_Description_ToolTip", showWhenFocused: false);
-            LorleVelToolTips.Set(_heading, "SermonAiDeck_Heading_ToolTip", showWhenFocused: false);
-            LorleVelToolTips.Set(_body, "SermonAiDeck_Body_ToolTip", showWhenFocused: false);
-            LorleVelToolTips.Set(_mic, "SermonAiDeck_ButtonMicAi_ToolTip", showWhenFocused: false);
-            LorleVelToolTips.Set(_build, "SermonAiDeck_ButtonBuildAi_ToolTip", showWhenFocused: false);
-            LorleVelToolTips.Set(_back, "SermonAiDeck_ButtonBack_ToolTip", showWhenFocused: false);
-            LorleVelToolTips.Set(_approve, "SermonAiDeck_ButtonApproveAi_ToolTip", showWhenFocused: false);
-            LorleVelToolTips.Set(_regenerate, "SermonAiDeck_ButtonRegenerateAi_ToolTip", showWhenFocused: false);
-            LorleVelToolTips.Set(_save, "SermonAiDeck_ButtonSaveAi_ToolTip", showWhenFocused: false);
+            LorleVelToolTips.Set(_description, "SermonAiDeck_Description_ToolTip");
+            LorleVelToolTips.Set(_heading, "SermonAiDeck_Heading_ToolTip");
+            LorleVelToolTips.Set(_body, "SermonAiDeck_Body_ToolTip");
+            LorleVelToolTips.Set(_mic, "SermonAiDeck_ButtonMicAi_ToolTip");
+            LorleVelToolTips.Set(_build, "SermonAiDeck_ButtonBuildAi_ToolTip");
+            LorleVelToolTips.Set(_back, "SermonAiDeck_ButtonBack_ToolTip");
+            LorleVelToolTips.Set(_approve, "SermonAiDeck_ButtonApproveAi_ToolTip");
+            LorleVelToolTips.Set(_regenerate, "SermonAiDeck_ButtonRegenerateAi_ToolTip");
+            LorleVelToolTips.Set(_save, "SermonAiDeck_ButtonSaveAi_ToolTip");
             LorleVelToolTips.Attach(this);
 
             this.Text = Strings.SermonAi_Form_Text;
@@ -142,13 +142,13 @@ namespace PrineZo
             _save.Click += (_, _) => SaveSermon();
 
             var help = new RockPillButton { Name = "ButtonHelp" };
-            LorleVelToolTips.Set(help, "SermonEntry_ButtonHelp_ToolTip", showWhenFocused: false);
+            LorleVelToolTips.Set(help, "SermonEntry_ButtonHelp_ToolTip");
             StyleButton(help, Strings.SermonEntry_ButtonHelp_Text, new Point(676, 12), new Size(120, 48), false);
             help.IsDanger = true;
             help.Click += (_, _) => FormGeneralHelp.Show(this, this.Text, Strings.Get("SermonAiDeck_HelpBody"));
 
             var close = new RockPillButton { Name = "ButtonClose" };
-            LorleVelToolTips.Set(close, "SermonAiDeck_ButtonClose_ToolTip", showWhenFocused: false);
+            LorleVelToolTips.Set(close, "SermonAiDeck_ButtonClose_ToolTip");
             StyleButton(close, Strings.SermonAi_ButtonClose, new Point(808, 12), new Size(140, 48), false);
             close.Click += (_, _) => Close();
 

@@ -158,7 +158,7 @@ public partial class FormSlideValues : Form
     }
 
     private void ButtonHelp_Click(object sender, EventArgs e) =>
-        FormGeneralHelp.Show(this, Text, Strings.Get("SlideValues_Help"), helpKey: "Announcements");
+        FormGeneralHelp.Show(this, Text, Strings.Get("SlideValues_Help"), manualSection: "Announcements");
 
     private void ButtonClose_Click(object sender, EventArgs e)
     {

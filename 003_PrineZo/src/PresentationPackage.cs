@@ -38,7 +38,7 @@ namespace PrineZo
             }
 
             byte[] zip = null;
-            if (!ServicePackageCrypto.TryOpen(blob, wrappedKey, churchKey, ref zip, ref error))
+            if (!ServicePackageCrypto.TryOpen(blob, wrappedKey, churchKey, out zip, out error))
                 return false;
 
             var parent = root ?? string.Empty;
@@ -47,7 +47,7 @@ namespace PrineZo
             var staging = Path.Combine(parent, "staging-" + Guid.NewGuid().ToString("N"));
             try
             {
-                if (!ServicePackageArchive.TryUnzip(zip, staging, ref manifest, ref error))
+                if (!ServicePackageArchive.TryUnzip(zip, staging, out manifest, out error))
                     return false;
                 // Commit runs only after a complete unpack, so the service folder is never handed
                 // a partial package.
@@ -104,7 +104,7 @@ namespace PrineZo
 
             byte[] zip = null;
             string zipError = null;
-            if (!ServicePackageArchive.TryZipFolder(folder, manifest, ref zip, ref zipError))
+            if (!ServicePackageArchive.TryZipFolder(folder, manifest, out zip, out zipError))
                 return (string.Empty, zipError);
 
             // Sealing happens once, before the start call, because the start body already carries
@@ -181,7 +181,7 @@ namespace PrineZo
         /// Any failure status yields an empty list, so a caller cannot tell "none published" from
         /// "not reachable".
         /// </summary>
-        public static async Task<IReadOnlyList<ServicePackageSummary>> ListAsync(string baseUrl, string deviceToken, CancellationToken cancellationToken)
+        public static async Task<IReadOnlyList<ServicePackageSummary>> ListAsync(string baseUrl, string deviceToken, CancellationToken cancellationToken = default)
         {
             using var http = Client(baseUrl, deviceToken);
             using var response = await http.GetAsync("v1/packages", cancellationToken).ConfigureAwait(false);
@@ -193,7 +193,7 @@ namespace PrineZo
         }
 
         public static async Task<(byte[] Blob, byte[] WrappedKey, string Sha256, string Error)> DownloadAsync(
-            string baseUrl, string deviceToken, string packageId, CancellationToken cancellationToken)
+            string baseUrl, string deviceToken, string packageId, CancellationToken cancellationToken = default)
         {
             using var http = Client(baseUrl, deviceToken);
             using var response = await http.GetAsync("v1/packages/" + Uri.EscapeDataString(packageId ?? string.Empty), cancellationToken).ConfigureAwait(false);

@@ -49,7 +49,7 @@ public static class PresenterOrderWidth
     /// Writes the column's current width. Unwritable is logged and swallowed — the width
     /// lives only for the rest of this run.
     /// </summary>
-    public static void Save(int width, string? path)
+    public static void Save(int width, string? path = null)
     {
         string file = FilePath(path);
         try

@@ -14,7 +14,7 @@ namespace PrineZo
         /// A blank path means the default file under LocalApplicationData; any other path is
         /// trimmed and used as given.
         /// </summary>
-        public static string? Load(string path) => PresenterDisplayChoice.Load(Explicit(path));
+        public static string? Load(string path = "") => PresenterDisplayChoice.Load(Explicit(path));
 
         public static void Save(string displayId, string path) =>
             PresenterDisplayChoice.Save(displayId, Explicit(path));

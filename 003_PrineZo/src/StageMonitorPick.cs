@@ -42,7 +42,7 @@ public static class StageMonitorPick
         return 0;
     }
 
-    public static Screen? Choose(string configuredId)
+    public static Screen? Choose(string configuredId = "")
     {
         List<WallDisplay> displays;
         try
