@@ -123,7 +123,7 @@ public partial class FormAnnouncements : Form
             PaintInsertedSlide(pptPresentation, insertAt);
             TagSlideKey(pptPresentation, insertAt, key);
 
-            if (!await ReviewKeyAsync(pptPresentation, key))
+            if (!await ReviewKeyAsync(pptPresentation, key, null))
             {
                 // Setting the flag lets the caller stop as well, since this method returns a count
                 // rather than a cancelled result.

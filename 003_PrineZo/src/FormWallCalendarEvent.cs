@@ -214,7 +214,7 @@ namespace PrineZo
 				settings?.WallCalendarFontSize ?? 0,
 				settings?.WallCalendarFontBold ?? false,
 				settings?.WallCalendarFontItalic ?? false,
-				points?.Bounds.Height ?? FormApplicationSettings.LegacyUiBaselineHeight,
+				points?.Bounds.Height ?? 1080,
 				WallCalendarFonts.DpiForScreen(points)).EventPoints;
 		}
 

@@ -70,7 +70,7 @@ namespace PrineZo
             {
                 return pick.Worship
                     ? FormMediaLibrary.ChooseForWorship(owner, pick.WorshipKind, pick.KeepClear, null, null, pick.PlanDate)
-                    : FormMediaLibrary.Choose(owner, slide: pick.Slide);
+                    : FormMediaLibrary.Choose(owner, null, null, pick.Slide);
             }
 
             LoadingSession session = new LoadingSession(owner, button);

@@ -202,7 +202,7 @@ public static class ManualScreenshotCapture
         }
         catch (Exception ex)
         {
-            GraphicsWebView.Note(ex, "Window capture");
+            GraphicsWebView.Note(ex, "Window capture", string.Empty);
             return null;
         }
     }

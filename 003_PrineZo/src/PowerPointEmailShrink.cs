@@ -180,6 +180,50 @@ public static partial class PowerPointEmailShrink
     }
 
     /// <summary>
+    /// Saves every picture under ppt/media/ again at the size it is kept at and returns how many
+    /// were replaced. A picture whose format changes gets a new name, and the references follow it.
+    /// </summary>
+    private static int ShrinkPictures(ZipArchive zip)
+    {
+        Dictionary<string, (int Width, int Height)> displayed = DisplayedSizes(zip);
+        var renames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        int shrunk = 0;
+        foreach (ZipArchiveEntry entry in zip.Entries.Where(e => e.FullName.StartsWith("ppt/media/", StringComparison.OrdinalIgnoreCase)).ToList())
+        {
+            string extension = Path.GetExtension(entry.FullName).ToLowerInvariant();
+            if (extension is not (".png" or ".jpg" or ".jpeg" or ".bmp" or ".gif" or ".tif" or ".tiff"))
+                continue;
+            byte[] data;
+            using (Stream stream = entry.Open())
+            using (var copy = new MemoryStream())
+            {
+                stream.CopyTo(copy);
+                data = copy.ToArray();
+            }
+            (int Width, int Height)? shown = displayed.TryGetValue(entry.FullName, out var size) ? size : null;
+            byte[]? smaller;
+            bool keepPng;
+            // A picture that cannot be read is left as it is.
+            try { smaller = Shrink(data, shown, out keepPng); }
+            catch (ArgumentException) { continue; }
+            if (smaller == null || smaller.Length >= data.Length)
+                continue;
+            string name = entry.FullName;
+            bool sameKind = keepPng ? extension == ".png" : extension is ".jpg" or ".jpeg";
+            entry.Delete();
+            string target = sameKind ? name : UniqueName(zip, Path.ChangeExtension(name, keepPng ? ".png" : ".jpeg"));
+            if (!sameKind)
+                renames[name] = target;
+            using (Stream output = zip.CreateEntry(target, CompressionLevel.Optimal).Open())
+                output.Write(smaller, 0, smaller.Length);
+            shrunk++;
+        }
+        if (renames.Count > 0)
+            RewriteReferences(zip, renames);
+        return shrunk;
+    }
+
+    /// <summary>
     /// Adds -1, -2 and so on before the extension until the name is free in the archive.
     /// </summary>
     private static string UniqueName(ZipArchive zip, string wanted)

@@ -1125,10 +1125,10 @@ internal sealed class PresenterSlideBoard : Control
         var plain = _look == null;
         var look = _look ?? WorshipSlideLook.Resolve(null, null, false, false);
         // A look with no point size set uses the automatic size for an uncontained slide.
-        var point = look.FontPoints > 0 ? look.FontPoints : WorshipSlideLook.AutomaticPoints(contained: false);
+        var point = look.FontPoints > 0 ? look.FontPoints : WorshipSlideLook.AutomaticPoints(scripture: false);
 
         var fitKey = WorshipSlideHtml.LyricPageKey(_look, _songBodies, _caption, _creditStyle, _credit,
-            contained: true, presenter: true);
+            includeAlignment: true, includePerSlideText: true);
         WorshipSlideHtml.LogLyricType(Surface("video"), look, point, plain, string.Empty, fitKey, false);
         var styled = _creditStyle != null;
 
@@ -1210,7 +1210,7 @@ internal sealed class PresenterSlideBoard : Control
     }
 
     private string LookKey(WorshipSlideLook? look, string? caption, IReadOnlyList<string> bodies) =>
-        WorshipSlideHtml.LyricPageKey(look, bodies, caption, _creditStyle, _credit, contained: true, presenter: true);
+        WorshipSlideHtml.LyricPageKey(look, bodies, caption, _creditStyle, _credit, includeAlignment: true, includePerSlideText: true);
 
     private string ShownCredit => _hideCredit ? string.Empty : _credit;
 

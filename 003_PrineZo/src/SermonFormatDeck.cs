@@ -245,7 +245,7 @@ public static class SermonFormatDeck
         Draft opening = drafts[0];
         if (!block.Repeatable
             && block.Sections.Count == 1
-            && block.Sections[0].Layout == SermonSlideLayout.Large)
+            && block.Sections[0].Layout == SermonSlideLayout.Title)
         {
             string value = Text(answers, block.Sections[0].Key, row);
             // An empty answer leaves the given title in place rather than blanking it.

@@ -91,14 +91,14 @@ public static class WebsiteFormMedia
                     continue;
                 }
 
-                if (MediaLibraryDatabase.Instance.AddReferenceToInbox(video, "Video", credit, reason, "Email form") > 0)
+                if (MediaLibraryDatabase.Instance.AddReferenceToInbox(video, "Video", credit, reason, "Email form", "") > 0)
                 {
                     added++;
                 }
             }
             else if (MediaImagePrep.TryPrepare(file.Path, out var image, out _))
             {
-                if (MediaLibraryDatabase.Instance.AddImageToInbox(image, "Photo", credit, reason, "Email form") > 0)
+                if (MediaLibraryDatabase.Instance.AddImageToInbox(image, "Photo", credit, reason, "Email form", "") > 0)
                 {
                     added++;
                 }

@@ -20,7 +20,7 @@ public static class WorshipDeckLocator
     {
         var log = new List<string>
         {
-            string.Create(CultureInfo.InvariantCulture, $"Service date {serviceDate:yyyy-MM-dd} week {WeekStart(serviceDate):yyyy-MM-dd} through {WeekEnd(serviceDate):yyyy-MM-dd}")
+            FormattableString.Invariant($"Service date {serviceDate:yyyy-MM-dd} week {WeekStart(serviceDate):yyyy-MM-dd} through {WeekEnd(serviceDate):yyyy-MM-dd}")
         };
 
         var decks = new WorshipDecks

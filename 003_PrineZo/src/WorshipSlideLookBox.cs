@@ -1042,6 +1042,23 @@ internal sealed partial class WorshipSlideLookBox : UserControl
             effective, PictureFor(effective), sharedBody, creditText, creditStyle);
     }
 
+    /// <summary>
+    /// The sample's background picture: the picture file itself, or a frame grabbed from the
+    /// video. A new file is read once; a video frame arrives later and repaints the sample.
+    /// </summary>
+    Image? PictureFor(WorshipSlideLook look)
+    {
+        string kind = look?.BackgroundKind ?? string.Empty;
+        string path = kind is "picture" or "video" ? (look!.Background ?? string.Empty).Trim() : string.Empty;
+        if (string.Equals(_samplePath, path, StringComparison.OrdinalIgnoreCase)) return _samplePicture;
+        ReleaseSample();
+        if (path.Length == 0) return null;
+        _samplePath = path;
+        if (kind == "video") RequestVideoFrame(path);
+        else _samplePicture = WallCalendarWallpaper.TryLoad(path);
+        return _samplePicture;
+    }
+
     void RequestVideoFrame(string path)
     {
         // Each frame request takes a new wave number. A grab that finishes after a newer request,
