@@ -165,6 +165,66 @@ namespace PrineZo
             }
         }
 
+        /// <summary>
+        /// The month picture the calendar uses for this date's month: Easter's month, Christmas in
+        /// December, otherwise the season's picture.
+        /// </summary>
+        static string GetAppropriateMonthBackgroundImagePath(DateTime date)
+        {
+            var tenant = ChurchTenantService.Instance;
+            int month = date.Month;
+            if (month == ChurchSeasonRules.Easter(date.Year).Month) return tenant.ImagePath("LightEaster.jpg");
+            if (month == 12) return tenant.ImagePath("LightChristmas.png");
+            if (month <= 2) return tenant.ImagePath("LightWinter.png");
+            if (month <= 5) return tenant.ImagePath("LightSpring.png");
+            if (month <= 8) return tenant.ImagePath("LightSummer.png");
+            return tenant.ImagePath("LightFall.png");
+        }
+
+        /// <summary>A Media Library picture written out as a file PowerPoint can use, or "" when it has none.</summary>
+        static string ExportMediaPicture(int mediaId)
+        {
+            MediaItem item = MediaLibraryDatabase.Instance.Get(mediaId);
+            return MediaDragFiles.PathFor(item, Path.Combine(Path.GetTempPath(), "LorleVelAnnouncementMedia"));
+        }
+
+        /// <summary>Marks a built slide with its key so review, rebuild and reorder can find it again.</summary>
+        static void TagSlideKey(Presentation pptPresentation, int slideNumber, string key)
+        {
+            if (slideNumber < 1 || slideNumber > pptPresentation.Slides.Count) return;
+            Slide slide = null;
+            try
+            {
+                slide = pptPresentation.Slides[slideNumber];
+                SetSlideTag(slide, "PrineZoKey", key);
+            }
+            catch (COMException) { }
+            finally
+            {
+                if (slide != null) Marshal.ReleaseComObject(slide);
+            }
+        }
+
+        /// <summary>The number of the first slide tagged with this key, or 0 when none is.</summary>
+        static int IndexOfSlideKey(Presentation pptPresentation, string key)
+        {
+            for (int i = 1; i <= pptPresentation.Slides.Count; i++)
+            {
+                Slide slide = null;
+                try
+                {
+                    slide = pptPresentation.Slides[i];
+                    if (string.Equals(ReadSlideTag(slide, "PrineZoKey"), key, StringComparison.Ordinal)) return i;
+                }
+                catch (COMException) { }
+                finally
+                {
+                    if (slide != null) Marshal.ReleaseComObject(slide);
+                }
+            }
+            return 0;
+        }
+
         static void SetSlideTag(Slide slide, string name, string value)
         {
             try { slide.Tags.Delete(name); }
