@@ -188,6 +188,114 @@ namespace PrineZo
             return MediaDragFiles.PathFor(item, Path.Combine(Path.GetTempPath(), "LorleVelAnnouncementMedia"));
         }
 
+        /// <summary>
+        /// The template's own slides in their template order: welcome on slide 1 through prayer on
+        /// slide 7, then the voices and nursery slides that the inserted slides push down.
+        /// </summary>
+        static readonly string[] TemplateSlideKeys =
+        {
+            AnnouncementPreviewPlan.Welcome, AnnouncementPreviewPlan.Slogan, AnnouncementPreviewPlan.Sermon,
+            AnnouncementPreviewPlan.Attendance, AnnouncementPreviewPlan.Deacon, AnnouncementPreviewPlan.DeaconsMeeting,
+            AnnouncementPreviewPlan.Prayer, AnnouncementPreviewPlan.Voices, AnnouncementPreviewPlan.Nursery,
+        };
+
+        /// <summary>Tags the fresh template's slides with their keys before anything is inserted.</summary>
+        static void TagTemplateSlides(Presentation pptPresentation)
+        {
+            int count = Math.Min(TemplateSlideKeys.Length, pptPresentation.Slides.Count);
+            for (int i = 0; i < count; i++) TagSlideKey(pptPresentation, i + 1, TemplateSlideKeys[i]);
+        }
+
+        /// <summary>
+        /// Adds the slides written on the preview, one-off and recurring, before the closing slide
+        /// in preview order; each is reviewed as it is added.
+        /// </summary>
+        private async Task InsertAddedSlides(Presentation pptPresentation)
+        {
+            if (_previewSlides == null) return;
+            foreach (AnnouncementPreviewSlide added in _previewSlides)
+            {
+                if (added == null || !added.Included) continue;
+                if (!AnnouncementPreviewPlan.IsCustom(added.Key) && !AnnouncementPreviewPlan.IsUserRecurring(added.Key)) continue;
+                int insertAt = Math.Max(1, pptPresentation.Slides.Count);
+                InsertCenteredTextSlide(pptPresentation, insertAt, added.Title, added.Body);
+                PaintInsertedSlide(pptPresentation, insertAt);
+                TagSlideKey(pptPresentation, insertAt, added.Key);
+                if (!await ReviewKeyAsync(pptPresentation, added.Key, null))
+                {
+                    _reviewCancelled = true;
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Puts a Media Library picture chosen on the preview behind its slide. Event slides and
+        /// the church contact slide place their own pictures while they are built.
+        /// </summary>
+        private void ApplyPreviewPictures(Presentation pptPresentation)
+        {
+            if (_previewSlides == null) return;
+            foreach (AnnouncementPreviewSlide preview in _previewSlides)
+            {
+                if (preview?.MediaId is not int mediaId || mediaId <= 0) continue;
+                if (preview.Key == AnnouncementPreviewPlan.ChurchContact) continue;
+                int slideNumber = IndexOfSlideKey(pptPresentation, preview.Key);
+                if (slideNumber < 1) continue;
+                string path = ExportMediaPicture(mediaId);
+                if (string.IsNullOrWhiteSpace(path)) continue;
+                Slide slide = null;
+                try
+                {
+                    slide = pptPresentation.Slides[slideNumber];
+                    slide.FollowMasterBackground = Microsoft.Office.Core.MsoTriState.msoFalse;
+                    slide.Background.Fill.UserPicture(path);
+                }
+                catch (COMException) { }
+                finally
+                {
+                    if (slide != null) Marshal.ReleaseComObject(slide);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Moves the keyed slides into the order the preview shows, using the places they already
+        /// take, so slides without a key stay where they are.
+        /// </summary>
+        private void ApplyPreviewOrder(Presentation pptPresentation)
+        {
+            if (_previewSlides == null) return;
+            var keys = new List<string>();
+            var places = new List<int>();
+            foreach (AnnouncementPreviewSlide preview in _previewSlides)
+            {
+                int at = preview == null ? 0 : IndexOfSlideKey(pptPresentation, preview.Key);
+                if (at < 1 || keys.Contains(preview.Key)) continue;
+                keys.Add(preview.Key);
+                places.Add(at);
+            }
+            places.Sort();
+            // Each slide goes to the lowest place not yet filled; the slides still to place all sit
+            // at or after it, so a move never shifts one already placed.
+            for (int i = 0; i < keys.Count; i++)
+            {
+                int at = IndexOfSlideKey(pptPresentation, keys[i]);
+                if (at < 1 || at == places[i]) continue;
+                Slide slide = null;
+                try
+                {
+                    slide = pptPresentation.Slides[at];
+                    slide.MoveTo(places[i]);
+                }
+                catch (COMException) { }
+                finally
+                {
+                    if (slide != null) Marshal.ReleaseComObject(slide);
+                }
+            }
+        }
+
         /// <summary>Marks a built slide with its key so review, rebuild and reorder can find it again.</summary>
         static void TagSlideKey(Presentation pptPresentation, int slideNumber, string key)
         {
@@ -196,7 +304,7 @@ namespace PrineZo
             try
             {
                 slide = pptPresentation.Slides[slideNumber];
-                SetSlideTag(slide, "PrineZoKey", key);
+                SetSlideTag(slide, AnnouncementPreviewPlan.SlideTag, key);
             }
             catch (COMException) { }
             finally
@@ -214,7 +322,7 @@ namespace PrineZo
                 try
                 {
                     slide = pptPresentation.Slides[i];
-                    if (string.Equals(ReadSlideTag(slide, "PrineZoKey"), key, StringComparison.Ordinal)) return i;
+                    if (string.Equals(ReadSlideTag(slide, AnnouncementPreviewPlan.SlideTag), key, StringComparison.Ordinal)) return i;
                 }
                 catch (COMException) { }
                 finally
