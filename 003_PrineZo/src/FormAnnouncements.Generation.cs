@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using PpSlideLayout = Microsoft.Office.Interop.PowerPoint.PpSlideLayout;
 using MsoTriState = Microsoft.Office.Core.MsoTriState;
 using PpApplication = Microsoft.Office.Interop.PowerPoint.Application;
@@ -122,7 +123,7 @@ public partial class FormAnnouncements : Form
             PaintInsertedSlide(pptPresentation, insertAt);
             TagSlideKey(pptPresentation, insertAt, key);
 
-            if (!await ReviewKeyAsync(pptPresentation, key))
+            if (!await ReviewKeyAsync(pptPresentation, key, null))
             {
                 // Setting the flag lets the caller stop as well, since this method returns a count
                 // rather than a cancelled result.
