@@ -351,7 +351,7 @@ namespace PrineZo
             // The list of deceased people is loaded before this class opens its own connection. It
             // is then shared by the person, role and team lookups below, so one send resolves
             // against a single snapshot.
-            System.Collections.Generic.HashSet<int> deceased = PeopleDatabase.Instance.ListDeceasedPersonIds();
+            var deceased = PeopleDatabase.Instance.ListDeceasedPersonIds();
             if (!Open())
             {
                 messageKey = "ClerkDoc_DatabaseUnavailable";

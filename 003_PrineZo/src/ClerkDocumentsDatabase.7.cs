@@ -121,8 +121,8 @@ namespace PrineZo
 				}
 
 				// The voting rule is told whether both id lists could be read.
-				bool hasAssembly = TryReadPersonIds(ClerkRollSql.ProspectPersonIds(), out HashSet<int> fellowship);
-				bool hasUnconfirmed = TryReadPersonIds(ClerkRollSql.UnconfirmedPersonIds(), out HashSet<int> unconfirmed);
+				bool hasAssembly = TryReadPersonIds(ClerkRollSql.ProspectPersonIds(), out var fellowship);
+				bool hasUnconfirmed = TryReadPersonIds(ClerkRollSql.UnconfirmedPersonIds(), out var unconfirmed);
 				// The voting rule gets false here unless both id lists were read. This lets it
 				// tell a failed read apart from a person simply missing from the lists.
 				bool prospectRead = hasAssembly && hasUnconfirmed;

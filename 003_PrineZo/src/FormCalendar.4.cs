@@ -199,13 +199,13 @@ public partial class FormCalendar : Form
             if (newestFile.Length == 0)
             {
                 resultText = "No Calendar document found.";
-                SimpleFileLogger.LogInfo(ErrorReport.Redact(resultText));
+                SimpleFileLogger.LogInfo(ErrorReport.Redact(resultText, ErrorReportMailer.SecretsForRedaction()));
             }
             else
             {
                 if (!System.IO.File.Exists(newestPdfFile))
                 {
-                    SimpleFileLogger.LogInfo(ErrorReport.Redact("Calendar PDF was not found, so only the Word file was attached."));
+                    SimpleFileLogger.LogInfo(ErrorReport.Redact("Calendar PDF was not found, so only the Word file was attached.", ErrorReportMailer.SecretsForRedaction()));
                 }
 
                 List<MinistryOutboundMail.OutgoingFile> files = new()

@@ -351,9 +351,7 @@ namespace PrineZo
                 this,
                 Strings.ChooseDatabase_HelpTitle,
                 Strings.ChooseDatabase_LabelBody_Text,
-                "Where LorleVel™ keeps the database",
-                captionOverride: null,
-                sectionsOverride: null);
+                "Where LorleVel™ keeps the database");
         }
 
         private void ShowIntro()
@@ -485,7 +483,7 @@ namespace PrineZo
             ButtonLoadSettingsFile.Text = Strings.Get("ChooseDatabase_ButtonLoadSettingsFile_Text");
             ButtonLoadSettingsFile.Click += ButtonLoadSettingsFile_Click;
             CardChoice.Controls.Add(ButtonLoadSettingsFile);
-            LorleVelToolTips.Set(ButtonLoadSettingsFile, "ChooseDatabase_ButtonLoadSettingsFile_ToolTip", centered: false);
+            LorleVelToolTips.Set(ButtonLoadSettingsFile, "ChooseDatabase_ButtonLoadSettingsFile_ToolTip", centerTooltip: false);
         }
 
         protected override void OnLoad(EventArgs e)

@@ -392,7 +392,7 @@ namespace PrineZo
                 return;
             }
 
-            string name = (ListEvents.SelectedItem as EventsDatabase.ChurchEventEditorRow)?.EventName ?? string.Empty;
+            string name = (ListEvents.SelectedItem as EventsDatabase.ChurchEventEditorRow?)?.EventName ?? string.Empty;
             string response = PrineZoMain.Instance.PromptForResponse(
                 "Delete Event",
                 DeleteConfirmText.Ask(name, Strings.Get("Delete_NoteEventRsvps")),

@@ -513,7 +513,7 @@ namespace PrineZo
                 }
                 // Prints only when the user chose Print and settings came back; cancelling returns
                 // false.
-                return choice == ClerkPrint.Choice.Print && settings != null && ClerkPrint.TrySend(settings, folder, true);
+                return choice == ClerkPrint.Choice.Chosen && settings != null && ClerkPrint.TrySend(settings, folder, true);
             }
             finally
             {

@@ -180,7 +180,7 @@ namespace PrineZo
             ButtonSaveMeeting.SetChromeFace(System.Drawing.Color.FromArgb(22, 163, 74)); ButtonSaveMeeting.ForeColor = System.Drawing.Color.White;
             ButtonCalendarAdd.SetChromeFace(System.Drawing.Color.FromArgb(22, 163, 74)); ButtonCalendarAdd.ForeColor = System.Drawing.Color.White;
             ButtonCalendarDismiss.IsPrimary = true;
-            ButtonCalendarDismiss.SetChromeFace();
+            ButtonCalendarDismiss.SetChromeFace(null);
             ButtonCalendarDismiss.ForeColor = System.Drawing.Color.White;
             ButtonCalendarUpdate.ForeColor = System.Drawing.Color.White;
             ButtonChooseFile.SetChromeFace(System.Drawing.Color.FromArgb(124, 58, 237)); ButtonChooseFile.ForeColor = System.Drawing.Color.White;
@@ -190,23 +190,23 @@ namespace PrineZo
             ButtonCloseImport.SetChromeFace(System.Drawing.Color.FromArgb(124, 58, 237)); ButtonCloseImport.ForeColor = System.Drawing.Color.White;
             ButtonCloseChoose.SetChromeFace(System.Drawing.Color.FromArgb(124, 58, 237)); ButtonCloseChoose.ForeColor = System.Drawing.Color.White;
             ButtonCloseCopy.IsPrimary = true;
-            ButtonCloseCopy.SetChromeFace();
+            ButtonCloseCopy.SetChromeFace(null);
             ButtonCloseCopy.ForeColor = System.Drawing.Color.White;
             ButtonCloseConfirm.SetChromeFace(System.Drawing.Color.FromArgb(22, 163, 74)); ButtonCloseConfirm.ForeColor = System.Drawing.Color.White;
             ButtonCloseRemove.IsDanger = true;
             ButtonCloseRemove.SetChromeFace(System.Drawing.Color.FromArgb(220, 38, 38));
             ButtonCloseRemove.ForeColor = System.Drawing.Color.White;
             ButtonCloseCorrect.IsPrimary = true;
-            ButtonCloseCorrect.SetChromeFace();
+            ButtonCloseCorrect.SetChromeFace(null);
             ButtonCloseCorrect.ForeColor = System.Drawing.Color.White;
             ButtonCloseInformation.SetChromeFace(System.Drawing.Color.FromArgb(250, 204, 21)); ButtonCloseInformation.ForeColor = System.Drawing.Color.Black;
             ButtonCloseNoAction.SetChromeFace(System.Drawing.Color.FromArgb(250, 204, 21)); ButtonCloseNoAction.ForeColor = System.Drawing.Color.Black;
             ButtonCloseDraft.IsPrimary = true;
-            ButtonCloseDraft.SetChromeFace();
+            ButtonCloseDraft.SetChromeFace(null);
             ButtonCloseDraft.ForeColor = System.Drawing.Color.White;
             ButtonCloseMeeting.SetChromeFace(System.Drawing.Color.FromArgb(22, 163, 74)); ButtonCloseMeeting.ForeColor = System.Drawing.Color.White;
             ButtonCloseFiled.IsPrimary = true;
-            ButtonCloseFiled.SetChromeFace();
+            ButtonCloseFiled.SetChromeFace(null);
             ButtonCloseFiled.ForeColor = System.Drawing.Color.White;
             ButtonDeletePermanent.SetChromeFace(System.Drawing.Color.FromArgb(220, 38, 38)); ButtonDeletePermanent.ForeColor = System.Drawing.Color.White;
             // Both role boxes are filled before the access checks run, because ApplyFileAccess

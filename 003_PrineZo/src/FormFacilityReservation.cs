@@ -445,7 +445,7 @@ namespace PrineZo
 
 				// Messages over 180 characters are passed with the last flag set.
 				PrineZoMain.Instance.PromptForResponse("Reservation", message, "Continue", false, "", "", false, "", message.Length > 180);
-				if(result == FacilityReservationWorkflow.SaveResult.Success) { Close(); }
+				if(result == FacilityReservationWorkflow.SaveResult.Saved) { Close(); }
 			}
 			finally
 			{

@@ -334,11 +334,11 @@ namespace PrineZo
 
 			content.Controls.Add(LabelAt("PcDisplays_From", 24, 190));
 			_from = new TextBox { Location = new Point(120, 186), Size = new Size(100, 32), Text = "07:00" };
-			LorleVelToolTips.Set(_from, "PcDisplaySchedule_From_ToolTip", array: false);
+			LorleVelToolTips.Set(_from, "PcDisplaySchedule_From_ToolTip");
 			content.Controls.Add(_from);
 			content.Controls.Add(LabelAt("PcDisplays_To", 240, 190));
 			_to = new TextBox { Location = new Point(300, 186), Size = new Size(100, 32), Text = "21:00" };
-			LorleVelToolTips.Set(_to, "PcDisplaySchedule_To_ToolTip", array: false);
+			LorleVelToolTips.Set(_to, "PcDisplaySchedule_To_ToolTip");
 			content.Controls.Add(_to);
 
 			_days = new RockToggle[DayCodes.Length];
@@ -353,7 +353,7 @@ namespace PrineZo
 					Size = new Size(120, 44),
 					Font = new Font("Segoe UI Semibold", 11F)
 				};
-				LorleVelToolTips.Set(day, "PcDisplaySchedule_Day_ToolTip", array: false);
+				LorleVelToolTips.Set(day, "PcDisplaySchedule_Day_ToolTip");
 				_days[i] = day;
 				content.Controls.Add(day);
 			}
@@ -366,7 +366,7 @@ namespace PrineZo
 				CenterText = true,
 				IsPrimary = true
 			};
-			LorleVelToolTips.Set(add, "PcDisplaySchedule_Add_ToolTip", array: false);
+			LorleVelToolTips.Set(add, "PcDisplaySchedule_Add_ToolTip");
 			add.Click += delegate { AddHours(); };
 			content.Controls.Add(add);
 			RockPillButton remove = new RockPillButton
@@ -377,12 +377,12 @@ namespace PrineZo
 				CenterText = true,
 				IsLight = true
 			};
-			LorleVelToolTips.Set(remove, "PcDisplaySchedule_Remove_ToolTip", array: false);
+			LorleVelToolTips.Set(remove, "PcDisplaySchedule_Remove_ToolTip");
 			remove.Click += delegate { RemoveHours(); };
 			content.Controls.Add(remove);
 
 			_hours = new ListBox { Location = new Point(24, 356), Size = new Size(900, 250) };
-			LorleVelToolTips.Set(_hours, "PcDisplaySchedule_Hours_ToolTip", array: false);
+			LorleVelToolTips.Set(_hours, "PcDisplaySchedule_Hours_ToolTip");
 			content.Controls.Add(_hours);
 
 			Controls.Add(content);
@@ -498,7 +498,7 @@ namespace PrineZo
 				Size = new Size(860, 48),
 				Font = new Font("Segoe UI Semibold", 14F)
 			};
-			LorleVelToolTips.Set(toggle, "PcDisplaySchedule_Toggle_ToolTip", array: false);
+			LorleVelToolTips.Set(toggle, "PcDisplaySchedule_Toggle_ToolTip");
 			return toggle;
 		}
 

@@ -60,9 +60,9 @@ public sealed class FormOfficeHeadsUp : Form
         };
         okay.Click += (_, _) => Close();
 
-        LorleVelToolTips.Set(_dontShowAgain, "OfficeHeadsUp_DontShowAgain_ToolTip", replaceExisting: false);
-        LorleVelToolTips.Set(okay, "OfficeHeadsUp_GotIt_ToolTip", replaceExisting: false);
-        LorleVelToolTips.Set(message, "OfficeHeadsUp_Message_ToolTip", replaceExisting: false);
+        LorleVelToolTips.Set(_dontShowAgain, "OfficeHeadsUp_DontShowAgain_ToolTip", replace: false);
+        LorleVelToolTips.Set(okay, "OfficeHeadsUp_GotIt_ToolTip", replace: false);
+        LorleVelToolTips.Set(message, "OfficeHeadsUp_Message_ToolTip", replace: false);
 
         layout.Controls.Add(message);
         layout.Controls.Add(_dontShowAgain);

@@ -26,7 +26,7 @@ namespace PrineZo
             return ShowMessage(null, text, caption, buttons, MessageBoxIcon.None);
         }
 
-        public static DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        public static DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None)
         {
             return ShowMessage(null, text, caption, buttons, icon);
         }

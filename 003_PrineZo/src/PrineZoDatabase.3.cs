@@ -533,7 +533,7 @@ namespace PrineZo
         {
             CreateChildrenTable();
             CreateAuthorizedPickupTable();
-            var people = PeopleDatabase.Instance.GetAllPeople( includeInactive: false );
+            var people = PeopleDatabase.Instance.GetAllPeople();
             var childRows = ReadChildNameLinks();
             var pickupRows = ReadPickupNameLinks();
             // Every person already linked by any child or pickup row is claimed up front, so an
@@ -575,7 +575,7 @@ namespace PrineZo
 
         public List<UnmatchedCheckInPerson> ListUnmatchedCheckInPeople()
         {
-            var people = PeopleDatabase.Instance.GetAllPeople( includeInactive: false );
+            var people = PeopleDatabase.Instance.GetAllPeople();
             var childRows = ReadChildNameLinks();
             var pickupRows = ReadPickupNameLinks();
             // The claimed set is built the same way as in LinkCheckInRowsToUniquePeople, so the
@@ -609,7 +609,7 @@ namespace PrineZo
             }
             else
             {
-                var person = PeopleDatabase.Instance.GetPersonById( personId, includeInactive: false );
+                var person = PeopleDatabase.Instance.GetPersonById( personId );
                 // A person id of zero or less from the lookup means the linked person no longer
                 // exists or is inactive.
                 if ( person.PersonId <= 0 )

@@ -328,7 +328,7 @@ namespace PrineZo
             return new DateTimeOffset(unspecified, tz.GetUtcOffset(unspecified));
         }
 
-        public string PromptForResponse(string windowText, string labelText, string button1Text, bool displayTextBox = false, string defaultValue = "",
+        public string PromptForResponse(string windowText, string labelText, string button1Text = "Continue", bool displayTextBox = false, string defaultValue = "",
             string button2Text = "", bool suppressSpeech = false, string button3Text = "", bool largeWindow = false)
         {
             // Prefer the frontmost window so the prompt lands where the user is.
@@ -654,7 +654,7 @@ namespace PrineZo
                     ConcealModule(ChildCheckInForm, "ChildCheckIn");
                     ChildCheckInForm.Initialize();
                     ConditionallyOpenVirtualKeyboard(ChildCheckInForm);
-                }, launchOffBusy: !ChildCheckInForm.IsHandleCreated);
+                });
                 return;
             }
             OpenModule(ChildCheckInForm);

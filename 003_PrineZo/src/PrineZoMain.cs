@@ -258,9 +258,7 @@ namespace PrineZo
                 _ =>
                 {
                     FormWebsiteApproval.Open(this);
-                },
-                allowWhenRestricted: true,
-                refreshVerseOnClose: false);
+                });
         }
 
         public static string GROK_API_KEY => XaiApiKeyStore.ReadKey();

@@ -442,8 +442,7 @@ namespace PrineZo
                 {
                     FamilyName = lastName.Length > 0 ? lastName : firstName
                 },
-                out _,
-                updateMemberCount: false);
+                out _);
             // If a later step fails, the household and person created earlier are not removed.
             if (familyId <= 0)
             {
@@ -465,7 +464,7 @@ namespace PrineZo
                 CellPhone = string.Empty,
                 Comments = "First administrator, created on " + Environment.MachineName + "."
             };
-            int personId = peopleDatabase.AddPerson(person, out _, addDefaultHistory: true, assignToFamily: false);
+            int personId = peopleDatabase.AddPerson(person, out _);
             if (personId <= 0)
             {
                 problemKey = "FirstAdmin_ErrorDatabase";

@@ -1219,7 +1219,7 @@ namespace PrineZo
             int familyId = FamilyDatabase.Instance.AddFamily(
                 new FamilyDatabase.Family { FamilyName = familyName },
                 out _,
-                checkForDuplicates: false);
+                allowDuplicateName: true);
 
             if (familyId <= 0)
             {
@@ -1244,8 +1244,7 @@ namespace PrineZo
             // before any user row is written.
             int personId = PeopleDatabase.Instance.AddPerson(
                 person,
-                out List<PeopleDatabase.Person> _,
-                checkForDuplicates: true);
+                out List<PeopleDatabase.Person> _);
 
             if (personId <= 0)
             {

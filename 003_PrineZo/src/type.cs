@@ -150,6 +150,6 @@ public sealed class ClerkPrepConfig
     /// <summary>
     /// Left unset, the default voting method and motion reader are 0.
     /// </summary>
-    public int DefaultVoteMethod { get; init; }
-    public int MotionReader { get; init; }
+    public int DefaultVoteMethod { get; set; }
+    public int MotionReader { get; set; }
 }

@@ -55,7 +55,7 @@ public sealed class FormTestWalkReport : Form
             BackColor = RockTheme.Header,
             ForeColor = Color.White
         };
-        LorleVelToolTips.Set(closeButton, "TestWalk_ReportClose_ToolTip", singleLine: false);
+        LorleVelToolTips.Set(closeButton, "TestWalk_ReportClose_ToolTip");
         closeButton.Click += (_, _) => Close();
 
         Panel bottomBar = new Panel
@@ -85,7 +85,7 @@ public sealed class FormTestWalkReport : Form
                 : ScrollBars.None,
             WordWrap = true
         };
-        LorleVelToolTips.Set(textBox, "TestWalk_ReportText_ToolTip", singleLine: false);
+        LorleVelToolTips.Set(textBox, "TestWalk_ReportText_ToolTip");
 
         // Docking is laid out from the last control added. The title takes the top first, then the
         // bar takes the bottom, and the text box fills what is left. Adding the text box last

@@ -368,7 +368,7 @@ namespace PrineZo.Forms
             {
                 System.Collections.Generic.List<ExpensesDatabase.ExpenseRequest> requests =
                     ExpensesDatabase.Instance.GetRequests(
-                        new System.DateTime(year, 1, 1), new System.DateTime(year, 12, 31));
+                        new System.DateTime(year, 1, 1), new System.DateTime(year, 12, 31), null, null);
                 foreach (ExpensesDatabase.ExpenseRequest request in requests)
                 {
                     if (request.Status != "Approved")

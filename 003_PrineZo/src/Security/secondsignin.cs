@@ -403,7 +403,7 @@ public static class SecondSignInReminders
                     : Strings.SecondStep_ReminderBody7;
 
                 var outcome = VisitorWelcomeTransport.SendEmailAsync(
-                    due.Email, subject, body, isHtml: true).GetAwaiter().GetResult();
+                    due.Email, subject, body, track: false).GetAwaiter().GetResult();
                 // Only accepted sends are marked, so a refused e-mail is tried again on a later
                 // run.
                 if (outcome.Accepted)
