@@ -143,7 +143,7 @@ public static class BackupScheduleRunner
                                         CancellationToken.None,
                                         600000)
                                     .ConfigureAwait(false);
-                                if (result.Kind == BackupWorkKind.Completed)
+                                if (result.Kind == BackupWorkKind.Saved)
                                 {
                                     var report = DatabaseBackupService.FinishSuccessfulBackup(
                                         schedule,
