@@ -232,7 +232,7 @@ namespace PrineZo
             ApplyObsButtonGate(presenterOpened, powerPointsOpened);
 
             // START is only gated while idle; during a stream its state is set elsewhere.
-            if (_streamPhase == StreamPhase.Idle)
+            if (_streamPhase == StreamTogglePhase.Start)
             {
                 ButtonStartStreaming.Enabled = LiveStreamStepGate.CanStartStreaming(ObsStepReady());
             }
@@ -265,7 +265,7 @@ namespace PrineZo
             string code = _shownPresentation;
 
             PresentationOperatorVisibility.StatusKind kind = PresentationOperatorVisibility.StatusFor(code);
-            bool showsStatus = kind != PresentationOperatorVisibility.StatusKind.None;
+            bool showsStatus = kind != PresentationOperatorVisibility.StatusKind.Hidden;
 
             LabelPresentationNote.Visible = showsStatus;
             LabelPresentationNote.Text = PresentationOperatorVisibility.StatusText(code);
@@ -845,7 +845,7 @@ namespace PrineZo
             // and nothing is sent to OBS.
             if (_obsSlides.Count == 0)
             {
-                ScriptureListen.ShowNotice(string.Format(Strings.Get("ScriptureObs_NoWords"), reference), error: true);
+                ScriptureListen.ShowNotice(string.Format(Strings.Get("ScriptureObs_NoWords"), reference), problem: true);
                 PaintScriptureSlide();
                 return;
             }
@@ -901,7 +901,7 @@ namespace PrineZo
             BuildObsSlides(wasAt);
             if (_obsSlides.Count == 0)
             {
-                ScriptureListen.ShowNotice(string.Format(Strings.Get("ScriptureObs_NoWords"), _obsReference), error: true);
+                ScriptureListen.ShowNotice(string.Format(Strings.Get("ScriptureObs_NoWords"), _obsReference), problem: true);
                 PaintScriptureSlide();
                 return;
             }

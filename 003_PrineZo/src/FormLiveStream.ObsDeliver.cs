@@ -19,7 +19,7 @@ namespace PrineZo
             // slow reply cannot overwrite the state of a newer request.
             if (job != _obsJob || IsDisposed) return;
 
-            if (result == ScriptureObsShow.ScriptureObsResult.Ok)
+            if (result == ScriptureObsShow.ScriptureObsResult.Shown)
             {
                 _obsOnScreen = true;
                 // The shown index is the fallback used when a later request fails, so it is only
@@ -224,7 +224,7 @@ namespace PrineZo
             {
                 // A date with no matching plan yields an empty list rather than null.
                 return ScriptureVerseFeed.ChoosePlan(WorshipPlannerDatabase.Instance.PlansForDate(DateTime.Today), DateTime.Now)?.Items
-                    ?? Array.Empty<WorshipPlanItem>();
+                    ?? new List<WorshipPlanItem>();
             }
             catch (Exception exception)
             {

@@ -6,6 +6,31 @@ public partial class FormLiveStream : Form
 {
     public static FormLiveStream Instance { get; } = new FormLiveStream();
     private bool _screenshotPresentation;
+    private static FormLiveStream _instance => Instance;
+    // Presentation choice list and its shown state.
+    private bool _fillingPresentation, _listeningPresentation, _refreshingInstall, _forcePresentationMissing;
+    private string _presentationChoice = string.Empty, _shownPresentation = string.Empty, _forcedMissingCode = string.Empty;
+    private string? _externalPresenterChoice;
+    private bool _externalPresenterOpened;
+    private StreamTogglePhase _streamPhase = StreamTogglePhase.Start;
+    private Size _designedClientSize;
+    private bool _designedClientSizeReady;
+    private bool _screenSample;
+    private PowerPointSta? _livePowerPointSta;
+    private Microsoft.Office.Interop.PowerPoint.Application? _livePowerPointApp;
+    // Scripture on OBS: the passage, its slides and what is on screen.
+    private bool _fillingLiveTranslation, _fillingSlideLimit;
+    private bool _sermonReady;
+    private string _sermonReference = string.Empty, _sermonWords = string.Empty, _sermonAbbreviation = string.Empty;
+    private string _obsWords = string.Empty, _obsReference = string.Empty, _obsAbbreviation = string.Empty, _obsNote = string.Empty;
+    private bool _obsSermonVerse, _obsPassageOpen, _obsOnScreen, _obsSceneSwitched;
+    private List<string> _obsWordSlides = new(), _obsSlides = new();
+    private int _obsSlideIndex, _obsShownIndex = -1, _obsJob;
+    private string _obsReturnScene = string.Empty;
+    private readonly object _obsClientGate = new();
+    // The OBS connection the stream steps share.
+    private OBSWebsocketDotNet.OBSWebsocket? obs;
+    private bool isConnected;
 
     private void PaintObsSceneOperator(ObsSceneLinkStatus status, ObsScenePlan plan)
     {
@@ -83,6 +108,39 @@ public partial class FormLiveStream : Form
         LabelObsSceneWarning.Visible = PresentationOperatorVisibility.ShowsWarning(PresentationSoftware.Current, warning.Length > 0);
         PaintServiceOrderPause();
         LayoutPresentationOperator();
+    }
+
+    /// <summary>Repaints the OBS scene operator row from the watch service's live status and the saved plan.</summary>
+    private void RefreshObsSceneOperator() => PaintObsSceneOperator(ObsSceneWatchService.Instance.Status, ObsScenePlanStore.Load());
+
+    /// <summary>Paints the service-order pause row like the OBS one: shown when the chosen software
+    /// has a pause, enabled only while ProPresenter's service order is on.</summary>
+    private void PaintServiceOrderPause()
+    {
+        bool shows = PresentationOperatorVisibility.ShowsPause(PresentationSoftware.Current);
+        bool enabled = shows && ProPresenterSettings.ServiceOrderEnabled;
+        bool paused = enabled && ServiceOrderAdvanceService.Instance.Paused;
+        ButtonPauseServiceOrder.Visible = shows;
+        PanelPauseServiceRow.Visible = shows;
+        ButtonPauseServiceOrder.Enabled = enabled;
+        ButtonPauseServiceOrder.Text = paused
+            ? Strings.LiveStream_ButtonResumeServiceOrder_Text
+            : Strings.LiveStream_ButtonPauseServiceOrder_Text;
+        LorleVelToolTips.Set(ButtonPauseServiceOrder, !enabled ? "LiveStream_ButtonPauseServiceOrderUnavailable_ToolTip"
+            : paused ? "LiveStream_ButtonResumeServiceOrder_ToolTip" : "LiveStream_ButtonPauseServiceOrder_ToolTip", true);
+        LabelServiceOrderPaused.Visible = paused;
+    }
+
+    /// <summary>The presenter step is done once the external presenter was opened, or OpenLP is open
+    /// (its button then reads as the close button).</summary>
+    private bool PresenterStepDone() => _externalPresenterOpened || ButtonOpenOpenLP.Text == Strings.LiveStream_CloseOpenLp;
+
+    /// <summary>Runs an action on the UI thread, unless the form is already gone.</summary>
+    private void RunOnUi(Action action)
+    {
+        if (IsDisposed || Disposing) return;
+        if (InvokeRequired) BeginInvoke(action);
+        else action();
     }
 
     protected override void Dispose(bool disposing)
