@@ -609,8 +609,8 @@ namespace PrineZo
                 dialog.Controls.Add(calendar);
                 dialog.Controls.Add(use);
                 dialog.AcceptButton = use;
-                LorleVelToolTips.Set(calendar, "ChildRecord_CalendarPick_ToolTip", speakOnEnter: true);
-                LorleVelToolTips.Set(use, "ChurchDirectory_DeltaCalendarUse_ToolTip", speakOnEnter: true);
+                LorleVelToolTips.Set(calendar, "ChildRecord_CalendarPick_ToolTip");
+                LorleVelToolTips.Set(use, "ChurchDirectory_DeltaCalendarUse_ToolTip");
                 if (OwnedDialog.ShowDialogInFront(this, dialog) != DialogResult.OK)
                 {
                     return;

@@ -739,8 +739,7 @@ namespace PrineZo
                     PrineZoMain.Instance.PromptForResponse(
                         "Voice Message",
                         "The MP3 voice message could not be created.",
-                        "Continue",
-                        NonblockingMessage: true);
+                        "Continue");
 
                     return;
                 }
@@ -756,8 +755,7 @@ namespace PrineZo
                 PrineZoMain.Instance.PromptForResponse(
                     "Voice Message",
                     "The MP3 voice message could not be created.",
-                    "Continue",
-                    NonblockingMessage: true);
+                    "Continue");
             }
         }
         #endregion
@@ -957,8 +955,7 @@ namespace PrineZo
                 PrineZoMain.Instance.PromptForResponse(
                     "Voice Playback",
                     "The voice message could not be played.",
-                    "Continue",
-                    NonblockingMessage: true);
+                    "Continue");
             }
 
         }

@@ -991,7 +991,7 @@ namespace PrineZo
             }
             if (_editing != Guid.Empty)
             {
-                if (!_queue.TryReplace(_editing, parsed[0].Reference))
+                if (!_queue.TryReplace(_editing, parsed[0].Reference.GetValueOrDefault()))
                 {
                     ReferenceNote(Strings.Get("ScriptureListen_EditFailed"));
                     return;
@@ -1231,7 +1231,7 @@ namespace PrineZo
             {
                 return device.Name;
             }
-            return ScriptureListenSettings.Read().Name;
+            return ScriptureListenSettings.Read().DeviceName;
         }
 
         private void Post(Action action)
@@ -1419,7 +1419,7 @@ namespace PrineZo
                 return;
             }
             var translation = SermonTranslationId();
-            var words = SermonVerseList.WordsFor(_sermonDate, row.Reference, translation);
+            var words = SermonVerseList.WordsFor(_sermonDate, row.Reference.GetValueOrDefault(), translation);
             if (string.IsNullOrWhiteSpace(words))
             {
                 _pasteKey = key;
@@ -1550,7 +1550,7 @@ namespace PrineZo
             var translation = ScriptureQuotation.Find(SermonTranslationId());
             var boxed = row.Parsed && item.Origin != VerseOrigin.Heard && (translation.Licensed || !ScriptureLibrary.IsPublicDomain(translation.Id));
             var editing = boxed && string.Equals(_pasteKey, item.Key, StringComparison.OrdinalIgnoreCase);
-            var saved = boxed && !string.IsNullOrWhiteSpace(SermonVerseList.WordsFor(_sermonDate, row.Reference, translation.Id));
+            var saved = boxed && !string.IsNullOrWhiteSpace(SermonVerseList.WordsFor(_sermonDate, row.Reference.GetValueOrDefault(), translation.Id));
             var idle = LogicalToDeviceUnits(22);
             // A row is never taller than a third of what its parent can show.
             var viewHeight = _sermonFlow.ClientSize.Height;
@@ -1879,6 +1879,8 @@ namespace PrineZo
             }
             return false;
         }
+
+        private static string MatchKey(ScriptureReference? reference) => reference?.Key ?? string.Empty;
 
         private static string MatchKey(string display)
         {

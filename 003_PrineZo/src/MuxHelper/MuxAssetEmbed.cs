@@ -50,7 +50,7 @@ public static class MuxAssetEmbed
                 // to false only after a successful apply, so fixing the settings re-arms the
                 // prompt.
                 _muxCredentialsMissing = true;
-                PrineZoMain.Instance.PromptForResponse("MUX.com", "Paste the MUX.com Token ID and Token Secret on App Settings.");
+                PrineZoMain.Instance.PromptForResponse("MUX.com", "Paste the MUX.com Token ID and Token Secret on App Settings.", "OK");
             }
             return false;
         }
@@ -74,7 +74,7 @@ public static class MuxAssetEmbed
             // found" message is suppressed to avoid a second, misleading dialog.
             if (!_muxCredentialsMissing)
             {
-                PrineZoMain.Instance.PromptForResponse("MUX.com Error", "No public MUX.com asset was found.");
+                PrineZoMain.Instance.PromptForResponse("MUX.com Error", "No public MUX.com asset was found.", "OK");
             }
             return string.Empty;
         }
@@ -85,7 +85,7 @@ public static class MuxAssetEmbed
 
         if (string.IsNullOrEmpty(playbackId))
         {
-            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "No public playback ID was found on the latest MUX.com asset.");
+            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "No public playback ID was found on the latest MUX.com asset.", "OK");
             return string.Empty;
         }
 
@@ -157,13 +157,13 @@ public static class MuxAssetEmbed
         // case returned above.
         if (!listOk)
         {
-            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "The MUX.com service could not be reached. Please try again later.");
+            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "The MUX.com service could not be reached. Please try again later.", "OK");
             return string.Empty;
         }
 
         if (assets == null || assets.Count == 0)
         {
-            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "No MUX.com assets were found.");
+            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "No MUX.com assets were found.", "OK");
             return string.Empty;
         }
 
@@ -171,7 +171,7 @@ public static class MuxAssetEmbed
         string? playbackId = PublicPlaybackId(matchedAsset);
         if (string.IsNullOrEmpty(playbackId))
         {
-            PrineZoMain.Instance.PromptForResponse("MUX.com Error", $"No public MUX.com asset was found for {targetDate:d}.");
+            PrineZoMain.Instance.PromptForResponse("MUX.com Error", $"No public MUX.com asset was found for {targetDate:d}.", "OK");
             return string.Empty;
         }
 
@@ -361,14 +361,14 @@ public static class MuxAssetEmbed
         {
             if (!_muxCredentialsMissing)
             {
-                PrineZoMain.Instance.PromptForResponse("MUX.com Error", "No public MUX.com asset was found.");
+                PrineZoMain.Instance.PromptForResponse("MUX.com Error", "No public MUX.com asset was found.", "OK");
             }
             return 0;
         }
 
         if (string.IsNullOrWhiteSpace(asset.Id))
         {
-            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "Latest MUX.com asset has no id.");
+            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "Latest MUX.com asset has no id.", "OK");
             return 0;
         }
 
@@ -385,7 +385,7 @@ public static class MuxAssetEmbed
     {
         if (string.IsNullOrWhiteSpace(assetId))
         {
-            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "A MUX.com asset id is required to look up unique viewers.");
+            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "A MUX.com asset id is required to look up unique viewers.", "OK");
             return 0;
         }
 
@@ -402,7 +402,7 @@ public static class MuxAssetEmbed
         HttpResponseMessage response = await _httpClient.GetAsync(url, ct);
         if (!response.IsSuccessStatusCode)
         {
-            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "The MUX.com service could not be reached. Please try again later.");
+            PrineZoMain.Instance.PromptForResponse("MUX.com Error", "The MUX.com service could not be reached. Please try again later.", "OK");
             return 0;
         }
 
@@ -448,7 +448,7 @@ public static class MuxAssetEmbed
                 message += " " + detail;
             }
 
-            PrineZoMain.Instance.PromptForResponse("MUX.com Error", message);
+            PrineZoMain.Instance.PromptForResponse("MUX.com Error", message, "OK");
             return 0;
         }
     }
