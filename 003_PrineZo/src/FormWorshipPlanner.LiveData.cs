@@ -87,7 +87,7 @@ namespace PrineZo
             // Set before the service items are rebuilt, because clearing and setting _service.Text
             // would otherwise fire LoadService partway through.
             _loading = true;
-            List<WorshipPlan> open = Database.WorshipPlannerDatabase.Instance.PlansForDate(ServiceDay());
+            List<WorshipPlan> open = WorshipPlannerDatabase.Instance.PlansForDate(ServiceDay());
             string keepService = _service.Text;
             _service.Items.Clear();
             foreach (string name in ServiceNames())
@@ -149,12 +149,12 @@ namespace PrineZo
             WorshipPlan chosen = null;
             try
             {
-                chosen = Database.WorshipPlannerDatabase.Instance.PlansForDate(day)
+                chosen = WorshipPlannerDatabase.Instance.PlansForDate(day)
                     .FirstOrDefault(plan => string.Equals(plan.ServiceName, service, StringComparison.OrdinalIgnoreCase));
             }
             catch (Exception ex)
             {
-                Common.SimpleFileLogger.LogError("Could not load the plan for the selected service.", ex);
+                SimpleFileLogger.LogError("Could not load the plan for the selected service.", ex);
                 // On a database error nothing on screen is changed, which leaves the current plan
                 // and its edits in place.
                 return;

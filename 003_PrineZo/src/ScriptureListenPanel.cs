@@ -1197,7 +1197,7 @@ namespace PrineZo
                 Font = new Font("Segoe UI", 10F),
                 ForeColor = Color.Black,
                 BackColor = Color.White,
-                Text = card.Reference.Display + "  " + ScriptureObsText.Percent(card.Confidence) + from + "\n" + preview
+                Text = card.Reference.Display + "  " + card.Confidence.ToString("P0", CultureInfo.CurrentCulture) + from + "\n" + preview
             });
             panel.Controls.Add(show);
             panel.Controls.Add(edit);
