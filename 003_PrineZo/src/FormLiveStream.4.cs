@@ -28,7 +28,7 @@ namespace PrineZo
         /// then opens announcements → prayer → sermon from the Settings paths and starts each slide show,
         /// using one <see cref="PowerPointSta"/> for all Interop calls on this instance.
         /// </summary>
-        private async Task ButtonOpenPowerPoints_Click(object sender, EventArgs e)
+        private async void ButtonOpenPowerPoints_Click(object sender, EventArgs e)
         {
             // The Forms mailbox is downloaded first; when the church mailbox has the same address
             // it is skipped below, so one mailbox is never fetched twice.

@@ -135,6 +135,44 @@ public partial class FormLiveStream : Form
     /// (its button then reads as the close button).</summary>
     private bool PresenterStepDone() => _externalPresenterOpened || ButtonOpenOpenLP.Text == Strings.LiveStream_CloseOpenLp;
 
+    /// <summary>The Live Stream window, when it is open (created and not disposed).</summary>
+    public static bool TryGetOpen(out FormLiveStream live)
+    {
+        live = Instance;
+        return !live.IsDisposed && live.IsHandleCreated;
+    }
+
+    /// <summary>Shows an OBS stream-settings sync result under the stream steps.</summary>
+    internal void ShowObsSyncStatus(ObsSyncReport report) => LabelObsSyncStatus.Text = report.Status;
+
+    /// <summary>Applies the stream settings through the OBS connection the open Live Stream window
+    /// already holds; false when there is none, so the caller opens its own.</summary>
+    public static bool TrySyncOpenConnection()
+    {
+        if (!TryGetOpen(out FormLiveStream live))
+        {
+            return false;
+        }
+
+        OBSWebsocketDotNet.OBSWebsocket? held;
+        lock (live._obsClientGate)
+        {
+            held = live.isConnected && live.obs != null && live.obs.IsConnected ? live.obs : null;
+        }
+
+        if (held == null)
+        {
+            return false;
+        }
+
+        _ = Task.Run(() =>
+        {
+            ObsSyncReport report = ObsStreamSync.Apply(held);
+            live.RunOnUi(() => live.ShowObsSyncStatus(report));
+        });
+        return true;
+    }
+
     /// <summary>Runs an action on the UI thread, unless the form is already gone.</summary>
     private void RunOnUi(Action action)
     {
