@@ -173,6 +173,45 @@ public partial class FormLiveStream : Form
         return true;
     }
 
+    [System.Runtime.InteropServices.DllImport("user32.dll")]
+    private static extern bool SetForegroundWindow(IntPtr hWnd);
+
+    /// <summary>Opens this window's OBS connection and keeps it; null when it is open, else the
+    /// report saying why it could not be opened.</summary>
+    private ObsSyncReport ConnectObsForStreaming()
+    {
+        var client = new OBSWebsocketDotNet.OBSWebsocket();
+        using var connected = new ManualResetEventSlim(false);
+        int opened = 0, closeCode = -1;
+        client.Connected += (_, _) => { Interlocked.Exchange(ref opened, 1); connected.Set(); };
+        client.Disconnected += (_, info) =>
+        {
+            Interlocked.Exchange(ref closeCode, (int)info.ObsCloseCode);
+            isConnected = false;
+            if (Volatile.Read(ref opened) == 0) connected.Set();
+        };
+        try
+        {
+            ObsWebSocketConnect.Connect(client, ObsWebSocketSettings.Url(), ObsStreamSync.WebSocketPassword() ?? "");
+            if (!connected.Wait(TimeSpan.FromSeconds(4)) || Volatile.Read(ref opened) == 0 || !client.IsConnected)
+            {
+                // Close code 4009 is obs-websocket's authentication-failed code.
+                return closeCode == 4009 ? ObsStreamSync.WrongPassword() : ObsStreamSync.Unavailable();
+            }
+        }
+        catch (Exception ex)
+        {
+            return ObsStreamSync.FromConnectException(ex);
+        }
+
+        lock (_obsClientGate)
+        {
+            obs = client;
+            isConnected = true;
+        }
+        return null;
+    }
+
     /// <summary>Runs an action on the UI thread, unless the form is already gone.</summary>
     private void RunOnUi(Action action)
     {

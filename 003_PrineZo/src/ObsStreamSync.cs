@@ -566,7 +566,7 @@ namespace PrineZo
             }
         }
 
-        private static string WebSocketPassword()
+        internal static string WebSocketPassword()
         {
             return ObsWebSocketSettings.Password();
         }
