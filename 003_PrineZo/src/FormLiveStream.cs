@@ -212,6 +212,39 @@ public partial class FormLiveStream : Form
         return null;
     }
 
+    /// <summary>Lets go of the PowerPoint instance this window opened and ends its STA thread.</summary>
+    private void ReleaseLivePowerPoint()
+    {
+        var app = _livePowerPointApp;
+        var sta = _livePowerPointSta;
+        _livePowerPointApp = null;
+        _livePowerPointSta = null;
+        if (app != null && sta != null)
+        {
+            // The COM reference is released on the thread that made it.
+            _ = sta.InvokeAsync(() => System.Runtime.InteropServices.Marshal.ReleaseComObject(app));
+        }
+        sta?.Dispose();
+    }
+
+    /// <summary>Saves the latest deck emails of one mailbox into the deck folders, showing progress
+    /// in the open-PowerPoints box. The IMAP server is the church's Forms mailbox server.</summary>
+    private async Task DownloadLatestPowerPointsFromEmailAsync(string address, string password, LiveStreamMailboxRole role)
+    {
+        var server = FormsMailboxLogin.ForActiveChurch();
+        LiveStreamDeckDownloadOutcome result = await LiveStreamDeckDownload.DownloadAsync(server.Host, server.Port, address, password,
+            TimeSpan.FromSeconds(60), text => RunOnUi(() => TextBoxOpenPowerPoints.Text = text), CancellationToken.None, role);
+        if (result.Kind != LiveStreamDeckDownloadKind.Completed)
+        {
+            SimpleFileLogger.LogWarning($"Open PowerPoints: {role} mailbox {address} download {result.Kind}: "
+                + FormsMailboxLogin.WithoutSecret(result.Detail, password), null);
+        }
+        else if (result.Detail.Length > 0)
+        {
+            SimpleFileLogger.LogInfo($"Open PowerPoints: {role} mailbox {address}: {result.Detail}");
+        }
+    }
+
     /// <summary>Runs an action on the UI thread, unless the form is already gone.</summary>
     private void RunOnUi(Action action)
     {
