@@ -245,6 +245,30 @@ public partial class FormLiveStream : Form
         }
     }
 
+    private void ButtonLiveStreamClose_Click(object? sender, EventArgs e) => Close();
+
+    private void ButtonProPresenterSetup_Click(object? sender, EventArgs e)
+    {
+        FormProPresenterSetup.Open();
+        RefreshObsSceneOperator();
+    }
+
+    /// <summary>Pauses automatic OBS scene switching, or resumes it when paused.</summary>
+    private void ButtonPauseObsScenes_Click(object? sender, EventArgs e)
+    {
+        if (ObsSceneWatchService.Instance.Paused) ObsSceneWatchService.Instance.Resume();
+        else ObsSceneWatchService.Instance.Pause();
+        RefreshObsSceneOperator();
+    }
+
+    /// <summary>Pauses ProPresenter's service-order advance, or resumes it when paused.</summary>
+    private void ButtonPauseServiceOrder_Click(object? sender, EventArgs e)
+    {
+        if (ServiceOrderAdvanceService.Instance.Paused) ServiceOrderAdvanceService.Instance.Resume();
+        else ServiceOrderAdvanceService.Instance.Pause();
+        PaintServiceOrderPause();
+    }
+
     /// <summary>Runs an action on the UI thread, unless the form is already gone.</summary>
     private void RunOnUi(Action action)
     {
