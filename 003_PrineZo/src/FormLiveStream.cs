@@ -269,6 +269,57 @@ public partial class FormLiveStream : Form
         PaintServiceOrderPause();
     }
 
+    /// <summary>Sends the active stream service's server and key to OBS in the background.</summary>
+    private void ButtonSendStreamSettings_Click(object? sender, EventArgs e) => ObsStreamSync.RequestSync();
+
+    /// <summary>START starts the OBS stream; once live the same button asks, then stops it.</summary>
+    private async void ButtonStartStreaming_Click(object? sender, EventArgs e)
+    {
+        StreamToggleCommand command = StreamToggle.Command(_streamPhase);
+        if (command == StreamToggleCommand.Ignore) return;
+        if (command == StreamToggleCommand.ConfirmStop
+            && OwnedDialog.ShowMessage(this, Strings.Get("LiveStream_ConfirmStopStream"), "Live Stream", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+        {
+            return;
+        }
+
+        bool starting = command == StreamToggleCommand.Start;
+        SetStreamPhase(starting ? StreamTogglePhase.Starting : StreamTogglePhase.Stopping);
+        Exception? error = null;
+        ObsSyncReport? notConnected = null;
+        await Task.Run(() =>
+        {
+            try
+            {
+                notConnected = ConnectObsForScripture();
+                if (notConnected == null) obs!.SendRequest(starting ? "StartStream" : "StopStream");
+            }
+            catch (Exception ex)
+            {
+                error = ex;
+            }
+        });
+        if (IsDisposed) return;
+        if (notConnected != null) ShowObsSyncStatus(notConnected);
+        if (error != null || notConnected != null)
+        {
+            SimpleFileLogger.LogWarning("Live Stream: OBS " + (starting ? "start" : "stop") + " failed: "
+                + StreamToggle.FailureReason(error, notConnected?.Status), null);
+            SetStreamPhase(starting ? StreamToggle.AfterStartFailed() : StreamToggle.AfterStopFailed());
+            return;
+        }
+        SetStreamPhase(starting ? StreamTogglePhase.Stop : StreamTogglePhase.Start);
+    }
+
+    private void SetStreamPhase(StreamTogglePhase phase)
+    {
+        _streamPhase = phase;
+        ButtonStartStreaming.Text = StreamToggle.Caption(phase, Strings.LiveStream_ButtonStartStreaming_Text,
+            Strings.Get("LiveStream_StreamStarting"), Strings.LiveStream_ButtonStopStreaming_Text, Strings.Get("LiveStream_StreamStopping"));
+        ButtonStartStreaming.Enabled = StreamToggle.Describe(phase).Enabled;
+        ApplyStepGates();
+    }
+
     /// <summary>Runs an action on the UI thread, unless the form is already gone.</summary>
     private void RunOnUi(Action action)
     {
