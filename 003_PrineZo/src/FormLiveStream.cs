@@ -320,6 +320,76 @@ public partial class FormLiveStream : Form
         ApplyStepGates();
     }
 
+    /// <summary>Starts a program from its own folder; false when the path is empty or missing.</summary>
+    private static bool StartProgram(string? path)
+    {
+        if (string.IsNullOrWhiteSpace(path) || !File.Exists(path)) return false;
+        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path)
+        {
+            UseShellExecute = true,
+            WorkingDirectory = Path.GetDirectoryName(path) ?? string.Empty,
+        })?.Dispose();
+        return true;
+    }
+
+    /// <summary>Opens the chosen presentation program. OpenLP's button then becomes its close button.</summary>
+    private void ButtonOpenOpenLP_Click(object? sender, EventArgs e)
+    {
+        bool openLp = _shownPresentation == "OpenLP";
+        string? path = openLp
+            ? (File.Exists(Properties.Settings.Default.OpenLpPath) ? Properties.Settings.Default.OpenLpPath : DesktopProgramLocator.DetectOpenLp().ExecutablePath)
+            : _shownPresentation == "FreeShow" ? DesktopProgramLocator.DetectFreeShow().ExecutablePath : null;
+        if (!StartProgram(path))
+        {
+            SimpleFileLogger.LogWarning($"Live Stream: {_shownPresentation} could not be started from '{path}'.", null);
+            ApplyPresentationInstallNotice(_shownPresentation);
+            return;
+        }
+
+        if (openLp)
+        {
+            ButtonOpenOpenLP.Text = Strings.LiveStream_CloseOpenLp;
+            ButtonOpenOpenLP.Click -= ButtonOpenOpenLP_Click;
+            ButtonOpenOpenLP.Click += ButtonCloseOpenLP_Click;
+        }
+        else
+        {
+            _externalPresenterOpened = true;
+        }
+        ApplyStepGates();
+    }
+
+    /// <summary>Asks OpenLP to close and gives the button back its open caption and handler.</summary>
+    private void ButtonCloseOpenLP_Click(object? sender, EventArgs e)
+    {
+        foreach (var process in System.Diagnostics.Process.GetProcessesByName("OpenLP"))
+        {
+            using (process) process.CloseMainWindow();
+        }
+        ButtonOpenOpenLP.Text = Strings.LiveStream_ButtonOpenOpenLP_Text;
+        RestoreOpenClick();
+        ApplyStepGates();
+    }
+
+    /// <summary>Starts OBS Studio unless it runs already, then opens this window's OBS link.</summary>
+    private void ButtonObsStudio_Click(object? sender, EventArgs e)
+    {
+        if (!ObsStreamSync.IsProcessRunning() && !StartProgram(Properties.Settings.Default.ObsStudioPath))
+        {
+            ShowObsSyncStatus(ObsStreamSync.Unavailable());
+            return;
+        }
+        _ = Task.Run(() =>
+        {
+            ObsSyncReport? report = ConnectObsForScripture();
+            RunOnUi(() =>
+            {
+                if (report != null) ShowObsSyncStatus(report);
+                ApplyStepGates();
+            });
+        });
+    }
+
     /// <summary>Runs an action on the UI thread, unless the form is already gone.</summary>
     private void RunOnUi(Action action)
     {
