@@ -390,6 +390,83 @@ public partial class FormLiveStream : Form
         });
     }
 
+    [System.Runtime.InteropServices.DllImport("user32.dll")]
+    private static extern bool EnumWindows(EnumWindowsProc callback, IntPtr lParam);
+    [System.Runtime.InteropServices.DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+    private static extern int GetWindowText(IntPtr hWnd, System.Text.StringBuilder text, int maxCount);
+    [System.Runtime.InteropServices.DllImport("user32.dll")]
+    private static extern bool IsWindowVisible(IntPtr hWnd);
+    [System.Runtime.InteropServices.DllImport("user32.dll")]
+    private static extern bool MoveWindow(IntPtr hWnd, int x, int y, int width, int height, bool repaint);
+
+    /// <summary>Starts PowerPoint through Interop on the STA thread; when Interop is refused the
+    /// decks are opened through the shell instead (App is then null).</summary>
+    private static async Task<PowerPointStart> AcquireLiveStreamPowerPointAsync(PowerPointSta sta, Func<bool> freshStart)
+    {
+        await sta.Ready;
+        try
+        {
+            var app = await sta.InvokeAsync(() => new Microsoft.Office.Interop.PowerPoint.Application());
+            return new PowerPointStart(app, false);
+        }
+        catch (Exception ex)
+        {
+            SimpleFileLogger.LogWarning("Open PowerPoints: PowerPoint could not be started through Interop"
+                + (freshStart() ? "" : " (reused start)") + "; the shell opens the decks.", ex);
+            return new PowerPointStart(null!, true);
+        }
+    }
+
+    /// <summary>Opens one deck and places its window; the window handle, or zero when no window
+    /// with the deck's name appeared within 30 seconds.</summary>
+    private async Task<IntPtr> OpenPowerPointDeckAsync(PowerPointSta sta, Microsoft.Office.Interop.PowerPoint.Application app,
+        string file, int x, int y, int width, int height, int order, bool shellLaunched, Action stillStarting)
+    {
+        if (string.IsNullOrEmpty(file) || !File.Exists(file)) return IntPtr.Zero;
+        try
+        {
+            if (shellLaunched || app == null)
+            {
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(file) { UseShellExecute = true })?.Dispose();
+            }
+            else
+            {
+                await sta.InvokeAsync(() => app.Presentations.Open(file, Microsoft.Office.Core.MsoTriState.msoFalse,
+                    Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoTrue));
+            }
+        }
+        catch (Exception ex)
+        {
+            SimpleFileLogger.LogWarning($"Open PowerPoints: deck {order} could not be opened: {Path.GetFileName(file)}", ex);
+            return IntPtr.Zero;
+        }
+
+        string title = Path.GetFileNameWithoutExtension(file);
+        for (int second = 0; second < 30; second++)
+        {
+            IntPtr found = IntPtr.Zero;
+            EnumWindows((hWnd, _) =>
+            {
+                var text = new System.Text.StringBuilder(512);
+                GetWindowText(hWnd, text, text.Capacity);
+                if (IsWindowVisible(hWnd) && text.ToString().Contains(title, StringComparison.OrdinalIgnoreCase))
+                {
+                    found = hWnd;
+                    return false;
+                }
+                return true;
+            }, IntPtr.Zero);
+            if (found != IntPtr.Zero)
+            {
+                MoveWindow(found, x, y, width, height, true);
+                return found;
+            }
+            stillStarting();
+            await Task.Delay(1000);
+        }
+        return IntPtr.Zero;
+    }
+
     /// <summary>Runs an action on the UI thread, unless the form is already gone.</summary>
     private void RunOnUi(Action action)
     {
