@@ -247,6 +247,10 @@ public partial class FormLiveStream : Form
 
     private void ButtonLiveStreamClose_Click(object? sender, EventArgs e) => Close();
 
+    /// <summary>Shows the Live Stream window's help: OBS scene switching and the service order.</summary>
+    private void ButtonLiveStreamHelp_Click(object? sender, EventArgs e) =>
+        HelpForms.FormGeneralHelp.Show(this, Text, Strings.LiveStream_ObsSceneHelp + Environment.NewLine + Environment.NewLine + Strings.LiveStream_ServiceOrderHelp);
+
     private void ButtonProPresenterSetup_Click(object? sender, EventArgs e)
     {
         FormProPresenterSetup.Open();
