@@ -853,7 +853,7 @@ namespace PrineZo
                 // Beside the code, every block and the footer have to fit inside the height.
                 var bottom = card.Height - pad;
                 var measureX = pad + qr + 0.12f;
-                var measureWidth = card.Width - measureX - pad;
+                var measureWidth = (float)card.Width - measureX - pad;
                 // The text column must be at least 0.7 wide, and the QR must fit within the card's
                 // height.
                 if (measureWidth < 0.7f || pad + qr > bottom + 0.02f) return false;
@@ -871,7 +871,7 @@ namespace PrineZo
                 return heightLeft <= bottom + 0.02f;
             }
 
-            var measureWidth2 = card.Width - pad * 2;
+            var measureWidth2 = (float)card.Width - pad * 2;
             // In the centered layout the QR must fit in the column width, and the column must be
             // at least 0.6 wide.
             if (measureWidth2 < 0.6f || qr > measureWidth2 + 0.02f) return false;
