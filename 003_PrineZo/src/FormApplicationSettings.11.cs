@@ -105,13 +105,13 @@ namespace PrineZo
             GroupBoxScriptureListen.Controls.Add(LabelScriptureListenStatus);
             PanelFiles.Controls.Add(GroupBoxScriptureListen);
 
-            LorleVelToolTips.Set(GroupBoxScriptureListen, "ApplicationSettings_GroupBoxScriptureListen_ToolTip", larger: false);
-            LorleVelToolTips.Set(LabelScriptureListenInput, "ApplicationSettings_LabelScriptureListenInput_ToolTip", larger: false);
-            LorleVelToolTips.Set(ComboScriptureListen, "ApplicationSettings_ComboScriptureListen_ToolTip", larger: false);
-            LorleVelToolTips.Set(ButtonScriptureListenTest, "ApplicationSettings_ButtonScriptureListenTest_ToolTip", larger: false);
-            LorleVelToolTips.Set(LabelScriptureListenLevel, "ApplicationSettings_LabelScriptureListenLevel_ToolTip", larger: false);
-            LorleVelToolTips.Set(ProgressScriptureListen, "ApplicationSettings_ProgressScriptureListen_ToolTip", larger: false);
-            LorleVelToolTips.Set(LabelScriptureListenStatus, "ApplicationSettings_LabelScriptureListenStatus_ToolTip", larger: false);
+            LorleVelToolTips.Set(GroupBoxScriptureListen, "ApplicationSettings_GroupBoxScriptureListen_ToolTip");
+            LorleVelToolTips.Set(LabelScriptureListenInput, "ApplicationSettings_LabelScriptureListenInput_ToolTip");
+            LorleVelToolTips.Set(ComboScriptureListen, "ApplicationSettings_ComboScriptureListen_ToolTip");
+            LorleVelToolTips.Set(ButtonScriptureListenTest, "ApplicationSettings_ButtonScriptureListenTest_ToolTip");
+            LorleVelToolTips.Set(LabelScriptureListenLevel, "ApplicationSettings_LabelScriptureListenLevel_ToolTip");
+            LorleVelToolTips.Set(ProgressScriptureListen, "ApplicationSettings_ProgressScriptureListen_ToolTip");
+            LorleVelToolTips.Set(LabelScriptureListenStatus, "ApplicationSettings_LabelScriptureListenStatus_ToolTip");
 
             ComboScriptureListen.SelectedIndexChanged += (_, _) => OnScriptureDevicePicked();
             ButtonScriptureListenTest.Click += (_, _) => BeginScriptureTest();
@@ -575,7 +575,7 @@ namespace PrineZo
                 Padding = new Padding(12),
                 AutoScroll = true
             };
-            LorleVelToolTips.Set(_signInSecurityPage, "ApplicationSettings_TabPageSignInSecurity_ToolTip", larger: false);
+            LorleVelToolTips.Set(_signInSecurityPage, "ApplicationSettings_TabPageSignInSecurity_ToolTip");
 
             _signInSecurityCard = new PrineZo.UI.RockCardPanel
             {
@@ -617,7 +617,7 @@ namespace PrineZo
                 CenterText = true,
                 IsLight = true
             };
-            LorleVelToolTips.Set(_signInSecurityOpen, "ApplicationSettings_ButtonSignInSecurity_ToolTip", larger: false);
+            LorleVelToolTips.Set(_signInSecurityOpen, "ApplicationSettings_ButtonSignInSecurity_ToolTip");
             _signInSecurityOpen.Click += ButtonSignInSecurity_Click;
 
             _signInSecurityCard.Controls.Add(_signInSecurityBody);

@@ -29,12 +29,12 @@ public partial class FormApplicationSettings : Form
         Panel panel = new() { Name = "PanelPresentationPc", Location = new Point(16, topLimit + 24), Size = new Size(940, 1100), BackColor = RockTheme.Page };
         panel.Controls.Add(new Label { Text = Strings.Get("PresPc_CardTitle"), Font = new Font("Segoe UI Semibold", 16F), ForeColor = Color.Black, Location = new Point(12, 8), Size = new Size(900, 32) });
         _presEnable = new CheckBox { Name = "CheckPresentationPc", Text = Strings.Get("PresPc_Enable"), AutoSize = true, ForeColor = Color.Black, Location = new Point(12, 48) };
-        LorleVelToolTips.Set(_presEnable, "PresPc_Enable_ToolTip", apply: false);
+        LorleVelToolTips.Set(_presEnable, "PresPc_Enable_ToolTip");
         panel.Controls.Add(_presEnable);
 
         panel.Controls.Add(LabelAt("PresPc_Software", 12, 84));
         _presSoftware = new ComboBox { Name = "ComboPresentationPcSoftware", DropDownStyle = ComboBoxStyle.DropDownList, DrawMode = DrawMode.OwnerDrawFixed, Location = new Point(280, 80), Size = new Size(420, 32) };
-        LorleVelToolTips.Set(_presSoftware, "PresPc_Software_ToolTip", apply: false);
+        LorleVelToolTips.Set(_presSoftware, "PresPc_Software_ToolTip");
         _presSoftware.Items.Add(Strings.Get("PresPc_SoftwareLorleVel"));
         _presSoftware.Items.Add("EasyWorship");
         _presSoftware.Items.Add("ProPresenter");
@@ -58,7 +58,7 @@ public partial class FormApplicationSettings : Form
         _presExeButton = PresentationBrowse("ButtonPresentationExe", "PresPc_BrowseExe", "PresPc_BrowseExe_ToolTip", 770, 160, BrowseExe); panel.Controls.Add(_presExeButton);
         _presMethodLabel = LabelAt("PresPc_Method", 12, 212); _presMethodLabel.Name = "LabelPresentationMethod"; panel.Controls.Add(_presMethodLabel);
         _presMethod = new ComboBox { Name = "ComboPresentationMethod", DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(280, 208), Size = new Size(420, 32) };
-        LorleVelToolTips.Set(_presMethod, "PresPc_Method_ToolTip", apply: false);
+        LorleVelToolTips.Set(_presMethod, "PresPc_Method_ToolTip");
         _presMethod.Items.Add(Strings.Get("PresPc_MethodLocal")); _presMethod.Items.Add(Strings.Get("PresPc_MethodPro")); _presMethod.SelectedIndex = 0;
         panel.Controls.Add(_presMethod);
         _presLibraryLabel = LabelAt("PresPc_Library", 12, 256); _presLibraryLabel.Name = "LabelPresentationLibrary"; panel.Controls.Add(_presLibraryLabel);
@@ -77,7 +77,7 @@ public partial class FormApplicationSettings : Form
         panel.Controls.Add(PresentationDayBox("CheckPullSat", "PresPc_DaySat", "PresPc_DaySat_ToolTip", 150, 380));
         panel.Controls.Add(LabelAt("PresPc_KeepDays", 12, 424));
         _presKeep = new NumericUpDown { Name = "NumberPresentationKeepDays", Location = new Point(280, 420), Size = new Size(80, 32), Minimum = 1, Maximum = 90, Value = 7 };
-        LorleVelToolTips.Set(_presKeep, "PresPc_KeepDays_ToolTip", apply: false);
+        LorleVelToolTips.Set(_presKeep, "PresPc_KeepDays_ToolTip");
         panel.Controls.Add(_presKeep);
         panel.Controls.Add(PresentationPill("ButtonPresentationSave", "PresPc_Save", "PresPc_Save_ToolTip", 12, 468, Color.FromArgb(22, 163, 74), SavePresentationPc));
         _presRegister = PresentationPill("ButtonPresentationRegister", "PresPc_Register", "PresPc_Register_ToolTip", 200, 468, Color.FromArgb(124, 58, 237), () => Track(RegisterPresentationPc()));
@@ -104,7 +104,7 @@ public partial class FormApplicationSettings : Form
         panel.Controls.Add(PresentationPill("ButtonPresentationApprove", "PresPc_Approve", "PresPc_Approve_ToolTip", 460, 712, Color.FromArgb(124, 58, 237), () => Track(ApprovePresentationPc())));
         panel.Controls.Add(LabelAt("PresPc_Devices", 12, 764));
         _presDevices = new ListBox { Name = "ListPresentationDevices", Location = new Point(12, 796), Size = new Size(700, 160) };
-        LorleVelToolTips.Set(_presDevices, "PresPc_Devices_ToolTip", apply: false);
+        LorleVelToolTips.Set(_presDevices, "PresPc_Devices_ToolTip");
         panel.Controls.Add(_presDevices);
         panel.Controls.Add(PresentationPill("ButtonPresentationRevoke", "PresPc_Revoke", "PresPc_Revoke_ToolTip", 730, 796, Color.FromArgb(185, 28, 28), () => Track(RevokePresentationPc())));
         panel.Controls.Add(PresentationPill("ButtonPresentationPurge", "PresPc_Purge", "PresPc_Purge_ToolTip", 730, 852, Color.FromArgb(185, 28, 28), () => Track(PurgePresentationPackages())));

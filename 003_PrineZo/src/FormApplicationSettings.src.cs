@@ -130,7 +130,7 @@ namespace PrineZo
 			LorleVelToolTips.Set(TextBoxCameraPassword, "ApplicationSettings_TextBoxCameraPassword_ToolTip");
 			// The eye button's tooltip is passed through as given, without looking it up in the
 			// string table.
-			LorleVelToolTips.Set(ButtonShowCameraPassword, "ApplicationSettings_ButtonShowCameraPassword_ToolTip", localize: false);
+			LorleVelToolTips.Set(ButtonShowCameraPassword, "ApplicationSettings_ButtonShowCameraPassword_ToolTip");
 			LorleVelToolTips.Set(ButtonTestCameraConnection, "ApplicationSettings_ButtonTestCameraConnection_ToolTip");
 			LorleVelToolTips.Set(ButtonShowCameraSetupSteps, "ApplicationSettings_ButtonShowCameraSetupSteps_ToolTip");
 			LorleVelToolTips.Set(LabelCameraStatus, "ApplicationSettings_LabelCameraStatus_ToolTip");

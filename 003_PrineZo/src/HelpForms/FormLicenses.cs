@@ -189,7 +189,7 @@ namespace PrineZo.HelpForms
             LabelBrand.Name = "LabelBrand";
             LabelBrand.Size = new System.Drawing.Size(240, 32);
             LabelBrand.TabIndex = 0;
-            LabelBrand.Text = PrineZo.HelpForms.Strings.Licenses_LabelBrand_Text;
+            LabelBrand.Text = PrineZo.Strings.Licenses_LabelBrand_Text;
             LabelBrand.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // LabelPageTitle
@@ -201,7 +201,7 @@ namespace PrineZo.HelpForms
             LabelPageTitle.Name = "LabelPageTitle";
             LabelPageTitle.Size = new System.Drawing.Size(630, 40);
             LabelPageTitle.TabIndex = 1;
-            LabelPageTitle.Text = PrineZo.HelpForms.Strings.Licenses_LabelPageTitle_Text;
+            LabelPageTitle.Text = PrineZo.Strings.Licenses_LabelPageTitle_Text;
             LabelPageTitle.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             // 
             // PanelBody
@@ -238,7 +238,7 @@ namespace PrineZo.HelpForms
             LabelDocumentTitle.Name = "LabelDocumentTitle";
             LabelDocumentTitle.Size = new System.Drawing.Size(864, 40);
             LabelDocumentTitle.TabIndex = 0;
-            LabelDocumentTitle.Text = PrineZo.HelpForms.Strings.Licenses_LabelDocumentTitle_Text;
+            LabelDocumentTitle.Text = PrineZo.Strings.Licenses_LabelDocumentTitle_Text;
             LabelDocumentTitle.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
             // RichTextBoxDocument
@@ -283,7 +283,7 @@ namespace PrineZo.HelpForms
             ButtonLicenseTerms.Name = "ButtonLicenseTerms";
             ButtonLicenseTerms.Size = new System.Drawing.Size(200, 48);
             ButtonLicenseTerms.TabIndex = 0;
-            ButtonLicenseTerms.Text = PrineZo.HelpForms.Strings.Licenses_ButtonLicenseTerms_Text;
+            ButtonLicenseTerms.Text = PrineZo.Strings.Licenses_ButtonLicenseTerms_Text;
             ButtonLicenseTerms.UseVisualStyleBackColor = false;
             ButtonLicenseTerms.Click += ButtonLicenseTerms_Click;
             // 
@@ -299,7 +299,7 @@ namespace PrineZo.HelpForms
             ButtonPrivacyPolicy.Name = "ButtonPrivacyPolicy";
             ButtonPrivacyPolicy.Size = new System.Drawing.Size(200, 48);
             ButtonPrivacyPolicy.TabIndex = 1;
-            ButtonPrivacyPolicy.Text = PrineZo.HelpForms.Strings.Licenses_ButtonPrivacyPolicy_Text;
+            ButtonPrivacyPolicy.Text = PrineZo.Strings.Licenses_ButtonPrivacyPolicy_Text;
             ButtonPrivacyPolicy.UseVisualStyleBackColor = false;
             ButtonPrivacyPolicy.Click += ButtonPrivacyPolicy_Click;
             // 
@@ -315,7 +315,7 @@ namespace PrineZo.HelpForms
             ButtonThirdParty.Name = "ButtonThirdParty";
             ButtonThirdParty.Size = new System.Drawing.Size(280, 48);
             ButtonThirdParty.TabIndex = 2;
-            ButtonThirdParty.Text = PrineZo.HelpForms.Strings.Licenses_ButtonThirdParty_Text;
+            ButtonThirdParty.Text = PrineZo.Strings.Licenses_ButtonThirdParty_Text;
             ButtonThirdParty.UseVisualStyleBackColor = false;
             ButtonThirdParty.Click += ButtonThirdParty_Click;
             // 
@@ -332,7 +332,7 @@ namespace PrineZo.HelpForms
             ButtonClose.Name = "ButtonClose";
             ButtonClose.Size = new System.Drawing.Size(160, 48);
             ButtonClose.TabIndex = 3;
-            ButtonClose.Text = PrineZo.HelpForms.Strings.Licenses_ButtonClose_Text;
+            ButtonClose.Text = PrineZo.Strings.Licenses_ButtonClose_Text;
             ButtonClose.UseVisualStyleBackColor = false;
             ButtonClose.Click += ButtonClose_Click;
             // 
@@ -355,7 +355,7 @@ namespace PrineZo.HelpForms
             Name = "FormLicenses";
             ShowInTaskbar = false;
             StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            Text = PrineZo.HelpForms.Strings.Licenses_Form_Text;
+            Text = PrineZo.Strings.Licenses_Form_Text;
             RockHeaderBar.ResumeLayout(false);
             PanelBody.ResumeLayout(false);
             CardDocument.ResumeLayout(false);
