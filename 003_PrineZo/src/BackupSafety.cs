@@ -291,8 +291,10 @@ public static class BackupRetention
 
     private static int WeekKey(DateTime localTime)
     {
-        int week = ISOWeek.GetWeekOfYear(localTime);
-        int year = ISOWeek.GetYear(localTime);
+        // ISO 8601: the week (and its year) is the one holding that week's Thursday.
+        DateTime thursday = localTime.Date.AddDays(3 - ((int)localTime.DayOfWeek + 6) % 7);
+        int year = thursday.Year;
+        int week = (thursday.DayOfYear - 1) / 7 + 1;
         // Year * 100 + week, e.g. ISO week 1 of 2025 is 202501.
         return year * 100 + week;
     }

@@ -11,5 +11,11 @@ public enum BackupWorkKind
     VerifyFailed,
     Restored,
     RestoredHosted,
-    NeedsPrivilege
+    NeedsPrivilege,
+    // A safety copy was saved (before a restore), not a regular backup.
+    Safeguarded,
+    // A restore went into a newly made database instead of over the current one.
+    RestoredIntoNew,
+    // Success of a save, as the schedule and account screens read it.
+    Ok = Saved
 }

@@ -420,7 +420,7 @@ namespace PrineZo
             if (!(ComboScriptureListen?.SelectedItem is ScriptureCaptureDevice device))
             {
                 // Read() is called only for the name, to say which saved device is missing.
-                string remembered = ScriptureListenSettings.Read().Name;
+                string remembered = ScriptureListenSettings.Read().DeviceName;
                 LabelScriptureListenStatus.Text = remembered.Length > 0 ? string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.Get("ScriptureListen_DeviceMissing"), remembered) : Strings.Get("ScriptureListen_NoDevice");
                 return;
             }

@@ -25,11 +25,11 @@ public partial class FormApplicationSettings : Form
         if (monitors.Count == 0)
             return;
 
-        if (!DialogPlacement.KeepSaved(Bounds, monitors))
+        if (!DialogPlacement.KeepSaved(Bounds, monitors, false))
         {
             // The saved top-left sits on a screen that has been unplugged: place
             // the form in front of this one instead of stranding it off-screen.
-            var fitted = DialogScreenHost.Choose(this);
+            var fitted = DialogScreenHost.Choose(this, Owner);
             Bounds = DialogPlacement.Center(fitted, Size);
             SimpleFileLogger.LogInfo(DialogPlacement.LogLine(DialogScreenHost.DialogName(this), fitted.Name));
             return;
@@ -363,7 +363,7 @@ public partial class FormApplicationSettings : Form
 			}
 			_databaseProbeDetail = string.Empty;
 			var result = DatabaseConnectionChoice.TrySwitch(login);
-			if (result == DatabaseConnectionApplyResult.Succeeded)
+			if (result == DatabaseConnectionApplyResult.Applied)
 			{
 				// CopyAppliedDatabaseToUserSettings later reads the password and SSL mode from
 				// here, because the application settings hold no readable copy of what was just

@@ -577,7 +577,7 @@ namespace PrineZo
             {
                 return;
             }
-            using (SaveFileDialog dialog = new SaveFileDialog())
+            using (System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog())
             {
                 dialog.Filter = "JSON Files (*.json)|*.json|All Files (*.*)|*.*";
                 dialog.Title = Strings.SettingsFile_SaveTitle;

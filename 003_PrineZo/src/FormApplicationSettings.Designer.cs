@@ -61,7 +61,7 @@ namespace PrineZo
             LorleVelToolTips.Set(TextBoxLiveStreamPptMailboxPassword, "ApplicationSettings_TextBoxLiveStreamPptMailboxPassword_ToolTip");
             LorleVelToolTips.Set(LabelLiveStreamPptMailboxHelp, "ApplicationSettings_LabelLiveStreamPptMailboxHelp_ToolTip");
             ButtonShowLiveStreamPptMailboxPassword.Click += ButtonShowSecret_Click;
-            SecretEye.Bind(this, ButtonShowLiveStreamPptMailboxPassword);
+            SecretEye.Bind(this, new Button[] { ButtonShowLiveStreamPptMailboxPassword });
         }
 
         /// <summary>

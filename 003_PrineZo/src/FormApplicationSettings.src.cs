@@ -138,7 +138,7 @@ namespace PrineZo
 			ButtonShowCameraPassword.Click += ButtonShowSecret_Click;
 			// The eye button is bound here as well as wired to ButtonShowSecret_Click. Its Tag
 			// names the password box it reveals, so renaming that box means updating the Tag too.
-			SecretEye.Bind(this, ButtonShowCameraPassword);
+			SecretEye.Bind(this, new Button[] { ButtonShowCameraPassword });
 			ButtonTestCameraConnection.Click += ButtonTestCameraConnection_Click;
 			ButtonShowCameraSetupSteps.Click += ButtonShowCameraSetupSteps_Click;
 		}
@@ -249,7 +249,7 @@ namespace PrineZo
 				// below repeats this 30, so the two must be changed together.
 				using (CancellationTokenSource timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
 				{
-					using (Camera.ICameraController camera = Camera.CameraControllerFactory.Create(connection, connectToActiveCamera: true))
+					using (Camera.ICameraController camera = Camera.CameraControllerFactory.Create(connection))
 					{
 						Camera.CameraTestResult result = await camera.TestConnectionAsync(timeout.Token);
 						// Read the saved pin before it is overwritten below, otherwise the

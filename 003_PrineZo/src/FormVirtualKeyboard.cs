@@ -163,7 +163,7 @@ namespace PrineZo
                 // A legacy LorleVel value is replaced by the current choice before scaling;
                 // ScaleFor alone would map it to 1.0.
                 if (PrineZo.UI.KeyboardChoice.IsLorleVel(savedSize))
-                    savedSize = PrineZo.UI.KeyboardChoice.Current;
+                    savedSize = PrineZo.UI.KeyboardChoice.Medium;
                 // The form's scale only answers to the display it is actually going to be
                 // placed on: the owner's monitor when there is one, else the primary display.
                 Rectangle work = IncomingForm == null || IncomingForm.IsDisposed

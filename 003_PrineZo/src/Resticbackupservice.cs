@@ -458,7 +458,7 @@ namespace PrineZo
 
             var copies = new List<BackupCopyRef>(snapshots.Count);
             foreach (var one in snapshots)
-                copies.Add(new BackupCopyRef { Id = one.Id, LocalTime = one.LocalTime, Tag = BackupTags.Display(one.Tag) });
+                copies.Add(new BackupCopyRef { Id = one.Id, LocalTime = one.Time.ToLocalTime(), Tag = BackupTags.Display(string.Join(",", one.Tags)) });
             // The final true argument to the retention picker is passed because tags are being
             // kept, and it chooses which IDs to forget.
             var remove = BackupCopyRetention.ChooseForgetIds(copies, job.Settings.DailyKeep, job.Settings.WeeklyKeep, job.Settings.MonthlyKeep, true);
