@@ -319,5 +319,33 @@ namespace PrineZo
             // masked or cleared.
             _revealedSecrets[textBox] = saved;
         }
+            /// <summary>
+        /// The text the person typed into a secret box. A revealed saved value that was left as it
+        /// was counts as untouched, so it reads as empty.
+        /// </summary>
+        private string EditedSecretText(TextBox box)
+        {
+            if (box == null) return string.Empty;
+            string text = box.Text ?? string.Empty;
+            return _revealedSecrets.TryGetValue(box, out string revealed) && text == revealed ? string.Empty : text;
+        }
+
+        /// <summary>
+        /// Drops a revealed saved value: the box is emptied if it still shows it, and it is no
+        /// longer remembered. releasePurgeWindow is true when the person masks the box again.
+        /// </summary>
+        private void ForgetRevealedSecret(TextBox box, bool releasePurgeWindow)
+        {
+            if (box == null || !_revealedSecrets.TryGetValue(box, out string revealed)) return;
+            if (box.Text == revealed) box.Text = string.Empty;
+            _revealedSecrets.Remove(box);
+        }
+
+        private static void ApplySecretMask(TextBox box, bool masked)
+        {
+            if (box == null) return;
+            box.UseSystemPasswordChar = masked;
+            if (!masked) box.PasswordChar = '\0';
+        }
     }
 }

@@ -574,5 +574,47 @@ namespace PrineZo
 				Size = new Size(700, 28)
 			};
 		}
+			private static TextBox FieldBox(string name, int y, int width, string toolTipKey)
+		{
+			var box = new TextBox
+			{
+				Name = name,
+				Font = new Font("Segoe UI", 12F),
+				Location = new Point(12, y),
+				Size = new Size(width, 32)
+			};
+			LorleVelToolTips.Set(box, toolTipKey);
+			return box;
+		}
+
+		private static RockToggle Toggle(string name, string toolTipKey, int y)
+		{
+			var toggle = new RockToggle
+			{
+				Name = name,
+				Location = new Point(720, y),
+				Size = new Size(64, 32)
+			};
+			LorleVelToolTips.Set(toggle, toolTipKey);
+			return toggle;
+		}
+
+		private static RockPillButton CcliPill(string name, string textKey, string toolTipKey, int x, int y, Color color, Action click)
+		{
+			var pill = new RockPillButton
+			{
+				Name = name,
+				Text = Strings.Get(textKey),
+				CenterText = true,
+				BackColor = color,
+				ForeColor = Color.White,
+				Font = new Font("Segoe UI Semibold", 12F),
+				Location = new Point(x, y),
+				Size = new Size(240, 44)
+			};
+			LorleVelToolTips.Set(pill, toolTipKey);
+			pill.Click += (_, _) => click();
+			return pill;
+		}
 	}
 }
