@@ -32,16 +32,13 @@ namespace PrineZo
             nameof(FormApplicationSettings.SettingsData.XaiApiKey),
         };
 
-        // Secrets kept in their own store (not in the settings document); SettingsPortableSecrets
-        // adds the names it carries.
-        public static readonly HashSet<string> PortableNames = new HashSet<string>(StringComparer.Ordinal);
-
         private static readonly string[] SecretEndings = { "Password", "ApiKey", "SecretKey", "AuthToken", "StreamKey", "Secret", "Pin" };
 
         public static bool IsFieldSecret(string name) =>
             name != null && FieldSecrets.Contains(name, StringComparer.Ordinal);
 
-        public static bool IsPortable(string name) => name != null && PortableNames.Contains(name);
+        // Secrets kept in their own store (the church secret store), carried by SettingsPortableSecrets.
+        public static bool IsPortable(string name) => SettingsPortableSecrets.IsName(name);
 
         // A field secret, a portable secret, or an extra provider key named like one.
         public static bool IsSecret(string name) =>
