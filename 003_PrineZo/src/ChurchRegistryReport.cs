@@ -296,7 +296,7 @@ namespace PrineZo
                 {
                     // Redirects are turned off so the secret is never passed on to another
                     // address.
-                    using var handler = new SocketsHttpHandler { AllowAutoRedirect = false };
+                    using var handler = new HttpClientHandler { AllowAutoRedirect = false };
                     result = PostReportAsync(config.Url, config.Secret, payload, handler, SendTimeout, CancellationToken.None)
                         .GetAwaiter()
                         .GetResult();

@@ -730,7 +730,7 @@ namespace PrineZo
                         result.DatabaseProblem = error;
                     }
                     else if (DatabaseConnectionChoice.TrySwitch(chosen)
-                             == DatabaseSwitchResult.Switched)
+                             == DatabaseConnectionApplyResult.Applied)
                     {
                         // The applied login is copied back into the settings and written out
                         // again, because the write above ran before the switch.

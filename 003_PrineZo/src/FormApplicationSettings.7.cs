@@ -427,6 +427,30 @@ namespace PrineZo
             ShowStreamTabForScreenshot(TabPageVimeo, TextBoxVimeoWatchUrl);
         }
 
+        /// <summary>
+        /// Brings the settings window forward on the tab with the AI service keys, focus in the
+        /// xAI key box.
+        /// </summary>
+        public void ShowAiServicesTab()
+        {
+            if (IsDisposed) return;
+            if (!Visible) Show();
+            if (WindowState == FormWindowState.Minimized) WindowState = FormWindowState.Normal;
+            Activate();
+            if (TextBoxXaiApiKey == null) return;
+            SelectAncestorTabs(TextBoxXaiApiKey);
+            ScrollControlIntoView(TextBoxXaiApiKey);
+            if (TextBoxXaiApiKey.CanFocus) TextBoxXaiApiKey.Focus();
+        }
+
+        /// <summary>Selects the Kiosk page (and every tab that holds it).</summary>
+        void ShowKioskPage()
+        {
+            if (TabPageKiosk == null) return;
+            if (TabPageKiosk.Parent is TabControl tabs) tabs.SelectedTab = TabPageKiosk;
+            SelectAncestorTabs(TabPageKiosk);
+        }
+
         void ShowAiServicesTabForScreenshot_Click(object sender, EventArgs e)
         {
             FormLiveStream.KeepHiddenForScreenshot();

@@ -295,7 +295,7 @@ namespace PrineZo
 
                 // A switch is tried only for a connection that has a usable password.
                 if (login.HasConnection && DatabaseConnectionChoice.PasswordIsUsable(login.Password)
-                    && DatabaseConnectionChoice.TrySwitch(login) != DatabaseConnectionResult.Success)
+                    && DatabaseConnectionChoice.TrySwitch(login) != DatabaseConnectionApplyResult.Applied)
                 {
                     SimpleFileLogger.LogWarning("Database copy: the database sign-in from App settings could not be stored again on this PC.");
                 }
