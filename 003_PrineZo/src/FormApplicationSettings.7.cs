@@ -443,6 +443,46 @@ namespace PrineZo
             if (TextBoxXaiApiKey.CanFocus) TextBoxXaiApiKey.Focus();
         }
 
+        /// <summary>The AI setup being edited (provider, keys, feature switches); saved with the form.</summary>
+        internal AiSetupDraft AiDraft => _aiDraft;
+
+        internal bool CheckReadingWanted => _checkReadingWanted;
+
+        /// <summary>The catalog id of the provider shown, never blank.</summary>
+        internal string CurrentAiProviderId => AiProviderCatalog.Get(_aiDraft.ProviderId).Id;
+
+        /// <summary>The key for the shown provider: what was typed, else the one on file.</summary>
+        internal string CurrentAiKeyText()
+        {
+            string typed = EditedSecretText(TextBoxXaiApiKey);
+            return typed.Trim().Length > 0 ? typed : _aiDraft.Key(CurrentAiProviderId);
+        }
+
+        /// <summary>
+        /// Switches the key box to another provider: a key typed for the old one is filed under it
+        /// first, and the box starts empty (masked) for the new one.
+        /// </summary>
+        internal void ShowAiProvider(string providerId)
+        {
+            string typed = EditedSecretText(TextBoxXaiApiKey);
+            if (typed.Trim().Length > 0) _aiDraft.SetKey(CurrentAiProviderId, typed);
+            _aiDraft.ProviderId = AiProviderCatalog.Get(providerId).Id;
+            if (TextBoxXaiApiKey != null)
+            {
+                ForgetRevealedSecret(TextBoxXaiApiKey, releasePurgeWindow: false);
+                TextBoxXaiApiKey.Text = string.Empty;
+            }
+        }
+
+        internal void ApplyAiFeatureFlags(bool useHelp, bool useImages, bool readChecks, bool useWriting)
+        {
+            _aiDraft.UseHelp = useHelp;
+            _aiDraft.UseImages = useImages;
+            _aiDraft.UseWriting = useWriting;
+            _checkReadingWanted = readChecks;
+            if (CheckBoxUseGrokVisionForCheckAmounts != null) CheckBoxUseGrokVisionForCheckAmounts.Checked = readChecks;
+        }
+
         /// <summary>Selects the Kiosk page (and every tab that holds it).</summary>
         void ShowKioskPage()
         {
