@@ -483,6 +483,33 @@ namespace PrineZo
             if (CheckBoxUseGrokVisionForCheckAmounts != null) CheckBoxUseGrokVisionForCheckAmounts.Checked = readChecks;
         }
 
+        /// <summary>
+        /// The check-reading switch works only with an AI key: without one it is off and greyed;
+        /// with one it shows what the person wants.
+        /// </summary>
+        void ShowCheckReadingSwitch()
+        {
+            if (CheckBoxUseGrokVisionForCheckAmounts == null) return;
+            bool hasKey = !string.IsNullOrWhiteSpace(CurrentAiKeyText());
+            _showingCheckReading = true;
+            try
+            {
+                CheckBoxUseGrokVisionForCheckAmounts.Enabled = hasKey;
+                CheckBoxUseGrokVisionForCheckAmounts.Checked = hasKey && _checkReadingWanted;
+            }
+            finally
+            {
+                _showingCheckReading = false;
+            }
+        }
+
+        /// <summary>A change the person makes is remembered; changes made by ShowCheckReadingSwitch are not.</summary>
+        void CheckReadingSwitch_CheckedChanged(object sender, EventArgs e)
+        {
+            if (_showingCheckReading || CheckBoxUseGrokVisionForCheckAmounts == null) return;
+            _checkReadingWanted = CheckBoxUseGrokVisionForCheckAmounts.Checked;
+        }
+
         /// <summary>Selects the Kiosk page (and every tab that holds it).</summary>
         void ShowKioskPage()
         {
