@@ -427,6 +427,97 @@ namespace PrineZo
             ShowStreamTabForScreenshot(TabPageVimeo, TextBoxVimeoWatchUrl);
         }
 
+        /// <summary>
+        /// Brings the settings window forward on the tab with the AI service keys, focus in the
+        /// xAI key box.
+        /// </summary>
+        public void ShowAiServicesTab()
+        {
+            if (IsDisposed) return;
+            if (!Visible) Show();
+            if (WindowState == FormWindowState.Minimized) WindowState = FormWindowState.Normal;
+            Activate();
+            if (TextBoxXaiApiKey == null) return;
+            SelectAncestorTabs(TextBoxXaiApiKey);
+            ScrollControlIntoView(TextBoxXaiApiKey);
+            if (TextBoxXaiApiKey.CanFocus) TextBoxXaiApiKey.Focus();
+        }
+
+        /// <summary>The AI setup being edited (provider, keys, feature switches); saved with the form.</summary>
+        internal AiSetupDraft AiDraft => _aiDraft;
+
+        internal bool CheckReadingWanted => _checkReadingWanted;
+
+        /// <summary>The catalog id of the provider shown, never blank.</summary>
+        internal string CurrentAiProviderId => AiProviderCatalog.Get(_aiDraft.ProviderId).Id;
+
+        /// <summary>The key for the shown provider: what was typed, else the one on file.</summary>
+        internal string CurrentAiKeyText()
+        {
+            string typed = EditedSecretText(TextBoxXaiApiKey);
+            return typed.Trim().Length > 0 ? typed : _aiDraft.Key(CurrentAiProviderId);
+        }
+
+        /// <summary>
+        /// Switches the key box to another provider: a key typed for the old one is filed under it
+        /// first, and the box starts empty (masked) for the new one.
+        /// </summary>
+        internal void ShowAiProvider(string providerId)
+        {
+            string typed = EditedSecretText(TextBoxXaiApiKey);
+            if (typed.Trim().Length > 0) _aiDraft.SetKey(CurrentAiProviderId, typed);
+            _aiDraft.ProviderId = AiProviderCatalog.Get(providerId).Id;
+            if (TextBoxXaiApiKey != null)
+            {
+                ForgetRevealedSecret(TextBoxXaiApiKey, releasePurgeWindow: false);
+                TextBoxXaiApiKey.Text = string.Empty;
+            }
+        }
+
+        internal void ApplyAiFeatureFlags(bool useHelp, bool useImages, bool readChecks, bool useWriting)
+        {
+            _aiDraft.UseHelp = useHelp;
+            _aiDraft.UseImages = useImages;
+            _aiDraft.UseWriting = useWriting;
+            _checkReadingWanted = readChecks;
+            if (CheckBoxUseGrokVisionForCheckAmounts != null) CheckBoxUseGrokVisionForCheckAmounts.Checked = readChecks;
+        }
+
+        /// <summary>
+        /// The check-reading switch works only with an AI key: without one it is off and greyed;
+        /// with one it shows what the person wants.
+        /// </summary>
+        void ShowCheckReadingSwitch()
+        {
+            if (CheckBoxUseGrokVisionForCheckAmounts == null) return;
+            bool hasKey = !string.IsNullOrWhiteSpace(CurrentAiKeyText());
+            _showingCheckReading = true;
+            try
+            {
+                CheckBoxUseGrokVisionForCheckAmounts.Enabled = hasKey;
+                CheckBoxUseGrokVisionForCheckAmounts.Checked = hasKey && _checkReadingWanted;
+            }
+            finally
+            {
+                _showingCheckReading = false;
+            }
+        }
+
+        /// <summary>A change the person makes is remembered; changes made by ShowCheckReadingSwitch are not.</summary>
+        void CheckReadingSwitch_CheckedChanged(object sender, EventArgs e)
+        {
+            if (_showingCheckReading || CheckBoxUseGrokVisionForCheckAmounts == null) return;
+            _checkReadingWanted = CheckBoxUseGrokVisionForCheckAmounts.Checked;
+        }
+
+        /// <summary>Selects the Kiosk page (and every tab that holds it).</summary>
+        void ShowKioskPage()
+        {
+            if (TabPageKiosk == null) return;
+            if (TabPageKiosk.Parent is TabControl tabs) tabs.SelectedTab = TabPageKiosk;
+            SelectAncestorTabs(TabPageKiosk);
+        }
+
         void ShowAiServicesTabForScreenshot_Click(object sender, EventArgs e)
         {
             FormLiveStream.KeepHiddenForScreenshot();

@@ -130,7 +130,7 @@ namespace PrineZo
 			LorleVelToolTips.Set(TextBoxCameraPassword, "ApplicationSettings_TextBoxCameraPassword_ToolTip");
 			// The eye button's tooltip is passed through as given, without looking it up in the
 			// string table.
-			LorleVelToolTips.Set(ButtonShowCameraPassword, "ApplicationSettings_ButtonShowCameraPassword_ToolTip", localize: false);
+			LorleVelToolTips.Set(ButtonShowCameraPassword, "ApplicationSettings_ButtonShowCameraPassword_ToolTip");
 			LorleVelToolTips.Set(ButtonTestCameraConnection, "ApplicationSettings_ButtonTestCameraConnection_ToolTip");
 			LorleVelToolTips.Set(ButtonShowCameraSetupSteps, "ApplicationSettings_ButtonShowCameraSetupSteps_ToolTip");
 			LorleVelToolTips.Set(LabelCameraStatus, "ApplicationSettings_LabelCameraStatus_ToolTip");
@@ -138,7 +138,7 @@ namespace PrineZo
 			ButtonShowCameraPassword.Click += ButtonShowSecret_Click;
 			// The eye button is bound here as well as wired to ButtonShowSecret_Click. Its Tag
 			// names the password box it reveals, so renaming that box means updating the Tag too.
-			SecretEye.Bind(this, ButtonShowCameraPassword);
+			SecretEye.Bind(this, new Button[] { ButtonShowCameraPassword });
 			ButtonTestCameraConnection.Click += ButtonTestCameraConnection_Click;
 			ButtonShowCameraSetupSteps.Click += ButtonShowCameraSetupSteps_Click;
 		}
@@ -249,7 +249,7 @@ namespace PrineZo
 				// below repeats this 30, so the two must be changed together.
 				using (CancellationTokenSource timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
 				{
-					using (Camera.ICameraController camera = Camera.CameraControllerFactory.Create(connection, connectToActiveCamera: true))
+					using (Camera.ICameraController camera = Camera.CameraControllerFactory.Create(connection))
 					{
 						Camera.CameraTestResult result = await camera.TestConnectionAsync(timeout.Token);
 						// Read the saved pin before it is overwritten below, otherwise the
@@ -573,6 +573,48 @@ namespace PrineZo
 				Location = new Point(12, y),
 				Size = new Size(700, 28)
 			};
+		}
+			private static TextBox FieldBox(string name, int y, int width, string toolTipKey)
+		{
+			var box = new TextBox
+			{
+				Name = name,
+				Font = new Font("Segoe UI", 12F),
+				Location = new Point(12, y),
+				Size = new Size(width, 32)
+			};
+			LorleVelToolTips.Set(box, toolTipKey);
+			return box;
+		}
+
+		private static RockToggle Toggle(string name, string toolTipKey, int y)
+		{
+			var toggle = new RockToggle
+			{
+				Name = name,
+				Location = new Point(720, y),
+				Size = new Size(64, 32)
+			};
+			LorleVelToolTips.Set(toggle, toolTipKey);
+			return toggle;
+		}
+
+		private static RockPillButton CcliPill(string name, string textKey, string toolTipKey, int x, int y, Color color, Action click)
+		{
+			var pill = new RockPillButton
+			{
+				Name = name,
+				Text = Strings.Get(textKey),
+				CenterText = true,
+				BackColor = color,
+				ForeColor = Color.White,
+				Font = new Font("Segoe UI Semibold", 12F),
+				Location = new Point(x, y),
+				Size = new Size(240, 44)
+			};
+			LorleVelToolTips.Set(pill, toolTipKey);
+			pill.Click += (_, _) => click();
+			return pill;
 		}
 	}
 }
