@@ -1,4 +1,5 @@
 using Google.Cloud.Speech.V1;
+using MailKit.Net.Imap;
 using MailKit.Net.Smtp;
 using MailKit.Security;
 using MimeKit;
@@ -9,6 +10,7 @@ using OBSWebsocketDotNet;
 using PrineZo.Properties;
 using PrineZo.UI;
 using LorleVel.Tithely;
+using System.Globalization;
 using System.Net.Http.Headers;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
@@ -346,6 +348,413 @@ namespace PrineZo
             if (box == null) return;
             box.UseSystemPasswordChar = masked;
             if (!masked) box.PasswordChar = '\0';
+        }
+
+        /// <summary>
+        /// Fills the forms mailbox part of the Mail tab from the active church. The password and
+        /// the notification PIN never show on load: the boxes stay empty, and the eye fetches the
+        /// saved value for an administrator.
+        /// </summary>
+        private void ShowFormsMailbox()
+        {
+            ChurchTenantService church = ChurchTenantService.Instance;
+            TextBoxFormsMailbox.Text = church.FormsMailboxAddress;
+            TextBoxFormsImapHost.Text = church.FormsImapHost;
+            TextBoxFormsImapPort.Text = church.FormsImapPort.ToString(CultureInfo.InvariantCulture);
+            TextBoxWebmailAddress.Text = church.StoredWebmailAddress;
+            ForgetRevealedSecret(TextBoxFormsMailboxPassword, releasePurgeWindow: false);
+            TextBoxFormsMailboxPassword.Text = string.Empty;
+            TextBoxFormsMailboxPassword.PlaceholderText = FormsMailboxLogin.HasPassword() ? "Saved on this computer" : string.Empty;
+            ForgetRevealedSecret(TextBoxNotificationPin, releasePurgeWindow: false);
+            TextBoxNotificationPin.Text = string.Empty;
+            TextBoxNotificationPin.PlaceholderText = ChurchSecretStore.ReadActive(ChurchSecretStore.NotificationPin).Length > 0 ? "Saved on this computer" : string.Empty;
+            _formsMailboxPasswordSave = FormsMailboxPasswordSave.Kept;
+            ShowChurchMailbox();
+        }
+
+        /// <summary>
+        /// Fills the church mailbox card. A blank address means the Ministry Email login, which
+        /// the empty box names as its placeholder.
+        /// </summary>
+        private void ShowChurchMailbox()
+        {
+            if (TextBoxChurchMailbox == null || TextBoxChurchMailboxPassword == null) { return; }
+            ChurchTenantService church = ChurchTenantService.Instance;
+            TextBoxChurchMailbox.Text = church.ChurchMailboxAddress;
+            string ministryMailbox = (church.MinistrySmtpUser ?? string.Empty).Trim();
+            TextBoxChurchMailbox.PlaceholderText = ministryMailbox;
+            ForgetRevealedSecret(TextBoxChurchMailboxPassword, releasePurgeWindow: false);
+            TextBoxChurchMailboxPassword.Text = string.Empty;
+            TextBoxChurchMailboxPassword.PlaceholderText = ChurchMailboxLogin.ReadPassword().Length > 0 ? "Saved on this computer" : string.Empty;
+            LabelChurchMailboxReadOnly.Text = ministryMailbox.Length == 0
+                ? "Mail is read from " + church.FormsImapHost + ":" + church.FormsImapPort.ToString(CultureInfo.InvariantCulture) + "."
+                : "A blank address uses the Ministry Email, " + ministryMailbox + ". Mail is read from " + church.FormsImapHost + ":" + church.FormsImapPort.ToString(CultureInfo.InvariantCulture) + ".";
+            LabelFormsSignInResult.Text = string.Empty;
+            LabelChurchSignInResult.Text = string.Empty;
+        }
+
+        /// <summary>
+        /// The value stored behind a secret box, read from the store that box is saved to. A box
+        /// with no store behind it gives an empty string.
+        /// </summary>
+        private string SavedSecretFor(TextBox box)
+        {
+            if (box == TextBoxDatabasePassword)
+            {
+                return ReusedDatabasePassword(new DatabaseLogin { Server = _shownDatabaseServer, Database = _shownDatabaseName, User = _shownDatabaseUser });
+            }
+            if (box == TextBoxFormsMailboxPassword) { return FormsMailboxLogin.ReadPassword(); }
+            if (box == TextBoxChurchMailboxPassword) { return ChurchMailboxLogin.ReadPassword(); }
+            if (box == TextBoxNotificationPin) { return ChurchSecretStore.ReadActive(ChurchSecretStore.NotificationPin); }
+            if (box == TextBoxXaiApiKey) { return AiSetupDraft.Load().Key(AiProviderCatalog.Get(_aiDraft.ProviderId).Id); }
+            if (box == TextBoxCensusKey) { return CensusKeyStore.Read(); }
+            if (UserSettings == null) { return string.Empty; }
+            if (box == TextBoxWordPressAppPassword) { return UserSettings.WordPressAppPassword ?? string.Empty; }
+            if (box == TextBoxObsWebSocketPassword) { return UserSettings.ObsWebSocketPassword ?? string.Empty; }
+            if (box == TextBoxMuxStreamKey) { return UserSettings.MuxStreamKey ?? string.Empty; }
+            if (box == TextBoxMuxTokenID) { return UserSettings.MuxTokenID ?? string.Empty; }
+            if (box == TextBoxMuxSecretKey) { return UserSettings.MuxSecretKey ?? string.Empty; }
+            if (box == TextBoxYouTubeStreamKey) { return UserSettings.YouTubeStreamKey ?? string.Empty; }
+            if (box == TextBoxFacebookStreamKey) { return UserSettings.FacebookStreamKey ?? string.Empty; }
+            if (box == TextBoxVimeoStreamKey) { return UserSettings.VimeoStreamKey ?? string.Empty; }
+            if (box == TextBoxBrevoApiKey) { return UserSettings.BrevoApiKey ?? string.Empty; }
+            if (box == TextBoxTwilioAccountSid) { return UserSettings.TwilioAccountSid ?? string.Empty; }
+            if (box == TextBoxTwilioAuthToken) { return UserSettings.TwilioAuthToken ?? string.Empty; }
+            if (box == TextBoxTwilioFromPhoneNumber) { return UserSettings.TwilioFromPhoneNumber ?? string.Empty; }
+            if (box == TextBoxTwilioStudioFlowSid) { return UserSettings.TwilioStudioFlowSid ?? string.Empty; }
+            if (box == TextBoxGoogleCalendarApiKey) { return UserSettings.GoogleCalendarApiKey ?? string.Empty; }
+            if (box == TextBoxLiveStreamPptMailboxPassword) { return UserSettings.LiveStreamPptMailboxPassword ?? string.Empty; }
+            if (box == TextBoxCameraPassword) { return UserSettings.CameraPassword ?? string.Empty; }
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// Adds the kiosk sign-out card under the controls already on the Kiosk page: the
+        /// on-screen keyboard switch, the warning seconds before a kiosk signs out, and whether
+        /// kiosk edits wait for approval.
+        /// </summary>
+        private void AddKioskIdleSettings()
+        {
+            Font inputFont = new("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            int cardTop = 16;
+            foreach (Control existing in PanelKiosk.Controls) { cardTop = Math.Max(cardTop, existing.Bottom + 20); }
+            RockCardPanel card = new() { Name = "CardKioskIdle", BackColor = RockTheme.Card, Location = new Point(8, cardTop), Size = new Size(990, 200), Title = "Kiosk sign-out" };
+            _autoKeyboard = new RockToggle { Name = "ToggleAutoOnScreenKeyboard", AutoSize = false, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 56), Size = new Size(940, 32), Text = "Show the on-screen keyboard when a box is chosen" };
+            Label warningLabel = new() { Name = "LabelKioskWarning", AutoSize = false, AutoEllipsis = true, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 100), Size = new Size(600, 28), TextAlign = ContentAlignment.MiddleLeft, Text = "Seconds of warning before a kiosk signs out" };
+            _kioskWarning = new TextBox { Name = "TextBoxKioskWarning", BackColor = Color.White, ForeColor = Color.Black, Font = inputFont, Location = new Point(630, 100), Size = new Size(80, 28) };
+            _kioskApproval = new CheckBox { Name = "CheckBoxKioskApproval", AutoSize = false, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 144), Size = new Size(940, 32), Text = "Changes made at a kiosk wait for staff approval" };
+            card.Controls.Add(_autoKeyboard);
+            card.Controls.Add(warningLabel);
+            card.Controls.Add(_kioskWarning);
+            card.Controls.Add(_kioskApproval);
+            PanelKiosk.Controls.Add(card);
+        }
+
+        /// <summary>
+        /// Adds the website card to the WordPress tab. When the church's website is hosted by
+        /// LorleVel™ the card says so, because the hosting service looks after the website
+        /// database. Otherwise it holds the website database user and host, and the grant
+        /// commands for them.
+        /// </summary>
+        private void AddWebsiteHostingNotice()
+        {
+            Font inputFont = new("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            int cardTop = 8;
+            foreach (Control existing in TabPageWordPress.Controls) { cardTop = Math.Max(cardTop, existing.Bottom + 12); }
+            RockCardPanel card = new() { Name = "CardWebsiteHosting", BackColor = RockTheme.Card, Location = new Point(8, cardTop), Size = new Size(1016, 120), Title = "Website database" };
+            TabPageWordPress.Controls.Add(card);
+            if (WebsiteHostingEntitlement.WebsiteHostingActive)
+            {
+                _websiteIncluded = new Label { Name = "LabelWebsiteIncluded", AutoSize = false, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 56), Size = new Size(976, 52), Text = "This church's website is hosted by LorleVel™. The hosting service looks after the website database and its grants." };
+                card.Controls.Add(_websiteIncluded);
+                return;
+            }
+            Label userLabel = new() { Name = "LabelWebsiteDbUser", AutoSize = false, AutoEllipsis = true, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 56), Size = new Size(300, 28), TextAlign = ContentAlignment.MiddleLeft, Text = "Website database user" };
+            _websiteDbUser = new TextBox { Name = "TextBoxWebsiteDbUser", BackColor = Color.White, ForeColor = Color.Black, Font = inputFont, Location = new Point(330, 56), Size = new Size(520, 28) };
+            Label hostLabel = new() { Name = "LabelWebsiteDbHost", AutoSize = false, AutoEllipsis = true, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 96), Size = new Size(300, 28), TextAlign = ContentAlignment.MiddleLeft, Text = "Website server address" };
+            _websiteDbHost = new TextBox { Name = "TextBoxWebsiteDbHost", BackColor = Color.White, ForeColor = Color.Black, Font = inputFont, Location = new Point(330, 96), Size = new Size(520, 28) };
+            _websiteGrantCommands = new TextBox { Name = "TextBoxWebsiteGrantCommands", BackColor = Color.White, ForeColor = Color.Black, Font = new Font("Consolas", 10F), Location = new Point(20, 140), Size = new Size(976, 120), Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, WordWrap = false };
+            card.Controls.Add(userLabel);
+            card.Controls.Add(_websiteDbUser);
+            card.Controls.Add(hostLabel);
+            card.Controls.Add(_websiteDbHost);
+            card.Controls.Add(_websiteGrantCommands);
+            card.Height = _websiteGrantCommands.Bottom + 16;
+        }
+
+        /// <summary>
+        /// Adds the church mailbox card to the Mail tab: the address and app password of the
+        /// mailbox the church reads its own mail from, and a sign-in test for it and for the
+        /// forms mailbox.
+        /// </summary>
+        private void AddChurchMailboxCard()
+        {
+            Font inputFont = new("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            CardChurchMailbox = new RockCardPanel { Name = "CardChurchMailbox", BackColor = RockTheme.Card, Location = new Point(8, groupBox4.Bottom + 12), Size = new Size(1016, 300), Title = "Church mailbox" };
+            LabelChurchMailbox = new Label { Name = "LabelChurchMailbox", AutoSize = false, AutoEllipsis = true, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 56), Size = new Size(300, 28), TextAlign = ContentAlignment.MiddleLeft, Text = "Church mailbox address" };
+            TextBoxChurchMailbox = new TextBox { Name = "TextBoxChurchMailbox", BackColor = Color.White, ForeColor = Color.Black, Font = inputFont, Location = new Point(330, 56), Size = new Size(520, 28) };
+            LabelChurchMailboxPassword = new Label { Name = "LabelChurchMailboxPassword", AutoSize = false, AutoEllipsis = true, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 96), Size = new Size(300, 28), TextAlign = ContentAlignment.MiddleLeft, Text = "Church mailbox app password" };
+            TextBoxChurchMailboxPassword = new TextBox { Name = "TextBoxChurchMailboxPassword", BackColor = Color.White, ForeColor = Color.Black, Font = inputFont, Location = new Point(330, 96), Size = new Size(520, 28), UseSystemPasswordChar = true };
+            ButtonShowChurchMailboxPassword = new RockPillButton { Name = "ButtonShowChurchMailboxPassword", CenterText = true, FlatStyle = FlatStyle.Flat, Font = new Font("Segoe UI Emoji", 12F, FontStyle.Regular, GraphicsUnit.Point, 0), ForeColor = RockTheme.Header, IsLight = true, Location = new Point(860, 96), Size = new Size(44, 28), TabStop = false, Tag = "TextBoxChurchMailboxPassword", Text = string.Empty, UseVisualStyleBackColor = false };
+            LabelChurchMailboxReadOnly = new Label { Name = "LabelChurchMailboxReadOnly", AutoSize = false, BackColor = RockTheme.Card, ForeColor = Color.DimGray, Font = inputFont, Location = new Point(20, 136), Size = new Size(976, 48) };
+            ButtonTestFormsSignIn = new RockPillButton { Name = "ButtonTestFormsSignIn", CenterText = true, Font = new Font("Segoe UI Semibold", 12F), ForeColor = RockTheme.Header, IsLight = true, Location = new Point(20, 192), Size = new Size(300, 40), Text = "Test forms mailbox sign-in", UseVisualStyleBackColor = false };
+            LabelFormsSignInResult = new Label { Name = "LabelFormsSignInResult", AutoSize = false, AutoEllipsis = true, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(330, 198), Size = new Size(666, 28) };
+            ButtonTestChurchSignIn = new RockPillButton { Name = "ButtonTestChurchSignIn", CenterText = true, Font = new Font("Segoe UI Semibold", 12F), ForeColor = RockTheme.Header, IsLight = true, Location = new Point(20, 244), Size = new Size(300, 40), Text = "Test church mailbox sign-in", UseVisualStyleBackColor = false };
+            LabelChurchSignInResult = new Label { Name = "LabelChurchSignInResult", AutoSize = false, AutoEllipsis = true, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(330, 250), Size = new Size(666, 28) };
+            CardChurchMailbox.Controls.Add(LabelChurchMailbox);
+            CardChurchMailbox.Controls.Add(TextBoxChurchMailbox);
+            CardChurchMailbox.Controls.Add(LabelChurchMailboxPassword);
+            CardChurchMailbox.Controls.Add(TextBoxChurchMailboxPassword);
+            CardChurchMailbox.Controls.Add(ButtonShowChurchMailboxPassword);
+            CardChurchMailbox.Controls.Add(LabelChurchMailboxReadOnly);
+            CardChurchMailbox.Controls.Add(ButtonTestFormsSignIn);
+            CardChurchMailbox.Controls.Add(LabelFormsSignInResult);
+            CardChurchMailbox.Controls.Add(ButtonTestChurchSignIn);
+            CardChurchMailbox.Controls.Add(LabelChurchSignInResult);
+            TabPageMail.Controls.Add(CardChurchMailbox);
+            ButtonTestFormsSignIn.Click += async (_, _) =>
+            {
+                string password = EditedSecretText(TextBoxFormsMailboxPassword);
+                if (password.Length == 0) { password = FormsMailboxLogin.ReadPassword(); }
+                int.TryParse(TextBoxFormsImapPort.Text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int port);
+                await TestMailboxSignInAsync(new FormsMailboxLogin(TextBoxFormsMailbox.Text, password, TextBoxFormsImapHost.Text, port), ButtonTestFormsSignIn, LabelFormsSignInResult);
+            };
+            ButtonTestChurchSignIn.Click += async (_, _) =>
+            {
+                ChurchMailboxLogin saved = ChurchMailboxLogin.ForActiveChurch();
+                string address = TextBoxChurchMailbox.Text.Trim().Length > 0 ? TextBoxChurchMailbox.Text : saved.Address;
+                string password = EditedSecretText(TextBoxChurchMailboxPassword);
+                if (password.Length == 0) { password = saved.Password; }
+                await TestMailboxSignInAsync(new FormsMailboxLogin(address, password, saved.Host, saved.Port), ButtonTestChurchSignIn, LabelChurchSignInResult);
+            };
+        }
+
+        /// <summary>
+        /// Signs in to the mailbox over IMAP with SSL and signs out again, off the UI thread, and
+        /// shows the outcome beside the button. The password is taken out of any error text.
+        /// </summary>
+        private async Task TestMailboxSignInAsync(FormsMailboxLogin login, Button button, Label result)
+        {
+            if (!login.IsReady)
+            {
+                result.ForeColor = RockTheme.Danger;
+                result.Text = "Fill in the address, the password and the mail server first.";
+                return;
+            }
+            button.Enabled = false;
+            result.ForeColor = RockTheme.Label;
+            result.Text = "Signing in…";
+            string outcome;
+            bool ok;
+            try
+            {
+                await Task.Run(() =>
+                {
+                    using ImapClient client = new ImapClient();
+                    client.Timeout = 30000;
+                    client.Connect(login.Host, login.Port, true);
+                    client.Authenticate(login.Address, login.Password);
+                    client.Disconnect(true);
+                });
+                ok = true;
+                outcome = "Signed in to " + login.Address + ".";
+            }
+            catch (Exception ex)
+            {
+                ok = false;
+                outcome = login.SignInFailedMessage + ": " + FormsMailboxLogin.WithoutSecret(ex.Message, login.Password);
+                SimpleFileLogger.LogWarning("App Settings: " + outcome);
+            }
+            if (IsDisposed) { return; }
+            button.Enabled = true;
+            result.ForeColor = ok ? RockTheme.Label : RockTheme.Danger;
+            result.Text = outcome;
+        }
+
+        /// <summary>
+        /// Adds the Census tab under Accounts, with the Census key used to find the neighborhoods
+        /// around the church. The key is saved as soon as Save key is pressed.
+        /// </summary>
+        private void AddCensusKeyCard()
+        {
+            Font inputFont = new("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            TabPageCensus = new TabPage { Name = "TabPageCensus", AutoScroll = true, BackColor = RockTheme.Page, Text = "Census" };
+            RockCardPanel card = new() { Name = "CardCensusKey", BackColor = RockTheme.Card, Location = new Point(24, 24), Size = new Size(980, 220), Title = "Census" };
+            Label keyLabel = new() { Name = "LabelCensusKey", AutoSize = false, AutoEllipsis = true, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(24, 56), Size = new Size(220, 28), TextAlign = ContentAlignment.MiddleLeft, Text = Strings.Get("Census_KeyLabel") };
+            TextBoxCensusKey = new TextBox { Name = "TextBoxCensusKey", BackColor = Color.White, ForeColor = Color.Black, Font = inputFont, Location = new Point(250, 56), Size = new Size(420, 28), UseSystemPasswordChar = true, Text = CensusKeyStore.Read() };
+            RockPillButton saveKey = new() { Name = "ButtonSaveCensusKey", CenterText = true, Font = new Font("Segoe UI Semibold", 12F), ForeColor = RockTheme.Header, IsLight = true, Location = new Point(684, 50), Size = new Size(260, 40), Text = Strings.Get("Census_SaveKey"), UseVisualStyleBackColor = false };
+            LinkLabel keyLink = new() { Name = "LinkGetCensusKey", AutoSize = true, BackColor = RockTheme.Card, Font = inputFont, Location = new Point(24, 104), LinkBehavior = LinkBehavior.HoverUnderline, Text = Strings.Get("Census_GetKeyLink") };
+            LabelCensusStatus = new Label { Name = "LabelCensusStatus", AutoSize = false, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(24, 144), Size = new Size(920, 56) };
+            saveKey.Click += (_, _) => LabelCensusStatus.Text = CensusKeyStore.Save(TextBoxCensusKey.Text) ? Strings.Get("Census_KeySaved") : Strings.Get("Census_KeyNotSaved");
+            keyLink.LinkClicked += (_, _) => CensusKeyStore.OpenSignupPage();
+            LorleVelToolTips.Set(TextBoxCensusKey, "Census_Key_ToolTip");
+            LorleVelToolTips.Set(saveKey, "Census_SaveKey_ToolTip");
+            LorleVelToolTips.Set(keyLink, "Census_KeyLink_ToolTip");
+            card.Controls.Add(keyLabel);
+            card.Controls.Add(TextBoxCensusKey);
+            card.Controls.Add(saveKey);
+            card.Controls.Add(keyLink);
+            card.Controls.Add(LabelCensusStatus);
+            TabPageCensus.Controls.Add(card);
+            TabsAccounts.Controls.Add(TabPageCensus);
+        }
+
+        /// <summary>
+        /// Adds the Service Recap settings as a page beside the stream services. The settings
+        /// control saves each change itself.
+        /// </summary>
+        private void AddServiceRecapSettings()
+        {
+            TabPage page = new() { Name = "TabPageServiceRecap", AutoScroll = true, BackColor = RockTheme.Page, Text = "Service Recap" };
+            ServiceRecapSettingsHost recap = new() { Name = "ServiceRecapSettings", Location = new Point(0, 0) };
+            page.Controls.Add(recap);
+            tabControl1.Controls.Add(page);
+        }
+
+        /// <summary>
+        /// Adds the church's class time under the ministry information: a day, where the first
+        /// entry means no class, and the start and end times.
+        /// </summary>
+        private void AddClassScheduleControls()
+        {
+            Font inputFont = new("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            RockCardPanel card = new() { Name = "CardClassSchedule", BackColor = RockTheme.Card, Location = new Point(8, GrouBoxMinistryInformation.Bottom + 12), Size = new Size(1016, 110), Title = Strings.Get("ApplicationSettings_LabelClassSchedule_Text") };
+            _classScheduleDay = new ComboBox { Name = "ComboBoxClassScheduleDay", DropDownStyle = ComboBoxStyle.DropDownList, Font = inputFont, Location = new Point(20, 56), Size = new Size(220, 28) };
+            _classScheduleDay.Items.Add("No class");
+            for (int day = 0; day < 7; day++) { _classScheduleDay.Items.Add(Strings.Get("ClassSchedule_Days_" + day.ToString(CultureInfo.InvariantCulture))); }
+            _classScheduleDay.SelectedIndex = 0;
+            _classScheduleStart = ClassScheduleClock("DateTimePickerClassScheduleStart", "ApplicationSettings_ClassScheduleStart_ToolTip", new Point(260, 56));
+            Label to = new() { Name = "LabelClassScheduleTo", AutoSize = false, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(420, 56), Size = new Size(40, 28), TextAlign = ContentAlignment.MiddleCenter, Text = "–" };
+            _classScheduleEnd = ClassScheduleClock("DateTimePickerClassScheduleEnd", "ApplicationSettings_ClassScheduleEnd_ToolTip", new Point(470, 56));
+            _classScheduleEnd.Value = DateTime.Today.AddHours(9);
+            card.Controls.Add(_classScheduleDay);
+            card.Controls.Add(_classScheduleStart);
+            card.Controls.Add(to);
+            card.Controls.Add(_classScheduleEnd);
+            TabPageChurch.Controls.Add(card);
+        }
+
+        /// <summary>
+        /// A language picked in the header is saved and used from now on. Filling the picker
+        /// while the form loads does not count as a pick.
+        /// </summary>
+        private void ComboBoxUiLanguage_SelectedIndexChanged(object? sender, EventArgs e)
+        {
+            if (_bindingLanguage) { return; }
+            string code = SelectedLanguageCode();
+            AppLanguage.SaveChoice(code);
+            if (UserSettings != null) { UserSettings.UiLanguage = code; }
+        }
+
+        /// <summary>
+        /// Keeps the forms mailbox on this computer: the address with the server it is read from,
+        /// the webmail address, the notification PIN and the church mailbox. A password box left
+        /// empty keeps the saved password. The result says what happened to the forms mailbox
+        /// password.
+        /// </summary>
+        private FormsMailboxPasswordSave SaveFormsMailboxLocal()
+        {
+            ChurchTenantService church = ChurchTenantService.Instance;
+            int.TryParse(TextBoxFormsImapPort.Text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int port);
+            if (!church.TrySaveActiveFormsMailbox(TextBoxFormsMailbox.Text, TextBoxFormsImapHost.Text, port, TextBoxWebmailAddress.Text))
+            {
+                SimpleFileLogger.LogWarning("App Settings: the forms mailbox address could not be saved on this computer.");
+            }
+            FormsMailboxPasswordSave result = FormsMailboxPasswordSave.Kept;
+            string password = EditedSecretText(TextBoxFormsMailboxPassword);
+            if (password.Trim().Length > 0)
+            {
+                result = ChurchSecretStore.TrySave(ChurchSecretStore.FormsMailboxPassword, FormsMailboxLogin.OwnerChurchId(), password)
+                    ? FormsMailboxPasswordSave.Stored : FormsMailboxPasswordSave.StoreFailed;
+            }
+            string pin = EditedSecretText(TextBoxNotificationPin);
+            if (pin.Trim().Length > 0 && !ChurchSecretStore.TrySaveActive(ChurchSecretStore.NotificationPin, pin.Trim()))
+            {
+                SimpleFileLogger.LogWarning("App Settings: the notification PIN could not be saved on this computer.");
+            }
+            if (TextBoxChurchMailbox != null && TextBoxChurchMailboxPassword != null)
+            {
+                if (!church.TrySaveChurchMailboxAddress(TextBoxChurchMailbox.Text))
+                {
+                    SimpleFileLogger.LogWarning("App Settings: the church mailbox address could not be saved on this computer.");
+                }
+                string churchPassword = EditedSecretText(TextBoxChurchMailboxPassword);
+                if (churchPassword.Trim().Length > 0 && !ChurchSecretStore.TrySave(ChurchSecretStore.ChurchMailboxPassword, FormsMailboxLogin.OwnerChurchId(), churchPassword))
+                {
+                    SimpleFileLogger.LogWarning("App Settings: the church mailbox password could not be saved on this computer.");
+                }
+            }
+            _formsMailboxPasswordSave = result;
+            return result;
+        }
+
+        /// <summary>
+        /// Sends the forms mailbox and the notice address to the church website, then tells the
+        /// person in one message what was kept here and what the website kept.
+        /// </summary>
+        private void ReportFormsMailboxSync(FormsMailboxPasswordSave storedLocally)
+        {
+            string password = EditedSecretText(TextBoxFormsMailboxPassword);
+            FormsMailboxSyncResult website;
+            UseWaitCursor = true;
+            try { website = FormsMailboxSync.Push(TextBoxFormsMailbox.Text, TextBoxFormNoticeEmail?.Text); }
+            finally { UseWaitCursor = false; }
+            string report = FormsMailboxSync.CombineReport(storedLocally, website, password);
+            SimpleFileLogger.LogInfo("App Settings: " + report);
+            OwnedDialog.ShowMessage(this, report, Strings.Get("ApplicationSettings_ButtonSyncFormsMailbox_Text"), MessageBoxButtons.OK,
+                website.Succeeded && storedLocally != FormsMailboxPasswordSave.StoreFailed ? MessageBoxIcon.Information : MessageBoxIcon.Warning);
+            ShowFormsMailbox();
+        }
+
+        /// <summary>
+        /// Puts the notice address row under the last row of the mail card, fits the card to its
+        /// rows and places the church mailbox card below it.
+        /// </summary>
+        private void LayoutMailTab()
+        {
+            if (_layingOutMail) { return; }
+            _layingOutMail = true;
+            try
+            {
+                int bottom = 0;
+                foreach (Control control in groupBox4.Controls)
+                {
+                    if (control == LabelFormNoticeEmail || control == TextBoxFormNoticeEmail) { continue; }
+                    bottom = Math.Max(bottom, control.Bottom);
+                }
+                int rowTop = bottom + 12;
+                LabelFormNoticeEmail.Bounds = new Rectangle(20, rowTop, 300, 28);
+                LabelFormNoticeEmail.TextAlign = ContentAlignment.MiddleLeft;
+                TextBoxFormNoticeEmail.Bounds = new Rectangle(330, rowTop, 520, 28);
+                groupBox4.Height = TextBoxFormNoticeEmail.Bottom + 20;
+                if (CardChurchMailbox != null) { CardChurchMailbox.Top = groupBox4.Bottom + 12; }
+            }
+            finally { _layingOutMail = false; }
+        }
+
+        /// <summary>
+        /// The Website and What we believe labels open their addresses when they are links, and
+        /// are styled again as the addresses are typed.
+        /// </summary>
+        private void WireMinistryPageLinks()
+        {
+            label8.LinkClicked += (_, _) => OpenMinistryPage(TextBoxMinistryWebsite.Text);
+            LabelMinistryStatementOfFaith.LinkClicked += (_, _) => OpenMinistryPage(TextBoxMinistryWhatWeBelieveUrl.Text);
+            TextBoxMinistryWebsite.TextChanged += (_, _) => StyleMinistryPageLinks();
+            TextBoxMinistryWhatWeBelieveUrl.TextChanged += (_, _) => StyleMinistryPageLinks();
+        }
+
+        /// <summary>
+        /// Opens a typed page address in the browser. An address typed without http:// or
+        /// https:// is opened as https. A blank address opens nothing.
+        /// </summary>
+        private static void OpenMinistryPage(string typed)
+        {
+            string address = (typed ?? string.Empty).Trim();
+            if (address.Length == 0) { return; }
+            if (!address.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !address.StartsWith("https://", StringComparison.OrdinalIgnoreCase)) { address = "https://" + address; }
+            try { ChurchFeatureSetup.OpenVendorSite(address); }
+            catch (Exception ex) { SimpleFileLogger.LogWarning("App Settings: the page " + address + " could not be opened in the browser.", ex); }
         }
     }
 }

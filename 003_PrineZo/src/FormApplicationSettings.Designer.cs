@@ -248,6 +248,7 @@ namespace PrineZo
             TabPageKiosk = new TabPage();
             PanelKiosk = new Panel();
             label81 = new Label();
+            CheckBoxKioskMode = new RockToggle();
             label80 = new Label();
             ComboBoxVirtualKeyboardSize = new ComboBox();
             TabPageTools = new TabPage();
@@ -2289,7 +2290,8 @@ namespace PrineZo
             //
             // tabControl1
             //
-            tabControl1.Dock = DockStyle.Fill;
+            tabControl1.Location = new Point(8, 296);
+            tabControl1.Size = new Size(1016, 560);
             tabControl1.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             tabControl1.Name = "tabControl1";
             tabControl1.TabIndex = 156;
@@ -3268,6 +3270,7 @@ namespace PrineZo
             TabPageKiosk.Name = "TabPageKiosk";
             TabPageKiosk.TabIndex = 234;
             PanelKiosk.Controls.Add(label81);
+            PanelKiosk.Controls.Add(CheckBoxKioskMode);
             PanelKiosk.Controls.Add(label80);
             PanelKiosk.Controls.Add(ComboBoxVirtualKeyboardSize);
             //
@@ -3282,31 +3285,40 @@ namespace PrineZo
             // label81
             //
             label81.Location = new Point(16, 16);
-            label81.Size = new Size(900, 28);
+            label81.Size = new Size(900, 32);
             label81.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             label81.ForeColor = RockTheme.Label;
             label81.Text = Strings.Get("ApplicationSettings_label81_Text");
             label81.Name = "label81";
             label81.TabIndex = 236;
             //
+            // CheckBoxKioskMode
+            //
+            CheckBoxKioskMode.Location = new Point(16, 52);
+            CheckBoxKioskMode.Size = new Size(900, 32);
+            CheckBoxKioskMode.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            CheckBoxKioskMode.ForeColor = RockTheme.Label;
+            CheckBoxKioskMode.Name = "CheckBoxKioskMode";
+            CheckBoxKioskMode.TabIndex = 237;
+            //
             // label80
             //
-            label80.Location = new Point(16, 56);
+            label80.Location = new Point(16, 100);
             label80.Size = new Size(300, 28);
             label80.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             label80.ForeColor = RockTheme.Label;
             label80.Text = Strings.Get("ApplicationSettings_label80_Text");
             label80.Name = "label80";
-            label80.TabIndex = 237;
+            label80.TabIndex = 238;
             //
             // ComboBoxVirtualKeyboardSize
             //
-            ComboBoxVirtualKeyboardSize.Location = new Point(330, 52);
+            ComboBoxVirtualKeyboardSize.Location = new Point(330, 96);
             ComboBoxVirtualKeyboardSize.Size = new Size(300, 28);
             ComboBoxVirtualKeyboardSize.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             ComboBoxVirtualKeyboardSize.DropDownStyle = ComboBoxStyle.DropDownList;
             ComboBoxVirtualKeyboardSize.Name = "ComboBoxVirtualKeyboardSize";
-            ComboBoxVirtualKeyboardSize.TabIndex = 238;
+            ComboBoxVirtualKeyboardSize.TabIndex = 239;
             TabPageTools.Controls.Add(PanelTools);
             //
             // TabPageTools
@@ -3316,7 +3328,7 @@ namespace PrineZo
             TabPageTools.Padding = new Padding(8);
             TabPageTools.Text = Strings.Get("ApplicationSettings_TabPageTools_Text");
             TabPageTools.Name = "TabPageTools";
-            TabPageTools.TabIndex = 239;
+            TabPageTools.TabIndex = 240;
             PanelTools.Controls.Add(ButtonGuidedSetup);
             PanelTools.Controls.Add(ButtonWallCalendar);
             PanelTools.Controls.Add(ButtonVoice);
@@ -3332,7 +3344,7 @@ namespace PrineZo
             PanelTools.AutoScroll = true;
             PanelTools.BackColor = RockTheme.Page;
             PanelTools.Name = "PanelTools";
-            PanelTools.TabIndex = 240;
+            PanelTools.TabIndex = 241;
             //
             // ButtonGuidedSetup
             //
@@ -3343,7 +3355,7 @@ namespace PrineZo
             ButtonGuidedSetup.Text = Strings.Get("ApplicationSettings_ButtonGuidedSetup_Text");
             ButtonGuidedSetup.AccessibleName = Strings.Get("ApplicationSettings_ButtonGuidedSetup_Text");
             ButtonGuidedSetup.Name = "ButtonGuidedSetup";
-            ButtonGuidedSetup.TabIndex = 241;
+            ButtonGuidedSetup.TabIndex = 242;
             ButtonGuidedSetup.Click += ButtonGuidedSetup_Click;
             //
             // ButtonWallCalendar
@@ -3355,7 +3367,7 @@ namespace PrineZo
             ButtonWallCalendar.Text = Strings.Get("ApplicationSettings_ButtonWallCalendar_Text");
             ButtonWallCalendar.AccessibleName = Strings.Get("ApplicationSettings_ButtonWallCalendar_Text");
             ButtonWallCalendar.Name = "ButtonWallCalendar";
-            ButtonWallCalendar.TabIndex = 242;
+            ButtonWallCalendar.TabIndex = 243;
             ButtonWallCalendar.Click += ButtonWallCalendar_Click;
             //
             // ButtonVoice
@@ -3367,7 +3379,7 @@ namespace PrineZo
             ButtonVoice.Text = Strings.Get("ApplicationSettings_ButtonVoice_Text");
             ButtonVoice.AccessibleName = Strings.Get("ApplicationSettings_ButtonVoice_Text");
             ButtonVoice.Name = "ButtonVoice";
-            ButtonVoice.TabIndex = 243;
+            ButtonVoice.TabIndex = 244;
             //
             // ButtonPrinter
             //
@@ -3378,7 +3390,7 @@ namespace PrineZo
             ButtonPrinter.Text = Strings.Get("ApplicationSettings_ButtonPrinter_Text");
             ButtonPrinter.AccessibleName = Strings.Get("ApplicationSettings_ButtonPrinter_Text");
             ButtonPrinter.Name = "ButtonPrinter";
-            ButtonPrinter.TabIndex = 244;
+            ButtonPrinter.TabIndex = 245;
             //
             // ButtonEnterLicense
             //
@@ -3389,7 +3401,7 @@ namespace PrineZo
             ButtonEnterLicense.Text = Strings.Get("ApplicationSettings_ButtonEnterLicense_Text");
             ButtonEnterLicense.AccessibleName = Strings.Get("ApplicationSettings_ButtonEnterLicense_Text");
             ButtonEnterLicense.Name = "ButtonEnterLicense";
-            ButtonEnterLicense.TabIndex = 245;
+            ButtonEnterLicense.TabIndex = 246;
             ButtonEnterLicense.Click += ButtonEnterLicense_Click;
             //
             // ButtonImportCsv
@@ -3404,7 +3416,7 @@ namespace PrineZo
             ButtonImportCsv.Text = Strings.Get("ApplicationSettings_ButtonImportCsv_Text");
             ButtonImportCsv.AccessibleName = Strings.Get("ApplicationSettings_ButtonImportCsv_Text");
             ButtonImportCsv.Name = "ButtonImportCsv";
-            ButtonImportCsv.TabIndex = 246;
+            ButtonImportCsv.TabIndex = 247;
             ButtonImportCsv.Click += ButtonImportCsv_Click;
             //
             // ButtonMediaLibrary
@@ -3419,7 +3431,7 @@ namespace PrineZo
             ButtonMediaLibrary.Text = Strings.Get("ApplicationSettings_ButtonMediaLibrary_Text");
             ButtonMediaLibrary.AccessibleName = Strings.Get("ApplicationSettings_ButtonMediaLibrary_Text");
             ButtonMediaLibrary.Name = "ButtonMediaLibrary";
-            ButtonMediaLibrary.TabIndex = 247;
+            ButtonMediaLibrary.TabIndex = 248;
             ButtonMediaLibrary.Click += ButtonMediaLibrary_Click;
             groupBox10.Controls.Add(ButtonNewChurch);
             groupBox10.Controls.Add(ButtonEditChurch);
@@ -3432,7 +3444,7 @@ namespace PrineZo
             groupBox10.Size = new Size(1016, 152);
             groupBox10.Title = Strings.Get("ApplicationSettings_groupBox10_Title");
             groupBox10.Name = "groupBox10";
-            groupBox10.TabIndex = 248;
+            groupBox10.TabIndex = 249;
             //
             // ButtonNewChurch
             //
@@ -3443,7 +3455,7 @@ namespace PrineZo
             ButtonNewChurch.Text = Strings.Get("ApplicationSettings_ButtonNewChurch_Text");
             ButtonNewChurch.AccessibleName = Strings.Get("ApplicationSettings_ButtonNewChurch_Text");
             ButtonNewChurch.Name = "ButtonNewChurch";
-            ButtonNewChurch.TabIndex = 249;
+            ButtonNewChurch.TabIndex = 250;
             ButtonNewChurch.Click += ButtonNewChurch_Click;
             //
             // ButtonEditChurch
@@ -3455,7 +3467,7 @@ namespace PrineZo
             ButtonEditChurch.Text = Strings.Get("ApplicationSettings_ButtonEditChurch_Text");
             ButtonEditChurch.AccessibleName = Strings.Get("ApplicationSettings_ButtonEditChurch_Text");
             ButtonEditChurch.Name = "ButtonEditChurch";
-            ButtonEditChurch.TabIndex = 250;
+            ButtonEditChurch.TabIndex = 251;
             ButtonEditChurch.Click += ButtonEditChurch_Click;
             //
             // ButtonUseBuiltInChurch
@@ -3467,7 +3479,7 @@ namespace PrineZo
             ButtonUseBuiltInChurch.Text = Strings.Get("ApplicationSettings_ButtonUseBuiltInChurch_Text");
             ButtonUseBuiltInChurch.AccessibleName = Strings.Get("ApplicationSettings_ButtonUseBuiltInChurch_Text");
             ButtonUseBuiltInChurch.Name = "ButtonUseBuiltInChurch";
-            ButtonUseBuiltInChurch.TabIndex = 251;
+            ButtonUseBuiltInChurch.TabIndex = 252;
             ButtonUseBuiltInChurch.Click += ButtonUseBuiltInChurch_Click;
             //
             // ButtonCreateEmptyDatabase
@@ -3479,7 +3491,7 @@ namespace PrineZo
             ButtonCreateEmptyDatabase.Text = Strings.Get("ApplicationSettings_ButtonCreateEmptyDatabase_Text");
             ButtonCreateEmptyDatabase.AccessibleName = Strings.Get("ApplicationSettings_ButtonCreateEmptyDatabase_Text");
             ButtonCreateEmptyDatabase.Name = "ButtonCreateEmptyDatabase";
-            ButtonCreateEmptyDatabase.TabIndex = 252;
+            ButtonCreateEmptyDatabase.TabIndex = 253;
             ButtonCreateEmptyDatabase.Click += ButtonCreateEmptyDatabase_Click;
             TabPageDiagnostics.Controls.Add(PanelDiagnostics);
             //
@@ -3490,7 +3502,7 @@ namespace PrineZo
             TabPageDiagnostics.Padding = new Padding(8);
             TabPageDiagnostics.Text = Strings.Get("ApplicationSettings_TabPageDiagnostics_Text");
             TabPageDiagnostics.Name = "TabPageDiagnostics";
-            TabPageDiagnostics.TabIndex = 253;
+            TabPageDiagnostics.TabIndex = 254;
             PanelDiagnostics.Controls.Add(CardDiagnostics);
             //
             // PanelDiagnostics
@@ -3499,7 +3511,7 @@ namespace PrineZo
             PanelDiagnostics.AutoScroll = true;
             PanelDiagnostics.BackColor = RockTheme.Page;
             PanelDiagnostics.Name = "PanelDiagnostics";
-            PanelDiagnostics.TabIndex = 254;
+            PanelDiagnostics.TabIndex = 255;
             CardDiagnostics.Controls.Add(ToggleCheckForUpdatesAtStartup);
             CardDiagnostics.Controls.Add(ButtonCheckForUpdates);
             CardDiagnostics.Controls.Add(ButtonViewLog);
@@ -3514,7 +3526,7 @@ namespace PrineZo
             CardDiagnostics.Location = new Point(8, 8);
             CardDiagnostics.Title = Strings.Get("ApplicationSettings_CardDiagnostics_Title");
             CardDiagnostics.Name = "CardDiagnostics";
-            CardDiagnostics.TabIndex = 255;
+            CardDiagnostics.TabIndex = 256;
             //
             // ToggleCheckForUpdatesAtStartup
             //
@@ -3523,7 +3535,7 @@ namespace PrineZo
             ToggleCheckForUpdatesAtStartup.ForeColor = RockTheme.Label;
             ToggleCheckForUpdatesAtStartup.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             ToggleCheckForUpdatesAtStartup.Name = "ToggleCheckForUpdatesAtStartup";
-            ToggleCheckForUpdatesAtStartup.TabIndex = 256;
+            ToggleCheckForUpdatesAtStartup.TabIndex = 257;
             //
             // ButtonCheckForUpdates
             //
@@ -3537,7 +3549,7 @@ namespace PrineZo
             ButtonCheckForUpdates.Text = Strings.Get("ApplicationSettings_ButtonCheckForUpdates_Text");
             ButtonCheckForUpdates.AccessibleName = Strings.Get("ApplicationSettings_ButtonCheckForUpdates_Text");
             ButtonCheckForUpdates.Name = "ButtonCheckForUpdates";
-            ButtonCheckForUpdates.TabIndex = 257;
+            ButtonCheckForUpdates.TabIndex = 258;
             ButtonCheckForUpdates.Click += ButtonCheckForUpdates_Click;
             //
             // ButtonViewLog
@@ -3552,7 +3564,7 @@ namespace PrineZo
             ButtonViewLog.Text = Strings.Get("ApplicationSettings_ButtonViewLog_Text");
             ButtonViewLog.AccessibleName = Strings.Get("ApplicationSettings_ButtonViewLog_Text");
             ButtonViewLog.Name = "ButtonViewLog";
-            ButtonViewLog.TabIndex = 258;
+            ButtonViewLog.TabIndex = 259;
             ButtonViewLog.Click += ButtonViewLog_Click;
             //
             // ButtonOpenLogFolder
@@ -3567,7 +3579,7 @@ namespace PrineZo
             ButtonOpenLogFolder.Text = Strings.Get("ApplicationSettings_ButtonOpenLogFolder_Text");
             ButtonOpenLogFolder.AccessibleName = Strings.Get("ApplicationSettings_ButtonOpenLogFolder_Text");
             ButtonOpenLogFolder.Name = "ButtonOpenLogFolder";
-            ButtonOpenLogFolder.TabIndex = 259;
+            ButtonOpenLogFolder.TabIndex = 260;
             ButtonOpenLogFolder.Click += ButtonOpenLogFolder_Click;
             //
             // LabelSendErrorReportsTo
@@ -3581,7 +3593,7 @@ namespace PrineZo
             LabelSendErrorReportsTo.ForeColor = RockTheme.Label;
             LabelSendErrorReportsTo.Text = Strings.Get("ApplicationSettings_LabelSendErrorReportsTo_Text");
             LabelSendErrorReportsTo.Name = "LabelSendErrorReportsTo";
-            LabelSendErrorReportsTo.TabIndex = 260;
+            LabelSendErrorReportsTo.TabIndex = 261;
             //
             // TextBoxSendErrorReportsTo
             //
@@ -3591,7 +3603,7 @@ namespace PrineZo
             TextBoxSendErrorReportsTo.ForeColor = Color.Black;
             TextBoxSendErrorReportsTo.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxSendErrorReportsTo.Name = "TextBoxSendErrorReportsTo";
-            TextBoxSendErrorReportsTo.TabIndex = 261;
+            TextBoxSendErrorReportsTo.TabIndex = 262;
             TabPageClerkDocuments.Controls.Add(ClerkDocumentsSettings);
             //
             // TabPageClerkDocuments
@@ -3601,12 +3613,12 @@ namespace PrineZo
             TabPageClerkDocuments.Padding = new Padding(8);
             TabPageClerkDocuments.Text = Strings.Get("ApplicationSettings_TabPageClerkDocuments_Text");
             TabPageClerkDocuments.Name = "TabPageClerkDocuments";
-            TabPageClerkDocuments.TabIndex = 262;
+            TabPageClerkDocuments.TabIndex = 263;
             //
             // ClerkDocumentsSettings
             //
             ClerkDocumentsSettings.Name = "ClerkDocumentsSettings";
-            ClerkDocumentsSettings.TabIndex = 263;
+            ClerkDocumentsSettings.TabIndex = 264;
             RockHeaderBar.Controls.Add(LabelBrand);
             RockHeaderBar.Controls.Add(LabelPageTitle);
             RockHeaderBar.Controls.Add(LabelLanguage);
@@ -3617,7 +3629,7 @@ namespace PrineZo
             RockHeaderBar.Dock = DockStyle.Top;
             RockHeaderBar.Size = new Size(1064, 72);
             RockHeaderBar.Name = "RockHeaderBar";
-            RockHeaderBar.TabIndex = 264;
+            RockHeaderBar.TabIndex = 265;
             //
             // LabelBrand
             //
@@ -3627,7 +3639,7 @@ namespace PrineZo
             LabelBrand.ForeColor = Color.White;
             LabelBrand.Text = Strings.Get("ApplicationSettings_LabelBrand_Text");
             LabelBrand.Name = "LabelBrand";
-            LabelBrand.TabIndex = 265;
+            LabelBrand.TabIndex = 266;
             //
             // LabelPageTitle
             //
@@ -3637,7 +3649,7 @@ namespace PrineZo
             LabelPageTitle.ForeColor = Color.White;
             LabelPageTitle.Text = Strings.Get("ApplicationSettings_LabelPageTitle_Text");
             LabelPageTitle.Name = "LabelPageTitle";
-            LabelPageTitle.TabIndex = 266;
+            LabelPageTitle.TabIndex = 267;
             //
             // LabelLanguage
             //
@@ -3648,7 +3660,7 @@ namespace PrineZo
             LabelLanguage.TextAlign = ContentAlignment.MiddleRight;
             LabelLanguage.Text = Strings.Get("ApplicationSettings_LabelLanguage_Text");
             LabelLanguage.Name = "LabelLanguage";
-            LabelLanguage.TabIndex = 267;
+            LabelLanguage.TabIndex = 268;
             //
             // ComboBoxUiLanguage
             //
@@ -3657,7 +3669,7 @@ namespace PrineZo
             ComboBoxUiLanguage.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             ComboBoxUiLanguage.DropDownStyle = ComboBoxStyle.DropDownList;
             ComboBoxUiLanguage.Name = "ComboBoxUiLanguage";
-            ComboBoxUiLanguage.TabIndex = 268;
+            ComboBoxUiLanguage.TabIndex = 269;
             RockBottomBar.Controls.Add(ButtonModuleHelp);
             RockBottomBar.Controls.Add(ButtonLoadSettings);
             RockBottomBar.Controls.Add(ButtonLoadFromFile);
@@ -3670,7 +3682,7 @@ namespace PrineZo
             RockBottomBar.Dock = DockStyle.Bottom;
             RockBottomBar.Size = new Size(1064, 72);
             RockBottomBar.Name = "RockBottomBar";
-            RockBottomBar.TabIndex = 269;
+            RockBottomBar.TabIndex = 270;
             //
             // ButtonModuleHelp
             //
@@ -3683,7 +3695,7 @@ namespace PrineZo
             ButtonModuleHelp.Text = Strings.Get("ApplicationSettings_ButtonModuleHelp_Text");
             ButtonModuleHelp.AccessibleName = Strings.Get("ApplicationSettings_ButtonModuleHelp_Text");
             ButtonModuleHelp.Name = "ButtonModuleHelp";
-            ButtonModuleHelp.TabIndex = 270;
+            ButtonModuleHelp.TabIndex = 271;
             //
             // ButtonLoadSettings
             //
@@ -3696,7 +3708,7 @@ namespace PrineZo
             ButtonLoadSettings.Text = Strings.Get("ApplicationSettings_ButtonLoadSettings_Text");
             ButtonLoadSettings.AccessibleName = Strings.Get("ApplicationSettings_ButtonLoadSettings_Text");
             ButtonLoadSettings.Name = "ButtonLoadSettings";
-            ButtonLoadSettings.TabIndex = 271;
+            ButtonLoadSettings.TabIndex = 272;
             ButtonLoadSettings.Click += ButtonLoadSettings_Click;
             //
             // ButtonLoadFromFile
@@ -3710,7 +3722,7 @@ namespace PrineZo
             ButtonLoadFromFile.Text = Strings.Get("ApplicationSettings_ButtonLoadFromFile_Text");
             ButtonLoadFromFile.AccessibleName = Strings.Get("ApplicationSettings_ButtonLoadFromFile_Text");
             ButtonLoadFromFile.Name = "ButtonLoadFromFile";
-            ButtonLoadFromFile.TabIndex = 272;
+            ButtonLoadFromFile.TabIndex = 273;
             ButtonLoadFromFile.Click += ButtonLoadFromFile_Click;
             //
             // ButtonSaveToFile
@@ -3724,7 +3736,7 @@ namespace PrineZo
             ButtonSaveToFile.Text = Strings.Get("ApplicationSettings_ButtonSaveToFile_Text");
             ButtonSaveToFile.AccessibleName = Strings.Get("ApplicationSettings_ButtonSaveToFile_Text");
             ButtonSaveToFile.Name = "ButtonSaveToFile";
-            ButtonSaveToFile.TabIndex = 273;
+            ButtonSaveToFile.TabIndex = 274;
             ButtonSaveToFile.Click += ButtonSaveToFile_Click;
             //
             // ButtonSaveSettings
@@ -3738,7 +3750,7 @@ namespace PrineZo
             ButtonSaveSettings.Text = Strings.Get("ApplicationSettings_ButtonSaveSettings_Text");
             ButtonSaveSettings.AccessibleName = Strings.Get("ApplicationSettings_ButtonSaveSettings_Text");
             ButtonSaveSettings.Name = "ButtonSaveSettings";
-            ButtonSaveSettings.TabIndex = 274;
+            ButtonSaveSettings.TabIndex = 275;
             ButtonSaveSettings.Click += ButtonSaveSettings_Click;
             //
             // ButtonClose
@@ -3753,7 +3765,7 @@ namespace PrineZo
             ButtonClose.AccessibleName = Strings.Get("ApplicationSettings_ButtonClose_Text");
             ButtonClose.Name = "ButtonClose";
             ButtonClose.Click += (_, _) => Close();
-            ButtonClose.TabIndex = 275;
+            ButtonClose.TabIndex = 276;
             //
             // FormApplicationSettings
             //
