@@ -935,6 +935,7 @@ namespace PrineZo
             ButtonShowDatabasePassword.IsLight = true;
             ButtonShowDatabasePassword.ForeColor = RockTheme.Header;
             ButtonShowDatabasePassword.UseVisualStyleBackColor = false;
+            ButtonShowDatabasePassword.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowDatabasePassword_AccessibleName");
             ButtonShowDatabasePassword.Text = string.Empty;
             ButtonShowDatabasePassword.Name = "ButtonShowDatabasePassword";
             ButtonShowDatabasePassword.TabIndex = 47;
@@ -1015,6 +1016,8 @@ namespace PrineZo
             ButtonMemberFieldKey.IsLight = true;
             ButtonMemberFieldKey.ForeColor = RockTheme.Header;
             ButtonMemberFieldKey.UseVisualStyleBackColor = false;
+            ButtonMemberFieldKey.Text = "Member field key";
+            ButtonMemberFieldKey.AccessibleName = "Member field key";
             ButtonMemberFieldKey.Name = "ButtonMemberFieldKey";
             ButtonMemberFieldKey.TabIndex = 53;
             ButtonMemberFieldKey.Click += ButtonMemberFieldKey_Click;
@@ -1028,6 +1031,8 @@ namespace PrineZo
             ButtonDatabaseCopies.IsLight = true;
             ButtonDatabaseCopies.ForeColor = RockTheme.Header;
             ButtonDatabaseCopies.UseVisualStyleBackColor = false;
+            ButtonDatabaseCopies.Text = "Database copies";
+            ButtonDatabaseCopies.AccessibleName = "Database copies";
             ButtonDatabaseCopies.Name = "ButtonDatabaseCopies";
             ButtonDatabaseCopies.TabIndex = 54;
             ButtonDatabaseCopies.Click += ButtonDatabaseCopies_Click;
@@ -1116,6 +1121,7 @@ namespace PrineZo
             ButtonShowWordPressAppPassword.IsLight = true;
             ButtonShowWordPressAppPassword.ForeColor = RockTheme.Header;
             ButtonShowWordPressAppPassword.UseVisualStyleBackColor = false;
+            ButtonShowWordPressAppPassword.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowWordPressAppPassword_AccessibleName");
             ButtonShowWordPressAppPassword.Text = string.Empty;
             ButtonShowWordPressAppPassword.Name = "ButtonShowWordPressAppPassword";
             ButtonShowWordPressAppPassword.TabIndex = 61;
@@ -1262,6 +1268,7 @@ namespace PrineZo
             ButtonShowFormsMailboxPassword.IsLight = true;
             ButtonShowFormsMailboxPassword.ForeColor = RockTheme.Header;
             ButtonShowFormsMailboxPassword.UseVisualStyleBackColor = false;
+            ButtonShowFormsMailboxPassword.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowFormsMailboxPassword_AccessibleName");
             ButtonShowFormsMailboxPassword.Text = string.Empty;
             ButtonShowFormsMailboxPassword.Name = "ButtonShowFormsMailboxPassword";
             ButtonShowFormsMailboxPassword.TabIndex = 72;
@@ -1394,6 +1401,7 @@ namespace PrineZo
             ButtonShowNotificationPin.IsLight = true;
             ButtonShowNotificationPin.ForeColor = RockTheme.Header;
             ButtonShowNotificationPin.UseVisualStyleBackColor = false;
+            ButtonShowNotificationPin.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowNotificationPin_AccessibleName");
             ButtonShowNotificationPin.Text = string.Empty;
             ButtonShowNotificationPin.Name = "ButtonShowNotificationPin";
             ButtonShowNotificationPin.TabIndex = 83;
@@ -1465,6 +1473,7 @@ namespace PrineZo
             ButtonShowTwilioAccountSid.IsLight = true;
             ButtonShowTwilioAccountSid.ForeColor = RockTheme.Header;
             ButtonShowTwilioAccountSid.UseVisualStyleBackColor = false;
+            ButtonShowTwilioAccountSid.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowTwilioAccountSid_AccessibleName");
             ButtonShowTwilioAccountSid.Text = string.Empty;
             ButtonShowTwilioAccountSid.Name = "ButtonShowTwilioAccountSid";
             ButtonShowTwilioAccountSid.TabIndex = 88;
@@ -1505,6 +1514,7 @@ namespace PrineZo
             ButtonShowTwilioAuthToken.IsLight = true;
             ButtonShowTwilioAuthToken.ForeColor = RockTheme.Header;
             ButtonShowTwilioAuthToken.UseVisualStyleBackColor = false;
+            ButtonShowTwilioAuthToken.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowTwilioAuthToken_AccessibleName");
             ButtonShowTwilioAuthToken.Text = string.Empty;
             ButtonShowTwilioAuthToken.Name = "ButtonShowTwilioAuthToken";
             ButtonShowTwilioAuthToken.TabIndex = 91;
@@ -1544,6 +1554,7 @@ namespace PrineZo
             ButtonShowTwilioFromPhoneNumber.IsLight = true;
             ButtonShowTwilioFromPhoneNumber.ForeColor = RockTheme.Header;
             ButtonShowTwilioFromPhoneNumber.UseVisualStyleBackColor = false;
+            ButtonShowTwilioFromPhoneNumber.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowTwilioFromPhoneNumber_AccessibleName");
             ButtonShowTwilioFromPhoneNumber.Text = string.Empty;
             ButtonShowTwilioFromPhoneNumber.Name = "ButtonShowTwilioFromPhoneNumber";
             ButtonShowTwilioFromPhoneNumber.TabIndex = 94;
@@ -1584,6 +1595,7 @@ namespace PrineZo
             ButtonShowTwilioStudioFlowSid.IsLight = true;
             ButtonShowTwilioStudioFlowSid.ForeColor = RockTheme.Header;
             ButtonShowTwilioStudioFlowSid.UseVisualStyleBackColor = false;
+            ButtonShowTwilioStudioFlowSid.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowTwilioStudioFlowSid_AccessibleName");
             ButtonShowTwilioStudioFlowSid.Text = string.Empty;
             ButtonShowTwilioStudioFlowSid.Name = "ButtonShowTwilioStudioFlowSid";
             ButtonShowTwilioStudioFlowSid.TabIndex = 97;
@@ -1650,6 +1662,7 @@ namespace PrineZo
             ButtonShowBrevoApiKey.IsLight = true;
             ButtonShowBrevoApiKey.ForeColor = RockTheme.Header;
             ButtonShowBrevoApiKey.UseVisualStyleBackColor = false;
+            ButtonShowBrevoApiKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowBrevoApiKey_AccessibleName");
             ButtonShowBrevoApiKey.Text = string.Empty;
             ButtonShowBrevoApiKey.Name = "ButtonShowBrevoApiKey";
             ButtonShowBrevoApiKey.TabIndex = 102;
@@ -1742,6 +1755,7 @@ namespace PrineZo
             CheckBoxNotificationPrimary.Size = new Size(900, 32);
             CheckBoxNotificationPrimary.ForeColor = RockTheme.Label;
             CheckBoxNotificationPrimary.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            CheckBoxNotificationPrimary.AccessibleName = Strings.Get("ApplicationSettings_CheckBoxNotificationPrimary_AccessibleName");
             CheckBoxNotificationPrimary.Name = "CheckBoxNotificationPrimary";
             CheckBoxNotificationPrimary.TabIndex = 110;
             //
@@ -1779,6 +1793,7 @@ namespace PrineZo
             CheckBoxCloudNotifications.Size = new Size(900, 32);
             CheckBoxCloudNotifications.ForeColor = RockTheme.Label;
             CheckBoxCloudNotifications.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            CheckBoxCloudNotifications.AccessibleName = Strings.Get("ApplicationSettings_CheckBoxCloudNotifications_AccessibleName");
             CheckBoxCloudNotifications.Name = "CheckBoxCloudNotifications";
             CheckBoxCloudNotifications.TabIndex = 113;
             //
@@ -1875,6 +1890,7 @@ namespace PrineZo
             ButtonShowGoogleCalendarApiKey.IsLight = true;
             ButtonShowGoogleCalendarApiKey.ForeColor = RockTheme.Header;
             ButtonShowGoogleCalendarApiKey.UseVisualStyleBackColor = false;
+            ButtonShowGoogleCalendarApiKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowGoogleCalendarApiKey_AccessibleName");
             ButtonShowGoogleCalendarApiKey.Text = string.Empty;
             ButtonShowGoogleCalendarApiKey.Name = "ButtonShowGoogleCalendarApiKey";
             ButtonShowGoogleCalendarApiKey.TabIndex = 121;
@@ -1946,6 +1962,7 @@ namespace PrineZo
             ButtonShowXaiApiKey.IsLight = true;
             ButtonShowXaiApiKey.ForeColor = RockTheme.Header;
             ButtonShowXaiApiKey.UseVisualStyleBackColor = false;
+            ButtonShowXaiApiKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowXaiApiKey_AccessibleName");
             ButtonShowXaiApiKey.Text = string.Empty;
             ButtonShowXaiApiKey.Name = "ButtonShowXaiApiKey";
             ButtonShowXaiApiKey.TabIndex = 126;
@@ -2168,6 +2185,8 @@ namespace PrineZo
             ButtonStripeGivingExport.IsLight = true;
             ButtonStripeGivingExport.ForeColor = RockTheme.Header;
             ButtonStripeGivingExport.UseVisualStyleBackColor = false;
+            ButtonStripeGivingExport.Text = "Export giving";
+            ButtonStripeGivingExport.AccessibleName = "Export giving";
             ButtonStripeGivingExport.Name = "ButtonStripeGivingExport";
             ButtonStripeGivingExport.TabIndex = 145;
             ButtonStripeGivingExport.Click += ButtonStripeGivingExport_Click;
@@ -2388,6 +2407,7 @@ namespace PrineZo
             ButtonShowMuxStreamKey.IsLight = true;
             ButtonShowMuxStreamKey.ForeColor = RockTheme.Header;
             ButtonShowMuxStreamKey.UseVisualStyleBackColor = false;
+            ButtonShowMuxStreamKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowMuxStreamKey_AccessibleName");
             ButtonShowMuxStreamKey.Text = string.Empty;
             ButtonShowMuxStreamKey.Name = "ButtonShowMuxStreamKey";
             ButtonShowMuxStreamKey.TabIndex = 163;
@@ -2451,6 +2471,7 @@ namespace PrineZo
             ButtonShowMuxTokenID.IsLight = true;
             ButtonShowMuxTokenID.ForeColor = RockTheme.Header;
             ButtonShowMuxTokenID.UseVisualStyleBackColor = false;
+            ButtonShowMuxTokenID.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowMuxTokenID_AccessibleName");
             ButtonShowMuxTokenID.Text = string.Empty;
             ButtonShowMuxTokenID.Name = "ButtonShowMuxTokenID";
             ButtonShowMuxTokenID.TabIndex = 168;
@@ -2491,6 +2512,7 @@ namespace PrineZo
             ButtonShowMuxSecretKey.IsLight = true;
             ButtonShowMuxSecretKey.ForeColor = RockTheme.Header;
             ButtonShowMuxSecretKey.UseVisualStyleBackColor = false;
+            ButtonShowMuxSecretKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowMuxSecretKey_AccessibleName");
             ButtonShowMuxSecretKey.Text = string.Empty;
             ButtonShowMuxSecretKey.Name = "ButtonShowMuxSecretKey";
             ButtonShowMuxSecretKey.TabIndex = 171;
@@ -2504,6 +2526,8 @@ namespace PrineZo
             ButtonTestMuxViewers.IsLight = true;
             ButtonTestMuxViewers.ForeColor = RockTheme.Header;
             ButtonTestMuxViewers.UseVisualStyleBackColor = false;
+            ButtonTestMuxViewers.Text = "Test Mux viewers";
+            ButtonTestMuxViewers.AccessibleName = "Test Mux viewers";
             ButtonTestMuxViewers.Name = "ButtonTestMuxViewers";
             ButtonTestMuxViewers.TabIndex = 172;
             ButtonTestMuxViewers.Click += ButtonTestMuxViewers_Click;
@@ -2594,6 +2618,7 @@ namespace PrineZo
             ButtonShowYouTubeStreamKey.IsLight = true;
             ButtonShowYouTubeStreamKey.ForeColor = RockTheme.Header;
             ButtonShowYouTubeStreamKey.UseVisualStyleBackColor = false;
+            ButtonShowYouTubeStreamKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowYouTubeStreamKey_AccessibleName");
             ButtonShowYouTubeStreamKey.Text = string.Empty;
             ButtonShowYouTubeStreamKey.Name = "ButtonShowYouTubeStreamKey";
             ButtonShowYouTubeStreamKey.TabIndex = 179;
@@ -2730,6 +2755,7 @@ namespace PrineZo
             ButtonShowFacebookStreamKey.IsLight = true;
             ButtonShowFacebookStreamKey.ForeColor = RockTheme.Header;
             ButtonShowFacebookStreamKey.UseVisualStyleBackColor = false;
+            ButtonShowFacebookStreamKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowFacebookStreamKey_AccessibleName");
             ButtonShowFacebookStreamKey.Text = string.Empty;
             ButtonShowFacebookStreamKey.Name = "ButtonShowFacebookStreamKey";
             ButtonShowFacebookStreamKey.TabIndex = 190;
@@ -2866,6 +2892,7 @@ namespace PrineZo
             ButtonShowVimeoStreamKey.IsLight = true;
             ButtonShowVimeoStreamKey.ForeColor = RockTheme.Header;
             ButtonShowVimeoStreamKey.UseVisualStyleBackColor = false;
+            ButtonShowVimeoStreamKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowVimeoStreamKey_AccessibleName");
             ButtonShowVimeoStreamKey.Text = string.Empty;
             ButtonShowVimeoStreamKey.Name = "ButtonShowVimeoStreamKey";
             ButtonShowVimeoStreamKey.TabIndex = 201;
@@ -3036,6 +3063,7 @@ namespace PrineZo
             ButtonShowObsWebSocketPassword.IsLight = true;
             ButtonShowObsWebSocketPassword.ForeColor = RockTheme.Header;
             ButtonShowObsWebSocketPassword.UseVisualStyleBackColor = false;
+            ButtonShowObsWebSocketPassword.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowObsWebSocketPassword_AccessibleName");
             ButtonShowObsWebSocketPassword.Text = string.Empty;
             ButtonShowObsWebSocketPassword.Name = "ButtonShowObsWebSocketPassword";
             ButtonShowObsWebSocketPassword.TabIndex = 215;
@@ -3298,6 +3326,7 @@ namespace PrineZo
             CheckBoxKioskMode.Size = new Size(900, 32);
             CheckBoxKioskMode.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             CheckBoxKioskMode.ForeColor = RockTheme.Label;
+            CheckBoxKioskMode.Text = "Kiosk mode on this PC";
             CheckBoxKioskMode.Name = "CheckBoxKioskMode";
             CheckBoxKioskMode.TabIndex = 237;
             //
@@ -3534,6 +3563,7 @@ namespace PrineZo
             ToggleCheckForUpdatesAtStartup.Size = new Size(900, 32);
             ToggleCheckForUpdatesAtStartup.ForeColor = RockTheme.Label;
             ToggleCheckForUpdatesAtStartup.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            ToggleCheckForUpdatesAtStartup.Text = "Check for updates when LorleVel™ starts";
             ToggleCheckForUpdatesAtStartup.Name = "ToggleCheckForUpdatesAtStartup";
             ToggleCheckForUpdatesAtStartup.TabIndex = 257;
             //
