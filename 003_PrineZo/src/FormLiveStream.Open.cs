@@ -37,6 +37,7 @@ public partial class FormLiveStream
         FillPresentationSoftware();
         FillStreamServices();
         RefreshObsNameBoxes();
+        FillScriptureObsChoices();
         ScriptureListen.StartLive(screenSample);
         RefreshObsSceneOperator();
         ApplyStepGates();
@@ -45,6 +46,26 @@ public partial class FormLiveStream
         {
             ShowSampleStream();
         }
+    }
+
+    /// <summary>Shows the stored slide length and translation without saving them again.</summary>
+    private void FillScriptureObsChoices()
+    {
+        _fillingSlideLimit = true;
+        NumberScriptureSlideCharacters.Value = ScriptureObsShow.SlideLimit();
+        _fillingSlideLimit = false;
+
+        _fillingLiveTranslation = true;
+        string translation = ScriptureObsShow.Translation();
+        for (int i = 0; i < ComboScriptureLiveTranslation.Items.Count; i++)
+        {
+            if (string.Equals(ComboScriptureLiveTranslation.Items[i]?.ToString(), translation, StringComparison.OrdinalIgnoreCase))
+            {
+                ComboScriptureLiveTranslation.SelectedIndex = i;
+                break;
+            }
+        }
+        _fillingLiveTranslation = false;
     }
 
     /// <summary>A separate sample copy for the screen check, closed for real when done.</summary>
@@ -62,7 +83,12 @@ public partial class FormLiveStream
 
     protected override void SetVisibleCore(bool value)
     {
-        if (value && _hiddenForScreenshot && !_screenSample && FormManualScreenshotCapture.IsSessionOpen)
+        // The hold ends with the screenshot session that asked for it.
+        if (!FormManualScreenshotCapture.IsSessionOpen)
+        {
+            _hiddenForScreenshot = false;
+        }
+        else if (value && _hiddenForScreenshot && !_screenSample)
         {
             value = false;
         }
