@@ -1,5 +1,3 @@
-using PrineZo.UI;
-
 namespace PrineZo;
 
 /// <summary>FormLiveStream's construction, the static calls other windows make on it, and the

@@ -14,10 +14,13 @@ public static partial class DemoChurchSeed
     private const string FictionalAddress =
         "(Email LIKE '%@example.org' OR Email LIKE '%@example.com' OR Email LIKE '%@example.net')";
 
-    /// <summary>Removes every person of the demo church who is not on the fictional roster.</summary>
+    /// <summary>Removes every person of the demo church who is not on the fictional roster and has no sign-in.</summary>
     public static void KeepDemoRosterOnly()
     {
-        RunOnDemoDatabase("roster", "DELETE FROM people WHERE NOT " + FictionalAddress + " OR Email IS NULL");
+        // People with a sign-in stay: removing them would remove the demo church's accounts,
+        // the administrator the screenshot pass signs in as among them.
+        RunOnDemoDatabase("roster", "DELETE FROM people WHERE (Email IS NULL OR NOT " + FictionalAddress + ") "
+            + "AND PersonId NOT IN (SELECT person_id FROM users)");
     }
 
     /// <summary>Removes every prayer request of the demo church that is not from a fictional person.</summary>
