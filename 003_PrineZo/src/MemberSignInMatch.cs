@@ -11,4 +11,7 @@ public sealed class MemberSignInMatch
     public string HouseholdName { get; set; } = string.Empty;
 
     public MemberSignInMatchReason Reason { get; set; }
+
+    /// <summary>Same name and same email: the request is this person, so no choice is asked.</summary>
+    public bool IsExact => Reason.HasFlag(MemberSignInMatchReason.Name) && Reason.HasFlag(MemberSignInMatchReason.Email);
 }

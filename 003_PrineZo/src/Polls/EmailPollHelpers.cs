@@ -13,6 +13,10 @@ public sealed class EmailPollAudienceResult
     public IReadOnlyList<EmailPollPerson> Recipients { get; init; } = Array.Empty<EmailPollPerson>();
     /// <summary>A newsletter audience while no newsletter service is connected.</summary>
     public bool NewsletterUnavailable { get; init; }
+    /// <summary>Candidates left out because they did not opt in to e-mail.</summary>
+    public int SkippedNoOptIn { get; init; }
+    /// <summary>Candidates who opted in but have no usable address.</summary>
+    public int SkippedNoEmail { get; init; }
 }
 
 /// <summary>Picks a poll's e-mail recipients.</summary>
@@ -43,9 +47,12 @@ public static class EmailPollAudience
         {
             return new EmailPollAudienceResult { NewsletterUnavailable = true };
         }
+        List<EmailPollPerson> everyone = Everyone(candidates).ToList();
         return new EmailPollAudienceResult
         {
-            Recipients = Everyone(candidates).Where(person => person.EmailOptIn && IsEmail(person.Email)).ToList()
+            Recipients = everyone.Where(person => person.EmailOptIn && IsEmail(person.Email)).ToList(),
+            SkippedNoOptIn = everyone.Count(person => !person.EmailOptIn),
+            SkippedNoEmail = everyone.Count(person => person.EmailOptIn && !IsEmail(person.Email))
         };
     }
 }
