@@ -207,7 +207,7 @@ public class CalendarTests
 // The facility map placer edits copies of the pins; a click on the picture moves the active pin.
 public class CalendarMapPlacerTests
 {
-    [Fact(Skip = "Mono's Windows Forms has no Form.DpiChanged, which RockRowLayout.HookForm hooks (see the README)")]
+    [Fact]
     public void Map_placer_moves_the_active_pin_and_leaves_the_callers_pins_alone()
     {
         using var picture = new Bitmap(200, 100);
