@@ -141,6 +141,11 @@ namespace PrineZo
         public static async Task ExecuteAsync(MySqlConnection connection, string script, IProgress<BackupProgress>? progress, CancellationToken cancellationToken)
         {
             List<string> statements = SqlScript.Split(script);
+            // A routine body may set its own @variables, which the driver would otherwise take for missing parameters,
+            // so the script runs on a copy of the connection that lets them through.
+            var options = new MySqlConnectionStringBuilder(connection.ConnectionString) { AllowUserVariables = true };
+            using MySqlConnection runner = connection.CloneWith(options.ConnectionString);
+            await runner.OpenAsync(cancellationToken).ConfigureAwait(false);
             for (int i = 0; i < statements.Count; i++)
             {
                 cancellationToken.ThrowIfCancellationRequested();
@@ -148,7 +153,7 @@ namespace PrineZo
                 {
                     progress?.Report(new BackupProgress { Phase = "restore", Completed = i, Total = statements.Count, Detail = string.Empty });
                 }
-                using var command = new MySqlCommand(statements[i], connection) { CommandTimeout = 0 };
+                using var command = new MySqlCommand(statements[i], runner) { CommandTimeout = 0 };
                 try
                 {
                     await command.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
@@ -229,7 +234,9 @@ namespace PrineZo
                     for (int c = 0; c < reader.FieldCount; c++)
                     {
                         if (c > 0) chunk.Append(',');
-                        chunk.Append(SqlScript.Literal(reader.GetValue(c)));
+                        object value = reader.GetValue(c);
+                        // An empty binary value has no hex digits to write, so it goes as an empty string.
+                        chunk.Append(value is byte[] { Length: 0 } ? "''" : SqlScript.Literal(value));
                     }
                     chunk.Append(')');
                     rows++;
