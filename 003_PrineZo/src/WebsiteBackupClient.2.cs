@@ -89,13 +89,13 @@ namespace PrineZo
                         byte[] bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                         if (response.StatusCode != HttpStatusCode.PartialContent)
                         {
-                            // The website sent the whole archive: the asked-for piece is cut out of it.
+                            // The website ignored the range and sent the whole archive: everything
+                            // from offset on is handed back at once, so it is not fetched again.
                             long whole = bytes.Length;
                             int start = (int)Math.Min(offset, whole);
-                            int count = (int)Math.Min(Math.Max(length, 1), whole - start);
-                            byte[] piece = new byte[count];
-                            Buffer.BlockCopy(bytes, start, piece, 0, count);
-                            return new WebsiteBackupChunk { Ok = true, Status = status, Total = whole, Bytes = piece };
+                            byte[] rest = new byte[whole - start];
+                            Buffer.BlockCopy(bytes, start, rest, 0, rest.Length);
+                            return new WebsiteBackupChunk { Ok = true, Status = status, Total = whole, Bytes = rest };
                         }
                         return new WebsiteBackupChunk { Ok = true, Status = status, Total = range?.Length ?? offset + bytes.Length, Bytes = bytes };
                     }

@@ -451,4 +451,27 @@ public class LicensingHostedTests
         Assert.False(trial.HasPaid);
         Assert.Equal(HostedSubscriptionStatus.Trialing, trial.Status);
     }
+
+    // ---- Hosted restic snapshots and presentation-package keys --------------------------------
+
+    [Fact]
+    public void Restic_path_belongs_only_to_the_church_whose_whole_folder_it_names()
+    {
+        Assert.Equal("church-12", ResticChurchScope.TagFor(" 12 "));
+        Assert.True(ResticChurchScope.PathBelongsToChurch("/srv/restic/church-12/db.sql", "12"));
+        Assert.True(ResticChurchScope.PathBelongsToChurch(@"C:\copies\church-12\website.zip", "12"));
+        // Another church whose id only starts the same, a climb out with "..", and a blank id.
+        Assert.False(ResticChurchScope.PathBelongsToChurch("/srv/restic/church-123/db.sql", "12"));
+        Assert.False(ResticChurchScope.PathBelongsToChurch("/srv/restic/church-12/../church-13/db.sql", "12"));
+        Assert.False(ResticChurchScope.PathBelongsToChurch("/srv/restic/church-/db.sql", " "));
+    }
+
+    [Fact]
+    public void Presentation_packages_use_the_paired_key_before_the_registered_one()
+    {
+        Assert.False(PresentationPackageAccessRules.HasPackageApiKey(" ", null));
+        Assert.True(PresentationPackageAccessRules.HasPackageApiKey("", "reg-key"));
+        Assert.Equal("paired-key", PresentationPackageAccessRules.ChooseApiKey("paired-key", "reg-key"));
+        Assert.Equal("reg-key", PresentationPackageAccessRules.ChooseApiKey("  ", "reg-key"));
+    }
 }
