@@ -73,7 +73,6 @@ namespace PrineZo
             label14 = new Label();
             TextBoxWordPressAppPassword = new TextBox();
             ButtonShowWordPressAppPassword = new RockPillButton();
-            CardWebsiteFormPages = new RockCardPanel();
             TabPageMail = new TabPage();
             groupBox4 = new RockCardPanel();
             label24 = new Label();
@@ -408,7 +407,7 @@ namespace PrineZo
             // GrouBoxMinistryInformation
             //
             GrouBoxMinistryInformation.BackColor = RockTheme.Card;
-            GrouBoxMinistryInformation.Size = new Size(1016, 872);
+            GrouBoxMinistryInformation.Size = new Size(1016, 876);
             GrouBoxMinistryInformation.Location = new Point(8, 8);
             GrouBoxMinistryInformation.Title = Strings.Get("ApplicationSettings_GrouBoxMinistryInformation_Title");
             GrouBoxMinistryInformation.Name = "GrouBoxMinistryInformation";
@@ -583,7 +582,7 @@ namespace PrineZo
             //
             // label4
             //
-            label4.Location = new Point(20, 360);
+            label4.Location = new Point(20, 372);
             label4.Size = new Size(300, 28);
             label4.AutoEllipsis = true;
             label4.TextAlign = ContentAlignment.MiddleLeft;
@@ -596,7 +595,7 @@ namespace PrineZo
             //
             // TextBoxMinistryEmail
             //
-            TextBoxMinistryEmail.Location = new Point(330, 360);
+            TextBoxMinistryEmail.Location = new Point(330, 372);
             TextBoxMinistryEmail.Size = new Size(520, 28);
             TextBoxMinistryEmail.BackColor = Color.White;
             TextBoxMinistryEmail.ForeColor = Color.Black;
@@ -606,7 +605,7 @@ namespace PrineZo
             //
             // LabelSeniorPastor
             //
-            LabelSeniorPastor.Location = new Point(20, 400);
+            LabelSeniorPastor.Location = new Point(20, 412);
             LabelSeniorPastor.Size = new Size(300, 28);
             LabelSeniorPastor.AutoEllipsis = true;
             LabelSeniorPastor.TextAlign = ContentAlignment.MiddleLeft;
@@ -619,7 +618,7 @@ namespace PrineZo
             //
             // TextBoxSeniorPastor
             //
-            TextBoxSeniorPastor.Location = new Point(330, 400);
+            TextBoxSeniorPastor.Location = new Point(330, 412);
             TextBoxSeniorPastor.Size = new Size(520, 28);
             TextBoxSeniorPastor.BackColor = Color.White;
             TextBoxSeniorPastor.ForeColor = Color.Black;
@@ -629,7 +628,7 @@ namespace PrineZo
             //
             // label8
             //
-            label8.Location = new Point(20, 440);
+            label8.Location = new Point(20, 452);
             label8.Size = new Size(300, 28);
             label8.AutoEllipsis = true;
             label8.TextAlign = ContentAlignment.MiddleLeft;
@@ -642,7 +641,7 @@ namespace PrineZo
             //
             // TextBoxMinistryWebsite
             //
-            TextBoxMinistryWebsite.Location = new Point(330, 440);
+            TextBoxMinistryWebsite.Location = new Point(330, 452);
             TextBoxMinistryWebsite.Size = new Size(520, 28);
             TextBoxMinistryWebsite.BackColor = Color.White;
             TextBoxMinistryWebsite.ForeColor = Color.Black;
@@ -652,7 +651,7 @@ namespace PrineZo
             //
             // LabelMinistryServiceTimes
             //
-            LabelMinistryServiceTimes.Location = new Point(20, 480);
+            LabelMinistryServiceTimes.Location = new Point(20, 492);
             LabelMinistryServiceTimes.Size = new Size(300, 28);
             LabelMinistryServiceTimes.AutoEllipsis = true;
             LabelMinistryServiceTimes.TextAlign = ContentAlignment.MiddleLeft;
@@ -665,7 +664,7 @@ namespace PrineZo
             //
             // TextBoxMinistryServiceTimes
             //
-            TextBoxMinistryServiceTimes.Location = new Point(330, 480);
+            TextBoxMinistryServiceTimes.Location = new Point(330, 492);
             TextBoxMinistryServiceTimes.Size = new Size(520, 56);
             TextBoxMinistryServiceTimes.Multiline = true;
             TextBoxMinistryServiceTimes.BackColor = Color.White;
@@ -676,7 +675,7 @@ namespace PrineZo
             //
             // LabelMinistryWhatWeBelieveUrl
             //
-            LabelMinistryWhatWeBelieveUrl.Location = new Point(20, 548);
+            LabelMinistryWhatWeBelieveUrl.Location = new Point(20, 560);
             LabelMinistryWhatWeBelieveUrl.Size = new Size(300, 28);
             LabelMinistryWhatWeBelieveUrl.AutoEllipsis = true;
             LabelMinistryWhatWeBelieveUrl.TextAlign = ContentAlignment.MiddleLeft;
@@ -689,7 +688,7 @@ namespace PrineZo
             //
             // TextBoxMinistryWhatWeBelieveUrl
             //
-            TextBoxMinistryWhatWeBelieveUrl.Location = new Point(330, 548);
+            TextBoxMinistryWhatWeBelieveUrl.Location = new Point(330, 560);
             TextBoxMinistryWhatWeBelieveUrl.Size = new Size(520, 28);
             TextBoxMinistryWhatWeBelieveUrl.BackColor = Color.White;
             TextBoxMinistryWhatWeBelieveUrl.ForeColor = Color.Black;
@@ -699,7 +698,7 @@ namespace PrineZo
             //
             // LabelMinistryStatementOfFaith
             //
-            LabelMinistryStatementOfFaith.Location = new Point(20, 588);
+            LabelMinistryStatementOfFaith.Location = new Point(20, 600);
             LabelMinistryStatementOfFaith.Size = new Size(300, 28);
             LabelMinistryStatementOfFaith.AutoEllipsis = true;
             LabelMinistryStatementOfFaith.TextAlign = ContentAlignment.MiddleLeft;
@@ -712,7 +711,7 @@ namespace PrineZo
             //
             // TextBoxMinistryStatementOfFaith
             //
-            TextBoxMinistryStatementOfFaith.Location = new Point(330, 588);
+            TextBoxMinistryStatementOfFaith.Location = new Point(330, 600);
             TextBoxMinistryStatementOfFaith.Size = new Size(520, 56);
             TextBoxMinistryStatementOfFaith.Multiline = true;
             TextBoxMinistryStatementOfFaith.BackColor = Color.White;
@@ -723,7 +722,7 @@ namespace PrineZo
             //
             // label83
             //
-            label83.Location = new Point(20, 656);
+            label83.Location = new Point(20, 668);
             label83.Size = new Size(300, 28);
             label83.AutoEllipsis = true;
             label83.TextAlign = ContentAlignment.MiddleLeft;
@@ -736,7 +735,7 @@ namespace PrineZo
             //
             // TextBoxMinistryMissionStatement
             //
-            TextBoxMinistryMissionStatement.Location = new Point(330, 656);
+            TextBoxMinistryMissionStatement.Location = new Point(330, 668);
             TextBoxMinistryMissionStatement.Size = new Size(520, 56);
             TextBoxMinistryMissionStatement.Multiline = true;
             TextBoxMinistryMissionStatement.BackColor = Color.White;
@@ -748,7 +747,7 @@ namespace PrineZo
             //
             // label82
             //
-            label82.Location = new Point(20, 724);
+            label82.Location = new Point(20, 736);
             label82.Size = new Size(300, 28);
             label82.AutoEllipsis = true;
             label82.TextAlign = ContentAlignment.MiddleLeft;
@@ -761,7 +760,7 @@ namespace PrineZo
             //
             // PictureBoxMinistryLogo
             //
-            PictureBoxMinistryLogo.Location = new Point(330, 724);
+            PictureBoxMinistryLogo.Location = new Point(330, 736);
             PictureBoxMinistryLogo.Size = new Size(160, 120);
             PictureBoxMinistryLogo.SizeMode = PictureBoxSizeMode.Zoom;
             PictureBoxMinistryLogo.Cursor = Cursors.Hand;
@@ -964,7 +963,7 @@ namespace PrineZo
             //
             // ButtonTestDatabase
             //
-            ButtonTestDatabase.Location = new Point(20, 256);
+            ButtonTestDatabase.Location = new Point(20, 248);
             ButtonTestDatabase.Size = new Size(260, 40);
             ButtonTestDatabase.Font = new Font("Segoe UI Semibold", 12F);
             ButtonTestDatabase.CenterText = true;
@@ -979,7 +978,7 @@ namespace PrineZo
             //
             // ButtonUseConnection
             //
-            ButtonUseConnection.Location = new Point(290, 256);
+            ButtonUseConnection.Location = new Point(290, 248);
             ButtonUseConnection.Size = new Size(260, 40);
             ButtonUseConnection.Font = new Font("Segoe UI Semibold", 12F);
             ButtonUseConnection.CenterText = true;
@@ -994,7 +993,7 @@ namespace PrineZo
             //
             // ButtonChooseDatabase
             //
-            ButtonChooseDatabase.Location = new Point(560, 256);
+            ButtonChooseDatabase.Location = new Point(560, 248);
             ButtonChooseDatabase.Size = new Size(260, 40);
             ButtonChooseDatabase.Font = new Font("Segoe UI Semibold", 12F);
             ButtonChooseDatabase.CenterText = true;
@@ -1009,7 +1008,7 @@ namespace PrineZo
             //
             // ButtonMemberFieldKey
             //
-            ButtonMemberFieldKey.Location = new Point(20, 304);
+            ButtonMemberFieldKey.Location = new Point(20, 300);
             ButtonMemberFieldKey.Size = new Size(260, 40);
             ButtonMemberFieldKey.Font = new Font("Segoe UI Semibold", 12F);
             ButtonMemberFieldKey.CenterText = true;
@@ -1024,7 +1023,7 @@ namespace PrineZo
             //
             // ButtonDatabaseCopies
             //
-            ButtonDatabaseCopies.Location = new Point(290, 304);
+            ButtonDatabaseCopies.Location = new Point(290, 300);
             ButtonDatabaseCopies.Size = new Size(260, 40);
             ButtonDatabaseCopies.Font = new Font("Segoe UI Semibold", 12F);
             ButtonDatabaseCopies.CenterText = true;
@@ -1037,7 +1036,6 @@ namespace PrineZo
             ButtonDatabaseCopies.TabIndex = 54;
             ButtonDatabaseCopies.Click += ButtonDatabaseCopies_Click;
             TabPageWordPress.Controls.Add(groupBox2);
-            TabPageWordPress.Controls.Add(CardWebsiteFormPages);
             //
             // TabPageWordPress
             //
@@ -1056,7 +1054,7 @@ namespace PrineZo
             // groupBox2
             //
             groupBox2.BackColor = RockTheme.Card;
-            groupBox2.Size = new Size(1016, 144);
+            groupBox2.Size = new Size(1016, 136);
             groupBox2.Location = new Point(8, 8);
             groupBox2.Title = Strings.Get("ApplicationSettings_groupBox2_Title");
             groupBox2.Name = "groupBox2";
@@ -1125,14 +1123,6 @@ namespace PrineZo
             ButtonShowWordPressAppPassword.Text = string.Empty;
             ButtonShowWordPressAppPassword.Name = "ButtonShowWordPressAppPassword";
             ButtonShowWordPressAppPassword.TabIndex = 61;
-            //
-            // CardWebsiteFormPages
-            //
-            CardWebsiteFormPages.BackColor = RockTheme.Card;
-            CardWebsiteFormPages.Location = new Point(8, 164);
-            CardWebsiteFormPages.Title = Strings.Get("ApplicationSettings_CardWebsiteFormPages_Title");
-            CardWebsiteFormPages.Name = "CardWebsiteFormPages";
-            CardWebsiteFormPages.TabIndex = 62;
             TabPageMail.Controls.Add(groupBox4);
             //
             // TabPageMail
@@ -1142,7 +1132,7 @@ namespace PrineZo
             TabPageMail.Padding = new Padding(8);
             TabPageMail.Text = Strings.Get("ApplicationSettings_TabPageMail_Text");
             TabPageMail.Name = "TabPageMail";
-            TabPageMail.TabIndex = 63;
+            TabPageMail.TabIndex = 62;
             groupBox4.Controls.Add(label24);
             groupBox4.Controls.Add(TextBoxSermonNotesEmailUrl);
             groupBox4.Controls.Add(label23);
@@ -1166,11 +1156,11 @@ namespace PrineZo
             // groupBox4
             //
             groupBox4.BackColor = RockTheme.Card;
-            groupBox4.Size = new Size(1016, 432);
+            groupBox4.Size = new Size(1016, 428);
             groupBox4.Location = new Point(8, 8);
             groupBox4.Title = Strings.Get("ApplicationSettings_groupBox4_Title");
             groupBox4.Name = "groupBox4";
-            groupBox4.TabIndex = 64;
+            groupBox4.TabIndex = 63;
             //
             // label24
             //
@@ -1183,7 +1173,7 @@ namespace PrineZo
             label24.ForeColor = RockTheme.Label;
             label24.Text = Strings.Get("ApplicationSettings_label24_Text");
             label24.Name = "label24";
-            label24.TabIndex = 65;
+            label24.TabIndex = 64;
             //
             // TextBoxSermonNotesEmailUrl
             //
@@ -1193,7 +1183,7 @@ namespace PrineZo
             TextBoxSermonNotesEmailUrl.ForeColor = Color.Black;
             TextBoxSermonNotesEmailUrl.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxSermonNotesEmailUrl.Name = "TextBoxSermonNotesEmailUrl";
-            TextBoxSermonNotesEmailUrl.TabIndex = 66;
+            TextBoxSermonNotesEmailUrl.TabIndex = 65;
             //
             // label23
             //
@@ -1206,7 +1196,7 @@ namespace PrineZo
             label23.ForeColor = RockTheme.Label;
             label23.Text = Strings.Get("ApplicationSettings_label23_Text");
             label23.Name = "label23";
-            label23.TabIndex = 67;
+            label23.TabIndex = 66;
             //
             // TextBoxFormsMailbox
             //
@@ -1216,11 +1206,11 @@ namespace PrineZo
             TextBoxFormsMailbox.ForeColor = Color.Black;
             TextBoxFormsMailbox.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxFormsMailbox.Name = "TextBoxFormsMailbox";
-            TextBoxFormsMailbox.TabIndex = 68;
+            TextBoxFormsMailbox.TabIndex = 67;
             //
             // ButtonSyncFormsMailbox
             //
-            ButtonSyncFormsMailbox.Location = new Point(20, 136);
+            ButtonSyncFormsMailbox.Location = new Point(20, 128);
             ButtonSyncFormsMailbox.Size = new Size(260, 40);
             ButtonSyncFormsMailbox.Font = new Font("Segoe UI Semibold", 12F);
             ButtonSyncFormsMailbox.CenterText = true;
@@ -1230,11 +1220,11 @@ namespace PrineZo
             ButtonSyncFormsMailbox.Text = Strings.Get("ApplicationSettings_ButtonSyncFormsMailbox_Text");
             ButtonSyncFormsMailbox.AccessibleName = Strings.Get("ApplicationSettings_ButtonSyncFormsMailbox_Text");
             ButtonSyncFormsMailbox.Name = "ButtonSyncFormsMailbox";
-            ButtonSyncFormsMailbox.TabIndex = 69;
+            ButtonSyncFormsMailbox.TabIndex = 68;
             //
             // label77
             //
-            label77.Location = new Point(20, 176);
+            label77.Location = new Point(20, 180);
             label77.Size = new Size(300, 28);
             label77.AutoEllipsis = true;
             label77.TextAlign = ContentAlignment.MiddleLeft;
@@ -1243,22 +1233,22 @@ namespace PrineZo
             label77.ForeColor = RockTheme.Label;
             label77.Text = Strings.Get("ApplicationSettings_label77_Text");
             label77.Name = "label77";
-            label77.TabIndex = 70;
+            label77.TabIndex = 69;
             //
             // TextBoxFormsMailboxPassword
             //
-            TextBoxFormsMailboxPassword.Location = new Point(330, 176);
+            TextBoxFormsMailboxPassword.Location = new Point(330, 180);
             TextBoxFormsMailboxPassword.Size = new Size(520, 28);
             TextBoxFormsMailboxPassword.BackColor = Color.White;
             TextBoxFormsMailboxPassword.ForeColor = Color.Black;
             TextBoxFormsMailboxPassword.UseSystemPasswordChar = true;
             TextBoxFormsMailboxPassword.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxFormsMailboxPassword.Name = "TextBoxFormsMailboxPassword";
-            TextBoxFormsMailboxPassword.TabIndex = 71;
+            TextBoxFormsMailboxPassword.TabIndex = 70;
             //
             // ButtonShowFormsMailboxPassword
             //
-            ButtonShowFormsMailboxPassword.Location = new Point(860, 176);
+            ButtonShowFormsMailboxPassword.Location = new Point(860, 180);
             ButtonShowFormsMailboxPassword.Size = new Size(44, 28);
             ButtonShowFormsMailboxPassword.Tag = "TextBoxFormsMailboxPassword";
             ButtonShowFormsMailboxPassword.TabStop = false;
@@ -1271,11 +1261,11 @@ namespace PrineZo
             ButtonShowFormsMailboxPassword.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowFormsMailboxPassword_AccessibleName");
             ButtonShowFormsMailboxPassword.Text = string.Empty;
             ButtonShowFormsMailboxPassword.Name = "ButtonShowFormsMailboxPassword";
-            ButtonShowFormsMailboxPassword.TabIndex = 72;
+            ButtonShowFormsMailboxPassword.TabIndex = 71;
             //
             // label22
             //
-            label22.Location = new Point(20, 216);
+            label22.Location = new Point(20, 220);
             label22.Size = new Size(300, 28);
             label22.AutoEllipsis = true;
             label22.TextAlign = ContentAlignment.MiddleLeft;
@@ -1284,21 +1274,21 @@ namespace PrineZo
             label22.ForeColor = RockTheme.Label;
             label22.Text = Strings.Get("ApplicationSettings_label22_Text");
             label22.Name = "label22";
-            label22.TabIndex = 73;
+            label22.TabIndex = 72;
             //
             // TextBoxPrayerRequestsEmailUrl
             //
-            TextBoxPrayerRequestsEmailUrl.Location = new Point(330, 216);
+            TextBoxPrayerRequestsEmailUrl.Location = new Point(330, 220);
             TextBoxPrayerRequestsEmailUrl.Size = new Size(520, 28);
             TextBoxPrayerRequestsEmailUrl.BackColor = Color.White;
             TextBoxPrayerRequestsEmailUrl.ForeColor = Color.Black;
             TextBoxPrayerRequestsEmailUrl.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxPrayerRequestsEmailUrl.Name = "TextBoxPrayerRequestsEmailUrl";
-            TextBoxPrayerRequestsEmailUrl.TabIndex = 74;
+            TextBoxPrayerRequestsEmailUrl.TabIndex = 73;
             //
             // label21
             //
-            label21.Location = new Point(20, 256);
+            label21.Location = new Point(20, 260);
             label21.Size = new Size(300, 28);
             label21.AutoEllipsis = true;
             label21.TextAlign = ContentAlignment.MiddleLeft;
@@ -1307,21 +1297,21 @@ namespace PrineZo
             label21.ForeColor = RockTheme.Label;
             label21.Text = Strings.Get("ApplicationSettings_label21_Text");
             label21.Name = "label21";
-            label21.TabIndex = 75;
+            label21.TabIndex = 74;
             //
             // TextBoxFormsImapHost
             //
-            TextBoxFormsImapHost.Location = new Point(330, 256);
+            TextBoxFormsImapHost.Location = new Point(330, 260);
             TextBoxFormsImapHost.Size = new Size(520, 28);
             TextBoxFormsImapHost.BackColor = Color.White;
             TextBoxFormsImapHost.ForeColor = Color.Black;
             TextBoxFormsImapHost.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxFormsImapHost.Name = "TextBoxFormsImapHost";
-            TextBoxFormsImapHost.TabIndex = 76;
+            TextBoxFormsImapHost.TabIndex = 75;
             //
             // LabelWebmailAddress
             //
-            LabelWebmailAddress.Location = new Point(20, 296);
+            LabelWebmailAddress.Location = new Point(20, 300);
             LabelWebmailAddress.Size = new Size(300, 28);
             LabelWebmailAddress.AutoEllipsis = true;
             LabelWebmailAddress.TextAlign = ContentAlignment.MiddleLeft;
@@ -1330,21 +1320,21 @@ namespace PrineZo
             LabelWebmailAddress.ForeColor = RockTheme.Label;
             LabelWebmailAddress.Text = Strings.Get("ApplicationSettings_LabelWebmailAddress_Text");
             LabelWebmailAddress.Name = "LabelWebmailAddress";
-            LabelWebmailAddress.TabIndex = 77;
+            LabelWebmailAddress.TabIndex = 76;
             //
             // TextBoxWebmailAddress
             //
-            TextBoxWebmailAddress.Location = new Point(330, 296);
+            TextBoxWebmailAddress.Location = new Point(330, 300);
             TextBoxWebmailAddress.Size = new Size(520, 28);
             TextBoxWebmailAddress.BackColor = Color.White;
             TextBoxWebmailAddress.ForeColor = Color.Black;
             TextBoxWebmailAddress.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxWebmailAddress.Name = "TextBoxWebmailAddress";
-            TextBoxWebmailAddress.TabIndex = 78;
+            TextBoxWebmailAddress.TabIndex = 77;
             //
             // label78
             //
-            label78.Location = new Point(20, 336);
+            label78.Location = new Point(20, 340);
             label78.Size = new Size(300, 28);
             label78.AutoEllipsis = true;
             label78.TextAlign = ContentAlignment.MiddleLeft;
@@ -1353,21 +1343,21 @@ namespace PrineZo
             label78.ForeColor = RockTheme.Label;
             label78.Text = Strings.Get("ApplicationSettings_label78_Text");
             label78.Name = "label78";
-            label78.TabIndex = 79;
+            label78.TabIndex = 78;
             //
             // TextBoxFormsImapPort
             //
-            TextBoxFormsImapPort.Location = new Point(330, 336);
+            TextBoxFormsImapPort.Location = new Point(330, 340);
             TextBoxFormsImapPort.Size = new Size(520, 28);
             TextBoxFormsImapPort.BackColor = Color.White;
             TextBoxFormsImapPort.ForeColor = Color.Black;
             TextBoxFormsImapPort.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxFormsImapPort.Name = "TextBoxFormsImapPort";
-            TextBoxFormsImapPort.TabIndex = 80;
+            TextBoxFormsImapPort.TabIndex = 79;
             //
             // LabelNotificationPin
             //
-            LabelNotificationPin.Location = new Point(20, 376);
+            LabelNotificationPin.Location = new Point(20, 380);
             LabelNotificationPin.Size = new Size(300, 28);
             LabelNotificationPin.AutoEllipsis = true;
             LabelNotificationPin.TextAlign = ContentAlignment.MiddleLeft;
@@ -1376,22 +1366,22 @@ namespace PrineZo
             LabelNotificationPin.ForeColor = RockTheme.Label;
             LabelNotificationPin.Text = Strings.Get("ApplicationSettings_LabelNotificationPin_Text");
             LabelNotificationPin.Name = "LabelNotificationPin";
-            LabelNotificationPin.TabIndex = 81;
+            LabelNotificationPin.TabIndex = 80;
             //
             // TextBoxNotificationPin
             //
-            TextBoxNotificationPin.Location = new Point(330, 376);
+            TextBoxNotificationPin.Location = new Point(330, 380);
             TextBoxNotificationPin.Size = new Size(520, 28);
             TextBoxNotificationPin.BackColor = Color.White;
             TextBoxNotificationPin.ForeColor = Color.Black;
             TextBoxNotificationPin.UseSystemPasswordChar = true;
             TextBoxNotificationPin.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxNotificationPin.Name = "TextBoxNotificationPin";
-            TextBoxNotificationPin.TabIndex = 82;
+            TextBoxNotificationPin.TabIndex = 81;
             //
             // ButtonShowNotificationPin
             //
-            ButtonShowNotificationPin.Location = new Point(860, 376);
+            ButtonShowNotificationPin.Location = new Point(860, 380);
             ButtonShowNotificationPin.Size = new Size(44, 28);
             ButtonShowNotificationPin.Tag = "TextBoxNotificationPin";
             ButtonShowNotificationPin.TabStop = false;
@@ -1404,7 +1394,7 @@ namespace PrineZo
             ButtonShowNotificationPin.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowNotificationPin_AccessibleName");
             ButtonShowNotificationPin.Text = string.Empty;
             ButtonShowNotificationPin.Name = "ButtonShowNotificationPin";
-            ButtonShowNotificationPin.TabIndex = 83;
+            ButtonShowNotificationPin.TabIndex = 82;
             TabPageTwilio.Controls.Add(GroupBoxTwilio);
             //
             // TabPageTwilio
@@ -1414,7 +1404,7 @@ namespace PrineZo
             TabPageTwilio.Padding = new Padding(8);
             TabPageTwilio.Text = Strings.Get("ApplicationSettings_TabPageTwilio_Text");
             TabPageTwilio.Name = "TabPageTwilio";
-            TabPageTwilio.TabIndex = 84;
+            TabPageTwilio.TabIndex = 83;
             GroupBoxTwilio.Controls.Add(LabelTwilioAccountSid);
             GroupBoxTwilio.Controls.Add(TextBoxTwilioAccountSid);
             GroupBoxTwilio.Controls.Add(ButtonShowTwilioAccountSid);
@@ -1431,11 +1421,11 @@ namespace PrineZo
             // GroupBoxTwilio
             //
             GroupBoxTwilio.BackColor = RockTheme.Card;
-            GroupBoxTwilio.Size = new Size(1016, 224);
+            GroupBoxTwilio.Size = new Size(1016, 216);
             GroupBoxTwilio.Location = new Point(8, 8);
             GroupBoxTwilio.Title = Strings.Get("ApplicationSettings_GroupBoxTwilio_Title");
             GroupBoxTwilio.Name = "GroupBoxTwilio";
-            GroupBoxTwilio.TabIndex = 85;
+            GroupBoxTwilio.TabIndex = 84;
             //
             // LabelTwilioAccountSid
             //
@@ -1448,7 +1438,7 @@ namespace PrineZo
             LabelTwilioAccountSid.ForeColor = RockTheme.Label;
             LabelTwilioAccountSid.Text = Strings.Get("ApplicationSettings_LabelTwilioAccountSid_Text");
             LabelTwilioAccountSid.Name = "LabelTwilioAccountSid";
-            LabelTwilioAccountSid.TabIndex = 86;
+            LabelTwilioAccountSid.TabIndex = 85;
             //
             // TextBoxTwilioAccountSid
             //
@@ -1459,7 +1449,7 @@ namespace PrineZo
             TextBoxTwilioAccountSid.UseSystemPasswordChar = true;
             TextBoxTwilioAccountSid.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxTwilioAccountSid.Name = "TextBoxTwilioAccountSid";
-            TextBoxTwilioAccountSid.TabIndex = 87;
+            TextBoxTwilioAccountSid.TabIndex = 86;
             //
             // ButtonShowTwilioAccountSid
             //
@@ -1476,7 +1466,7 @@ namespace PrineZo
             ButtonShowTwilioAccountSid.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowTwilioAccountSid_AccessibleName");
             ButtonShowTwilioAccountSid.Text = string.Empty;
             ButtonShowTwilioAccountSid.Name = "ButtonShowTwilioAccountSid";
-            ButtonShowTwilioAccountSid.TabIndex = 88;
+            ButtonShowTwilioAccountSid.TabIndex = 87;
             //
             // LabelTwilioAuthToken
             //
@@ -1489,7 +1479,7 @@ namespace PrineZo
             LabelTwilioAuthToken.ForeColor = RockTheme.Label;
             LabelTwilioAuthToken.Text = Strings.Get("ApplicationSettings_LabelTwilioAuthToken_Text");
             LabelTwilioAuthToken.Name = "LabelTwilioAuthToken";
-            LabelTwilioAuthToken.TabIndex = 89;
+            LabelTwilioAuthToken.TabIndex = 88;
             //
             // TextBoxTwilioAuthToken
             //
@@ -1500,7 +1490,7 @@ namespace PrineZo
             TextBoxTwilioAuthToken.UseSystemPasswordChar = true;
             TextBoxTwilioAuthToken.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxTwilioAuthToken.Name = "TextBoxTwilioAuthToken";
-            TextBoxTwilioAuthToken.TabIndex = 90;
+            TextBoxTwilioAuthToken.TabIndex = 89;
             //
             // ButtonShowTwilioAuthToken
             //
@@ -1517,7 +1507,7 @@ namespace PrineZo
             ButtonShowTwilioAuthToken.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowTwilioAuthToken_AccessibleName");
             ButtonShowTwilioAuthToken.Text = string.Empty;
             ButtonShowTwilioAuthToken.Name = "ButtonShowTwilioAuthToken";
-            ButtonShowTwilioAuthToken.TabIndex = 91;
+            ButtonShowTwilioAuthToken.TabIndex = 90;
             //
             // LabelTwilioFrom
             //
@@ -1530,7 +1520,7 @@ namespace PrineZo
             LabelTwilioFrom.ForeColor = RockTheme.Label;
             LabelTwilioFrom.Text = Strings.Get("ApplicationSettings_LabelTwilioFrom_Text");
             LabelTwilioFrom.Name = "LabelTwilioFrom";
-            LabelTwilioFrom.TabIndex = 92;
+            LabelTwilioFrom.TabIndex = 91;
             //
             // TextBoxTwilioFromPhoneNumber
             //
@@ -1538,9 +1528,10 @@ namespace PrineZo
             TextBoxTwilioFromPhoneNumber.Size = new Size(520, 28);
             TextBoxTwilioFromPhoneNumber.BackColor = Color.White;
             TextBoxTwilioFromPhoneNumber.ForeColor = Color.Black;
+            TextBoxTwilioFromPhoneNumber.UseSystemPasswordChar = true;
             TextBoxTwilioFromPhoneNumber.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxTwilioFromPhoneNumber.Name = "TextBoxTwilioFromPhoneNumber";
-            TextBoxTwilioFromPhoneNumber.TabIndex = 93;
+            TextBoxTwilioFromPhoneNumber.TabIndex = 92;
             //
             // ButtonShowTwilioFromPhoneNumber
             //
@@ -1557,7 +1548,7 @@ namespace PrineZo
             ButtonShowTwilioFromPhoneNumber.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowTwilioFromPhoneNumber_AccessibleName");
             ButtonShowTwilioFromPhoneNumber.Text = string.Empty;
             ButtonShowTwilioFromPhoneNumber.Name = "ButtonShowTwilioFromPhoneNumber";
-            ButtonShowTwilioFromPhoneNumber.TabIndex = 94;
+            ButtonShowTwilioFromPhoneNumber.TabIndex = 93;
             //
             // LabelTwilioStudioFlowSid
             //
@@ -1570,7 +1561,7 @@ namespace PrineZo
             LabelTwilioStudioFlowSid.ForeColor = RockTheme.Label;
             LabelTwilioStudioFlowSid.Text = Strings.Get("ApplicationSettings_LabelTwilioStudioFlowSid_Text");
             LabelTwilioStudioFlowSid.Name = "LabelTwilioStudioFlowSid";
-            LabelTwilioStudioFlowSid.TabIndex = 95;
+            LabelTwilioStudioFlowSid.TabIndex = 94;
             //
             // TextBoxTwilioStudioFlowSid
             //
@@ -1581,7 +1572,7 @@ namespace PrineZo
             TextBoxTwilioStudioFlowSid.UseSystemPasswordChar = true;
             TextBoxTwilioStudioFlowSid.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxTwilioStudioFlowSid.Name = "TextBoxTwilioStudioFlowSid";
-            TextBoxTwilioStudioFlowSid.TabIndex = 96;
+            TextBoxTwilioStudioFlowSid.TabIndex = 95;
             //
             // ButtonShowTwilioStudioFlowSid
             //
@@ -1598,7 +1589,7 @@ namespace PrineZo
             ButtonShowTwilioStudioFlowSid.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowTwilioStudioFlowSid_AccessibleName");
             ButtonShowTwilioStudioFlowSid.Text = string.Empty;
             ButtonShowTwilioStudioFlowSid.Name = "ButtonShowTwilioStudioFlowSid";
-            ButtonShowTwilioStudioFlowSid.TabIndex = 97;
+            ButtonShowTwilioStudioFlowSid.TabIndex = 96;
             TabPageBrevo.Controls.Add(GroupBoxBrevo);
             //
             // TabPageBrevo
@@ -1608,7 +1599,7 @@ namespace PrineZo
             TabPageBrevo.Padding = new Padding(8);
             TabPageBrevo.Text = Strings.Get("ApplicationSettings_TabPageBrevo_Text");
             TabPageBrevo.Name = "TabPageBrevo";
-            TabPageBrevo.TabIndex = 98;
+            TabPageBrevo.TabIndex = 97;
             GroupBoxBrevo.Controls.Add(LabelBrevoApiKey);
             GroupBoxBrevo.Controls.Add(TextBoxBrevoApiKey);
             GroupBoxBrevo.Controls.Add(ButtonShowBrevoApiKey);
@@ -1620,11 +1611,11 @@ namespace PrineZo
             // GroupBoxBrevo
             //
             GroupBoxBrevo.BackColor = RockTheme.Card;
-            GroupBoxBrevo.Size = new Size(1016, 260);
+            GroupBoxBrevo.Size = new Size(1016, 356);
             GroupBoxBrevo.Location = new Point(8, 8);
             GroupBoxBrevo.Title = Strings.Get("ApplicationSettings_GroupBoxBrevo_Title");
             GroupBoxBrevo.Name = "GroupBoxBrevo";
-            GroupBoxBrevo.TabIndex = 99;
+            GroupBoxBrevo.TabIndex = 98;
             //
             // LabelBrevoApiKey
             //
@@ -1637,7 +1628,7 @@ namespace PrineZo
             LabelBrevoApiKey.ForeColor = RockTheme.Label;
             LabelBrevoApiKey.Text = Strings.Get("ApplicationSettings_LabelBrevoApiKey_Text");
             LabelBrevoApiKey.Name = "LabelBrevoApiKey";
-            LabelBrevoApiKey.TabIndex = 100;
+            LabelBrevoApiKey.TabIndex = 99;
             //
             // TextBoxBrevoApiKey
             //
@@ -1648,7 +1639,7 @@ namespace PrineZo
             TextBoxBrevoApiKey.UseSystemPasswordChar = true;
             TextBoxBrevoApiKey.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxBrevoApiKey.Name = "TextBoxBrevoApiKey";
-            TextBoxBrevoApiKey.TabIndex = 101;
+            TextBoxBrevoApiKey.TabIndex = 100;
             //
             // ButtonShowBrevoApiKey
             //
@@ -1665,7 +1656,7 @@ namespace PrineZo
             ButtonShowBrevoApiKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowBrevoApiKey_AccessibleName");
             ButtonShowBrevoApiKey.Text = string.Empty;
             ButtonShowBrevoApiKey.Name = "ButtonShowBrevoApiKey";
-            ButtonShowBrevoApiKey.TabIndex = 102;
+            ButtonShowBrevoApiKey.TabIndex = 101;
             //
             // CheckBoxEmailErrorReports
             //
@@ -1675,39 +1666,39 @@ namespace PrineZo
             CheckBoxEmailErrorReports.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             CheckBoxEmailErrorReports.Text = Strings.Get("ApplicationSettings_CheckBoxEmailErrorReports_Text");
             CheckBoxEmailErrorReports.Name = "CheckBoxEmailErrorReports";
-            CheckBoxEmailErrorReports.TabIndex = 103;
+            CheckBoxEmailErrorReports.TabIndex = 102;
             //
             // CheckBoxSendErrorReportsToSupport
             //
-            CheckBoxSendErrorReportsToSupport.Location = new Point(20, 120);
+            CheckBoxSendErrorReportsToSupport.Location = new Point(20, 132);
             CheckBoxSendErrorReportsToSupport.Size = new Size(900, 32);
             CheckBoxSendErrorReportsToSupport.ForeColor = RockTheme.Label;
             CheckBoxSendErrorReportsToSupport.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             CheckBoxSendErrorReportsToSupport.Text = Strings.Get("ApplicationSettings_CheckBoxSendErrorReportsToSupport_Text");
             CheckBoxSendErrorReportsToSupport.Name = "CheckBoxSendErrorReportsToSupport";
-            CheckBoxSendErrorReportsToSupport.TabIndex = 104;
+            CheckBoxSendErrorReportsToSupport.TabIndex = 103;
             CheckBoxSendErrorReportsToSupport.CheckedChanged += CheckBoxSendErrorReportsToSupport_CheckedChanged;
             //
             // CheckBoxTrackEmail
             //
-            CheckBoxTrackEmail.Location = new Point(20, 152);
+            CheckBoxTrackEmail.Location = new Point(20, 176);
             CheckBoxTrackEmail.Size = new Size(900, 32);
             CheckBoxTrackEmail.ForeColor = RockTheme.Label;
             CheckBoxTrackEmail.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             CheckBoxTrackEmail.Text = Strings.Get("ApplicationSettings_CheckBoxTrackEmail_Text");
             CheckBoxTrackEmail.Name = "CheckBoxTrackEmail";
-            CheckBoxTrackEmail.TabIndex = 105;
+            CheckBoxTrackEmail.TabIndex = 104;
             //
             // LabelTrackEmailNote
             //
-            LabelTrackEmailNote.Location = new Point(20, 184);
             LabelTrackEmailNote.Size = new Size(900, 56);
+            LabelTrackEmailNote.Location = new Point(20, 280);
             LabelTrackEmailNote.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             LabelTrackEmailNote.BackColor = RockTheme.Card;
             LabelTrackEmailNote.ForeColor = RockTheme.Label;
             LabelTrackEmailNote.Text = Strings.Get("ApplicationSettings_LabelTrackEmailNote_Text");
             LabelTrackEmailNote.Name = "LabelTrackEmailNote";
-            LabelTrackEmailNote.TabIndex = 106;
+            LabelTrackEmailNote.TabIndex = 105;
             TabPageNotifications.Controls.Add(GroupBoxNotifications);
             //
             // TabPageNotifications
@@ -1717,7 +1708,7 @@ namespace PrineZo
             TabPageNotifications.Padding = new Padding(8);
             TabPageNotifications.Text = Strings.Get("ApplicationSettings_TabPageNotifications_Text");
             TabPageNotifications.Name = "TabPageNotifications";
-            TabPageNotifications.TabIndex = 107;
+            TabPageNotifications.TabIndex = 106;
             GroupBoxNotifications.Controls.Add(LabelNotificationPrimary);
             GroupBoxNotifications.Controls.Add(CheckBoxNotificationPrimary);
             GroupBoxNotifications.Controls.Add(ButtonOpenOverdueAlerts);
@@ -1730,11 +1721,11 @@ namespace PrineZo
             // GroupBoxNotifications
             //
             GroupBoxNotifications.BackColor = RockTheme.Card;
-            GroupBoxNotifications.Size = new Size(1016, 368);
+            GroupBoxNotifications.Size = new Size(1016, 464);
             GroupBoxNotifications.Location = new Point(8, 8);
             GroupBoxNotifications.Title = Strings.Get("ApplicationSettings_GroupBoxNotifications_Title");
             GroupBoxNotifications.Name = "GroupBoxNotifications";
-            GroupBoxNotifications.TabIndex = 108;
+            GroupBoxNotifications.TabIndex = 107;
             //
             // LabelNotificationPrimary
             //
@@ -1747,7 +1738,7 @@ namespace PrineZo
             LabelNotificationPrimary.ForeColor = RockTheme.Label;
             LabelNotificationPrimary.Text = Strings.Get("ApplicationSettings_LabelNotificationPrimary_Text");
             LabelNotificationPrimary.Name = "LabelNotificationPrimary";
-            LabelNotificationPrimary.TabIndex = 109;
+            LabelNotificationPrimary.TabIndex = 108;
             //
             // CheckBoxNotificationPrimary
             //
@@ -1757,11 +1748,11 @@ namespace PrineZo
             CheckBoxNotificationPrimary.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             CheckBoxNotificationPrimary.AccessibleName = Strings.Get("ApplicationSettings_CheckBoxNotificationPrimary_AccessibleName");
             CheckBoxNotificationPrimary.Name = "CheckBoxNotificationPrimary";
-            CheckBoxNotificationPrimary.TabIndex = 110;
+            CheckBoxNotificationPrimary.TabIndex = 109;
             //
             // ButtonOpenOverdueAlerts
             //
-            ButtonOpenOverdueAlerts.Location = new Point(20, 120);
+            ButtonOpenOverdueAlerts.Location = new Point(20, 132);
             ButtonOpenOverdueAlerts.Size = new Size(260, 40);
             ButtonOpenOverdueAlerts.Font = new Font("Segoe UI Semibold", 12F);
             ButtonOpenOverdueAlerts.CenterText = true;
@@ -1771,12 +1762,12 @@ namespace PrineZo
             ButtonOpenOverdueAlerts.Text = Strings.Get("ApplicationSettings_ButtonOpenOverdueAlerts_Text");
             ButtonOpenOverdueAlerts.AccessibleName = Strings.Get("ApplicationSettings_ButtonOpenOverdueAlerts_Text");
             ButtonOpenOverdueAlerts.Name = "ButtonOpenOverdueAlerts";
-            ButtonOpenOverdueAlerts.TabIndex = 111;
+            ButtonOpenOverdueAlerts.TabIndex = 110;
             ButtonOpenOverdueAlerts.Click += ButtonOpenOverdueAlerts_Click;
             //
             // LabelCloudNotifications
             //
-            LabelCloudNotifications.Location = new Point(20, 160);
+            LabelCloudNotifications.Location = new Point(20, 184);
             LabelCloudNotifications.Size = new Size(300, 28);
             LabelCloudNotifications.AutoEllipsis = true;
             LabelCloudNotifications.TextAlign = ContentAlignment.MiddleLeft;
@@ -1785,21 +1776,21 @@ namespace PrineZo
             LabelCloudNotifications.ForeColor = RockTheme.Label;
             LabelCloudNotifications.Text = Strings.Get("ApplicationSettings_LabelCloudNotifications_Text");
             LabelCloudNotifications.Name = "LabelCloudNotifications";
-            LabelCloudNotifications.TabIndex = 112;
+            LabelCloudNotifications.TabIndex = 111;
             //
             // CheckBoxCloudNotifications
             //
-            CheckBoxCloudNotifications.Location = new Point(20, 200);
+            CheckBoxCloudNotifications.Location = new Point(20, 224);
             CheckBoxCloudNotifications.Size = new Size(900, 32);
             CheckBoxCloudNotifications.ForeColor = RockTheme.Label;
             CheckBoxCloudNotifications.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             CheckBoxCloudNotifications.AccessibleName = Strings.Get("ApplicationSettings_CheckBoxCloudNotifications_AccessibleName");
             CheckBoxCloudNotifications.Name = "CheckBoxCloudNotifications";
-            CheckBoxCloudNotifications.TabIndex = 113;
+            CheckBoxCloudNotifications.TabIndex = 112;
             //
             // ButtonCheckCloudDatabase
             //
-            ButtonCheckCloudDatabase.Location = new Point(20, 232);
+            ButtonCheckCloudDatabase.Location = new Point(20, 268);
             ButtonCheckCloudDatabase.Size = new Size(260, 40);
             ButtonCheckCloudDatabase.Font = new Font("Segoe UI Semibold", 12F);
             ButtonCheckCloudDatabase.CenterText = true;
@@ -1809,28 +1800,28 @@ namespace PrineZo
             ButtonCheckCloudDatabase.Text = Strings.Get("ApplicationSettings_ButtonCheckCloudDatabase_Text");
             ButtonCheckCloudDatabase.AccessibleName = Strings.Get("ApplicationSettings_ButtonCheckCloudDatabase_Text");
             ButtonCheckCloudDatabase.Name = "ButtonCheckCloudDatabase";
-            ButtonCheckCloudDatabase.TabIndex = 114;
+            ButtonCheckCloudDatabase.TabIndex = 113;
             //
             // LabelCloudNotificationStatus
             //
-            LabelCloudNotificationStatus.Location = new Point(20, 272);
+            LabelCloudNotificationStatus.Location = new Point(20, 320);
             LabelCloudNotificationStatus.Size = new Size(900, 56);
             LabelCloudNotificationStatus.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             LabelCloudNotificationStatus.BackColor = RockTheme.Card;
             LabelCloudNotificationStatus.ForeColor = RockTheme.Label;
             LabelCloudNotificationStatus.Name = "LabelCloudNotificationStatus";
-            LabelCloudNotificationStatus.TabIndex = 115;
+            LabelCloudNotificationStatus.TabIndex = 114;
             //
             // LabelNotificationWatcherStatus
             //
-            LabelNotificationWatcherStatus.Location = new Point(20, 292);
+            LabelNotificationWatcherStatus.Location = new Point(20, 388);
             LabelNotificationWatcherStatus.Size = new Size(900, 56);
             LabelNotificationWatcherStatus.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             LabelNotificationWatcherStatus.BackColor = RockTheme.Card;
             LabelNotificationWatcherStatus.ForeColor = RockTheme.Label;
             LabelNotificationWatcherStatus.Text = Strings.Get("ApplicationSettings_LabelNotificationWatcherStatus_Text");
             LabelNotificationWatcherStatus.Name = "LabelNotificationWatcherStatus";
-            LabelNotificationWatcherStatus.TabIndex = 116;
+            LabelNotificationWatcherStatus.TabIndex = 115;
             TabPageGoogle.Controls.Add(GroupBoxGoogleCalendar);
             //
             // TabPageGoogle
@@ -1840,7 +1831,7 @@ namespace PrineZo
             TabPageGoogle.Padding = new Padding(8);
             TabPageGoogle.Text = Strings.Get("ApplicationSettings_TabPageGoogle_Text");
             TabPageGoogle.Name = "TabPageGoogle";
-            TabPageGoogle.TabIndex = 117;
+            TabPageGoogle.TabIndex = 116;
             GroupBoxGoogleCalendar.Controls.Add(LabelGoogleCalendarApiKey);
             GroupBoxGoogleCalendar.Controls.Add(TextBoxGoogleCalendarApiKey);
             GroupBoxGoogleCalendar.Controls.Add(ButtonShowGoogleCalendarApiKey);
@@ -1848,11 +1839,11 @@ namespace PrineZo
             // GroupBoxGoogleCalendar
             //
             GroupBoxGoogleCalendar.BackColor = RockTheme.Card;
-            GroupBoxGoogleCalendar.Size = new Size(1016, 104);
+            GroupBoxGoogleCalendar.Size = new Size(1016, 96);
             GroupBoxGoogleCalendar.Location = new Point(8, 8);
             GroupBoxGoogleCalendar.Title = Strings.Get("ApplicationSettings_GroupBoxGoogleCalendar_Title");
             GroupBoxGoogleCalendar.Name = "GroupBoxGoogleCalendar";
-            GroupBoxGoogleCalendar.TabIndex = 118;
+            GroupBoxGoogleCalendar.TabIndex = 117;
             //
             // LabelGoogleCalendarApiKey
             //
@@ -1865,7 +1856,7 @@ namespace PrineZo
             LabelGoogleCalendarApiKey.ForeColor = RockTheme.Label;
             LabelGoogleCalendarApiKey.Text = Strings.Get("ApplicationSettings_LabelGoogleCalendarApiKey_Text");
             LabelGoogleCalendarApiKey.Name = "LabelGoogleCalendarApiKey";
-            LabelGoogleCalendarApiKey.TabIndex = 119;
+            LabelGoogleCalendarApiKey.TabIndex = 118;
             //
             // TextBoxGoogleCalendarApiKey
             //
@@ -1876,7 +1867,7 @@ namespace PrineZo
             TextBoxGoogleCalendarApiKey.UseSystemPasswordChar = true;
             TextBoxGoogleCalendarApiKey.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxGoogleCalendarApiKey.Name = "TextBoxGoogleCalendarApiKey";
-            TextBoxGoogleCalendarApiKey.TabIndex = 120;
+            TextBoxGoogleCalendarApiKey.TabIndex = 119;
             //
             // ButtonShowGoogleCalendarApiKey
             //
@@ -1893,7 +1884,7 @@ namespace PrineZo
             ButtonShowGoogleCalendarApiKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowGoogleCalendarApiKey_AccessibleName");
             ButtonShowGoogleCalendarApiKey.Text = string.Empty;
             ButtonShowGoogleCalendarApiKey.Name = "ButtonShowGoogleCalendarApiKey";
-            ButtonShowGoogleCalendarApiKey.TabIndex = 121;
+            ButtonShowGoogleCalendarApiKey.TabIndex = 120;
             TabPageOffering.Controls.Add(GroupBoxXai);
             TabPageOffering.Controls.Add(GroupBoxGrokAmountOcr);
             //
@@ -1904,7 +1895,7 @@ namespace PrineZo
             TabPageOffering.Padding = new Padding(8);
             TabPageOffering.Text = Strings.Get("ApplicationSettings_TabPageOffering_Text");
             TabPageOffering.Name = "TabPageOffering";
-            TabPageOffering.TabIndex = 122;
+            TabPageOffering.TabIndex = 121;
             GroupBoxXai.Controls.Add(LabelXaiApiKey);
             GroupBoxXai.Controls.Add(TextBoxXaiApiKey);
             GroupBoxXai.Controls.Add(ButtonShowXaiApiKey);
@@ -1924,7 +1915,7 @@ namespace PrineZo
             GroupBoxXai.Location = new Point(8, 8);
             GroupBoxXai.Title = Strings.Get("ApplicationSettings_GroupBoxXai_Title");
             GroupBoxXai.Name = "GroupBoxXai";
-            GroupBoxXai.TabIndex = 123;
+            GroupBoxXai.TabIndex = 122;
             //
             // LabelXaiApiKey
             //
@@ -1937,7 +1928,7 @@ namespace PrineZo
             LabelXaiApiKey.ForeColor = RockTheme.Label;
             LabelXaiApiKey.Text = Strings.Get("ApplicationSettings_LabelXaiApiKey_Text");
             LabelXaiApiKey.Name = "LabelXaiApiKey";
-            LabelXaiApiKey.TabIndex = 124;
+            LabelXaiApiKey.TabIndex = 123;
             //
             // TextBoxXaiApiKey
             //
@@ -1948,7 +1939,7 @@ namespace PrineZo
             TextBoxXaiApiKey.UseSystemPasswordChar = true;
             TextBoxXaiApiKey.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxXaiApiKey.Name = "TextBoxXaiApiKey";
-            TextBoxXaiApiKey.TabIndex = 125;
+            TextBoxXaiApiKey.TabIndex = 124;
             //
             // ButtonShowXaiApiKey
             //
@@ -1965,11 +1956,11 @@ namespace PrineZo
             ButtonShowXaiApiKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowXaiApiKey_AccessibleName");
             ButtonShowXaiApiKey.Text = string.Empty;
             ButtonShowXaiApiKey.Name = "ButtonShowXaiApiKey";
-            ButtonShowXaiApiKey.TabIndex = 126;
+            ButtonShowXaiApiKey.TabIndex = 125;
             //
             // ButtonTestXaiApiKey
             //
-            ButtonTestXaiApiKey.Location = new Point(20, 96);
+            ButtonTestXaiApiKey.Location = new Point(20, 88);
             ButtonTestXaiApiKey.Size = new Size(260, 40);
             ButtonTestXaiApiKey.Font = new Font("Segoe UI Semibold", 12F);
             ButtonTestXaiApiKey.CenterText = true;
@@ -1979,12 +1970,12 @@ namespace PrineZo
             ButtonTestXaiApiKey.Text = Strings.Get("ApplicationSettings_ButtonTestXaiApiKey_Text");
             ButtonTestXaiApiKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonTestXaiApiKey_Text");
             ButtonTestXaiApiKey.Name = "ButtonTestXaiApiKey";
-            ButtonTestXaiApiKey.TabIndex = 127;
+            ButtonTestXaiApiKey.TabIndex = 126;
             ButtonTestXaiApiKey.Click += ButtonTestXaiApiKey_Click;
             //
             // LabelXaiModel
             //
-            LabelXaiModel.Location = new Point(20, 136);
+            LabelXaiModel.Location = new Point(20, 140);
             LabelXaiModel.Size = new Size(300, 28);
             LabelXaiModel.AutoEllipsis = true;
             LabelXaiModel.TextAlign = ContentAlignment.MiddleLeft;
@@ -1993,21 +1984,21 @@ namespace PrineZo
             LabelXaiModel.ForeColor = RockTheme.Label;
             LabelXaiModel.Text = Strings.Get("ApplicationSettings_LabelXaiModel_Text");
             LabelXaiModel.Name = "LabelXaiModel";
-            LabelXaiModel.TabIndex = 128;
+            LabelXaiModel.TabIndex = 127;
             //
             // TextBoxXaiModel
             //
-            TextBoxXaiModel.Location = new Point(330, 136);
+            TextBoxXaiModel.Location = new Point(330, 140);
             TextBoxXaiModel.Size = new Size(520, 28);
             TextBoxXaiModel.BackColor = Color.White;
             TextBoxXaiModel.ForeColor = Color.Black;
             TextBoxXaiModel.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxXaiModel.Name = "TextBoxXaiModel";
-            TextBoxXaiModel.TabIndex = 129;
+            TextBoxXaiModel.TabIndex = 128;
             //
             // LabelDictation
             //
-            LabelDictation.Location = new Point(20, 176);
+            LabelDictation.Location = new Point(20, 180);
             LabelDictation.Size = new Size(300, 28);
             LabelDictation.AutoEllipsis = true;
             LabelDictation.TextAlign = ContentAlignment.MiddleLeft;
@@ -2016,20 +2007,20 @@ namespace PrineZo
             LabelDictation.ForeColor = RockTheme.Label;
             LabelDictation.Text = Strings.Get("ApplicationSettings_LabelDictation_Text");
             LabelDictation.Name = "LabelDictation";
-            LabelDictation.TabIndex = 130;
+            LabelDictation.TabIndex = 129;
             //
             // ComboBoxDictationEngine
             //
-            ComboBoxDictationEngine.Location = new Point(330, 176);
+            ComboBoxDictationEngine.Location = new Point(330, 180);
             ComboBoxDictationEngine.Size = new Size(520, 28);
             ComboBoxDictationEngine.DropDownStyle = ComboBoxStyle.DropDownList;
             ComboBoxDictationEngine.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             ComboBoxDictationEngine.Name = "ComboBoxDictationEngine";
-            ComboBoxDictationEngine.TabIndex = 131;
+            ComboBoxDictationEngine.TabIndex = 130;
             //
             // LabelAnnouncementEngine
             //
-            LabelAnnouncementEngine.Location = new Point(20, 216);
+            LabelAnnouncementEngine.Location = new Point(20, 220);
             LabelAnnouncementEngine.Size = new Size(300, 28);
             LabelAnnouncementEngine.AutoEllipsis = true;
             LabelAnnouncementEngine.TextAlign = ContentAlignment.MiddleLeft;
@@ -2038,20 +2029,20 @@ namespace PrineZo
             LabelAnnouncementEngine.ForeColor = RockTheme.Label;
             LabelAnnouncementEngine.Text = Strings.Get("ApplicationSettings_LabelAnnouncementEngine_Text");
             LabelAnnouncementEngine.Name = "LabelAnnouncementEngine";
-            LabelAnnouncementEngine.TabIndex = 132;
+            LabelAnnouncementEngine.TabIndex = 131;
             //
             // ComboBoxAnnouncementEngine
             //
-            ComboBoxAnnouncementEngine.Location = new Point(330, 216);
+            ComboBoxAnnouncementEngine.Location = new Point(330, 220);
             ComboBoxAnnouncementEngine.Size = new Size(520, 28);
             ComboBoxAnnouncementEngine.DropDownStyle = ComboBoxStyle.DropDownList;
             ComboBoxAnnouncementEngine.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             ComboBoxAnnouncementEngine.Name = "ComboBoxAnnouncementEngine";
-            ComboBoxAnnouncementEngine.TabIndex = 133;
+            ComboBoxAnnouncementEngine.TabIndex = 132;
             //
             // ButtonAiFeatures
             //
-            ButtonAiFeatures.Location = new Point(20, 264);
+            ButtonAiFeatures.Location = new Point(20, 260);
             ButtonAiFeatures.Size = new Size(260, 40);
             ButtonAiFeatures.Font = new Font("Segoe UI Semibold", 12F);
             ButtonAiFeatures.CenterText = true;
@@ -2061,7 +2052,7 @@ namespace PrineZo
             ButtonAiFeatures.Text = Strings.Get("ApplicationSettings_ButtonAiFeatures_Text");
             ButtonAiFeatures.AccessibleName = Strings.Get("ApplicationSettings_ButtonAiFeatures_Text");
             ButtonAiFeatures.Name = "ButtonAiFeatures";
-            ButtonAiFeatures.TabIndex = 134;
+            ButtonAiFeatures.TabIndex = 133;
             ButtonAiFeatures.Click += ButtonAiFeatures_Click;
             GroupBoxGrokAmountOcr.Controls.Add(CheckBoxUseGrokVisionForCheckAmounts);
             GroupBoxGrokAmountOcr.Controls.Add(LabelGrokAmountOcrHelp);
@@ -2070,11 +2061,11 @@ namespace PrineZo
             // GroupBoxGrokAmountOcr
             //
             GroupBoxGrokAmountOcr.BackColor = RockTheme.Card;
-            GroupBoxGrokAmountOcr.Size = new Size(1016, 176);
+            GroupBoxGrokAmountOcr.Size = new Size(1016, 236);
             GroupBoxGrokAmountOcr.Location = new Point(8, 340);
             GroupBoxGrokAmountOcr.Title = Strings.Get("ApplicationSettings_GroupBoxGrokAmountOcr_Title");
             GroupBoxGrokAmountOcr.Name = "GroupBoxGrokAmountOcr";
-            GroupBoxGrokAmountOcr.TabIndex = 135;
+            GroupBoxGrokAmountOcr.TabIndex = 134;
             //
             // CheckBoxUseGrokVisionForCheckAmounts
             //
@@ -2084,28 +2075,28 @@ namespace PrineZo
             CheckBoxUseGrokVisionForCheckAmounts.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             CheckBoxUseGrokVisionForCheckAmounts.Text = Strings.Get("ApplicationSettings_CheckBoxUseGrokVisionForCheckAmounts_Text");
             CheckBoxUseGrokVisionForCheckAmounts.Name = "CheckBoxUseGrokVisionForCheckAmounts";
-            CheckBoxUseGrokVisionForCheckAmounts.TabIndex = 136;
+            CheckBoxUseGrokVisionForCheckAmounts.TabIndex = 135;
             //
             // LabelGrokAmountOcrHelp
             //
-            LabelGrokAmountOcrHelp.Location = new Point(20, 80);
+            LabelGrokAmountOcrHelp.Location = new Point(20, 92);
             LabelGrokAmountOcrHelp.Size = new Size(900, 56);
             LabelGrokAmountOcrHelp.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             LabelGrokAmountOcrHelp.BackColor = RockTheme.Card;
             LabelGrokAmountOcrHelp.ForeColor = RockTheme.Label;
             LabelGrokAmountOcrHelp.Name = "LabelGrokAmountOcrHelp";
-            LabelGrokAmountOcrHelp.TabIndex = 137;
+            LabelGrokAmountOcrHelp.TabIndex = 136;
             //
             // LabelOfferingXaiNote
             //
-            LabelOfferingXaiNote.Location = new Point(20, 100);
+            LabelOfferingXaiNote.Location = new Point(20, 160);
             LabelOfferingXaiNote.Size = new Size(900, 56);
             LabelOfferingXaiNote.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             LabelOfferingXaiNote.BackColor = RockTheme.Card;
             LabelOfferingXaiNote.ForeColor = RockTheme.Label;
             LabelOfferingXaiNote.Text = Strings.Get("ApplicationSettings_LabelOfferingXaiNote_Text");
             LabelOfferingXaiNote.Name = "LabelOfferingXaiNote";
-            LabelOfferingXaiNote.TabIndex = 138;
+            LabelOfferingXaiNote.TabIndex = 137;
             TabPageOfferingSettings.Controls.Add(GroupBoxStripeGiving);
             //
             // TabPageOfferingSettings
@@ -2115,7 +2106,7 @@ namespace PrineZo
             TabPageOfferingSettings.Padding = new Padding(8);
             TabPageOfferingSettings.Text = Strings.Get("ApplicationSettings_TabPageOfferingSettings_Text");
             TabPageOfferingSettings.Name = "TabPageOfferingSettings";
-            TabPageOfferingSettings.TabIndex = 139;
+            TabPageOfferingSettings.TabIndex = 138;
             GroupBoxStripeGiving.Controls.Add(LabelStripeFee);
             GroupBoxStripeGiving.Controls.Add(LabelStripeMerchant);
             GroupBoxStripeGiving.Controls.Add(LabelStripeGross);
@@ -2125,11 +2116,11 @@ namespace PrineZo
             // GroupBoxStripeGiving
             //
             GroupBoxStripeGiving.BackColor = RockTheme.Card;
-            GroupBoxStripeGiving.Size = new Size(1016, 164);
+            GroupBoxStripeGiving.Size = new Size(1016, 312);
             GroupBoxStripeGiving.Location = new Point(8, 8);
             GroupBoxStripeGiving.Title = Strings.Get("ApplicationSettings_GroupBoxStripeGiving_Title");
             GroupBoxStripeGiving.Name = "GroupBoxStripeGiving";
-            GroupBoxStripeGiving.TabIndex = 140;
+            GroupBoxStripeGiving.TabIndex = 139;
             //
             // LabelStripeFee
             //
@@ -2139,31 +2130,31 @@ namespace PrineZo
             LabelStripeFee.BackColor = RockTheme.Card;
             LabelStripeFee.ForeColor = RockTheme.Label;
             LabelStripeFee.Name = "LabelStripeFee";
-            LabelStripeFee.TabIndex = 141;
+            LabelStripeFee.TabIndex = 140;
             //
             // LabelStripeMerchant
             //
-            LabelStripeMerchant.Location = new Point(20, 68);
+            LabelStripeMerchant.Location = new Point(20, 116);
             LabelStripeMerchant.Size = new Size(900, 56);
             LabelStripeMerchant.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             LabelStripeMerchant.BackColor = RockTheme.Card;
             LabelStripeMerchant.ForeColor = RockTheme.Label;
             LabelStripeMerchant.Name = "LabelStripeMerchant";
-            LabelStripeMerchant.TabIndex = 142;
+            LabelStripeMerchant.TabIndex = 141;
             //
             // LabelStripeGross
             //
-            LabelStripeGross.Location = new Point(20, 88);
+            LabelStripeGross.Location = new Point(20, 184);
             LabelStripeGross.Size = new Size(900, 56);
             LabelStripeGross.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             LabelStripeGross.BackColor = RockTheme.Card;
             LabelStripeGross.ForeColor = RockTheme.Label;
             LabelStripeGross.Name = "LabelStripeGross";
-            LabelStripeGross.TabIndex = 143;
+            LabelStripeGross.TabIndex = 142;
             //
             // ButtonStripeGivingSetup
             //
-            ButtonStripeGivingSetup.Location = new Point(20, 108);
+            ButtonStripeGivingSetup.Location = new Point(20, 252);
             ButtonStripeGivingSetup.Size = new Size(260, 40);
             ButtonStripeGivingSetup.Font = new Font("Segoe UI Semibold", 12F);
             ButtonStripeGivingSetup.CenterText = true;
@@ -2173,12 +2164,12 @@ namespace PrineZo
             ButtonStripeGivingSetup.Text = Strings.Get("ApplicationSettings_ButtonStripeGivingSetup_Text");
             ButtonStripeGivingSetup.AccessibleName = Strings.Get("ApplicationSettings_ButtonStripeGivingSetup_Text");
             ButtonStripeGivingSetup.Name = "ButtonStripeGivingSetup";
-            ButtonStripeGivingSetup.TabIndex = 144;
+            ButtonStripeGivingSetup.TabIndex = 143;
             ButtonStripeGivingSetup.Click += ButtonStripeGivingSetup_Click;
             //
             // ButtonStripeGivingExport
             //
-            ButtonStripeGivingExport.Location = new Point(290, 108);
+            ButtonStripeGivingExport.Location = new Point(290, 252);
             ButtonStripeGivingExport.Size = new Size(260, 40);
             ButtonStripeGivingExport.Font = new Font("Segoe UI Semibold", 12F);
             ButtonStripeGivingExport.CenterText = true;
@@ -2188,7 +2179,7 @@ namespace PrineZo
             ButtonStripeGivingExport.Text = "Export giving";
             ButtonStripeGivingExport.AccessibleName = "Export giving";
             ButtonStripeGivingExport.Name = "ButtonStripeGivingExport";
-            ButtonStripeGivingExport.TabIndex = 145;
+            ButtonStripeGivingExport.TabIndex = 144;
             ButtonStripeGivingExport.Click += ButtonStripeGivingExport_Click;
             TabPageStream.Controls.Add(PanelStream);
             //
@@ -2199,7 +2190,7 @@ namespace PrineZo
             TabPageStream.Padding = new Padding(8);
             TabPageStream.Text = Strings.Get("ApplicationSettings_TabPageStream_Text");
             TabPageStream.Name = "TabPageStream";
-            TabPageStream.TabIndex = 146;
+            TabPageStream.TabIndex = 145;
             PanelStream.Controls.Add(LabelStreamServices);
             PanelStream.Controls.Add(CheckBoxStreamMux);
             PanelStream.Controls.Add(CheckBoxStreamYouTube);
@@ -2216,7 +2207,7 @@ namespace PrineZo
             PanelStream.AutoScroll = true;
             PanelStream.BackColor = RockTheme.Page;
             PanelStream.Name = "PanelStream";
-            PanelStream.TabIndex = 147;
+            PanelStream.TabIndex = 146;
             //
             // LabelStreamServices
             //
@@ -2229,7 +2220,7 @@ namespace PrineZo
             LabelStreamServices.ForeColor = RockTheme.Label;
             LabelStreamServices.Text = Strings.Get("ApplicationSettings_LabelStreamServices_Text");
             LabelStreamServices.Name = "LabelStreamServices";
-            LabelStreamServices.TabIndex = 148;
+            LabelStreamServices.TabIndex = 147;
             //
             // CheckBoxStreamMux
             //
@@ -2239,41 +2230,41 @@ namespace PrineZo
             CheckBoxStreamMux.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             CheckBoxStreamMux.Text = Strings.Get("ApplicationSettings_CheckBoxStreamMux_Text");
             CheckBoxStreamMux.Name = "CheckBoxStreamMux";
-            CheckBoxStreamMux.TabIndex = 149;
+            CheckBoxStreamMux.TabIndex = 148;
             //
             // CheckBoxStreamYouTube
             //
-            CheckBoxStreamYouTube.Location = new Point(20, 88);
+            CheckBoxStreamYouTube.Location = new Point(20, 100);
             CheckBoxStreamYouTube.Size = new Size(900, 32);
             CheckBoxStreamYouTube.ForeColor = RockTheme.Label;
             CheckBoxStreamYouTube.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             CheckBoxStreamYouTube.Text = Strings.Get("ApplicationSettings_CheckBoxStreamYouTube_Text");
             CheckBoxStreamYouTube.Name = "CheckBoxStreamYouTube";
-            CheckBoxStreamYouTube.TabIndex = 150;
+            CheckBoxStreamYouTube.TabIndex = 149;
             //
             // CheckBoxStreamFacebook
             //
-            CheckBoxStreamFacebook.Location = new Point(20, 120);
+            CheckBoxStreamFacebook.Location = new Point(20, 144);
             CheckBoxStreamFacebook.Size = new Size(900, 32);
             CheckBoxStreamFacebook.ForeColor = RockTheme.Label;
             CheckBoxStreamFacebook.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             CheckBoxStreamFacebook.Text = Strings.Get("ApplicationSettings_CheckBoxStreamFacebook_Text");
             CheckBoxStreamFacebook.Name = "CheckBoxStreamFacebook";
-            CheckBoxStreamFacebook.TabIndex = 151;
+            CheckBoxStreamFacebook.TabIndex = 150;
             //
             // CheckBoxStreamVimeo
             //
-            CheckBoxStreamVimeo.Location = new Point(20, 152);
+            CheckBoxStreamVimeo.Location = new Point(20, 188);
             CheckBoxStreamVimeo.Size = new Size(900, 32);
             CheckBoxStreamVimeo.ForeColor = RockTheme.Label;
             CheckBoxStreamVimeo.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             CheckBoxStreamVimeo.Text = Strings.Get("ApplicationSettings_CheckBoxStreamVimeo_Text");
             CheckBoxStreamVimeo.Name = "CheckBoxStreamVimeo";
-            CheckBoxStreamVimeo.TabIndex = 152;
+            CheckBoxStreamVimeo.TabIndex = 151;
             //
             // LabelActiveStreamService
             //
-            LabelActiveStreamService.Location = new Point(20, 184);
+            LabelActiveStreamService.Location = new Point(20, 232);
             LabelActiveStreamService.Size = new Size(300, 28);
             LabelActiveStreamService.AutoEllipsis = true;
             LabelActiveStreamService.TextAlign = ContentAlignment.MiddleLeft;
@@ -2282,26 +2273,26 @@ namespace PrineZo
             LabelActiveStreamService.ForeColor = RockTheme.Label;
             LabelActiveStreamService.Text = Strings.Get("ApplicationSettings_LabelActiveStreamService_Text");
             LabelActiveStreamService.Name = "LabelActiveStreamService";
-            LabelActiveStreamService.TabIndex = 153;
+            LabelActiveStreamService.TabIndex = 152;
             //
             // ComboBoxActiveStreamProvider
             //
-            ComboBoxActiveStreamProvider.Location = new Point(330, 184);
+            ComboBoxActiveStreamProvider.Location = new Point(330, 232);
             ComboBoxActiveStreamProvider.Size = new Size(520, 28);
             ComboBoxActiveStreamProvider.DropDownStyle = ComboBoxStyle.DropDownList;
             ComboBoxActiveStreamProvider.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             ComboBoxActiveStreamProvider.Name = "ComboBoxActiveStreamProvider";
-            ComboBoxActiveStreamProvider.TabIndex = 154;
+            ComboBoxActiveStreamProvider.TabIndex = 153;
             //
             // LabelObsSyncStatus
             //
-            LabelObsSyncStatus.Location = new Point(20, 224);
+            LabelObsSyncStatus.Location = new Point(20, 272);
             LabelObsSyncStatus.Size = new Size(900, 56);
             LabelObsSyncStatus.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             LabelObsSyncStatus.BackColor = RockTheme.Card;
             LabelObsSyncStatus.ForeColor = RockTheme.Label;
             LabelObsSyncStatus.Name = "LabelObsSyncStatus";
-            LabelObsSyncStatus.TabIndex = 155;
+            LabelObsSyncStatus.TabIndex = 154;
             tabControl1.Controls.Add(TabPageMuxCom);
             tabControl1.Controls.Add(TabPageYouTube);
             tabControl1.Controls.Add(TabPageFacebook);
@@ -2309,11 +2300,11 @@ namespace PrineZo
             //
             // tabControl1
             //
-            tabControl1.Location = new Point(8, 296);
+            tabControl1.Location = new Point(8, 340);
             tabControl1.Size = new Size(1016, 560);
             tabControl1.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             tabControl1.Name = "tabControl1";
-            tabControl1.TabIndex = 156;
+            tabControl1.TabIndex = 155;
             TabPageMuxCom.Controls.Add(groupBox5);
             //
             // TabPageMuxCom
@@ -2323,7 +2314,7 @@ namespace PrineZo
             TabPageMuxCom.Padding = new Padding(8);
             TabPageMuxCom.Text = Strings.Get("ApplicationSettings_TabPageMuxCom_Text");
             TabPageMuxCom.Name = "TabPageMuxCom";
-            TabPageMuxCom.TabIndex = 157;
+            TabPageMuxCom.TabIndex = 156;
             groupBox5.Controls.Add(LabelMuxIngestUrl);
             groupBox5.Controls.Add(TextBoxMuxIngestUrl);
             groupBox5.Controls.Add(LabelMuxStreamKey);
@@ -2342,11 +2333,11 @@ namespace PrineZo
             // groupBox5
             //
             groupBox5.BackColor = RockTheme.Card;
-            groupBox5.Size = new Size(1016, 312);
+            groupBox5.Size = new Size(1016, 308);
             groupBox5.Location = new Point(8, 8);
             groupBox5.Title = Strings.Get("ApplicationSettings_groupBox5_Title");
             groupBox5.Name = "groupBox5";
-            groupBox5.TabIndex = 158;
+            groupBox5.TabIndex = 157;
             //
             // LabelMuxIngestUrl
             //
@@ -2359,7 +2350,7 @@ namespace PrineZo
             LabelMuxIngestUrl.ForeColor = RockTheme.Label;
             LabelMuxIngestUrl.Text = Strings.Get("ApplicationSettings_LabelMuxIngestUrl_Text");
             LabelMuxIngestUrl.Name = "LabelMuxIngestUrl";
-            LabelMuxIngestUrl.TabIndex = 159;
+            LabelMuxIngestUrl.TabIndex = 158;
             //
             // TextBoxMuxIngestUrl
             //
@@ -2369,7 +2360,7 @@ namespace PrineZo
             TextBoxMuxIngestUrl.ForeColor = Color.Black;
             TextBoxMuxIngestUrl.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxMuxIngestUrl.Name = "TextBoxMuxIngestUrl";
-            TextBoxMuxIngestUrl.TabIndex = 160;
+            TextBoxMuxIngestUrl.TabIndex = 159;
             //
             // LabelMuxStreamKey
             //
@@ -2382,7 +2373,7 @@ namespace PrineZo
             LabelMuxStreamKey.ForeColor = RockTheme.Label;
             LabelMuxStreamKey.Text = Strings.Get("ApplicationSettings_LabelMuxStreamKey_Text");
             LabelMuxStreamKey.Name = "LabelMuxStreamKey";
-            LabelMuxStreamKey.TabIndex = 161;
+            LabelMuxStreamKey.TabIndex = 160;
             //
             // TextBoxMuxStreamKey
             //
@@ -2393,7 +2384,7 @@ namespace PrineZo
             TextBoxMuxStreamKey.UseSystemPasswordChar = true;
             TextBoxMuxStreamKey.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxMuxStreamKey.Name = "TextBoxMuxStreamKey";
-            TextBoxMuxStreamKey.TabIndex = 162;
+            TextBoxMuxStreamKey.TabIndex = 161;
             //
             // ButtonShowMuxStreamKey
             //
@@ -2410,7 +2401,7 @@ namespace PrineZo
             ButtonShowMuxStreamKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowMuxStreamKey_AccessibleName");
             ButtonShowMuxStreamKey.Text = string.Empty;
             ButtonShowMuxStreamKey.Name = "ButtonShowMuxStreamKey";
-            ButtonShowMuxStreamKey.TabIndex = 163;
+            ButtonShowMuxStreamKey.TabIndex = 162;
             //
             // LabelMuxPlaybackId
             //
@@ -2423,7 +2414,7 @@ namespace PrineZo
             LabelMuxPlaybackId.ForeColor = RockTheme.Label;
             LabelMuxPlaybackId.Text = Strings.Get("ApplicationSettings_LabelMuxPlaybackId_Text");
             LabelMuxPlaybackId.Name = "LabelMuxPlaybackId";
-            LabelMuxPlaybackId.TabIndex = 164;
+            LabelMuxPlaybackId.TabIndex = 163;
             //
             // TextBoxMuxPlaybackId
             //
@@ -2433,7 +2424,7 @@ namespace PrineZo
             TextBoxMuxPlaybackId.ForeColor = Color.Black;
             TextBoxMuxPlaybackId.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxMuxPlaybackId.Name = "TextBoxMuxPlaybackId";
-            TextBoxMuxPlaybackId.TabIndex = 165;
+            TextBoxMuxPlaybackId.TabIndex = 164;
             //
             // label31
             //
@@ -2446,7 +2437,7 @@ namespace PrineZo
             label31.ForeColor = RockTheme.Label;
             label31.Text = Strings.Get("ApplicationSettings_label31_Text");
             label31.Name = "label31";
-            label31.TabIndex = 166;
+            label31.TabIndex = 165;
             //
             // TextBoxMuxTokenID
             //
@@ -2457,7 +2448,7 @@ namespace PrineZo
             TextBoxMuxTokenID.UseSystemPasswordChar = true;
             TextBoxMuxTokenID.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxMuxTokenID.Name = "TextBoxMuxTokenID";
-            TextBoxMuxTokenID.TabIndex = 167;
+            TextBoxMuxTokenID.TabIndex = 166;
             //
             // ButtonShowMuxTokenID
             //
@@ -2474,7 +2465,7 @@ namespace PrineZo
             ButtonShowMuxTokenID.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowMuxTokenID_AccessibleName");
             ButtonShowMuxTokenID.Text = string.Empty;
             ButtonShowMuxTokenID.Name = "ButtonShowMuxTokenID";
-            ButtonShowMuxTokenID.TabIndex = 168;
+            ButtonShowMuxTokenID.TabIndex = 167;
             //
             // label30
             //
@@ -2487,7 +2478,7 @@ namespace PrineZo
             label30.ForeColor = RockTheme.Label;
             label30.Text = Strings.Get("ApplicationSettings_label30_Text");
             label30.Name = "label30";
-            label30.TabIndex = 169;
+            label30.TabIndex = 168;
             //
             // TextBoxMuxSecretKey
             //
@@ -2498,7 +2489,7 @@ namespace PrineZo
             TextBoxMuxSecretKey.UseSystemPasswordChar = true;
             TextBoxMuxSecretKey.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxMuxSecretKey.Name = "TextBoxMuxSecretKey";
-            TextBoxMuxSecretKey.TabIndex = 170;
+            TextBoxMuxSecretKey.TabIndex = 169;
             //
             // ButtonShowMuxSecretKey
             //
@@ -2515,11 +2506,11 @@ namespace PrineZo
             ButtonShowMuxSecretKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowMuxSecretKey_AccessibleName");
             ButtonShowMuxSecretKey.Text = string.Empty;
             ButtonShowMuxSecretKey.Name = "ButtonShowMuxSecretKey";
-            ButtonShowMuxSecretKey.TabIndex = 171;
+            ButtonShowMuxSecretKey.TabIndex = 170;
             //
             // ButtonTestMuxViewers
             //
-            ButtonTestMuxViewers.Location = new Point(20, 256);
+            ButtonTestMuxViewers.Location = new Point(20, 248);
             ButtonTestMuxViewers.Size = new Size(260, 40);
             ButtonTestMuxViewers.Font = new Font("Segoe UI Semibold", 12F);
             ButtonTestMuxViewers.CenterText = true;
@@ -2529,7 +2520,7 @@ namespace PrineZo
             ButtonTestMuxViewers.Text = "Test Mux viewers";
             ButtonTestMuxViewers.AccessibleName = "Test Mux viewers";
             ButtonTestMuxViewers.Name = "ButtonTestMuxViewers";
-            ButtonTestMuxViewers.TabIndex = 172;
+            ButtonTestMuxViewers.TabIndex = 171;
             ButtonTestMuxViewers.Click += ButtonTestMuxViewers_Click;
             TabPageYouTube.Controls.Add(GroupBoxYouTube);
             //
@@ -2540,7 +2531,7 @@ namespace PrineZo
             TabPageYouTube.Padding = new Padding(8);
             TabPageYouTube.Text = Strings.Get("ApplicationSettings_TabPageYouTube_Text");
             TabPageYouTube.Name = "TabPageYouTube";
-            TabPageYouTube.TabIndex = 173;
+            TabPageYouTube.TabIndex = 172;
             GroupBoxYouTube.Controls.Add(LabelYouTubeIngestUrl);
             GroupBoxYouTube.Controls.Add(TextBoxYouTubeIngestUrl);
             GroupBoxYouTube.Controls.Add(LabelYouTubeStreamKey);
@@ -2557,7 +2548,7 @@ namespace PrineZo
             GroupBoxYouTube.Size = new Size(1016, 284);
             GroupBoxYouTube.Location = new Point(8, 8);
             GroupBoxYouTube.Name = "GroupBoxYouTube";
-            GroupBoxYouTube.TabIndex = 174;
+            GroupBoxYouTube.TabIndex = 173;
             //
             // LabelYouTubeIngestUrl
             //
@@ -2570,7 +2561,7 @@ namespace PrineZo
             LabelYouTubeIngestUrl.ForeColor = RockTheme.Label;
             LabelYouTubeIngestUrl.Text = Strings.Get("ApplicationSettings_LabelYouTubeIngestUrl_Text");
             LabelYouTubeIngestUrl.Name = "LabelYouTubeIngestUrl";
-            LabelYouTubeIngestUrl.TabIndex = 175;
+            LabelYouTubeIngestUrl.TabIndex = 174;
             //
             // TextBoxYouTubeIngestUrl
             //
@@ -2580,7 +2571,7 @@ namespace PrineZo
             TextBoxYouTubeIngestUrl.ForeColor = Color.Black;
             TextBoxYouTubeIngestUrl.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxYouTubeIngestUrl.Name = "TextBoxYouTubeIngestUrl";
-            TextBoxYouTubeIngestUrl.TabIndex = 176;
+            TextBoxYouTubeIngestUrl.TabIndex = 175;
             //
             // LabelYouTubeStreamKey
             //
@@ -2593,7 +2584,7 @@ namespace PrineZo
             LabelYouTubeStreamKey.ForeColor = RockTheme.Label;
             LabelYouTubeStreamKey.Text = Strings.Get("ApplicationSettings_LabelYouTubeStreamKey_Text");
             LabelYouTubeStreamKey.Name = "LabelYouTubeStreamKey";
-            LabelYouTubeStreamKey.TabIndex = 177;
+            LabelYouTubeStreamKey.TabIndex = 176;
             //
             // TextBoxYouTubeStreamKey
             //
@@ -2604,7 +2595,7 @@ namespace PrineZo
             TextBoxYouTubeStreamKey.UseSystemPasswordChar = true;
             TextBoxYouTubeStreamKey.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxYouTubeStreamKey.Name = "TextBoxYouTubeStreamKey";
-            TextBoxYouTubeStreamKey.TabIndex = 178;
+            TextBoxYouTubeStreamKey.TabIndex = 177;
             //
             // ButtonShowYouTubeStreamKey
             //
@@ -2621,7 +2612,7 @@ namespace PrineZo
             ButtonShowYouTubeStreamKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowYouTubeStreamKey_AccessibleName");
             ButtonShowYouTubeStreamKey.Text = string.Empty;
             ButtonShowYouTubeStreamKey.Name = "ButtonShowYouTubeStreamKey";
-            ButtonShowYouTubeStreamKey.TabIndex = 179;
+            ButtonShowYouTubeStreamKey.TabIndex = 178;
             //
             // LabelYouTubeWatchUrl
             //
@@ -2634,7 +2625,7 @@ namespace PrineZo
             LabelYouTubeWatchUrl.ForeColor = RockTheme.Label;
             LabelYouTubeWatchUrl.Text = Strings.Get("ApplicationSettings_LabelYouTubeWatchUrl_Text");
             LabelYouTubeWatchUrl.Name = "LabelYouTubeWatchUrl";
-            LabelYouTubeWatchUrl.TabIndex = 180;
+            LabelYouTubeWatchUrl.TabIndex = 179;
             //
             // TextBoxYouTubeWatchUrl
             //
@@ -2644,7 +2635,7 @@ namespace PrineZo
             TextBoxYouTubeWatchUrl.ForeColor = Color.Black;
             TextBoxYouTubeWatchUrl.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxYouTubeWatchUrl.Name = "TextBoxYouTubeWatchUrl";
-            TextBoxYouTubeWatchUrl.TabIndex = 181;
+            TextBoxYouTubeWatchUrl.TabIndex = 180;
             //
             // LinkLabelYouTube
             //
@@ -2657,7 +2648,7 @@ namespace PrineZo
             LinkLabelYouTube.ForeColor = RockTheme.Label;
             LinkLabelYouTube.Text = Strings.Get("ApplicationSettings_LinkLabelYouTube_Text");
             LinkLabelYouTube.Name = "LinkLabelYouTube";
-            LinkLabelYouTube.TabIndex = 182;
+            LinkLabelYouTube.TabIndex = 181;
             //
             // LabelYouTubeHelp
             //
@@ -2667,7 +2658,7 @@ namespace PrineZo
             LabelYouTubeHelp.BackColor = RockTheme.Card;
             LabelYouTubeHelp.ForeColor = RockTheme.Label;
             LabelYouTubeHelp.Name = "LabelYouTubeHelp";
-            LabelYouTubeHelp.TabIndex = 183;
+            LabelYouTubeHelp.TabIndex = 182;
             TabPageFacebook.Controls.Add(GroupBoxFacebook);
             //
             // TabPageFacebook
@@ -2677,7 +2668,7 @@ namespace PrineZo
             TabPageFacebook.Padding = new Padding(8);
             TabPageFacebook.Text = Strings.Get("ApplicationSettings_TabPageFacebook_Text");
             TabPageFacebook.Name = "TabPageFacebook";
-            TabPageFacebook.TabIndex = 184;
+            TabPageFacebook.TabIndex = 183;
             GroupBoxFacebook.Controls.Add(LabelFacebookIngestUrl);
             GroupBoxFacebook.Controls.Add(TextBoxFacebookIngestUrl);
             GroupBoxFacebook.Controls.Add(LabelFacebookStreamKey);
@@ -2694,7 +2685,7 @@ namespace PrineZo
             GroupBoxFacebook.Size = new Size(1016, 284);
             GroupBoxFacebook.Location = new Point(8, 8);
             GroupBoxFacebook.Name = "GroupBoxFacebook";
-            GroupBoxFacebook.TabIndex = 185;
+            GroupBoxFacebook.TabIndex = 184;
             //
             // LabelFacebookIngestUrl
             //
@@ -2707,7 +2698,7 @@ namespace PrineZo
             LabelFacebookIngestUrl.ForeColor = RockTheme.Label;
             LabelFacebookIngestUrl.Text = Strings.Get("ApplicationSettings_LabelFacebookIngestUrl_Text");
             LabelFacebookIngestUrl.Name = "LabelFacebookIngestUrl";
-            LabelFacebookIngestUrl.TabIndex = 186;
+            LabelFacebookIngestUrl.TabIndex = 185;
             //
             // TextBoxFacebookIngestUrl
             //
@@ -2717,7 +2708,7 @@ namespace PrineZo
             TextBoxFacebookIngestUrl.ForeColor = Color.Black;
             TextBoxFacebookIngestUrl.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxFacebookIngestUrl.Name = "TextBoxFacebookIngestUrl";
-            TextBoxFacebookIngestUrl.TabIndex = 187;
+            TextBoxFacebookIngestUrl.TabIndex = 186;
             //
             // LabelFacebookStreamKey
             //
@@ -2730,7 +2721,7 @@ namespace PrineZo
             LabelFacebookStreamKey.ForeColor = RockTheme.Label;
             LabelFacebookStreamKey.Text = Strings.Get("ApplicationSettings_LabelFacebookStreamKey_Text");
             LabelFacebookStreamKey.Name = "LabelFacebookStreamKey";
-            LabelFacebookStreamKey.TabIndex = 188;
+            LabelFacebookStreamKey.TabIndex = 187;
             //
             // TextBoxFacebookStreamKey
             //
@@ -2741,7 +2732,7 @@ namespace PrineZo
             TextBoxFacebookStreamKey.UseSystemPasswordChar = true;
             TextBoxFacebookStreamKey.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxFacebookStreamKey.Name = "TextBoxFacebookStreamKey";
-            TextBoxFacebookStreamKey.TabIndex = 189;
+            TextBoxFacebookStreamKey.TabIndex = 188;
             //
             // ButtonShowFacebookStreamKey
             //
@@ -2758,7 +2749,7 @@ namespace PrineZo
             ButtonShowFacebookStreamKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowFacebookStreamKey_AccessibleName");
             ButtonShowFacebookStreamKey.Text = string.Empty;
             ButtonShowFacebookStreamKey.Name = "ButtonShowFacebookStreamKey";
-            ButtonShowFacebookStreamKey.TabIndex = 190;
+            ButtonShowFacebookStreamKey.TabIndex = 189;
             //
             // LabelFacebookWatchUrl
             //
@@ -2771,7 +2762,7 @@ namespace PrineZo
             LabelFacebookWatchUrl.ForeColor = RockTheme.Label;
             LabelFacebookWatchUrl.Text = Strings.Get("ApplicationSettings_LabelFacebookWatchUrl_Text");
             LabelFacebookWatchUrl.Name = "LabelFacebookWatchUrl";
-            LabelFacebookWatchUrl.TabIndex = 191;
+            LabelFacebookWatchUrl.TabIndex = 190;
             //
             // TextBoxFacebookWatchUrl
             //
@@ -2781,7 +2772,7 @@ namespace PrineZo
             TextBoxFacebookWatchUrl.ForeColor = Color.Black;
             TextBoxFacebookWatchUrl.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxFacebookWatchUrl.Name = "TextBoxFacebookWatchUrl";
-            TextBoxFacebookWatchUrl.TabIndex = 192;
+            TextBoxFacebookWatchUrl.TabIndex = 191;
             //
             // LinkLabelFacebook
             //
@@ -2794,7 +2785,7 @@ namespace PrineZo
             LinkLabelFacebook.ForeColor = RockTheme.Label;
             LinkLabelFacebook.Text = Strings.Get("ApplicationSettings_LinkLabelFacebook_Text");
             LinkLabelFacebook.Name = "LinkLabelFacebook";
-            LinkLabelFacebook.TabIndex = 193;
+            LinkLabelFacebook.TabIndex = 192;
             //
             // LabelFacebookHelp
             //
@@ -2804,7 +2795,7 @@ namespace PrineZo
             LabelFacebookHelp.BackColor = RockTheme.Card;
             LabelFacebookHelp.ForeColor = RockTheme.Label;
             LabelFacebookHelp.Name = "LabelFacebookHelp";
-            LabelFacebookHelp.TabIndex = 194;
+            LabelFacebookHelp.TabIndex = 193;
             TabPageVimeo.Controls.Add(GroupBoxVimeo);
             //
             // TabPageVimeo
@@ -2814,7 +2805,7 @@ namespace PrineZo
             TabPageVimeo.Padding = new Padding(8);
             TabPageVimeo.Text = Strings.Get("ApplicationSettings_TabPageVimeo_Text");
             TabPageVimeo.Name = "TabPageVimeo";
-            TabPageVimeo.TabIndex = 195;
+            TabPageVimeo.TabIndex = 194;
             GroupBoxVimeo.Controls.Add(LabelVimeoIngestUrl);
             GroupBoxVimeo.Controls.Add(TextBoxVimeoIngestUrl);
             GroupBoxVimeo.Controls.Add(LabelVimeoStreamKey);
@@ -2831,7 +2822,7 @@ namespace PrineZo
             GroupBoxVimeo.Size = new Size(1016, 284);
             GroupBoxVimeo.Location = new Point(8, 8);
             GroupBoxVimeo.Name = "GroupBoxVimeo";
-            GroupBoxVimeo.TabIndex = 196;
+            GroupBoxVimeo.TabIndex = 195;
             //
             // LabelVimeoIngestUrl
             //
@@ -2844,7 +2835,7 @@ namespace PrineZo
             LabelVimeoIngestUrl.ForeColor = RockTheme.Label;
             LabelVimeoIngestUrl.Text = Strings.Get("ApplicationSettings_LabelVimeoIngestUrl_Text");
             LabelVimeoIngestUrl.Name = "LabelVimeoIngestUrl";
-            LabelVimeoIngestUrl.TabIndex = 197;
+            LabelVimeoIngestUrl.TabIndex = 196;
             //
             // TextBoxVimeoIngestUrl
             //
@@ -2854,7 +2845,7 @@ namespace PrineZo
             TextBoxVimeoIngestUrl.ForeColor = Color.Black;
             TextBoxVimeoIngestUrl.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxVimeoIngestUrl.Name = "TextBoxVimeoIngestUrl";
-            TextBoxVimeoIngestUrl.TabIndex = 198;
+            TextBoxVimeoIngestUrl.TabIndex = 197;
             //
             // LabelVimeoStreamKey
             //
@@ -2867,7 +2858,7 @@ namespace PrineZo
             LabelVimeoStreamKey.ForeColor = RockTheme.Label;
             LabelVimeoStreamKey.Text = Strings.Get("ApplicationSettings_LabelVimeoStreamKey_Text");
             LabelVimeoStreamKey.Name = "LabelVimeoStreamKey";
-            LabelVimeoStreamKey.TabIndex = 199;
+            LabelVimeoStreamKey.TabIndex = 198;
             //
             // TextBoxVimeoStreamKey
             //
@@ -2878,7 +2869,7 @@ namespace PrineZo
             TextBoxVimeoStreamKey.UseSystemPasswordChar = true;
             TextBoxVimeoStreamKey.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxVimeoStreamKey.Name = "TextBoxVimeoStreamKey";
-            TextBoxVimeoStreamKey.TabIndex = 200;
+            TextBoxVimeoStreamKey.TabIndex = 199;
             //
             // ButtonShowVimeoStreamKey
             //
@@ -2895,7 +2886,7 @@ namespace PrineZo
             ButtonShowVimeoStreamKey.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowVimeoStreamKey_AccessibleName");
             ButtonShowVimeoStreamKey.Text = string.Empty;
             ButtonShowVimeoStreamKey.Name = "ButtonShowVimeoStreamKey";
-            ButtonShowVimeoStreamKey.TabIndex = 201;
+            ButtonShowVimeoStreamKey.TabIndex = 200;
             //
             // LabelVimeoWatchUrl
             //
@@ -2908,7 +2899,7 @@ namespace PrineZo
             LabelVimeoWatchUrl.ForeColor = RockTheme.Label;
             LabelVimeoWatchUrl.Text = Strings.Get("ApplicationSettings_LabelVimeoWatchUrl_Text");
             LabelVimeoWatchUrl.Name = "LabelVimeoWatchUrl";
-            LabelVimeoWatchUrl.TabIndex = 202;
+            LabelVimeoWatchUrl.TabIndex = 201;
             //
             // TextBoxVimeoWatchUrl
             //
@@ -2918,7 +2909,7 @@ namespace PrineZo
             TextBoxVimeoWatchUrl.ForeColor = Color.Black;
             TextBoxVimeoWatchUrl.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxVimeoWatchUrl.Name = "TextBoxVimeoWatchUrl";
-            TextBoxVimeoWatchUrl.TabIndex = 203;
+            TextBoxVimeoWatchUrl.TabIndex = 202;
             //
             // LinkLabelVimeo
             //
@@ -2931,7 +2922,7 @@ namespace PrineZo
             LinkLabelVimeo.ForeColor = RockTheme.Label;
             LinkLabelVimeo.Text = Strings.Get("ApplicationSettings_LinkLabelVimeo_Text");
             LinkLabelVimeo.Name = "LinkLabelVimeo";
-            LinkLabelVimeo.TabIndex = 204;
+            LinkLabelVimeo.TabIndex = 203;
             //
             // LabelVimeoHelp
             //
@@ -2942,7 +2933,7 @@ namespace PrineZo
             LabelVimeoHelp.ForeColor = RockTheme.Label;
             LabelVimeoHelp.Text = Strings.Get("ApplicationSettings_LabelVimeoHelp_Text");
             LabelVimeoHelp.Name = "LabelVimeoHelp";
-            LabelVimeoHelp.TabIndex = 205;
+            LabelVimeoHelp.TabIndex = 204;
             TabPageFiles.Controls.Add(PanelFiles);
             //
             // TabPageFiles
@@ -2952,7 +2943,7 @@ namespace PrineZo
             TabPageFiles.Padding = new Padding(8);
             TabPageFiles.Text = Strings.Get("ApplicationSettings_TabPageFiles_Text");
             TabPageFiles.Name = "TabPageFiles";
-            TabPageFiles.TabIndex = 206;
+            TabPageFiles.TabIndex = 205;
             PanelFiles.Controls.Add(GroupBoxLivePrograms);
             PanelFiles.Controls.Add(groupBox3);
             //
@@ -2962,7 +2953,7 @@ namespace PrineZo
             PanelFiles.AutoScroll = true;
             PanelFiles.BackColor = RockTheme.Page;
             PanelFiles.Name = "PanelFiles";
-            PanelFiles.TabIndex = 207;
+            PanelFiles.TabIndex = 206;
             GroupBoxLivePrograms.Controls.Add(LabelObsStudioPath);
             GroupBoxLivePrograms.Controls.Add(TextBoxObsStudioPath);
             GroupBoxLivePrograms.Controls.Add(LabelOpenLpPath);
@@ -2979,7 +2970,7 @@ namespace PrineZo
             GroupBoxLivePrograms.Location = new Point(8, 8);
             GroupBoxLivePrograms.Title = Strings.Get("ApplicationSettings_GroupBoxLivePrograms_Title");
             GroupBoxLivePrograms.Name = "GroupBoxLivePrograms";
-            GroupBoxLivePrograms.TabIndex = 208;
+            GroupBoxLivePrograms.TabIndex = 207;
             //
             // LabelObsStudioPath
             //
@@ -2992,7 +2983,7 @@ namespace PrineZo
             LabelObsStudioPath.ForeColor = RockTheme.Label;
             LabelObsStudioPath.Text = Strings.Get("ApplicationSettings_LabelObsStudioPath_Text");
             LabelObsStudioPath.Name = "LabelObsStudioPath";
-            LabelObsStudioPath.TabIndex = 209;
+            LabelObsStudioPath.TabIndex = 208;
             //
             // TextBoxObsStudioPath
             //
@@ -3002,7 +2993,7 @@ namespace PrineZo
             TextBoxObsStudioPath.ForeColor = Color.Black;
             TextBoxObsStudioPath.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxObsStudioPath.Name = "TextBoxObsStudioPath";
-            TextBoxObsStudioPath.TabIndex = 210;
+            TextBoxObsStudioPath.TabIndex = 209;
             //
             // LabelOpenLpPath
             //
@@ -3015,7 +3006,7 @@ namespace PrineZo
             LabelOpenLpPath.ForeColor = RockTheme.Label;
             LabelOpenLpPath.Text = Strings.Get("ApplicationSettings_LabelOpenLpPath_Text");
             LabelOpenLpPath.Name = "LabelOpenLpPath";
-            LabelOpenLpPath.TabIndex = 211;
+            LabelOpenLpPath.TabIndex = 210;
             //
             // TextBoxOpenLpPath
             //
@@ -3025,7 +3016,7 @@ namespace PrineZo
             TextBoxOpenLpPath.ForeColor = Color.Black;
             TextBoxOpenLpPath.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxOpenLpPath.Name = "TextBoxOpenLpPath";
-            TextBoxOpenLpPath.TabIndex = 212;
+            TextBoxOpenLpPath.TabIndex = 211;
             //
             // LabelObsWebSocketPassword
             //
@@ -3038,7 +3029,7 @@ namespace PrineZo
             LabelObsWebSocketPassword.ForeColor = RockTheme.Label;
             LabelObsWebSocketPassword.Text = Strings.Get("ApplicationSettings_LabelObsWebSocketPassword_Text");
             LabelObsWebSocketPassword.Name = "LabelObsWebSocketPassword";
-            LabelObsWebSocketPassword.TabIndex = 213;
+            LabelObsWebSocketPassword.TabIndex = 212;
             //
             // TextBoxObsWebSocketPassword
             //
@@ -3049,7 +3040,7 @@ namespace PrineZo
             TextBoxObsWebSocketPassword.UseSystemPasswordChar = true;
             TextBoxObsWebSocketPassword.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxObsWebSocketPassword.Name = "TextBoxObsWebSocketPassword";
-            TextBoxObsWebSocketPassword.TabIndex = 214;
+            TextBoxObsWebSocketPassword.TabIndex = 213;
             //
             // ButtonShowObsWebSocketPassword
             //
@@ -3066,7 +3057,7 @@ namespace PrineZo
             ButtonShowObsWebSocketPassword.AccessibleName = Strings.Get("ApplicationSettings_ButtonShowObsWebSocketPassword_AccessibleName");
             ButtonShowObsWebSocketPassword.Text = string.Empty;
             ButtonShowObsWebSocketPassword.Name = "ButtonShowObsWebSocketPassword";
-            ButtonShowObsWebSocketPassword.TabIndex = 215;
+            ButtonShowObsWebSocketPassword.TabIndex = 214;
             //
             // LabelObsWebSocketPasswordHelp
             //
@@ -3077,7 +3068,7 @@ namespace PrineZo
             LabelObsWebSocketPasswordHelp.ForeColor = RockTheme.Label;
             LabelObsWebSocketPasswordHelp.Text = Strings.Get("ApplicationSettings_LabelObsWebSocketPasswordHelp_Text");
             LabelObsWebSocketPasswordHelp.Name = "LabelObsWebSocketPasswordHelp";
-            LabelObsWebSocketPasswordHelp.TabIndex = 216;
+            LabelObsWebSocketPasswordHelp.TabIndex = 215;
             groupBox3.Controls.Add(label1);
             groupBox3.Controls.Add(TextBoxPathToCalendarWordDocuments);
             groupBox3.Controls.Add(label71);
@@ -3098,11 +3089,11 @@ namespace PrineZo
             // groupBox3
             //
             groupBox3.BackColor = RockTheme.Card;
-            groupBox3.Size = new Size(1016, 384);
+            groupBox3.Size = new Size(1016, 376);
             groupBox3.Location = new Point(8, 264);
             groupBox3.Title = Strings.Get("ApplicationSettings_groupBox3_Title");
             groupBox3.Name = "groupBox3";
-            groupBox3.TabIndex = 217;
+            groupBox3.TabIndex = 216;
             //
             // label1
             //
@@ -3115,7 +3106,7 @@ namespace PrineZo
             label1.ForeColor = RockTheme.Label;
             label1.Text = Strings.Get("ApplicationSettings_label1_Text");
             label1.Name = "label1";
-            label1.TabIndex = 218;
+            label1.TabIndex = 217;
             //
             // TextBoxPathToCalendarWordDocuments
             //
@@ -3125,7 +3116,7 @@ namespace PrineZo
             TextBoxPathToCalendarWordDocuments.ForeColor = Color.Black;
             TextBoxPathToCalendarWordDocuments.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxPathToCalendarWordDocuments.Name = "TextBoxPathToCalendarWordDocuments";
-            TextBoxPathToCalendarWordDocuments.TabIndex = 219;
+            TextBoxPathToCalendarWordDocuments.TabIndex = 218;
             //
             // label71
             //
@@ -3138,7 +3129,7 @@ namespace PrineZo
             label71.ForeColor = RockTheme.Label;
             label71.Text = Strings.Get("ApplicationSettings_label71_Text");
             label71.Name = "label71";
-            label71.TabIndex = 220;
+            label71.TabIndex = 219;
             //
             // TextBoxPathToMonthlyCalendarBackgrounds
             //
@@ -3148,7 +3139,7 @@ namespace PrineZo
             TextBoxPathToMonthlyCalendarBackgrounds.ForeColor = Color.Black;
             TextBoxPathToMonthlyCalendarBackgrounds.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxPathToMonthlyCalendarBackgrounds.Name = "TextBoxPathToMonthlyCalendarBackgrounds";
-            TextBoxPathToMonthlyCalendarBackgrounds.TabIndex = 221;
+            TextBoxPathToMonthlyCalendarBackgrounds.TabIndex = 220;
             //
             // label13
             //
@@ -3161,7 +3152,7 @@ namespace PrineZo
             label13.ForeColor = RockTheme.Label;
             label13.Text = Strings.Get("ApplicationSettings_label13_Text");
             label13.Name = "label13";
-            label13.TabIndex = 222;
+            label13.TabIndex = 221;
             //
             // TextBoxPathToSermonNotes
             //
@@ -3171,7 +3162,7 @@ namespace PrineZo
             TextBoxPathToSermonNotes.ForeColor = Color.Black;
             TextBoxPathToSermonNotes.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxPathToSermonNotes.Name = "TextBoxPathToSermonNotes";
-            TextBoxPathToSermonNotes.TabIndex = 223;
+            TextBoxPathToSermonNotes.TabIndex = 222;
             //
             // label16
             //
@@ -3184,7 +3175,7 @@ namespace PrineZo
             label16.ForeColor = RockTheme.Label;
             label16.Text = Strings.Get("ApplicationSettings_label16_Text");
             label16.Name = "label16";
-            label16.TabIndex = 224;
+            label16.TabIndex = 223;
             //
             // TextBoxPathToSermonPowerPoints
             //
@@ -3194,7 +3185,7 @@ namespace PrineZo
             TextBoxPathToSermonPowerPoints.ForeColor = Color.Black;
             TextBoxPathToSermonPowerPoints.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxPathToSermonPowerPoints.Name = "TextBoxPathToSermonPowerPoints";
-            TextBoxPathToSermonPowerPoints.TabIndex = 225;
+            TextBoxPathToSermonPowerPoints.TabIndex = 224;
             //
             // label19
             //
@@ -3207,7 +3198,7 @@ namespace PrineZo
             label19.ForeColor = RockTheme.Label;
             label19.Text = Strings.Get("ApplicationSettings_label19_Text");
             label19.Name = "label19";
-            label19.TabIndex = 226;
+            label19.TabIndex = 225;
             //
             // TextBoxPathToSermonPowerPointSlideBackground
             //
@@ -3217,7 +3208,7 @@ namespace PrineZo
             TextBoxPathToSermonPowerPointSlideBackground.ForeColor = Color.Black;
             TextBoxPathToSermonPowerPointSlideBackground.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxPathToSermonPowerPointSlideBackground.Name = "TextBoxPathToSermonPowerPointSlideBackground";
-            TextBoxPathToSermonPowerPointSlideBackground.TabIndex = 227;
+            TextBoxPathToSermonPowerPointSlideBackground.TabIndex = 226;
             //
             // label17
             //
@@ -3230,7 +3221,7 @@ namespace PrineZo
             label17.ForeColor = RockTheme.Label;
             label17.Text = Strings.Get("ApplicationSettings_label17_Text");
             label17.Name = "label17";
-            label17.TabIndex = 228;
+            label17.TabIndex = 227;
             //
             // TextBoxPathToAnnouncementsPowerPoints
             //
@@ -3240,7 +3231,7 @@ namespace PrineZo
             TextBoxPathToAnnouncementsPowerPoints.ForeColor = Color.Black;
             TextBoxPathToAnnouncementsPowerPoints.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxPathToAnnouncementsPowerPoints.Name = "TextBoxPathToAnnouncementsPowerPoints";
-            TextBoxPathToAnnouncementsPowerPoints.TabIndex = 229;
+            TextBoxPathToAnnouncementsPowerPoints.TabIndex = 228;
             //
             // label18
             //
@@ -3253,7 +3244,7 @@ namespace PrineZo
             label18.ForeColor = RockTheme.Label;
             label18.Text = Strings.Get("ApplicationSettings_label18_Text");
             label18.Name = "label18";
-            label18.TabIndex = 230;
+            label18.TabIndex = 229;
             //
             // TextBoxPathToPrayerRequestsPowerPoints
             //
@@ -3263,7 +3254,7 @@ namespace PrineZo
             TextBoxPathToPrayerRequestsPowerPoints.ForeColor = Color.Black;
             TextBoxPathToPrayerRequestsPowerPoints.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxPathToPrayerRequestsPowerPoints.Name = "TextBoxPathToPrayerRequestsPowerPoints";
-            TextBoxPathToPrayerRequestsPowerPoints.TabIndex = 231;
+            TextBoxPathToPrayerRequestsPowerPoints.TabIndex = 230;
             //
             // label20
             //
@@ -3276,7 +3267,7 @@ namespace PrineZo
             label20.ForeColor = RockTheme.Label;
             label20.Text = Strings.Get("ApplicationSettings_label20_Text");
             label20.Name = "label20";
-            label20.TabIndex = 232;
+            label20.TabIndex = 231;
             //
             // TextBoxPathToPrayerRequestPowerPointSlideBackground
             //
@@ -3286,7 +3277,7 @@ namespace PrineZo
             TextBoxPathToPrayerRequestPowerPointSlideBackground.ForeColor = Color.Black;
             TextBoxPathToPrayerRequestPowerPointSlideBackground.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxPathToPrayerRequestPowerPointSlideBackground.Name = "TextBoxPathToPrayerRequestPowerPointSlideBackground";
-            TextBoxPathToPrayerRequestPowerPointSlideBackground.TabIndex = 233;
+            TextBoxPathToPrayerRequestPowerPointSlideBackground.TabIndex = 232;
             TabPageKiosk.Controls.Add(PanelKiosk);
             //
             // TabPageKiosk
@@ -3296,7 +3287,7 @@ namespace PrineZo
             TabPageKiosk.Padding = new Padding(8);
             TabPageKiosk.Text = Strings.Get("ApplicationSettings_TabPageKiosk_Text");
             TabPageKiosk.Name = "TabPageKiosk";
-            TabPageKiosk.TabIndex = 234;
+            TabPageKiosk.TabIndex = 233;
             PanelKiosk.Controls.Add(label81);
             PanelKiosk.Controls.Add(CheckBoxKioskMode);
             PanelKiosk.Controls.Add(label80);
@@ -3308,7 +3299,7 @@ namespace PrineZo
             PanelKiosk.AutoScroll = true;
             PanelKiosk.BackColor = RockTheme.Page;
             PanelKiosk.Name = "PanelKiosk";
-            PanelKiosk.TabIndex = 235;
+            PanelKiosk.TabIndex = 234;
             //
             // label81
             //
@@ -3318,7 +3309,7 @@ namespace PrineZo
             label81.ForeColor = RockTheme.Label;
             label81.Text = Strings.Get("ApplicationSettings_label81_Text");
             label81.Name = "label81";
-            label81.TabIndex = 236;
+            label81.TabIndex = 235;
             //
             // CheckBoxKioskMode
             //
@@ -3328,7 +3319,7 @@ namespace PrineZo
             CheckBoxKioskMode.ForeColor = RockTheme.Label;
             CheckBoxKioskMode.Text = "Kiosk mode on this PC";
             CheckBoxKioskMode.Name = "CheckBoxKioskMode";
-            CheckBoxKioskMode.TabIndex = 237;
+            CheckBoxKioskMode.TabIndex = 236;
             //
             // label80
             //
@@ -3338,7 +3329,7 @@ namespace PrineZo
             label80.ForeColor = RockTheme.Label;
             label80.Text = Strings.Get("ApplicationSettings_label80_Text");
             label80.Name = "label80";
-            label80.TabIndex = 238;
+            label80.TabIndex = 237;
             //
             // ComboBoxVirtualKeyboardSize
             //
@@ -3347,7 +3338,7 @@ namespace PrineZo
             ComboBoxVirtualKeyboardSize.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             ComboBoxVirtualKeyboardSize.DropDownStyle = ComboBoxStyle.DropDownList;
             ComboBoxVirtualKeyboardSize.Name = "ComboBoxVirtualKeyboardSize";
-            ComboBoxVirtualKeyboardSize.TabIndex = 239;
+            ComboBoxVirtualKeyboardSize.TabIndex = 238;
             TabPageTools.Controls.Add(PanelTools);
             //
             // TabPageTools
@@ -3357,7 +3348,7 @@ namespace PrineZo
             TabPageTools.Padding = new Padding(8);
             TabPageTools.Text = Strings.Get("ApplicationSettings_TabPageTools_Text");
             TabPageTools.Name = "TabPageTools";
-            TabPageTools.TabIndex = 240;
+            TabPageTools.TabIndex = 239;
             PanelTools.Controls.Add(ButtonGuidedSetup);
             PanelTools.Controls.Add(ButtonWallCalendar);
             PanelTools.Controls.Add(ButtonVoice);
@@ -3373,7 +3364,7 @@ namespace PrineZo
             PanelTools.AutoScroll = true;
             PanelTools.BackColor = RockTheme.Page;
             PanelTools.Name = "PanelTools";
-            PanelTools.TabIndex = 241;
+            PanelTools.TabIndex = 240;
             //
             // ButtonGuidedSetup
             //
@@ -3384,7 +3375,7 @@ namespace PrineZo
             ButtonGuidedSetup.Text = Strings.Get("ApplicationSettings_ButtonGuidedSetup_Text");
             ButtonGuidedSetup.AccessibleName = Strings.Get("ApplicationSettings_ButtonGuidedSetup_Text");
             ButtonGuidedSetup.Name = "ButtonGuidedSetup";
-            ButtonGuidedSetup.TabIndex = 242;
+            ButtonGuidedSetup.TabIndex = 241;
             ButtonGuidedSetup.Click += ButtonGuidedSetup_Click;
             //
             // ButtonWallCalendar
@@ -3396,7 +3387,7 @@ namespace PrineZo
             ButtonWallCalendar.Text = Strings.Get("ApplicationSettings_ButtonWallCalendar_Text");
             ButtonWallCalendar.AccessibleName = Strings.Get("ApplicationSettings_ButtonWallCalendar_Text");
             ButtonWallCalendar.Name = "ButtonWallCalendar";
-            ButtonWallCalendar.TabIndex = 243;
+            ButtonWallCalendar.TabIndex = 242;
             ButtonWallCalendar.Click += ButtonWallCalendar_Click;
             //
             // ButtonVoice
@@ -3408,34 +3399,34 @@ namespace PrineZo
             ButtonVoice.Text = Strings.Get("ApplicationSettings_ButtonVoice_Text");
             ButtonVoice.AccessibleName = Strings.Get("ApplicationSettings_ButtonVoice_Text");
             ButtonVoice.Name = "ButtonVoice";
-            ButtonVoice.TabIndex = 244;
+            ButtonVoice.TabIndex = 243;
             //
             // ButtonPrinter
             //
-            ButtonPrinter.Location = new Point(20, 64);
+            ButtonPrinter.Location = new Point(20, 68);
             ButtonPrinter.Size = new Size(260, 40);
             ButtonPrinter.Font = new Font("Segoe UI Semibold", 12F);
             ButtonPrinter.CenterText = true;
             ButtonPrinter.Text = Strings.Get("ApplicationSettings_ButtonPrinter_Text");
             ButtonPrinter.AccessibleName = Strings.Get("ApplicationSettings_ButtonPrinter_Text");
             ButtonPrinter.Name = "ButtonPrinter";
-            ButtonPrinter.TabIndex = 245;
+            ButtonPrinter.TabIndex = 244;
             //
             // ButtonEnterLicense
             //
-            ButtonEnterLicense.Location = new Point(290, 64);
+            ButtonEnterLicense.Location = new Point(290, 68);
             ButtonEnterLicense.Size = new Size(260, 40);
             ButtonEnterLicense.Font = new Font("Segoe UI Semibold", 12F);
             ButtonEnterLicense.CenterText = true;
             ButtonEnterLicense.Text = Strings.Get("ApplicationSettings_ButtonEnterLicense_Text");
             ButtonEnterLicense.AccessibleName = Strings.Get("ApplicationSettings_ButtonEnterLicense_Text");
             ButtonEnterLicense.Name = "ButtonEnterLicense";
-            ButtonEnterLicense.TabIndex = 246;
+            ButtonEnterLicense.TabIndex = 245;
             ButtonEnterLicense.Click += ButtonEnterLicense_Click;
             //
             // ButtonImportCsv
             //
-            ButtonImportCsv.Location = new Point(560, 64);
+            ButtonImportCsv.Location = new Point(560, 68);
             ButtonImportCsv.Size = new Size(260, 40);
             ButtonImportCsv.Font = new Font("Segoe UI Semibold", 12F);
             ButtonImportCsv.CenterText = true;
@@ -3445,12 +3436,12 @@ namespace PrineZo
             ButtonImportCsv.Text = Strings.Get("ApplicationSettings_ButtonImportCsv_Text");
             ButtonImportCsv.AccessibleName = Strings.Get("ApplicationSettings_ButtonImportCsv_Text");
             ButtonImportCsv.Name = "ButtonImportCsv";
-            ButtonImportCsv.TabIndex = 247;
+            ButtonImportCsv.TabIndex = 246;
             ButtonImportCsv.Click += ButtonImportCsv_Click;
             //
             // ButtonMediaLibrary
             //
-            ButtonMediaLibrary.Location = new Point(20, 112);
+            ButtonMediaLibrary.Location = new Point(20, 120);
             ButtonMediaLibrary.Size = new Size(260, 40);
             ButtonMediaLibrary.Font = new Font("Segoe UI Semibold", 12F);
             ButtonMediaLibrary.CenterText = true;
@@ -3460,7 +3451,7 @@ namespace PrineZo
             ButtonMediaLibrary.Text = Strings.Get("ApplicationSettings_ButtonMediaLibrary_Text");
             ButtonMediaLibrary.AccessibleName = Strings.Get("ApplicationSettings_ButtonMediaLibrary_Text");
             ButtonMediaLibrary.Name = "ButtonMediaLibrary";
-            ButtonMediaLibrary.TabIndex = 248;
+            ButtonMediaLibrary.TabIndex = 247;
             ButtonMediaLibrary.Click += ButtonMediaLibrary_Click;
             groupBox10.Controls.Add(ButtonNewChurch);
             groupBox10.Controls.Add(ButtonEditChurch);
@@ -3470,10 +3461,10 @@ namespace PrineZo
             // groupBox10
             //
             groupBox10.BackColor = RockTheme.Card;
-            groupBox10.Size = new Size(1016, 152);
+            groupBox10.Size = new Size(1016, 160);
             groupBox10.Title = Strings.Get("ApplicationSettings_groupBox10_Title");
             groupBox10.Name = "groupBox10";
-            groupBox10.TabIndex = 249;
+            groupBox10.TabIndex = 248;
             //
             // ButtonNewChurch
             //
@@ -3484,7 +3475,7 @@ namespace PrineZo
             ButtonNewChurch.Text = Strings.Get("ApplicationSettings_ButtonNewChurch_Text");
             ButtonNewChurch.AccessibleName = Strings.Get("ApplicationSettings_ButtonNewChurch_Text");
             ButtonNewChurch.Name = "ButtonNewChurch";
-            ButtonNewChurch.TabIndex = 250;
+            ButtonNewChurch.TabIndex = 249;
             ButtonNewChurch.Click += ButtonNewChurch_Click;
             //
             // ButtonEditChurch
@@ -3496,7 +3487,7 @@ namespace PrineZo
             ButtonEditChurch.Text = Strings.Get("ApplicationSettings_ButtonEditChurch_Text");
             ButtonEditChurch.AccessibleName = Strings.Get("ApplicationSettings_ButtonEditChurch_Text");
             ButtonEditChurch.Name = "ButtonEditChurch";
-            ButtonEditChurch.TabIndex = 251;
+            ButtonEditChurch.TabIndex = 250;
             ButtonEditChurch.Click += ButtonEditChurch_Click;
             //
             // ButtonUseBuiltInChurch
@@ -3508,19 +3499,19 @@ namespace PrineZo
             ButtonUseBuiltInChurch.Text = Strings.Get("ApplicationSettings_ButtonUseBuiltInChurch_Text");
             ButtonUseBuiltInChurch.AccessibleName = Strings.Get("ApplicationSettings_ButtonUseBuiltInChurch_Text");
             ButtonUseBuiltInChurch.Name = "ButtonUseBuiltInChurch";
-            ButtonUseBuiltInChurch.TabIndex = 252;
+            ButtonUseBuiltInChurch.TabIndex = 251;
             ButtonUseBuiltInChurch.Click += ButtonUseBuiltInChurch_Click;
             //
             // ButtonCreateEmptyDatabase
             //
-            ButtonCreateEmptyDatabase.Location = new Point(20, 96);
+            ButtonCreateEmptyDatabase.Location = new Point(20, 100);
             ButtonCreateEmptyDatabase.Size = new Size(260, 40);
             ButtonCreateEmptyDatabase.Font = new Font("Segoe UI Semibold", 12F);
             ButtonCreateEmptyDatabase.CenterText = true;
             ButtonCreateEmptyDatabase.Text = Strings.Get("ApplicationSettings_ButtonCreateEmptyDatabase_Text");
             ButtonCreateEmptyDatabase.AccessibleName = Strings.Get("ApplicationSettings_ButtonCreateEmptyDatabase_Text");
             ButtonCreateEmptyDatabase.Name = "ButtonCreateEmptyDatabase";
-            ButtonCreateEmptyDatabase.TabIndex = 253;
+            ButtonCreateEmptyDatabase.TabIndex = 252;
             ButtonCreateEmptyDatabase.Click += ButtonCreateEmptyDatabase_Click;
             TabPageDiagnostics.Controls.Add(PanelDiagnostics);
             //
@@ -3531,7 +3522,7 @@ namespace PrineZo
             TabPageDiagnostics.Padding = new Padding(8);
             TabPageDiagnostics.Text = Strings.Get("ApplicationSettings_TabPageDiagnostics_Text");
             TabPageDiagnostics.Name = "TabPageDiagnostics";
-            TabPageDiagnostics.TabIndex = 254;
+            TabPageDiagnostics.TabIndex = 253;
             PanelDiagnostics.Controls.Add(CardDiagnostics);
             //
             // PanelDiagnostics
@@ -3540,7 +3531,7 @@ namespace PrineZo
             PanelDiagnostics.AutoScroll = true;
             PanelDiagnostics.BackColor = RockTheme.Page;
             PanelDiagnostics.Name = "PanelDiagnostics";
-            PanelDiagnostics.TabIndex = 255;
+            PanelDiagnostics.TabIndex = 254;
             CardDiagnostics.Controls.Add(ToggleCheckForUpdatesAtStartup);
             CardDiagnostics.Controls.Add(ButtonCheckForUpdates);
             CardDiagnostics.Controls.Add(ButtonViewLog);
@@ -3551,11 +3542,11 @@ namespace PrineZo
             // CardDiagnostics
             //
             CardDiagnostics.BackColor = RockTheme.Card;
-            CardDiagnostics.Size = new Size(1016, 176);
+            CardDiagnostics.Size = new Size(1016, 192);
             CardDiagnostics.Location = new Point(8, 8);
             CardDiagnostics.Title = Strings.Get("ApplicationSettings_CardDiagnostics_Title");
             CardDiagnostics.Name = "CardDiagnostics";
-            CardDiagnostics.TabIndex = 256;
+            CardDiagnostics.TabIndex = 255;
             //
             // ToggleCheckForUpdatesAtStartup
             //
@@ -3565,11 +3556,11 @@ namespace PrineZo
             ToggleCheckForUpdatesAtStartup.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             ToggleCheckForUpdatesAtStartup.Text = "Check for updates when LorleVel™ starts";
             ToggleCheckForUpdatesAtStartup.Name = "ToggleCheckForUpdatesAtStartup";
-            ToggleCheckForUpdatesAtStartup.TabIndex = 257;
+            ToggleCheckForUpdatesAtStartup.TabIndex = 256;
             //
             // ButtonCheckForUpdates
             //
-            ButtonCheckForUpdates.Location = new Point(20, 80);
+            ButtonCheckForUpdates.Location = new Point(20, 92);
             ButtonCheckForUpdates.Size = new Size(260, 40);
             ButtonCheckForUpdates.Font = new Font("Segoe UI Semibold", 12F);
             ButtonCheckForUpdates.CenterText = true;
@@ -3579,12 +3570,12 @@ namespace PrineZo
             ButtonCheckForUpdates.Text = Strings.Get("ApplicationSettings_ButtonCheckForUpdates_Text");
             ButtonCheckForUpdates.AccessibleName = Strings.Get("ApplicationSettings_ButtonCheckForUpdates_Text");
             ButtonCheckForUpdates.Name = "ButtonCheckForUpdates";
-            ButtonCheckForUpdates.TabIndex = 258;
+            ButtonCheckForUpdates.TabIndex = 257;
             ButtonCheckForUpdates.Click += ButtonCheckForUpdates_Click;
             //
             // ButtonViewLog
             //
-            ButtonViewLog.Location = new Point(290, 80);
+            ButtonViewLog.Location = new Point(290, 92);
             ButtonViewLog.Size = new Size(260, 40);
             ButtonViewLog.Font = new Font("Segoe UI Semibold", 12F);
             ButtonViewLog.CenterText = true;
@@ -3594,12 +3585,12 @@ namespace PrineZo
             ButtonViewLog.Text = Strings.Get("ApplicationSettings_ButtonViewLog_Text");
             ButtonViewLog.AccessibleName = Strings.Get("ApplicationSettings_ButtonViewLog_Text");
             ButtonViewLog.Name = "ButtonViewLog";
-            ButtonViewLog.TabIndex = 259;
+            ButtonViewLog.TabIndex = 258;
             ButtonViewLog.Click += ButtonViewLog_Click;
             //
             // ButtonOpenLogFolder
             //
-            ButtonOpenLogFolder.Location = new Point(560, 80);
+            ButtonOpenLogFolder.Location = new Point(560, 92);
             ButtonOpenLogFolder.Size = new Size(260, 40);
             ButtonOpenLogFolder.Font = new Font("Segoe UI Semibold", 12F);
             ButtonOpenLogFolder.CenterText = true;
@@ -3609,12 +3600,12 @@ namespace PrineZo
             ButtonOpenLogFolder.Text = Strings.Get("ApplicationSettings_ButtonOpenLogFolder_Text");
             ButtonOpenLogFolder.AccessibleName = Strings.Get("ApplicationSettings_ButtonOpenLogFolder_Text");
             ButtonOpenLogFolder.Name = "ButtonOpenLogFolder";
-            ButtonOpenLogFolder.TabIndex = 260;
+            ButtonOpenLogFolder.TabIndex = 259;
             ButtonOpenLogFolder.Click += ButtonOpenLogFolder_Click;
             //
             // LabelSendErrorReportsTo
             //
-            LabelSendErrorReportsTo.Location = new Point(20, 120);
+            LabelSendErrorReportsTo.Location = new Point(20, 144);
             LabelSendErrorReportsTo.Size = new Size(300, 28);
             LabelSendErrorReportsTo.AutoEllipsis = true;
             LabelSendErrorReportsTo.TextAlign = ContentAlignment.MiddleLeft;
@@ -3623,17 +3614,17 @@ namespace PrineZo
             LabelSendErrorReportsTo.ForeColor = RockTheme.Label;
             LabelSendErrorReportsTo.Text = Strings.Get("ApplicationSettings_LabelSendErrorReportsTo_Text");
             LabelSendErrorReportsTo.Name = "LabelSendErrorReportsTo";
-            LabelSendErrorReportsTo.TabIndex = 261;
+            LabelSendErrorReportsTo.TabIndex = 260;
             //
             // TextBoxSendErrorReportsTo
             //
-            TextBoxSendErrorReportsTo.Location = new Point(330, 120);
+            TextBoxSendErrorReportsTo.Location = new Point(330, 144);
             TextBoxSendErrorReportsTo.Size = new Size(520, 28);
             TextBoxSendErrorReportsTo.BackColor = Color.White;
             TextBoxSendErrorReportsTo.ForeColor = Color.Black;
             TextBoxSendErrorReportsTo.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxSendErrorReportsTo.Name = "TextBoxSendErrorReportsTo";
-            TextBoxSendErrorReportsTo.TabIndex = 262;
+            TextBoxSendErrorReportsTo.TabIndex = 261;
             TabPageClerkDocuments.Controls.Add(ClerkDocumentsSettings);
             //
             // TabPageClerkDocuments
@@ -3643,12 +3634,13 @@ namespace PrineZo
             TabPageClerkDocuments.Padding = new Padding(8);
             TabPageClerkDocuments.Text = Strings.Get("ApplicationSettings_TabPageClerkDocuments_Text");
             TabPageClerkDocuments.Name = "TabPageClerkDocuments";
-            TabPageClerkDocuments.TabIndex = 263;
+            TabPageClerkDocuments.TabIndex = 262;
             //
             // ClerkDocumentsSettings
             //
+            ClerkDocumentsSettings.Dock = DockStyle.Fill;
             ClerkDocumentsSettings.Name = "ClerkDocumentsSettings";
-            ClerkDocumentsSettings.TabIndex = 264;
+            ClerkDocumentsSettings.TabIndex = 263;
             RockHeaderBar.Controls.Add(LabelBrand);
             RockHeaderBar.Controls.Add(LabelPageTitle);
             RockHeaderBar.Controls.Add(LabelLanguage);
@@ -3659,7 +3651,7 @@ namespace PrineZo
             RockHeaderBar.Dock = DockStyle.Top;
             RockHeaderBar.Size = new Size(1064, 72);
             RockHeaderBar.Name = "RockHeaderBar";
-            RockHeaderBar.TabIndex = 265;
+            RockHeaderBar.TabIndex = 264;
             //
             // LabelBrand
             //
@@ -3669,7 +3661,7 @@ namespace PrineZo
             LabelBrand.ForeColor = Color.White;
             LabelBrand.Text = Strings.Get("ApplicationSettings_LabelBrand_Text");
             LabelBrand.Name = "LabelBrand";
-            LabelBrand.TabIndex = 266;
+            LabelBrand.TabIndex = 265;
             //
             // LabelPageTitle
             //
@@ -3679,7 +3671,7 @@ namespace PrineZo
             LabelPageTitle.ForeColor = Color.White;
             LabelPageTitle.Text = Strings.Get("ApplicationSettings_LabelPageTitle_Text");
             LabelPageTitle.Name = "LabelPageTitle";
-            LabelPageTitle.TabIndex = 267;
+            LabelPageTitle.TabIndex = 266;
             //
             // LabelLanguage
             //
@@ -3690,7 +3682,7 @@ namespace PrineZo
             LabelLanguage.TextAlign = ContentAlignment.MiddleRight;
             LabelLanguage.Text = Strings.Get("ApplicationSettings_LabelLanguage_Text");
             LabelLanguage.Name = "LabelLanguage";
-            LabelLanguage.TabIndex = 268;
+            LabelLanguage.TabIndex = 267;
             //
             // ComboBoxUiLanguage
             //
@@ -3699,7 +3691,7 @@ namespace PrineZo
             ComboBoxUiLanguage.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             ComboBoxUiLanguage.DropDownStyle = ComboBoxStyle.DropDownList;
             ComboBoxUiLanguage.Name = "ComboBoxUiLanguage";
-            ComboBoxUiLanguage.TabIndex = 269;
+            ComboBoxUiLanguage.TabIndex = 268;
             RockBottomBar.Controls.Add(ButtonModuleHelp);
             RockBottomBar.Controls.Add(ButtonLoadSettings);
             RockBottomBar.Controls.Add(ButtonLoadFromFile);
@@ -3712,7 +3704,7 @@ namespace PrineZo
             RockBottomBar.Dock = DockStyle.Bottom;
             RockBottomBar.Size = new Size(1064, 72);
             RockBottomBar.Name = "RockBottomBar";
-            RockBottomBar.TabIndex = 270;
+            RockBottomBar.TabIndex = 269;
             //
             // ButtonModuleHelp
             //
@@ -3725,7 +3717,7 @@ namespace PrineZo
             ButtonModuleHelp.Text = Strings.Get("ApplicationSettings_ButtonModuleHelp_Text");
             ButtonModuleHelp.AccessibleName = Strings.Get("ApplicationSettings_ButtonModuleHelp_Text");
             ButtonModuleHelp.Name = "ButtonModuleHelp";
-            ButtonModuleHelp.TabIndex = 271;
+            ButtonModuleHelp.TabIndex = 270;
             //
             // ButtonLoadSettings
             //
@@ -3738,7 +3730,7 @@ namespace PrineZo
             ButtonLoadSettings.Text = Strings.Get("ApplicationSettings_ButtonLoadSettings_Text");
             ButtonLoadSettings.AccessibleName = Strings.Get("ApplicationSettings_ButtonLoadSettings_Text");
             ButtonLoadSettings.Name = "ButtonLoadSettings";
-            ButtonLoadSettings.TabIndex = 272;
+            ButtonLoadSettings.TabIndex = 271;
             ButtonLoadSettings.Click += ButtonLoadSettings_Click;
             //
             // ButtonLoadFromFile
@@ -3752,7 +3744,7 @@ namespace PrineZo
             ButtonLoadFromFile.Text = Strings.Get("ApplicationSettings_ButtonLoadFromFile_Text");
             ButtonLoadFromFile.AccessibleName = Strings.Get("ApplicationSettings_ButtonLoadFromFile_Text");
             ButtonLoadFromFile.Name = "ButtonLoadFromFile";
-            ButtonLoadFromFile.TabIndex = 273;
+            ButtonLoadFromFile.TabIndex = 272;
             ButtonLoadFromFile.Click += ButtonLoadFromFile_Click;
             //
             // ButtonSaveToFile
@@ -3766,7 +3758,7 @@ namespace PrineZo
             ButtonSaveToFile.Text = Strings.Get("ApplicationSettings_ButtonSaveToFile_Text");
             ButtonSaveToFile.AccessibleName = Strings.Get("ApplicationSettings_ButtonSaveToFile_Text");
             ButtonSaveToFile.Name = "ButtonSaveToFile";
-            ButtonSaveToFile.TabIndex = 274;
+            ButtonSaveToFile.TabIndex = 273;
             ButtonSaveToFile.Click += ButtonSaveToFile_Click;
             //
             // ButtonSaveSettings
@@ -3780,7 +3772,7 @@ namespace PrineZo
             ButtonSaveSettings.Text = Strings.Get("ApplicationSettings_ButtonSaveSettings_Text");
             ButtonSaveSettings.AccessibleName = Strings.Get("ApplicationSettings_ButtonSaveSettings_Text");
             ButtonSaveSettings.Name = "ButtonSaveSettings";
-            ButtonSaveSettings.TabIndex = 275;
+            ButtonSaveSettings.TabIndex = 274;
             ButtonSaveSettings.Click += ButtonSaveSettings_Click;
             //
             // ButtonClose
@@ -3795,7 +3787,7 @@ namespace PrineZo
             ButtonClose.AccessibleName = Strings.Get("ApplicationSettings_ButtonClose_Text");
             ButtonClose.Name = "ButtonClose";
             ButtonClose.Click += (_, _) => Close();
-            ButtonClose.TabIndex = 276;
+            ButtonClose.TabIndex = 275;
             //
             // FormApplicationSettings
             //
