@@ -600,15 +600,13 @@ namespace PrineZo
         }
 
         /// <summary>
-        /// Adds the Service Recap settings as a page beside the stream services. The settings
-        /// control saves each change itself.
+        /// Adds the Service Recap settings on the Stream page, under the stream services. The
+        /// settings control saves each change itself.
         /// </summary>
         private void AddServiceRecapSettings()
         {
-            TabPage page = new() { Name = "TabPageServiceRecap", AutoScroll = true, BackColor = RockTheme.Page, Text = "Service Recap" };
-            ServiceRecapSettingsHost recap = new() { Name = "ServiceRecapSettings", Location = new Point(0, 0) };
-            page.Controls.Add(recap);
-            tabControl1.Controls.Add(page);
+            ServiceRecapSettingsHost recap = new() { Name = "ServiceRecapSettings", Location = new Point(8, tabControl1.Bottom + 16) };
+            PanelStream.Controls.Add(recap);
         }
 
         /// <summary>
