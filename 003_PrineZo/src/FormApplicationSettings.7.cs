@@ -511,7 +511,7 @@ namespace PrineZo
         }
 
         /// <summary>Selects the Kiosk page (and every tab that holds it).</summary>
-        void ShowKioskPage()
+        internal void ShowKioskPage()
         {
             if (TabPageKiosk == null) return;
             if (TabPageKiosk.Parent is TabControl tabs) tabs.SelectedTab = TabPageKiosk;
