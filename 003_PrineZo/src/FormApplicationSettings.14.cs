@@ -111,12 +111,10 @@ namespace PrineZo
             UserSettings.EmailErrorReports = CheckBoxEmailErrorReports.Checked ? "true" : "false";
             UserSettings.SendErrorReportsToSupport = CheckBoxSendErrorReportsToSupport.Checked ? "true" : "false";
             UserSettings.SendErrorReportsTo = TextBoxSendErrorReportsTo.Text.Trim();
-            UserSettings.NotificationPrimary = CheckBoxNotificationPrimary.Checked;
 
             StashVisibleAiFields();
             UserSettings.XaiApiKey = _aiDraft.Key("xai");
             UserSettings.UseGrokVisionForCheckAmounts = _checkReadingWanted;
-            UserSettings.MinistryLogoFilePath = PictureBoxMinistryLogo.Tag as string ?? string.Empty;
             UserSettings.VoiceEnabled = FormVoiceSupport.Instance.VoiceEnabled;
             UserSettings.SelectedVoice = FormVoiceSupport.Instance.SelectedVoice;
 
@@ -409,7 +407,7 @@ namespace PrineZo
                 if (error != null)
                 {
                     OwnedDialog.ShowMessage(this, error, title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    FocusSettingField(_kioskMember.Name);
+                    FocusBox(_kioskMember);
                     return false;
                 }
                 UserSettings.KioskRoleTimeouts = roles;
@@ -418,8 +416,8 @@ namespace PrineZo
             {
                 if (!int.TryParse(_kioskWarning.Text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out int warning) || warning < 0)
                 {
-                    OwnedDialog.ShowMessage(this, Strings.Get("Newsletter_OfficeWarning"), title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    FocusSettingField(_kioskWarning.Name);
+                    OwnedDialog.ShowMessage(this, "Type the warning time in seconds, 0 or more.", title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    FocusBox(_kioskWarning);
                     return false;
                 }
                 UserSettings.KioskIdleWarningSeconds = warning;
@@ -429,9 +427,9 @@ namespace PrineZo
                 if (!int.TryParse(_officeMinutes.Text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out int minutes)
                     || IdleSignOutPolicy.OfficeMinutesError(minutes) != null)
                 {
-                    OwnedDialog.ShowMessage(this, IdleSignOutPolicy.OfficeMinutesError(minutes) ?? Strings.Get("Newsletter_OfficeMinutes"),
+                    OwnedDialog.ShowMessage(this, IdleSignOutPolicy.OfficeMinutesError(minutes) ?? IdleSignOutPolicy.OfficeMinutesError(-1),
                         title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    FocusSettingField(_officeMinutes.Name);
+                    FocusBox(_officeMinutes);
                     return false;
                 }
                 UserSettings.OfficeIdleMinutes = minutes;
@@ -440,8 +438,8 @@ namespace PrineZo
             {
                 if (!int.TryParse(_officeWarning.Text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out int officeWarning) || officeWarning < 0)
                 {
-                    OwnedDialog.ShowMessage(this, Strings.Get("Newsletter_OfficeWarning"), title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    FocusSettingField(_officeWarning.Name);
+                    OwnedDialog.ShowMessage(this, "Type the warning time in seconds, 0 or more.", title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    FocusBox(_officeWarning);
                     return false;
                 }
                 UserSettings.OfficeIdleWarningSeconds = officeWarning;
@@ -452,6 +450,15 @@ namespace PrineZo
             if (_newsletterCategory != null) UserSettings.NewsletterPostCategory = _newsletterCategory.Text.Trim();
             if (_newsletterPageUrl != null) UserSettings.NewsletterDefaultPageUrl = _newsletterPageUrl.Text.Trim();
             return true;
+        }
+
+        /// <summary>Brings a box that needs a change into view, with its text selected.</summary>
+        void FocusBox(TextBox box)
+        {
+            SelectAncestorTabs(box);
+            ScrollControlIntoView(box);
+            box.Focus();
+            box.SelectAll();
         }
 
         /// <summary>Shows the GRANT commands the website's database account needs on the church database.</summary>
@@ -553,8 +560,6 @@ namespace PrineZo
             }
             if (LabelCloudNotificationStatus != null)
                 LabelCloudNotificationStatus.Text = on ? Strings.CloudNotifications_Status_On : Strings.CloudNotifications_Status_Off;
-            // While the cloud watches the mailbox, no PC needs to.
-            if (CheckBoxNotificationPrimary != null) CheckBoxNotificationPrimary.Enabled = !on;
         }
 
         /// <summary>Only administrators handle the website sign-in code key; others are told so.</summary>
