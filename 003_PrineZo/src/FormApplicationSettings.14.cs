@@ -78,8 +78,8 @@ namespace PrineZo
             UserSettings.SermonNotesEmailUrl = TextBoxSermonNotesEmailUrl.Text.Trim();
             UserSettings.PrayerRequestsEmailUrl = TextBoxPrayerRequestsEmailUrl.Text.Trim();
 
-            UserSettings.MuxTokenID = StoreIntegrationBox(UserSettings.MuxTokenID, EditedSecretText(TextBoxMuxTokenID), "YOUR_MUX_TOKEN_ID");
-            UserSettings.MuxSecretKey = StoreIntegrationBox(UserSettings.MuxSecretKey, EditedSecretText(TextBoxMuxSecretKey), "YOUR_MUX_SECRET_KEY");
+            UserSettings.MuxTokenID = StoreIntegrationBox(UserSettings.MuxTokenID, KeepSecretIfBlank(TextBoxMuxTokenID, UserSettings.MuxTokenID), "YOUR_MUX_TOKEN_ID");
+            UserSettings.MuxSecretKey = StoreIntegrationBox(UserSettings.MuxSecretKey, KeepSecretIfBlank(TextBoxMuxSecretKey, UserSettings.MuxSecretKey), "YOUR_MUX_SECRET_KEY");
             UserSettings.MuxPlaybackId = StoreIntegrationBox(UserSettings.MuxPlaybackId, TextBoxMuxPlaybackId.Text, "YOUR_MUX_PLAYBACK_ID");
             UserSettings.MuxIngestUrl = TextBoxMuxIngestUrl.Text.Trim();
             UserSettings.MuxStreamKey = KeepSecretIfBlank(TextBoxMuxStreamKey, UserSettings.MuxStreamKey);
@@ -97,12 +97,12 @@ namespace PrineZo
             UserSettings.EnabledStreamProviders = Properties.Settings.Default.EnabledStreamProviders;
             UserSettings.ActiveStreamProvider = Properties.Settings.Default.ActiveStreamProvider;
 
-            UserSettings.BrevoApiKey = StoreIntegrationBox(UserSettings.BrevoApiKey, EditedSecretText(TextBoxBrevoApiKey), "YOUR_BREVO_API_KEY");
-            UserSettings.TwilioAccountSid = StoreIntegrationBox(UserSettings.TwilioAccountSid, EditedSecretText(TextBoxTwilioAccountSid), "YOUR_TWILIO_ACCOUNT_SID");
-            UserSettings.TwilioAuthToken = StoreIntegrationBox(UserSettings.TwilioAuthToken, EditedSecretText(TextBoxTwilioAuthToken), "YOUR_TWILIO_AUTH_TOKEN");
-            UserSettings.TwilioFromPhoneNumber = StoreIntegrationBox(UserSettings.TwilioFromPhoneNumber, EditedSecretText(TextBoxTwilioFromPhoneNumber), "YOUR_TWILIO_FROM_PHONE_NUMBER");
-            UserSettings.TwilioStudioFlowSid = StoreIntegrationBox(UserSettings.TwilioStudioFlowSid, EditedSecretText(TextBoxTwilioStudioFlowSid), "YOUR_TWILIO_STUDIO_FLOW_SID");
-            UserSettings.GoogleCalendarApiKey = StoreIntegrationBox(UserSettings.GoogleCalendarApiKey, EditedSecretText(TextBoxGoogleCalendarApiKey), "YOUR_GOOGLE_CALENDAR_API_KEY");
+            UserSettings.BrevoApiKey = StoreIntegrationBox(UserSettings.BrevoApiKey, KeepSecretIfBlank(TextBoxBrevoApiKey, UserSettings.BrevoApiKey), "YOUR_BREVO_API_KEY");
+            UserSettings.TwilioAccountSid = StoreIntegrationBox(UserSettings.TwilioAccountSid, KeepSecretIfBlank(TextBoxTwilioAccountSid, UserSettings.TwilioAccountSid), "YOUR_TWILIO_ACCOUNT_SID");
+            UserSettings.TwilioAuthToken = StoreIntegrationBox(UserSettings.TwilioAuthToken, KeepSecretIfBlank(TextBoxTwilioAuthToken, UserSettings.TwilioAuthToken), "YOUR_TWILIO_AUTH_TOKEN");
+            UserSettings.TwilioFromPhoneNumber = StoreIntegrationBox(UserSettings.TwilioFromPhoneNumber, KeepSecretIfBlank(TextBoxTwilioFromPhoneNumber, UserSettings.TwilioFromPhoneNumber), "YOUR_TWILIO_FROM_PHONE_NUMBER");
+            UserSettings.TwilioStudioFlowSid = StoreIntegrationBox(UserSettings.TwilioStudioFlowSid, KeepSecretIfBlank(TextBoxTwilioStudioFlowSid, UserSettings.TwilioStudioFlowSid), "YOUR_TWILIO_STUDIO_FLOW_SID");
+            UserSettings.GoogleCalendarApiKey = StoreIntegrationBox(UserSettings.GoogleCalendarApiKey, KeepSecretIfBlank(TextBoxGoogleCalendarApiKey, UserSettings.GoogleCalendarApiKey), "YOUR_GOOGLE_CALENDAR_API_KEY");
 
             UserSettings.VirtualKeyboardSize = KeyboardChoice.IdOf(ComboBoxVirtualKeyboardSize.SelectedItem);
             UserSettings.KioskMode = CheckBoxKioskMode.Checked;

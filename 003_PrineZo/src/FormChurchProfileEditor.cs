@@ -63,7 +63,7 @@ namespace PrineZo
         {
             TextBoxChurchName.Text = _model.ChurchName;
             TextBoxShortName.Text = _model.ShortName;
-            ComboBoxTimeZone.SelectedItem = _model.TimeZoneId;
+            ComboBoxTimeZone.SelectedIndex = ComboBoxTimeZone.Items.IndexOf(_model.TimeZoneId);
             TextBoxFolder.Text = _model.FolderName;
             TextBoxWelcome.Text = _model.WelcomeSpeech;
             TextBoxVisitor.Text = _model.VisitorLabelWelcome;
@@ -139,7 +139,7 @@ namespace PrineZo
             if (index < 0 || index >= _model.Campuses.Count) return;
             ChurchCampus campus = _model.Campuses[index];
             TextBoxCampusName.Text = campus.Name;
-            ComboBoxCampusZone.SelectedItem = campus.TimeZoneId;
+            ComboBoxCampusZone.SelectedIndex = ComboBoxCampusZone.Items.IndexOf(campus.TimeZoneId);
             TextBoxCampusState.Text = campus.StateProvince;
             TextBoxCampusPostal.Text = campus.PostalCode;
             TextBoxCampusCountry.Text = campus.Country;
