@@ -3,6 +3,11 @@ namespace PrineZo
   using PrineZo.Properties;
   using PrineZo.UI;
   using System;
+  using System.Globalization;
+  using System.IO;
+  using System.Net.Http;
+  using System.Net.Http.Headers;
+  using System.Threading.Tasks;
   using System.Windows.Forms;
 
   public partial class FormAnnouncements : Form
@@ -58,6 +63,65 @@ namespace PrineZo
       string title = $"Announcements for {eventDate:MMM dd yyyy}";
 
       await UploadWeeklyAnnouncement(title, eventDate, pdf);
+    }
+    /// <summary>
+    /// Sends the week's announcements PDF, with its title and date, to the church website's
+    /// announcements route (the same site address and API key as the other website features), and
+    /// tells the user how it went.
+    /// </summary>
+    private async Task UploadWeeklyAnnouncement(string title, DateTime eventDate, string pdfPath)
+    {
+      string url = ChurchTenantService.Instance.AnnouncementsApiUrl;
+      string key = AnnouncementsKeySync.NormalizeKey(ChurchSecretStore.ReadActive("announcements-api-key"));
+      if (url.Length == 0 || key.Length == 0)
+      {
+        Instance.Ask("Church Website Not Set Up",
+          "Enter the church website address and the announcements API key on Edit Church. Nothing was sent.");
+        return;
+      }
+      if (!AbsoluteRequestUrl.TryUse(url, "The announcements were not uploaded.", out string problem))
+      {
+        Instance.Ask("Church Website Not Set Up", problem);
+        return;
+      }
+      if (TestRun.IsActive)
+      {
+        SimpleFileLogger.LogInfo(Strings.Get("TestRun_UploadBlocked"));
+        return;
+      }
+
+      try
+      {
+        using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(120) };
+        using var form = new MultipartFormDataContent();
+        form.Add(new StringContent(title), "title");
+        form.Add(new StringContent(eventDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)), "event_date");
+        var file = new ByteArrayContent(File.ReadAllBytes(pdfPath));
+        file.Headers.ContentType = new MediaTypeHeaderValue("application/pdf");
+        form.Add(file, "file", Path.GetFileName(pdfPath));
+        using var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = form };
+        request.Headers.TryAddWithoutValidation("X-API-Key", key);
+        request.Headers.TryAddWithoutValidation("User-Agent", "LorleVel-Announcements");
+        using HttpResponseMessage response = await client.SendAsync(request).ConfigureAwait(true);
+        if (response.IsSuccessStatusCode)
+        {
+          Instance.Ask("Announcements Uploaded", title + " is on the church website.");
+        }
+        else
+        {
+          string answer = await response.Content.ReadAsStringAsync().ConfigureAwait(true);
+          SimpleFileLogger.LogWarning("The announcements PDF was refused by the website: "
+            + (int)response.StatusCode + " " + answer);
+          Instance.Ask("Upload Failed", "The church website answered " + (int)response.StatusCode
+            + " (" + response.ReasonPhrase + "). The announcements were not uploaded.");
+        }
+      }
+      catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException || ex is IOException
+                                 || ex is UnauthorizedAccessException)
+      {
+        SimpleFileLogger.LogWarning("The announcements PDF was not uploaded. " + ex.Message);
+        Instance.Ask("Upload Failed", "The announcements were not uploaded: " + ex.Message);
+      }
     }
     private void PictureBoxUploadPdfToChurchWebsite_Click(object sender, EventArgs e) => ButtonUploadPdfToChurchWebsite_Click(sender, e);
 

@@ -236,7 +236,7 @@ namespace PrineZo
         {
             // A null choice means the picker was cancelled. Awaiting keeps the UI thread free
             // while the picker is open.
-            var choice = await MediaLibraryPicture.ChooseAsync(this, null, allowGif: false, allowReel: true);
+            var choice = await MediaLibraryPicture.ChooseAsync(this, null, false, true, allowGif: false);
             if (choice == null) return;
 
             // The stored name joins the group id and the current UTC ticks. For example, group 42

@@ -15,8 +15,8 @@ namespace PrineZo
 
     public static class MediaLibraryPicture
     {
-        /// <summary>Picks one picture from the library, or returns null if cancelled.</summary>
-        public static async Task<MediaLibraryPictureChoice> ChooseAsync(Form owner, Button button, bool worship, bool picturesOnly)
+        /// <summary>Picks one picture from the library, or returns null if cancelled; a GIF only when allowGif.</summary>
+        public static async Task<MediaLibraryPictureChoice> ChooseAsync(Form owner, Button button, bool worship, bool picturesOnly, bool allowGif = true)
         {
             if (owner == null || owner.IsDisposed) { return null; }
 
@@ -26,7 +26,7 @@ namespace PrineZo
             if (item == null || owner.IsDisposed) { return null; }
 
             string file = WorshipSlideBackground.FileFor(item);
-            if (!Usable(file, picturesOnly))
+            if (!Usable(file, picturesOnly) || (!allowGif && string.Equals(Path.GetExtension(file), ".gif", StringComparison.OrdinalIgnoreCase)))
             {
                 OwnedDialog.ShowMessage(owner, Strings.Get("MediaLibrary_PictureMissing"),
                     Strings.Get("MediaLibrary_ChooseTitle"), MessageBoxButtons.OK, MessageBoxIcon.Information);

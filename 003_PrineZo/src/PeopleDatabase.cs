@@ -1260,7 +1260,9 @@ namespace PrineZo
             Person person,
             out List<Person> existingPersons,
             bool forceNew = false,
-            bool allowBlankLast = false)
+            bool allowBlankLast = false,
+            bool announceToTeam = false,
+            bool touchFamilyAudit = true)
         {
             existingPersons = new List<Person>();
 
@@ -1351,11 +1353,43 @@ namespace PrineZo
             {
                 DisconnectFromMySqlDatabase();
                 // The directory is told of the new household member only after a successful insert
-                // and after the connection is closed.
-                if (newPersonId > 0)
+                // and after the connection is closed (unless the caller asks it not to be).
+                if (newPersonId > 0 && touchFamilyAudit)
                 {
                     FamilyDatabase.Instance.NoteDirectoryChange(person.FamilyId);
                 }
+                if (newPersonId > 0 && announceToTeam)
+                {
+                    AnnounceNewPerson(person);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Mails the church's notice address that a person was added without staff at the desk (a
+        /// website form, say), so the team can welcome them. With no notice address nothing is sent;
+        /// a send that fails is logged. The send blocks the calling thread until it ends.
+        /// </summary>
+        private static void AnnounceNewPerson(Person person)
+        {
+            string address = FormNoticeAddress.Current();
+            if (address.Length == 0) return;
+            string name = ((person.FirstName ?? string.Empty) + " " + (person.LastName ?? string.Empty)).Trim();
+            var body = new System.Text.StringBuilder("A new person was added to the church directory: " + name + ".\r\n");
+            if (!string.IsNullOrWhiteSpace(person.Email)) body.Append("\r\nEmail: " + person.Email.Trim());
+            if (!string.IsNullOrWhiteSpace(person.CellPhone)) body.Append("\r\nCell phone: " + person.CellPhone.Trim());
+            if (!string.IsNullOrWhiteSpace(person.Comments)) body.Append("\r\n\r\n" + person.Comments.Trim());
+            try
+            {
+                bool sent = BrevoEmail.Instance.SendChurchNotificationAsync(
+                    "LorleVel™ new person: " + name, new List<string> { address }, body.ToString(), showErrors: false)
+                    .GetAwaiter().GetResult();
+                if (!sent)
+                    SimpleFileLogger.LogWarning("The new person notice could not be sent.", null);
+            }
+            catch (Exception ex)
+            {
+                SimpleFileLogger.LogWarning("The new person notice could not be sent.", ex);
             }
         }
 

@@ -56,6 +56,17 @@ public static class StageView
         };
     }
 
+    /// <summary>The service's start: its day at the earliest planned item time, or null when no item has a time.</summary>
+    public static DateTime? PlanStart(DateTime serviceDate, IEnumerable<TimeSpan?> startTimes)
+    {
+        TimeSpan? first = null;
+        foreach (var time in startTimes ?? Enumerable.Empty<TimeSpan?>())
+        {
+            if (time.HasValue && (!first.HasValue || time.Value < first.Value)) first = time;
+        }
+        return first.HasValue ? serviceDate.Date + first.Value : null;
+    }
+
     /// <summary>Time left as m:ss, or h:mm:ss from an hour up; part seconds count as a whole second.</summary>
     public static string Countdown(TimeSpan left, CultureInfo culture)
     {

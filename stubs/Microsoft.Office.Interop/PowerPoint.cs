@@ -77,6 +77,21 @@ namespace Microsoft.Office.Interop.PowerPoint
         ppFixedFormatIntentPrint = 2
     }
 
+    public enum PpPrintHandoutOrder
+    {
+        ppPrintHandoutVerticalFirst = 1
+    }
+
+    public enum PpPrintOutputType
+    {
+        ppPrintOutputSlides = 1
+    }
+
+    public enum PpPrintRangeType
+    {
+        ppPrintAll = 1
+    }
+
     public enum PpWindowState
     {
         ppWindowNormal = 1,
@@ -178,7 +193,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 
         public Application Application => throw Host.Missing();
         public Slides Slides => throw Host.Missing();
-        public dynamic SlideMaster => throw Host.Missing();
+        public Master SlideMaster => throw Host.Missing();
         public PageSetup PageSetup => throw Host.Missing();
         public dynamic SlideShowSettings => throw Host.Missing();
         public dynamic SlideShowWindow => throw Host.Missing();
@@ -191,10 +206,42 @@ namespace Microsoft.Office.Interop.PowerPoint
         public void Save() => throw Host.Missing();
         public void SaveAs(string FileName, PpSaveAsFileType FileFormat = PpSaveAsFileType.ppSaveAsDefault, Core.MsoTriState EmbedTrueTypeFonts = Core.MsoTriState.msoTriStateMixed) => throw Host.Missing();
         public void SaveCopyAs(string FileName, PpSaveAsFileType FileFormat = PpSaveAsFileType.ppSaveAsDefault, Core.MsoTriState EmbedTrueTypeFonts = Core.MsoTriState.msoTriStateMixed) => throw Host.Missing();
-        public void ExportAsFixedFormat(string Path, PpFixedFormatType FixedFormatType, PpFixedFormatIntent Intent = PpFixedFormatIntent.ppFixedFormatIntentScreen) => throw Host.Missing();
+        public void ExportAsFixedFormat(string Path, PpFixedFormatType FixedFormatType, PpFixedFormatIntent Intent = PpFixedFormatIntent.ppFixedFormatIntentScreen,
+            Core.MsoTriState FrameSlides = Core.MsoTriState.msoFalse, PpPrintHandoutOrder HandoutOrder = PpPrintHandoutOrder.ppPrintHandoutVerticalFirst,
+            PpPrintOutputType OutputType = PpPrintOutputType.ppPrintOutputSlides, Core.MsoTriState PrintHiddenSlides = Core.MsoTriState.msoFalse,
+            object PrintRange = null, PpPrintRangeType RangeType = PpPrintRangeType.ppPrintAll, string SlideShowName = "",
+            bool IncludeDocProperties = false, bool KeepIRMSettings = true, bool DocStructureTags = true, bool BitmapMissingFonts = true,
+            bool UseISO19005_1 = false, object ExternalExporter = null) => throw Host.Missing();
         public void Export(string Path, string FilterName, int ScaleWidth = 0, int ScaleHeight = 0) => throw Host.Missing();
         public dynamic NewWindow() => throw Host.Missing();
         public void Close() => throw Host.Missing();
+    }
+
+    public class Master
+    {
+        internal Master()
+        {
+        }
+
+        public CustomLayouts CustomLayouts => throw Host.Missing();
+    }
+
+    public class CustomLayouts : IEnumerable
+    {
+        internal CustomLayouts()
+        {
+        }
+
+        public int Count => 0;
+        public CustomLayout this[object index] => throw Host.Missing();
+        public IEnumerator GetEnumerator() => throw Host.Missing();
+    }
+
+    public class CustomLayout
+    {
+        internal CustomLayout()
+        {
+        }
     }
 
     public class DocumentWindows : IEnumerable
@@ -228,7 +275,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         public int Count => 0;
         public Slide this[object index] => throw Host.Missing();
         public Slide Add(int Index, PpSlideLayout Layout) => throw Host.Missing();
-        public Slide AddSlide(int Index, dynamic pCustomLayout) => throw Host.Missing();
+        public Slide AddSlide(int Index, CustomLayout pCustomLayout) => throw Host.Missing();
         public Slide FindBySlideID(int SlideID) => throw Host.Missing();
         public SlideRange Paste(int Index = -1) => throw Host.Missing();
         public SlideRange Range(object Index = null) => throw Host.Missing();

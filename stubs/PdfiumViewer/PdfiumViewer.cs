@@ -1,5 +1,5 @@
 // A small working replacement of the PdfiumViewer package (not served by any registry): PDF page
-// counts, page sizes, page pictures and printing. Pages are drawn by the served Docnet.Core package
+// counts, page sizes, page pictures, page text and printing. Pages are drawn by the served Docnet.Core package
 // (native pdfium) where its library loads; where it does not (no pdfium for this machine), the page
 // count and sizes come from PDFsharp and each page picture is a blank white page.
 // Docnet's pdfium.so (soname libpdfium.so) is loaded by its full path first, so that Mono's lookup of
@@ -165,6 +165,17 @@ namespace PdfiumViewer
                     g.DrawImage(pageImage, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
             }
             return bitmap;
+        }
+
+        /// <summary>The text of one page, read by pdfium; empty where pdfium does not load here.</summary>
+        public string GetPdfText(int page)
+        {
+            if (page < 0 || page >= _sizes.Count) throw new ArgumentOutOfRangeException(nameof(page));
+            if (!PdfiumLoads()) return string.Empty;
+            lock (Gate)
+            using (var reader = DocLib.Instance.GetDocReader(_bytes, new PageDimensions(1.0)))
+            using (var pageReader = reader.GetPageReader(page))
+                return pageReader.GetText() ?? string.Empty;
         }
 
         /// <summary>A print job that draws each page fitted to the printable area.</summary>
