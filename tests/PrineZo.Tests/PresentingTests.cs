@@ -211,6 +211,15 @@ public class PresentingTests
         Assert.Equal("1:01:05", StageView.Countdown(new TimeSpan(1, 1, 4).Add(TimeSpan.FromMilliseconds(200)), System.Globalization.CultureInfo.InvariantCulture));
     }
 
+    [Fact]
+    public void Service_start_is_the_earliest_planned_time_on_the_service_day_or_none()
+    {
+        var day = new DateTime(2026, 10, 18, 15, 30, 0);
+        var times = new TimeSpan?[] { new TimeSpan(10, 45, 0), null, new TimeSpan(10, 30, 0) };
+        Assert.Equal(new DateTime(2026, 10, 18, 10, 30, 0), StageView.PlanStart(day, times));
+        Assert.Null(StageView.PlanStart(day, new TimeSpan?[] { null }));
+    }
+
     private sealed class FakeSlides : IStageSlideSource
     {
         private readonly string[] _words;
