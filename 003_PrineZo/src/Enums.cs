@@ -12,6 +12,7 @@ public enum ImportKind
   Attendance,
   Calendar,
   Sermons,
+  None,
 }
 
 /// <summary>

@@ -15,9 +15,9 @@ namespace PrineZo
         /// </summary>
         public static GeneralImportResult Commit(ImportPlan plan, ImportReplaceRequest replace = null)
         {
-            // Sermons are refused here along with an empty plan (no rows), so none of the per-kind
-            // writers below ever sees a Sermons plan.
-            if (plan == null || plan.Rows.Count == 0 || plan.Kind == ImportKind.Sermons)
+            // Sermons are refused here along with an empty plan, so none of the per-kind writers
+            // below ever sees a Sermons plan.
+            if (plan == null || plan.Kind == ImportKind.None || plan.Kind == ImportKind.Sermons)
             {
                 return GeneralImportResult.Failed("There is nothing to import.");
             }
