@@ -2216,7 +2216,7 @@ namespace PrineZo
             LabelStreamServices.AutoEllipsis = true;
             LabelStreamServices.TextAlign = ContentAlignment.MiddleLeft;
             LabelStreamServices.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
-            LabelStreamServices.BackColor = RockTheme.Card;
+            LabelStreamServices.BackColor = RockTheme.Page;
             LabelStreamServices.ForeColor = RockTheme.Label;
             LabelStreamServices.Text = Strings.Get("ApplicationSettings_LabelStreamServices_Text");
             LabelStreamServices.Name = "LabelStreamServices";
@@ -2269,7 +2269,7 @@ namespace PrineZo
             LabelActiveStreamService.AutoEllipsis = true;
             LabelActiveStreamService.TextAlign = ContentAlignment.MiddleLeft;
             LabelActiveStreamService.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
-            LabelActiveStreamService.BackColor = RockTheme.Card;
+            LabelActiveStreamService.BackColor = RockTheme.Page;
             LabelActiveStreamService.ForeColor = RockTheme.Label;
             LabelActiveStreamService.Text = Strings.Get("ApplicationSettings_LabelActiveStreamService_Text");
             LabelActiveStreamService.Name = "LabelActiveStreamService";
@@ -2289,7 +2289,7 @@ namespace PrineZo
             LabelObsSyncStatus.Location = new Point(20, 272);
             LabelObsSyncStatus.Size = new Size(900, 56);
             LabelObsSyncStatus.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
-            LabelObsSyncStatus.BackColor = RockTheme.Card;
+            LabelObsSyncStatus.BackColor = RockTheme.Page;
             LabelObsSyncStatus.ForeColor = RockTheme.Label;
             LabelObsSyncStatus.Name = "LabelObsSyncStatus";
             LabelObsSyncStatus.TabIndex = 154;
@@ -2300,9 +2300,9 @@ namespace PrineZo
             //
             // tabControl1
             //
+            tabControl1.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             tabControl1.Location = new Point(8, 340);
             tabControl1.Size = new Size(1016, 560);
-            tabControl1.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             tabControl1.Name = "tabControl1";
             tabControl1.TabIndex = 155;
             TabPageMuxCom.Controls.Add(groupBox5);
@@ -3462,6 +3462,7 @@ namespace PrineZo
             //
             groupBox10.BackColor = RockTheme.Card;
             groupBox10.Size = new Size(1016, 160);
+            groupBox10.Location = new Point(8, 172);
             groupBox10.Title = Strings.Get("ApplicationSettings_groupBox10_Title");
             groupBox10.Name = "groupBox10";
             groupBox10.TabIndex = 248;
@@ -3542,7 +3543,7 @@ namespace PrineZo
             // CardDiagnostics
             //
             CardDiagnostics.BackColor = RockTheme.Card;
-            CardDiagnostics.Size = new Size(1016, 192);
+            CardDiagnostics.Size = new Size(1016, 288);
             CardDiagnostics.Location = new Point(8, 8);
             CardDiagnostics.Title = Strings.Get("ApplicationSettings_CardDiagnostics_Title");
             CardDiagnostics.Name = "CardDiagnostics";
@@ -3550,9 +3551,9 @@ namespace PrineZo
             //
             // ToggleCheckForUpdatesAtStartup
             //
-            ToggleCheckForUpdatesAtStartup.Location = new Point(20, 48);
             ToggleCheckForUpdatesAtStartup.Size = new Size(900, 32);
             ToggleCheckForUpdatesAtStartup.ForeColor = RockTheme.Label;
+            ToggleCheckForUpdatesAtStartup.Location = new Point(20, 56);
             ToggleCheckForUpdatesAtStartup.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             ToggleCheckForUpdatesAtStartup.Text = "Check for updates when LorleVel™ starts";
             ToggleCheckForUpdatesAtStartup.Name = "ToggleCheckForUpdatesAtStartup";
@@ -3560,13 +3561,13 @@ namespace PrineZo
             //
             // ButtonCheckForUpdates
             //
-            ButtonCheckForUpdates.Location = new Point(20, 92);
-            ButtonCheckForUpdates.Size = new Size(260, 40);
             ButtonCheckForUpdates.Font = new Font("Segoe UI Semibold", 12F);
             ButtonCheckForUpdates.CenterText = true;
             ButtonCheckForUpdates.IsLight = true;
             ButtonCheckForUpdates.ForeColor = RockTheme.Header;
             ButtonCheckForUpdates.UseVisualStyleBackColor = false;
+            ButtonCheckForUpdates.Location = new Point(20, 120);
+            ButtonCheckForUpdates.Size = new Size(240, 40);
             ButtonCheckForUpdates.Text = Strings.Get("ApplicationSettings_ButtonCheckForUpdates_Text");
             ButtonCheckForUpdates.AccessibleName = Strings.Get("ApplicationSettings_ButtonCheckForUpdates_Text");
             ButtonCheckForUpdates.Name = "ButtonCheckForUpdates";
@@ -3575,13 +3576,13 @@ namespace PrineZo
             //
             // ButtonViewLog
             //
-            ButtonViewLog.Location = new Point(290, 92);
-            ButtonViewLog.Size = new Size(260, 40);
             ButtonViewLog.Font = new Font("Segoe UI Semibold", 12F);
             ButtonViewLog.CenterText = true;
             ButtonViewLog.IsLight = true;
             ButtonViewLog.ForeColor = RockTheme.Header;
             ButtonViewLog.UseVisualStyleBackColor = false;
+            ButtonViewLog.Location = new Point(270, 120);
+            ButtonViewLog.Size = new Size(250, 40);
             ButtonViewLog.Text = Strings.Get("ApplicationSettings_ButtonViewLog_Text");
             ButtonViewLog.AccessibleName = Strings.Get("ApplicationSettings_ButtonViewLog_Text");
             ButtonViewLog.Name = "ButtonViewLog";
@@ -3590,13 +3591,13 @@ namespace PrineZo
             //
             // ButtonOpenLogFolder
             //
-            ButtonOpenLogFolder.Location = new Point(560, 92);
             ButtonOpenLogFolder.Size = new Size(260, 40);
             ButtonOpenLogFolder.Font = new Font("Segoe UI Semibold", 12F);
             ButtonOpenLogFolder.CenterText = true;
             ButtonOpenLogFolder.IsLight = true;
             ButtonOpenLogFolder.ForeColor = RockTheme.Header;
             ButtonOpenLogFolder.UseVisualStyleBackColor = false;
+            ButtonOpenLogFolder.Location = new Point(20, 180);
             ButtonOpenLogFolder.Text = Strings.Get("ApplicationSettings_ButtonOpenLogFolder_Text");
             ButtonOpenLogFolder.AccessibleName = Strings.Get("ApplicationSettings_ButtonOpenLogFolder_Text");
             ButtonOpenLogFolder.Name = "ButtonOpenLogFolder";
@@ -3605,10 +3606,10 @@ namespace PrineZo
             //
             // LabelSendErrorReportsTo
             //
-            LabelSendErrorReportsTo.Location = new Point(20, 144);
             LabelSendErrorReportsTo.Size = new Size(300, 28);
             LabelSendErrorReportsTo.AutoEllipsis = true;
             LabelSendErrorReportsTo.TextAlign = ContentAlignment.MiddleLeft;
+            LabelSendErrorReportsTo.Location = new Point(20, 240);
             LabelSendErrorReportsTo.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             LabelSendErrorReportsTo.BackColor = RockTheme.Card;
             LabelSendErrorReportsTo.ForeColor = RockTheme.Label;
@@ -3618,10 +3619,10 @@ namespace PrineZo
             //
             // TextBoxSendErrorReportsTo
             //
-            TextBoxSendErrorReportsTo.Location = new Point(330, 144);
             TextBoxSendErrorReportsTo.Size = new Size(520, 28);
             TextBoxSendErrorReportsTo.BackColor = Color.White;
             TextBoxSendErrorReportsTo.ForeColor = Color.Black;
+            TextBoxSendErrorReportsTo.Location = new Point(330, 240);
             TextBoxSendErrorReportsTo.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             TextBoxSendErrorReportsTo.Name = "TextBoxSendErrorReportsTo";
             TextBoxSendErrorReportsTo.TabIndex = 261;
