@@ -386,9 +386,9 @@ namespace PrineZo
             ForgetRevealedSecret(TextBoxChurchMailboxPassword, releasePurgeWindow: false);
             TextBoxChurchMailboxPassword.Text = string.Empty;
             TextBoxChurchMailboxPassword.PlaceholderText = ChurchMailboxLogin.ReadPassword().Length > 0 ? "Saved on this computer" : string.Empty;
-            LabelChurchMailboxReadOnly.Text = ministryMailbox.Length == 0
-                ? "Mail is read from " + church.FormsImapHost + ":" + church.FormsImapPort.ToString(CultureInfo.InvariantCulture) + "."
-                : "A blank address uses the Ministry Email, " + ministryMailbox + ". Mail is read from " + church.FormsImapHost + ":" + church.FormsImapPort.ToString(CultureInfo.InvariantCulture) + ".";
+            string fallback = ministryMailbox.Length == 0 ? string.Empty : "A blank address uses the Ministry Email, " + ministryMailbox + ". ";
+            string server = church.FormsImapHost.Length == 0 ? string.Empty : "Mail is read from " + church.FormsImapHost + ":" + church.FormsImapPort.ToString(CultureInfo.InvariantCulture) + ".";
+            LabelChurchMailboxReadOnly.Text = (fallback + server).Trim();
             LabelFormsSignInResult.Text = string.Empty;
             LabelChurchSignInResult.Text = string.Empty;
         }
