@@ -350,9 +350,10 @@ namespace PrineZo
             Step("Prayer requests", CreatePrayerRequestsTable);
             Step("Website forms", EnsureWebsiteFormTable);
             Step("Family info", EnsureFamilyInfoTables);
-            Step("Events", () => { EventsDatabase.Instance.CreateChurchEventsTable(); });
+            // Events link to facilities and their rooms, so those come first.
             Step("Facilities", () => { new FacilitiesDatabase().CreateFacilitiesTable(); });
             Step("Facility rooms", () => { new FacilitiesDatabase().CreateFacilityRoomsTable(); });
+            Step("Events", () => { EventsDatabase.Instance.CreateChurchEventsTable(); });
             Step("Reservations", () => { new ReservationsDatabase().CreateReservationTables(); });
             Step("Conference minutes", () => { new ConferenceMinutesDatabase().CreateConferenceMinutesTable(); });
             Step("Deacon assignments", () => { DeaconsDatabase.Instance.CreateDeaconAssignmentsTable(); });

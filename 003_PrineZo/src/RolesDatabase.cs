@@ -464,7 +464,9 @@ namespace PrineZo
                 CellPhone = string.Empty,
                 Comments = "First administrator, created on " + Environment.MachineName + "."
             };
-            int personId = peopleDatabase.AddPerson(person, out _);
+            // The administrator is always a new person: a namesake already in the directory
+            // would otherwise stop the account with no way to choose.
+            int personId = peopleDatabase.AddPerson(person, out _, forceNew: true);
             if (personId <= 0)
             {
                 problemKey = "FirstAdmin_ErrorDatabase";

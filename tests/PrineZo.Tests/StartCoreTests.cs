@@ -1,4 +1,5 @@
 using System.IO;
+using PrineZo.Security;
 using Xunit;
 
 namespace PrineZo.Tests;
@@ -220,5 +221,70 @@ public class StartCoreTests
         Assert.True(CaptureConsentPrompt.IsConsentTitle(" " + Strings.Capture_DemoTitle + " "));
         Assert.False(CaptureConsentPrompt.IsConsentTitle(""));
         Assert.False(CaptureConsentPrompt.IsConsentTitle("Save changes?"));
+    }
+
+    // A database of its own on this machine's MariaDB, made empty for the test and dropped after.
+    private static string FreshDatabase(string name)
+    {
+        var local = LocalDatabaseSecrets.Read(LocalDatabaseSettings.SecretPath)!;
+        string root = string.IsNullOrEmpty(local.RootPassword) ? local.ToConnectionString() : local.ToRootConnectionString();
+        using (var server = new MySqlConnector.MySqlConnection(new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = string.Empty }.ConnectionString))
+        {
+            server.Open();
+            new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
+            new MySqlConnector.MySqlCommand("CREATE DATABASE `" + name + "` CHARACTER SET utf8mb4", server).ExecuteNonQuery();
+        }
+        return new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = name }.ConnectionString;
+    }
+
+    private static void DropDatabase(string connection)
+    {
+        var builder = new MySqlConnector.MySqlConnectionStringBuilder(connection);
+        string name = builder.Database;
+        builder.Database = string.Empty;
+        using var server = new MySqlConnector.MySqlConnection(builder.ConnectionString);
+        server.Open();
+        new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
+    }
+
+    [Fact]
+    public void Start_on_an_empty_database_makes_every_table_in_one_pass_then_the_first_admin_signs_in()
+    {
+        string connection = FreshDatabase("prinezo_test_start_core");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                // A table that links to one made later in the pass fails with errno 150.
+                string logs = Path.Combine(Path.GetTempPath(), "prinezo-start-core-log");
+                if (Directory.Exists(logs)) Directory.Delete(logs, true);
+                SimpleFileLogger.UseFolder(logs);
+                try { ChurchDatabaseBootstrap.ApplyStartupSchema(); }
+                finally { SimpleFileLogger.UseFolder(string.Empty); }
+                string log = File.Exists(Path.Combine(logs, Path.GetFileName(SimpleFileLogger.TodayLogPath))) ? File.ReadAllText(Path.Combine(logs, Path.GetFileName(SimpleFileLogger.TodayLogPath))) : string.Empty;
+                Assert.DoesNotContain("Schema step failed", log);
+                Assert.True(ChurchDatabaseBootstrap.CountTables() > 50);
+
+                // The first administrator shares a name with someone already in the directory.
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Marlowe" }, out _);
+                Assert.True(PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person { FamilyId = familyId, FirstName = "Helen", LastName = "Marlowe" }, out _) > 0);
+
+                var roles = new RolesDatabase();
+                string pc = FirstAdministrator.ThisPcId();
+                Assert.Equal(FirstAdminState.ThisPc, roles.ReadFirstAdminState(pc, out _, out _));
+                int userId = roles.CreateFirstAdministrator(pc, "first.admin", "Helen Marlowe", "helen@example.org", "Right-Pass-2026!", out string problem);
+                Assert.True(userId > 0, problem);
+                Assert.Equal(FirstAdminState.HasUsers, roles.ReadFirstAdminState(pc, out _, out _));
+
+                Assert.Null(AuthService.Instance.Login("first.admin", "Wrong-Pass-2026!"));
+                CurrentUser? signedIn = AuthService.Instance.Login("first.admin", "Right-Pass-2026!");
+                Assert.NotNull(signedIn);
+                Assert.True(signedIn!.IsAdmin);
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
     }
 }
