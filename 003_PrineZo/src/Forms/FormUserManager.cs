@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using PrineZo.ViewModels;
 
@@ -20,6 +21,8 @@ namespace PrineZo.Forms
         private readonly TextBox TextBoxNewPassword = new TextBox();
         private readonly CheckBox CheckBoxIsActive = new CheckBox();
         private readonly ComboBox ComboBoxRole = new ComboBox();
+        private readonly ComboBox ComboBoxPerson = new ComboBox();
+        private readonly Button ButtonRoles = new Button();
         private readonly Label LabelStatus = new Label();
         private readonly Button ButtonSave = new Button();
         private readonly Button ButtonUserClearForm = new Button();
@@ -54,6 +57,7 @@ namespace PrineZo.Forms
             ListBoxUsers.Size = new Size(300, 380);
             ListBoxUsers.DisplayMember = nameof(UserManagerViewModel.UserDisplayItem.Username);
             ListBoxUsers.DataSource = _viewModel.Users;
+            Controls.Add(ListBoxUsers);
             ListBoxUsers.SelectedIndexChanged += (_, _) =>
             {
                 if (!_showing)
@@ -73,6 +77,14 @@ namespace PrineZo.Forms
             ComboBoxRole.DisplayMember = nameof(UserManagerViewModel.RoleDisplayItem.Name);
             ComboBoxRole.DataSource = _viewModel.Roles;
             Row(Strings.Get("UserManager_LabelRole_Text"), ComboBoxRole, ref y);
+            // A new account belongs to a person in the directory; an existing one keeps its own.
+            ComboBoxPerson.Name = "ComboBoxPerson";
+            ComboBoxPerson.DropDownStyle = ComboBoxStyle.DropDownList;
+            ComboBoxPerson.DisplayMember = "Name";
+            ComboBoxPerson.ValueMember = "PersonId";
+            ComboBoxPerson.DataSource = PeopleDatabase.Instance.GetAllPeople()
+                .Select(p => new { p.PersonId, Name = (p.LastName + ", " + p.FirstName).Trim(' ', ',') }).ToList();
+            Row(Strings.Get("UserManager_LabelPerson_Text"), ComboBoxPerson, ref y);
             CheckBoxIsActive.Name = "CheckBoxIsActive";
             CheckBoxIsActive.Text = Strings.Get("UserManager_CheckBoxIsActive_Text");
             CheckBoxIsActive.Location = new Point(480, y);
@@ -91,7 +103,8 @@ namespace PrineZo.Forms
             ButtonSave.Click += async (_, _) =>
             {
                 ReadFields();
-                bool saved = await _viewModel.SaveUserAsync();
+                int? person = _viewModel.SelectedUser == null && ComboBoxPerson.SelectedValue is int id ? id : null;
+                bool saved = await _viewModel.SaveUserAsync(person);
                 LabelStatus.Text = saved ? string.Empty : _viewModel.ErrorMessage ?? string.Empty;
                 ShowFields();
             };
@@ -116,6 +129,16 @@ namespace PrineZo.Forms
                 ShowFields();
             };
             ButtonClose.Click += (_, _) => Close();
+            AddButton(ButtonRoles, "ButtonRoles", Strings.Get("UserManager_ButtonRoles_Text"), 20);
+            ButtonRoles.Click += (_, _) =>
+            {
+                using (var roles = new FormRoleManager())
+                {
+                    OwnedDialog.ShowDialogInFront(this, roles);
+                }
+                _viewModel.LoadData();
+                ShowFields();
+            };
             Load += (_, _) => ShowFields();
         }
 
@@ -126,6 +149,7 @@ namespace PrineZo.Forms
             {
                 TextBoxUsername.Text = _viewModel.Username;
                 TextBoxFullName.Text = _viewModel.FullName;
+                ComboBoxPerson.Enabled = _viewModel.SelectedUser == null;
                 TextBoxNewPassword.Text = _viewModel.NewPassword;
                 CheckBoxIsActive.Checked = _viewModel.IsActive;
                 int roleIndex = UserManagerViewModel.IndexForRole(_viewModel.Roles, _viewModel.SelectedRoleId, null);
