@@ -115,7 +115,7 @@ namespace PrineZo
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && !IsDisposed)
             {
                 _layoutReads.Cancel();
                 _layoutReads.Dispose();

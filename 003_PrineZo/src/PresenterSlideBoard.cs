@@ -668,7 +668,7 @@ internal sealed class PresenterSlideBoard : Control
             _cover?.HideCover();
             return;
         }
-        if (_cover == null)
+        if (_cover == null || _cover.IsDisposed)
         {
             _cover = new PresenterCoverVeil();
         }
