@@ -221,6 +221,8 @@ namespace PrineZo {
             // Changes the in-memory child first and then saves it; the on-screen state is updated
             // only after the save call returns.
             PrineZoDatabase.Instance.CheckInChild(child);
+            // Child is a struct: the changed copy is put back so a tag printed next carries this number.
+            _kioskSelected = new KioskChild(child, _kioskSelected.FamilyId);
             _editingChildId = child.ID;
             _statusChildId = child.ID;
             _checkedInOnScreen = true;
@@ -237,6 +239,8 @@ namespace PrineZo {
             // Leaves _editingChildId and the nursery actions as they are, so the child stays
             // selected for further actions after check-out.
             PrineZoDatabase.Instance.CheckOutChild(child);
+            child.MatchingNumber = 0;
+            _kioskSelected = new KioskChild(child, _kioskSelected.FamilyId);
             _checkedInOnScreen = false;
             ShowKioskNote(Strings.CheckIn_CheckedOut);
         }
@@ -250,6 +254,7 @@ namespace PrineZo {
             if (child.MatchingNumber <= 0) {
                 child.MatchingNumber = GenerateMatchingNumber(child.ID);
                 PrineZoDatabase.Instance.CheckInChild(child);
+                _kioskSelected = new KioskChild(child, _kioskSelected.FamilyId);
             }
             var pickups = PrineZoDatabase.Instance.ReturnAuthorizedPickupsFromIDs(child.AuthorizedPickupIds ?? string.Empty, true);
             // Both labels carry the first authorized pickup, so printing stops when the child has

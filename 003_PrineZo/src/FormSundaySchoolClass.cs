@@ -17,6 +17,11 @@ namespace PrineZo
         private readonly Label LabelClasses = new Label();
         private readonly Label LabelTeachers = new Label();
         private readonly Button ButtonClose = new Button();
+        private readonly TextBox TextBoxClassName = new TextBox();
+        private readonly Button ButtonAddNew = new Button();
+        private readonly Button ButtonClassCount = new Button();
+        private readonly Button ButtonReports = new Button();
+        private readonly Label LabelNote = new Label();
 
         /// <summary>The one Sunday School window; a closed one is replaced.</summary>
         public static FormSundaySchoolClass Instance
@@ -36,9 +41,9 @@ namespace PrineZo
             Name = "FormSundaySchoolClass";
             Text = Strings.Get("SundaySchoolClass_Form_Text");
             StartPosition = FormStartPosition.CenterScreen;
-            ClientSize = new Size(640, 460);
+            ClientSize = new Size(640, 520);
 
-            LabelClasses.Text = Strings.Get("SundaySchoolClass_LabelClasses_Text");
+            LabelClasses.Text = Strings.Get("ClassCount_ColClass");
             LabelClasses.Location = new Point(20, 16);
             LabelClasses.AutoSize = true;
             ListBoxClasses.Name = "ListBoxClasses";
@@ -46,7 +51,7 @@ namespace PrineZo
             ListBoxClasses.Size = new Size(290, 350);
             ListBoxClasses.SelectedIndexChanged += (_, _) => ShowTeachers();
 
-            LabelTeachers.Text = Strings.Get("SundaySchoolClass_LabelTeachers_Text");
+            LabelTeachers.Text = Strings.Get("SundaySchoolClass_groupBoxTeachers_Title");
             LabelTeachers.Location = new Point(330, 16);
             LabelTeachers.AutoSize = true;
             ListBoxTeachers.Name = "ListBoxTeachers";
@@ -54,12 +59,41 @@ namespace PrineZo
             ListBoxTeachers.Size = new Size(290, 350);
 
             ButtonClose.Name = "ButtonClose";
-            ButtonClose.Text = Strings.Get("SundaySchoolClass_ButtonClose_Text");
-            ButtonClose.Location = new Point(500, 405);
+            ButtonClose.Text = Strings.Get("SundaySchoolClass_ButtonSundaySchoolClassClose_Text");
+            ButtonClose.Location = new Point(500, 465);
             ButtonClose.Size = new Size(120, 34);
             ButtonClose.Click += (_, _) => Close();
 
-            Controls.AddRange(new Control[] { LabelClasses, ListBoxClasses, LabelTeachers, ListBoxTeachers, ButtonClose });
+            // A new class is named here; the database refuses a name already in use.
+            TextBoxClassName.Name = "TextBoxClassName";
+            TextBoxClassName.Location = new Point(20, 405);
+            TextBoxClassName.Size = new Size(290, 28);
+            ButtonAddNew.Name = "ButtonAddNew";
+            ButtonAddNew.Text = Strings.Get("SundaySchoolClass_ButtonSundaySchoolClassAddNew_Text");
+            ButtonAddNew.Location = new Point(330, 402);
+            ButtonAddNew.Size = new Size(160, 34);
+            ButtonAddNew.Click += (_, _) => AddClass();
+            ButtonClassCount.Name = "ButtonClassCount";
+            ButtonClassCount.Text = Strings.Get("ClassCount_Form_Text");
+            ButtonClassCount.Location = new Point(20, 465);
+            ButtonClassCount.Size = new Size(140, 34);
+            ButtonClassCount.Click += (_, _) => { using var form = new FormSundaySchoolClassCount(); OwnedDialog.Show(this, form); };
+            ButtonReports.Name = "ButtonReports";
+            ButtonReports.Text = Strings.Get("SundaySchoolClass_ButtonReports_Text");
+            ButtonReports.Location = new Point(170, 465);
+            ButtonReports.Size = new Size(140, 34);
+            ButtonReports.Click += (_, _) =>
+            {
+                int classId = ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current ? current.ID : 0;
+                using var form = new FormSundaySchoolReports(classId);
+                OwnedDialog.Show(this, form);
+            };
+            LabelNote.Name = "LabelNote";
+            LabelNote.Location = new Point(330, 440);
+            LabelNote.Size = new Size(290, 22);
+            LabelNote.ForeColor = Color.Firebrick;
+
+            Controls.AddRange(new Control[] { LabelClasses, ListBoxClasses, LabelTeachers, ListBoxTeachers, ButtonClose, TextBoxClassName, ButtonAddNew, ButtonClassCount, ButtonReports, LabelNote });
             Load += (_, _) => ReloadClasses(0);
         }
 
@@ -86,6 +120,23 @@ namespace PrineZo
                 return;
             }
             base.OnFormClosing(e);
+        }
+
+        private void AddClass()
+        {
+            string name = TextBoxClassName.Text.Trim();
+            if (name.Length == 0)
+            {
+                LabelNote.Text = Strings.Get("TeamSetup_NameRequired_Text");
+                return;
+            }
+            LabelNote.Text = string.Empty;
+            int newId = new SundaySchoolClassesDatabase().AddSundaySchoolClass(new SundaySchoolClassesDatabase.SundaySchoolClass { ClassName = name });
+            if (newId > 0)
+            {
+                TextBoxClassName.Clear();
+                ReloadClasses(newId);
+            }
         }
 
         private void ReloadClasses(int selectClassId)

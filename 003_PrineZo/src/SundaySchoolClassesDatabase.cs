@@ -94,10 +94,10 @@ namespace PrineZo
                 using (MySqlConnector.MySqlCommand cmd = new(query, MelronorConnection))
                 {
                     cmd.Parameters.AddWithValue("@className", ssc.ClassName);
-                    // Null building and room go in as SQL NULL, but null id lists go in as empty
-                    // strings, so readers can treat "" as "no members".
-                    cmd.Parameters.AddWithValue("@buildingName", (object?)ssc.BuildingName ?? DBNull.Value);
-                    cmd.Parameters.AddWithValue("@roomNumber", (object?)ssc.RoomNumber ?? DBNull.Value);
+                    // Building and room are NOT NULL columns, so null goes in as an empty string, as
+                    // do null id lists, so readers can treat "" as "no members".
+                    cmd.Parameters.AddWithValue("@buildingName", ssc.BuildingName ?? "");
+                    cmd.Parameters.AddWithValue("@roomNumber", ssc.RoomNumber ?? "");
                     cmd.Parameters.AddWithValue("@teacherPersonIds", ssc.TeacherPersonIds ?? "");
                     cmd.Parameters.AddWithValue("@childrenIds", ssc.ChildrenIds ?? "");
 
@@ -156,8 +156,8 @@ namespace PrineZo
                 {
                     cmd.Parameters.AddWithValue("@id", ssc.ID);
                     cmd.Parameters.AddWithValue("@className", ssc.ClassName);
-                    cmd.Parameters.AddWithValue("@buildingName", (object?)ssc.BuildingName ?? DBNull.Value);
-                    cmd.Parameters.AddWithValue("@roomNumber", (object?)ssc.RoomNumber ?? DBNull.Value);
+                    cmd.Parameters.AddWithValue("@buildingName", ssc.BuildingName ?? "");
+                    cmd.Parameters.AddWithValue("@roomNumber", ssc.RoomNumber ?? "");
                     cmd.Parameters.AddWithValue("@teacherPersonIds", ssc.TeacherPersonIds ?? "");
                     cmd.Parameters.AddWithValue("@childrenIds", ssc.ChildrenIds ?? "");
 
