@@ -153,7 +153,7 @@ public static class StyleCTextGuard
         var candidate = new Rectangle(control.Left, control.Top, width, control.Height);
         foreach (Control sibling in control.Parent.Controls)
         {
-            if (sibling == control || !sibling.Visible || sibling.Dock != DockStyle.None) continue;
+            if (sibling == control || !Counts(sibling, control) || sibling.Dock != DockStyle.None) continue;
             if (candidate.IntersectsWith(sibling.Bounds))
             {
                 return true;
@@ -170,7 +170,7 @@ public static class StyleCTextGuard
         var row = new List<Control>();
         foreach (Control sibling in parent.Controls)
         {
-            if (sibling == control || !sibling.Visible || sibling.Dock != DockStyle.None)
+            if (sibling == control || !Counts(sibling, control) || sibling.Dock != DockStyle.None)
             {
                 continue;
             }
@@ -325,7 +325,7 @@ public static class StyleCTextGuard
         if (control.Parent is null) return false;
         foreach (Control sibling in control.Parent.Controls)
         {
-            if (sibling == control || !sibling.Visible) continue;
+            if (sibling == control || !Counts(sibling, control)) continue;
             if (grown.IntersectsWith(sibling.Bounds))
             {
                 return true;
@@ -333,6 +333,15 @@ public static class StyleCTextGuard
         }
 
         return grown.Bottom > control.Parent.ClientSize.Height;
+    }
+
+    /// <summary>
+    /// A hidden sibling is skipped only while the control itself shows: before its window or card
+    /// is shown every control reads as hidden, and its siblings still take their place.
+    /// </summary>
+    private static bool Counts(Control sibling, Control control)
+    {
+        return sibling.Visible || !control.Visible;
     }
 
     private static void Note(Control control)
