@@ -7,8 +7,12 @@ namespace PrineZo.Tests;
 // The rules the start rests on: which database the program opens before sign-in, where a lost
 // setup's sign-in is taken from, the after-hours update window, the trial clock of the licence
 // gate, and the path check of the shared data folder.
-public class StartCoreTests
+public class StartCoreTests : IClassFixture<StartCoreChurch>
 {
+    private readonly StartCoreChurch _church;
+
+    public StartCoreTests(StartCoreChurch church) { _church = church; }
+
     [Fact]
     public void Saved_connection_skips_the_chooser_only_when_it_opens_and_the_choice_is_finished()
     {
@@ -223,68 +227,177 @@ public class StartCoreTests
         Assert.False(CaptureConsentPrompt.IsConsentTitle("Save changes?"));
     }
 
-    // A database of its own on this machine's MariaDB, made empty for the test and dropped after.
-    private static string FreshDatabase(string name)
+    [Fact]
+    public void Start_on_an_empty_database_makes_every_table_in_one_pass_then_the_first_admin_signs_in()
+    {
+        Assert.DoesNotContain("Schema step failed", _church.SchemaLog);
+        Assert.Equal(FirstAdminState.ThisPc, _church.StateBefore);
+        Assert.True(_church.AdminUserId > 0, _church.AdminProblem);
+        Assert.Equal(FirstAdminState.HasUsers, _church.StateAfter);
+        using (_church.Use())
+        {
+            Assert.True(ChurchDatabaseBootstrap.CountTables() > 50);
+            Assert.Null(AuthService.Instance.Login("first.admin", "Wrong-Pass-2026!"));
+            CurrentUser? signedIn = AuthService.Instance.Login("first.admin", "Right-Pass-2026!");
+            Assert.NotNull(signedIn);
+            Assert.True(signedIn!.IsAdmin);
+        }
+    }
+
+    [Fact]
+    public async Task Manage_users_adds_an_account_for_a_person_with_a_role_and_it_signs_in_with_that_role()
+    {
+        using (_church.Use())
+        {
+            int personId = _church.AddPerson("Ada", "Brooks");
+            var manager = new PrineZo.ViewModels.UserManagerViewModel();
+            manager.ClearForm();
+            manager.Username = "clerk.ada";
+            manager.NewPassword = "Clerk-Pass-2026!";
+            manager.SelectedRoleValue = manager.Roles.First(role => role.Name == "Church Clerk").RoleValue;
+
+            // A new account needs its person.
+            Assert.False(await manager.SaveUserAsync());
+            Assert.True(await manager.SaveUserAsync(personId), manager.ErrorMessage);
+            Assert.Contains(manager.Users, user => user.Username == "clerk.ada");
+
+            // A second account of the same name, in other letters' case, is refused.
+            manager.ClearForm();
+            manager.Username = "CLERK.ADA";
+            manager.NewPassword = "Other-Pass-2026!";
+            Assert.False(await manager.SaveUserAsync(personId));
+            Assert.Equal("Username already exists.", manager.ErrorMessage);
+
+            CurrentUser? clerk = AuthService.Instance.Login("clerk.ada", "Clerk-Pass-2026!");
+            Assert.NotNull(clerk);
+            Assert.Equal("Church Clerk", clerk!.RoleName);
+            Assert.False(clerk.IsAdmin);
+        }
+    }
+
+    [Fact]
+    public void Change_password_lets_only_the_new_one_sign_in_and_only_a_developer_grants_the_developer_screen()
+    {
+        using (_church.Use())
+        {
+            var users = new UsersDatabase();
+            int userId = users.CreateUser(_church.AddPerson("Paul", "Reyes"), "paul.reyes", "Old-Pass-2026!", showSuccessMessage: false);
+            Assert.True(userId > 0);
+            Assert.True(users.UpdateUserPassword(userId.ToString(), "Newer-Pass-2026!"));
+            Assert.Null(AuthService.Instance.Login("paul.reyes", "Old-Pass-2026!"));
+            CurrentUser? paul = AuthService.Instance.Login("paul.reyes", "Newer-Pass-2026!");
+            Assert.NotNull(paul);
+
+            Assert.False(DeveloperRoleRules.CanSeeDeveloperScreen(paul!.IsDeveloper));
+            Assert.False(users.TrySetDeveloper(false, userId, true, out var refused));
+            Assert.Equal(DeveloperRoleRules.ChangeResult.ActorIsNotDeveloper, refused);
+            Assert.True(users.TrySetDeveloper(true, userId, true, out _));
+            Assert.True(DeveloperRoleRules.CanSeeDeveloperScreen(AuthService.Instance.Login("paul.reyes", "Newer-Pass-2026!")!.IsDeveloper));
+            // The last developer keeps the role.
+            Assert.False(users.TrySetDeveloper(true, userId, false, out var last));
+            Assert.Equal(DeveloperRoleRules.ChangeResult.LastDeveloper, last);
+        }
+    }
+    [Fact]
+    public void Display_role_comes_from_its_flag_and_the_old_role_form_names_only_presentation()
+    {
+        Assert.True(PcDisplayLaunch.TryGetRole(new[] { "PrineZo.exe", "--DISPLAY-ROLE", "kiosk" }, out PcDisplayRole role));
+        Assert.Equal(PcDisplayRole.Kiosk, role);
+        Assert.True(PcDisplayLaunch.TryGetRole(new[] { "--display-role", "Nope", "--display-role", "Calendar" }, out role));
+        Assert.Equal(PcDisplayRole.Calendar, role);
+        Assert.True(PcDisplayLaunch.TryGetRole(new[] { "--role=Presentation" }, out role));
+        Assert.Equal(PcDisplayRole.Presentation, role);
+        Assert.False(PcDisplayLaunch.TryGetRole(new[] { "--role=Kiosk" }, out role));
+        Assert.False(PcDisplayLaunch.TryGetRole(new[] { "--display-role" }, out role));
+        Assert.Equal(PcDisplayRole.Staff, role);
+        Assert.True(PcDisplayLaunch.IsWatchdog(new[] { "--Display-Watchdog" }));
+    }
+
+    [Fact]
+    public void Update_switches_do_nothing_outside_the_system_update_task_and_other_starts_pass_through()
+    {
+        Assert.True(UpdateApplyMode.RunIfRequested(new[] { "PrineZo.exe", "--APPLY-UPDATE" }));
+        Assert.True(UpdateApplyMode.RunIfRequested(new[] { "PrineZo.exe", "--reopen-after-update" }));
+        Assert.False(UpdateApplyMode.RunIfRequested(new[] { "PrineZo.exe", "--test-run" }));
+    }
+
+    [Fact]
+    public void Test_walk_never_presses_a_button_with_a_danger_word_and_test_run_opens_only_the_local_sample()
+    {
+        Assert.False(TestWalk.IsSafeClick("ButtonSaveSearch", "Search"));
+        Assert.False(TestWalk.IsSafeClick("ButtonPrintList", "Refresh"));
+        Assert.False(TestWalk.IsSafeClick("", ""));
+        Assert.False(TestWalk.IsSafeClick("ButtonFrobnicate", "Frobnicate"));
+
+        Assert.True(TestRun.NamesSampleDatabase("Server=127.0.0.1;Database=LORLEVEL_TEST_RUN;User ID=root"));
+        Assert.False(TestRun.NamesSampleDatabase("Server=db.church.example;Database=lorlevel_test_run;User ID=root"));
+        Assert.False(TestRun.NamesSampleDatabase("Server=127.0.0.1;Database=prinezo;User ID=root"));
+        Assert.False(TestRun.NamesSampleDatabase("not a connection string ;;=="));
+    }
+}
+
+// A church database of its own on this machine's MariaDB, made empty and started the way the
+// program starts one: one schema pass, then the first administrator. The schema steps keep
+// per-process flags, so every test of the class shares this one database; it is dropped after.
+public sealed class StartCoreChurch : IDisposable
+{
+    public string Connection { get; }
+    public string SchemaLog { get; } = string.Empty;
+    public int AdminUserId { get; }
+    public string AdminProblem { get; } = string.Empty;
+    public FirstAdminState StateBefore { get; }
+    public FirstAdminState StateAfter { get; }
+
+    public StartCoreChurch()
     {
         var local = LocalDatabaseSecrets.Read(LocalDatabaseSettings.SecretPath)!;
         string root = string.IsNullOrEmpty(local.RootPassword) ? local.ToConnectionString() : local.ToRootConnectionString();
         using (var server = new MySqlConnector.MySqlConnection(new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = string.Empty }.ConnectionString))
         {
             server.Open();
-            new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
-            new MySqlConnector.MySqlCommand("CREATE DATABASE `" + name + "` CHARACTER SET utf8mb4", server).ExecuteNonQuery();
+            new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS prinezo_test_start_core", server).ExecuteNonQuery();
+            new MySqlConnector.MySqlCommand("CREATE DATABASE prinezo_test_start_core CHARACTER SET utf8mb4", server).ExecuteNonQuery();
         }
-        return new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = name }.ConnectionString;
+        Connection = new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = "prinezo_test_start_core" }.ConnectionString;
+
+        using (PrineZoDatabase.UseConnection(Connection))
+        {
+            // A table that links to one made later in the pass fails with errno 150.
+            string logs = Path.Combine(Path.GetTempPath(), "prinezo-start-core-log");
+            if (Directory.Exists(logs)) Directory.Delete(logs, true);
+            SimpleFileLogger.UseFolder(logs);
+            try { ChurchDatabaseBootstrap.ApplyStartupSchema(); }
+            finally { SimpleFileLogger.UseFolder(string.Empty); }
+            string log = Path.Combine(logs, Path.GetFileName(SimpleFileLogger.TodayLogPath));
+            SchemaLog = File.Exists(log) ? File.ReadAllText(log) : string.Empty;
+
+            // The first administrator shares a name with someone already in the directory.
+            int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Marlowe" }, out _);
+            PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person { FamilyId = familyId, FirstName = "Helen", LastName = "Marlowe" }, out _);
+            var roles = new RolesDatabase();
+            string pc = FirstAdministrator.ThisPcId();
+            StateBefore = roles.ReadFirstAdminState(pc, out _, out _);
+            AdminUserId = roles.CreateFirstAdministrator(pc, "first.admin", "Helen Marlowe", "helen@example.org", "Right-Pass-2026!", out string problem);
+            AdminProblem = problem;
+            StateAfter = roles.ReadFirstAdminState(pc, out _, out _);
+        }
     }
 
-    private static void DropDatabase(string connection)
+    /// <summary>Points the program's database calls at this church until disposed.</summary>
+    public IDisposable Use() => PrineZoDatabase.UseConnection(Connection);
+
+    /// <summary>A new person in this church's directory.</summary>
+    public int AddPerson(string first, string last)
     {
-        var builder = new MySqlConnector.MySqlConnectionStringBuilder(connection);
-        string name = builder.Database;
-        builder.Database = string.Empty;
+        int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = last }, out _);
+        return PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person { FamilyId = familyId, FirstName = first, LastName = last }, out _, forceNew: true);
+    }
+
+    public void Dispose()
+    {
+        var builder = new MySqlConnector.MySqlConnectionStringBuilder(Connection) { Database = string.Empty };
         using var server = new MySqlConnector.MySqlConnection(builder.ConnectionString);
         server.Open();
-        new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
-    }
-
-    [Fact]
-    public void Start_on_an_empty_database_makes_every_table_in_one_pass_then_the_first_admin_signs_in()
-    {
-        string connection = FreshDatabase("prinezo_test_start_core");
-        try
-        {
-            using (PrineZoDatabase.UseConnection(connection))
-            {
-                // A table that links to one made later in the pass fails with errno 150.
-                string logs = Path.Combine(Path.GetTempPath(), "prinezo-start-core-log");
-                if (Directory.Exists(logs)) Directory.Delete(logs, true);
-                SimpleFileLogger.UseFolder(logs);
-                try { ChurchDatabaseBootstrap.ApplyStartupSchema(); }
-                finally { SimpleFileLogger.UseFolder(string.Empty); }
-                string log = File.Exists(Path.Combine(logs, Path.GetFileName(SimpleFileLogger.TodayLogPath))) ? File.ReadAllText(Path.Combine(logs, Path.GetFileName(SimpleFileLogger.TodayLogPath))) : string.Empty;
-                Assert.DoesNotContain("Schema step failed", log);
-                Assert.True(ChurchDatabaseBootstrap.CountTables() > 50);
-
-                // The first administrator shares a name with someone already in the directory.
-                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Marlowe" }, out _);
-                Assert.True(PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person { FamilyId = familyId, FirstName = "Helen", LastName = "Marlowe" }, out _) > 0);
-
-                var roles = new RolesDatabase();
-                string pc = FirstAdministrator.ThisPcId();
-                Assert.Equal(FirstAdminState.ThisPc, roles.ReadFirstAdminState(pc, out _, out _));
-                int userId = roles.CreateFirstAdministrator(pc, "first.admin", "Helen Marlowe", "helen@example.org", "Right-Pass-2026!", out string problem);
-                Assert.True(userId > 0, problem);
-                Assert.Equal(FirstAdminState.HasUsers, roles.ReadFirstAdminState(pc, out _, out _));
-
-                Assert.Null(AuthService.Instance.Login("first.admin", "Wrong-Pass-2026!"));
-                CurrentUser? signedIn = AuthService.Instance.Login("first.admin", "Right-Pass-2026!");
-                Assert.NotNull(signedIn);
-                Assert.True(signedIn!.IsAdmin);
-            }
-        }
-        finally
-        {
-            DropDatabase(connection);
-        }
+        new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS prinezo_test_start_core", server).ExecuteNonQuery();
     }
 }
