@@ -53,6 +53,10 @@ public static class SoundRouting
         {
             SimpleFileLogger.LogWarning("Sound: Windows could not list the playback devices.", cause);
         }
+        catch (DllNotFoundException cause)
+        {
+            SimpleFileLogger.LogWarning("Sound: Windows could not list the playback devices.", cause);
+        }
 
         // Sorting happens even after a failed listing, so a failure yields an empty list rather
         // than an exception.

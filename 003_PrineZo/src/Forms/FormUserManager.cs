@@ -68,15 +68,15 @@ namespace PrineZo.Forms
             };
 
             int y = 20;
-            Row(Strings.Get("Login_LabelUsername_Text"), TextBoxUsername, ref y);
+            Row(Strings.Get("Login_label1_Text"), TextBoxUsername, ref y);
             TextBoxFullName.ReadOnly = true;
-            Row(Strings.Get("UserManager_LabelFullName_Text"), TextBoxFullName, ref y);
+            Row(Strings.Get("CreateAdminAccount_LabelFullName_Text"), TextBoxFullName, ref y);
             TextBoxNewPassword.UseSystemPasswordChar = true;
-            Row(Strings.Get("UserManager_LabelNewPassword_Text"), TextBoxNewPassword, ref y);
+            Row(Strings.Get("ChangePassword_label2_Text"), TextBoxNewPassword, ref y);
             ComboBoxRole.DropDownStyle = ComboBoxStyle.DropDownList;
             ComboBoxRole.DisplayMember = nameof(UserManagerViewModel.RoleDisplayItem.Name);
             ComboBoxRole.DataSource = _viewModel.Roles;
-            Row(Strings.Get("UserManager_LabelRole_Text"), ComboBoxRole, ref y);
+            Row(Strings.Get("Milestones_LabelRole_Text"), ComboBoxRole, ref y);
             // A new account belongs to a person in the directory; an existing one keeps its own.
             ComboBoxPerson.Name = "ComboBoxPerson";
             ComboBoxPerson.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -84,9 +84,9 @@ namespace PrineZo.Forms
             ComboBoxPerson.ValueMember = "PersonId";
             ComboBoxPerson.DataSource = PeopleDatabase.Instance.GetAllPeople()
                 .Select(p => new { p.PersonId, Name = (p.LastName + ", " + p.FirstName).Trim(' ', ',') }).ToList();
-            Row(Strings.Get("UserManager_LabelPerson_Text"), ComboBoxPerson, ref y);
+            Row(Strings.Get("BenevolenceAid_LabelPerson_Text"), ComboBoxPerson, ref y);
             CheckBoxIsActive.Name = "CheckBoxIsActive";
-            CheckBoxIsActive.Text = Strings.Get("UserManager_CheckBoxIsActive_Text");
+            CheckBoxIsActive.Text = Strings.Get("UserManager_chkActive_Text");
             CheckBoxIsActive.Location = new Point(480, y);
             CheckBoxIsActive.AutoSize = true;
             Controls.Add(CheckBoxIsActive);
@@ -96,7 +96,7 @@ namespace PrineZo.Forms
             LabelStatus.Size = new Size(400, 60);
             Controls.Add(LabelStatus);
 
-            AddButton(ButtonSave, "ButtonSave", Strings.Get("UserManager_ButtonSave_Text"), 340);
+            AddButton(ButtonSave, "ButtonSave", Strings.Get("UserManager_btnSaveUpdate_Text"), 340);
             AddButton(ButtonUserClearForm, "ButtonUserClearForm", Strings.Get("UserManager_ButtonUserClearForm_Text"), 445);
             AddButton(ButtonDelete, "ButtonVisitorDelete", Strings.Get("UserManager_ButtonVisitorDelete_Text"), 550);
             AddButton(ButtonClose, "ButtonVisitorClose", Strings.Get("UserManager_ButtonVisitorClose_Text"), 655);
@@ -129,7 +129,7 @@ namespace PrineZo.Forms
                 ShowFields();
             };
             ButtonClose.Click += (_, _) => Close();
-            AddButton(ButtonRoles, "ButtonRoles", Strings.Get("UserManager_ButtonRoles_Text"), 20);
+            AddButton(ButtonRoles, "ButtonManageRoles", Strings.Get("UserManager_btnManageRoles_Text"), 20);
             ButtonRoles.Click += (_, _) =>
             {
                 using (var roles = new FormRoleManager())
@@ -150,6 +150,7 @@ namespace PrineZo.Forms
                 TextBoxUsername.Text = _viewModel.Username;
                 TextBoxFullName.Text = _viewModel.FullName;
                 ComboBoxPerson.Enabled = _viewModel.SelectedUser == null;
+                if (_viewModel.SelectedUser != null) ComboBoxPerson.SelectedValue = _viewModel.SelectedUser.PersonId;
                 TextBoxNewPassword.Text = _viewModel.NewPassword;
                 CheckBoxIsActive.Checked = _viewModel.IsActive;
                 int roleIndex = UserManagerViewModel.IndexForRole(_viewModel.Roles, _viewModel.SelectedRoleId, null);
