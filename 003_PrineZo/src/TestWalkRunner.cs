@@ -193,7 +193,8 @@ public static class TestWalkRunner
             Pump();
             TestModeBanner.Attach(form);
 
-            step.Filled = Fill(form);
+            // A choice made in a list can open a message box, which is shut the way a press's is.
+            using (Closer(form)) step.Filled = Fill(form);
             // Taken after filling and before clicking, so a button that closes the form still
             // leaves a picture of it filled in.
             Capture(form, output, step);
@@ -416,9 +417,18 @@ public static class TestWalkRunner
     /// shuts down any window the press opened, since ShowDialog stops every line after the press.</summary>
     private static void Click(Form keep, Button button)
     {
+        using var closer = Closer(keep);
+        // PerformClick does not return until any ShowDialog it starts has closed; disposing the
+        // timer afterwards stops the closing.
+        button.PerformClick();
+    }
+
+    /// <summary>A timer that shuts every window but <paramref name="keep"/> until disposed.</summary>
+    private static IDisposable Closer(Form keep)
+    {
         // The timer fires on a thread-pool thread every 300 ms, and BeginInvoke moves the close
         // onto the UI thread, where a modal dialog's message loop still runs it.
-        using var closer = new System.Threading.Timer(_ =>
+        return new System.Threading.Timer(_ =>
         {
             try
             {
@@ -427,9 +437,6 @@ public static class TestWalkRunner
             }
             catch (Exception) { }
         }, null, 300, 300);
-        // PerformClick does not return until any ShowDialog it starts has closed; disposing the
-        // timer afterwards stops the closing.
-        button.PerformClick();
     }
 
     private static void Pump()
