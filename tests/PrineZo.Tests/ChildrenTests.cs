@@ -184,4 +184,89 @@ public class ChildrenTests
         Assert.True(BenevolenceKind.IsKnown(" Rent "));
         Assert.False(BenevolenceKind.IsKnown("car"));
     }
+
+    // --- The jobs against MariaDB: each screen's own database calls, on a scratch database ---------
+
+    // The machine's MariaDB is reached as root over its socket; each run starts a fresh database.
+    private static IDisposable ScratchDatabase()
+    {
+        const string server = "Server=/run/mysqld/mysqld.sock;ConnectionProtocol=Unix;User ID=root;SslMode=None;";
+        using (var root = new MySqlConnector.MySqlConnection(server))
+        {
+            root.Open();
+            using var command = new MySqlConnector.MySqlCommand(
+                "DROP DATABASE IF EXISTS prinezo_children_tests; CREATE DATABASE prinezo_children_tests;", root);
+            command.ExecuteNonQuery();
+        }
+        return PrineZoDatabase.UseConnection(server + "Database=prinezo_children_tests;");
+    }
+
+    [Fact]
+    public void A_checked_in_child_keeps_a_matching_number_no_other_child_may_take_until_checked_out()
+    {
+        using var scope = ScratchDatabase();
+        var db = PrineZoDatabase.Instance;
+        var child = new PrineZoDatabase.Child { ChildFirstName = "Ada", ChildLastName = "Brooks", Allergies = "peanuts", CreationDate = DateTime.Now };
+        child.ID = db.AddChild(child);
+        Assert.True(child.ID > 0);
+
+        child.MatchingNumber = 482449;
+        db.CheckInChild(child);
+        PrineZoDatabase.Child saved = db.ReturnChildById(child.ID, false);
+        Assert.True(saved.CheckedIn);
+        Assert.Equal(482449, saved.MatchingNumber);
+        Assert.Equal("peanuts", saved.Allergies);
+        Assert.True(db.MatchingNumberIsInUse(482449, child.ID + 1));
+        Assert.False(db.MatchingNumberIsInUse(482449, child.ID));
+
+        db.CheckOutChild(saved);
+        saved = db.ReturnChildById(child.ID, false);
+        Assert.True(saved.CheckedOut);
+        Assert.Equal(0, saved.MatchingNumber);
+        Assert.False(db.MatchingNumberIsInUse(482449, child.ID + 1));
+    }
+
+    [Fact]
+    public void Sunday_school_class_counts_add_up_per_day_and_a_teacher_may_count_only_a_class_they_teach()
+    {
+        using var scope = ScratchDatabase();
+        int beginners = PrineZoDatabase.Instance.AddSundaySchoolClass(new SundaySchoolClassesDatabase.SundaySchoolClass { ClassName = "Beginners" });
+        int adults = PrineZoDatabase.Instance.AddSundaySchoolClass(new SundaySchoolClassesDatabase.SundaySchoolClass { ClassName = "Young Adults" });
+        Assert.True(beginners > 0 && adults > beginners);
+        Assert.Equal("Beginners", new SundaySchoolClassesDatabase().GetClassById(beginners).ClassName);
+
+        var counts = SundaySchoolClassCountDatabase.Instance;
+        DateTime sunday = new DateTime(2026, 12, 13);
+        Assert.True(counts.Save(beginners, sunday, 12, 2, "", 1, "admin", true));
+        Assert.True(counts.Save(adults, sunday, 20, 0, "", 1, "admin", true));
+        // Visitors stay beside the count and are not added into the day's total.
+        Assert.Equal(32, counts.DayTotal(sunday));
+        // Saving the same class and day again replaces its count.
+        Assert.True(counts.Save(adults, sunday, 18, 0, "", 1, "admin", true));
+        Assert.Equal(30, counts.DayTotal(sunday));
+        // A person who teaches neither class is refused, and a negative count never saves.
+        Assert.False(counts.Save(adults, sunday, 5, 0, "", 77, "Sam Lee", false));
+        Assert.False(counts.Save(adults, sunday, -1, 0, "", 1, "admin", true));
+        Assert.Equal(30, counts.DayTotal(sunday));
+        Assert.Null(counts.DayTotal(sunday.AddDays(7)));
+    }
+
+    [Fact]
+    public void A_new_prayer_request_is_saved_active_and_listed_again()
+    {
+        using var scope = ScratchDatabase();
+        var request = new PrineZoDatabase.PrayerRequest
+        {
+            FirstName = "Sam", LastName = "Lee", Email = "sam@example.org", Phone = "555-0142",
+            SummarizedPrayerRequest = "Healing for Sam", FullPrayerRequest = "Please pray for Sam after surgery.",
+            DateSubmitted = DateTime.Now, DateUpdated = DateTime.Now, Active = true,
+        };
+        int id = PrineZoDatabase.Instance.CreateNewPrayerRequest(request);
+        Assert.True(id > 0);
+        PrineZoDatabase.PrayerRequest listed = Assert.Single(PrineZoDatabase.Instance.GetAllPrayerRequests());
+        Assert.Equal(id, listed.Id);
+        Assert.Equal("Healing for Sam", listed.SummarizedPrayerRequest);
+        Assert.True(listed.Active);
+        Assert.False(listed.Answered);
+    }
 }
