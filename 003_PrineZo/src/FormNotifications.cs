@@ -28,6 +28,10 @@ namespace PrineZo
         private readonly Label LabelPiperNote = new Label();
         private readonly Button ButtonSend = new Button();
         private readonly Button ButtonClose = new Button();
+        private readonly Button ButtonEmailPolls = new Button();
+        private readonly Button ButtonEmailResults = new Button();
+        private readonly Button ButtonWriteNewsletter = new Button();
+        private readonly Button ButtonShowGroups = new Button();
         private bool _sending;
 
         /// <summary>The one notifications window; a closed one is replaced.</summary>
@@ -48,7 +52,7 @@ namespace PrineZo
             Name = "FormNotifications";
             Text = Strings.Get("Notifications_Form_Text");
             StartPosition = FormStartPosition.CenterScreen;
-            ClientSize = new Size(720, 520);
+            ClientSize = new Size(870, 520);
 
             CheckedListBoxGroups.Name = "CheckedListBoxGroups";
             CheckedListBoxGroups.CheckOnClick = true;
@@ -81,22 +85,43 @@ namespace PrineZo
 
             LabelStatus.Name = "LabelStatus";
             LabelStatus.Location = new Point(20, 432);
-            LabelStatus.Size = new Size(420, 60);
+            LabelStatus.Size = new Size(340, 60);
 
             ButtonSend.Name = "ButtonSend";
-            ButtonSend.Text = Strings.Get("Notifications_ButtonSend_Text");
-            ButtonSend.Location = new Point(450, 460);
-            ButtonSend.Size = new Size(120, 34);
+            ButtonSend.Text = Strings.Get("Notifications_ButtonSendNotificationsOut_Text");
+            ButtonSend.Location = new Point(370, 460);
+            ButtonSend.Size = new Size(200, 34);
             ButtonSend.Click += ButtonSend_Click;
 
             ButtonClose.Name = "ButtonClose";
-            ButtonClose.Text = Strings.Get("Notifications_ButtonClose_Text");
+            ButtonClose.Text = Strings.Get("Notifications_ButtonNotificationsClose_Text");
             ButtonClose.Location = new Point(580, 460);
             ButtonClose.Size = new Size(120, 34);
             ButtonClose.Click += (_, _) => Close();
 
-            Controls.AddRange(new Control[] { CheckedListBoxGroups, TextBoxMessage, CheckBoxEmail, CheckBoxText, LabelPiperNote, LabelStatus, ButtonSend, ButtonClose });
-            Load += (_, _) => ReloadGroupsForCapture();
+            // Polls, results, the newsletter and the groups open from here.
+            AddOpener(ButtonEmailPolls, "ButtonEmailPolls", "Notifications_ButtonEmailPolls_Text", 20, () => new Forms.FormEmailPolls());
+            AddOpener(ButtonEmailResults, "ButtonEmailResults", "Notifications_ButtonEmailResults_Text", 64, () => new FormEmailResults());
+            AddOpener(ButtonWriteNewsletter, "ButtonWriteNewsletter", "Notifications_ButtonWriteNewsletter_Text", 108, () => new FormNewsletter());
+            AddOpener(ButtonShowGroups, "ButtonShowGroups", "Notifications_ButtonShowGroups_Text", 152, () => Forms.FormNotificationGroups.Instance);
+
+            Controls.AddRange(new Control[] { CheckedListBoxGroups, TextBoxMessage, CheckBoxEmail, CheckBoxText, LabelPiperNote, LabelStatus, ButtonSend, ButtonClose,
+                ButtonEmailPolls, ButtonEmailResults, ButtonWriteNewsletter, ButtonShowGroups });
+            // The window is hidden, not closed, so the groups are read again each time it is shown.
+            VisibleChanged += (_, _) => { if (Visible) ReloadGroupsForCapture(); };
+        }
+
+        private void AddOpener(Button button, string name, string textKey, int top, Func<Form> open)
+        {
+            button.Name = name;
+            button.Text = Strings.Get(textKey);
+            button.Location = new Point(720, top);
+            button.Size = new Size(130, 34);
+            button.Click += (_, _) =>
+            {
+                Form form = open();
+                if (form.Visible) form.Activate(); else form.Show(this);
+            };
         }
 
         /// <summary>Lists the notification groups again.</summary>
@@ -241,6 +266,7 @@ namespace PrineZo
             int mailed = 0;
             int texted = 0;
             int failed = 0;
+            string problem = null;
             string subject = ChurchTenantService.Instance.ChurchNameOrDefault;
             foreach (int id in emailIds)
             {
@@ -249,7 +275,7 @@ namespace PrineZo
                     continue;
                 }
                 var sent = await BrevoEmail.Instance.SendAsync(subject, new List<string> { contact.Email.Trim() }, body + Extra(links, id)).ConfigureAwait(false);
-                if (sent.Accepted) mailed++; else failed++;
+                if (sent.Accepted) mailed++; else { failed++; problem ??= sent.Detail; }
             }
             foreach (int id in textIds)
             {
@@ -259,7 +285,9 @@ namespace PrineZo
                 }
                 if (TwilioTextSend.Send(contact.CellPhone, body + Extra(links, id), id, "A notification text was not sent.").Sent) texted++; else failed++;
             }
-            return string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.Get("Notifications_Result"), mailed, texted, failed);
+            string result = string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.Get("Notifications_Result"), mailed, texted, failed);
+            // The first e-mail refusal says why (no Brevo key, no sender, offline), so a failed send is explained.
+            return string.IsNullOrWhiteSpace(problem) ? result : result + Environment.NewLine + problem;
         }
 
         private static string Extra(IReadOnlyDictionary<int, string> links, int personId)
