@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MySqlConnector;
 using Xunit;
 
 namespace PrineZo.Tests;
@@ -127,5 +128,132 @@ public class MoneyTests
         Assert.Equal(125.00m, read.SuggestedAmount);
         Assert.Equal(12.50m, OfferingOcr.InterpretRecognizedText("envelope 12.50 building").SuggestedAmount);
         Assert.Null(OfferingOcr.InterpretRecognizedText("check 4521 memo roof").SuggestedAmount);
+    }
+
+    // --- Expenses: accounts and a request, stored in MariaDB and read back ---------------------------
+
+    [Fact]
+    public void Expense_request_is_saved_with_its_lines_and_refused_when_lines_do_not_add_up()
+    {
+        using (MariaScratch.Use("r4_money_expenses"))
+        {
+            ExpensesDatabase db = ExpensesDatabase.Instance;
+            db.EnsureSchema();
+            int supplies = db.SaveAccount(0, "Office Supplies", true, out string error);
+            Assert.True(supplies > 0, error);
+            int utilities = db.SaveAccount(0, "Utilities", true, out error);
+            // A second account of the same name is refused.
+            Assert.Equal(0, db.SaveAccount(0, "office supplies", true, out error));
+            Assert.NotEqual(string.Empty, error);
+
+            var lines = new List<ExpensesDatabase.ExpenseLineWrite>
+            {
+                new ExpensesDatabase.ExpenseLineWrite { AccountId = supplies, AccountName = "Office Supplies", Amount = 30m },
+                new ExpensesDatabase.ExpenseLineWrite { AccountId = utilities, AccountName = "Utilities", Amount = 10m },
+            };
+            DateTime day = new DateTime(2026, 12, 13);
+            int id = db.SaveRequest(0, 1, "Office Admin", day, 40m, "Printer paper", lines, new List<string>(), 1, out error);
+            Assert.True(id > 0, error);
+
+            // Lines that do not make up the amount are refused with a reason.
+            Assert.Equal(0, db.SaveRequest(0, 1, "Office Admin", day, 50m, "Toner", lines, new List<string>(), 1, out error));
+            Assert.NotEqual(string.Empty, error);
+
+            ExpensesDatabase.ExpenseRequest saved = Assert.Single(db.GetRequests(day, day, null, null));
+            Assert.Equal(40m, saved.Amount);
+            Assert.Equal(new[] { 10m, 30m }, saved.Lines.Select(line => line.Amount).OrderBy(amount => amount));
+            Assert.Single(db.GetRequests(day, day, utilities, null));
+        }
+    }
+
+    // --- Offering: a counted gift split over two funds, stored and read back ------------------------
+
+    [Fact]
+    public void Offering_gift_is_stored_per_fund_and_a_line_without_an_amount_is_refused()
+    {
+        using (MariaScratch.Use("r4_money_offering"))
+        {
+            OfferingDatabase db = OfferingDatabase.Instance;
+            db.EnsureSchema();
+            int general = db.SaveFund(0, "Youth Camp", true, out string error);
+            Assert.True(general > 0, error);
+            int roof = db.SaveFund(0, "Roof", true, out error);
+            DateTime sunday = new DateTime(2026, 12, 13);
+
+            var split = new List<OfferingDatabase.OfferingAllocationWrite>
+            {
+                new OfferingDatabase.OfferingAllocationWrite { FundId = general, Amount = 20m },
+                new OfferingDatabase.OfferingAllocationWrite { FundId = roof, Amount = 5m },
+            };
+            int giftId = db.SaveGift(sunday, OfferingDatabase.GiftTypeNamedCash, null, "Office Admin", split, null, null, 1, out error);
+            Assert.True(giftId > 0, error);
+            var empty = new List<OfferingDatabase.OfferingAllocationWrite> { new OfferingDatabase.OfferingAllocationWrite { FundId = general, Amount = 0m } };
+            Assert.True(db.SaveGift(sunday, OfferingDatabase.GiftTypeNamedCash, null, "Ann", empty, null, null, 1, out error) <= 0);
+
+            OfferingDatabase.OfferingGift gift = Assert.Single(db.GetGiftsForDate(sunday), g => g.GiftId == giftId);
+            Assert.Equal(25m, gift.Amount);
+            Assert.Equal(new[] { 5m, 20m }, OfferingDatabase.FundLines(gift).Select(line => line.Amount).OrderBy(amount => amount));
+        }
+    }
+
+    // --- Stripe webhooks: one gift per event, repeats acknowledged, other currencies refused --------
+
+    [Fact]
+    public void Stripe_event_records_one_gift_and_a_repeat_is_a_duplicate()
+    {
+        using (MariaScratch.Use("r4_money_stripe"))
+        {
+            OfferingDatabase db = OfferingDatabase.Instance;
+            db.EnsureSchema();
+            db.EnsureGivingFeatureTables();
+            int general = db.SaveFund(0, "Youth Camp", true, out string error);
+            Assert.True(general > 0, error);
+            var paid = new StripeGivingEvent
+            {
+                EventId = "evt_1", EventType = "payment_intent.succeeded", Action = "record", PaymentIntentId = "pi_1",
+                Currency = "usd", AmountDollars = 50m, GiverName = "Ann Lee", FundId = general,
+                GiftDateUtc = new DateTime(2026, 12, 13, 15, 0, 0, DateTimeKind.Utc),
+            };
+
+            StripeApplyResult first = db.ApplyStripeEvent(paid);
+            Assert.True(first.Applied, first.Error);
+            Assert.False(first.Duplicate);
+            StripeApplyResult again = db.ApplyStripeEvent(paid);
+            Assert.True(again.Applied);
+            Assert.True(again.Duplicate);
+            Assert.Single(db.GetGiftsForDateRange(new DateTime(2026, 12, 12), new DateTime(2026, 12, 14)), g => g.StripePaymentIntentId == "pi_1");
+
+            var euros = new StripeGivingEvent { EventId = "evt_2", Action = "record", PaymentIntentId = "pi_2", Currency = "eur", AmountDollars = 5m, FundId = general };
+            Assert.False(db.ApplyStripeEvent(euros).Applied);
+        }
+    }
+
+    // --- Tithe.ly keys screen: both keys or neither ---------------------------------------------------
+
+    [Fact]
+    public void Tithely_keys_are_refused_when_only_one_is_typed()
+    {
+        string answer = TithelySyncService.SaveKeysAsync("org-1", "pub_only", " ", false, false, true, System.Threading.CancellationToken.None).GetAwaiter().GetResult();
+        Assert.Equal(Strings.Tithely_KeysNeedBoth, answer);
+    }
+}
+
+// A scratch MariaDB database on this machine (root over the local socket), made empty for one test,
+// which the program's database classes then use through PrineZoDatabase.UseConnection.
+internal static class MariaScratch
+{
+    private const string Socket = "Server=/run/mysqld/mysqld.sock;Protocol=Unix;User ID=root;SslMode=None;";
+
+    public static IDisposable Use(string database)
+    {
+        using (var connection = new MySqlConnection(Socket))
+        {
+            connection.Open();
+            using (var command = new MySqlCommand("DROP DATABASE IF EXISTS `" + database + "`; CREATE DATABASE `" + database + "` CHARACTER SET utf8mb4;", connection))
+            {
+                command.ExecuteNonQuery();
+            }
+        }
+        return PrineZoDatabase.UseConnection(Socket + "Database=" + database + ";");
     }
 }
