@@ -7,6 +7,8 @@ namespace PrineZo.Tests;
 
 // Notifications, polls, signups, texts and e-mail tracking: the rules each job rests on, through
 // the project's own classes.
+// Shares the scratch MariaDB connection with MoneyTests, so the two never run at once.
+[Collection("MariaDB")]
 public class CommunicationTests
 {
     // --- Notifications: requests mailed to the forms mailbox ----------------------------------------
@@ -232,5 +234,86 @@ public class CommunicationTests
         Assert.Contains(spans, span => span.Start == text.IndexOf("https://", StringComparison.Ordinal) && span.Length > 0);
         // An unflagged request has nothing marked.
         Assert.Empty(ApprovalQueueBody.Highlights(text, string.Empty, "Please pray."));
+    }
+
+    // --- Contact Us: requests stored, listed until reviewed ---------------------------------------
+
+    [Fact]
+    public void Contact_requests_are_stored_and_leave_the_unreviewed_list_once_reviewed()
+    {
+        using (MariaScratch.Use("r4_comm_contact"))
+        {
+            PrineZoDatabase db = PrineZoDatabase.Instance;
+            int first = db.AddContactRequest("Ada Brooks", "", "ada@example.org", "Prayer", "Please call me about baptism.");
+            int second = db.AddContactRequest("Ben Ray", "555-0100", "", "Visit planning", "What time is Sunday school?");
+            Assert.True(first > 0 && second > 0);
+
+            Assert.Equal(new[] { "Ada Brooks", "Ben Ray" }, db.GetContactRequests(false).Select(request => request.GuestName).OrderBy(name => name));
+            Assert.True(db.MarkContactRequestReviewed(first, "admin"));
+            Assert.Equal("Ben Ray", Assert.Single(db.GetContactRequests(false)).GuestName);
+            Assert.Equal(2, db.GetContactRequests(true).Count);
+        }
+    }
+
+    // --- Email polls: saved with their choices, one vote a person, only open polls close -----------
+
+    [Fact]
+    public void Poll_is_saved_with_its_choices_and_keeps_one_vote_a_person()
+    {
+        using (MariaScratch.Use("r4_comm_polls"))
+        {
+            EmailPollStore.EnsureTables();
+            var options = EmailPollRules.ChoiceOptions(new[] { "June 7", "June 14" });
+            int pollId = EmailPollStore.Save(0, "Which Sunday for the picnic?", EmailPollKind.MultipleChoice, false, null,
+                EmailPollAudienceKind.AllMembers, 0, string.Empty, options);
+            Assert.True(pollId > 0);
+
+            EmailPollRecord record = EmailPollStore.Get(pollId);
+            Assert.Equal("Which Sunday for the picnic?", record.Definition.Question);
+            Assert.Equal(new[] { "June 7", "June 14" }, record.Definition.Options.Select(option => option.Label));
+
+            DateTime now = DateTime.UtcNow;
+            Assert.True(EmailPollStore.SaveLocalVote(pollId, 7, options[0].Key, now));
+            Assert.True(EmailPollStore.SaveLocalVote(pollId, 7, options[1].Key, now));
+            Assert.Equal(options[1].Key, Assert.Single(EmailPollStore.Votes(pollId)).OptionKey);
+
+            // Only an open poll can be closed; a draft stays a draft.
+            Assert.False(EmailPollStore.CloseNow(pollId));
+            Assert.Equal(EmailPollRules.StatusDraft, EmailPollStore.Get(pollId).Status);
+        }
+    }
+
+    // --- Website approval queue: a request waits until it is approved -----------------------------
+
+    [Fact]
+    public void Website_form_waits_in_the_queue_once_and_leaves_it_when_approved()
+    {
+        using (MariaScratch.Use("r4_comm_queue"))
+        {
+            PrineZoDatabase db = PrineZoDatabase.Instance;
+            var item = new WebsiteFormQueueItem { Kind = "Notification", Subject = "Notification request", Title = "Dana Brooks", Body = "Please pray.", SubmitterName = "Dana Brooks" };
+            int id = db.InsertWebsiteForm(item, "msg-1");
+            Assert.True(id > 0);
+            // The same mail read twice is queued once.
+            Assert.Equal(id, db.InsertWebsiteForm(item, "msg-1"));
+            Assert.Equal("Dana Brooks", Assert.Single(db.GetPendingWebsiteForms()).Title);
+
+            Assert.True(db.SetWebsiteFormApproval(id, true, 1));
+            Assert.Empty(db.GetPendingWebsiteForms());
+        }
+    }
+
+    // --- Sending mail with no mail service here: refused with a reason, nothing sent --------------
+
+    [Fact]
+    public void Mail_send_without_recipients_or_service_is_refused_with_a_reason()
+    {
+        BrevoSendResult none = BrevoEmail.Instance.SendAsync("Hello", new List<string> { " " }, "Body", queueWhenOffline: false).GetAwaiter().GetResult();
+        Assert.False(none.Accepted);
+        Assert.Equal("At least one recipient is required.", none.Detail);
+
+        BrevoSendResult refused = BrevoEmail.Instance.SendAsync("Hello", new List<string> { "ada@example.org" }, "Body", queueWhenOffline: false).GetAwaiter().GetResult();
+        Assert.False(refused.Accepted);
+        Assert.NotEqual(string.Empty, refused.Detail);
     }
 }
