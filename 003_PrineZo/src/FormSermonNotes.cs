@@ -18,6 +18,7 @@ namespace PrineZo
         private readonly Label LabelStatus = new Label();
         private readonly Button ButtonSave = new Button();
         private readonly Button ButtonClose = new Button();
+        private readonly Button ButtonFillOutForm = new Button();
         private bool _loading;
 
         /// <summary>The one sermon notes window; a closed one is replaced.</summary>
@@ -79,13 +80,28 @@ namespace PrineZo
             ButtonSave.Click += ButtonSave_Click;
 
             ButtonClose.Name = "ButtonClose";
-            ButtonClose.Text = Strings.Get("SermonNotes_ButtonClose_Text");
+            ButtonClose.Text = Strings.Get("SermonNotes_ButtonSermonNotesClose_Text");
             ButtonClose.Location = new Point(580, 500);
             ButtonClose.Size = new Size(120, 34);
             ButtonClose.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             ButtonClose.Click += (_, _) => Close();
 
-            Controls.AddRange(new Control[] { DatePickerService, TextBoxNotes, LabelStatus, ButtonSave, ButtonClose });
+            // The sermon form (title, passages, points, conclusion) writes to the same store, so the
+            // day is read again when it closes.
+            ButtonFillOutForm.Name = "ButtonSermonNotesFillOutForm";
+            ButtonFillOutForm.Text = Strings.Get("SermonNotes_ButtonSermonNotesFillOutForm_Text");
+            ButtonFillOutForm.Location = new Point(200, 12);
+            ButtonFillOutForm.Size = new Size(200, 30);
+            ButtonFillOutForm.Click += (_, _) =>
+            {
+                using (FormSermonEntry entry = new FormSermonEntry())
+                {
+                    OwnedDialog.ShowDialogInFront(this, entry);
+                }
+                LoadDay();
+            };
+
+            Controls.AddRange(new Control[] { DatePickerService, ButtonFillOutForm, TextBoxNotes, LabelStatus, ButtonSave, ButtonClose });
             Load += (_, _) => OpenNextOrNewest();
         }
 

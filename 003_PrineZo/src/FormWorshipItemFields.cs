@@ -336,9 +336,8 @@ namespace PrineZo
                     TextRenderer.MeasureText(shown, Font,
                         new Size(System.Math.Max(200, ClientSize.Width - 24), 200),
                         TextFormatFlags.WordBreak).Height + 16);
-                // The band is brought to the front and the form is laid out again, so it shows at
-                // its new height.
-                _error.BringToFront();
+                // The form is laid out again, so the band shows at its new height. The band stays
+                // behind the scroll panel in the z-order, so the panel fills only what is left.
                 PerformLayout();
                 // The message box is skipped when prompts are answered automatically. The band
                 // above still shows the error.

@@ -292,4 +292,137 @@ public class WorshipTests
         Assert.False(WorshipVideoRules.IncludeFileInPackage(true, 1, 2 * 1024 * 1024));
         Assert.Equal("03 Call to worship.mp4", WorshipVideoRules.FileName(3, "Call to worship", @"D:\x\clip.mp4"));
     }
+    // ---- Against the sample database (lorlevel_test_run), as the program opens it ----
+
+    private static readonly Lazy<bool> Sample = new Lazy<bool>(() =>
+    {
+        TestRun.Arm();
+        if (!LocalDatabaseStartup.TryQuiet()) return false;
+        ChurchDatabaseBootstrap.ApplyStartupSchema();
+        return true;
+    });
+
+    private static readonly Random Pick = new Random();
+
+    // A service day far ahead, different on each run, so rows left by earlier runs never match.
+    private static DateTime FreshDay() => new DateTime(2090, 1, 1).AddDays(Pick.Next(0, 3650));
+
+    [Fact]
+    public void Planner_saves_songs_and_scripture_in_order_and_refuses_a_stale_copy()
+    {
+        Assert.True(Sample.Value);
+        var db = WorshipPlannerDatabase.Instance;
+        var song = new WorshipSong { Title = "Test Hymn " + Guid.NewGuid().ToString("N"), Author = "A. Writer", Lyrics = "Line one\nLine two" };
+        Assert.True(db.SaveSong(song));
+        Assert.True(song.SongId > 0);
+
+        var plan = new WorshipPlan { ServiceDate = FreshDay(), ServiceName = "Morning" };
+        plan.Items.Add(new WorshipPlanItem { SortOrder = 1, Kind = "song", SongId = song.SongId, Title = song.Title });
+        plan.Items.Add(new WorshipPlanItem { SortOrder = 2, Kind = "scripture", Title = "John 3:16-17", Scripture = "John 3:16-17" });
+        Assert.True(db.SavePlan(plan));
+        var stale = db.FirstForDate(plan.ServiceDate);
+
+        // Moving the scripture above the song and saving again keeps the new order.
+        plan.Items.Reverse();
+        for (int i = 0; i < plan.Items.Count; i++) plan.Items[i].SortOrder = i + 1;
+        Assert.True(db.SavePlan(plan));
+        var back = db.FirstForDate(plan.ServiceDate);
+        Assert.Equal(new[] { "scripture", "song" }, back.Items.Select(item => item.Kind));
+        Assert.Equal(song.SongId, back.Items[1].SongId);
+
+        // A copy read before that save is now out of date, and its save is refused.
+        Assert.False(db.TrySavePlan(stale, false, out bool conflict));
+        Assert.True(conflict);
+        Assert.False(db.SavePlan(new WorshipPlan { ServiceDate = plan.ServiceDate, ServiceName = "  " }));
+    }
+
+    [Fact]
+    public void Song_library_keeps_one_song_per_ccli_number_and_arrangements_need_a_name()
+    {
+        Assert.True(Sample.Value);
+        var db = WorshipPlannerDatabase.Instance;
+        string ccli = Pick.Next(10000000, 99999999).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        var first = new WorshipSong { Title = "First " + ccli, CcliNumber = ccli };
+        Assert.True(db.SaveSong(first));
+        Assert.False(db.SaveSong(new WorshipSong { Title = "Second " + ccli, CcliNumber = ccli }));
+        Assert.False(db.SaveSong(new WorshipSong { Title = " " }));
+        // Saving the same song again with its own number is not a duplicate.
+        first.Author = "Edited";
+        Assert.True(db.SaveSong(first));
+        Assert.Equal("Edited", db.FindSongByCcli(ccli).Author);
+
+        var arrangements = SongArrangementDatabase.Instance;
+        Assert.False(arrangements.Save(new SongArrangement { SongId = first.SongId, Name = "   " }));
+        Assert.True(arrangements.Save(new SongArrangement { SongId = first.SongId, Name = "Acoustic", SongKey = "G", Bpm = 72 }));
+        var row = Assert.Single(arrangements.List(first.SongId));
+        Assert.Equal("Acoustic", row.Name);
+        Assert.Equal(72, row.Bpm);
+    }
+
+    [Fact]
+    public void Headcount_is_saved_per_service_and_a_record_without_a_count_is_refused()
+    {
+        Assert.True(Sample.Value);
+        var db = WorshipHeadcountDatabase.Instance;
+        DateTime day = FreshDay();
+        Assert.True(db.SaveRecord(new WorshipServiceRecord { Date = day, InPerson = 142, OnlineViewers = 35, OnlineTyped = true }, false));
+        Assert.False(db.SaveRecord(new WorshipServiceRecord { Date = day, InPerson = null }, false));
+        var back = db.ReadRecord(day, "sunday-morning", string.Empty);
+        Assert.Equal(142, back.InPerson);
+        Assert.Equal(35, back.OnlineViewers);
+        // A second save of the count keeps the online figure typed before.
+        Assert.True(db.SaveRecord(new WorshipServiceRecord { Date = day, InPerson = 150 }, true));
+        Assert.Equal(35, db.ReadRecord(day, "sunday-morning", string.Empty).OnlineViewers);
+        Assert.Equal(150, Assert.Single(db.ListRange(day, day, string.Empty)).InPerson);
+    }
+
+    // ---- Sermon notes: kept per service day; the coming one opens first ----
+
+    [Fact]
+    public void Sermon_notes_are_kept_per_day_and_the_coming_service_opens_before_an_older_one()
+    {
+        string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sermons-" + Guid.NewGuid().ToString("N") + ".json");
+        try
+        {
+            var store = new SermonNotesStore(path);
+            var today = new DateTime(2026, 12, 9);
+            Assert.True(store.Save(new DateTime(2026, 12, 6), "Sermon Title: Past"));
+            Assert.True(store.Save(new DateTime(2026, 12, 13), "Sermon Title: Grace Enough\nScripture: Ephesians 2:8-9\n1. Grace is a gift"));
+            Assert.True(new SermonNotesStore(path).TryGet(new DateTime(2026, 12, 13), out string body));
+            Assert.Equal("Grace Enough", SermonNotesOutline.Parse(body).Title);
+            Assert.True(store.TryNextOrNewest(today, out DateTime opened, out _));
+            Assert.Equal(new DateTime(2026, 12, 13), opened);
+            // With nothing coming, the newest past sermon opens.
+            Assert.True(store.TryNextOrNewest(new DateTime(2026, 12, 14), out opened, out _));
+            Assert.Equal(new DateTime(2026, 12, 13), opened);
+            Assert.False(store.TryGet(new DateTime(2026, 12, 20), out _));
+        }
+        finally
+        {
+            System.IO.File.Delete(path);
+        }
+    }
+
+    // ---- Build the deck: without EasyWorship the dated folder gets the order of service ----
+
+    [Fact]
+    public void Deck_build_without_easyworship_writes_the_order_of_service_folder()
+    {
+        string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "worship-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            var plan = new WorshipPlan { ServiceDate = new DateTime(2026, 12, 13), ServiceName = "Morning" };
+            plan.Items.Add(new WorshipPlanItem { SortOrder = 1, Kind = "scripture", Title = "John 3:16-17", Scripture = "John 3:16-17" });
+            plan.Items.Add(new WorshipPlanItem { SortOrder = 2, Kind = "song", Title = "Amazing Grace", CcliNumber = "22025" });
+            var result = EasyWorshipScheduleBuilder.TryWrite(plan, new WorshipDecks(), System.IO.Path.Combine(root, "no-library"), root, Array.Empty<string>());
+            Assert.Equal(EasyWorshipScheduleOutcome.LibraryMissing, result.Outcome);
+            string order = System.IO.File.ReadAllText(System.IO.Path.Combine(result.Folder, "00-order-of-service.txt"));
+            Assert.True(order.IndexOf("John 3:16-17", StringComparison.Ordinal) < order.IndexOf("Amazing Grace", StringComparison.Ordinal));
+            Assert.Contains("22025", order);
+        }
+        finally
+        {
+            if (System.IO.Directory.Exists(root)) System.IO.Directory.Delete(root, true);
+        }
+    }
 }
