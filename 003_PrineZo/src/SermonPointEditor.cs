@@ -146,7 +146,7 @@ public sealed class SermonPointEditor : UserControl
 
     void Arrange()
     {
-        if (_addSub == null) return;
+        if (_mic == null) return;
         int width = Math.Max(400, Width);
         int field = width - ButtonWidth - Gap * 3;
         int y = 4;

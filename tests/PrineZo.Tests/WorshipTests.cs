@@ -425,4 +425,31 @@ public class WorshipTests
             if (System.IO.Directory.Exists(root)) System.IO.Directory.Delete(root, true);
         }
     }
+    // ---- Sermon form: the sermon notes' "fill out form" opens it with a point to type ----
+
+    [Fact]
+    public void Sermon_form_opens_with_a_point_row_that_drops_blank_sub_points_and_renumbers()
+    {
+        using var form = new FormSermonEntry();
+        var editor = Below(form).OfType<SermonPointEditor>().First();
+        var point = new SermonPoint { Text = "Grace is a gift", Verse = "Ephesians 2:8" };
+        point.SubPoints.Add(new SermonSubPoint { Text = "  " });
+        point.SubPoints.Add(new SermonSubPoint { Text = "Not of works" });
+        editor.LoadPoint(point);
+        var back = editor.Read(2);
+        Assert.Equal(2, back.Number);
+        Assert.Equal("Ephesians 2:8", back.Verse);
+        var sub = Assert.Single(back.SubPoints);
+        Assert.Equal(1, sub.Number);
+        Assert.Equal("Not of works", sub.Text);
+    }
+
+    private static IEnumerable<System.Windows.Forms.Control> Below(System.Windows.Forms.Control root)
+    {
+        foreach (System.Windows.Forms.Control child in root.Controls)
+        {
+            yield return child;
+            foreach (var grand in Below(child)) yield return grand;
+        }
+    }
 }
