@@ -19,6 +19,7 @@ namespace PrineZo
         private readonly Button ButtonSave = new Button();
         private readonly Button ButtonClose = new Button();
         private readonly Button ButtonFillOutForm = new Button();
+        private readonly Button ButtonBuildWithAi = new Button();
         private bool _loading;
 
         /// <summary>The one sermon notes window; a closed one is replaced.</summary>
@@ -101,7 +102,20 @@ namespace PrineZo
                 LoadDay();
             };
 
-            Controls.AddRange(new Control[] { DatePickerService, ButtonFillOutForm, TextBoxNotes, LabelStatus, ButtonSave, ButtonClose });
+            // The sermon's slides are drafted from its notes by the AI deck builder.
+            ButtonBuildWithAi.Name = "ButtonBuildWithAi";
+            ButtonBuildWithAi.Text = Strings.Get("SermonNotes_ButtonBuildWithAi_Text");
+            ButtonBuildWithAi.Location = new Point(420, 12);
+            ButtonBuildWithAi.Size = new Size(200, 30);
+            ButtonBuildWithAi.Click += (_, _) =>
+            {
+                using (FormSermonAiDeck deck = new FormSermonAiDeck())
+                {
+                    OwnedDialog.ShowDialogInFront(this, deck);
+                }
+            };
+
+            Controls.AddRange(new Control[] { DatePickerService, ButtonFillOutForm, ButtonBuildWithAi, TextBoxNotes, LabelStatus, ButtonSave, ButtonClose });
             Load += (_, _) => OpenNextOrNewest();
         }
 
