@@ -1,4 +1,6 @@
 using System.Drawing;
+using System.Drawing.Imaging;
+using MySqlConnector;
 using System.Windows.Forms;
 using PrineZo.Forms;
 using Xunit;
@@ -154,7 +156,120 @@ public class PresentingTests
         Assert.Equal(3, MediaRightsRead.LicenseToSave(-1, 3));
     }
 
+    // The library, season and stage-layout jobs store in the church database; these run them
+    // against a scratch schema on this machine's MariaDB (root over the local socket).
+    private static IDisposable ScratchDatabase()
+    {
+        const string server = "Server=/run/mysqld/mysqld.sock;Protocol=Unix;User ID=root;SslMode=None;";
+        using (var connection = new MySqlConnection(server))
+        {
+            connection.Open();
+            using var create = new MySqlCommand("CREATE DATABASE IF NOT EXISTS prinezo_presenting_tests", connection);
+            create.ExecuteNonQuery();
+        }
+        return PrineZoDatabase.UseConnection(server + "Database=prinezo_presenting_tests;");
+    }
+
+    [Fact]
+    public void Imported_picture_is_found_again_by_its_tag_and_an_import_without_tags_is_refused()
+    {
+        using var scope = ScratchDatabase();
+        string file = Path.Combine(Path.GetTempPath(), "presenting-harvest.png");
+        using (var bitmap = new Bitmap(320, 180)) bitmap.Save(file, ImageFormat.Png);
+        Assert.True(MediaImagePrep.TryPrepare(file, out PreparedMediaImage image, out string error), error);
+        string tag = "harvest" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        Assert.Equal(-1, MediaLibraryDatabase.Instance.Add(image, "Photo", "admin", "", new[] { " ", "" }));
+        int id = MediaLibraryDatabase.Instance.Add(image, "Photo", "admin", "", new[] { tag, "autumn" });
+
+        Assert.True(id > 0);
+        var found = MediaLibraryDatabase.Instance.Search(tag.ToUpperInvariant(), "All", out string searchError);
+        Assert.Equal("", searchError);
+        Assert.Equal(new[] { id }, found.Select(item => item.Id));
+        Assert.Empty(MediaLibraryDatabase.Instance.Search(tag, "Video", out _));
+        Assert.True(MediaLibraryDatabase.Instance.Delete(id));
+    }
+
+    [Fact]
+    public void Renamed_and_hidden_season_is_read_back_after_a_save()
+    {
+        using var scope = ScratchDatabase();
+        var rows = MediaSeasonDatabase.Instance.Load(force: true).Seasons;
+        var lent = rows.Single(row => row.Key == "lent");
+        lent.Name = "Lenten weeks";
+        lent.Hidden = true;
+
+        Assert.Equal(MediaSeasonSaveResult.Saved, MediaSeasonDatabase.Instance.SaveAsync(rows).Result);
+        var back = MediaSeasonDatabase.Instance.Load(force: true);
+        Assert.True(back.Reached);
+        var saved = back.Seasons.Single(row => row.Key == "lent");
+        Assert.Equal("Lenten weeks", saved.Name);
+        Assert.True(saved.Hidden);
+
+        saved.Name = "";
+        saved.Hidden = false;
+        Assert.Equal(MediaSeasonSaveResult.Saved, MediaSeasonDatabase.Instance.SaveAsync(back.Seasons).Result);
+        // A blank name goes back to the season's own English name.
+        Assert.Equal("Lent", MediaSeasonDatabase.Instance.Load(force: true).Seasons.Single(row => row.Key == "lent").Name);
+    }
+
     // --- Presenter -------------------------------------------------------------------------
+    [Fact]
+    public void Stage_layout_is_saved_and_read_back_and_two_layouts_with_one_name_are_refused()
+    {
+        using var scope = ScratchDatabase();
+        var stored = StageLayoutDatabase.Instance.Load();
+        Assert.True(stored.Reached);
+        var old = stored.Presets.Select(p => p.RowId).ToList();
+        var side = StageLayoutProfile.Classic();
+        side.Name = "Side " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        side.Kind = "side";
+        side.ShowClock = false;
+
+        Assert.Equal(StageLayoutSaveResult.Saved, StageLayoutDatabase.Instance.Save(new[] { side }, old, false));
+        var back = StageLayoutDatabase.Instance.Load().Presets.Single();
+        Assert.Equal(side.Name, back.Name);
+        Assert.Equal("side", back.Kind);
+        Assert.False(back.ShowClock);
+
+        var twin = StageLayoutProfile.Classic();
+        twin.Name = side.Name.ToUpperInvariant();
+        Assert.Equal(StageLayoutSaveResult.NameTaken, StageLayoutDatabase.Instance.Save(new[] { back, twin }, Array.Empty<int>(), false));
+    }
+
+    [Fact]
+    public void Fallback_slide_is_kept_in_its_file_and_a_damaged_file_reads_as_blank()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "presenting-fallback-" + Guid.NewGuid().ToString("N") + ".json");
+        Assert.True(PresenterFallbackStore.Save(new PresenterFallbackSlide { Text = "  Welcome to worship \n", FadeMilliseconds = 800 }, file));
+        var back = PresenterFallbackStore.Load(file);
+        Assert.Equal("Welcome to worship", back.Text);
+        Assert.Equal(800, back.FadeMilliseconds);
+
+        File.WriteAllText(file, "{ \"Text\": ");
+        Assert.Equal("", PresenterFallbackStore.Load(file).Text);
+        File.Delete(file);
+    }
+
+    [Fact]
+    public void Presenter_covers_again_after_its_cover_window_was_closed_and_closes_when_disposed_twice()
+    {
+        var presenter = ScreenCheckCatalog.Find("presenter-service").Open();
+        presenter.Show();
+        void Press(string name) => ((Button)presenter.Controls.Find(name, true).Single()).PerformClick();
+        Press("ButtonPresenterBlack");
+        var veil = Application.OpenForms.OfType<PresenterCoverVeil>().Single();
+        veil.Close();
+
+        Press("ButtonPresenterPrevious");
+        Press("ButtonPresenterBlack");
+
+        Assert.Contains(Application.OpenForms.OfType<PresenterCoverVeil>(), cover => cover.Visible && !cover.IsDisposed);
+        presenter.Close();
+        presenter.Dispose();
+        Assert.True(presenter.IsDisposed);
+    }
+
 
     [Fact]
     public void Deck_page_render_loop_runs_once_and_takes_one_more_pass_for_scrolling_during_it()
