@@ -143,7 +143,7 @@ public partial class FormLiveStream : Form
     }
 
     /// <summary>Shows an OBS stream-settings sync result under the stream steps.</summary>
-    internal void ShowObsSyncStatus(ObsSyncReport report) => LabelObsSyncStatus.Text = report.Status;
+    internal void ShowObsSyncStatus(ObsSyncReport report) => ObsStreamSync.ApplyLabel(LabelObsSyncStatus, report);
 
     /// <summary>Applies the stream settings through the OBS connection the open Live Stream window
     /// already holds; false when there is none, so the caller opens its own.</summary>
@@ -340,9 +340,7 @@ public partial class FormLiveStream : Form
     private void ButtonOpenOpenLP_Click(object? sender, EventArgs e)
     {
         bool openLp = _shownPresentation == "OpenLP";
-        string? path = openLp
-            ? (File.Exists(Properties.Settings.Default.OpenLpPath) ? Properties.Settings.Default.OpenLpPath : DesktopProgramLocator.DetectOpenLp().ExecutablePath)
-            : _shownPresentation == "FreeShow" ? DesktopProgramLocator.DetectFreeShow().ExecutablePath : null;
+        string? path = PresentationLauncher.FindExecutable(_shownPresentation, Properties.Settings.Default.OpenLpPath);
         if (!StartProgram(path))
         {
             SimpleFileLogger.LogWarning($"Live Stream: {_shownPresentation} could not be started from '{path}'.", null);
