@@ -76,4 +76,74 @@ public class AdminTests
             File.Delete(restic);
         }
     }
+
+    // --- Backup to a folder and restore, against this machine's MariaDB ------------------------
+
+    private static string RootConnection(string database)
+    {
+        var local = LocalDatabaseSecrets.Read(LocalDatabaseSettings.SecretPath)!;
+        string root = string.IsNullOrEmpty(local.RootPassword) ? local.ToConnectionString() : local.ToRootConnectionString();
+        return new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = database }.ConnectionString;
+    }
+
+    private static void Sql(string connection, string text)
+    {
+        using var db = new MySqlConnector.MySqlConnection(connection);
+        db.Open();
+        new MySqlConnector.MySqlCommand(text, db).ExecuteNonQuery();
+    }
+
+    private static long Count(string connection, string text)
+    {
+        using var db = new MySqlConnector.MySqlConnection(connection);
+        db.Open();
+        return System.Convert.ToInt64(new MySqlConnector.MySqlCommand(text, db).ExecuteScalar());
+    }
+
+    [Fact]
+    public async Task Backup_to_a_folder_restores_into_a_new_database_and_a_wrong_password_restores_nothing()
+    {
+        string server = RootConnection(string.Empty);
+        Sql(server, "DROP DATABASE IF EXISTS admin_backup_src; DROP DATABASE IF EXISTS admin_backup_back; DROP DATABASE IF EXISTS admin_backup_wrong; CREATE DATABASE admin_backup_src");
+        string source = RootConnection("admin_backup_src");
+        string folder = Path.Combine(Path.GetTempPath(), "admin-backup-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        try
+        {
+            Sql(source, "CREATE TABLE people (id INT PRIMARY KEY, name VARCHAR(40)); INSERT INTO people VALUES (1, 'Ruth O''Neil'), (2, 'Boaz')");
+            string file = Path.Combine(folder, BackupNames.FileName("Grace", System.DateTime.Now));
+
+            var saved = await DatabaseBackupService.BackupAsync(source, "Grace", file, "pw-1234", null, CancellationToken.None, 1000);
+            Assert.Equal(BackupWorkKind.Saved, saved.Kind);
+            Assert.True(File.Exists(file));
+
+            var wrong = await DatabaseBackupService.RestoreAsync(source, "Grace", file, "not-it", true, "admin_backup_wrong",
+                false, null, folder, null, CancellationToken.None);
+            Assert.Equal(BackupWorkKind.Failed, wrong.Kind);
+            Assert.Equal(0, Count(server, "SELECT COUNT(*) FROM information_schema.schemata WHERE schema_name = 'admin_backup_wrong'"));
+
+            var restored = await DatabaseBackupService.RestoreAsync(source, "Grace", file, "pw-1234", true, "admin_backup_back",
+                false, null, folder, null, CancellationToken.None);
+            Assert.Equal(BackupWorkKind.Restored, restored.Kind);
+            Assert.Equal(1, Count(RootConnection("admin_backup_back"), "SELECT COUNT(*) FROM people WHERE name = 'Ruth O''Neil'"));
+            Assert.Equal(2, Count(RootConnection("admin_backup_back"), "SELECT COUNT(*) FROM people"));
+        }
+        finally
+        {
+            Sql(server, "DROP DATABASE IF EXISTS admin_backup_src; DROP DATABASE IF EXISTS admin_backup_back; DROP DATABASE IF EXISTS admin_backup_wrong");
+            Directory.Delete(folder, true);
+        }
+    }
+
+    // --- Field help: the file App Settings reads on Load ------------------------------------------
+
+    [Fact]
+    public void Field_help_ships_in_the_program_and_falls_back_to_the_phrase_name_and_no_help()
+    {
+        Assert.Equal("What is this?", FieldHelpCatalog.Ui("en", "window"));
+        Assert.Equal("Close", FieldHelpCatalog.Ui("xx", "close"));
+        Assert.Equal("noSuchPhrase", FieldHelpCatalog.Ui("en", "noSuchPhrase"));
+        Assert.Null(FieldHelpCatalog.KeyFor(nameof(FormApplicationSettings), "TextBoxNoSuchBox"));
+        Assert.Null(FieldHelpCatalog.TextFor("NoSuchKey", "openai"));
+    }
 }

@@ -217,4 +217,84 @@ public class StreamTests
         Assert.True(cancelled.Drained.IsCompleted);
         Assert.Equal(0, cancelled.Read(buffer, 0, 8));
     }
+
+    // --- ProPresenter set-up and the stage alert, against a stand-in of ProPresenter's HTTP API --
+
+    [Fact]
+    public async System.Threading.Tasks.Task ProPresenter_test_reads_the_host_name_the_stage_alert_arrives_and_a_closed_port_throws()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var heard = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        var listener = new System.Net.HttpListener();
+        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        listener.Start();
+        var serving = System.Threading.Tasks.Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                System.Net.HttpListenerContext context;
+                try { context = await listener.GetContextAsync(); } catch { return; }
+                using (var reader = new System.IO.StreamReader(context.Request.InputStream))
+                    heard.Enqueue(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + reader.ReadToEnd());
+                byte[] body = System.Text.Encoding.UTF8.GetBytes(context.Request.Url.AbsolutePath == ProPresenterClient.VersionPath
+                    ? "{\"name\":\"ProPresenter\",\"host_description\":\" Booth Mac \"}" : "");
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }
+        });
+
+        using (var client = new ProPresenterClient("127.0.0.1", port))
+        {
+            Assert.Equal("Booth Mac", await client.TestConnectionAsync());
+            await client.ShowStageMessageAsync("Parents of Sam to the nursery");
+        }
+        Assert.Contains("PUT " + ProPresenterClient.StageMessagePath + " \"Parents of Sam to the nursery\"", heard);
+
+        listener.Stop();
+        listener.Close();
+        using (var closed = new ProPresenterClient("127.0.0.1", port))
+            await Assert.ThrowsAnyAsync<System.Exception>(() => closed.TestConnectionAsync());
+    }
+
+    // --- Slide log: what the slide log service writes and the slide log window lists -------------
+
+    [Fact]
+    public void Slide_log_lists_one_service_day_oldest_first_keeping_a_missing_slide_number()
+    {
+        var local = LocalDatabaseSecrets.Read(LocalDatabaseSettings.SecretPath)!;
+        string root = string.IsNullOrEmpty(local.RootPassword) ? local.ToConnectionString() : local.ToRootConnectionString();
+        var builder = new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = string.Empty };
+        using (var server = new MySqlConnector.MySqlConnection(builder.ConnectionString))
+        {
+            server.Open();
+            new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS stream_slide_log; CREATE DATABASE stream_slide_log", server).ExecuteNonQuery();
+        }
+        builder.Database = "stream_slide_log";
+        try
+        {
+            using (PrineZoDatabase.UseConnection(builder.ConnectionString))
+            {
+                var sunday = new System.DateTime(2026, 12, 13);
+                var db = PrineZoDatabase.Instance;
+                Assert.True(db.AddProPresenterSlideLog(new ProPresenterSlideLogDraft(sunday.AddHours(10).AddMinutes(5), sunday, "Amazing Grace", 1, "Chorus", "b")));
+                Assert.True(db.AddProPresenterSlideLog(new ProPresenterSlideLogDraft(sunday.AddHours(10), sunday.AddHours(10), "Amazing Grace", null, "Verse 1", "a")));
+                Assert.True(db.AddProPresenterSlideLog(new ProPresenterSlideLogDraft(sunday.AddDays(-7).AddHours(10), sunday.AddDays(-7), "Old", 0, "Old", "c")));
+
+                var rows = db.ListProPresenterSlideLog(sunday.AddHours(15));
+                Assert.Equal(new[] { "Verse 1", "Chorus" }, rows.Select(r => r.SlideLabel).ToArray());
+                Assert.Null(rows[0].SlideIndex);
+                Assert.Equal(1, rows[1].SlideIndex);
+            }
+        }
+        finally
+        {
+            using var server = new MySqlConnector.MySqlConnection(new MySqlConnector.MySqlConnectionStringBuilder(builder.ConnectionString) { Database = string.Empty }.ConnectionString);
+            server.Open();
+            new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS stream_slide_log", server).ExecuteNonQuery();
+        }
+    }
 }
