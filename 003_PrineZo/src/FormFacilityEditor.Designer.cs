@@ -5,6 +5,13 @@ namespace PrineZo
 {
     partial class FormFacilityEditor
     {
+        /// <summary>The Strings text for a key, or the English words when Strings has none.</summary>
+        private static string TextOr(string key, string english)
+        {
+            string text = Strings.Get(key);
+            return string.IsNullOrEmpty(text) || text == key ? english : text;
+        }
+
         private System.ComponentModel.IContainer components = null;
 
         protected override void Dispose(bool disposing)
@@ -144,7 +151,7 @@ namespace PrineZo
             this.ButtonNewFacility.Name = "ButtonNewFacility";
             this.ButtonNewFacility.Size = new Size(96, 44);
             this.ButtonNewFacility.TabIndex = 1;
-            this.ButtonNewFacility.Text = Strings.Get("FacilityEditor_ButtonNewFacility_Text");
+            this.ButtonNewFacility.Text = TextOr("FacilityEditor_ButtonNewFacility_Text", "New");
             this.ButtonNewFacility.Click += new System.EventHandler(this.ButtonNewFacility_Click);
             //
             // ButtonSaveFacility
@@ -155,7 +162,7 @@ namespace PrineZo
             this.ButtonSaveFacility.Name = "ButtonSaveFacility";
             this.ButtonSaveFacility.Size = new Size(96, 44);
             this.ButtonSaveFacility.TabIndex = 2;
-            this.ButtonSaveFacility.Text = Strings.Get("FacilityEditor_ButtonSaveFacility_Text");
+            this.ButtonSaveFacility.Text = TextOr("FacilityEditor_ButtonSaveFacility_Text", "Save");
             this.ButtonSaveFacility.Click += new System.EventHandler(this.ButtonSaveFacility_Click);
             //
             // ButtonDeleteFacility
@@ -166,7 +173,7 @@ namespace PrineZo
             this.ButtonDeleteFacility.Name = "ButtonDeleteFacility";
             this.ButtonDeleteFacility.Size = new Size(96, 44);
             this.ButtonDeleteFacility.TabIndex = 3;
-            this.ButtonDeleteFacility.Text = Strings.Get("FacilityEditor_ButtonDeleteFacility_Text");
+            this.ButtonDeleteFacility.Text = TextOr("FacilityEditor_ButtonDeleteFacility_Text", "Delete");
             this.ButtonDeleteFacility.Click += new System.EventHandler(this.ButtonDeleteFacility_Click);
             //
             // LabelFacilityName
@@ -176,7 +183,7 @@ namespace PrineZo
             this.LabelFacilityName.Location = new Point(336, 14);
             this.LabelFacilityName.Name = "LabelFacilityName";
             this.LabelFacilityName.Size = new Size(160, 28);
-            this.LabelFacilityName.Text = Strings.Get("FacilityEditor_LabelFacilityName_Text");
+            this.LabelFacilityName.Text = TextOr("FacilityEditor_LabelFacilityName_Text", "Name");
             //
             // TextBoxFacilityName
             //
@@ -194,7 +201,7 @@ namespace PrineZo
             this.LabelFacilityDescription.Location = new Point(336, 54);
             this.LabelFacilityDescription.Name = "LabelFacilityDescription";
             this.LabelFacilityDescription.Size = new Size(160, 28);
-            this.LabelFacilityDescription.Text = Strings.Get("FacilityEditor_LabelFacilityDescription_Text");
+            this.LabelFacilityDescription.Text = TextOr("FacilityEditor_LabelFacilityDescription_Text", "Description");
             //
             // TextBoxFacilityDescription
             //
@@ -213,7 +220,7 @@ namespace PrineZo
             this.LabelFacilityLocation.Location = new Point(336, 124);
             this.LabelFacilityLocation.Name = "LabelFacilityLocation";
             this.LabelFacilityLocation.Size = new Size(160, 28);
-            this.LabelFacilityLocation.Text = Strings.Get("FacilityEditor_LabelFacilityLocation_Text");
+            this.LabelFacilityLocation.Text = TextOr("FacilityEditor_LabelFacilityLocation_Text", "Location");
             //
             // TextBoxFacilityLocation
             //
@@ -231,7 +238,7 @@ namespace PrineZo
             this.LabelFacilityCapacity.Location = new Point(336, 164);
             this.LabelFacilityCapacity.Name = "LabelFacilityCapacity";
             this.LabelFacilityCapacity.Size = new Size(160, 28);
-            this.LabelFacilityCapacity.Text = Strings.Get("FacilityEditor_LabelFacilityCapacity_Text");
+            this.LabelFacilityCapacity.Text = TextOr("FacilityEditor_LabelFacilityCapacity_Text", "Capacity");
             //
             // NumericFacilityCapacity
             //
@@ -250,7 +257,7 @@ namespace PrineZo
             this.LabelSetupBuffer.Location = new Point(336, 204);
             this.LabelSetupBuffer.Name = "LabelSetupBuffer";
             this.LabelSetupBuffer.Size = new Size(160, 28);
-            this.LabelSetupBuffer.Text = Strings.Get("FacilityEditor_LabelSetupBuffer_Text");
+            this.LabelSetupBuffer.Text = TextOr("FacilityEditor_LabelSetupBuffer_Text", "Setup minutes");
             //
             // NumericSetupBuffer
             //
@@ -269,7 +276,7 @@ namespace PrineZo
             this.LabelTeardownBuffer.Location = new Point(336, 244);
             this.LabelTeardownBuffer.Name = "LabelTeardownBuffer";
             this.LabelTeardownBuffer.Size = new Size(160, 28);
-            this.LabelTeardownBuffer.Text = Strings.Get("FacilityEditor_LabelTeardownBuffer_Text");
+            this.LabelTeardownBuffer.Text = TextOr("FacilityEditor_LabelTeardownBuffer_Text", "Teardown minutes");
             //
             // NumericTeardownBuffer
             //
@@ -308,7 +315,7 @@ namespace PrineZo
             this.LabelCampusMap.Location = new Point(336, 328);
             this.LabelCampusMap.Name = "LabelCampusMap";
             this.LabelCampusMap.Size = new Size(160, 28);
-            this.LabelCampusMap.Text = Strings.Get("FacilityEditor_LabelCampusMap_Text");
+            this.LabelCampusMap.Text = TextOr("FacilityEditor_LabelCampusMap_Text", "Campus map");
             //
             // ButtonCampusMapPicture
             //
@@ -318,7 +325,7 @@ namespace PrineZo
             this.ButtonCampusMapPicture.Name = "ButtonCampusMapPicture";
             this.ButtonCampusMapPicture.Size = new Size(146, 44);
             this.ButtonCampusMapPicture.TabIndex = 12;
-            this.ButtonCampusMapPicture.Text = Strings.Get("FacilityEditor_ButtonCampusMapPicture_Text");
+            this.ButtonCampusMapPicture.Text = TextOr("FacilityEditor_ButtonCampusMapPicture_Text", "Picture");
             this.ButtonCampusMapPicture.Click += new System.EventHandler(this.ButtonCampusMapPicture_Click);
             //
             // ButtonPlaceOnCampusMap
@@ -329,7 +336,7 @@ namespace PrineZo
             this.ButtonPlaceOnCampusMap.Name = "ButtonPlaceOnCampusMap";
             this.ButtonPlaceOnCampusMap.Size = new Size(146, 44);
             this.ButtonPlaceOnCampusMap.TabIndex = 13;
-            this.ButtonPlaceOnCampusMap.Text = Strings.Get("FacilityEditor_ButtonPlaceOnCampusMap_Text");
+            this.ButtonPlaceOnCampusMap.Text = TextOr("FacilityEditor_ButtonPlaceOnCampusMap_Text", "Place");
             this.ButtonPlaceOnCampusMap.Click += new System.EventHandler(this.ButtonPlaceOnCampusMap_Click);
             //
             // LabelPlaceHint
@@ -339,7 +346,7 @@ namespace PrineZo
             this.LabelPlaceHint.Location = new Point(336, 378);
             this.LabelPlaceHint.Name = "LabelPlaceHint";
             this.LabelPlaceHint.Size = new Size(464, 48);
-            this.LabelPlaceHint.Text = Strings.Get("FacilityEditor_LabelPlaceHint_Text");
+            this.LabelPlaceHint.Text = TextOr("FacilityEditor_LabelPlaceHint_Text", "Place the facility on the campus map.");
             //
             // LabelRooms
             //
@@ -368,7 +375,7 @@ namespace PrineZo
             this.LabelRoomName.Location = new Point(820, 254);
             this.LabelRoomName.Name = "LabelRoomName";
             this.LabelRoomName.Size = new Size(120, 28);
-            this.LabelRoomName.Text = Strings.Get("FacilityEditor_LabelRoomName_Text");
+            this.LabelRoomName.Text = TextOr("FacilityEditor_LabelRoomName_Text", "Room");
             //
             // TextBoxRoomName
             //
@@ -386,7 +393,7 @@ namespace PrineZo
             this.LabelRoomNumber.Location = new Point(820, 294);
             this.LabelRoomNumber.Name = "LabelRoomNumber";
             this.LabelRoomNumber.Size = new Size(120, 28);
-            this.LabelRoomNumber.Text = Strings.Get("FacilityEditor_LabelRoomNumber_Text");
+            this.LabelRoomNumber.Text = TextOr("FacilityEditor_LabelRoomNumber_Text", "Number");
             //
             // TextBoxRoomNumber
             //
@@ -404,7 +411,7 @@ namespace PrineZo
             this.LabelRoomCapacity.Location = new Point(820, 334);
             this.LabelRoomCapacity.Name = "LabelRoomCapacity";
             this.LabelRoomCapacity.Size = new Size(120, 28);
-            this.LabelRoomCapacity.Text = Strings.Get("FacilityEditor_LabelRoomCapacity_Text");
+            this.LabelRoomCapacity.Text = TextOr("FacilityEditor_LabelRoomCapacity_Text", "Capacity");
             //
             // NumericRoomCapacity
             //
@@ -444,7 +451,7 @@ namespace PrineZo
             this.ButtonNewRoom.Name = "ButtonNewRoom";
             this.ButtonNewRoom.Size = new Size(96, 44);
             this.ButtonNewRoom.TabIndex = 20;
-            this.ButtonNewRoom.Text = Strings.Get("FacilityEditor_ButtonNewRoom_Text");
+            this.ButtonNewRoom.Text = TextOr("FacilityEditor_ButtonNewRoom_Text", "New");
             this.ButtonNewRoom.Click += new System.EventHandler(this.ButtonNewRoom_Click);
             //
             // ButtonSaveRoom
@@ -455,7 +462,7 @@ namespace PrineZo
             this.ButtonSaveRoom.Name = "ButtonSaveRoom";
             this.ButtonSaveRoom.Size = new Size(96, 44);
             this.ButtonSaveRoom.TabIndex = 21;
-            this.ButtonSaveRoom.Text = Strings.Get("FacilityEditor_ButtonSaveRoom_Text");
+            this.ButtonSaveRoom.Text = TextOr("FacilityEditor_ButtonSaveRoom_Text", "Save");
             this.ButtonSaveRoom.Click += new System.EventHandler(this.ButtonSaveRoom_Click);
             //
             // ButtonDeleteRoom
@@ -466,7 +473,7 @@ namespace PrineZo
             this.ButtonDeleteRoom.Name = "ButtonDeleteRoom";
             this.ButtonDeleteRoom.Size = new Size(96, 44);
             this.ButtonDeleteRoom.TabIndex = 22;
-            this.ButtonDeleteRoom.Text = Strings.Get("FacilityEditor_ButtonDeleteRoom_Text");
+            this.ButtonDeleteRoom.Text = TextOr("FacilityEditor_ButtonDeleteRoom_Text", "Delete");
             this.ButtonDeleteRoom.Click += new System.EventHandler(this.ButtonDeleteRoom_Click);
             //
             // LabelFloorPlan
@@ -476,7 +483,7 @@ namespace PrineZo
             this.LabelFloorPlan.Location = new Point(820, 470);
             this.LabelFloorPlan.Name = "LabelFloorPlan";
             this.LabelFloorPlan.Size = new Size(120, 28);
-            this.LabelFloorPlan.Text = Strings.Get("FacilityEditor_LabelFloorPlan_Text");
+            this.LabelFloorPlan.Text = TextOr("FacilityEditor_LabelFloorPlan_Text", "Floor plan");
             //
             // ComboFloorPlan
             //
@@ -496,7 +503,7 @@ namespace PrineZo
             this.ButtonPlaceRoom.Name = "ButtonPlaceRoom";
             this.ButtonPlaceRoom.Size = new Size(176, 44);
             this.ButtonPlaceRoom.TabIndex = 24;
-            this.ButtonPlaceRoom.Text = Strings.Get("FacilityEditor_ButtonPlaceRoom_Text");
+            this.ButtonPlaceRoom.Text = TextOr("FacilityEditor_ButtonPlaceRoom_Text", "Place room");
             this.ButtonPlaceRoom.Click += new System.EventHandler(this.ButtonPlaceRoom_Click);
             //
             // TextBoxFloorName
@@ -516,7 +523,7 @@ namespace PrineZo
             this.ButtonAddFloorPlan.Name = "ButtonAddFloorPlan";
             this.ButtonAddFloorPlan.Size = new Size(176, 44);
             this.ButtonAddFloorPlan.TabIndex = 26;
-            this.ButtonAddFloorPlan.Text = Strings.Get("FacilityEditor_ButtonAddFloorPlan_Text");
+            this.ButtonAddFloorPlan.Text = TextOr("FacilityEditor_ButtonAddFloorPlan_Text", "Add plan");
             this.ButtonAddFloorPlan.Click += new System.EventHandler(this.ButtonAddFloorPlan_Click);
             //
             // LabelCalendarId
@@ -545,7 +552,7 @@ namespace PrineZo
             this.ButtonSaveCalendarIds.Name = "ButtonSaveCalendarIds";
             this.ButtonSaveCalendarIds.Size = new Size(300, 44);
             this.ButtonSaveCalendarIds.TabIndex = 28;
-            this.ButtonSaveCalendarIds.Text = Strings.Get("FacilityEditor_ButtonSaveCalendarIds_Text");
+            this.ButtonSaveCalendarIds.Text = TextOr("FacilityEditor_ButtonSaveCalendarIds_Text", "Save IDs");
             this.ButtonSaveCalendarIds.Click += new System.EventHandler(this.ButtonSaveCalendarIds_Click);
             //
             // LabelPublicCalendarId
@@ -574,7 +581,7 @@ namespace PrineZo
             this.ButtonAuthorizeGoogle.Name = "ButtonAuthorizeGoogle";
             this.ButtonAuthorizeGoogle.Size = new Size(146, 44);
             this.ButtonAuthorizeGoogle.TabIndex = 30;
-            this.ButtonAuthorizeGoogle.Text = Strings.Get("FacilityEditor_ButtonAuthorizeGoogle_Text");
+            this.ButtonAuthorizeGoogle.Text = TextOr("FacilityEditor_ButtonAuthorizeGoogle_Text", "Google sign-in");
             this.ButtonAuthorizeGoogle.Click += new System.EventHandler(this.ButtonAuthorizeGoogle_Click);
             //
             // ButtonSignOutGoogle
@@ -585,7 +592,7 @@ namespace PrineZo
             this.ButtonSignOutGoogle.Name = "ButtonSignOutGoogle";
             this.ButtonSignOutGoogle.Size = new Size(146, 44);
             this.ButtonSignOutGoogle.TabIndex = 31;
-            this.ButtonSignOutGoogle.Text = Strings.Get("FacilityEditor_ButtonSignOutGoogle_Text");
+            this.ButtonSignOutGoogle.Text = TextOr("FacilityEditor_ButtonSignOutGoogle_Text", "Sign out");
             this.ButtonSignOutGoogle.Click += new System.EventHandler(this.ButtonSignOutGoogle_Click);
             //
             // ButtonFacilityEditorHelp
@@ -607,7 +614,7 @@ namespace PrineZo
             this.ButtonClose.Name = "ButtonClose";
             this.ButtonClose.Size = new Size(180, 48);
             this.ButtonClose.TabIndex = 33;
-            this.ButtonClose.Text = Strings.Get("FacilityEditor_ButtonClose_Text");
+            this.ButtonClose.Text = TextOr("FacilityEditor_ButtonClose_Text", "Close");
             this.ButtonClose.Click += new System.EventHandler(this.ButtonClose_Click);
             //
             // FormFacilityEditor

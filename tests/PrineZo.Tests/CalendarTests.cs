@@ -231,3 +231,115 @@ public class CalendarMapPlacerTests
         Assert.False(mine[1].IsPlaced);
     }
 }
+
+// The calendar jobs that store rows, run on a database of their own on this machine's MariaDB.
+public class CalendarDatabaseTests
+{
+    private static string FreshDatabase(string name)
+    {
+        var local = LocalDatabaseSecrets.Read(LocalDatabaseSettings.SecretPath)!;
+        string root = string.IsNullOrEmpty(local.RootPassword) ? local.ToConnectionString() : local.ToRootConnectionString();
+        using (var server = new MySqlConnector.MySqlConnection(new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = string.Empty }.ConnectionString))
+        {
+            server.Open();
+            new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
+            new MySqlConnector.MySqlCommand("CREATE DATABASE `" + name + "` CHARACTER SET utf8mb4", server).ExecuteNonQuery();
+        }
+        return new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = name }.ConnectionString;
+    }
+
+    private static void DropDatabase(string connection)
+    {
+        var builder = new MySqlConnector.MySqlConnectionStringBuilder(connection);
+        string name = builder.Database;
+        builder.Database = string.Empty;
+        using var server = new MySqlConnector.MySqlConnection(builder.ConnectionString);
+        server.Open();
+        new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
+    }
+
+    [Fact]
+    public void Church_events_are_saved_and_listed_and_a_second_event_of_the_same_name_and_start_is_refused()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_events");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                // The events table links to the facility and people tables that start-up makes first.
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                var start = new DateTime(2027, 1, 10, 18, 0, 0);
+                int potluck = EventsDatabase.Instance.SaveChurchEventDetails(0, "Winter Potluck", start, start.AddHours(2), "Fellowship Hall", null, true);
+                int choir = EventsDatabase.Instance.SaveChurchEventDetails(0, "Choir Practice", start, start.AddHours(1), "", null, false);
+                Assert.True(potluck > 0 && choir > potluck);
+                Assert.Equal(-2, EventsDatabase.Instance.SaveChurchEventDetails(0, "Winter Potluck", start, start.AddHours(1), "", null, false));
+                // Renaming an event onto itself is no clash.
+                Assert.Equal(potluck, EventsDatabase.Instance.SaveChurchEventDetails(potluck, "Winter Potluck", start, start.AddHours(3), "Fellowship Hall", null, true));
+
+                var stored = EventsDatabase.Instance.GetAllEvents();
+                Assert.Equal(new[] { "Choir Practice", "Winter Potluck" }, stored.Select(e => e.EventName).OrderBy(n => n));
+                Assert.Equal(start, stored.Single(e => e.EventName == "Winter Potluck").StartDateTime);
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
+
+    [Fact]
+    public void Year_plan_item_is_saved_as_a_draft_listed_with_its_cost_and_a_stale_save_is_a_conflict()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_year_plan");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                var item = new YearPlanItemModel
+                {
+                    PlanYear = 2027, Title = "Spring Retreat", Ministry = "Youth", Status = "Approved",
+                    StartsAt = new DateTime(2027, 4, 9, 17, 0, 0), EndsAt = new DateTime(2027, 4, 11, 12, 0, 0), PlannedCost = 1250.50m,
+                };
+                YearPlanActionResult saved = YearPlanDatabase.Instance.SaveItem(item, 0, 1, "admin");
+                Assert.True(saved.Ok, saved.Code);
+                Assert.Equal("Draft", saved.Stored.Status);
+                Assert.True(YearPlanDatabase.Instance.SaveItem(new YearPlanItemModel { PlanYear = 2027, Title = "VBS", StartsAt = new DateTime(2027, 7, 12, 9, 0, 0), EndsAt = new DateTime(2027, 7, 12, 12, 0, 0) }, 0, 1, "admin").Ok);
+
+                List<YearPlanItemModel> listed = YearPlanDatabase.Instance.ListItems(2027);
+                Assert.Equal(new[] { "Spring Retreat", "VBS" }, listed.Select(i => i.Title).OrderBy(t => t));
+                YearPlanItemModel retreat = listed.Single(i => i.Title == "Spring Retreat");
+                Assert.Equal(1250.50m, retreat.PlannedCost);
+
+                retreat.Notes = "Cabins booked";
+                Assert.True(YearPlanDatabase.Instance.SaveItem(retreat, retreat.RowVersion, 1, "admin").Ok);
+                retreat.Notes = "Someone else's older copy";
+                YearPlanActionResult stale = YearPlanDatabase.Instance.SaveItem(retreat, retreat.RowVersion - 1, 2, "pastor");
+                Assert.True(stale.Conflict);
+                Assert.Equal("Cabins booked", stale.Stored.Notes);
+
+                // A nameless item never reaches the database.
+                Assert.Equal("NeedTitle", YearPlanDatabase.Instance.SaveItem(new YearPlanItemModel { PlanYear = 2027, StartsAt = item.StartsAt, EndsAt = item.EndsAt }, 0, 1, "admin").Code);
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
+
+    [Fact]
+    public void Every_year_plan_check_and_result_has_words_of_its_own_for_the_screen()
+    {
+        var failing = new[]
+        {
+            new YearPlanItemModel { Title = " " },
+            new YearPlanItemModel { Title = "A", StartsAt = new DateTime(2027, 1, 1, 10, 0, 0), EndsAt = new DateTime(2027, 1, 1, 10, 0, 0) },
+            new YearPlanItemModel { Title = "A", EndsAt = new DateTime(2027, 1, 1), PlannedCost = -1m },
+            new YearPlanItemModel { Title = "A", EndsAt = new DateTime(2027, 1, 1), Staffing = new List<YearPlanStaffNeed> { new YearPlanStaffNeed { RoleName = "", Count = 1 } } },
+        };
+        var codes = failing.Select(YearPlanRules.ValidateItem).ToList();
+        Assert.Equal(new[] { "NeedTitle", "NeedEnd", "NeedCost", "NeedStaff" }, codes);
+        foreach (string code in codes.Concat(new[] { "Saved", "Conflict", "RoomBlocked", "RemoveBlocked" }))
+            Assert.NotEqual(code, YearPlanMessages.For(code));
+    }
+}

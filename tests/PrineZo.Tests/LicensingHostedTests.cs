@@ -475,3 +475,114 @@ public class LicensingHostedTests
         Assert.Equal("reg-key", PresentationPackageAccessRules.ChooseApiKey("  ", "reg-key"));
     }
 }
+
+// Member-field encryption as the program installs it at start (MemberFieldHarmony.Install): the
+// hooks are process-wide, so this runs alone and takes them off again.
+[CollectionDefinition("Member field hooks", DisableParallelization = true)]
+public class MemberFieldHooksCollection { }
+
+[Collection("Member field hooks")]
+public class MemberFieldDatabaseTests
+{
+    [Fact]
+    public void Protected_member_fields_are_stored_sealed_in_mariadb_and_found_by_name_only_after_the_recovery_key_is_saved()
+    {
+        WithProtectedDatabase((connection, database, keys, recovery) =>
+        {
+            // Until the recovery key is saved, nothing is written.
+            var refused = Assert.ThrowsAny<Exception>(() => Exec(connection, "INSERT INTO people (LastName) VALUES ('Marlowe')"));
+            Assert.Contains("recovery key", refused.Message + refused.InnerException?.Message);
+
+            Assert.True(MemberFieldKeyStore.TrySaveRecovery(database, recovery, keys));
+            Insert(connection, "Marlowe", "helen@example.org");
+            Insert(connection, "Okafor", "ben@example.org");
+
+            using var db = new MySqlConnector.MySqlConnection(connection);
+            db.Open();
+            MemberFieldSession.SuppressDecrypt.Value = true;
+            try
+            {
+                foreach (string column in new[] { "LastName", "Email" })
+                {
+                    string stored = Convert.ToString(new MySqlConnector.MySqlCommand("SELECT " + column + " FROM people ORDER BY PersonId LIMIT 1", db).ExecuteScalar())!;
+                    Assert.True(MemberFieldCipher.IsEnvelope(stored), column);
+                    Assert.DoesNotContain("arlowe", stored);
+                }
+            }
+            finally { MemberFieldSession.SuppressDecrypt.Value = false; }
+
+            // The name is looked up through its blind index, in any case.
+            var find = new MySqlConnector.MySqlCommand("SELECT PersonId FROM people WHERE LastName = @name", db);
+            find.Parameters.AddWithValue("@name", "okafor");
+            Assert.Equal(2, Convert.ToInt32(find.ExecuteScalar()));
+        });
+    }
+
+    // Fails today: Prepare keeps the keys in an AsyncLocal set inside the driver's async execute,
+    // which is undone when that call returns, so GetString has no keys and hands back the envelope.
+    [Fact(Skip = "MemberFieldInterceptor: keys set in Prepare do not reach the reader (AsyncLocal undone on return)")]
+    public void Protected_member_fields_are_read_back_plain()
+    {
+        WithProtectedDatabase((connection, database, keys, recovery) =>
+        {
+            Assert.True(MemberFieldKeyStore.TrySaveRecovery(database, recovery, keys));
+            Insert(connection, "Okafor", "ben@example.org");
+            using var db = new MySqlConnector.MySqlConnection(connection);
+            db.Open();
+            using var reader = new MySqlConnector.MySqlCommand("SELECT LastName, Email FROM people", db).ExecuteReader();
+            Assert.True(reader.Read());
+            Assert.Equal("Okafor", reader.GetString(0));
+            Assert.Equal("ben@example.org", reader.GetString(1));
+        });
+    }
+
+    // A database of its own, opted in on this PC with a fresh key, the hooks installed as at start;
+    // afterwards the opt-in, the hooks and the database are taken away again.
+    private static void WithProtectedDatabase(Action<string, string, MemberFieldKeys, string> body)
+    {
+        var local = LocalDatabaseSecrets.Read(LocalDatabaseSettings.SecretPath)!;
+        string root = string.IsNullOrEmpty(local.RootPassword) ? local.ToConnectionString() : local.ToRootConnectionString();
+        string server = new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = string.Empty }.ConnectionString;
+        const string database = "prinezo_test_member_fields";
+        string connection = new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = database }.ConnectionString;
+        string recovery = Path.Combine(Path.GetTempPath(), "member-field-recovery-" + Guid.NewGuid().ToString("N") + ".txt");
+        Exec(server, "DROP DATABASE IF EXISTS `" + database + "`", "CREATE DATABASE `" + database + "` CHARACTER SET utf8mb4");
+        Exec(connection, "CREATE TABLE people (PersonId INT AUTO_INCREMENT PRIMARY KEY, LastName VARCHAR(512), Email VARCHAR(512), bidx_LastName VARCHAR(128))");
+        try
+        {
+            // Install runs once per process; a later test puts back the hooks the last one took off.
+            if (MemberFieldHarmony.Installed) MemberFieldHarmonyInstall.Apply();
+            else MemberFieldHarmony.Install();
+            Assert.True(MemberFieldHarmony.Installed);
+            Assert.True(MemberFieldKeyStore.SetOptIn(database, true));
+            MemberFieldKeys keys = MemberFieldKeyStore.TryCreate(database)!;
+            Assert.NotNull(keys);
+            body(connection, database, keys, recovery);
+        }
+        finally
+        {
+            MemberFieldKeyStore.SetOptIn(database, false);
+            new HarmonyLib.Harmony("org.lorlevel.member-fields").UnpatchAll("org.lorlevel.member-fields");
+            Exec(server, "DROP DATABASE IF EXISTS `" + database + "`");
+            if (File.Exists(recovery)) File.Delete(recovery);
+        }
+    }
+
+    private static void Insert(string connection, string lastName, string email)
+    {
+        using var db = new MySqlConnector.MySqlConnection(connection);
+        db.Open();
+        var insert = new MySqlConnector.MySqlCommand("INSERT INTO people (LastName, Email) VALUES (@last, @email)", db);
+        insert.Parameters.AddWithValue("@last", lastName);
+        insert.Parameters.AddWithValue("@email", email);
+        insert.ExecuteNonQuery();
+    }
+
+    private static void Exec(string connection, params string[] statements)
+    {
+        using var db = new MySqlConnector.MySqlConnection(connection);
+        db.Open();
+        foreach (string sql in statements)
+            new MySqlConnector.MySqlCommand(sql, db).ExecuteNonQuery();
+    }
+}

@@ -73,6 +73,28 @@ public class UiKitTests
         Assert.Equal(RockTheme.Card.ToArgb(), plain.GetPixel(150, 80).ToArgb());
     }
 
+    // Text fit runs while a window is being built, before anything is shown: a pill whose words
+    // do not fit may grow only where it covers no neighbour, shown or not yet shown.
+    [Fact]
+    public void Text_fit_never_grows_a_pill_over_its_neighbour_in_a_card_not_shown_yet()
+    {
+        using var form = new Form { ClientSize = new Size(600, 700) };
+        var card = new RockCardPanel { Bounds = new Rectangle(10, 10, 372, 680), Visible = false };
+        var delete = new RockPillButton { Bounds = new Rectangle(16, 556, 160, 48), Text = "Delete this birthday or anniversary", IsDanger = true };
+        var save = new RockPillButton { Bounds = new Rectangle(196, 556, 160, 48), Text = "Save" };
+        var note = new Label { Bounds = new Rectangle(16, 20, 80, 20), Text = "A caption far longer than its label" };
+        var below = new Label { Bounds = new Rectangle(16, 44, 80, 20), Text = "Next" };
+        card.Controls.AddRange(new Control[] { delete, save, note, below });
+        form.Controls.Add(card);
+
+        StyleCTextGuard.Fit(form);
+
+        Assert.False(delete.Bounds.IntersectsWith(save.Bounds));
+        Assert.Equal(new Rectangle(196, 556, 160, 48), save.Bounds);
+        Assert.False(note.Bounds.IntersectsWith(below.Bounds));
+        Assert.Contains("Form." + delete.Name, StyleCTextGuard.ClippingRisks);
+    }
+
     private static int DarkPixels(Bitmap bitmap, Rectangle area)
     {
         int dark = 0;
