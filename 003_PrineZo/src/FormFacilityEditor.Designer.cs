@@ -363,7 +363,7 @@ namespace PrineZo
             this.ListBoxRooms.Font = new Font("Segoe UI", 13F, FontStyle.Regular, GraphicsUnit.Point);
             this.ListBoxRooms.Location = new Point(820, 44);
             this.ListBoxRooms.Name = "ListBoxRooms";
-            this.ListBoxRooms.Size = new Size(300, 200);
+            this.ListBoxRooms.Size = new Size(300, 100);
             this.ListBoxRooms.TabIndex = 14;
             this.ListBoxRooms.IntegralHeight = false;
             this.ListBoxRooms.SelectedIndexChanged += new System.EventHandler(this.ListBoxRooms_SelectedIndexChanged);
@@ -372,7 +372,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.LabelRoomName);
             this.LabelRoomName.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point);
-            this.LabelRoomName.Location = new Point(820, 254);
+            this.LabelRoomName.Location = new Point(820, 154);
             this.LabelRoomName.Name = "LabelRoomName";
             this.LabelRoomName.Size = new Size(120, 28);
             this.LabelRoomName.Text = TextOr("FacilityEditor_LabelRoomName_Text", "Room");
@@ -381,7 +381,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.TextBoxRoomName);
             this.TextBoxRoomName.Font = new Font("Segoe UI", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.TextBoxRoomName.Location = new Point(944, 252);
+            this.TextBoxRoomName.Location = new Point(944, 152);
             this.TextBoxRoomName.Name = "TextBoxRoomName";
             this.TextBoxRoomName.Size = new Size(176, 30);
             this.TextBoxRoomName.TabIndex = 15;
@@ -390,7 +390,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.LabelRoomNumber);
             this.LabelRoomNumber.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point);
-            this.LabelRoomNumber.Location = new Point(820, 294);
+            this.LabelRoomNumber.Location = new Point(820, 194);
             this.LabelRoomNumber.Name = "LabelRoomNumber";
             this.LabelRoomNumber.Size = new Size(120, 28);
             this.LabelRoomNumber.Text = TextOr("FacilityEditor_LabelRoomNumber_Text", "Number");
@@ -399,7 +399,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.TextBoxRoomNumber);
             this.TextBoxRoomNumber.Font = new Font("Segoe UI", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.TextBoxRoomNumber.Location = new Point(944, 292);
+            this.TextBoxRoomNumber.Location = new Point(944, 192);
             this.TextBoxRoomNumber.Name = "TextBoxRoomNumber";
             this.TextBoxRoomNumber.Size = new Size(176, 30);
             this.TextBoxRoomNumber.TabIndex = 16;
@@ -408,7 +408,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.LabelRoomCapacity);
             this.LabelRoomCapacity.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point);
-            this.LabelRoomCapacity.Location = new Point(820, 334);
+            this.LabelRoomCapacity.Location = new Point(820, 234);
             this.LabelRoomCapacity.Name = "LabelRoomCapacity";
             this.LabelRoomCapacity.Size = new Size(120, 28);
             this.LabelRoomCapacity.Text = TextOr("FacilityEditor_LabelRoomCapacity_Text", "Capacity");
@@ -417,7 +417,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.NumericRoomCapacity);
             this.NumericRoomCapacity.Font = new Font("Segoe UI", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.NumericRoomCapacity.Location = new Point(944, 332);
+            this.NumericRoomCapacity.Location = new Point(944, 232);
             this.NumericRoomCapacity.Name = "NumericRoomCapacity";
             this.NumericRoomCapacity.Size = new Size(176, 30);
             this.NumericRoomCapacity.TabIndex = 17;
@@ -427,7 +427,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.CheckBoxRoomReservable);
             this.CheckBoxRoomReservable.Font = new Font("Segoe UI", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.CheckBoxRoomReservable.Location = new Point(820, 372);
+            this.CheckBoxRoomReservable.Location = new Point(820, 272);
             this.CheckBoxRoomReservable.Name = "CheckBoxRoomReservable";
             this.CheckBoxRoomReservable.Size = new Size(150, 30);
             this.CheckBoxRoomReservable.TabIndex = 18;
@@ -437,7 +437,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.CheckBoxRoomActive);
             this.CheckBoxRoomActive.Font = new Font("Segoe UI", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.CheckBoxRoomActive.Location = new Point(976, 372);
+            this.CheckBoxRoomActive.Location = new Point(976, 272);
             this.CheckBoxRoomActive.Name = "CheckBoxRoomActive";
             this.CheckBoxRoomActive.Size = new Size(144, 30);
             this.CheckBoxRoomActive.TabIndex = 19;
@@ -447,7 +447,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.ButtonNewRoom);
             this.ButtonNewRoom.Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.ButtonNewRoom.Location = new Point(820, 412);
+            this.ButtonNewRoom.Location = new Point(820, 312);
             this.ButtonNewRoom.Name = "ButtonNewRoom";
             this.ButtonNewRoom.Size = new Size(96, 44);
             this.ButtonNewRoom.TabIndex = 20;
@@ -458,7 +458,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.ButtonSaveRoom);
             this.ButtonSaveRoom.Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.ButtonSaveRoom.Location = new Point(922, 412);
+            this.ButtonSaveRoom.Location = new Point(922, 312);
             this.ButtonSaveRoom.Name = "ButtonSaveRoom";
             this.ButtonSaveRoom.Size = new Size(96, 44);
             this.ButtonSaveRoom.TabIndex = 21;
@@ -469,7 +469,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.ButtonDeleteRoom);
             this.ButtonDeleteRoom.Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.ButtonDeleteRoom.Location = new Point(1024, 412);
+            this.ButtonDeleteRoom.Location = new Point(1024, 312);
             this.ButtonDeleteRoom.Name = "ButtonDeleteRoom";
             this.ButtonDeleteRoom.Size = new Size(96, 44);
             this.ButtonDeleteRoom.TabIndex = 22;
@@ -480,7 +480,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.LabelFloorPlan);
             this.LabelFloorPlan.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point);
-            this.LabelFloorPlan.Location = new Point(820, 470);
+            this.LabelFloorPlan.Location = new Point(820, 370);
             this.LabelFloorPlan.Name = "LabelFloorPlan";
             this.LabelFloorPlan.Size = new Size(120, 28);
             this.LabelFloorPlan.Text = TextOr("FacilityEditor_LabelFloorPlan_Text", "Floor plan");
@@ -489,7 +489,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.ComboFloorPlan);
             this.ComboFloorPlan.Font = new Font("Segoe UI", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.ComboFloorPlan.Location = new Point(944, 468);
+            this.ComboFloorPlan.Location = new Point(944, 368);
             this.ComboFloorPlan.Name = "ComboFloorPlan";
             this.ComboFloorPlan.Size = new Size(176, 30);
             this.ComboFloorPlan.TabIndex = 23;
@@ -499,7 +499,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.ButtonPlaceRoom);
             this.ButtonPlaceRoom.Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.ButtonPlaceRoom.Location = new Point(944, 508);
+            this.ButtonPlaceRoom.Location = new Point(944, 408);
             this.ButtonPlaceRoom.Name = "ButtonPlaceRoom";
             this.ButtonPlaceRoom.Size = new Size(176, 44);
             this.ButtonPlaceRoom.TabIndex = 24;
@@ -510,7 +510,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.TextBoxFloorName);
             this.TextBoxFloorName.Font = new Font("Segoe UI", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.TextBoxFloorName.Location = new Point(820, 566);
+            this.TextBoxFloorName.Location = new Point(820, 466);
             this.TextBoxFloorName.Name = "TextBoxFloorName";
             this.TextBoxFloorName.Size = new Size(118, 30);
             this.TextBoxFloorName.TabIndex = 25;
@@ -519,7 +519,7 @@ namespace PrineZo
             //
             this.PanelBody.Controls.Add(this.ButtonAddFloorPlan);
             this.ButtonAddFloorPlan.Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.ButtonAddFloorPlan.Location = new Point(944, 560);
+            this.ButtonAddFloorPlan.Location = new Point(944, 460);
             this.ButtonAddFloorPlan.Name = "ButtonAddFloorPlan";
             this.ButtonAddFloorPlan.Size = new Size(176, 44);
             this.ButtonAddFloorPlan.TabIndex = 26;
