@@ -100,6 +100,31 @@ public class PresentingTests
     // --- Media Library ---------------------------------------------------------------------
 
     [Fact]
+    public void Week_deck_is_the_highest_copy_for_that_Sunday_and_a_new_copy_or_PDF_never_takes_a_used_name()
+    {
+        var sunday = new DateTime(2026, 12, 13);
+        string[] decks =
+        {
+            "Announcements PowerPoint for Dec 13 2026.pptx",
+            "Announcements PowerPoint for Dec 13 2026 (2).pptx",
+            "~$Announcements PowerPoint for Dec 13 2026 (3).pptx",
+            "Announcements PowerPoint for Dec 06 2026 (4).pptx",
+            "Notes for Dec 13 2026.pptx",
+        };
+        Assert.Equal(decks[1], AnnouncementWeekFiles.ForSunday(decks, sunday));
+        Assert.Equal(decks[3], AnnouncementWeekFiles.PriorDeck(decks, sunday));
+        Assert.Null(AnnouncementWeekFiles.ForSunday(decks, sunday.AddDays(7)));
+
+        string folder = Path.Combine(Path.GetTempPath(), "presenting-week");
+        string source = Path.Combine(folder, "Announcements PowerPoint for Dec 13 2026.pptx");
+        Assert.Equal(Path.Combine(folder, "Announcements PowerPoint for Dec 13 2026 (1).pptx"),
+            AnnouncementWeekFiles.SaveAsPath(folder, sunday, source, _ => false));
+        string pdf = AnnouncementPdfNames.Intended(source);
+        Assert.Equal(Path.Combine(folder, "Announcements PowerPoint for Dec 13 2026 - 3.pdf"),
+            AnnouncementPdfNames.NextVersion(pdf, path => !path.EndsWith(" - 3.pdf", StringComparison.Ordinal)));
+    }
+
+    [Fact]
     public void Tag_box_splits_on_commas_and_semicolons_and_drops_repeats()
     {
         Assert.Equal(new[] { "Easter", "sunrise", "Choir" }, MediaTagText.Parse(" Easter, sunrise;easter ,, Choir "));
