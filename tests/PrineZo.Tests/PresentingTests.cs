@@ -216,6 +216,27 @@ public class PresentingTests
     }
 
     [Fact]
+    public void Collection_needs_a_name_and_a_tag_gathers_pictures_by_that_tag_and_refuses_a_second_of_the_same_name()
+    {
+        using var scope = ScratchDatabase();
+        var library = MediaLibraryDatabase.Instance;
+        string name = "Youth " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        Assert.Equal(-1, library.AddCollection("  ", "youth", out string noName));
+        Assert.Equal(Strings.MediaLibrary_CollectionNeedName, noName);
+        Assert.Equal(-1, library.AddCollection(name, " ; ", out string noTag));
+        Assert.Equal(Strings.MediaLibrary_CollectionNeedTag, noTag);
+
+        int id = library.AddCollection(name, "youth, retreat", out string error);
+        Assert.True(id > 0, error);
+        var collection = library.ListCollections().Single(c => c.Id == id);
+        var pictures = new[] { new MediaItem { Id = 1, Tags = new[] { "Retreat" } }, new MediaItem { Id = 2, Tags = new[] { "choir" } } };
+        Assert.Equal(1, MediaCollection.Count(pictures, collection));
+        Assert.Equal(-1, library.AddCollection(name, "other", out string taken));
+        Assert.Equal(Strings.MediaLibrary_CollectionDuplicate, taken);
+        Assert.True(library.DeleteCollection(id));
+    }
+
+    [Fact]
     public void Renamed_and_hidden_season_is_read_back_after_a_save()
     {
         using var scope = ScratchDatabase();
