@@ -100,6 +100,31 @@ public class PresentingTests
     // --- Media Library ---------------------------------------------------------------------
 
     [Fact]
+    public void Week_deck_is_the_highest_copy_for_that_Sunday_and_a_new_copy_or_PDF_never_takes_a_used_name()
+    {
+        var sunday = new DateTime(2026, 12, 13);
+        string[] decks =
+        {
+            "Announcements PowerPoint for Dec 13 2026.pptx",
+            "Announcements PowerPoint for Dec 13 2026 (2).pptx",
+            "~$Announcements PowerPoint for Dec 13 2026 (3).pptx",
+            "Announcements PowerPoint for Dec 06 2026 (4).pptx",
+            "Notes for Dec 13 2026.pptx",
+        };
+        Assert.Equal(decks[1], AnnouncementWeekFiles.ForSunday(decks, sunday));
+        Assert.Equal(decks[3], AnnouncementWeekFiles.PriorDeck(decks, sunday));
+        Assert.Null(AnnouncementWeekFiles.ForSunday(decks, sunday.AddDays(7)));
+
+        string folder = Path.Combine(Path.GetTempPath(), "presenting-week");
+        string source = Path.Combine(folder, "Announcements PowerPoint for Dec 13 2026.pptx");
+        Assert.Equal(Path.Combine(folder, "Announcements PowerPoint for Dec 13 2026 (1).pptx"),
+            AnnouncementWeekFiles.SaveAsPath(folder, sunday, source, _ => false));
+        string pdf = AnnouncementPdfNames.Intended(source);
+        Assert.Equal(Path.Combine(folder, "Announcements PowerPoint for Dec 13 2026 - 3.pdf"),
+            AnnouncementPdfNames.NextVersion(pdf, path => !path.EndsWith(" - 3.pdf", StringComparison.Ordinal)));
+    }
+
+    [Fact]
     public void Tag_box_splits_on_commas_and_semicolons_and_drops_repeats()
     {
         Assert.Equal(new[] { "Easter", "sunrise", "Choir" }, MediaTagText.Parse(" Easter, sunrise;easter ,, Choir "));
@@ -188,6 +213,27 @@ public class PresentingTests
         Assert.Equal(new[] { id }, found.Select(item => item.Id));
         Assert.Empty(MediaLibraryDatabase.Instance.Search(tag, "Video", out _));
         Assert.True(MediaLibraryDatabase.Instance.Delete(id));
+    }
+
+    [Fact]
+    public void Collection_needs_a_name_and_a_tag_gathers_pictures_by_that_tag_and_refuses_a_second_of_the_same_name()
+    {
+        using var scope = ScratchDatabase();
+        var library = MediaLibraryDatabase.Instance;
+        string name = "Youth " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        Assert.Equal(-1, library.AddCollection("  ", "youth", out string noName));
+        Assert.Equal(Strings.MediaLibrary_CollectionNeedName, noName);
+        Assert.Equal(-1, library.AddCollection(name, " ; ", out string noTag));
+        Assert.Equal(Strings.MediaLibrary_CollectionNeedTag, noTag);
+
+        int id = library.AddCollection(name, "youth, retreat", out string error);
+        Assert.True(id > 0, error);
+        var collection = library.ListCollections().Single(c => c.Id == id);
+        var pictures = new[] { new MediaItem { Id = 1, Tags = new[] { "Retreat" } }, new MediaItem { Id = 2, Tags = new[] { "choir" } } };
+        Assert.Equal(1, MediaCollection.Count(pictures, collection));
+        Assert.Equal(-1, library.AddCollection(name, "other", out string taken));
+        Assert.Equal(Strings.MediaLibrary_CollectionDuplicate, taken);
+        Assert.True(library.DeleteCollection(id));
     }
 
     [Fact]
