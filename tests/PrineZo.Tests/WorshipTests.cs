@@ -444,6 +444,32 @@ public class WorshipTests
         Assert.Equal("Not of works", sub.Text);
     }
 
+    // ---- Item fields: a reference the plan cannot read is shown above the fields ----
+
+    [Fact]
+    public void Item_fields_show_an_unreadable_reference_in_a_band_that_leaves_the_fields_clear()
+    {
+        using var form = ScreenCheckCatalog.Find("worship-scripture-fields").Open();
+        form.Show();
+        Below(form).OfType<System.Windows.Forms.TextBox>().First(box => box.Name == "TextFieldscripture").Text = "Nowhere";
+        // The message box that the press raises is answered as a user would, by closing it.
+        using var answer = new System.Windows.Forms.Timer { Interval = 200 };
+        answer.Tick += (_, _) =>
+        {
+            foreach (var open in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToArray())
+                if (open != form) open.Close();
+        };
+        answer.Start();
+        ((System.Windows.Forms.Button)Below(form).First(control => control.Name == "ButtonFieldsOk")).PerformClick();
+        answer.Stop();
+        var band = Below(form).First(control => control.Name == "LabelFieldError");
+        var fields = Below(form).First(control => control.Name == "PanelFields");
+        Assert.True(band.Visible);
+        Assert.Equal(System.Windows.Forms.DialogResult.None, form.DialogResult);
+        Assert.False(band.Bounds.IntersectsWith(fields.Bounds));
+        form.Close();
+    }
+
     private static IEnumerable<System.Windows.Forms.Control> Below(System.Windows.Forms.Control root)
     {
         foreach (System.Windows.Forms.Control child in root.Controls)
