@@ -74,7 +74,7 @@ namespace PrineZo
             LabelStatus.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
 
             ButtonSave.Name = "ButtonSave";
-            ButtonSave.Text = Strings.Get("SermonNotes_ButtonSave_Text");
+            ButtonSave.Text = Strings.Get("SermonEntry_ButtonSave_Text");
             ButtonSave.Location = new Point(440, 500);
             ButtonSave.Size = new Size(120, 34);
             ButtonSave.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
