@@ -315,7 +315,9 @@ namespace PrineZo
             }
 
             // The schema steps run after the create, each on its own connection. They also upgrade
-            // an older people table that CREATE TABLE IF NOT EXISTS leaves as it is.
+            // an older people table that CREATE TABLE IF NOT EXISTS leaves as it is. The ready
+            // flags are cleared first, since after a church switch this table is another church's.
+            _websitePasswordColumnReady = _middleNameColumnReady = _deceasedColumnsReady = _directoryChoiceColumnsReady = false;
             EnsureWebsitePasswordColumn();
             EnsureTithelyDonorColumns();
             EnsureSchoolGradeColumns();

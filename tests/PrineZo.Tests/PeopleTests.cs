@@ -135,4 +135,108 @@ public class PeopleTests
         Assert.False(CanvassSteps.AllowNext(2, false, true, true));
         Assert.False(CanvassSteps.AllowNext(CanvassSteps.Count, true, true, true));
     }
+    // --- On this machine's MariaDB: the saves the People and Import screens make ------------------
+
+    [Fact]
+    public void People_save_adds_a_person_with_a_new_household_reopens_it_and_refuses_the_same_name_twice()
+    {
+        string connection = FreshDatabase("prinezo_test_people");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                // The household is built the way FormPeople builds it from its boxes.
+                FamilyDatabase.Family household = AddPersonEntry.NewHousehold("Abernathy", "", "12 Oak St", "", "Macon", "GA", "31201", "United States - US");
+                var ruth = new PeopleDatabase.Person { FirstName = "Ruth", LastName = "Abernathy", Gender = "Female", Email = "ruth@example.org" };
+                HouseholdPersonSaveResult saved = HouseholdPersonSave.TrySave(ruth, household, createHousehold: true);
+                Assert.True(saved.Saved, saved.Problem);
+
+                PeopleDatabase.Person reopened = PeopleDatabase.Instance.GetPersonById(saved.PersonId, false);
+                Assert.Equal(("Ruth", "ruth@example.org", saved.FamilyId), (reopened.FirstName, reopened.Email, reopened.FamilyId));
+                FamilyDatabase.Family family = FamilyDatabase.Instance.GetFamilyById(saved.FamilyId);
+                Assert.Equal(("Abernathy", "Macon", "GA", "31201"), (family.FamilyName, family.City, family.State, family.Zip));
+
+                // A second person joins the same household; the same name again is stopped as a duplicate.
+                var tom = new PeopleDatabase.Person { FirstName = "Tom", LastName = "Abernathy", FamilyId = saved.FamilyId };
+                household.FamilyId = saved.FamilyId;
+                HouseholdPersonSaveResult second = HouseholdPersonSave.TrySave(tom, household, createHousehold: false);
+                Assert.True(second.Saved, second.Problem);
+                Assert.Equal(2, PeopleDatabase.Instance.GetPeopleByFamilyId(saved.FamilyId).Count);
+                HouseholdPersonSaveResult again = HouseholdPersonSave.TrySave(new PeopleDatabase.Person { FirstName = "Ruth", LastName = "Abernathy" }, household, createHousehold: false);
+                Assert.False(again.Saved);
+                Assert.True(again.Duplicate);
+                // A blank first name is refused before anything is written.
+                Assert.False(HouseholdPersonSave.TrySave(new PeopleDatabase.Person { FirstName = " ", LastName = "Abernathy" }, household, false).Saved);
+                Assert.Equal(2, PeopleDatabase.Instance.GetPeopleByFamilyId(saved.FamilyId).Count);
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
+
+    [Fact]
+    public void Membership_import_plans_a_file_commits_it_and_skips_only_a_person_matched_beyond_the_name()
+    {
+        string connection = FreshDatabase("prinezo_test_membership");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                byte[] csv = System.Text.Encoding.UTF8.GetBytes(
+                    "First,Last,Email,Address,City\n" +
+                    "Ann,Marsh,ann@example.org,4 Elm St,Perry\n" +
+                    "Ben,Marsh,,4 Elm St,Perry\n" +
+                    ",Nobody,,,\n");
+                MembershipCsvFile file = MembershipCsvReader.Read(csv);
+                var mapping = new[] { MembershipField.FirstName, MembershipField.LastName, MembershipField.Email, MembershipField.Address, MembershipField.City };
+                MembershipImportPlan plan = MembershipImportPlan.Build(file, mapping, Array.Empty<MembershipExistingPerson>(), false, Array.Empty<string>());
+                Assert.Equal(2, plan.PeopleToAdd);
+                Assert.Equal(1, plan.PeopleToSkip);
+                Assert.NotEmpty(plan.Problems);
+
+                MembershipImportResult result = MembershipImportWriter.Commit(plan);
+                Assert.True(result.Ok, result.Error);
+                Assert.Equal((1, 2), (result.HouseholdsAdded, result.PeopleAdded));
+                PeopleDatabase.Person ann = PeopleDatabase.Instance.GetPeopleByName("Ann", "Marsh", "").Single();
+                Assert.Equal("Perry", FamilyDatabase.Instance.GetFamilyById(ann.FamilyId).City);
+
+                // The same file again: Ann matches by name and email and starts at Skip; Ben matches by
+                // name only, so he is added again with a warning.
+                var existing = PeopleDatabase.Instance.GetAllPeople(false).Select(person => new MembershipExistingPerson
+                {
+                    PersonId = person.PersonId, FamilyId = person.FamilyId, FirstName = person.FirstName ?? "",
+                    LastName = person.LastName ?? "", Email = person.Email ?? "", MiddleName = "", PreferredName = "", CellPhone = ""
+                }).ToList();
+                MembershipImportPlan second = MembershipImportPlan.Build(file, mapping, existing, false, Array.Empty<string>());
+                Assert.Equal((1, 2), (second.PeopleToAdd, second.PeopleToSkip));
+                Assert.NotEmpty(second.People.Single(person => person.FirstName == "Ben").Warnings);
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
+
+    // A database of its own on this machine's MariaDB, made empty for the test and dropped after.
+    private static string FreshDatabase(string name)
+    {
+        var local = LocalDatabaseSecrets.Read(LocalDatabaseSettings.SecretPath)!;
+        string root = string.IsNullOrEmpty(local.RootPassword) ? local.ToConnectionString() : local.ToRootConnectionString();
+        using (var server = new MySqlConnector.MySqlConnection(new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = string.Empty }.ConnectionString))
+        {
+            server.Open();
+            new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
+            new MySqlConnector.MySqlCommand("CREATE DATABASE `" + name + "` CHARACTER SET utf8mb4", server).ExecuteNonQuery();
+        }
+        return new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = name }.ConnectionString;
+    }
+
+    private static void DropDatabase(string connection)
+    {
+        var builder = new MySqlConnector.MySqlConnectionStringBuilder(connection);
+        string name = builder.Database;
+        builder.Database = string.Empty;
+        using var server = new MySqlConnector.MySqlConnection(builder.ConnectionString);
+        server.Open();
+        new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
+    }
 }
