@@ -1,3 +1,5 @@
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace PrineZo.Tests;
@@ -211,6 +213,38 @@ public class PeopleTests
                 MembershipImportPlan second = MembershipImportPlan.Build(file, mapping, existing, false, Array.Empty<string>());
                 Assert.Equal((1, 2), (second.PeopleToAdd, second.PeopleToSkip));
                 Assert.NotEmpty(second.People.Single(person => person.FirstName == "Ben").Warnings);
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
+
+    [Fact]
+    public void Visitor_desk_registers_a_first_visit_counts_the_return_and_refuses_a_blank_first_name()
+    {
+        string connection = FreshDatabase("prinezo_test_visitor");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                FormVisitor form = FormVisitor.Instance;
+                T Part<T>(string name) => (T)typeof(FormVisitor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(form)!;
+                void Register(string first, string last)
+                {
+                    Part<TextBox>("TextBoxFirstName").Text = first;
+                    Part<TextBox>("TextBoxLastName").Text = last;
+                    typeof(FormVisitor).GetMethod("ButtonRegisterVisitor_Click", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(form, new object[] { form, EventArgs.Empty });
+                }
+
+                Register(" ", "Vance");
+                Assert.Empty(PeopleDatabase.Instance.GetPeopleByName("", "Vance", ""));
+                Register("Nora", "Vance");
+                Assert.Equal(1, PrineZoDatabase.Instance.FindVisitorByName("Nora", "Vance")!.Value.NumberOfVisits);
+                // The same visitor again, typed another way, is a return visit, not a second person.
+                Register(" nora", "VANCE ");
+                Assert.Equal(2, PrineZoDatabase.Instance.FindVisitorByName("Nora", "Vance")!.Value.NumberOfVisits);
+                Assert.Single(PeopleDatabase.Instance.GetPeopleByName("Nora", "Vance", ""));
+                form.Dispose();
             }
         }
         finally { DropDatabase(connection); }
