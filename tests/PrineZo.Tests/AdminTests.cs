@@ -101,7 +101,7 @@ public class AdminTests
     }
 
     [Fact]
-    public async Task Backup_to_a_folder_restores_into_a_new_database_and_a_wrong_password_restores_nothing()
+    public void Backup_to_a_folder_restores_into_a_new_database_and_a_wrong_password_restores_nothing()
     {
         string server = RootConnection(string.Empty);
         Sql(server, "DROP DATABASE IF EXISTS admin_backup_src; DROP DATABASE IF EXISTS admin_backup_back; DROP DATABASE IF EXISTS admin_backup_wrong; CREATE DATABASE admin_backup_src");
@@ -113,17 +113,17 @@ public class AdminTests
             Sql(source, "CREATE TABLE people (id INT PRIMARY KEY, name VARCHAR(40)); INSERT INTO people VALUES (1, 'Ruth O''Neil'), (2, 'Boaz')");
             string file = Path.Combine(folder, BackupNames.FileName("Grace", System.DateTime.Now));
 
-            var saved = await DatabaseBackupService.BackupAsync(source, "Grace", file, "pw-1234", null, CancellationToken.None, 1000);
+            var saved = Task.Run(() => DatabaseBackupService.BackupAsync(source, "Grace", file, "pw-1234", null, CancellationToken.None, 1000)).GetAwaiter().GetResult();
             Assert.Equal(BackupWorkKind.Saved, saved.Kind);
             Assert.True(File.Exists(file));
 
-            var wrong = await DatabaseBackupService.RestoreAsync(source, "Grace", file, "not-it", true, "admin_backup_wrong",
-                false, null, folder, null, CancellationToken.None);
+            var wrong = Task.Run(() => DatabaseBackupService.RestoreAsync(source, "Grace", file, "not-it", true, "admin_backup_wrong",
+                false, null, folder, null, CancellationToken.None)).GetAwaiter().GetResult();
             Assert.Equal(BackupWorkKind.Failed, wrong.Kind);
             Assert.Equal(0, Count(server, "SELECT COUNT(*) FROM information_schema.schemata WHERE schema_name = 'admin_backup_wrong'"));
 
-            var restored = await DatabaseBackupService.RestoreAsync(source, "Grace", file, "pw-1234", true, "admin_backup_back",
-                false, null, folder, null, CancellationToken.None);
+            var restored = Task.Run(() => DatabaseBackupService.RestoreAsync(source, "Grace", file, "pw-1234", true, "admin_backup_back",
+                false, null, folder, null, CancellationToken.None)).GetAwaiter().GetResult();
             Assert.Equal(BackupWorkKind.Restored, restored.Kind);
             Assert.Equal(1, Count(RootConnection("admin_backup_back"), "SELECT COUNT(*) FROM people WHERE name = 'Ruth O''Neil'"));
             Assert.Equal(2, Count(RootConnection("admin_backup_back"), "SELECT COUNT(*) FROM people"));
@@ -145,5 +145,33 @@ public class AdminTests
         Assert.Equal("noSuchPhrase", FieldHelpCatalog.Ui("en", "noSuchPhrase"));
         Assert.Null(FieldHelpCatalog.KeyFor(nameof(FormApplicationSettings), "TextBoxNoSuchBox"));
         Assert.Null(FieldHelpCatalog.TextFor("NoSuchKey", "openai"));
+    }
+
+    // --- AI writing: what stops before the provider is asked, and a provider that fails ---------
+
+    [Fact]
+    public async Task Ai_writing_stops_cleanly_without_a_key_for_prayer_text_and_when_the_provider_fails_or_drops_a_tag()
+    {
+        int asked = 0;
+        var plain = new AiWritingRequest { Instruction = "Invite everyone to the picnic on Saturday", CurrentText = "Hi {FirstName}," };
+        System.Func<string, string, Task<AskLorleVelResult>> answer(string text) => (_, _) => { asked++; return Task.FromResult(AskLorleVelResult.Answer(text)); };
+
+        Assert.Equal(AiWritingStop.Off, (await AiWritingHelp.CompleteAsync(plain, answer("x"), writingEnabled: false, keySaved: true)).Stop);
+        Assert.Equal(AiWritingStop.NeedKey, (await AiWritingHelp.CompleteAsync(plain, answer("x"), writingEnabled: true, keySaved: false)).Stop);
+        var prayer = new AiWritingRequest { Instruction = "Share the prayer request for Sam's surgery" };
+        Assert.Equal(AiWritingStop.Blocked, (await AiWritingHelp.CompleteAsync(prayer, answer("x"), true, true)).Stop);
+        Assert.Equal(0, asked);
+
+        var down = await AiWritingHelp.CompleteAsync(plain, (_, _) => Task.FromResult(AskLorleVelResult.Failed("The AI server did not answer.")), true, true);
+        Assert.Equal(AiWritingStop.Failed, down.Stop);
+        Assert.Equal("The AI server did not answer.", down.Notice);
+
+        var dropped = await AiWritingHelp.CompleteAsync(plain, answer("Hi friend, join us Saturday!"), true, true);
+        Assert.Equal(AiWritingStop.Tags, dropped.Stop);
+        Assert.Equal(2, asked);
+
+        var kept = await AiWritingHelp.CompleteAsync(plain, answer("Hi {FirstName}, join us Saturday!"), true, true);
+        Assert.True(kept.Ok);
+        Assert.Equal("Hi {FirstName}, join us Saturday!", kept.Text);
     }
 }
