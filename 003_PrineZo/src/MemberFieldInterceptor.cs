@@ -323,7 +323,11 @@ namespace PrineZo
             Patch(harmony, typeof(MySqlDataReader), "GetInt16", "DecryptInt16");
             Patch(harmony, typeof(MySqlDataReader), "GetInt32", "DecryptInt32");
             Patch(harmony, typeof(MySqlDataReader), "GetInt64", "DecryptInt64");
-            Patch(harmony, typeof(MySqlDataReader), "GetDecimal", "DecryptDecimal");
+            // Under Mono, Harmony mishandles the hidden return buffer of a decimal (a 16-byte
+            // struct): the hooked getter throws and corrupts memory. There it stays unhooked, and a
+            // sealed decimal is read through GetValue.
+            if (Type.GetType("Mono.Runtime") == null)
+                Patch(harmony, typeof(MySqlDataReader), "GetDecimal", "DecryptDecimal");
             Patch(harmony, typeof(MySqlDataReader), "GetDouble", "DecryptDouble");
             Patch(harmony, typeof(MySqlDataReader), "GetFloat", "DecryptFloat");
             Patch(harmony, typeof(MySqlDataReader), "GetBoolean", "DecryptBoolean");
