@@ -316,4 +316,48 @@ public class CommunicationTests
         Assert.False(refused.Accepted);
         Assert.NotEqual(string.Empty, refused.Detail);
     }
+
+    // --- Newsletter: the month page and its PDF ---------------------------------------------------
+
+    [Fact]
+    public void Newsletter_pdf_holds_the_month_with_public_events_and_overflow_goes_to_also_this_month()
+    {
+        DateTime month = new DateTime(2027, 1, 1);
+        var events = new List<PrineZo.Newsletter.NewsletterCalendarEvent>
+        {
+            new PrineZo.Newsletter.NewsletterCalendarEvent { Start = new DateTime(2027, 1, 10, 9, 0, 0), Title = "Choir" },
+            new PrineZo.Newsletter.NewsletterCalendarEvent { Start = new DateTime(2027, 1, 10, 10, 0, 0), Title = "Worship" },
+            new PrineZo.Newsletter.NewsletterCalendarEvent { Start = new DateTime(2027, 1, 10, 12, 0, 0), Title = "Potluck" },
+            new PrineZo.Newsletter.NewsletterCalendarEvent { Start = new DateTime(2027, 1, 10, 18, 0, 0), Title = "Youth" },
+            new PrineZo.Newsletter.NewsletterCalendarEvent { Start = new DateTime(2027, 1, 12, 18, 0, 0), Title = "Elders", Visibility = "Private" },
+            new PrineZo.Newsletter.NewsletterCalendarEvent { Start = new DateTime(2027, 2, 1, 18, 0, 0), Title = "Next month" },
+        };
+        PrineZo.Newsletter.NewsletterMonthGrid grid = PrineZo.Newsletter.NewsletterMonthLayout.Build(month, events);
+        // January 2027 starts on a Friday: five blanks, then whole weeks.
+        Assert.Equal(5, grid.Cells.TakeWhile(cell => cell.Day == 0).Count());
+        Assert.Equal(0, grid.Cells.Count % 7);
+        var tenth = grid.Cells.Single(cell => cell.Day == 10);
+        Assert.Equal(3, tenth.Lines.Count);
+        Assert.Equal(1, tenth.Extra);
+        Assert.Contains(grid.AlsoThisMonth, line => line.Contains("Youth"));
+        Assert.Empty(grid.Cells.Single(cell => cell.Day == 12).Lines);
+
+        var fit = PrineZo.Newsletter.NewsletterFrontFit.Fit("Hello from Grace Church.");
+        byte[] pdf = PrineZo.Newsletter.NewsletterPdfBuilder.Build("Grace Church", "January 2027 newsletter", month, fit.Item1, fit.Item2, grid);
+        string path = Path.Combine(Path.GetTempPath(), "prinezo-newsletter-" + Guid.NewGuid().ToString("N") + ".pdf");
+        File.WriteAllBytes(path, pdf);
+        try
+        {
+            var read = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "\"" + path + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+            string text = read.StandardOutput.ReadToEnd();
+            read.WaitForExit();
+            Assert.Contains("January 2027 newsletter", text);
+            Assert.Contains("Potluck", text);
+            Assert.DoesNotContain("Elders", text);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
 }
