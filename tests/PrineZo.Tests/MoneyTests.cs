@@ -237,6 +237,49 @@ public class MoneyTests
         string answer = TithelySyncService.SaveKeysAsync("org-1", "pub_only", " ", false, false, true, System.Threading.CancellationToken.None).GetAwaiter().GetResult();
         Assert.Equal(Strings.Tithely_KeysNeedBoth, answer);
     }
+
+    // --- Giving statements: which gifts a donor's letter lists, and the PDF -------------------------
+
+    [Fact]
+    public void Statement_lists_the_donors_gifts_of_the_year_but_not_loose_cash_or_refunds()
+    {
+        OfferingDatabase.OfferingGift Gift(int id, DateTime day, string type, decimal amount, string status = "Recorded") => new OfferingDatabase.OfferingGift
+        {
+            GiftId = id, OfferingDate = day, GiftType = type, PersonId = 3, GiverName = "Ann Lee", Amount = amount, GiftStatus = status,
+            Allocations = new List<OfferingDatabase.OfferingAllocation>(),
+        };
+        var gifts = new List<OfferingDatabase.OfferingGift>
+        {
+            Gift(1, new DateTime(2026, 3, 1), OfferingDatabase.GiftTypeCheck, 100m),
+            Gift(2, new DateTime(2026, 4, 5), OfferingDatabase.GiftTypeNamedCash, 20m),
+            Gift(3, new DateTime(2025, 12, 28), OfferingDatabase.GiftTypeCheck, 70m),           // last year
+            Gift(4, new DateTime(2026, 5, 3), OfferingDatabase.GiftTypeLooseCash, 9m),          // never credited
+            Gift(5, new DateTime(2026, 6, 7), OfferingDatabase.GiftTypeCheck, 40m, "Refunded"),
+        };
+        var people = new Dictionary<int, PeopleDatabase.Person> { [3] = new PeopleDatabase.Person { PersonId = 3, FirstName = "Ann", LastName = "Lee" } };
+
+        GivingStatement statement = Assert.Single(GivingStatementBuilder.FromGifts(2026, gifts, people, null, new[] { 3 }, null, includePledges: false));
+        Assert.Equal(new[] { 1, 2 }, statement.Gifts.Select(gift => gift.GiftId));
+        // A list of nobody gives no statements, not everyone's.
+        Assert.Empty(GivingStatementBuilder.FromGifts(2026, gifts, people, null, new[] { 0 }, null, includePledges: false));
+
+        byte[] pdf = GivingStatementReport.BuildStatements(new GivingLetterhead { ChurchName = "Grace Church" }, new[] { statement });
+        Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(pdf, 0, 4));
+        string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prinezo-statement-" + Guid.NewGuid().ToString("N") + ".pdf");
+        System.IO.File.WriteAllBytes(path, pdf);
+        try
+        {
+            var read = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "\"" + path + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+            string text = read.StandardOutput.ReadToEnd();
+            read.WaitForExit();
+            Assert.Contains("Ann Lee", text);
+            Assert.Contains("120.00", text);
+        }
+        finally
+        {
+            System.IO.File.Delete(path);
+        }
+    }
 }
 
 // A scratch MariaDB database on this machine (root over the local socket), made empty for one test,
