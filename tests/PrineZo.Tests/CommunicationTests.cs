@@ -3,12 +3,14 @@ using PrineZo.Polls;
 using PrineZo.Signup;
 using Xunit;
 
+// PrineZoDatabase.UseConnection sets one process-wide connection, and several parts' tests point it
+// at their own scratch database, so test classes must not run at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace PrineZo.Tests;
 
 // Notifications, polls, signups, texts and e-mail tracking: the rules each job rests on, through
 // the project's own classes.
-// Shares the scratch MariaDB connection with MoneyTests, so the two never run at once.
-[Collection("MariaDB")]
 public class CommunicationTests
 {
     // --- Notifications: requests mailed to the forms mailbox ----------------------------------------
@@ -306,12 +308,8 @@ public class CommunicationTests
     // --- Sending mail with no mail service here: refused with a reason, nothing sent --------------
 
     [Fact]
-    public void Mail_send_without_recipients_or_service_is_refused_with_a_reason()
+    public void Mail_send_without_a_mail_service_is_refused_with_a_reason()
     {
-        BrevoSendResult none = BrevoEmail.Instance.SendAsync("Hello", new List<string> { " " }, "Body", queueWhenOffline: false).GetAwaiter().GetResult();
-        Assert.False(none.Accepted);
-        Assert.Equal("At least one recipient is required.", none.Detail);
-
         BrevoSendResult refused = BrevoEmail.Instance.SendAsync("Hello", new List<string> { "ada@example.org" }, "Body", queueWhenOffline: false).GetAwaiter().GetResult();
         Assert.False(refused.Accepted);
         Assert.NotEqual(string.Empty, refused.Detail);

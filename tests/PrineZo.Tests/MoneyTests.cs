@@ -7,7 +7,6 @@ using Xunit;
 namespace PrineZo.Tests;
 
 // Giving drives and pledges, and reading offering amounts: the rules each money job rests on.
-[Collection("MariaDB")]
 public class MoneyTests
 {
     private static PledgeCampaignModel Drive() => new PledgeCampaignModel

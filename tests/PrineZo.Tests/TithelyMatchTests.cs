@@ -5,7 +5,6 @@ using Xunit;
 namespace PrineZo.Tests;
 
 // The nightly Tithe.ly import matches each donor to a person: stored donor id, then email, then name.
-[Collection("MariaDB")]
 public class TithelyMatchTests
 {
     private static readonly TithelyPersonRef[] People =
