@@ -3,10 +3,6 @@ using PrineZo.Polls;
 using PrineZo.Signup;
 using Xunit;
 
-// PrineZoDatabase.UseConnection sets one process-wide connection, and several parts' tests point it
-// at their own scratch database, so test classes must not run at the same time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace PrineZo.Tests;
 
 // Notifications, polls, signups, texts and e-mail tracking: the rules each job rests on, through
