@@ -259,7 +259,7 @@ public class CalendarDatabaseTests
     }
 
     [Fact]
-    public void Church_events_are_saved_and_listed_and_a_second_event_of_the_same_name_and_start_is_refused()
+    public void Church_events_are_saved_listed_and_shown_on_the_wall_calendar_and_the_same_name_and_start_is_refused()
     {
         string connection = FreshDatabase("prinezo_test_calendar_events");
         try
@@ -279,6 +279,12 @@ public class CalendarDatabaseTests
                 var stored = EventsDatabase.Instance.GetAllEvents();
                 Assert.Equal(new[] { "Choir Practice", "Winter Potluck" }, stored.Select(e => e.EventName).OrderBy(n => n));
                 Assert.Equal(start, stored.Single(e => e.EventName == "Winter Potluck").StartDateTime);
+
+                // The wall calendar shows them in the month around them, not in a later week.
+                FormWallCalendar.EventLoad month = FormWallCalendar.ReadEvents(false, new DateTime(2027, 1, 1));
+                Assert.True(month.Read);
+                Assert.Equal(2, month.Events.Count(e => e.StartDateTime == start));
+                Assert.Empty(FormWallCalendar.ReadEvents(true, new DateTime(2027, 1, 11)).Events);
             }
         }
         finally
