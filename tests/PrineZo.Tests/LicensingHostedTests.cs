@@ -198,6 +198,24 @@ public class LicensingHostedTests
         Assert.Equal("That text is not a LorleVel license file.", failure);
     }
 
+    // The program's own licence entry: a licence signed by any key but the seller's, altered, or
+    // no licence at all is refused, and nothing is saved for the next start.
+    [Fact]
+    public void Program_licence_entry_refuses_a_foreign_altered_or_empty_licence_and_saves_nothing()
+    {
+        string Saved() => File.Exists(PrineZo.PrineZoLicense.LocalLicensePath) ? File.ReadAllText(PrineZo.PrineZoLicense.LocalLicensePath) : "(none)";
+        string before = Saved();
+        string foreign = LicenseDocument.Sign(Request(), KeyMaterial).Xml;
+
+        foreach (string text in new[] { foreign, foreign.Replace("Grace Chapel", "Other Chapel"), "not a license", "  " })
+        {
+            var result = PrineZo.PrineZoLicense.TrySave(text);
+            Assert.False(result.Ok, result.Message);
+            Assert.False(string.IsNullOrWhiteSpace(result.Message));
+        }
+        Assert.Equal(before, Saved());
+    }
+
     [Fact]
     public void License_request_rules_refuse_a_bad_date_email_or_support_number()
     {
