@@ -95,6 +95,56 @@ public class UiKitTests
         Assert.Contains("Form." + delete.Name, StyleCTextGuard.ClippingRisks);
     }
 
+    // Label sheets: the size a person types, the bands a label is cut into, the type size that
+    // fits a band and the square a QR code takes.
+    [Fact]
+    public void Label_sheet_reads_typed_sizes_cuts_whole_bands_and_centres_a_quiet_qr_square()
+    {
+        Assert.True(PrineZo.LabelSheetLayout.TryParse(" 4\" x 3\" ", out int w, out int h));
+        Assert.Equal((400, 300), (w, h));
+        Assert.True(PrineZo.LabelSheetLayout.TryParse("101.6x76.2mm", out w, out h));
+        Assert.Equal((400, 300), (w, h));
+        foreach (string bad in new[] { "x3", "4x", "4by3", "0x3", "" })
+        {
+            Assert.False(PrineZo.LabelSheetLayout.TryParse(bad, out w, out h), bad);
+            Assert.Equal((400, 300), (w, h));
+        }
+
+        Rectangle content = new Rectangle(10, 20, 380, 101);
+        Rectangle[] bands = PrineZo.LabelSheetLayout.Bands(content, 1, 1, 1);
+        Assert.Equal(new[] { 33, 33, 35 }, bands.Select(b => b.Height));
+        Assert.Equal(content.Bottom, bands[2].Bottom);
+        Assert.Equal(new[] { content }, PrineZo.LabelSheetLayout.Bands(content, 0, -2));
+
+        Assert.Equal(42f, PrineZo.LabelSheetLayout.FontPoints(new Rectangle(0, 0, 10, 100), 8f));
+        Assert.Equal(8f, PrineZo.LabelSheetLayout.FontPoints(new Rectangle(0, 0, 10, 10), 8f));
+
+        Assert.Equal(new Rectangle(55, 5, 90, 90), PrineZo.LabelSheetLayout.QrSquare(new Rectangle(0, 0, 200, 100)));
+        Assert.Equal(new Rectangle(0, 10, 60, 60), PrineZo.LabelSheetLayout.QrSquare(new Rectangle(0, 0, 60, 80)));
+        Assert.Equal(Rectangle.Empty, PrineZo.LabelSheetLayout.QrSquare(new Rectangle(0, 0, 0, 80)));
+    }
+
+    // Windows that open centred: the start-up splash on its monitor, and the PDF viewer's scroll
+    // bars, which hide when the page fits and otherwise reach exactly the foot of the document.
+    [Fact]
+    public void Splash_centres_on_its_own_monitor_and_pdf_scroll_bars_reach_the_foot_of_the_document()
+    {
+        Assert.Equal(new Rectangle(1920 + 700, 400, 520, 280), PrineZo.StartupSplashLayout.CenterOn(new Rectangle(1920, 0, 1920, 1080), Size.Empty));
+        Assert.Equal(new Rectangle(0, 10, 400, 280), PrineZo.StartupSplashLayout.CenterOn(new Rectangle(0, 0, 400, 300), new Size(520, 280)));
+        Assert.Equal(new Rectangle(700, 400, 520, 280), PrineZo.StartupSplashLayout.CenterOn(Rectangle.Empty, new Size(520, 280)));
+
+        var fits = PrineZo.HelpForms.PdfScrollBarRange.For(300, 400);
+        Assert.False(fits.Visible);
+        var tall = PrineZo.HelpForms.PdfScrollBarRange.For(1000, 400);
+        Assert.True(tall.Visible);
+        Assert.Equal(600, tall.MaxValue);
+        // A bar stops at Maximum - LargeChange + 1, which must be the last value.
+        Assert.Equal(tall.MaxValue, tall.Maximum - tall.LargeChange + 1);
+        var barely = PrineZo.HelpForms.PdfScrollBarRange.For(410, 400);
+        Assert.Equal(10, barely.LargeChange);
+        Assert.Equal(barely.MaxValue, barely.Maximum - barely.LargeChange + 1);
+    }
+
     private static int DarkPixels(Bitmap bitmap, Rectangle area)
     {
         int dark = 0;
