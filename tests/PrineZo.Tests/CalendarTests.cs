@@ -334,6 +334,47 @@ public class CalendarDatabaseTests
     }
 
     [Fact]
+    public void Clerk_meeting_is_saved_for_a_signed_in_admin_and_listed_but_not_without_a_kind()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_clerk");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                var roles = new RolesDatabase();
+                Assert.True(roles.CreateFirstAdministrator(Security.FirstAdministrator.ThisPcId(), "clerk.admin", "Ruth Clerk", "ruth@example.org", "Right-Pass-2026!", out string problem) > 0, problem);
+                Security.UserContext.Set(Security.AuthService.Instance.Login("clerk.admin", "Right-Pass-2026!")!);
+                try
+                {
+                    var clerk = ClerkDocumentsDatabase.Instance;
+                    Assert.False(clerk.SaveMeeting(new ClerkMeetingEdit { MeetingDate = new DateTime(2027, 2, 7) }, out string key, out _));
+                    Assert.Equal("ClerkMeet_NeedKind", key);
+
+                    ClerkDocumentTypeRow kind = clerk.ListTypes().First(t => t.IsMeetingKind);
+                    var edit = new ClerkMeetingEdit { KindTypeId = kind.TypeId, MeetingDate = new DateTime(2027, 2, 7), StartTime = new TimeSpan(18, 30, 0), Place = "Fellowship Hall", Title = "February business meeting" };
+                    Assert.True(clerk.SaveMeeting(edit, out key, out int first), key);
+                    Assert.True(clerk.SaveMeeting(new ClerkMeetingEdit { KindTypeId = kind.TypeId, MeetingDate = new DateTime(2027, 3, 7), Place = "Chapel" }, out key, out int second), key);
+
+                    List<ClerkMeetingRow> meetings = clerk.ListMeetings(null);
+                    Assert.Equal(new[] { first, second }, meetings.Select(m => m.MeetingId).OrderBy(id => id));
+                    ClerkMeetingRow february = meetings.Single(m => m.MeetingId == first);
+                    Assert.Equal("Fellowship Hall", february.Place);
+                    Assert.Equal(new TimeSpan(18, 30, 0), february.StartTime);
+                }
+                finally
+                {
+                    Security.UserContext.Clear();
+                }
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
+
+    [Fact]
     public void Every_year_plan_check_and_result_has_words_of_its_own_for_the_screen()
     {
         var failing = new[]
