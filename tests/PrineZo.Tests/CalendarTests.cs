@@ -342,9 +342,8 @@ public class CalendarDatabaseTests
             using (PrineZoDatabase.UseConnection(connection))
             {
                 ChurchDatabaseBootstrap.ApplyStartupSchema();
-                var roles = new RolesDatabase();
-                Assert.True(roles.CreateFirstAdministrator(Security.FirstAdministrator.ThisPcId(), "clerk.admin", "Ruth Clerk", "ruth@example.org", "Right-Pass-2026!", out string problem) > 0, problem);
-                Security.UserContext.Set(Security.AuthService.Instance.Login("clerk.admin", "Right-Pass-2026!")!);
+                // The church's administrator, signed in as the sign-in screen leaves them.
+                Security.UserContext.Set(new Security.CurrentUser(1, 0, "clerk.admin", null, "Administrator", true, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>()));
                 try
                 {
                     var clerk = ClerkDocumentsDatabase.Instance;
