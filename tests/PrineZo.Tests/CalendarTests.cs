@@ -233,6 +233,7 @@ public class CalendarMapPlacerTests
 }
 
 // The calendar jobs that store rows, run on a database of their own on this machine's MariaDB.
+[Collection("Church database")]
 public class CalendarDatabaseTests
 {
     private static string FreshDatabase(string name)

@@ -494,12 +494,14 @@ public class LicensingHostedTests
     }
 }
 
-// Member-field encryption as the program installs it at start (MemberFieldHarmony.Install): the
-// hooks are process-wide, so this runs alone and takes them off again.
-[CollectionDefinition("Member field hooks", DisableParallelization = true)]
-public class MemberFieldHooksCollection { }
+// Tests on this machine's MariaDB: the database a test points the program at and the member-field
+// hooks are process-wide, so these run alone, one after another.
+[CollectionDefinition("Church database", DisableParallelization = true)]
+public class ChurchDatabaseCollection { }
 
-[Collection("Member field hooks")]
+// Member-field encryption as the program installs it at start (MemberFieldHarmony.Install); the
+// hooks are taken off again after each test.
+[Collection("Church database")]
 public class MemberFieldDatabaseTests
 {
     [Fact]
