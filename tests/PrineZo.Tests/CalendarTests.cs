@@ -233,6 +233,7 @@ public class CalendarMapPlacerTests
 }
 
 // The calendar jobs that store rows, run on a database of their own on this machine's MariaDB.
+[Collection("Church database")]
 public class CalendarDatabaseTests
 {
     private static string FreshDatabase(string name)
@@ -259,7 +260,7 @@ public class CalendarDatabaseTests
     }
 
     [Fact]
-    public void Church_events_are_saved_and_listed_and_a_second_event_of_the_same_name_and_start_is_refused()
+    public void Church_events_are_saved_listed_and_shown_on_the_wall_calendar_and_the_same_name_and_start_is_refused()
     {
         string connection = FreshDatabase("prinezo_test_calendar_events");
         try
@@ -279,6 +280,12 @@ public class CalendarDatabaseTests
                 var stored = EventsDatabase.Instance.GetAllEvents();
                 Assert.Equal(new[] { "Choir Practice", "Winter Potluck" }, stored.Select(e => e.EventName).OrderBy(n => n));
                 Assert.Equal(start, stored.Single(e => e.EventName == "Winter Potluck").StartDateTime);
+
+                // The wall calendar shows them in the month around them, not in a later week.
+                FormWallCalendar.EventLoad month = FormWallCalendar.ReadEvents(false, new DateTime(2027, 1, 1));
+                Assert.True(month.Read);
+                Assert.Equal(2, month.Events.Count(e => e.StartDateTime == start));
+                Assert.Empty(FormWallCalendar.ReadEvents(true, new DateTime(2027, 1, 11)).Events);
             }
         }
         finally
@@ -319,6 +326,46 @@ public class CalendarDatabaseTests
 
                 // A nameless item never reaches the database.
                 Assert.Equal("NeedTitle", YearPlanDatabase.Instance.SaveItem(new YearPlanItemModel { PlanYear = 2027, StartsAt = item.StartsAt, EndsAt = item.EndsAt }, 0, 1, "admin").Code);
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
+
+    [Fact]
+    public void Clerk_meeting_is_saved_for_a_signed_in_admin_and_listed_but_not_without_a_kind()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_clerk");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                // The church's administrator, signed in as the sign-in screen leaves them.
+                Security.UserContext.Set(new Security.CurrentUser(1, 0, "clerk.admin", null, "Administrator", true, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>()));
+                try
+                {
+                    var clerk = ClerkDocumentsDatabase.Instance;
+                    Assert.False(clerk.SaveMeeting(new ClerkMeetingEdit { MeetingDate = new DateTime(2027, 2, 7) }, out string key, out _));
+                    Assert.Equal("ClerkMeet_NeedKind", key);
+
+                    ClerkDocumentTypeRow kind = clerk.ListTypes().First(t => t.IsMeetingKind);
+                    var edit = new ClerkMeetingEdit { KindTypeId = kind.TypeId, MeetingDate = new DateTime(2027, 2, 7), StartTime = new TimeSpan(18, 30, 0), Place = "Fellowship Hall", Title = "February business meeting" };
+                    Assert.True(clerk.SaveMeeting(edit, out key, out int first), key);
+                    Assert.True(clerk.SaveMeeting(new ClerkMeetingEdit { KindTypeId = kind.TypeId, MeetingDate = new DateTime(2027, 3, 7), Place = "Chapel" }, out key, out int second), key);
+
+                    List<ClerkMeetingRow> meetings = clerk.ListMeetings(null);
+                    Assert.Equal(new[] { first, second }, meetings.Select(m => m.MeetingId).OrderBy(id => id));
+                    ClerkMeetingRow february = meetings.Single(m => m.MeetingId == first);
+                    Assert.Equal("Fellowship Hall", february.Place);
+                    Assert.Equal(new TimeSpan(18, 30, 0), february.StartTime);
+                }
+                finally
+                {
+                    Security.UserContext.Clear();
+                }
             }
         }
         finally
