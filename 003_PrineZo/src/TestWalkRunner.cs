@@ -351,7 +351,8 @@ public static class TestWalkRunner
                 Click(form, button);
                 // Buttons without a Name are logged by their caption.
                 clicked.Add(string.IsNullOrWhiteSpace(button.Name) ? button.Text : button.Name);
-                Pump();
+                // A window the press opens later, from a posted message, is shut while pumping.
+                using (Closer(form)) Pump();
                 // Closes each window a press opened before the next press, so a later button is
                 // not blocked by an earlier dialog.
                 CloseStrays(form);
