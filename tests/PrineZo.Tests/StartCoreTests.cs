@@ -334,6 +334,18 @@ public class StartCoreTests : IClassFixture<StartCoreChurch>
         Assert.False(TestRun.NamesSampleDatabase("Server=127.0.0.1;Database=prinezo;User ID=root"));
         Assert.False(TestRun.NamesSampleDatabase("not a connection string ;;=="));
     }
+    [Fact]
+    public void Account_password_blank_keeps_a_stored_one_and_is_refused_where_none_is_stored_or_too_short()
+    {
+        Assert.Null(UserPasswordRules.Rejection(true, true, "  ", 8));
+        Assert.Null(UserPasswordRules.PasswordToStore(true, true, "  "));
+        Assert.Equal(Strings.UserManager_PasswordRequiredExisting, UserPasswordRules.Rejection(true, false, "", 8));
+        Assert.Equal(Strings.UserManager_PasswordRequiredNew, UserPasswordRules.Rejection(false, false, null!, 8));
+        Assert.NotNull(UserPasswordRules.Rejection(true, true, "short", 8));
+        // An unset minimum never lets a one-letter password through.
+        Assert.NotNull(UserPasswordRules.Rejection(false, false, "x", 0));
+        Assert.Equal("Long-Enough-2026!", UserPasswordRules.PasswordToStore(false, false, "Long-Enough-2026!"));
+    }
 }
 
 // A church database of its own on this machine's MariaDB, made empty and started the way the
