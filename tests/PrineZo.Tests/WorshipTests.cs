@@ -3,7 +3,7 @@ using Xunit;
 namespace PrineZo.Tests;
 
 // Worship & Media: songs, scripture, sermon notes, bulletin, headcount and plan videos.
-public class WorshipTests
+public class WorshipTests : IDisposable
 {
     // ---- Songs: a plan title finds its library song; arrangements get their defaults ----
 
@@ -303,6 +303,12 @@ public class WorshipTests
     });
 
     private static readonly Random Pick = new Random();
+
+    // The program never leaves test mode once armed; the other classes' scratch databases must
+    // not be sent to the sample database, so each test here arms it again and leaves it off.
+    public WorshipTests() { if (Sample.IsValueCreated) TestRun.Arm(); }
+
+    public void Dispose() => typeof(TestRun).GetProperty(nameof(TestRun.IsActive)).SetValue(null, false);
 
     // A service day far ahead, different on each run, so rows left by earlier runs never match.
     private static DateTime FreshDay() => new DateTime(2090, 1, 1).AddDays(Pick.Next(0, 3650));
