@@ -29,6 +29,10 @@ public static class OfficeApplicationMissing
             // disconnect does not.
             if (current is COMException com && IsMissingHresult(com.HResult))
                 return true;
+            // Mono has no COM activation ("Unmanaged activation is not supported"): no Office
+            // program can be started there.
+            if (current is NotImplementedException && Type.GetType("Mono.Runtime") != null)
+                return true;
             // Message text is checked too, so a wrapper that drops the COM code but keeps its
             // wording still counts.
             if (MentionsMissing(current.Message))

@@ -627,6 +627,8 @@ public partial class FormPeople : Form
 
     private void CloseForm()
     {
+        // Queued from OnFormClosing; Mono still runs it after the form is disposed, Windows does not.
+        if (IsDisposed) return;
         // IsFormClosing is set first so the Leave and Enter handlers, which run while the form
         // closes, do nothing.
         IsFormClosing = true;
