@@ -1,4 +1,5 @@
 using Xunit;
+using static PrineZo.Tests.LocalScratchDatabase;
 
 namespace PrineZo.Tests;
 
@@ -236,29 +237,6 @@ public class CalendarMapPlacerTests
 [Collection("Church database")]
 public class CalendarDatabaseTests
 {
-    private static string FreshDatabase(string name)
-    {
-        var local = LocalDatabaseSecrets.Read(LocalDatabaseSettings.SecretPath)!;
-        string root = string.IsNullOrEmpty(local.RootPassword) ? local.ToConnectionString() : local.ToRootConnectionString();
-        using (var server = new MySqlConnector.MySqlConnection(new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = string.Empty }.ConnectionString))
-        {
-            server.Open();
-            new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
-            new MySqlConnector.MySqlCommand("CREATE DATABASE `" + name + "` CHARACTER SET utf8mb4", server).ExecuteNonQuery();
-        }
-        return new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = name }.ConnectionString;
-    }
-
-    private static void DropDatabase(string connection)
-    {
-        var builder = new MySqlConnector.MySqlConnectionStringBuilder(connection);
-        string name = builder.Database;
-        builder.Database = string.Empty;
-        using var server = new MySqlConnector.MySqlConnection(builder.ConnectionString);
-        server.Open();
-        new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
-    }
-
     [Fact]
     public void Church_events_are_saved_listed_and_shown_on_the_wall_calendar_and_the_same_name_and_start_is_refused()
     {

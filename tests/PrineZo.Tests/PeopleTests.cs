@@ -2,6 +2,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
+using static PrineZo.Tests.LocalScratchDatabase;
+
 namespace PrineZo.Tests;
 
 // People, households, Church Directory, Visitor, membership import and canvass: the rules each
@@ -248,29 +250,5 @@ public class PeopleTests
             }
         }
         finally { DropDatabase(connection); }
-    }
-
-    // A database of its own on this machine's MariaDB, made empty for the test and dropped after.
-    private static string FreshDatabase(string name)
-    {
-        var local = LocalDatabaseSecrets.Read(LocalDatabaseSettings.SecretPath)!;
-        string root = string.IsNullOrEmpty(local.RootPassword) ? local.ToConnectionString() : local.ToRootConnectionString();
-        using (var server = new MySqlConnector.MySqlConnection(new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = string.Empty }.ConnectionString))
-        {
-            server.Open();
-            new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
-            new MySqlConnector.MySqlCommand("CREATE DATABASE `" + name + "` CHARACTER SET utf8mb4", server).ExecuteNonQuery();
-        }
-        return new MySqlConnector.MySqlConnectionStringBuilder(root) { Database = name }.ConnectionString;
-    }
-
-    private static void DropDatabase(string connection)
-    {
-        var builder = new MySqlConnector.MySqlConnectionStringBuilder(connection);
-        string name = builder.Database;
-        builder.Database = string.Empty;
-        using var server = new MySqlConnector.MySqlConnection(builder.ConnectionString);
-        server.Open();
-        new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS `" + name + "`", server).ExecuteNonQuery();
     }
 }
