@@ -595,7 +595,7 @@ public class FormExpenseRequest : Form
         // LabelDate
         //
         LabelDate.Font = new Font("Segoe UI", 14f);
-        LabelDate.Location = new Point(16, 64);
+        LabelDate.Location = new Point(16, 92);
         LabelDate.Name = "LabelDate";
         LabelDate.Size = new Size(80, 32);
         LabelDate.Text = Strings.ExpenseRequest_LabelDate_Text;
@@ -604,14 +604,14 @@ public class FormExpenseRequest : Form
         //
         DateTimePickerExpense.Font = new Font("Segoe UI", 14f);
         DateTimePickerExpense.Format = DateTimePickerFormat.Short;
-        DateTimePickerExpense.Location = new Point(140, 62);
+        DateTimePickerExpense.Location = new Point(140, 90);
         DateTimePickerExpense.Name = "DateTimePickerExpense";
         DateTimePickerExpense.Size = new Size(220, 33);
         //
         // LabelAmount
         //
         LabelAmount.Font = new Font("Segoe UI", 14f);
-        LabelAmount.Location = new Point(390, 64);
+        LabelAmount.Location = new Point(390, 92);
         LabelAmount.Name = "LabelAmount";
         LabelAmount.Size = new Size(90, 32);
         LabelAmount.Text = Strings.ExpenseRequest_LabelAmount_Text;
@@ -619,7 +619,7 @@ public class FormExpenseRequest : Form
         // TextBoxAmount
         //
         TextBoxAmount.Font = new Font("Segoe UI", 14f);
-        TextBoxAmount.Location = new Point(490, 62);
+        TextBoxAmount.Location = new Point(490, 90);
         TextBoxAmount.Name = "TextBoxAmount";
         TextBoxAmount.Size = new Size(220, 32);
         TextBoxAmount.TextChanged += TextBoxAmount_TextChanged;
@@ -628,7 +628,7 @@ public class FormExpenseRequest : Form
         //
         LabelPurpose.AutoSize = false;
         LabelPurpose.Font = new Font("Segoe UI", 14f);
-        LabelPurpose.Location = new Point(16, 110);
+        LabelPurpose.Location = new Point(16, 138);
         LabelPurpose.Name = "LabelPurpose";
         LabelPurpose.Size = new Size(150, 28);
         LabelPurpose.Text = Strings.ExpenseRequest_LabelPurpose_Text;
@@ -636,7 +636,7 @@ public class FormExpenseRequest : Form
         // TextBoxPurpose
         //
         TextBoxPurpose.Font = new Font("Segoe UI", 14f);
-        TextBoxPurpose.Location = new Point(174, 108);
+        TextBoxPurpose.Location = new Point(174, 136);
         TextBoxPurpose.Multiline = true;
         TextBoxPurpose.Name = "TextBoxPurpose";
         TextBoxPurpose.Size = new Size(782, 56);
@@ -644,7 +644,7 @@ public class FormExpenseRequest : Form
         // LabelLines
         //
         LabelLines.Font = new Font("Segoe UI", 14f, FontStyle.Bold);
-        LabelLines.Location = new Point(16, 176);
+        LabelLines.Location = new Point(16, 204);
         LabelLines.Name = "LabelLines";
         LabelLines.Size = new Size(400, 28);
         LabelLines.Text = Strings.ExpenseRequest_LabelLines_Text;
@@ -653,7 +653,7 @@ public class FormExpenseRequest : Form
         //
         GridLines.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
         GridLines.ColumnHeadersHeight = 36;
-        GridLines.Location = new Point(16, 208);
+        GridLines.Location = new Point(16, 236);
         GridLines.Name = "GridLines";
         GridLines.BackgroundColor = RockTheme.Page;
         GridLines.Size = new Size(940, 180);
@@ -662,7 +662,7 @@ public class FormExpenseRequest : Form
         // ButtonAddLine
         //
         ButtonAddLine.Font = new Font("Segoe UI Semibold", 12f, FontStyle.Regular, GraphicsUnit.Point, 0);
-        ButtonAddLine.Location = new Point(16, 398);
+        ButtonAddLine.Location = new Point(16, 426);
         ButtonAddLine.Name = "ButtonAddLine";
         ButtonAddLine.CenterText = true;
         ButtonAddLine.IsLight = true;
@@ -674,7 +674,7 @@ public class FormExpenseRequest : Form
         // ButtonRemoveLine
         //
         ButtonRemoveLine.Font = new Font("Segoe UI Semibold", 12f, FontStyle.Regular, GraphicsUnit.Point, 0);
-        ButtonRemoveLine.Location = new Point(168, 398);
+        ButtonRemoveLine.Location = new Point(168, 426);
         ButtonRemoveLine.Name = "ButtonRemoveLine";
         ButtonRemoveLine.CenterText = true;
         ButtonRemoveLine.IsDanger = true;
@@ -686,14 +686,14 @@ public class FormExpenseRequest : Form
         // LabelBalance
         //
         LabelBalance.Font = new Font("Segoe UI", 12f, FontStyle.Bold);
-        LabelBalance.Location = new Point(330, 402);
+        LabelBalance.Location = new Point(330, 430);
         LabelBalance.Name = "LabelBalance";
         LabelBalance.Size = new Size(626, 32);
         //
         // LabelReceipts
         //
         LabelReceipts.Font = new Font("Segoe UI", 14f, FontStyle.Bold);
-        LabelReceipts.Location = new Point(16, 444);
+        LabelReceipts.Location = new Point(16, 472);
         LabelReceipts.Name = "LabelReceipts";
         LabelReceipts.Size = new Size(400, 28);
         LabelReceipts.Text = Strings.ExpenseRequest_LabelReceipts_Text;
@@ -701,14 +701,14 @@ public class FormExpenseRequest : Form
         // ListReceipts
         //
         ListReceipts.Font = new Font("Segoe UI", 12f);
-        ListReceipts.Location = new Point(16, 476);
+        ListReceipts.Location = new Point(16, 504);
         ListReceipts.Name = "ListReceipts";
         ListReceipts.Size = new Size(620, 100);
         //
         // ButtonAddReceipt
         //
         ButtonAddReceipt.Font = new Font("Segoe UI Semibold", 12f, FontStyle.Regular, GraphicsUnit.Point, 0);
-        ButtonAddReceipt.Location = new Point(652, 476);
+        ButtonAddReceipt.Location = new Point(652, 504);
         ButtonAddReceipt.Name = "ButtonAddReceipt";
         ButtonAddReceipt.CenterText = true;
         ButtonAddReceipt.IsLight = true;
@@ -720,7 +720,7 @@ public class FormExpenseRequest : Form
         // ButtonRemoveReceipt
         //
         ButtonRemoveReceipt.Font = new Font("Segoe UI Semibold", 12f, FontStyle.Regular, GraphicsUnit.Point, 0);
-        ButtonRemoveReceipt.Location = new Point(652, 524);
+        ButtonRemoveReceipt.Location = new Point(652, 552);
         ButtonRemoveReceipt.Name = "ButtonRemoveReceipt";
         ButtonRemoveReceipt.CenterText = true;
         ButtonRemoveReceipt.IsDanger = true;
@@ -732,7 +732,7 @@ public class FormExpenseRequest : Form
         // LabelSubmitted
         //
         LabelSubmitted.Font = new Font("Segoe UI", 11f);
-        LabelSubmitted.Location = new Point(16, 588);
+        LabelSubmitted.Location = new Point(16, 616);
         LabelSubmitted.Name = "LabelSubmitted";
         LabelSubmitted.Size = new Size(940, 40);
         //
