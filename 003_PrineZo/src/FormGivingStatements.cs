@@ -92,7 +92,7 @@ public FormGivingStatements()
                 Name = "ToggleMemberGivingHistory",
                 Text = Strings.Get("MemberGiving_Toggle"),
                 Font = new Font("Segoe UI Semibold", 16F),
-                Location = new Point(24, 444),
+                Location = new Point(24, 450),
                 Size = new Size(920, 56),
             };
             LorleVelToolTips.Set(_memberHistory, "MemberGiving_Toggle_ToolTip", false);
@@ -768,7 +768,7 @@ public FormGivingStatements()
             // LabelSummary
             //
             this.LabelSummary.Font = new Font("Segoe UI", 14F, FontStyle.Bold);
-            this.LabelSummary.Location = new Point(24, 112);
+            this.LabelSummary.Location = new Point(24, 188);
             this.LabelSummary.Name = "LabelSummary";
             this.LabelSummary.Size = new Size(920, 56);
             this.LabelSummary.Text = Strings.GivingStatements_LabelSummary_Text;
@@ -776,7 +776,7 @@ public FormGivingStatements()
             // LabelAccess
             //
             this.LabelAccess.Font = new Font("Segoe UI", 12F);
-            this.LabelAccess.Location = new Point(24, 174);
+            this.LabelAccess.Location = new Point(24, 244);
             this.LabelAccess.Name = "LabelAccess";
             this.LabelAccess.Size = new Size(920, 28);
             //
@@ -786,7 +786,7 @@ public FormGivingStatements()
             this.ButtonPreview.FlatStyle = FlatStyle.Popup;
             this.ButtonPreview.Font = new Font("Segoe UI Semibold", 15F, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.ButtonPreview.ForeColor = Color.White;
-            this.ButtonPreview.Location = new Point(24, 220);
+            this.ButtonPreview.Location = new Point(24, 274);
             this.ButtonPreview.Name = "ButtonPreview";
             this.ButtonPreview.CenterText = true;
             this.ButtonPreview.IsPrimary = true;
@@ -801,7 +801,7 @@ public FormGivingStatements()
             this.ButtonPrint.FlatStyle = FlatStyle.Popup;
             this.ButtonPrint.Font = new Font("Segoe UI Semibold", 15F, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.ButtonPrint.ForeColor = Color.White;
-            this.ButtonPrint.Location = new Point(236, 220);
+            this.ButtonPrint.Location = new Point(236, 274);
             this.ButtonPrint.Name = "ButtonPrint";
             this.ButtonPrint.CenterText = true;
             this.ButtonPrint.IsLight = true;
@@ -817,7 +817,7 @@ public FormGivingStatements()
             this.ButtonSaveFolder.FlatStyle = FlatStyle.Popup;
             this.ButtonSaveFolder.Font = new Font("Segoe UI Semibold", 15F, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.ButtonSaveFolder.ForeColor = Color.White;
-            this.ButtonSaveFolder.Location = new Point(448, 220);
+            this.ButtonSaveFolder.Location = new Point(448, 274);
             this.ButtonSaveFolder.Name = "ButtonSaveFolder";
             this.ButtonSaveFolder.CenterText = true;
             this.ButtonSaveFolder.IsLight = true;
@@ -833,7 +833,7 @@ public FormGivingStatements()
             this.ButtonEmail.FlatStyle = FlatStyle.Popup;
             this.ButtonEmail.Font = new Font("Segoe UI Semibold", 15F, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.ButtonEmail.ForeColor = Color.White;
-            this.ButtonEmail.Location = new Point(660, 220);
+            this.ButtonEmail.Location = new Point(660, 274);
             this.ButtonEmail.Name = "ButtonEmail";
             this.ButtonEmail.CenterText = true;
             this.ButtonEmail.IsLight = true;
@@ -849,7 +849,7 @@ public FormGivingStatements()
             this.ButtonUnassigned.FlatStyle = FlatStyle.Popup;
             this.ButtonUnassigned.Font = new Font("Segoe UI Semibold", 15F, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.ButtonUnassigned.ForeColor = Color.White;
-            this.ButtonUnassigned.Location = new Point(24, 296);
+            this.ButtonUnassigned.Location = new Point(24, 330);
             this.ButtonUnassigned.Name = "ButtonUnassigned";
             this.ButtonUnassigned.CenterText = true;
             this.ButtonUnassigned.IsLight = true;
@@ -862,13 +862,13 @@ public FormGivingStatements()
             // LabelEmailProgress
             //
             this.LabelEmailProgress.Font = new Font("Segoe UI", 12F);
-            this.LabelEmailProgress.Location = new Point(24, 374);
+            this.LabelEmailProgress.Location = new Point(24, 386);
             this.LabelEmailProgress.Name = "LabelEmailProgress";
             this.LabelEmailProgress.Size = new Size(920, 28);
             //
             // ProgressBarEmail
             //
-            this.ProgressBarEmail.Location = new Point(24, 408);
+            this.ProgressBarEmail.Location = new Point(24, 418);
             this.ProgressBarEmail.Name = "ProgressBarEmail";
             this.ProgressBarEmail.Size = new Size(920, 24);
             //

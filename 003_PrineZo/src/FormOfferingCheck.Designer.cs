@@ -14,6 +14,7 @@ namespace PrineZo
         private TextBox TextBoxAmount;
         private Panel PanelAllocations;
         private Button ButtonAddFund;
+        private Button ButtonScan;
         private Label LabelAllocationBalance;
         private Button ButtonSave;
         private Button ButtonCancel;
@@ -29,6 +30,7 @@ namespace PrineZo
             TextBoxAmount = new TextBox();
             PanelAllocations = new Panel();
             ButtonAddFund = new Button();
+            ButtonScan = new Button();
             LabelAllocationBalance = new Label();
             ButtonSave = new Button();
             ButtonCancel = new Button();
@@ -70,6 +72,11 @@ namespace PrineZo
             ButtonAddFund.Text = "Add Fund";
             ButtonAddFund.Name = "ButtonAddFund";
             ButtonAddFund.Click += ButtonAddFund_Click;
+            ButtonScan.Location = new Point(310, 62);
+            ButtonScan.Size = new Size(150, 28);
+            ButtonScan.Text = "Scan Check";
+            ButtonScan.Name = "ButtonScan";
+            ButtonScan.Click += ButtonScan_Click;
             LabelAllocationBalance.Location = new Point(160, 326);
             LabelAllocationBalance.Size = new Size(400, 24);
             LabelAllocationBalance.Name = "LabelAllocationBalance";
@@ -87,7 +94,7 @@ namespace PrineZo
 
             CancelButton = ButtonCancel;
             ClientSize = new Size(584, 410);
-            Controls.AddRange(new Control[] { LabelGiverName, TextBoxGiverName, LabelPersonLink, LabelCheckNumber, TextBoxCheckNumber, LabelAmount, TextBoxAmount, PanelAllocations, ButtonAddFund, LabelAllocationBalance, ButtonSave, ButtonCancel });
+            Controls.AddRange(new Control[] { LabelGiverName, TextBoxGiverName, LabelPersonLink, LabelCheckNumber, TextBoxCheckNumber, ButtonScan, LabelAmount, TextBoxAmount, PanelAllocations, ButtonAddFund, LabelAllocationBalance, ButtonSave, ButtonCancel });
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;

@@ -13,6 +13,7 @@ namespace PrineZo
         private readonly DateTime _offeringDate;
         private readonly bool _cash;
         private OfferingAllocationEditor _allocations;
+        private byte[] _checkImage;
 
         public FormOfferingCheck(DateTime offeringDate, bool cash)
         {
@@ -22,6 +23,7 @@ namespace PrineZo
             Text = cash ? "Cash" : "Check";
             LabelCheckNumber.Visible = !cash;
             TextBoxCheckNumber.Visible = !cash;
+            ButtonScan.Visible = !cash;
             _allocations = new OfferingAllocationEditor(PanelAllocations, LabelAllocationBalance, OfferingDatabase.Instance.GetFunds(true));
             _allocations.Refresh(TextBoxAmount.Text);
         }
@@ -34,6 +36,19 @@ namespace PrineZo
         private void ButtonAddFund_Click(object sender, EventArgs e)
         {
             _allocations?.AddRow();
+        }
+
+        // The scanned front of the check is kept with the gift; a scanner that cannot be reached
+        // leaves the gift to be typed, with the scanner's own message.
+        private void ButtonScan_Click(object sender, EventArgs e)
+        {
+            OfferingScanResult scan = OfferingScanner.CaptureFront(this);
+            if (scan.Success)
+            {
+                _checkImage = scan.ImageBytes;
+            }
+
+            Tell(scan.Message);
         }
 
         private void TextBoxGiverName_Leave(object sender, EventArgs e)
@@ -68,7 +83,7 @@ namespace PrineZo
             string checkNumber = _cash || string.IsNullOrWhiteSpace(TextBoxCheckNumber.Text) ? null : TextBoxCheckNumber.Text.Trim();
             int giftId = OfferingDatabase.Instance.SaveGift(_offeringDate,
                 _cash ? OfferingDatabase.GiftTypeNamedCash : OfferingDatabase.GiftTypeCheck,
-                link.PersonId, TextBoxGiverName.Text.Trim(), lines, null, checkNumber, CurrentUserId(), out string saveError);
+                link.PersonId, TextBoxGiverName.Text.Trim(), lines, _cash ? null : _checkImage, checkNumber, CurrentUserId(), out string saveError);
             if (giftId <= 0)
             {
                 OwnedDialog.ShowMessage(this, string.IsNullOrWhiteSpace(saveError) ? "The gift could not be saved." : saveError, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
