@@ -54,6 +54,7 @@ public static class TithelySyncService
             PrivateKey = Clean(privateKey),
         };
         if (!sample && !credentials.IsComplete) return Strings.Tithely_NeedKeys;
+        if (sample) credentials = ForSample(credentials);
 
         using TithelyApiClient client = CreateClient(live, sample, out HttpMessageHandler? handler);
         try
@@ -184,6 +185,7 @@ public static class TithelySyncService
             PrivateKey = keys?.PrivateKey ?? string.Empty,
         };
         if (!state.PracticeSample && !credentials.IsComplete) return Failed(Strings.Tithely_NeedKeys);
+        if (state.PracticeSample) credentials = ForSample(credentials);
 
         TithelyFetchResult fetched;
         using (TithelyApiClient client = CreateClient(state.UseLive, state.PracticeSample, out HttpMessageHandler? handler))
@@ -225,6 +227,14 @@ public static class TithelySyncService
         if (!applied.Ok) return applied;
         return Succeeded(applied.Imported, applied.Skipped, applied.Unmatched, applied.Reversed, applied.UnknownFunds);
     }
+
+    /// <summary>The practice sample needs no keys, but the client sends a full set on every request.</summary>
+    private static TithelyCredentials ForSample(TithelyCredentials credentials) => new TithelyCredentials
+    {
+        OrganizationId = credentials.OrganizationId.Length > 0 ? credentials.OrganizationId : "org_sample",
+        PublicKey = "sample",
+        PrivateKey = "sample",
+    };
 
     private static TithelyApiClient CreateClient(bool live, bool sample, out HttpMessageHandler? handler)
     {
