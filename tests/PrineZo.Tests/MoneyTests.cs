@@ -279,6 +279,107 @@ public class MoneyTests
             System.IO.File.Delete(path);
         }
     }
+
+    // --- Tithe.ly: the practice sample, a CSV export, and the budget lines expenses are kept against ---
+
+    [Fact]
+    public async System.Threading.Tasks.Task Tithely_practice_sample_syncs_without_keys_and_a_second_sync_brings_nothing_new()
+    {
+        using (MariaScratch.Use("r5_money_tithely_sample"))
+        {
+            ChurchDatabaseBootstrap.ApplyStartupSchema();
+            OfferingDatabase.Instance.EnsureSchema();
+            // The Keys screen's Test with Sample on and no keys typed.
+            Assert.Equal(Strings.Tithely_SampleReady, await TithelySyncService.TestAsync("", "", "", false, true, System.Threading.CancellationToken.None));
+            Assert.True(OfferingDatabase.Instance.SaveTithelySyncSettings("", false, true, ""));
+
+            LorleVel.Tithely.TithelySyncOutcome first = await TithelySyncService.SyncNowAsync(System.Threading.CancellationToken.None);
+            Assert.True(first.Ok, first.Message);
+            // Three charged gifts come in; the refund of a gift never imported brings nothing.
+            Assert.Equal(3, first.Imported);
+            LorleVel.Tithely.TithelySyncOutcome again = await TithelySyncService.SyncNowAsync(System.Threading.CancellationToken.None);
+            Assert.True(again.Ok, again.Message);
+            Assert.Equal(0, again.Imported);
+            Assert.Equal(0, OfferingDatabase.Instance.GetTithelySyncState().ConsecutiveFailures);
+        }
+    }
+
+    [Fact]
+    public void Tithely_csv_import_skips_an_unreadable_amount_and_a_second_import_of_the_file_finds_only_duplicates()
+    {
+        string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prinezo-tithely-" + Guid.NewGuid().ToString("N") + ".csv");
+        System.IO.File.WriteAllText(path,
+            "Date,First Name,Last Name,Email,Amount,Fund,Transaction ID,Status\n" +
+            "12/6/2026,Ruth,Abernathy,ruth@example.org,$75.00,General,tx_1001,succeeded\n" +
+            "12/6/2026,Bad,Row,,abc,General,tx_1003,succeeded\n");
+        try
+        {
+            using (MariaScratch.Use("r5_money_tithely_csv"))
+            {
+                OfferingDatabase db = OfferingDatabase.Instance;
+                db.EnsureSchema();
+                int general = db.SaveFund(0, "Youth Camp", true, out string error);
+                Assert.True(general > 0, error);
+
+                TithelyPreview preview = TithelyImportSession.Build(TithelyCsv.ReadFile(path), new List<PeopleDatabase.Person>(), db.GetTithelyImportKeys().TransactionIds, db.GetTithelyImportKeys().Fingerprints);
+                Assert.Equal(string.Empty, preview.Error);
+                TithelyPreviewRow ruth = Assert.Single(preview.Rows, row => row.Import);
+                Assert.Single(preview.Rows, row => row.Invalid);
+                Assert.Equal(75m, ruth.Amount);
+
+                var gifts = new List<OfferingDatabase.TithelyGiftWrite>
+                {
+                    new OfferingDatabase.TithelyGiftWrite
+                    {
+                        OfferingDate = ruth.GiftDate.Value, FundId = general, PersonId = ruth.PersonId, GiverName = ruth.DonorName,
+                        DonorEmail = ruth.Email, Amount = ruth.Amount, TransactionId = ruth.TransactionId, Fingerprint = ruth.Fingerprint,
+                    },
+                };
+                OfferingDatabase.TithelyImportResult result = db.ImportTithelyGifts(gifts, 1);
+                Assert.True(string.IsNullOrEmpty(result.Error), result.Error);
+                Assert.Equal(1, result.Imported);
+
+                OfferingDatabase.TithelyImportKeys keys = db.GetTithelyImportKeys();
+                TithelyPreview again = TithelyImportSession.Build(TithelyCsv.ReadFile(path), new List<PeopleDatabase.Person>(), keys.TransactionIds, keys.Fingerprints);
+                Assert.DoesNotContain(again.Rows, row => row.Import);
+                Assert.Single(again.Rows, row => row.Duplicate);
+                Assert.Equal(1, db.ImportTithelyGifts(gifts, 1).SkippedDuplicate);
+            }
+        }
+        finally
+        {
+            System.IO.File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public void Budget_line_saved_from_a_stale_copy_is_a_conflict_and_copy_carries_last_year_forward_by_the_percent()
+    {
+        using (MariaScratch.Use("r5_money_budget"))
+        {
+            ExpensesDatabase.Instance.EnsureSchema();
+            int supplies = ExpensesDatabase.Instance.SaveAccount(0, "Office Supplies", true, out string error);
+            Assert.True(supplies > 0, error);
+            BudgetDatabase db = BudgetDatabase.Instance;
+            Assert.True(db.EnsureBudget(2025, 1, "admin") > 0);
+            BudgetLineModel line = db.Load(2025).Lines.Single(l => l.AccountId == supplies);
+            int version = line.RowVersion;
+
+            line.BudgetedAmount = 1000m;
+            Assert.True(db.SaveLine(line, version, 1, "admin").Ok);
+            // A second editor still holding the version read before that save.
+            line.BudgetedAmount = 900m;
+            BudgetActionResult stale = db.SaveLine(line, version, 2, "treasurer");
+            Assert.True(stale.Conflict);
+            Assert.Equal(1000m, stale.Stored.BudgetedAmount);
+
+            // No budget the year before: nothing to copy.
+            Assert.Equal("CopyNone", db.CopyLastYear(2025, 0m, 0, 1, "admin").Code);
+            BudgetActionResult copied = db.CopyLastYear(2026, 10m, 0, 1, "admin");
+            Assert.True(copied.Ok, copied.Code);
+            Assert.Equal(1100m, db.Load(2026).Lines.Single(l => l.AccountId == supplies).BudgetedAmount);
+        }
+    }
 }
 
 // A scratch MariaDB database on this machine (root over the local socket), made empty for one test,
