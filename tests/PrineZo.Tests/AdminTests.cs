@@ -18,12 +18,11 @@ public class AdminTests
         return path;
     }
 
-    [Fact(Skip = "Hangs under Mono on this machine: the run of the stand-in restic script never returns; not yet found why")]
-    public void Restic_runner_passes_arguments_whole_and_the_password_and_bucket_keys_through_the_environment() =>
-        // Off the test's own context: under xunit on Mono an await of a process run there never resumes.
-        Task.Run(PassesArgumentsWhole).GetAwaiter().GetResult();
-
-    private static async Task PassesArgumentsWhole()
+    // Each await leaves the test's thread: the first use of the program's assembly (its module
+    // initializer builds a Windows Forms control) puts a WindowsFormsSynchronizationContext on that
+    // thread, and with no message loop there an await that returns to it never resumes.
+    [Fact]
+    public async Task Restic_runner_passes_arguments_whole_and_the_password_and_bucket_keys_through_the_environment()
     {
         var restic = Script("printf '%s|%s|%s|%s|%s' \"$3\" \"$4\" \"$RESTIC_PASSWORD\" \"$AWS_ACCESS_KEY_ID\" \"$B2_ACCOUNT_ID\"");
         try
@@ -36,7 +35,7 @@ public class AdminTests
                 B2KeyId = "key-id",
                 B2ApplicationKey = "app-key",
                 UseS3 = true,
-            }, CancellationToken.None);
+            }, CancellationToken.None).ConfigureAwait(false);
             Assert.True(s3.Ok);
             Assert.Equal("backup|C:\\Church Data\\my \"copy\".sql|secret|key-id|", s3.StandardOutput);
 
@@ -47,7 +46,7 @@ public class AdminTests
                 Password = "secret",
                 B2KeyId = "key-id",
                 B2ApplicationKey = "app-key",
-            }, CancellationToken.None);
+            }, CancellationToken.None).ConfigureAwait(false);
             Assert.Equal("snapshots|--json|secret||key-id", b2.StandardOutput);
         }
         finally
@@ -62,14 +61,14 @@ public class AdminTests
         var missing = await new ResticProcessRunner().RunAsync(new ResticInvocation
         {
             Executable = Path.Combine(Path.GetTempPath(), "no-such-restic-" + System.Guid.NewGuid().ToString("N")),
-        }, CancellationToken.None);
+        }, CancellationToken.None).ConfigureAwait(false);
         Assert.False(missing.Ok);
         Assert.True(missing.MissingExecutable);
 
         var restic = Script("echo 'Fatal: unable to open config file' >&2\nexit 1");
         try
         {
-            var failed = await new ResticProcessRunner().RunAsync(new ResticInvocation { Executable = restic }, CancellationToken.None);
+            var failed = await new ResticProcessRunner().RunAsync(new ResticInvocation { Executable = restic }, CancellationToken.None).ConfigureAwait(false);
             Assert.False(failed.Ok);
             Assert.False(failed.MissingExecutable);
             Assert.Equal(1, failed.ExitCode);
