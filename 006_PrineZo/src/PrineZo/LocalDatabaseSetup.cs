@@ -410,6 +410,11 @@ internal static class LocalDatabaseSetup
     {
         try
         {
+            if (MonoServiceControl.IsMono)
+            {
+                return MonoServiceControl.EnsureRunning(serviceName);
+            }
+
             using (var controller = new ServiceController(serviceName))
             {
                 if (controller.Status == ServiceControllerStatus.Running)
@@ -437,6 +442,11 @@ internal static class LocalDatabaseSetup
 
     private static string? FindDatabaseServiceName()
     {
+        if (MonoServiceControl.IsMono)
+        {
+            return MonoServiceControl.Names().FirstOrDefault(LocalDatabaseChoice.IsDatabaseServiceName);
+        }
+
         var services = ServiceController.GetServices();
         try
         {
