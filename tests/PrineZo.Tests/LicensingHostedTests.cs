@@ -492,6 +492,171 @@ public class LicensingHostedTests
         Assert.Equal("paired-key", PresentationPackageAccessRules.ChooseApiKey("paired-key", "reg-key"));
         Assert.Equal("reg-key", PresentationPackageAccessRules.ChooseApiKey("  ", "reg-key"));
     }
+
+    // ---- Hosted services as examples/HostedServices joins them --------------------------------
+
+    // The church register, its database server and Stripe's subscription API (which answers
+    // "unpaid"), in memory; each server step is noted.
+    private sealed class HostedChurches : IChurchStore, IChurchDatabaseAdmin, IRestoreStore, IStripeSubscriptionLookup
+    {
+        public Dictionary<string, ChurchRecord> Churches { get; } = new();
+        public List<string> Done { get; } = new();
+
+        public void Save(ChurchRecord church) => Churches[church.Id] = church;
+        public ChurchRecord? FindById(string id) => Churches.TryGetValue(id, out var church) ? church : null;
+        public ChurchRecord? FindByApiKeyHash(string hash) => null;
+        public ChurchRecord? FindBySignupTokenHash(string hash) => null;
+        public ChurchRecord? FindByStripeCustomer(string customerId) => Churches.Values.FirstOrDefault(c => c.StripeCustomerId == customerId);
+        public ChurchRecord? FindByStripeSubscription(string subscriptionId) => Churches.Values.FirstOrDefault(c => c.StripeSubscriptionId == subscriptionId);
+        public IReadOnlyList<ChurchRecord> List() => Churches.Values.ToList();
+
+        private System.Threading.Tasks.Task Note(string step) { Done.Add(step); return System.Threading.Tasks.Task.CompletedTask; }
+        public System.Threading.Tasks.Task ProvisionAsync(string database, string user, string password, string websiteUser, string websitePassword, System.Threading.CancellationToken cancellationToken) => Note("provision " + database);
+        public System.Threading.Tasks.Task ApplyWebsiteGrantsAsync(string database, string websiteUser, System.Threading.CancellationToken cancellationToken) => Note("website grants " + database);
+        public System.Threading.Tasks.Task SetReadOnlyAsync(string database, string user, string websiteUser, System.Threading.CancellationToken cancellationToken) => Note("read-only " + database);
+        public System.Threading.Tasks.Task RestoreWriteAsync(string database, string user, string websiteUser, System.Threading.CancellationToken cancellationToken) => Note("write " + database);
+        public System.Threading.Tasks.Task DropDatabaseAsync(string database, System.Threading.CancellationToken cancellationToken) => Note("drop " + database);
+        public System.Threading.Tasks.Task DropUsersAsync(string user, string websiteUser, System.Threading.CancellationToken cancellationToken) => Note("drop users " + user);
+        public System.Threading.Tasks.Task<string> RestoreIntoNewDatabaseAsync(string churchId, string user, string websiteUser, Stream sql, DateTime utcNow, System.Threading.CancellationToken cancellationToken) => throw new NotSupportedException();
+        public System.Threading.Tasks.Task VerifyAsync(string database, System.Threading.CancellationToken cancellationToken) => throw new NotSupportedException();
+        public System.Threading.Tasks.Task GrantUserAsync(string database, string user, string password, System.Threading.CancellationToken cancellationToken) => Note("grant " + user);
+        public System.Threading.Tasks.Task<byte[]> ExportAsync(string database, System.Threading.CancellationToken cancellationToken) => throw new NotSupportedException();
+        public void Save(RestoreJob job) { }
+        public RestoreJob? Find(string churchId, string restoreId) => null;
+        public IReadOnlyList<RestoreJob> ListRetaining() => Array.Empty<RestoreJob>();
+        public System.Threading.Tasks.Task<StripeSubscriptionSnapshot?> TryGetAsync(string subscriptionId, System.Threading.CancellationToken cancellationToken)
+            => System.Threading.Tasks.Task.FromResult<StripeSubscriptionSnapshot?>(new StripeSubscriptionSnapshot(subscriptionId, "", "unpaid", "c7", "hosting", "", null));
+    }
+
+    [Fact]
+    public void Hosting_checkout_webhook_provisions_the_church_and_an_unpaid_lapse_is_locked_then_deleted_by_retention()
+    {
+        var host = new HostedChurches();
+        host.Save(new ChurchRecord { Id = "c7", Email = "office@grace.example", StripeSubscriptionId = "sub_7" });
+        var webhooks = new SubscriptionWebhookService(host, new ProvisioningService(host, host, new byte[32]), () => Now, host, host, new MemoryStripeEventStore());
+        WebhookHandleResult Send(string payload, string secret) => webhooks.HandleDetailedAsync(payload, StripeWebhooks.Sign(payload, Secret, Now), secret, default).GetAwaiter().GetResult();
+        RetentionReport RetainOn(int days) => new RetentionService(host, host, host, () => Now.AddDays(days)).ApplyAsync(default).GetAwaiter().GetResult();
+        const string checkout = "{\"id\":\"evt_7\",\"type\":\"checkout.session.completed\",\"data\":{\"object\":{\"subscription\":\"sub_7\",\"metadata\":{\"church_id\":\"c7\",\"product\":\"hosting\"}}}}";
+
+        Assert.False(Send(checkout, "whsec_other").Accepted);
+        Assert.Empty(host.Done);
+        Assert.True(Send(checkout, Secret).Accepted);
+        Assert.Equal("Ignored. This Stripe event was already applied.", Send(checkout, Secret).Detail);
+        var church = host.FindById("c7")!;
+        Assert.True(church.Provisioned);
+        Assert.Single(host.Done, "provision " + church.DatabaseName);
+
+        // The failed invoice names only its subscription: Stripe's API says whose it is.
+        Assert.True(Send("{\"id\":\"evt_8\",\"type\":\"invoice.payment_failed\",\"data\":{\"object\":{\"subscription\":\"sub_7\"}}}", Secret).Accepted);
+        Assert.Equal(HostedSubscriptionStatus.PastDue, church.Status);
+        Assert.Equal(0, RetainOn(29).ReadOnly);
+        Assert.Equal(1, RetainOn(30).ReadOnly);
+        Assert.True(church.ReadOnlyApplied);
+        Assert.Equal(0, RetainOn(89).Deleted);
+        Assert.Equal(1, RetainOn(90).Deleted);
+        Assert.Equal(HostedSubscriptionStatus.Deleted, church.Status);
+        Assert.Equal(new[] { "read-only " + church.DatabaseName, "drop " + church.DatabaseName, "drop users " + church.DatabaseUser }, host.Done.Skip(host.Done.Count - 3));
+    }
+
+    // A church database's form queue and the notification senders, in memory.
+    private sealed class CloudChurch : ICloudChurchDatabase, ICloudMailbox, ICloudTransport
+    {
+        public List<CloudPendingSend> Rows { get; } = new();
+        public List<string> Identities { get; } = new();
+        public List<string> Sent { get; } = new();
+        public CloudMailboxMessage[] Mail { get; set; } = Array.Empty<CloudMailboxMessage>();
+
+        public System.Threading.Tasks.Task ClaimWatcherAsync(DateTime utcNow, System.Threading.CancellationToken cancellationToken) => System.Threading.Tasks.Task.CompletedTask;
+        public System.Threading.Tasks.Task<bool> AlreadyQueuedAsync(string identity, System.Threading.CancellationToken cancellationToken) => System.Threading.Tasks.Task.FromResult(Identities.Contains(identity));
+        public System.Threading.Tasks.Task QueueFormAsync(string kind, string identity, string subject, string title, string body, string submitter, string payloadJson, int prayerId, System.Threading.CancellationToken cancellationToken)
+        {
+            Identities.Add(identity);
+            Rows.Add(new CloudPendingSend { Id = Rows.Count + 1, PayloadJson = payloadJson });
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+        public System.Threading.Tasks.Task<int> QueuePrayerAsync(string firstName, string lastName, string email, string phone, string summary, string full, bool slides, bool staffOnly, System.Threading.CancellationToken cancellationToken) => System.Threading.Tasks.Task.FromResult(1);
+        public System.Threading.Tasks.Task<IReadOnlyList<CloudPendingSend>> PendingSendsAsync(System.Threading.CancellationToken cancellationToken) => System.Threading.Tasks.Task.FromResult<IReadOnlyList<CloudPendingSend>>(Rows.ToList());
+        public System.Threading.Tasks.Task<bool> TryMarkDispatchAsync(int id, string fromState, string toState, System.Threading.CancellationToken cancellationToken)
+        {
+            var row = Rows.Single(r => r.Id == id);
+            var payload = CloudNoticePayload.FromJson(row.PayloadJson);
+            if (payload.CloudDispatch != fromState) return System.Threading.Tasks.Task.FromResult(false);
+            payload.CloudDispatch = toState;
+            row.PayloadJson = payload.ToJson();
+            return System.Threading.Tasks.Task.FromResult(true);
+        }
+        public System.Threading.Tasks.Task<CloudAudience> AudienceAsync(IReadOnlyList<string> groups, System.Threading.CancellationToken cancellationToken)
+        {
+            var audience = new CloudAudience();
+            audience.Emails.Add("ann@grace.example");
+            audience.Sms.Add("+15550101");
+            return System.Threading.Tasks.Task.FromResult(audience);
+        }
+        public System.Threading.Tasks.Task<IReadOnlyList<CloudMailboxMessage>> ReadAsync(CloudProviderSecrets secrets, System.Threading.CancellationToken cancellationToken) => System.Threading.Tasks.Task.FromResult<IReadOnlyList<CloudMailboxMessage>>(Mail);
+        public System.Threading.Tasks.Task<bool> SendEmailAsync(CloudEmailRequest request, System.Threading.CancellationToken cancellationToken) { Sent.Add("email " + request.Json); return System.Threading.Tasks.Task.FromResult(true); }
+        public System.Threading.Tasks.Task<bool> SendSmsAsync(CloudTwilioRequest request, System.Threading.CancellationToken cancellationToken) { Sent.Add("sms " + request.Form); return System.Threading.Tasks.Task.FromResult(true); }
+        public System.Threading.Tasks.Task<bool> SendVoiceAsync(CloudTwilioRequest request, System.Threading.CancellationToken cancellationToken) { Sent.Add("voice " + request.Form); return System.Threading.Tasks.Task.FromResult(true); }
+    }
+
+    [Fact]
+    public void Cloud_notification_cycle_queues_each_mail_once_and_sends_only_an_approved_request_with_the_right_pin()
+    {
+        var church = new CloudChurch();
+        CloudMailboxMessage Notice(string id, string pin, string text) => new CloudMailboxMessage
+        {
+            MessageId = id, Date = Now, Subject = CloudNotificationMail.NotificationSubject,
+            TextBody = "Requestor:\nRobin\nPin:\n" + pin + "\nGroups to send notifications to:\nPrayer Chain\nMessage Text:\n" + text,
+        };
+        church.Mail = new[] { Notice("<n1>", "4321", "Closed for snow."), Notice("<n2>", "1111", "Wrong PIN.") };
+        var secrets = new CloudProviderSecrets
+        {
+            BrevoApiKey = "k", SenderEmail = "office@grace.example", SenderName = "Grace", TwilioAccountSid = "AC1", TwilioAuthToken = "t",
+            TwilioFrom = "+15550100", MailboxHost = "mail", MailboxUser = "forms@grace.example", MailboxPassword = "p", NotificationPin = "4321",
+        };
+        CloudNotificationPass Run(CloudProviderSecrets keys) => CloudNotificationCycle.RunAsync(keys, church, church, church, Now, default).GetAwaiter().GetResult();
+
+        var first = Run(secrets);
+        Assert.Equal(2, first.Queued);
+        Assert.Equal(0, first.Sent);
+        // Staff approve both in the approval queue, which marks them for the cloud to send.
+        foreach (var row in church.Rows)
+        {
+            var payload = CloudNoticePayload.FromJson(row.PayloadJson);
+            payload.CloudDispatch = CloudNoticePayload.Pending;
+            row.PayloadJson = payload.ToJson();
+        }
+        var second = Run(secrets);
+        Assert.Equal(0, second.Queued);
+        Assert.Equal(1, second.Sent);
+        Assert.Equal(2, church.Sent.Count);
+        Assert.All(church.Sent, s => Assert.Contains("snow", s));
+        Assert.Equal(0, Run(secrets).Sent);
+        Assert.Equal("Notification keys are incomplete.", Run(new CloudProviderSecrets()).Error);
+    }
+
+    // ---- SymeVo: the database on this PC -----------------------------------------------------
+
+    [Fact]
+    public void SymeVo_ships_a_complete_download_pin_and_finds_this_machines_running_mariadb_as_its_database_service()
+    {
+        var root = new DirectoryInfo(Path.GetDirectoryName(typeof(LicensingHostedTests).Assembly.Location)!);
+        while (root != null && !Directory.Exists(Path.Combine(root.FullName, "006_PrineZo"))) root = root.Parent;
+        var pinPath = Path.Combine(root!.FullName, "006_PrineZo", PrineZo.MariaDbPin.FileName);
+        Assert.True(PrineZo.MariaDbPin.Load(pinPath).IsComplete());
+        // A pin pointing anywhere but the MariaDB archive is refused.
+        var other = Path.Combine(Path.GetTempPath(), "lic-pin-" + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(other, File.ReadAllText(pinPath).Replace("https://archive.mariadb.org/", "https://example.org/"));
+        try { Assert.Throws<InvalidDataException>(() => PrineZo.MariaDbPin.Load(other)); }
+        finally { File.Delete(other); }
+
+        var setup = typeof(PrineZo.MariaDbPin).Assembly.GetType("PrineZo.LocalDatabaseSetup")!;
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        var service = (string)setup.GetMethod("FindDatabaseServiceName", flags)!.Invoke(null, null)!;
+        Assert.True(PrineZo.LocalDatabaseChoice.IsDatabaseServiceName(service));
+        Action<int, string> report = (percent, text) => { };
+        Assert.True((bool)setup.GetMethod("WaitForService", flags)!.Invoke(null, new object[] { service, report })!);
+        Assert.False((bool)setup.GetMethod("WaitForService", flags)!.Invoke(null, new object[] { "no-such-database", report })!);
+    }
 }
 
 // Tests on this machine's MariaDB: the database a test points the program at and the member-field
