@@ -138,6 +138,133 @@ public class AdminTests
         }
     }
 
+    // --- Database copies through the real restic program (apt-get install restic) --------------
+
+    [Fact]
+    public async Task Restic_copy_makes_its_local_repository_lists_the_copy_and_puts_the_church_back_after_a_safety_copy()
+    {
+        string restic = ResticLocator.FindInstalled().ExecutablePath;
+        Assert.False(string.IsNullOrEmpty(restic), "restic is not installed");
+        string server = RootConnection(string.Empty);
+        Sql(server, "DROP DATABASE IF EXISTS admin_restic; CREATE DATABASE admin_restic");
+        string church = RootConnection("admin_restic");
+        string folder = Path.Combine(Path.GetTempPath(), "admin-restic-repo-" + System.Guid.NewGuid().ToString("N"));
+        ResticJob Job(string password, string snapshot = "") => new ResticJob
+        {
+            IsAdmin = true, ChurchId = 7, Tag = "daily", Password = password, Executable = restic,
+            ConnectionString = church, SnapshotId = snapshot,
+            Settings = new ResticBackupSettings { UseLocal = true, LocalPath = folder },
+        };
+        try
+        {
+            Sql(church, "CREATE TABLE people (id INT PRIMARY KEY, name VARCHAR(40)); INSERT INTO people VALUES (1, 'Ruth'), (2, 'Boaz')");
+
+            var saved = await ResticBackupService.BackupAsync(Job("pw-restic-1"), CancellationToken.None).ConfigureAwait(false);
+            Assert.True(saved.Ok, saved.Detail);
+            Assert.Equal("local", saved.Places);
+            var listed = await ResticBackupService.ListAsync(Job("pw-restic-1"), CancellationToken.None).ConfigureAwait(false);
+            var copy = Assert.Single(listed.Snapshots);
+            Assert.False((await ResticBackupService.ListAsync(Job("not-it"), CancellationToken.None).ConfigureAwait(false)).Ok);
+
+            Sql(church, "DELETE FROM people WHERE id = 2");
+            var restored = await ResticBackupService.RestoreAsync(Job("pw-restic-1", copy.Id), CancellationToken.None).ConfigureAwait(false);
+            Assert.True(restored.Ok, restored.Detail);
+            Assert.Equal(2, Count(church, "SELECT COUNT(*) FROM people"));
+            Assert.Equal(2, (await ResticBackupService.ListAsync(Job("pw-restic-1"), CancellationToken.None).ConfigureAwait(false)).Snapshots.Count);
+        }
+        finally
+        {
+            Sql(server, "DROP DATABASE IF EXISTS admin_restic");
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        }
+    }
+
+    // --- Backup schedule: when a copy is due, and what the store keeps ----------------------------
+
+    [Fact]
+    public void Backup_schedule_runs_a_missed_slot_once_and_never_when_off_folderless_set_to_never_or_on_another_pc()
+    {
+        var wednesday = new System.DateTime(2026, 12, 16, 9, 0, 0);
+        var daily = new BackupSchedule { Enabled = true, Folder = "/backups", Frequency = "Daily", Hour = 2 };
+        Assert.True(BackupScheduleRules.IsDue(daily, wednesday, null, true));
+        Assert.True(BackupScheduleRules.IsDue(daily, wednesday, new System.DateTime(2026, 12, 15, 2, 5, 0), true));
+        Assert.False(BackupScheduleRules.IsDue(daily, wednesday, new System.DateTime(2026, 12, 16, 2, 5, 0), true));
+        Assert.False(BackupScheduleRules.IsDue(daily, new System.DateTime(2026, 12, 16, 1, 0, 0), new System.DateTime(2026, 12, 15, 2, 5, 0), true));
+        Assert.False(BackupScheduleRules.IsDue(daily, wednesday, null, thisPcShouldRun: false));
+        Assert.False(BackupScheduleRules.IsDue(new BackupSchedule { Enabled = false, Folder = "/backups" }, wednesday, null, true));
+        Assert.False(BackupScheduleRules.IsDue(new BackupSchedule { Enabled = true, Folder = " " }, wednesday, null, true));
+        Assert.False(BackupScheduleRules.IsDue(new BackupSchedule { Enabled = true, Folder = "/backups", Frequency = "never" }, wednesday, null, true));
+
+        // Today's weekly slot has not come yet, so the slot is last week's; a 31st is the 28th.
+        Assert.Equal(new System.DateTime(2026, 12, 9, 10, 0, 0),
+            BackupScheduleRules.SlotStart(new BackupSchedule { Frequency = "weekly", Weekday = 3, Hour = 10 }, wednesday));
+        Assert.Equal(new System.DateTime(2026, 11, 28, 2, 0, 0),
+            BackupScheduleRules.SlotStart(new BackupSchedule { Frequency = "monthly", MonthDay = 31, Hour = 2 }, new System.DateTime(2026, 12, 27, 9, 0, 0)));
+    }
+
+    [Fact]
+    public void Backup_schedule_store_keeps_usable_values_and_drops_blank_places()
+    {
+        const int churchId = 98761;
+        try
+        {
+            var schedule = new BackupSchedule { Enabled = true, Frequency = " Weekly ", Hour = 30, Minute = -5, MonthDay = 31, Folder = "/backups" };
+            schedule.Locations.Add(new BackupLocation { Path = "  /mnt/usb  ", Enabled = true });
+            schedule.Locations.Add(new BackupLocation { Path = " " });
+            Assert.True(BackupScheduleStore.TrySave(churchId, schedule));
+
+            var read = BackupScheduleStore.Read(churchId);
+            Assert.True(read.Enabled);
+            Assert.Equal("weekly", read.Frequency);
+            Assert.Equal((23, 0, 28), (read.Hour, read.Minute, read.MonthDay));
+            Assert.Equal("/mnt/usb", Assert.Single(read.Locations).Path);
+        }
+        finally
+        {
+            File.Delete(PrineZoDataFolder.NewestExisting(BackupScheduleStore.FileName(churchId)));
+        }
+    }
+
+    // --- Report a Bug: who gets the report, what it hides, and the copy kept when unsent --------
+
+    [Fact]
+    public void Feedback_report_goes_once_to_each_developer_address_hides_secrets_and_is_kept_with_its_pictures_when_unsent()
+    {
+        var developers = new[]
+        {
+            new FeedbackDeveloper { Username = "ann", PersonEmail = "Ann@Church.org" },
+            new FeedbackDeveloper { Username = "ann2", PersonEmail = "ann@church.org" },
+            new FeedbackDeveloper { Username = "bob", PersonEmail = "bob" },
+        };
+        var bug = FeedbackReport.Compose(new FeedbackDraft { Title = " Backup fails with key sk-live-9876 ", Steps = "Click Backup now", Expected = "Saved" },
+            new FeedbackIdentity { ChurchName = "Grace" }, new FeedbackLabels(), developers, new[] { "sk-live-9876" });
+        Assert.Equal(new[] { "Ann@Church.org" }, bug.Recipients);
+        Assert.DoesNotContain("sk-live-9876", bug.Subject + bug.Body);
+        Assert.Contains("Click Backup now", bug.Body);
+        Assert.Equal("bob", FeedbackReport.MissingDeveloperNote(developers));
+
+        var feature = FeedbackReport.Compose(new FeedbackDraft { Kind = FeedbackKind.Feature, Title = "Dark mode", Steps = "not sent" },
+            new FeedbackIdentity(), new FeedbackLabels(), new[] { developers[2] }, null);
+        Assert.Empty(feature.Recipients);
+        Assert.Equal(string.Empty, feature.Steps);
+        Assert.DoesNotContain("not sent", feature.Body);
+
+        string directory = Path.Combine(Path.GetTempPath(), "admin-feedback-" + System.Guid.NewGuid().ToString("N"));
+        string picture = Path.Combine(Path.GetTempPath(), "admin-shot-" + System.Guid.NewGuid().ToString("N") + ".png");
+        File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
+        try
+        {
+            string folder = FeedbackReport.SaveLocal(directory, feature, new[] { picture, "/no/such/shot.png" });
+            Assert.Contains("Dark mode", File.ReadAllText(Path.Combine(folder, "report.txt")));
+            Assert.Equal("screenshot-1.png", Path.GetFileName(Assert.Single(Directory.GetFiles(folder, "screenshot-*"))));
+        }
+        finally
+        {
+            File.Delete(picture);
+            if (Directory.Exists(directory)) Directory.Delete(directory, true);
+        }
+    }
+
     // --- Field help: the file App Settings reads on Load ------------------------------------------
 
     [Fact]
