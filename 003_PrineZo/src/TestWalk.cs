@@ -72,12 +72,30 @@ public static class TestWalk
         }
         foreach (var safe in SafeWords)
         {
-            if (words.Contains(safe, StringComparison.OrdinalIgnoreCase))
+            if (HasWord(words, safe))
             {
                 return true;
             }
         }
         // Anything that matches neither list is not clicked.
+        return false;
+    }
+
+    // A safe word counts only as a whole word of the name or text, so "Back" is found in
+    // "ButtonBack" and "Go Back" but not in "ButtonFallbackBrowse" or "ButtonBrowseBackground".
+    private static bool HasWord(string words, string word)
+    {
+        for (int at = words.IndexOf(word, StringComparison.OrdinalIgnoreCase); at >= 0;
+             at = words.IndexOf(word, at + 1, StringComparison.OrdinalIgnoreCase))
+        {
+            int end = at + word.Length;
+            bool starts = at == 0 || !char.IsLetter(words[at - 1]) || (char.IsLower(words[at - 1]) && char.IsUpper(words[at]));
+            bool ends = end == words.Length || !char.IsLetter(words[end]) || char.IsUpper(words[end]);
+            if (starts && ends)
+            {
+                return true;
+            }
+        }
         return false;
     }
 

@@ -218,8 +218,9 @@ public static class TestWalkRunner
             clock.Stop();
             step.Milliseconds = (int)clock.ElapsedMilliseconds;
             // Closes the screen in every outcome, then clears any window still left, so nothing
-            // carries into the next screen.
-            CloseQuiet(form);
+            // carries into the next screen. A message the screen shows as it closes is shut the way
+            // a press's is.
+            using (form == null ? null : Closer(form)) CloseQuiet(form);
             CloseStrays(null);
         }
         return step;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using PrineZo.Security;
 using Xunit;
@@ -322,12 +323,60 @@ public class StartCoreTests : IClassFixture<StartCoreChurch>
     }
 
     [Fact]
+    public void Walk_report_keeps_its_close_button_on_the_bar()
+    {
+        using var form = new Forms.FormTestWalkReport("Screen walk passed.");
+        form.Show();
+        var close = form.Controls.Find("ButtonTestWalkReportClose", true)[0];
+        Assert.InRange(close.Right, 1, close.Parent.ClientSize.Width);
+    }
+
+    [Fact]
+    public void Access_rules_hide_a_button_a_user_may_not_use_and_leave_one_its_own_screen_hid()
+    {
+        var admin = new CurrentUser(1, 1, "walk.admin", null, "Administrator", true, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>());
+        var staff = new CurrentUser(2, 2, "walk.staff", null, "Staff", false, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>());
+        string screen = ScreenAccessMap.ScreenKeyForModule("Visitors")!;
+        using var form = new System.Windows.Forms.Form();
+        var mailbox = new System.Windows.Forms.Button { Name = "_buttonFormsEmail" };
+        var save = new System.Windows.Forms.Button { Name = "ButtonSave" };
+        form.Controls.Add(mailbox);
+        form.Controls.Add(save);
+        form.Show();
+        try
+        {
+            // FormContact hides a mailbox button that has no address.
+            mailbox.Visible = false;
+            UserContext.Set(admin);
+            ScreenAccessUi.Conceal(form, screen);
+            Assert.False(mailbox.Visible);
+            Assert.True(save.Visible);
+
+            UserContext.Set(staff);
+            ScreenAccessUi.Conceal(form, screen);
+            Assert.False(save.Visible);
+
+            UserContext.Set(admin);
+            ScreenAccessUi.Conceal(form, screen);
+            Assert.True(save.Visible);
+        }
+        finally
+        {
+            UserContext.Clear();
+        }
+    }
+
+    [Fact]
     public void Test_walk_never_presses_a_button_with_a_danger_word_and_test_run_opens_only_the_local_sample()
     {
         Assert.False(TestWalk.IsSafeClick("ButtonSaveSearch", "Search"));
         Assert.False(TestWalk.IsSafeClick("ButtonPrintList", "Refresh"));
         Assert.False(TestWalk.IsSafeClick("", ""));
         Assert.False(TestWalk.IsSafeClick("ButtonFrobnicate", "Frobnicate"));
+        // A safe word counts only as a whole word: "Back" inside Fallback or Background opens a picker.
+        Assert.False(TestWalk.IsSafeClick("ButtonFallbackBrowse", "Browse..."));
+        Assert.False(TestWalk.IsSafeClick("ButtonBrowseBackground", "Background"));
+        Assert.True(TestWalk.IsSafeClick("ButtonBack", "< Back"));
 
         Assert.True(TestRun.NamesSampleDatabase("Server=127.0.0.1;Database=LORLEVEL_TEST_RUN;User ID=root"));
         Assert.False(TestRun.NamesSampleDatabase("Server=db.church.example;Database=lorlevel_test_run;User ID=root"));

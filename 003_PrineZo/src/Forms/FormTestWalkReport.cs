@@ -62,7 +62,9 @@ public sealed class FormTestWalkReport : Form
         {
             Name = "PanelTestWalkReportBar",
             Dock = DockStyle.Bottom,
-            Height = 72,
+            // Made as wide as the form before the button joins it, so the button's right anchor
+            // keeps it 40 pixels from the right edge rather than past it.
+            Size = new Size(ClientSize.Width, 72),
             BackColor = Color.White
         };
         bottomBar.Controls.Add(closeButton);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace PrineZo.Security;
@@ -14,6 +15,8 @@ namespace PrineZo.Security;
 /// </summary>
 public static class ScreenAccessUi
 {
+    private static readonly ConditionalWeakTable<Button, object> Concealed = new();
+
     /// <summary>
     /// Levels are read once per call, so a later sign-in needs Conceal to run again.
     /// </summary>
@@ -63,6 +66,17 @@ public static class ScreenAccessUi
         }
 
         var allowed = ScreenAccessMap.Allows(level, required.Value);
+        // An allowed button keeps what its own screen set (FormContact hides a mailbox with no
+        // address); only a button this class hid or disabled is given back.
+        if (allowed && !Concealed.TryGetValue(button, out _))
+        {
+            return;
+        }
+        Concealed.Remove(button);
+        if (!allowed)
+        {
+            Concealed.Add(button, new object());
+        }
 
         // Buttons inside a TableLayoutPanel are disabled rather than hidden.
         if (button.Parent is TableLayoutPanel)
