@@ -203,6 +203,20 @@ public class AdminTests
     }
 
     [Fact]
+    public void Backup_retention_keeps_each_days_newest_copy_the_protected_file_and_always_the_newest()
+    {
+        var files = new (string Path, System.DateTime LocalTime)[]
+        {
+            ("a", new System.DateTime(2026, 12, 13, 15, 47, 0)), ("b", new System.DateTime(2026, 12, 13, 16, 2, 0)),
+            ("c", new System.DateTime(2026, 12, 12, 2, 0, 0)), ("d", new System.DateTime(2026, 12, 11, 2, 0, 0)),
+            ("e", new System.DateTime(2026, 12, 10, 2, 0, 0)), ("f", new System.DateTime(2026, 11, 30, 2, 0, 0)),
+            ("g", new System.DateTime(2026, 10, 31, 2, 0, 0)),
+        };
+        Assert.Equal(new[] { "f", "e", "d", "a" }, BackupRetention.ChooseDeletes(files, 2, 0, 0, alwaysKeepPath: "g"));
+        Assert.Equal(new[] { "g", "f", "e", "d", "c", "a" }, BackupRetention.ChooseDeletes(files, -3, 0, 0, null));
+    }
+
+    [Fact]
     public void Backup_schedule_store_keeps_usable_values_and_drops_blank_places()
     {
         const int churchId = 98761;
