@@ -104,13 +104,14 @@ public class AdminTests
     }
 
     [Fact]
-    public void Backup_to_a_folder_restores_into_a_new_database_and_a_wrong_password_restores_nothing()
+    public void Backup_to_a_folder_is_logged_restores_into_a_new_database_and_a_wrong_password_restores_nothing()
     {
         string server = RootConnection(string.Empty);
         Sql(server, "DROP DATABASE IF EXISTS admin_backup_src; DROP DATABASE IF EXISTS admin_backup_back; DROP DATABASE IF EXISTS admin_backup_wrong; CREATE DATABASE admin_backup_src");
         string source = RootConnection("admin_backup_src");
         string folder = Path.Combine(Path.GetTempPath(), "admin-backup-" + System.Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
+        var since = System.DateTime.UtcNow.AddSeconds(-1);
         try
         {
             Sql(source, "CREATE TABLE people (id INT PRIMARY KEY, name VARCHAR(40)); INSERT INTO people VALUES (1, 'Ruth O''Neil'), (2, 'Boaz')");
@@ -119,11 +120,13 @@ public class AdminTests
             var saved = Task.Run(() => DatabaseBackupService.BackupAsync(source, "Grace", file, "pw-1234", null, CancellationToken.None, 1000)).GetAwaiter().GetResult();
             Assert.Equal(BackupWorkKind.Saved, saved.Kind);
             Assert.True(File.Exists(file));
+            Assert.Contains(BackupLog.Load(), entry => entry.Utc >= since && entry.Kind == "backup" && entry.Result == "ok" && entry.Detail == Path.GetFileName(file) && entry.Bytes > 0);
 
             var wrong = Task.Run(() => DatabaseBackupService.RestoreAsync(source, "Grace", file, "not-it", true, "admin_backup_wrong",
                 false, null, folder, null, CancellationToken.None)).GetAwaiter().GetResult();
             Assert.Equal(BackupWorkKind.Failed, wrong.Kind);
             Assert.Equal(0, Count(server, "SELECT COUNT(*) FROM information_schema.schemata WHERE schema_name = 'admin_backup_wrong'"));
+            Assert.Contains(BackupLog.Load(), entry => entry.Utc >= since && entry.Kind == "restore" && entry.Result == "failed" && entry.Location == "admin_backup_wrong");
 
             var restored = Task.Run(() => DatabaseBackupService.RestoreAsync(source, "Grace", file, "pw-1234", true, "admin_backup_back",
                 false, null, folder, null, CancellationToken.None)).GetAwaiter().GetResult();
