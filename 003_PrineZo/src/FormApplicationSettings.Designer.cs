@@ -3719,6 +3719,7 @@ namespace PrineZo
             ButtonModuleHelp.AccessibleName = Strings.Get("ApplicationSettings_ButtonModuleHelp_Text");
             ButtonModuleHelp.Name = "ButtonModuleHelp";
             ButtonModuleHelp.TabIndex = 270;
+            ButtonModuleHelp.Click += ButtonModuleHelp_Click;
             //
             // ButtonLoadSettings
             //

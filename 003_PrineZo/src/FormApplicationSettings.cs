@@ -241,6 +241,11 @@ namespace PrineZo
             "When the MUX.com, Brevo, Twilio, or Google Calendar boxes are still blank, the built-in church shows and uses " +
             "the values it used before those boxes existed. A box that already has something saved is left as it is. Another church does not receive the built-in church's values.";
 
+        private void ButtonModuleHelp_Click(object sender, EventArgs e)
+        {
+            PrineZo.HelpForms.FormGeneralHelp.Show(this, "App Settings Help", AppSettingsHelpText, "App Settings", null, null);
+        }
+
         /// <summary>
         /// All five fields are declared in one statement and share the TextBox type.
         /// </summary>
