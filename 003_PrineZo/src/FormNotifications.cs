@@ -109,6 +109,8 @@ namespace PrineZo
                 ButtonEmailPolls, ButtonEmailResults, ButtonWriteNewsletter, ButtonShowGroups });
             // The window is hidden, not closed, so the groups are read again each time it is shown.
             VisibleChanged += (_, _) => { if (Visible) ReloadGroupsForCapture(); };
+            // Groups made or renamed in a window opened from here show when this one is back in front.
+            Activated += (_, _) => ReloadGroupsForCapture();
         }
 
         private void AddOpener(Button button, string name, string textKey, int top, Func<Form> open)
@@ -127,10 +129,11 @@ namespace PrineZo
         /// <summary>Lists the notification groups again.</summary>
         public void ReloadGroupsForCapture()
         {
+            var checkedNames = new HashSet<string>(CheckedListBoxGroups.CheckedItems.Cast<string>());
             CheckedListBoxGroups.Items.Clear();
             foreach (string name in NotificationsDatabase.Instance.ReturnAllGroups())
             {
-                CheckedListBoxGroups.Items.Add(name);
+                CheckedListBoxGroups.Items.Add(name, checkedNames.Contains(name));
             }
         }
 

@@ -65,7 +65,7 @@ namespace PrineZo
             MinimizeBox = false;
             AutoScaleDimensions = new SizeF(96F, 96F);
             AutoScaleMode = AutoScaleMode.Dpi;
-            ClientSize = new Size(1100, 700);
+            ClientSize = new Size(1100, 800);
             BackColor = RockTheme.Page;
             Font = new Font("Segoe UI", 12F);
 
@@ -86,6 +86,8 @@ namespace PrineZo
 
             Panel body = new Panel { Dock = DockStyle.Fill, AutoScroll = true, BackColor = RockTheme.Page };
             Controls.Add(body);
+            // Fill docks last (front of the z-order), so the header and bar keep their edges.
+            body.BringToFront();
 
             _pages = new ListBox { Location = new Point(16, 16), Size = new Size(280, 480) };
             LorleVelToolTips.Set(_pages, "SignupPages_Pages_ToolTip", false);
