@@ -311,6 +311,160 @@ public class CommunicationTests
         Assert.NotEqual(string.Empty, refused.Detail);
     }
 
+    // --- Mail outbox: mail waits while Brevo can't be reached and goes out whole once it can --------
+
+    [Fact]
+    public void Outbox_keeps_mail_while_unreachable_sends_it_whole_online_and_drops_a_refused_one()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "prinezo-outbox-" + Guid.NewGuid().ToString("N"));
+        bool online = false;
+        var delivered = new List<QueuedMail>();
+        BrevoSendResult answer = new BrevoSendResult { Detail = "No Brevo API key is set, so the message was not sent." };
+        MailOutbox.UseFolder(folder);
+        MailOutbox.AutomaticFlush = false;
+        InternetReachability.UseProbe(() => online);
+        MailOutbox.DeliverOverride = mail => { delivered.Add(mail); return Task.FromResult(answer); };
+        try
+        {
+            Assert.False(MailOutbox.TryEnqueue(new QueuedMail { Subject = "No one" }));
+            Assert.True(MailOutbox.TryEnqueue(new QueuedMail
+            {
+                Subject = "Bulletin",
+                Recipients = new List<string> { "ada@example.org" },
+                Body = "See attached.",
+                Attachments = new List<BrevoAttachment> { new BrevoAttachment("bulletin.pdf", new byte[] { 1, 2, 3 }) },
+            }));
+
+            // Offline nothing is tried; with no Brevo key yet the mail waits for a later pass.
+            MailOutbox.FlushAsync().GetAwaiter().GetResult();
+            Assert.Empty(delivered);
+            online = true;
+            MailOutbox.FlushAsync().GetAwaiter().GetResult();
+            Assert.Equal(1, MailOutbox.PendingCount());
+
+            answer = new BrevoSendResult { Accepted = true };
+            MailOutbox.FlushAsync().GetAwaiter().GetResult();
+            QueuedMail sent = delivered.Last();
+            Assert.Equal("Bulletin", sent.Subject);
+            Assert.Equal(new byte[] { 1, 2, 3 }, Assert.Single(sent.Attachments).Bytes);
+            Assert.Equal(0, MailOutbox.PendingCount());
+
+            // A mail Brevo answers and refuses is not kept: trying again would get the same answer.
+            MailOutbox.TryEnqueue(new QueuedMail { Subject = "Refused", Recipients = new List<string> { "ben@example.org" } });
+            answer = new BrevoSendResult { Detail = "Sender not verified." };
+            MailOutbox.FlushAsync().GetAwaiter().GetResult();
+            Assert.Equal(0, MailOutbox.PendingCount());
+        }
+        finally
+        {
+            MailOutbox.DeliverOverride = null;
+            MailOutbox.AutomaticFlush = true;
+            MailOutbox.UseFolder(null);
+            InternetReachability.UseProbe(null);
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        }
+    }
+
+    // --- Forms-mailbox listener: a notification request mail reaches the approval queue -------------
+
+    [Fact]
+    public void Mailed_notification_request_is_queued_once_with_its_pin_checked()
+    {
+        string savedPin = ChurchSecretStore.ReadActive(ChurchSecretStore.NotificationPin);
+        using (MariaScratch.Use("r4_comm_listener"))
+        {
+            try
+            {
+                Assert.True(ChurchSecretStore.TrySaveActive(ChurchSecretStore.NotificationPin, "4711"));
+                FormNotifications.Instance.ProcessIncomingNotificationRequestEmail(this, new EmailListener.EmailReceivedEventArgs(RequestMail("n-1", "4711")));
+                FormNotifications.Instance.ProcessIncomingNotificationRequestEmail(this, new EmailListener.EmailReceivedEventArgs(RequestMail("n-2", "9999")));
+                // The same mail read again on a later pass is not queued twice.
+                FormNotifications.Instance.ProcessIncomingNotificationRequestEmail(this, new EmailListener.EmailReceivedEventArgs(RequestMail("n-1", "4711")));
+
+                List<WebsiteFormQueueItem> pending = PrineZoDatabase.Instance.GetPendingWebsiteForms();
+                Assert.Equal(2, pending.Count);
+                Assert.All(pending, item => Assert.Equal("Notification", item.Kind));
+                Assert.Equal(new[] { true, false }, pending.OrderBy(item => item.Id).Select(item => item.Payload.Contains("\"PinOk\":true")));
+                Assert.All(pending, item => Assert.Equal("Please pray for the Smith family.", item.Body));
+            }
+            finally
+            {
+                ChurchSecretStore.TrySaveActive(ChurchSecretStore.NotificationPin, savedPin);
+            }
+        }
+    }
+
+    private static MimeKit.MimeMessage RequestMail(string id, string pin)
+    {
+        var message = new MimeKit.MimeMessage { Subject = FormsMailSubjects.Notification + " Request", MessageId = id + "@church.example", Date = new DateTimeOffset(2027, 1, 3, 9, 0, 0, TimeSpan.Zero) };
+        message.From.Add(new MimeKit.MailboxAddress("Website", "web@church.example"));
+        message.Body = new MimeKit.TextPart("plain") { Text = "Requestor:\nDana Brooks\nPin:\n" + pin + "\nGroups to send notifications to:\nYouth\nMessage Text:\n\nPlease pray for the Smith family.\n" };
+        return message;
+    }
+
+    // --- Email resend runner: a due resend goes once, only to those who did not open --------------
+
+    [Fact]
+    public void Due_resend_goes_once_and_only_to_recipients_who_did_not_open()
+    {
+        var store = new MemoryEmailTrackingStore();
+        var collector = new MemoryEmailTrackingCollector();
+        EmailSendBatch batch = EmailCampaignTracking.Begin(new EmailSendRequest { Kind = EmailSendKind.Newsletter, Subject = "January news" }, store, collector);
+        Assert.True(batch.Persists);
+        var copies = new List<EmailResendCopy>();
+        var ids = new List<string>();
+        foreach (string email in new[] { "ada@example.org", "ben@example.org" })
+        {
+            EmailPreparedMessage prepared = batch.Prepare(new EmailRecipientRef { Email = email, DisplayName = email }, "<p>News</p>", true);
+            store.MarkSent(prepared.RecipientPublicId, "m-" + email, DateTime.UtcNow);
+            copies.Add(new EmailResendCopy { RecipientPublicId = prepared.RecipientPublicId, Body = "<p>News</p>", IsHtml = true });
+            ids.Add(prepared.RecipientPublicId);
+        }
+        DateTime now = DateTime.UtcNow;
+        Assert.True(EmailResendScheduler.TryCommit(store, batch.PublicId, new EmailResendPlan { Enabled = true, DelayDays = 3, Audience = EmailResendAudience.NoOpen, Subject = "In case you missed it" }, copies, now));
+        store.ApplyOwn(new EmailOwnEvent { Kind = "open", SendPublicId = batch.PublicId, RecipientPublicId = ids[0], AtUtc = now, DedupeKey = "open-1" });
+
+        var resent = new List<(string Email, string Subject)>();
+        Func<EmailSendBatch, EmailPreparedMessage, string, Task<BrevoSendResult>> send = (_, message, subject) =>
+        {
+            resent.Add((message.Email, subject));
+            return Task.FromResult(new BrevoSendResult { Accepted = true });
+        };
+        // Not due yet, then due: only the one who did not open gets it, under the resend subject.
+        Assert.Equal(0, EmailResendScheduler.SendDueAsync(now.AddDays(1), store, collector, send).GetAwaiter().GetResult());
+        Assert.Equal(1, EmailResendScheduler.SendDueAsync(now.AddDays(4), store, collector, send).GetAwaiter().GetResult());
+        Assert.Equal(("ben@example.org", "In case you missed it"), Assert.Single(resent));
+        // A finished resend is not sent again on the next pass.
+        Assert.Equal(0, EmailResendScheduler.SendDueAsync(now.AddDays(5), store, collector, send).GetAwaiter().GetResult());
+        Assert.Single(resent);
+    }
+
+    // --- Signup pages: saved with their link name, a page for a group needs its group --------------
+
+    [Fact]
+    public void Signup_pages_are_saved_with_their_slug_and_a_group_page_needs_its_group()
+    {
+        using (MariaScratch.Use("r4_comm_signup"))
+        {
+            var choir = new SignupPageDraft { Title = "Choir signup", Description = "Join the choir." };
+            Assert.Null(SignupPageRules.Validate(choir));
+            Assert.Equal("Signup_NeedTitle", SignupPageRules.Validate(new SignupPageDraft { Title = "  " }));
+            Assert.Equal("Signup_NeedGroup", SignupPageRules.Validate(new SignupPageDraft { Title = "Youth", ListKind = SignupPageRules.ListGroup }));
+
+            int first = PrineZoDatabase.Instance.SaveSignupPage(choir);
+            int second = PrineZoDatabase.Instance.SaveSignupPage(new SignupPageDraft { Title = "Nursery helpers" });
+            Assert.True(first > 0 && second > first);
+            // Saving again with a new title updates the same page and its link name.
+            choir.Title = "Christmas choir";
+            Assert.Equal(first, PrineZoDatabase.Instance.SaveSignupPage(choir));
+
+            List<SignupPageDraft> pages = PrineZoDatabase.Instance.ListSignupPages();
+            Assert.Equal(2, pages.Count);
+            Assert.Equal("christmas-choir-" + first, pages.Single(page => page.Id == first).Slug);
+            Assert.Equal("Join the choir.", pages.Single(page => page.Id == first).Description);
+        }
+    }
+
     // --- Newsletter: the month page and its PDF ---------------------------------------------------
 
     [Fact]
