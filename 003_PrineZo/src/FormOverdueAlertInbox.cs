@@ -18,8 +18,8 @@ public partial class FormOverdueAlertInbox : Form
         _personId = personId;
         _sample = sample;
         // Blank or whitespace-only lines are dropped, so the list can come up empty even when
-        // lines were passed.
-        foreach (string line in lines)
+        // lines were passed. An inbox entry is a whole alert mail, so each of its lines is a row.
+        foreach (string line in lines.SelectMany(entry => (entry ?? string.Empty).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None)))
         {
             if (!string.IsNullOrWhiteSpace(line))
             {
