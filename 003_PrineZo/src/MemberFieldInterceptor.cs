@@ -303,18 +303,24 @@ namespace PrineZo
             var harmony = new Harmony("org.lorlevel.member-fields");
             var behavior = typeof(MySqlConnector.MySqlCommand).Assembly.GetType(
                 "MySqlConnector.Protocol.Serialization.IOBehavior");
-            // A non-public driver method, found by exact signature. If the driver changes it, this
-            // returns null and install fails.
-            var execute = typeof(MySqlCommand).GetMethod(
-                "ExecuteReaderNoResetTimeoutAsync",
-                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic,
-                null,
-                new[] { typeof(CommandBehavior), behavior, typeof(System.Threading.CancellationToken) },
-                null);
-            if (execute == null)
+            // Non-public driver methods, found by exact signature. If the driver changes one, it
+            // is not found and install fails.
+            // Prepare runs before the command's SQL is sent, on the entry each execute (sync or
+            // async) calls before the driver's own async method starts: session values set there
+            // stay in the caller's flow, where its reader's getters run.
+            var executes = new[]
+            {
+                typeof(MySqlCommand).GetMethod("ExecuteReaderAsync", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null,
+                    new[] { typeof(CommandBehavior), behavior, typeof(System.Threading.CancellationToken) }, null),
+                typeof(MySqlCommand).GetMethod("ExecuteNonQueryAsync", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null,
+                    new[] { behavior, typeof(System.Threading.CancellationToken) }, null),
+                typeof(MySqlCommand).GetMethod("ExecuteScalarAsync", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null,
+                    new[] { behavior, typeof(System.Threading.CancellationToken) }, null),
+            };
+            if (Array.IndexOf(executes, null) >= 0)
                 throw new MemberFieldException("Member field encryption could not attach to the database driver.");
-            // Hooking this shared execute path runs Prepare before the command's SQL is sent.
-            harmony.Patch(execute, prefix: Method("Prepare"));
+            foreach (var execute in executes)
+                harmony.Patch(execute, prefix: Method("Prepare"));
             Patch(harmony, typeof(MySqlDataReader), "GetString", postfix: "DecryptString");
             Patch(harmony, typeof(MySqlDataReader), "GetValue", postfix: "DecryptValue");
             Patch(harmony, typeof(MySqlDataReader), "Read", Type.EmptyTypes, postfix: "FilterRead");

@@ -538,9 +538,8 @@ public class MemberFieldDatabaseTests
         });
     }
 
-    // Fails today: Prepare keeps the keys in an AsyncLocal set inside the driver's async execute,
-    // which is undone when that call returns, so GetString has no keys and hands back the envelope.
-    [Fact(Skip = "MemberFieldInterceptor: keys set in Prepare do not reach the reader (AsyncLocal undone on return)")]
+    // The keys Prepare sets must reach the reader the caller gets back, sync and async alike.
+    [Fact]
     public void Protected_member_fields_are_read_back_plain()
     {
         WithProtectedDatabase((connection, database, keys, recovery) =>
@@ -549,10 +548,41 @@ public class MemberFieldDatabaseTests
             Insert(connection, "Okafor", "ben@example.org");
             using var db = new MySqlConnector.MySqlConnection(connection);
             db.Open();
-            using var reader = new MySqlConnector.MySqlCommand("SELECT LastName, Email FROM people", db).ExecuteReader();
-            Assert.True(reader.Read());
-            Assert.Equal("Okafor", reader.GetString(0));
-            Assert.Equal("ben@example.org", reader.GetString(1));
+            using (var reader = new MySqlConnector.MySqlCommand("SELECT LastName, Email FROM people", db).ExecuteReader())
+            {
+                Assert.True(reader.Read());
+                Assert.Equal("Okafor", reader.GetString(0));
+                Assert.Equal("ben@example.org", reader.GetValue(1));
+            }
+            Assert.Equal("ben@example.org", MemberFieldRead.Text(new MySqlConnector.MySqlCommand("SELECT Email FROM people", db)));
+            string email = System.Threading.Tasks.Task.Run(async () =>
+            {
+                using var reader = await new MySqlConnector.MySqlCommand("SELECT Email FROM people", db).ExecuteReaderAsync();
+                Assert.True(await reader.ReadAsync());
+                return reader.GetString(0);
+            }).GetAwaiter().GetResult();
+            Assert.Equal("ben@example.org", email);
+        });
+    }
+
+    // A LIKE on a sealed column cannot run in SQL: the reader skips the rows that fail it.
+    [Fact]
+    public void A_like_search_on_a_protected_field_returns_only_the_matching_people()
+    {
+        WithProtectedDatabase((connection, database, keys, recovery) =>
+        {
+            Assert.True(MemberFieldKeyStore.TrySaveRecovery(database, recovery, keys));
+            Insert(connection, "Lee", "lee@example.org");
+            Insert(connection, "Alexander", "alex@example.org");
+            Insert(connection, "Leclerc", null);
+            using var db = new MySqlConnector.MySqlConnection(connection);
+            db.Open();
+            var search = new MySqlConnector.MySqlCommand("SELECT LastName FROM people WHERE LastName LIKE @name ORDER BY PersonId", db);
+            search.Parameters.AddWithValue("@name", "le%");
+            var found = new List<string>();
+            using (var reader = search.ExecuteReader())
+                while (reader.Read()) found.Add(reader.GetString(0));
+            Assert.Equal(new[] { "Lee", "Leclerc" }, found);
         });
     }
 
@@ -588,13 +618,13 @@ public class MemberFieldDatabaseTests
         }
     }
 
-    private static void Insert(string connection, string lastName, string email)
+    private static void Insert(string connection, string lastName, string? email)
     {
         using var db = new MySqlConnector.MySqlConnection(connection);
         db.Open();
         var insert = new MySqlConnector.MySqlCommand("INSERT INTO people (LastName, Email) VALUES (@last, @email)", db);
         insert.Parameters.AddWithValue("@last", lastName);
-        insert.Parameters.AddWithValue("@email", email);
+        insert.Parameters.AddWithValue("@email", (object?)email ?? DBNull.Value);
         insert.ExecuteNonQuery();
     }
 
