@@ -330,8 +330,8 @@ public static class MemberFieldSql
         }
 
         // The SET text ends just before WHERE or at the end of the statement, so the extra
-        // assignments land before any WHERE clause.
-        var replacement = setText.TrimEnd() + ", " + string.Join(", ", extra);
+        // assignments land before any WHERE clause, a space apart from it.
+        var replacement = setText.TrimEnd() + ", " + string.Join(", ", extra) + " ";
         return sql[..match.Groups["set"].Index] + replacement + sql[(match.Groups["set"].Index + match.Groups["set"].Length)..];
     }
 

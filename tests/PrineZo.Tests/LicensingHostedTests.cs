@@ -92,6 +92,14 @@ public class LicensingHostedTests
         Assert.Equal("SELECT PersonID FROM people WHERE bidx_Email = @bidx_Email", select.Sql);
         // The lookup finds the row the insert wrote.
         Assert.Equal(insert.Parameters["@bidx_Email"], select.Parameters["@bidx_Email"]);
+
+        // An update sets the blind index beside the value, still apart from a WHERE on the next line.
+        var update = MemberFieldSql.Rewrite(
+            "UPDATE people\n  SET Email = @email\n  WHERE PersonID = @id",
+            new Dictionary<string, object> { ["@email"] = "ann@example.org", ["@id"] = 7 },
+            schema, Keys);
+        Assert.Equal("UPDATE people\n  SET Email = @email, bidx_Email = @bidx_Email WHERE PersonID = @id", update.Sql);
+        Assert.Equal(insert.Parameters["@bidx_Email"], update.Parameters["@bidx_Email"]);
     }
 
     [Fact]
