@@ -18,12 +18,11 @@ public class AdminTests
         return path;
     }
 
-    [Fact(Skip = "Hangs under Mono on this machine: the run of the stand-in restic script never returns; not yet found why")]
-    public void Restic_runner_passes_arguments_whole_and_the_password_and_bucket_keys_through_the_environment() =>
-        // Off the test's own context: under xunit on Mono an await of a process run there never resumes.
-        Task.Run(PassesArgumentsWhole).GetAwaiter().GetResult();
-
-    private static async Task PassesArgumentsWhole()
+    // Each await leaves the test's thread: the first use of the program's assembly (its module
+    // initializer builds a Windows Forms control) puts a WindowsFormsSynchronizationContext on that
+    // thread, and with no message loop there an await that returns to it never resumes.
+    [Fact]
+    public async Task Restic_runner_passes_arguments_whole_and_the_password_and_bucket_keys_through_the_environment()
     {
         var restic = Script("printf '%s|%s|%s|%s|%s' \"$3\" \"$4\" \"$RESTIC_PASSWORD\" \"$AWS_ACCESS_KEY_ID\" \"$B2_ACCOUNT_ID\"");
         try
@@ -36,7 +35,7 @@ public class AdminTests
                 B2KeyId = "key-id",
                 B2ApplicationKey = "app-key",
                 UseS3 = true,
-            }, CancellationToken.None);
+            }, CancellationToken.None).ConfigureAwait(false);
             Assert.True(s3.Ok);
             Assert.Equal("backup|C:\\Church Data\\my \"copy\".sql|secret|key-id|", s3.StandardOutput);
 
@@ -47,7 +46,7 @@ public class AdminTests
                 Password = "secret",
                 B2KeyId = "key-id",
                 B2ApplicationKey = "app-key",
-            }, CancellationToken.None);
+            }, CancellationToken.None).ConfigureAwait(false);
             Assert.Equal("snapshots|--json|secret||key-id", b2.StandardOutput);
         }
         finally
@@ -62,14 +61,14 @@ public class AdminTests
         var missing = await new ResticProcessRunner().RunAsync(new ResticInvocation
         {
             Executable = Path.Combine(Path.GetTempPath(), "no-such-restic-" + System.Guid.NewGuid().ToString("N")),
-        }, CancellationToken.None);
+        }, CancellationToken.None).ConfigureAwait(false);
         Assert.False(missing.Ok);
         Assert.True(missing.MissingExecutable);
 
         var restic = Script("echo 'Fatal: unable to open config file' >&2\nexit 1");
         try
         {
-            var failed = await new ResticProcessRunner().RunAsync(new ResticInvocation { Executable = restic }, CancellationToken.None);
+            var failed = await new ResticProcessRunner().RunAsync(new ResticInvocation { Executable = restic }, CancellationToken.None).ConfigureAwait(false);
             Assert.False(failed.Ok);
             Assert.False(failed.MissingExecutable);
             Assert.Equal(1, failed.ExitCode);
@@ -105,13 +104,14 @@ public class AdminTests
     }
 
     [Fact]
-    public void Backup_to_a_folder_restores_into_a_new_database_and_a_wrong_password_restores_nothing()
+    public void Backup_to_a_folder_is_logged_restores_into_a_new_database_and_a_wrong_password_restores_nothing()
     {
         string server = RootConnection(string.Empty);
         Sql(server, "DROP DATABASE IF EXISTS admin_backup_src; DROP DATABASE IF EXISTS admin_backup_back; DROP DATABASE IF EXISTS admin_backup_wrong; CREATE DATABASE admin_backup_src");
         string source = RootConnection("admin_backup_src");
         string folder = Path.Combine(Path.GetTempPath(), "admin-backup-" + System.Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
+        var since = System.DateTime.UtcNow.AddSeconds(-1);
         try
         {
             Sql(source, "CREATE TABLE people (id INT PRIMARY KEY, name VARCHAR(40)); INSERT INTO people VALUES (1, 'Ruth O''Neil'), (2, 'Boaz')");
@@ -120,11 +120,13 @@ public class AdminTests
             var saved = Task.Run(() => DatabaseBackupService.BackupAsync(source, "Grace", file, "pw-1234", null, CancellationToken.None, 1000)).GetAwaiter().GetResult();
             Assert.Equal(BackupWorkKind.Saved, saved.Kind);
             Assert.True(File.Exists(file));
+            Assert.Contains(BackupLog.Load(), entry => entry.Utc >= since && entry.Kind == "backup" && entry.Result == "ok" && entry.Detail == Path.GetFileName(file) && entry.Bytes > 0);
 
             var wrong = Task.Run(() => DatabaseBackupService.RestoreAsync(source, "Grace", file, "not-it", true, "admin_backup_wrong",
                 false, null, folder, null, CancellationToken.None)).GetAwaiter().GetResult();
             Assert.Equal(BackupWorkKind.Failed, wrong.Kind);
             Assert.Equal(0, Count(server, "SELECT COUNT(*) FROM information_schema.schemata WHERE schema_name = 'admin_backup_wrong'"));
+            Assert.Contains(BackupLog.Load(), entry => entry.Utc >= since && entry.Kind == "restore" && entry.Result == "failed" && entry.Location == "admin_backup_wrong");
 
             var restored = Task.Run(() => DatabaseBackupService.RestoreAsync(source, "Grace", file, "pw-1234", true, "admin_backup_back",
                 false, null, folder, null, CancellationToken.None)).GetAwaiter().GetResult();
@@ -136,6 +138,147 @@ public class AdminTests
         {
             Sql(server, "DROP DATABASE IF EXISTS admin_backup_src; DROP DATABASE IF EXISTS admin_backup_back; DROP DATABASE IF EXISTS admin_backup_wrong");
             Directory.Delete(folder, true);
+        }
+    }
+
+    // --- Database copies through the real restic program (apt-get install restic) --------------
+
+    [Fact]
+    public async Task Restic_copy_makes_its_local_repository_lists_the_copy_and_puts_the_church_back_after_a_safety_copy()
+    {
+        string restic = ResticLocator.FindInstalled().ExecutablePath;
+        Assert.False(string.IsNullOrEmpty(restic), "restic is not installed");
+        string server = RootConnection(string.Empty);
+        Sql(server, "DROP DATABASE IF EXISTS admin_restic; CREATE DATABASE admin_restic");
+        string church = RootConnection("admin_restic");
+        string folder = Path.Combine(Path.GetTempPath(), "admin-restic-repo-" + System.Guid.NewGuid().ToString("N"));
+        ResticJob Job(string password, string snapshot = "") => new ResticJob
+        {
+            IsAdmin = true, ChurchId = 7, Tag = "daily", Password = password, Executable = restic,
+            ConnectionString = church, SnapshotId = snapshot,
+            Settings = new ResticBackupSettings { UseLocal = true, LocalPath = folder },
+        };
+        try
+        {
+            Sql(church, "CREATE TABLE people (id INT PRIMARY KEY, name VARCHAR(40)); INSERT INTO people VALUES (1, 'Ruth'), (2, 'Boaz')");
+
+            var saved = await ResticBackupService.BackupAsync(Job("pw-restic-1"), CancellationToken.None).ConfigureAwait(false);
+            Assert.True(saved.Ok, saved.Detail);
+            Assert.Equal("local", saved.Places);
+            var listed = await ResticBackupService.ListAsync(Job("pw-restic-1"), CancellationToken.None).ConfigureAwait(false);
+            var copy = Assert.Single(listed.Snapshots);
+            Assert.False((await ResticBackupService.ListAsync(Job("not-it"), CancellationToken.None).ConfigureAwait(false)).Ok);
+
+            Sql(church, "DELETE FROM people WHERE id = 2");
+            var restored = await ResticBackupService.RestoreAsync(Job("pw-restic-1", copy.Id), CancellationToken.None).ConfigureAwait(false);
+            Assert.True(restored.Ok, restored.Detail);
+            Assert.Equal(2, Count(church, "SELECT COUNT(*) FROM people"));
+            Assert.Equal(2, (await ResticBackupService.ListAsync(Job("pw-restic-1"), CancellationToken.None).ConfigureAwait(false)).Snapshots.Count);
+        }
+        finally
+        {
+            Sql(server, "DROP DATABASE IF EXISTS admin_restic");
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        }
+    }
+
+    // --- Backup schedule: when a copy is due, and what the store keeps ----------------------------
+
+    [Fact]
+    public void Backup_schedule_runs_a_missed_slot_once_and_never_when_off_folderless_set_to_never_or_on_another_pc()
+    {
+        var wednesday = new System.DateTime(2026, 12, 16, 9, 0, 0);
+        var daily = new BackupSchedule { Enabled = true, Folder = "/backups", Frequency = "Daily", Hour = 2 };
+        Assert.True(BackupScheduleRules.IsDue(daily, wednesday, null, true));
+        Assert.True(BackupScheduleRules.IsDue(daily, wednesday, new System.DateTime(2026, 12, 15, 2, 5, 0), true));
+        Assert.False(BackupScheduleRules.IsDue(daily, wednesday, new System.DateTime(2026, 12, 16, 2, 5, 0), true));
+        Assert.False(BackupScheduleRules.IsDue(daily, new System.DateTime(2026, 12, 16, 1, 0, 0), new System.DateTime(2026, 12, 15, 2, 5, 0), true));
+        Assert.False(BackupScheduleRules.IsDue(daily, wednesday, null, thisPcShouldRun: false));
+        Assert.False(BackupScheduleRules.IsDue(new BackupSchedule { Enabled = false, Folder = "/backups" }, wednesday, null, true));
+        Assert.False(BackupScheduleRules.IsDue(new BackupSchedule { Enabled = true, Folder = " " }, wednesday, null, true));
+        Assert.False(BackupScheduleRules.IsDue(new BackupSchedule { Enabled = true, Folder = "/backups", Frequency = "never" }, wednesday, null, true));
+
+        // Today's weekly slot has not come yet, so the slot is last week's; a 31st is the 28th.
+        Assert.Equal(new System.DateTime(2026, 12, 9, 10, 0, 0),
+            BackupScheduleRules.SlotStart(new BackupSchedule { Frequency = "weekly", Weekday = 3, Hour = 10 }, wednesday));
+        Assert.Equal(new System.DateTime(2026, 11, 28, 2, 0, 0),
+            BackupScheduleRules.SlotStart(new BackupSchedule { Frequency = "monthly", MonthDay = 31, Hour = 2 }, new System.DateTime(2026, 12, 27, 9, 0, 0)));
+    }
+
+    [Fact]
+    public void Backup_retention_keeps_each_days_newest_copy_the_protected_file_and_always_the_newest()
+    {
+        var files = new (string Path, System.DateTime LocalTime)[]
+        {
+            ("a", new System.DateTime(2026, 12, 13, 15, 47, 0)), ("b", new System.DateTime(2026, 12, 13, 16, 2, 0)),
+            ("c", new System.DateTime(2026, 12, 12, 2, 0, 0)), ("d", new System.DateTime(2026, 12, 11, 2, 0, 0)),
+            ("e", new System.DateTime(2026, 12, 10, 2, 0, 0)), ("f", new System.DateTime(2026, 11, 30, 2, 0, 0)),
+            ("g", new System.DateTime(2026, 10, 31, 2, 0, 0)),
+        };
+        Assert.Equal(new[] { "f", "e", "d", "a" }, BackupRetention.ChooseDeletes(files, 2, 0, 0, alwaysKeepPath: "g"));
+        Assert.Equal(new[] { "g", "f", "e", "d", "c", "a" }, BackupRetention.ChooseDeletes(files, -3, 0, 0, null));
+    }
+
+    [Fact]
+    public void Backup_schedule_store_keeps_usable_values_and_drops_blank_places()
+    {
+        const int churchId = 98761;
+        try
+        {
+            var schedule = new BackupSchedule { Enabled = true, Frequency = " Weekly ", Hour = 30, Minute = -5, MonthDay = 31, Folder = "/backups" };
+            schedule.Locations.Add(new BackupLocation { Path = "  /mnt/usb  ", Enabled = true });
+            schedule.Locations.Add(new BackupLocation { Path = " " });
+            Assert.True(BackupScheduleStore.TrySave(churchId, schedule));
+
+            var read = BackupScheduleStore.Read(churchId);
+            Assert.True(read.Enabled);
+            Assert.Equal("weekly", read.Frequency);
+            Assert.Equal((23, 0, 28), (read.Hour, read.Minute, read.MonthDay));
+            Assert.Equal("/mnt/usb", Assert.Single(read.Locations).Path);
+        }
+        finally
+        {
+            File.Delete(PrineZoDataFolder.NewestExisting(BackupScheduleStore.FileName(churchId)));
+        }
+    }
+
+    // --- Report a Bug: who gets the report, what it hides, and the copy kept when unsent --------
+
+    [Fact]
+    public void Feedback_report_goes_once_to_each_developer_address_hides_secrets_and_is_kept_with_its_pictures_when_unsent()
+    {
+        var developers = new[]
+        {
+            new FeedbackDeveloper { Username = "ann", PersonEmail = "Ann@Church.org" },
+            new FeedbackDeveloper { Username = "ann2", PersonEmail = "ann@church.org" },
+            new FeedbackDeveloper { Username = "bob", PersonEmail = "bob" },
+        };
+        var bug = FeedbackReport.Compose(new FeedbackDraft { Title = " Backup fails with key sk-live-9876 ", Steps = "Click Backup now", Expected = "Saved" },
+            new FeedbackIdentity { ChurchName = "Grace" }, new FeedbackLabels(), developers, new[] { "sk-live-9876" });
+        Assert.Equal(new[] { "Ann@Church.org" }, bug.Recipients);
+        Assert.DoesNotContain("sk-live-9876", bug.Subject + bug.Body);
+        Assert.Contains("Click Backup now", bug.Body);
+        Assert.Equal("bob", FeedbackReport.MissingDeveloperNote(developers));
+
+        var feature = FeedbackReport.Compose(new FeedbackDraft { Kind = FeedbackKind.Feature, Title = "Dark mode", Steps = "not sent" },
+            new FeedbackIdentity(), new FeedbackLabels(), new[] { developers[2] }, null);
+        Assert.Empty(feature.Recipients);
+        Assert.Equal(string.Empty, feature.Steps);
+        Assert.DoesNotContain("not sent", feature.Body);
+
+        string directory = Path.Combine(Path.GetTempPath(), "admin-feedback-" + System.Guid.NewGuid().ToString("N"));
+        string picture = Path.Combine(Path.GetTempPath(), "admin-shot-" + System.Guid.NewGuid().ToString("N") + ".png");
+        File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
+        try
+        {
+            string folder = FeedbackReport.SaveLocal(directory, feature, new[] { picture, "/no/such/shot.png" });
+            Assert.Contains("Dark mode", File.ReadAllText(Path.Combine(folder, "report.txt")));
+            Assert.Equal("screenshot-1.png", Path.GetFileName(Assert.Single(Directory.GetFiles(folder, "screenshot-*"))));
+        }
+        finally
+        {
+            File.Delete(picture);
+            if (Directory.Exists(directory)) Directory.Delete(directory, true);
         }
     }
 
