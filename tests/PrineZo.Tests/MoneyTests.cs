@@ -380,6 +380,43 @@ public class MoneyTests
             Assert.Equal(1100m, db.Load(2026).Lines.Single(l => l.AccountId == supplies).BudgetedAmount);
         }
     }
+
+    [Fact]
+    public void Accountant_export_gives_a_row_per_fund_line_and_leaves_a_refunded_gift_out_of_the_totals()
+    {
+        using (MariaScratch.Use("r5_money_accountant"))
+        {
+            OfferingDatabase db = OfferingDatabase.Instance;
+            db.EnsureSchema();
+            db.EnsureGivingFeatureTables();
+            int general = db.SaveFund(0, "Youth Camp", true, out string error);
+            Assert.True(general > 0, error);
+            int roof = db.SaveFund(0, "Roof", true, out error);
+            DateTime sunday = new DateTime(2026, 12, 13);
+            var split = new List<OfferingDatabase.OfferingAllocationWrite>
+            {
+                new OfferingDatabase.OfferingAllocationWrite { FundId = general, Amount = 60m },
+                new OfferingDatabase.OfferingAllocationWrite { FundId = roof, Amount = 40m },
+            };
+            Assert.True(db.SaveGift(sunday, OfferingDatabase.GiftTypeCheck, null, "Carl Dunn", split, null, "1042", 1, out error) > 0, error);
+            var paid = new StripeGivingEvent
+            {
+                EventId = "evt_1", EventType = "payment_intent.succeeded", Action = "record", PaymentIntentId = "pi_1",
+                Currency = "usd", AmountDollars = 50m, GiverName = "Ann Lee", FundId = general,
+                GiftDateUtc = new DateTime(2026, 12, 13, 15, 0, 0, DateTimeKind.Utc),
+            };
+            Assert.True(db.ApplyStripeEvent(paid).Applied);
+            var refund = new StripeGivingEvent { EventId = "evt_2", Action = "refund", PaymentIntentId = "pi_1", AmountDollars = 50m, Status = OfferingDatabase.GiftStatusRefunded };
+            Assert.True(db.ApplyStripeEvent(refund).Applied);
+
+            List<GivingExportRow> rows = GivingAccountantExport.RowsFrom(db.GetGiftsForRange(sunday.AddDays(-1), sunday.AddDays(1)));
+            Assert.Equal(new[] { "1042", "1042", "pi_1" }, rows.Select(row => row.Reference).OrderBy(reference => reference));
+            var totals = GivingAccountantExport.Totals(rows);
+            Assert.Equal(new[] { ("Roof", 40m), ("Youth Camp", 60m) }, totals.Funds.Select(fund => (fund.Key, fund.Value)).OrderBy(fund => fund.Key));
+            string csv = GivingAccountantExport.BuildCsv(rows);
+            Assert.Contains("2026-12-13,Check,Carl Dunn,,Roof,40.00", csv);
+        }
+    }
 }
 
 // A scratch MariaDB database on this machine (root over the local socket), made empty for one test,
