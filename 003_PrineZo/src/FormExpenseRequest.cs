@@ -203,6 +203,13 @@ public class FormExpenseRequest : Form
         if (_personId > 0)
         {
             _payee.KeepPersonId(_personId);
+            // A payee still in People is shown as that chosen person, so leaving the name boxes
+            // does not open the Matches list over the date and amount as if the name were typed.
+            PeopleDatabase.Person payee = PeopleDatabase.Instance.GetPersonById(_personId, false);
+            if (payee.PersonId == _personId)
+            {
+                _payee.ShowPerson(payee);
+            }
         }
         DateTimePickerExpense.Value = _existing.RequestDate.Date;
         TextBoxAmount.Text = _existing.Amount.ToString("0.00", CultureInfo.InvariantCulture);
