@@ -178,6 +178,12 @@ namespace PrineZo {
             if (!this.IsDisposed) {
                 this.Close();
             }
+
+            // Under Mono the sign-in's ShowDialog disables every open form, this one too, and a
+            // disabled form ignores Close; ending this thread's message loop takes it down.
+            if (!this.IsDisposed) {
+                Application.ExitThread();
+            }
         }
 
         protected override void OnShown(SystemEvents e) {
