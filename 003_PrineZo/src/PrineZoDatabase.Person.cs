@@ -420,12 +420,14 @@ namespace PrineZo
             // Without a people table there is nothing to match against. The job is not recorded in
             // that case, so it runs again once people exists.
             if (!TableExists("people")) return unlinked;
+            // The people table (DEFAULT CHARSET only) and this table (the database default) can differ
+            // in collation, so each name comparison names one collation, as ReservationsDatabase does.
             // Links a row only when exactly one person has that trimmed, case-insensitive first
             // and last name, so MIN(PersonId) is that single person. Names shared by two or more
             // people stay unlinked instead of being guessed.
             string backfillSql =
                 "UPDATE " + tableName + " t INNER JOIN (SELECT MIN(PersonId) AS PersonId, LOWER(TRIM(FirstName)) AS fn, LOWER(TRIM(LastName)) AS ln FROM people GROUP BY LOWER(TRIM(FirstName)), LOWER(TRIM(LastName)) HAVING COUNT(*) = 1) u " +
-                "ON LOWER(TRIM(t." + firstColumn + ")) = u.fn AND LOWER(TRIM(t." + lastColumn + ")) = u.ln " +
+                "ON LOWER(TRIM(t." + firstColumn + ")) = u.fn COLLATE utf8mb4_unicode_ci AND LOWER(TRIM(t." + lastColumn + ")) = u.ln COLLATE utf8mb4_unicode_ci " +
                 "SET t." + personColumn + " = u.PersonId WHERE t." + personColumn + " IS NULL OR t." + personColumn + " = 0";
             using (MySqlCommand command = new(backfillSql, MelronorConnection)) command.ExecuteNonQuery();
             // The name_count subquery tells "no match" (0) apart from "ambiguous" (more than 1). A
@@ -433,7 +435,7 @@ namespace PrineZo
             // reported as having no person.
             string unlinkedSql =
                 "SELECT t." + idColumn + ", t." + firstColumn + ", t." + lastColumn + ", " +
-                "(SELECT COUNT(*) FROM people p WHERE LOWER(TRIM(p.FirstName)) = LOWER(TRIM(t." + firstColumn + ")) AND LOWER(TRIM(p.LastName)) = LOWER(TRIM(t." + lastColumn + "))) AS name_count " +
+                "(SELECT COUNT(*) FROM people p WHERE LOWER(TRIM(p.FirstName)) = LOWER(TRIM(t." + firstColumn + ")) COLLATE utf8mb4_unicode_ci AND LOWER(TRIM(p.LastName)) = LOWER(TRIM(t." + lastColumn + ")) COLLATE utf8mb4_unicode_ci) AS name_count " +
                 "FROM " + tableName + " t WHERE t." + personColumn + " IS NULL OR t." + personColumn + " = 0";
             using (MySqlCommand command = new(unlinkedSql, MelronorConnection))
             using (MySqlDataReader reader = command.ExecuteReader())

@@ -281,7 +281,7 @@ namespace PrineZo
                     CREATE TABLE IF NOT EXISTS facility_reservation_audit (
                         audit_id INT AUTO_INCREMENT PRIMARY KEY,
                         reservation_id INT NOT NULL,
-                        action ENUM('Created','Updated','Approved','Rejected','Cancelled','CalendarSynced','CalendarSyncFailed') NOT NULL,
+                        action ENUM('Created','Updated','Approved','Rejected','Cancelled','CalendarSynced','CalendarSyncFailed','CalendarSkipped') NOT NULL,
                         actor_user_id INT NULL,
                         note TEXT NULL,
                         created_at DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
@@ -297,6 +297,12 @@ namespace PrineZo
                 EnsureReservationColumn("show_on_public_calendar", "TINYINT(1) NOT NULL DEFAULT 0");
                 EnsureReservationColumn("public_google_event_id", "VARCHAR(255) NULL");
                 EnsureReservationColumn("public_google_event_link", "VARCHAR(500) NULL");
+                // Approving with the public calendar off records 'CalendarSkipped'; a history table
+                // made before that action was listed gets it added here.
+                using (MySqlCommand command = new MySqlCommand("SELECT COLUMN_TYPE FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'facility_reservation_audit' AND COLUMN_NAME = 'action';", MelronorConnection))
+                    if (!(command.ExecuteScalar()?.ToString() ?? "CalendarSkipped").Contains("CalendarSkipped"))
+                        using (MySqlCommand alter = new MySqlCommand("ALTER TABLE facility_reservation_audit MODIFY action ENUM('Created','Updated','Approved','Rejected','Cancelled','CalendarSynced','CalendarSyncFailed','CalendarSkipped') NOT NULL;", MelronorConnection))
+                            alter.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
@@ -698,7 +704,7 @@ namespace PrineZo
 
         /// <summary>Records a new entry in the reservation's audit history.</summary>
         /// <param name="reservationId">Reservation this entry applies to.</param>
-        /// <param name="action">One of Created, Updated, Approved, Rejected, Cancelled, CalendarSynced, CalendarSyncFailed.</param>
+        /// <param name="action">One of Created, Updated, Approved, Rejected, Cancelled, CalendarSynced, CalendarSyncFailed, CalendarSkipped.</param>
         /// <param name="actorUserId">The user who took the action, or null for a system action.</param>
         /// <param name="note">Optional detail (e.g. the calendar sync error, or the reject reason).</param>
         public void AddAudit(int reservationId, string action, int? actorUserId, string note)
