@@ -353,6 +353,102 @@ public class CalendarDatabaseTests
     }
 
     [Fact]
+    public void Birthday_backfill_links_names_across_the_people_and_birthdays_collations_of_a_unicode_church_database()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_person_link");
+        try
+        {
+            // The program's local setup makes the church database utf8mb4_unicode_ci, while the
+            // people table names only its character set and so gets that set's own collation.
+            Run(connection, "ALTER DATABASE `prinezo_test_calendar_person_link` COLLATE utf8mb4_unicode_ci");
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                FamilyDatabase.Instance.CreateFamiliesTableWithoutHeadFk();
+                PeopleDatabase.Instance.CreatePeopleTable();
+                Run(connection, "INSERT INTO families (FamilyName) VALUES ('Abernathy')");
+                Run(connection, "INSERT INTO people (FamilyId, FirstName, LastName) VALUES (1, 'Ruth', 'Abernathy'), (1, 'Tom', 'Abernathy')");
+                // The birthdays table as PrineZoDatabase.CreateBirthdaysTable makes it, with rows
+                // already in it before the first link job runs. Every row finds its person, so no
+                // "unlinked" prompt waits for a click.
+                Run(connection, "CREATE TABLE birthdays (id INT AUTO_INCREMENT PRIMARY KEY, first_name VARCHAR(255), last_name VARCHAR(255), birth_date DATETIME, include_in_calendar BOOLEAN)");
+                Run(connection, "INSERT INTO birthdays (first_name, last_name) VALUES (' ruth', 'ABERNATHY'), ('Tom', 'Abernathy')");
+                Assert.NotEqual(Scalar(connection, "SELECT TABLE_COLLATION FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'people'"),
+                    Scalar(connection, "SELECT TABLE_COLLATION FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'birthdays'"));
+
+                // A fresh instance, so no earlier test's "already linked" flag stands in the way.
+                new PrineZoDatabase().EnsureBirthdayPersonLink();
+
+                Assert.Equal("1", Scalar(connection, "SELECT COUNT(*) FROM schema_once WHERE job_name = 'birthdays_person_id'"));
+                Assert.Equal("1,2", Scalar(connection, "SELECT GROUP_CONCAT(person_id ORDER BY id) FROM birthdays"));
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
+
+    [Fact]
+    public void Approving_a_room_request_without_the_public_calendar_is_recorded_even_in_an_older_history_table()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_reservation");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                var reservations = new ReservationsDatabase();
+                reservations.CreateReservationTables();
+                // A history table made before approval recorded a skipped calendar step.
+                Run(connection, "ALTER TABLE facility_reservation_audit MODIFY action ENUM('Created','Updated','Approved','Rejected','Cancelled','CalendarSynced','CalendarSyncFailed') NOT NULL");
+                reservations.CreateReservationTables();
+                Assert.Contains("'CalendarSkipped'", Scalar(connection, "SELECT COLUMN_TYPE FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'facility_reservation_audit' AND COLUMN_NAME = 'action'"));
+
+                Run(connection, "INSERT INTO families (FamilyName) VALUES ('Office')");
+                Run(connection, "INSERT INTO people (FamilyId, FirstName, LastName) VALUES (1, 'Office', 'Admin')");
+                Run(connection, "INSERT INTO users (person_id, username, password_salted_hash) VALUES (1, 'office.admin', 'x')");
+                Run(connection, "INSERT INTO facilities (facility_name) VALUES ('Annex')");
+                Security.UserContext.Set(new Security.CurrentUser(1, 1, "office.admin", null, "Administrator", true, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>()));
+                try
+                {
+                    var request = new ReservationsDatabase.FacilityReservation
+                    {
+                        Title = "Youth Lock-in", StartDateTime = new DateTime(2027, 3, 5, 18, 0, 0), EndDateTime = new DateTime(2027, 3, 5, 22, 0, 0),
+                        RequestedByPersonId = 1, ContactName = "Office Admin",
+                        Spaces = new List<ReservationsDatabase.FacilityReservationSpace> { new ReservationsDatabase.FacilityReservationSpace { FacilityId = 1 } },
+                    };
+                    var saved = FacilityReservationWorkflow.SaveAsync(request, new ReservationsDatabase.FacilityReservation(), true, false).GetAwaiter().GetResult();
+                    Assert.True(saved.Result == FacilityReservationWorkflow.SaveResult.Saved, saved.Message);
+                    Assert.Equal("Youth Lock-in", reservations.GetByStatus("Approved").Single().Title);
+                    Assert.Equal("Created,CalendarSkipped", Scalar(connection, "SELECT GROUP_CONCAT(action ORDER BY audit_id) FROM facility_reservation_audit"));
+                }
+                finally
+                {
+                    Security.UserContext.Clear();
+                }
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
+
+    private static void Run(string connection, string sql)
+    {
+        using var open = new MySqlConnector.MySqlConnection(connection);
+        open.Open();
+        new MySqlConnector.MySqlCommand(sql, open).ExecuteNonQuery();
+    }
+
+    private static string Scalar(string connection, string sql)
+    {
+        using var open = new MySqlConnector.MySqlConnection(connection);
+        open.Open();
+        return Convert.ToString(new MySqlConnector.MySqlCommand(sql, open).ExecuteScalar()) ?? string.Empty;
+    }
+
+    [Fact]
     public void Every_year_plan_check_and_result_has_words_of_its_own_for_the_screen()
     {
         var failing = new[]
