@@ -434,6 +434,38 @@ public class CalendarDatabaseTests
         }
     }
 
+    [Fact]
+    public void Serving_schedule_keeps_one_role_per_name_lists_the_slot_and_its_server_and_refuses_a_blank_role()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_serving");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                Run(connection, "INSERT INTO families (FamilyName) VALUES ('Abernathy')");
+                Run(connection, "INSERT INTO people (FamilyId, FirstName, LastName) VALUES (1, 'Ruth', 'Abernathy')");
+                var serving = ServingDatabase.Instance;
+                Assert.Equal(0, serving.AddRole("   "));
+                int usher = serving.AddRole("Usher");
+                Assert.True(usher > 0);
+                Assert.Equal(usher, serving.AddRole(" Usher "));
+                Assert.True(serving.AddRole("Greeter") > usher);
+
+                DateTime sunday = DateTime.Today.AddDays(7);
+                int slot = serving.AddSlot(usher, sunday, "9:00 AM", " ", null);
+                Assert.True(slot > 0);
+                Assert.True(serving.AssignPerson(slot, 1));
+                Assert.Equal(sunday.ToString("yyyy-MM-dd") + " 9:00 AM  Usher", serving.ListUpcomingSlots().Single(s => s.SlotId == slot).ToString());
+                Assert.Equal("Ruth Abernathy: Pending", serving.ListAssignments(slot).Single().ToString());
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
+
     private static void Run(string connection, string sql)
     {
         using var open = new MySqlConnector.MySqlConnection(connection);
