@@ -210,6 +210,8 @@ namespace PdfiumViewer
                 if (_page <= _last && _page < _document.PageCount)
                 {
                     RectangleF area = e.PageSettings.PrintableArea;
+                    // Mono leaves the printable area empty; the whole page stands in for it.
+                    if (area.Width <= 0 || area.Height <= 0) area = e.PageBounds;
                     using (Image image = _document.Render(_page, 150f, 150f, PdfRenderFlags.Annotations | PdfRenderFlags.ForPrinting))
                     {
                         float scale = Math.Min(area.Width / image.Width, area.Height / image.Height);
