@@ -63,7 +63,7 @@ namespace PrineZo
         {
             TextBoxChurchName.Text = _model.ChurchName;
             TextBoxShortName.Text = _model.ShortName;
-            ComboBoxTimeZone.SelectedIndex = ComboBoxTimeZone.Items.IndexOf(_model.TimeZoneId);
+            ComboBoxTimeZone.SelectedIndex = ZoneIndex(ComboBoxTimeZone, _model.TimeZoneId);
             TextBoxFolder.Text = _model.FolderName;
             TextBoxWelcome.Text = _model.WelcomeSpeech;
             TextBoxVisitor.Text = _model.VisitorLabelWelcome;
@@ -139,11 +139,21 @@ namespace PrineZo
             if (index < 0 || index >= _model.Campuses.Count) return;
             ChurchCampus campus = _model.Campuses[index];
             TextBoxCampusName.Text = campus.Name;
-            ComboBoxCampusZone.SelectedIndex = ComboBoxCampusZone.Items.IndexOf(campus.TimeZoneId);
+            ComboBoxCampusZone.SelectedIndex = ZoneIndex(ComboBoxCampusZone, campus.TimeZoneId);
             TextBoxCampusState.Text = campus.StateProvince;
             TextBoxCampusPostal.Text = campus.PostalCode;
             TextBoxCampusCountry.Text = campus.Country;
             CheckBoxCampusPrimary.Checked = campus.IsPrimary;
+        }
+
+        /// <summary>The zone's place in the list, also when it was saved under its Windows or IANA
+        /// name and this machine lists the other.</summary>
+        private static int ZoneIndex(ComboBox box, string id)
+        {
+            int index = box.Items.IndexOf(id);
+            if (index < 0 && TimeZoneInfo.TryConvertWindowsIdToIanaId(id ?? string.Empty, out string iana)) index = box.Items.IndexOf(iana);
+            if (index < 0 && TimeZoneInfo.TryConvertIanaIdToWindowsId(id ?? string.Empty, out string windows)) index = box.Items.IndexOf(windows);
+            return index;
         }
 
         private ChurchCampus CampusFromBoxes()
