@@ -17,7 +17,7 @@ namespace PrineZo
     /// </summary>
     public class SecondSignInDatabase : PrineZoDatabase
     {
-        private const string StateTable = "second_sign_in";
+        private const string StateTable = "user_second_step";
         private const string RecoveryTable = "second_sign_in_recovery";
 
         /// <summary>The church second-step secret made by the last <see cref="SaveEnrollment"/>, to be shown once; else empty.</summary>
@@ -38,13 +38,13 @@ namespace PrineZo
             try
             {
                 TryEnsureTable(new MySqlCommand(@"
-                    CREATE TABLE IF NOT EXISTS second_sign_in (
+                    CREATE TABLE IF NOT EXISTS user_second_step (
                         user_id INT NOT NULL PRIMARY KEY,
                         totp_secret TEXT NULL,
                         totp_confirmed TINYINT(1) NOT NULL DEFAULT 0,
                         sms_enabled TINYINT(1) NOT NULL DEFAULT 0,
                         email_enabled TINYINT(1) NOT NULL DEFAULT 0,
-                        grace_started DATETIME NULL,
+                        grace_started_at DATETIME NULL,
                         day7_sent TINYINT(1) NOT NULL DEFAULT 0,
                         day12_sent TINYINT(1) NOT NULL DEFAULT 0,
                         text_hash VARCHAR(64) NOT NULL DEFAULT '',
@@ -124,7 +124,7 @@ namespace PrineZo
                     }
                 }
 
-                using (var row = new MySqlCommand("SELECT * FROM second_sign_in WHERE user_id = @user LIMIT 1;", MelronorConnection))
+                using (var row = new MySqlCommand("SELECT * FROM user_second_step WHERE user_id = @user LIMIT 1;", MelronorConnection))
                 {
                     row.Parameters.AddWithValue("@user", userId);
                     using (MySqlDataReader reader = row.ExecuteReader())
@@ -157,7 +157,7 @@ namespace PrineZo
                             Secret = secret,
                             SmsEnabled = Flag(reader, "sms_enabled"),
                             EmailEnabled = Flag(reader, "email_enabled"),
-                            GraceStarted = Date(reader, "grace_started"),
+                            GraceStarted = Date(reader, "grace_started_at"),
                             Day7Sent = Flag(reader, "day7_sent"),
                             Day12Sent = Flag(reader, "day12_sent"),
                             Email = email,
@@ -220,7 +220,7 @@ namespace PrineZo
             {
                 transaction = MelronorConnection.BeginTransaction();
                 using (var save = new MySqlCommand(@"
-                    INSERT INTO second_sign_in (user_id, totp_secret, totp_confirmed, sms_enabled, email_enabled)
+                    INSERT INTO user_second_step (user_id, totp_secret, totp_confirmed, sms_enabled, email_enabled)
                     VALUES (@user, @secret, 1, @sms, @mail)
                     ON DUPLICATE KEY UPDATE totp_secret = @secret, totp_confirmed = 1, sms_enabled = @sms, email_enabled = @mail;",
                     MelronorConnection, transaction))
@@ -269,8 +269,8 @@ namespace PrineZo
         /// <summary>The grace period for setting up the step starts now, once.</summary>
         public void StartGrace(int userId)
         {
-            Execute(@"INSERT INTO second_sign_in (user_id, grace_started) VALUES (@user, @now)
-                      ON DUPLICATE KEY UPDATE grace_started = IFNULL(grace_started, @now);",
+            Execute(@"INSERT INTO user_second_step (user_id, grace_started_at) VALUES (@user, @now)
+                      ON DUPLICATE KEY UPDATE grace_started_at = IFNULL(grace_started_at, @now);",
                 userId, command => command.Parameters.AddWithValue("@now", DateTime.Now));
         }
 
@@ -290,8 +290,8 @@ namespace PrineZo
         public void ConsumeOneTime(int userId, string kind)
         {
             string sql = string.Equals(kind, "email", StringComparison.Ordinal)
-                ? "UPDATE second_sign_in SET email_hash = '', email_expires_utc = NULL WHERE user_id = @user;"
-                : "UPDATE second_sign_in SET text_hash = '', text_expires_utc = NULL WHERE user_id = @user;";
+                ? "UPDATE user_second_step SET email_hash = '', email_expires_utc = NULL WHERE user_id = @user;"
+                : "UPDATE user_second_step SET text_hash = '', text_expires_utc = NULL WHERE user_id = @user;";
             Execute(sql, userId, null);
         }
 
@@ -314,7 +314,7 @@ namespace PrineZo
             }
             string code = OneTimeSignInCode.Create();
             DateTime expires = DateTime.UtcNow.AddMinutes(SecondSignInPolicy.CodeMinutes);
-            if (!Execute(@"INSERT INTO second_sign_in (user_id, text_hash, text_expires_utc) VALUES (@user, @hash, @expires)
+            if (!Execute(@"INSERT INTO user_second_step (user_id, text_hash, text_expires_utc) VALUES (@user, @hash, @expires)
                            ON DUPLICATE KEY UPDATE text_hash = @hash, text_expires_utc = @expires;",
                     userId, command =>
                     {
@@ -341,7 +341,7 @@ namespace PrineZo
             }
             try
             {
-                using (var read = new MySqlCommand("SELECT trusted_hash, trusted_until_utc FROM second_sign_in WHERE user_id = @user LIMIT 1;", MelronorConnection))
+                using (var read = new MySqlCommand("SELECT trusted_hash, trusted_until_utc FROM user_second_step WHERE user_id = @user LIMIT 1;", MelronorConnection))
                 {
                     read.Parameters.AddWithValue("@user", userId);
                     using (MySqlDataReader reader = read.ExecuteReader())
@@ -380,7 +380,7 @@ namespace PrineZo
             {
                 return;
             }
-            Execute(@"INSERT INTO second_sign_in (user_id, trusted_hash, trusted_until_utc) VALUES (@user, @hash, @until)
+            Execute(@"INSERT INTO user_second_step (user_id, trusted_hash, trusted_until_utc) VALUES (@user, @hash, @until)
                       ON DUPLICATE KEY UPDATE trusted_hash = @hash, trusted_until_utc = @until;",
                 userId, command =>
                 {
@@ -392,7 +392,7 @@ namespace PrineZo
         public void ForgetThisPc(int userId)
         {
             TrustedDeviceFile.Clear();
-            Execute("UPDATE second_sign_in SET trusted_hash = '', trusted_until_utc = NULL WHERE user_id = @user;", userId, null);
+            Execute("UPDATE user_second_step SET trusted_hash = '', trusted_until_utc = NULL WHERE user_id = @user;", userId, null);
         }
 
         /// <summary>Active users who may manage users: an admin role, or a role with UserManagement on.</summary>
@@ -440,16 +440,16 @@ namespace PrineZo
             {
                 int graceDays = SignInSecurityDatabase.Load().GraceDays;
                 using (var read = new MySqlCommand(@"
-                    SELECT s.user_id, s.grace_started, s.day7_sent, s.day12_sent, IFNULL(p.Email, '') AS email
-                    FROM second_sign_in s
+                    SELECT s.user_id, s.grace_started_at, s.day7_sent, s.day12_sent, IFNULL(p.Email, '') AS email
+                    FROM user_second_step s
                     JOIN users u ON u.user_id = s.user_id
                     LEFT JOIN people p ON p.PersonId = u.person_id
-                    WHERE s.grace_started IS NOT NULL AND s.totp_confirmed = 0 AND u.is_active = TRUE;", MelronorConnection))
+                    WHERE s.grace_started_at IS NOT NULL AND s.totp_confirmed = 0 AND u.is_active = TRUE;", MelronorConnection))
                 using (MySqlDataReader reader = read.ExecuteReader())
                 {
                     while (reader.Read())
                     {
-                        int day = SecondSignInPolicy.DueReminderDay(reader.GetDateTime("grace_started"), now,
+                        int day = SecondSignInPolicy.DueReminderDay(reader.GetDateTime("grace_started_at"), now,
                             Flag(reader, "day7_sent"), Flag(reader, "day12_sent"), graceDays);
                         if (day > 0)
                         {
@@ -473,7 +473,7 @@ namespace PrineZo
         {
             string column = day == SecondSignInPolicy.SecondReminderDay ? "day12_sent" : "day7_sent";
             // The column is one of two fixed names.
-            Execute("UPDATE second_sign_in SET " + column + " = 1 WHERE user_id = @user;", userId, null);
+            Execute("UPDATE user_second_step SET " + column + " = 1 WHERE user_id = @user;", userId, null);
         }
 
         private byte[] ChurchKey()
