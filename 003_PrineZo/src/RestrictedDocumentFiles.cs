@@ -48,7 +48,7 @@ namespace PrineZo {
 				// negative index shows page 0.
 				var index = Math.Clamp(pageIndex, 0, pageCount - 1);
 				// 850 by 1100 pixels keeps the 8.5 by 11 letter ratio.
-				using var rendered = document.Render(index, 850, 1100, PdfRenderFlags.Annotations);
+				using var rendered = document.Render(index, 850, 1100, 96f, 96f, PdfRenderFlags.Annotations);
 				// Copied so the image outlives the rendered page and the document disposed below.
 				var bitmap = new Bitmap(rendered);
 				if (!string.IsNullOrWhiteSpace(watermark)) PaintWatermark(bitmap, watermark.Trim());
@@ -91,7 +91,7 @@ namespace PrineZo {
 					for (var index = 0; index < document.PageCount; index++) {
 						// Each page becomes a watermarked image, so the exported copy has no text
 						// apart from the stamp.
-						using var rendered = document.Render(index, 850, 1100, PdfRenderFlags.Annotations);
+						using var rendered = document.Render(index, 850, 1100, 96f, 96f, PdfRenderFlags.Annotations);
 						using var drawing = new Bitmap(rendered);
 						PaintWatermark(drawing, line.Trim());
 						using var png = new MemoryStream();

@@ -36,4 +36,20 @@ public class ReportPdfTests
             File.Delete(path);
         }
     }
+
+    // The restricted viewer draws a letter page at 850 by 1100 pixels with the viewer's name across it.
+    [Fact]
+    public void Restricted_document_page_is_drawn_at_letter_shape_with_its_watermark()
+    {
+        byte[] pdf = RestrictedDocumentFiles.SamplePage("Legal memo", "Kept for the trustees.");
+        Assert.True(RestrictedDocumentFiles.TryRender(pdf, 5, "Viewed by admin", out Bitmap image, out int pages));
+        using (image)
+        {
+            Assert.Equal(1, pages);
+            Assert.Equal(new Size(850, 1100), image.Size);
+        }
+        Assert.True(RestrictedDocumentFiles.TryStamp(pdf, "Exported by admin", out byte[] stamped));
+        using var copy = PdfiumViewer.PdfDocument.Load(new MemoryStream(stamped));
+        Assert.Equal(1, copy.PageCount);
+    }
 }

@@ -1133,7 +1133,7 @@ Close returns to the main menu.";
 
                 // Renders at 850×1100 pixels, the 8.5:11 shape of a letter page, so the Zoom
                 // picture box fits it without distortion.
-                Image page = document.Render(renderIndex, 850, 1100, PdfRenderFlags.Annotations);
+                Image page = document.Render(renderIndex, 850, 1100, 96f, 96f, PdfRenderFlags.Annotations);
                 if (page == null)
                 {
                     ClearPdfPreviewImage();
