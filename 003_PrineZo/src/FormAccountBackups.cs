@@ -11,6 +11,7 @@ namespace PrineZo
         private System.ComponentModel.IContainer components;
         private AccountBackupsView ViewBackups;
         private RockBottomBar BottomBar;
+        private RockPillButton ButtonSchedule;
         private RockPillButton ButtonClose;
 
         public FormAccountBackups()
@@ -28,6 +29,14 @@ namespace PrineZo
             Close();
         }
 
+        // The church backup's schedule, folders and keep counts in one window; the view shows
+        // what it saved.
+        private void ButtonSchedule_Click(object sender, EventArgs e)
+        {
+            using var form = new FormBackupSchedule();
+            if (OwnedDialog.Show(this, form) == DialogResult.OK) ViewBackups.Reload();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)
@@ -41,6 +50,7 @@ namespace PrineZo
         {
             ViewBackups = new AccountBackupsView();
             BottomBar = new RockBottomBar();
+            ButtonSchedule = new RockPillButton();
             ButtonClose = new RockPillButton();
             BottomBar.SuspendLayout();
             SuspendLayout();
@@ -54,10 +64,23 @@ namespace PrineZo
             // BottomBar
             //
             BottomBar.BackColor = Color.FromArgb(15, 37, 71);
+            BottomBar.Controls.Add(ButtonSchedule);
             BottomBar.Controls.Add(ButtonClose);
             BottomBar.Location = new Point(0, 640);
             BottomBar.Name = "BottomBar";
             BottomBar.Size = new Size(1040, 80);
+            //
+            // ButtonSchedule
+            //
+            ButtonSchedule.AutoSize = false;
+            ButtonSchedule.CenterText = true;
+            ButtonSchedule.Font = new Font("Segoe UI Semibold", 14F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            ButtonSchedule.IsLight = true;
+            ButtonSchedule.Location = new Point(616, 16);
+            ButtonSchedule.Name = "ButtonSchedule";
+            ButtonSchedule.Size = new Size(240, 48);
+            ButtonSchedule.Text = Strings.BackupSchedule_Form_Text;
+            ButtonSchedule.Click += new EventHandler(ButtonSchedule_Click);
             //
             // ButtonClose
             //
