@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using MySqlConnector;
 using PrineZo.Security;
 using PrineZo.UI;
 
@@ -275,7 +274,7 @@ namespace PrineZo
             // database only the church data is put back, and the one in use is left as it is.
             string scope = intoNew ? "church" : BackupTags.Contains(string.Join(",", copy.Tags));
             Func<string, CancellationToken, Task<BackupWorkResult>> apply = intoNew
-                ? (sql, token) => ApplyIntoNewAsync(connection, newName, sql, token)
+                ? (sql, token) => ResticBackupService.ApplyIntoNewDatabaseAsync(connection, newName, sql, token)
                 : null;
             string tag = string.Format(CultureInfo.CurrentCulture, Strings.Get("ResticBackups_SafetyTag"), DateTime.Now.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture));
             ResticJob job = Job(password, copy.Id, tag, scope, apply);
@@ -414,25 +413,6 @@ namespace PrineZo
                 HostedApiKey = hosted ? HostedDatabaseSettings.Read()?.ApiKey ?? string.Empty : string.Empty,
                 ApplyDump = apply,
             };
-        }
-
-        /// <summary>Puts a copy's database into a new database beside the one in use, on the same server and account.</summary>
-        private static async Task<BackupWorkResult> ApplyIntoNewAsync(string connection, string name, string sqlPath, CancellationToken token)
-        {
-            try
-            {
-                using (MySqlConnection server = TestRun.OpenConnection(connection))
-                {
-                    await server.OpenAsync(token).ConfigureAwait(false);
-                    await ChurchSqlDump.CreateDatabaseAsync(server, name, token).ConfigureAwait(false);
-                }
-            }
-            catch (Exception ex) when (ex is MySqlException || ex is DatabasePrivilegeException)
-            {
-                return BackupWorkResult.Make(BackupWorkKind.Failed, BackupPrivacy.PublicError(ex), null, null);
-            }
-            var target = new MySqlConnectionStringBuilder(connection) { Database = name };
-            return await DatabaseBackupService.ApplyDumpFileAsync(target.ConnectionString, sqlPath, false, null, null, token).ConfigureAwait(false);
         }
 
         private async Task<ResticWorkResult> RunAsync(Func<CancellationToken, Task<ResticWorkResult>> work)

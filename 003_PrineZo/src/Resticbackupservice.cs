@@ -387,6 +387,28 @@ namespace PrineZo
             }
         }
 
+        /// <summary>
+        /// The ApplyDump of a restore into a new database: it is made beside the one in use, on
+        /// the same server and account, and the copy's database is put into it.
+        /// </summary>
+        public static async Task<BackupWorkResult> ApplyIntoNewDatabaseAsync(string connectionString, string name, string sqlPath, CancellationToken cancellationToken)
+        {
+            try
+            {
+                using (var server = TestRun.OpenConnection(connectionString))
+                {
+                    await server.OpenAsync(cancellationToken).ConfigureAwait(false);
+                    await ChurchSqlDump.CreateDatabaseAsync(server, name, cancellationToken).ConfigureAwait(false);
+                }
+            }
+            catch (Exception ex) when (ex is MySqlConnector.MySqlException || ex is DatabasePrivilegeException)
+            {
+                return BackupWorkResult.Make(BackupWorkKind.Failed, BackupPrivacy.PublicError(ex), null, null);
+            }
+            var target = new MySqlConnector.MySqlConnectionStringBuilder(connectionString) { Database = name };
+            return await DatabaseBackupService.ApplyDumpFileAsync(target.ConnectionString, sqlPath, false, null, null, cancellationToken).ConfigureAwait(false);
+        }
+
         private static async Task<string> BackupPlaceAsync(ResticJob job, ResticDestination place, string sqlPath, string tag, CancellationToken cancellationToken)
         {
             await ConnectNetworkAsync(job, place).ConfigureAwait(false);

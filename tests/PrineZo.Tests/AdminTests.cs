@@ -182,6 +182,58 @@ public class AdminTests
         }
     }
 
+    // The Database copies window's path: its saved places, two copies, one exported, put back into
+    // a new database and deleted.
+    [Fact]
+    public async Task Restic_copies_from_saved_places_export_restore_into_a_new_database_and_delete_one()
+    {
+        string restic = ResticLocator.FindInstalled().ExecutablePath;
+        Assert.False(string.IsNullOrEmpty(restic), "restic is not installed");
+        string server = RootConnection(string.Empty);
+        Sql(server, "DROP DATABASE IF EXISTS admin_copies; DROP DATABASE IF EXISTS admin_copies_new; CREATE DATABASE admin_copies");
+        string church = RootConnection("admin_copies");
+        string folder = Path.Combine(Path.GetTempPath(), "admin-copies-repo-" + System.Guid.NewGuid().ToString("N"));
+        Assert.True(ResticBackupSettingsStore.TrySave(9071, new ResticBackupSettings { UseLocal = true, LocalPath = folder }));
+        ResticJob Job(string tag, string snapshot = "") => new ResticJob
+        {
+            IsAdmin = true, ChurchId = 9071, Tag = tag, Password = "pw-copies", Executable = restic, ConnectionString = church,
+            SnapshotId = snapshot, Scope = "church", Settings = ResticBackupSettingsStore.Read(9071),
+            ApplyDump = (sql, token) => ResticBackupService.ApplyIntoNewDatabaseAsync(church, "admin_copies_new", sql, token),
+        };
+        string export = string.Empty;
+        try
+        {
+            Sql(church, "CREATE TABLE people (id INT PRIMARY KEY, name VARCHAR(40)); INSERT INTO people VALUES (1, 'Ruth'), (2, 'Boaz')");
+            Assert.True((await ResticBackupService.BackupAsync(Job("first"), CancellationToken.None).ConfigureAwait(false)).Ok);
+            Sql(church, "DELETE FROM people WHERE id = 2");
+            Assert.True((await ResticBackupService.BackupAsync(Job("second"), CancellationToken.None).ConfigureAwait(false)).Ok);
+            var copies = (await ResticBackupService.ListAsync(Job(""), CancellationToken.None).ConfigureAwait(false)).Snapshots;
+            Assert.Equal(2, copies.Count);
+            var first = Assert.Single(copies, row => row.Tags.Contains("first"));
+
+            var exported = await ResticBackupService.ExportAsync(Job("", first.Id), CancellationToken.None).ConfigureAwait(false);
+            export = exported.ExportFolder;
+            Assert.Contains("'Boaz'", File.ReadAllText(Assert.Single(Directory.GetFiles(export, "*.sql", SearchOption.AllDirectories))));
+
+            var restored = await ResticBackupService.RestoreAsync(Job("before", first.Id), CancellationToken.None).ConfigureAwait(false);
+            Assert.True(restored.Ok, restored.Detail);
+            Assert.Equal(2, Count(RootConnection("admin_copies_new"), "SELECT COUNT(*) FROM people"));
+            Assert.Equal(1, Count(church, "SELECT COUNT(*) FROM people"));
+
+            Assert.True((await ResticBackupService.DeleteAsync(Job("", first.Id), CancellationToken.None).ConfigureAwait(false)).Ok);
+            var left = (await ResticBackupService.ListAsync(Job(""), CancellationToken.None).ConfigureAwait(false)).Snapshots;
+            Assert.DoesNotContain(left, row => row.Id == first.Id);
+            Assert.Equal(2, left.Count);
+        }
+        finally
+        {
+            Sql(server, "DROP DATABASE IF EXISTS admin_copies; DROP DATABASE IF EXISTS admin_copies_new");
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            if (Directory.Exists(export)) Directory.Delete(export, true);
+            File.Delete(PrineZoDataFolder.NewestExisting(ResticBackupSettingsStore.FileName(9071)));
+        }
+    }
+
     // --- Backup schedule: when a copy is due, and what the store keeps ----------------------------
 
     [Fact]
