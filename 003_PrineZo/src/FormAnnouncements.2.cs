@@ -659,6 +659,17 @@ namespace PrineZo
                 return string.Empty;
             }
 
+            // A deck already saved for this Sunday is offered before anything else: it is
+            // reopened, or an earlier deck copied, and handed to the editor instead of a new
+            // build. The week's start shows its own progress window.
+            if (AnnouncementSundayStart.HasSundayDeck(announcementsFolder, nextSunday))
+            {
+                _progress?.Close();
+                _progress = null;
+                await StartWeekDeckAsync(nextSunday, announcementsFolder, defaultTemplatePath);
+                return string.Empty;
+            }
+
             // Review state is reset before the sermon lookup so nothing from a previous run leaks
             // into this deck.
             ResetSlideReview();
