@@ -191,6 +191,13 @@ namespace PrineZo
                 if (OwnedDialog.ShowDialogInFront(this, preview) == DialogResult.OK)
                 {
                     _previewSlides = preview.Slides.ToList();
+                    // The choices are kept as the preview notes that Arrange reads back next time;
+                    // a note whose slide is gone (a removed slide) is deleted.
+                    Dictionary<string, string> notes = AnnouncementPreviewPlan.NotesFor(_previewSlides);
+                    foreach (string gone in AnnouncementSlideNotesDatabase.Instance.Read(AnnouncementPreviewPlan.NotesKey).Keys)
+                        if (!notes.ContainsKey(gone)) notes[gone] = string.Empty;
+                    foreach (KeyValuePair<string, string> note in notes)
+                        AnnouncementSlideNotesDatabase.Instance.Save(AnnouncementPreviewPlan.NotesKey, note.Key, note.Value);
                 }
             }
         }
