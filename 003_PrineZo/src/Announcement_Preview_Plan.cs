@@ -728,9 +728,9 @@ public static class AnnouncementPreviewPlan
         {
             mediaId = media;
         }
-        // Six parts are needed for a user note; the body is rejoined over any extra tabs so it is
-        // not lost.
-        if (parts.Length >= 6 && (parts[3] == "c" || parts[3] == "r"))
+        // Five parts are needed for a user note (an empty body's tab is trimmed off when the note
+        // is saved); the body is rejoined over any extra tabs so it is not lost.
+        if (parts.Length >= 5 && (parts[3] == "c" || parts[3] == "r"))
         {
             title = Unescape(parts[4]);
             body = Unescape(string.Join("\t", parts.Skip(5)));

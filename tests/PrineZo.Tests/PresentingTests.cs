@@ -125,6 +125,62 @@ public class PresentingTests
     }
 
     [Fact]
+    public void Create_finds_the_shipped_template_and_a_deck_saved_for_the_Sunday_is_reopened_or_an_earlier_one_copied()
+    {
+        var sunday = new DateTime(2026, 12, 20);
+        string root = Path.Combine(Path.GetTempPath(), "presenting-start-" + Guid.NewGuid().ToString("N"));
+        // The build ships the template in Templates beside PrineZo.exe; the first settings load
+        // copies it into the church's announcements folder.
+        var settings = new FormApplicationSettings.SettingsData();
+        InstalledTemplates.FillBlankPaths(settings, Path.Combine(Path.GetDirectoryName(typeof(InstalledTemplates).Assembly.Location), "Templates"), root);
+        string folder = settings.PathToAnnouncementsPowerPoints;
+        string template = InstalledTemplates.AnnouncementsTemplatePath(folder);
+        Assert.Equal(Path.Combine(folder, InstalledTemplates.AnnouncementsTemplateFileName), template);
+        Assert.Equal(9, AnnouncementDeckEditor.Count(template));
+        // No deck for the Sunday: Create builds from the template, and a week's start copies it.
+        Assert.False(AnnouncementSundayStart.HasSundayDeck(folder, sunday));
+        Assert.True(AnnouncementSundayStart.Resolve(folder, sunday, template, null, false).Copy.FromTemplate);
+
+        string saved = Path.Combine(folder, "Announcements PowerPoint for Dec 20 2026.pptx");
+        string prior = Path.Combine(folder, "Announcements PowerPoint for Dec 13 2026.pptx");
+        File.Copy(template, saved);
+        File.Copy(template, prior);
+        Assert.True(AnnouncementSundayStart.HasSundayDeck(folder, sunday));
+        Assert.False(AnnouncementSundayStart.Resolve(folder, sunday, template, null, false).Ready);
+        Assert.Equal(saved, AnnouncementSundayStart.Resolve(folder, sunday, template, true, false).OpenPath);
+        var replace = AnnouncementSundayStart.Resolve(folder, sunday, template, false, true).Copy;
+        Assert.Equal((prior, saved, false), (replace.SourcePath, replace.DestinationPath, replace.FromTemplate));
+        Assert.Equal(Path.Combine(folder, "Announcements PowerPoint for Dec 20 2026 (1).pptx"),
+            AnnouncementSundayStart.Resolve(folder, sunday, template, false, false).Copy.DestinationPath);
+        Directory.Delete(root, true);
+    }
+
+    [Fact]
+    public void Announcements_added_in_the_preview_are_read_back_from_the_saved_notes_and_a_removed_one_is_not()
+    {
+        using var scope = ScratchDatabase();
+        var notesDb = AnnouncementSlideNotesDatabase.Instance;
+        var slides = AnnouncementPreviewPlan.Arrange(null, notesDb.Read(AnnouncementPreviewPlan.NotesKey));
+        var picnic = new AnnouncementPreviewSlide { Key = AnnouncementPreviewPlan.NewCustomKey(), Title = "Fall picnic", Body = "Saturday\tnoon" };
+        var coats = new AnnouncementPreviewSlide { Key = AnnouncementPreviewPlan.NewCustomKey(), Title = "Coat drive", Included = false };
+        slides.Add(picnic);
+        slides.Add(coats);
+        foreach (var note in AnnouncementPreviewPlan.NotesFor(slides))
+            Assert.True(notesDb.Save(AnnouncementPreviewPlan.NotesKey, note.Key, note.Value));
+
+        var back = AnnouncementPreviewPlan.Arrange(null, notesDb.Read(AnnouncementPreviewPlan.NotesKey));
+        Assert.Equal(new[] { "Fall picnic", "Coat drive" }, back.Skip(back.Count - 2).Select(slide => slide.Title));
+        Assert.Equal("Saturday\tnoon", back.Single(slide => slide.Key == picnic.Key).Body);
+        Assert.False(back.Single(slide => slide.Key == coats.Key).Included);
+
+        // Removing a slide in the preview saves its note empty, which deletes it.
+        Assert.True(notesDb.Save(AnnouncementPreviewPlan.NotesKey, coats.Key, ""));
+        Assert.True(notesDb.Save(AnnouncementPreviewPlan.NotesKey, picnic.Key, ""));
+        Assert.DoesNotContain(AnnouncementPreviewPlan.Arrange(null, notesDb.Read(AnnouncementPreviewPlan.NotesKey)),
+            slide => slide.Key == coats.Key || slide.Key == picnic.Key);
+    }
+
+    [Fact]
     public void Tag_box_splits_on_commas_and_semicolons_and_drops_repeats()
     {
         Assert.Equal(new[] { "Easter", "sunrise", "Choir" }, MediaTagText.Parse(" Easter, sunrise;easter ,, Choir "));
