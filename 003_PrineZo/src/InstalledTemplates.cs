@@ -91,13 +91,12 @@ public static class InstalledTemplates
     public static string TemplatesDirectory()
     {
         var sharedRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PrineZo", "Templates");
-        // A folder counts as a template folder only when the sermon background is present (the
-        // app folder also when the announcements template is); when neither folder qualifies, the
-        // ProgramData path is still returned.
+        // A folder counts as a template folder only when the sermon background is present; when
+        // neither folder qualifies, the ProgramData path is still returned.
         if (File.Exists(Path.Combine(sharedRoot, SermonBackgroundFileName))) return sharedRoot;
 
         var localTemplates = Path.Combine(AppContext.BaseDirectory, "Templates");
-        if (File.Exists(Path.Combine(localTemplates, SermonBackgroundFileName)) || File.Exists(Path.Combine(localTemplates, AnnouncementsTemplateFileName))) return localTemplates;
+        if (File.Exists(Path.Combine(localTemplates, SermonBackgroundFileName))) return localTemplates;
 
         return sharedRoot;
     }
