@@ -998,7 +998,9 @@ namespace PrineZo.CustomControls
 
             string first = FirstName.Trim();
             string last = LastName.Trim();
-            string preferred = PreferredName.Trim();
+            // A hidden Preferred box keeps the first name copied on leaving First Name, or the
+            // preferred name ShowPerson wrote, so only a shown one narrows the search.
+            string preferred = _preferredName != null && _preferredName.Visible ? PreferredName.Trim() : string.Empty;
             if (!NameLookupRules.LongEnough(first)
                 && !NameLookupRules.LongEnough(last)
                 && !NameLookupRules.LongEnough(preferred))
