@@ -84,7 +84,11 @@ namespace PrineZo
             _fundId = 0;
             TextBoxFundName.Text = string.Empty;
             CheckBoxFundActive.Checked = true;
-            GridFunds.ClearSelection();
+            // Under Mono the old row is still selected while ClearSelection raises
+            // SelectionChanged, which would load that fund back over the cleared editor.
+            _loading = true;
+            try { GridFunds.ClearSelection(); }
+            finally { _loading = false; }
         }
 
         private void GridFunds_SelectionChanged(object sender, EventArgs e) { if (!_loading) LoadSelected(); }
