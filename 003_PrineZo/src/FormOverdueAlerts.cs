@@ -199,6 +199,10 @@ namespace PrineZo
             // The person picker is shown for every row but kept hidden unless the step's role is
             // "person", so switching roles needs no rebuild.
             personPicker.PlaceNamesOnly(row, 560, 8, 400);
+            // The step row is too short for the Matches list, so the steps card holds the list,
+            // and each time it fills it is placed over this step's role and days.
+            personPicker.DockMatchesUnder(this.PanelSteps, Strings.PersonNameContactControl__matchCaption_Text, this.PanelSteps.Left + 104, 448);
+            personPicker.ShowMatchesOver(who);
             OverdueAlertPersonChoice chosen = null;
             foreach (OverdueAlertPersonChoice candidate in this._people)
             {
@@ -214,6 +218,16 @@ namespace PrineZo
             {
                 personPicker.SetTypedName(chosen.Name);
                 personPicker.KeepPersonId(chosen.PersonId);
+            }
+            else if (level.PersonId > 0 && !this._sample)
+            {
+                // The picker finds anyone in People, not only the users listed above, so a chosen
+                // person who is not a user is read back from People.
+                PeopleDatabase.Person person = PeopleDatabase.Instance.GetPersonById(level.PersonId, false);
+                if (person.PersonId == level.PersonId)
+                {
+                    personPicker.ShowPerson(person);
+                }
             }
 
             // Each handler keeps the row index it was built with. Any add, move or remove rebuilds

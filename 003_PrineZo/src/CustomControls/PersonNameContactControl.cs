@@ -56,7 +56,8 @@ namespace PrineZo.CustomControls
             PrineZo.UI.LorleVelToolTips.Attach(this);
             PrineZo.UI.RockMnemonic.Apply(this);
             WireBuiltInBoxes();
-            Disposed += (_, _) => _lookupTimer?.Dispose();
+            // The list and caption may be docked in another parent, which can outlive this control.
+            Disposed += (_, _) => { _lookupTimer?.Dispose(); _matches.Dispose(); _matchCaption.Dispose(); };
         }
 
         /// <summary>Id of the chosen person; 0 when the fields were typed fresh.</summary>
