@@ -196,6 +196,32 @@ public class MoneyTests
         }
     }
 
+    // --- Offering → Manage Funds: New after a saved fund adds a fund -------------------------------
+
+    [Fact]
+    public void Manage_funds_adds_two_funds_one_after_another_and_leaves_General_as_it_was()
+    {
+        using (MariaScratch.Use("r6_money_funds"))
+        {
+            // The schema starts with General, Building and Missions.
+            OfferingDatabase.Instance.EnsureSchema();
+            using var form = new FormOfferingFunds();
+            T Part<T>(string name) => (T)typeof(FormOfferingFunds).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(form)!;
+            void Click(string handler) => typeof(FormOfferingFunds).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(form, new object[] { form, EventArgs.Empty });
+            form.Show();
+            foreach (string name in new[] { "Roof", "Missions Trip" })
+            {
+                Click("ButtonNewFund_Click");
+                Assert.Equal(string.Empty, Part<System.Windows.Forms.TextBox>("TextBoxFundName").Text);
+                Part<System.Windows.Forms.TextBox>("TextBoxFundName").Text = name;
+                Click("ButtonSaveFund_Click");
+            }
+            form.Close();
+
+            Assert.Equal(new[] { "General", "Building", "Missions", "Roof", "Missions Trip" }, OfferingDatabase.Instance.GetFunds(false).Select(fund => fund.Name));
+        }
+    }
+
     // --- Stripe webhooks: one gift per event, repeats acknowledged, other currencies refused --------
 
     [Fact]
