@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
+using PrineZo.CustomControls;
 using PrineZo.UI;
 using RENDAVIA;
 using Xunit;
@@ -323,5 +324,81 @@ public class UiKitTests
         }
         Assert.Contains("TextWebUrl", WorshipAddItemLayout.FieldNames(WorshipItemKinds.WebPage));
         Assert.Contains("TextSlideBody", WorshipAddItemLayout.FieldNames("TEXT"));
+    }
+
+    // --- The shared person lookup: expense payee, background checks, overdue alert steps ----------
+
+    private static int AddPerson(string first, string last)
+    {
+        var person = new PeopleDatabase.Person { FirstName = first, LastName = last, Email = first.ToLowerInvariant() + "@example.org" };
+        HouseholdPersonSaveResult saved = HouseholdPersonSave.TrySave(person, AddPersonEntry.NewHousehold(last, "", "", "", "", "", "", ""), createHousehold: true);
+        Assert.True(saved.Saved, saved.Problem);
+        return saved.PersonId;
+    }
+
+    [Fact]
+    public void Person_lookup_lists_matches_again_after_first_name_was_left_or_a_person_was_shown()
+    {
+        using (MariaScratch.Use("r6_uikit_lookup"))
+        {
+            ChurchDatabaseBootstrap.ApplyStartupSchema();
+            int quentin = AddPerson("Quentin", "Lookupwick");
+            AddPerson("Rosalind", "Lookupwick");
+            using var form = new Form { Size = new Size(800, 400) };
+            var picker = new PersonNameContactControl();
+            // Placed as the expense request places its payee picker.
+            picker.PlaceNamesOnly(form, 16, 16, 620);
+            form.Show();
+
+            picker.FirstName = "Quen";
+            picker.RefreshPeopleLookup();
+            Assert.True(picker.MatchesOpen);
+            // Leaving First Name copies it into the hidden Preferred box; the next name still finds its person.
+            picker.FillPreferredFromFirst();
+            picker.FirstName = "Rosa";
+            picker.RefreshPeopleLookup();
+            Assert.True(picker.AcceptHighlightedMatch());
+            Assert.Equal("Rosalind", ((PeopleDatabase.Person)picker.SelectedMatch).FirstName);
+
+            // A person shown after a save (background checks) leaves their preferred name behind too.
+            picker.ShowPerson(PeopleDatabase.Instance.GetPersonById(quentin, false));
+            picker.FirstName = "Rosa";
+            picker.RefreshPeopleLookup();
+            Assert.True(picker.MatchesOpen);
+            form.Close();
+        }
+    }
+
+    [Fact]
+    public void Overdue_alert_person_steps_show_their_matches_whole_and_save_two_people_read_back()
+    {
+        using (MariaScratch.Use("r6_uikit_overdue"))
+        {
+            ChurchDatabaseBootstrap.ApplyStartupSchema();
+            int quentin = AddPerson("Quentin", "Lookupwick");
+            int rosalind = AddPerson("Rosalind", "Lookupwick");
+            using var form = new FormOverdueAlerts();
+            form.Show();
+            Application.DoEvents();
+            T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true)[0];
+            string[] typed = { "Quen", "Rosa" };
+            for (int step = 0; step < 2; step++)
+            {
+                var picker = Find<PersonNameContactControl>(form, "PersonPicker" + step);
+                // The default steps alert the assigned person and the pastor; both become "Who: person".
+                picker.Parent.Controls.OfType<ComboBox>().Single().SelectedIndex = 2;
+                picker.FirstName = typed[step];
+                picker.RefreshPeopleLookup();
+                ListBox matches = form.Controls.Find("_matches", true).OfType<ListBox>().Single(list => list.Visible);
+                Assert.True(matches.Parent.ClientRectangle.Contains(matches.Bounds), "the Matches list is cut off by " + matches.Parent.Name);
+                matches.SelectedIndex = 0;
+            }
+            typeof(FormOverdueAlerts).GetMethod("ButtonSave_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(form, new object[] { form, EventArgs.Empty });
+
+            Assert.Equal(new[] { quentin, rosalind }, PrineZoDatabase.Instance.ReadOverdueAlertSettings().Levels.Select(level => level.PersonId));
+            // The steps are rebuilt from what was stored and show both people again.
+            Assert.Equal(("Quentin", "Rosalind"), (Find<PersonNameContactControl>(form, "PersonPicker0").FirstName, Find<PersonNameContactControl>(form, "PersonPicker1").FirstName));
+            form.Close();
+        }
     }
 }
