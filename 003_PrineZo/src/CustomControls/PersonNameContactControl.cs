@@ -56,7 +56,8 @@ namespace PrineZo.CustomControls
             PrineZo.UI.LorleVelToolTips.Attach(this);
             PrineZo.UI.RockMnemonic.Apply(this);
             WireBuiltInBoxes();
-            Disposed += (_, _) => _lookupTimer?.Dispose();
+            // The list and caption may be docked in another parent, which can outlive this control.
+            Disposed += (_, _) => { _lookupTimer?.Dispose(); _matches.Dispose(); _matchCaption.Dispose(); };
         }
 
         /// <summary>Id of the chosen person; 0 when the fields were typed fresh.</summary>
@@ -998,7 +999,9 @@ namespace PrineZo.CustomControls
 
             string first = FirstName.Trim();
             string last = LastName.Trim();
-            string preferred = PreferredName.Trim();
+            // A hidden Preferred box keeps the first name copied on leaving First Name, or the
+            // preferred name ShowPerson wrote, so only a shown one narrows the search.
+            string preferred = _preferredName != null && _preferredName.Visible ? PreferredName.Trim() : string.Empty;
             if (!NameLookupRules.LongEnough(first)
                 && !NameLookupRules.LongEnough(last)
                 && !NameLookupRules.LongEnough(preferred))
