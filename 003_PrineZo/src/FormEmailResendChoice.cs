@@ -66,7 +66,7 @@ namespace PrineZo
             header.Controls.Add(HeaderLabel(Strings.EmailResendChoice_LabelBrand_Text, 20, 220, ContentAlignment.MiddleLeft));
             header.Controls.Add(HeaderLabel(Strings.EmailResendChoice_PageTitle_Text, 250, 830, ContentAlignment.MiddleRight));
 
-            Label note = new Label { Name = "LabelNote", Text = string.Format(Strings.EmailResendChoice_LabelNote_Text, Strings.EmailResults_LabelNote_Text), Location = new Point(16, 12), Size = new Size(1068, 132), ForeColor = RockTheme.Label };
+            Label note = new Label { Name = "LabelNote", Text = intro + Environment.NewLine + string.Format(Strings.EmailResendChoice_LabelNote_Text, Strings.EmailResults_LabelNote_Text), Location = new Point(16, 12), Size = new Size(1068, 132), ForeColor = RockTheme.Label };
 
             Label resendIntro = new Label { Name = "LabelDefault", Text = Strings.EmailResendChoice_LabelDefault_Text, Location = new Point(16, 152), Size = new Size(1068, 32), Font = new Font("Segoe UI Semibold", 12F, FontStyle.Regular, GraphicsUnit.Point), ForeColor = RockTheme.Label };
 
