@@ -24,6 +24,7 @@ namespace PrineZo
         private readonly Button ButtonRegisterVisitor = new Button();
         private readonly Button ButtonPersonClearForm = new Button();
         private readonly Button ButtonVisitorClose = new Button();
+        private readonly Button ButtonVisitorHelp = new Button();
 
         /// <summary>The one visitor window; a closed one is replaced.</summary>
         public static FormVisitor Instance
@@ -71,10 +72,13 @@ namespace PrineZo
             Controls.Add(LabelStatus);
 
             AddButton(ButtonRegisterVisitor, "ButtonRegisterVisitor", "Visitor_ButtonRegisterVisitor_Text", 20);
-            AddButton(ButtonPersonClearForm, "ButtonPersonClearForm", "Visitor_ButtonPersonClearForm_Text", 190);
-            AddButton(ButtonVisitorClose, "ButtonVisitorClose", "Visitor_ButtonVisitorClose_Text", 360);
+            AddButton(ButtonPersonClearForm, "ButtonPersonClearForm", "Visitor_ButtonPersonClearForm_Text", 142);
+            AddButton(ButtonVisitorHelp, "ButtonVisitorHelp", "Visitor_ButtonVisitorHelp_Text", 264);
+            AddButton(ButtonVisitorClose, "ButtonVisitorClose", "Visitor_ButtonVisitorClose_Text", 386);
+            ButtonVisitorHelp.AccessibleName = Strings.Get("Visitor_ButtonVisitorHelp_AccessibleName");
             ButtonRegisterVisitor.Click += ButtonRegisterVisitor_Click;
             ButtonPersonClearForm.Click += (_, _) => Initialize();
+            ButtonVisitorHelp.Click += ButtonVisitorHelp_Click;
             ButtonVisitorClose.Click += (_, _) => Close();
             AcceptButton = ButtonRegisterVisitor;
 
@@ -137,6 +141,11 @@ namespace PrineZo
                 returning.NumberOfVisits = returning.NumberOfVisits + 1;
                 returning.PleaseContact = returning.PleaseContact || CheckBoxContactVisitor.Checked;
                 PrineZoDatabase.Instance.UpdateVisitor(returning);
+                // A return visit asking for contact opens (or, by the repeat-visit setting, reopens)
+                // the follow-up without touching the consent the visitor gave before.
+                if (CheckBoxContactVisitor.Checked)
+                    PrineZoDatabase.Instance.OpenVisitorFollowUp(returning.PersonId, VisitorFollowUpPolicy.KioskSource,
+                        PrineZoDatabase.Instance.ReadVisitorWelcomeSettings().RepeatFollowUp, DateTime.Now);
                 LabelStatus.Text = string.Format(System.Globalization.CultureInfo.CurrentCulture,
                     Strings.Get("Visitor_Returning"), first + " " + last, returning.NumberOfVisits);
                 return;
@@ -178,8 +187,26 @@ namespace PrineZo
                 HowHeard = howHeard,
                 Comments = TextBoxComments.Text.Trim(),
             });
+            // "Contact visitor" is the visitor's consent, as at the door (canvass): email for a typed
+            // address, text and call for a typed phone; it starts the welcome series and the follow-up.
+            if (CheckBoxContactVisitor.Checked)
+            {
+                string email = TextBoxEmail.Text.Trim();
+                string phone = TextBoxCellPhone.Text.Trim();
+                VisitorWelcomeService.Capture(personId, email, phone, today, email.Length > 0, phone.Length > 0, phone.Length > 0,
+                    VisitorFollowUpPolicy.KioskSource, DateTime.Now);
+            }
             Initialize();
             LabelStatus.Text = Strings.Get("Visitor_FirstVisit") + ": " + (first + " " + last).Trim();
+        }
+
+        private void ButtonVisitorHelp_Click(object sender, EventArgs e)
+        {
+            FormVoiceSupport.Instance.StopSpeaking();
+            using (var help = new PrineZo.HelpForms.FormVisitorHelp())
+            {
+                OwnedDialog.Show(this, help);
+            }
         }
 
         private void AddRow(string labelKey, Control box, ref int y)
@@ -202,7 +229,7 @@ namespace PrineZo
             button.Name = name;
             button.Text = Strings.Get(textKey);
             button.Location = new Point(x, ClientSize.Height - 50);
-            button.Size = new Size(140, 34);
+            button.Size = new Size(114, 34);
             Controls.Add(button);
         }
     }
