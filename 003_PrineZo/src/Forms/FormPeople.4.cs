@@ -112,9 +112,21 @@ namespace PrineZo.Forms
                 TextBoxPersonZipCode.Text, ComboBoxPersonCountry.SelectedItem?.ToString());
             // A household is written as a new place only when a new household is pending, or when
             // neither the household nor the person has a family yet. Otherwise the household takes
-            // the person's family id, so the existing household row is updated.
+            // the person's family id, so the existing household row is updated. The phone box is the
+            // person's cell, so that household keeps its own home phone; and with no country on the
+            // form no state could be shown or chosen, so it keeps its own state and country too.
             bool placeIntended = _householdMove.PendingNew || (household.FamilyId <= 0 && person.FamilyId <= 0);
-            if (!placeIntended) household.FamilyId = person.FamilyId;
+            if (!placeIntended)
+            {
+                household.FamilyId = person.FamilyId;
+                FamilyDatabase.Family stored = FamilyDatabase.Instance.GetFamilyById(person.FamilyId);
+                household.HomePhone = stored.HomePhone;
+                if (ComboBoxPersonCountry.SelectedItem == null)
+                {
+                    household.State = stored.State;
+                    household.Country = stored.Country;
+                }
+            }
 
             // The distinguisher and name-match checks run only for a brand new person. Edits to an
             // existing record skip them.
