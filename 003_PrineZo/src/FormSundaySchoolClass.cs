@@ -21,7 +21,11 @@ namespace PrineZo
         private readonly Button ButtonAddNew = new Button();
         private readonly Button ButtonClassCount = new Button();
         private readonly Button ButtonReports = new Button();
+        private readonly Button ButtonTeachers = new Button();
+        private readonly Button ButtonRooms = new Button();
         private readonly Label LabelNote = new Label();
+        private FormTeacher _teachers;
+        private FormClassRoom _rooms;
 
         /// <summary>The one Sunday School window; a closed one is replaced.</summary>
         public static FormSundaySchoolClass Instance
@@ -88,12 +92,24 @@ namespace PrineZo
                 using var form = new FormSundaySchoolReports(classId);
                 OwnedDialog.Show(this, form);
             };
+            // The teacher list and the rooms the classes meet in are kept from here. Both windows hide
+            // on Close to be shown again, so each is kept and shown beside this one.
+            ButtonTeachers.Name = "ButtonTeachers";
+            ButtonTeachers.Text = Strings.Get("Teacher_Form_Text");
+            ButtonTeachers.Location = new Point(320, 465);
+            ButtonTeachers.Size = new Size(85, 34);
+            ButtonTeachers.Click += (_, _) => OwnedDialog.ShowOwnedInFront(this, _teachers = _teachers == null || _teachers.IsDisposed ? new FormTeacher() : _teachers);
+            ButtonRooms.Name = "ButtonRooms";
+            ButtonRooms.Text = Strings.Get("ClassRoom_Form_Text");
+            ButtonRooms.Location = new Point(410, 465);
+            ButtonRooms.Size = new Size(85, 34);
+            ButtonRooms.Click += (_, _) => OwnedDialog.ShowOwnedInFront(this, _rooms = _rooms == null || _rooms.IsDisposed ? new FormClassRoom() : _rooms);
             LabelNote.Name = "LabelNote";
             LabelNote.Location = new Point(330, 440);
             LabelNote.Size = new Size(290, 22);
             LabelNote.ForeColor = Color.Firebrick;
 
-            Controls.AddRange(new Control[] { LabelClasses, ListBoxClasses, LabelTeachers, ListBoxTeachers, ButtonClose, TextBoxClassName, ButtonAddNew, ButtonClassCount, ButtonReports, LabelNote });
+            Controls.AddRange(new Control[] { LabelClasses, ListBoxClasses, LabelTeachers, ListBoxTeachers, ButtonClose, TextBoxClassName, ButtonAddNew, ButtonClassCount, ButtonReports, ButtonTeachers, ButtonRooms, LabelNote });
             Load += (_, _) => ReloadClasses(0);
         }
 
