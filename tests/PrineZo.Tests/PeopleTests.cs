@@ -251,4 +251,72 @@ public class PeopleTests
         }
         finally { DropDatabase(connection); }
     }
+    [Fact]
+    public void Visitor_desk_with_Contact_visitor_ticked_puts_the_visitor_on_the_follow_up_list()
+    {
+        string connection = FreshDatabase("prinezo_test_visitor_followup");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                FormVisitor form = FormVisitor.Instance;
+                T Part<T>(string name) => (T)typeof(FormVisitor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(form)!;
+                void Register(string first, string email, bool contact)
+                {
+                    Part<TextBox>("TextBoxFirstName").Text = first;
+                    Part<TextBox>("TextBoxLastName").Text = "Quince";
+                    Part<TextBox>("TextBoxEmail").Text = email;
+                    Part<CheckBox>("CheckBoxContactVisitor").Checked = contact;
+                    typeof(FormVisitor).GetMethod("ButtonRegisterVisitor_Click", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(form, new object[] { form, EventArgs.Empty });
+                }
+                int Id(string first) => PrineZoDatabase.Instance.FindVisitorByName(first, "Quince")!.Value.PersonId;
+
+                Register("Mara", "mara.quince@example.org", true);
+                Register("Pip", "", false);
+                VisitorFollowUpItem card = Assert.Single(PrineZoDatabase.Instance.ListVisitorFollowUps(false));
+                Assert.Equal((Id("Mara"), VisitorFollowUpPolicy.KioskSource), (card.PersonId, card.Source));
+                // Pip comes back and asks to be contacted this time.
+                Register("Pip", "", true);
+                Assert.Equal(new[] { Id("Mara"), Id("Pip") }, PrineZoDatabase.Instance.ListVisitorFollowUps(false).Select(row => row.PersonId).OrderBy(id => id));
+                form.Dispose();
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
+
+    [Fact]
+    public void Saving_a_person_keeps_the_household_home_phone_and_the_state_the_household_window_gave_it()
+    {
+        string connection = FreshDatabase("prinezo_test_people_household");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                // Made as the household window makes it: a state and a home phone, no country.
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family
+                {
+                    FamilyName = "Quillfeather", Address = "88 Prairie Ln", City = "Springfield", State = "IL", Zip = "62704", HomePhone = "(217) 555-0134",
+                }, out _);
+                int wren = PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person
+                {
+                    FamilyId = familyId, FirstName = "Wren", LastName = "Quillfeather", Gender = "Female", CellPhone = "(217) 555-0177", Email = "", Comments = "",
+                }, out List<PeopleDatabase.Person> _, forceNew: true);
+
+                using var people = new PrineZo.Forms.FormPeople();
+                people.Show();
+                typeof(PrineZo.Forms.FormPeople).GetMethod("LoadPerson", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(people, new object[] { wren });
+                // Wren's new cell is typed into the phone box and saved.
+                ((TextBox)typeof(PrineZo.Forms.FormPeople).GetField("TextBoxPersonPhone", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(people)!).Text = "(217) 555-0178";
+                typeof(PrineZo.Forms.FormPeople).GetMethod("SaveSelectedPersonChangesToDatabase", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(people, new object[] { null! });
+
+                Assert.Equal("(217) 555-0178", PeopleDatabase.Instance.GetPersonById(wren, false).CellPhone);
+                FamilyDatabase.Family family = FamilyDatabase.Instance.GetFamilyById(familyId);
+                Assert.Equal("(217) 555-0134", family.HomePhone);
+                Assert.EndsWith("IL", family.State);
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
 }
