@@ -1757,6 +1757,11 @@ public sealed class FormWebsiteApproval : Form
             return;
         }
 
+        if (line.PermissionKind == WebsiteFormCatalog.Visitation && !FinishVisitation(line.Id))
+        {
+            return;
+        }
+
         // The row is approved only after every kind-specific step above succeeded. A failure there
         // returns early and leaves the form pending, so it can be tried again.
         var saved = line.IsPrayer
@@ -2952,6 +2957,38 @@ public sealed class FormWebsiteApproval : Form
         }
 
         return true;
+    }
+
+    /// <summary>
+    /// Makes the pastoral visit request a guest sent from the website. The staff member who approves
+    /// it is the one to visit, so it waits in their queue and in Visitation until it is done.
+    /// </summary>
+    private static bool FinishVisitation(int formId)
+    {
+        var item = PrineZoDatabase.Instance.GetWebsiteForm(formId);
+        if (item == null)
+        {
+            return false;
+        }
+
+        var personId = PrineZoDatabase.Instance.FindPersonIdByEmail(VisitorWelcomeFormText.SenderEmail(item.SubmitterEmail));
+        if (personId <= 0)
+        {
+            PrineZoMain.Instance.PromptForResponse(Strings.Get("WebsiteApproval_Form_Text"),
+                string.Format(CultureInfo.CurrentCulture, Strings.Get("WebsiteApproval_VisitationNoPerson"), item.SubmitterEmail), "Continue");
+            return false;
+        }
+
+        var visitor = UserContext.Current?.PersonId ?? 0;
+        return new VisitationRequestsDatabase().AddVisitationRequest(new VisitationRequestsDatabase.VisitationRequest
+        {
+            RequestorPersonId = personId,
+            VisitedPersonId = personId,
+            RequestedDate = item.SubmittedAt > DateTime.MinValue ? item.SubmittedAt.Date : DateTime.Today,
+            Reason = item.Title,
+            Comments = item.Body,
+            VisitedByPersonId = visitor > 0 ? visitor : null,
+        }) > 0;
     }
 
     /// <summary>Records the decision on a volunteer swap and emails the result when it changed.</summary>
