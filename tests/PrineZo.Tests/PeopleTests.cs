@@ -319,4 +319,60 @@ public class PeopleTests
         }
         finally { DropDatabase(connection); }
     }
+    [Fact]
+    public void A_visitation_form_from_the_mailbox_becomes_a_visit_request_waiting_for_the_staff_member_who_approves_it()
+    {
+        string connection = FreshDatabase("prinezo_test_visitation");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Penwick" }, out _);
+                int Person(string first, string email) => PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person
+                {
+                    FamilyId = familyId, FirstName = first, LastName = "Penwick", Email = email, Gender = "", CellPhone = "", Comments = "",
+                }, out List<PeopleDatabase.Person> _, forceNew: true);
+                int guest = Person("Orla", "orla.penwick@example.org");
+                int pastor = Person("Abel", "abel@church.example");
+                Security.UserContext.Set(new Security.CurrentUser(1, pastor, "pastor", null, "Administrator", true, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>()));
+                // The request and the "recorded" notice the approval raises are answered as a user would, by closing them.
+                using var answer = new System.Windows.Forms.Timer { Interval = 200 };
+                answer.Tick += (_, _) =>
+                {
+                    foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                        if (open is FormPromptResponse) open.Close();
+                };
+                answer.Start();
+                try
+                {
+                    bool Approve(string from)
+                    {
+                        var mail = new MimeKit.MimeMessage { Subject = "[LorleVel Visitation] Hospital visit", MessageId = from + "@church.example" };
+                        mail.From.Add(new MimeKit.MailboxAddress("Guest", from));
+                        mail.Body = new MimeKit.TextPart("plain") { Text = "I am at St John's, room 4." };
+                        WebsiteFormIntake.QueueOther(mail);
+                        int formId = PrineZoDatabase.Instance.GetPendingWebsiteForms().Single(form => form.SubmitterEmail.Contains(from)).Id;
+                        return (bool)typeof(FormWebsiteApproval).GetMethod("FinishVisitation", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[] { formId })!;
+                    }
+
+                    // Someone People does not know is refused, and nothing is made.
+                    Assert.False(Approve("stranger@example.org"));
+                    Assert.Empty(new VisitationRequestsDatabase().GetPendingVisitationRequests());
+
+                    Assert.True(Approve("orla.penwick@example.org"));
+                    VisitationRequestsDatabase.VisitationRequest request = Assert.Single(new VisitationRequestsDatabase().GetPendingVisitationRequests());
+                    Assert.Equal((guest, guest, (int?)pastor), (request.RequestorPersonId, request.VisitedPersonId, request.VisitedByPersonId));
+                    // It waits in the pastor's Approval Queue, which opens Visitation.
+                    Assert.Contains(PrineZoDatabase.Instance.ListOverdueWorkItems(DateTime.Now), item => item.QueueKey == "visitation" && item.AssignedPersonId == pastor);
+                }
+                finally
+                {
+                    answer.Stop();
+                    Security.UserContext.Clear();
+                }
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
 }
