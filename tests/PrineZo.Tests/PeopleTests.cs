@@ -375,4 +375,35 @@ public class PeopleTests
         }
         finally { DropDatabase(connection); }
     }
+    [Fact]
+    public void Sunday_School_class_screen_opens_Teacher_and_Class_Room_and_shows_a_closed_one_again()
+    {
+        string connection = FreshDatabase("prinezo_test_class_screen");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                // The teachers table is made once per process (one church database); this scratch one needs it again.
+                typeof(PrineZoDatabase).GetField("_teacherPersonLinkReady", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(PrineZoDatabase.Instance, false);
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                FormSundaySchoolClass classes = FormSundaySchoolClass.Instance;
+                classes.Show();
+                void Press(Control on, string name) => ((Button)on.Controls.Find(name, true).Single()).PerformClick();
+
+                Press(classes, "ButtonTeachers");
+                FormTeacher teachers = Assert.Single(classes.OwnedForms.OfType<FormTeacher>());
+                Assert.True(teachers.Visible);
+                // Teacher's Close only hides it, so the class screen shows that same window again.
+                Press(teachers, "ButtonTeacherClose");
+                Assert.False(teachers.Visible);
+                Press(classes, "ButtonTeachers");
+                Assert.Same(teachers, Assert.Single(classes.OwnedForms.OfType<FormTeacher>()));
+                Assert.True(teachers.Visible);
+                Press(classes, "ButtonRooms");
+                Assert.True(Assert.Single(classes.OwnedForms.OfType<FormClassRoom>()).Visible);
+                classes.Dispose();
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
 }
