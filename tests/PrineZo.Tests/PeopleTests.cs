@@ -251,4 +251,159 @@ public class PeopleTests
         }
         finally { DropDatabase(connection); }
     }
+    [Fact]
+    public void Visitor_desk_with_Contact_visitor_ticked_puts_the_visitor_on_the_follow_up_list()
+    {
+        string connection = FreshDatabase("prinezo_test_visitor_followup");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                FormVisitor form = FormVisitor.Instance;
+                T Part<T>(string name) => (T)typeof(FormVisitor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(form)!;
+                void Register(string first, string email, bool contact)
+                {
+                    Part<TextBox>("TextBoxFirstName").Text = first;
+                    Part<TextBox>("TextBoxLastName").Text = "Quince";
+                    Part<TextBox>("TextBoxEmail").Text = email;
+                    Part<CheckBox>("CheckBoxContactVisitor").Checked = contact;
+                    typeof(FormVisitor).GetMethod("ButtonRegisterVisitor_Click", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(form, new object[] { form, EventArgs.Empty });
+                }
+                int Id(string first) => PrineZoDatabase.Instance.FindVisitorByName(first, "Quince")!.Value.PersonId;
+
+                Register("Mara", "mara.quince@example.org", true);
+                Register("Pip", "", false);
+                VisitorFollowUpItem card = Assert.Single(PrineZoDatabase.Instance.ListVisitorFollowUps(false));
+                Assert.Equal((Id("Mara"), VisitorFollowUpPolicy.KioskSource), (card.PersonId, card.Source));
+                // Pip comes back and asks to be contacted this time.
+                Register("Pip", "", true);
+                Assert.Equal(new[] { Id("Mara"), Id("Pip") }, PrineZoDatabase.Instance.ListVisitorFollowUps(false).Select(row => row.PersonId).OrderBy(id => id));
+                form.Dispose();
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
+
+    [Fact]
+    public void Saving_a_person_keeps_the_household_home_phone_and_the_state_the_household_window_gave_it()
+    {
+        string connection = FreshDatabase("prinezo_test_people_household");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                // Made as the household window makes it: a state and a home phone, no country.
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family
+                {
+                    FamilyName = "Quillfeather", Address = "88 Prairie Ln", City = "Springfield", State = "IL", Zip = "62704", HomePhone = "(217) 555-0134",
+                }, out _);
+                int wren = PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person
+                {
+                    FamilyId = familyId, FirstName = "Wren", LastName = "Quillfeather", Gender = "Female", CellPhone = "(217) 555-0177", Email = "", Comments = "",
+                }, out List<PeopleDatabase.Person> _, forceNew: true);
+
+                using var people = new PrineZo.Forms.FormPeople();
+                people.Show();
+                typeof(PrineZo.Forms.FormPeople).GetMethod("LoadPerson", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(people, new object[] { wren });
+                // Wren's new cell is typed into the phone box and saved.
+                ((TextBox)typeof(PrineZo.Forms.FormPeople).GetField("TextBoxPersonPhone", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(people)!).Text = "(217) 555-0178";
+                typeof(PrineZo.Forms.FormPeople).GetMethod("SaveSelectedPersonChangesToDatabase", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(people, new object[] { null! });
+
+                Assert.Equal("(217) 555-0178", PeopleDatabase.Instance.GetPersonById(wren, false).CellPhone);
+                FamilyDatabase.Family family = FamilyDatabase.Instance.GetFamilyById(familyId);
+                Assert.Equal("(217) 555-0134", family.HomePhone);
+                Assert.EndsWith("IL", family.State);
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
+    [Fact]
+    public void A_visitation_form_from_the_mailbox_becomes_a_visit_request_waiting_for_the_staff_member_who_approves_it()
+    {
+        string connection = FreshDatabase("prinezo_test_visitation");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Penwick" }, out _);
+                int Person(string first, string email) => PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person
+                {
+                    FamilyId = familyId, FirstName = first, LastName = "Penwick", Email = email, Gender = "", CellPhone = "", Comments = "",
+                }, out List<PeopleDatabase.Person> _, forceNew: true);
+                int guest = Person("Orla", "orla.penwick@example.org");
+                int pastor = Person("Abel", "abel@church.example");
+                Security.UserContext.Set(new Security.CurrentUser(1, pastor, "pastor", null, "Administrator", true, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>()));
+                // The request and the "recorded" notice the approval raises are answered as a user would, by closing them.
+                using var answer = new System.Windows.Forms.Timer { Interval = 200 };
+                answer.Tick += (_, _) =>
+                {
+                    foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                        if (open is FormPromptResponse) open.Close();
+                };
+                answer.Start();
+                try
+                {
+                    bool Approve(string from)
+                    {
+                        var mail = new MimeKit.MimeMessage { Subject = "[LorleVel Visitation] Hospital visit", MessageId = from + "@church.example" };
+                        mail.From.Add(new MimeKit.MailboxAddress("Guest", from));
+                        mail.Body = new MimeKit.TextPart("plain") { Text = "I am at St John's, room 4." };
+                        WebsiteFormIntake.QueueOther(mail);
+                        int formId = PrineZoDatabase.Instance.GetPendingWebsiteForms().Single(form => form.SubmitterEmail.Contains(from)).Id;
+                        return (bool)typeof(FormWebsiteApproval).GetMethod("FinishVisitation", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[] { formId })!;
+                    }
+
+                    // Someone People does not know is refused, and nothing is made.
+                    Assert.False(Approve("stranger@example.org"));
+                    Assert.Empty(new VisitationRequestsDatabase().GetPendingVisitationRequests());
+
+                    Assert.True(Approve("orla.penwick@example.org"));
+                    VisitationRequestsDatabase.VisitationRequest request = Assert.Single(new VisitationRequestsDatabase().GetPendingVisitationRequests());
+                    Assert.Equal((guest, guest, (int?)pastor), (request.RequestorPersonId, request.VisitedPersonId, request.VisitedByPersonId));
+                    // It waits in the pastor's Approval Queue, which opens Visitation.
+                    Assert.Contains(PrineZoDatabase.Instance.ListOverdueWorkItems(DateTime.Now), item => item.QueueKey == "visitation" && item.AssignedPersonId == pastor);
+                }
+                finally
+                {
+                    answer.Stop();
+                    Security.UserContext.Clear();
+                }
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
+    [Fact]
+    public void Sunday_School_class_screen_opens_Teacher_and_Class_Room_and_shows_a_closed_one_again()
+    {
+        string connection = FreshDatabase("prinezo_test_class_screen");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                // The teachers table is made once per process (one church database); this scratch one needs it again.
+                typeof(PrineZoDatabase).GetField("_teacherPersonLinkReady", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(PrineZoDatabase.Instance, false);
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                FormSundaySchoolClass classes = FormSundaySchoolClass.Instance;
+                classes.Show();
+                void Press(Control on, string name) => ((Button)on.Controls.Find(name, true).Single()).PerformClick();
+
+                Press(classes, "ButtonTeachers");
+                FormTeacher teachers = Assert.Single(classes.OwnedForms.OfType<FormTeacher>());
+                Assert.True(teachers.Visible);
+                // Teacher's Close only hides it, so the class screen shows that same window again.
+                Press(teachers, "ButtonTeacherClose");
+                Assert.False(teachers.Visible);
+                Press(classes, "ButtonTeachers");
+                Assert.Same(teachers, Assert.Single(classes.OwnedForms.OfType<FormTeacher>()));
+                Assert.True(teachers.Visible);
+                Press(classes, "ButtonRooms");
+                Assert.True(Assert.Single(classes.OwnedForms.OfType<FormClassRoom>()).Visible);
+                classes.Dispose();
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
 }
