@@ -202,6 +202,7 @@ namespace PrineZo
             AddAutoFollowCard();
             AddStageLayoutCard();
             AddWebsiteHostingNotice();
+            AddWebsiteBackupCard();
             AddLiveStreamMailboxCard();
             AddScriptureListenCard();
             AddNetworkCameraCard();
@@ -480,6 +481,27 @@ namespace PrineZo
             card.Controls.Add(_websiteDbHost);
             card.Controls.Add(_websiteGrantCommands);
             card.Height = _websiteGrantCommands.Bottom + 16;
+        }
+
+        /// <summary>
+        /// Adds the website backup card to the WordPress tab, below the website database card: the
+        /// website's host and server sign-in (Website Setup) and the website backup schedule
+        /// (Website Backup). Both work from the website address and login on this tab.
+        /// </summary>
+        private void AddWebsiteBackupCard()
+        {
+            int cardTop = 8;
+            foreach (Control existing in TabPageWordPress.Controls) { cardTop = Math.Max(cardTop, existing.Bottom + 12); }
+            RockCardPanel card = new() { Name = "CardWebsiteBackup", BackColor = RockTheme.Card, Location = new Point(8, cardTop), Size = new Size(1016, 120), Title = Strings.Get("ApplicationSettings_CardWebsiteBackup_Title") };
+            RockPillButton setup = SecretPill("ButtonWebsiteSetup", Strings.Get("WebsiteSetup_Form_Text"), "ApplicationSettings_ButtonWebsiteSetup_ToolTip");
+            setup.Location = new Point(20, 56);
+            setup.Click += (_, _) => { using FormWebsiteSetup form = new(); OwnedDialog.ShowDialogInFront(this, form); };
+            RockPillButton backup = SecretPill("ButtonWebsiteBackup", Strings.WebsiteBackup_Form, "ApplicationSettings_ButtonWebsiteBackup_ToolTip");
+            backup.Location = new Point(setup.Right + 12, 56);
+            backup.Click += (_, _) => { using FormWebsiteBackup form = new(); OwnedDialog.ShowDialogInFront(this, form); };
+            card.Controls.Add(setup);
+            card.Controls.Add(backup);
+            TabPageWordPress.Controls.Add(card);
         }
 
         /// <summary>

@@ -32,6 +32,8 @@ namespace PrineZo
         private readonly Button ButtonEmailResults = new Button();
         private readonly Button ButtonWriteNewsletter = new Button();
         private readonly Button ButtonShowGroups = new Button();
+        private readonly Button ButtonWebsiteAlertStats = new Button();
+        private readonly Button ButtonNotificationsHelp = new Button();
         private bool _sending;
 
         /// <summary>The one notifications window; a closed one is replaced.</summary>
@@ -99,6 +101,21 @@ namespace PrineZo
             ButtonClose.Size = new Size(120, 34);
             ButtonClose.Click += (_, _) => Close();
 
+            ButtonNotificationsHelp.Name = "ButtonNotificationsHelp";
+            ButtonNotificationsHelp.Text = Strings.Get("Notifications_ButtonNotificationsHelp_Text");
+            ButtonNotificationsHelp.AccessibleName = Strings.Get("Notifications_ButtonNotificationsHelp_AccessibleName");
+            ButtonNotificationsHelp.Location = new Point(720, 460);
+            ButtonNotificationsHelp.Size = new Size(130, 34);
+            ButtonNotificationsHelp.Click += ButtonNotificationsHelp_Click;
+
+            // The website alerts go to subscribers of these same groups, so their counts and
+            // reminder switches open from here (for those with Notifications access).
+            ButtonWebsiteAlertStats.Name = "ButtonWebsiteAlertStats";
+            ButtonWebsiteAlertStats.Text = Strings.Get("WebsiteAlertStats_Form_Text");
+            ButtonWebsiteAlertStats.Location = new Point(720, 196);
+            ButtonWebsiteAlertStats.Size = new Size(130, 34);
+            ButtonWebsiteAlertStats.Click += (_, _) => FormWebsiteAlertStats.ShowForCurrentUser(this);
+
             // Polls, results, the newsletter and the groups open from here.
             AddOpener(ButtonEmailPolls, "ButtonEmailPolls", "Notifications_ButtonEmailPolls_Text", 20, () => new Forms.FormEmailPolls());
             AddOpener(ButtonEmailResults, "ButtonEmailResults", "Notifications_ButtonEmailResults_Text", 64, () => new FormEmailResults());
@@ -106,7 +123,7 @@ namespace PrineZo
             AddOpener(ButtonShowGroups, "ButtonShowGroups", "Notifications_ButtonShowGroups_Text", 152, () => Forms.FormNotificationGroups.Instance);
 
             Controls.AddRange(new Control[] { CheckedListBoxGroups, TextBoxMessage, CheckBoxEmail, CheckBoxText, LabelPiperNote, LabelStatus, ButtonSend, ButtonClose,
-                ButtonEmailPolls, ButtonEmailResults, ButtonWriteNewsletter, ButtonShowGroups });
+                ButtonEmailPolls, ButtonEmailResults, ButtonWriteNewsletter, ButtonShowGroups, ButtonWebsiteAlertStats, ButtonNotificationsHelp });
             // The window is hidden, not closed, so the groups are read again each time it is shown.
             VisibleChanged += (_, _) => { if (Visible) ReloadGroupsForCapture(); };
             // Groups made or renamed in a window opened from here show when this one is back in front.
@@ -226,6 +243,14 @@ namespace PrineZo
                 return;
             }
             base.OnFormClosing(e);
+        }
+
+        private void ButtonNotificationsHelp_Click(object sender, EventArgs e)
+        {
+            // Speech is stopped before the help dialog opens over this one.
+            FormVoiceSupport.Instance.StopSpeaking();
+            using (HelpForms.FormNotificationsHelp help = new HelpForms.FormNotificationsHelp())
+                OwnedDialog.Show(this, help);
         }
 
         private async void ButtonSend_Click(object sender, EventArgs e)

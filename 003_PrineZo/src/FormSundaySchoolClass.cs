@@ -19,6 +19,7 @@ namespace PrineZo
         private readonly Button ButtonClose = new Button();
         private readonly TextBox TextBoxClassName = new TextBox();
         private readonly Button ButtonAddNew = new Button();
+        private readonly Button ButtonClassPage = new Button();
         private readonly Button ButtonClassCount = new Button();
         private readonly Button ButtonReports = new Button();
         private readonly Label LabelNote = new Label();
@@ -73,6 +74,19 @@ namespace PrineZo
             ButtonAddNew.Location = new Point(330, 402);
             ButtonAddNew.Size = new Size(160, 34);
             ButtonAddNew.Click += (_, _) => AddClass();
+            // The chosen class's own page (Sunday School is the group kind that has one).
+            ButtonClassPage.Name = "ButtonClassPage";
+            ButtonClassPage.Text = Strings.Get("ClassPage_Form_Text");
+            ButtonClassPage.Location = new Point(500, 402);
+            ButtonClassPage.Size = new Size(120, 34);
+            ButtonClassPage.Click += (_, _) =>
+            {
+                if (ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current)
+                    FormGroupPage.Open(this, GroupPageKinds.SundaySchool, current.ID, current.ClassName);
+                else
+                    LabelNote.Text = Strings.Get("ClassMap_NeedClass");
+            };
+            Controls.Add(ButtonClassPage);
             ButtonClassCount.Name = "ButtonClassCount";
             ButtonClassCount.Text = Strings.Get("ClassCount_Form_Text");
             ButtonClassCount.Location = new Point(20, 465);
