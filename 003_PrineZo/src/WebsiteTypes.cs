@@ -40,7 +40,7 @@ public sealed class WebsiteSftpSettings
     public string UserName { get; init; } = string.Empty;
     public string KeyPath { get; init; } = string.Empty;
     public bool Remember { get; init; }
-    public bool UsePlugin { get; init; }
+    public bool UsePlugin { get; init; } = true;
 }
 
 /// <summary>

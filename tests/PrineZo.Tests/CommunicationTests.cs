@@ -508,4 +508,114 @@ public class CommunicationTests
             File.Delete(path);
         }
     }
+
+    // --- Windows opened from Notifications, Sunday School and App Settings' WordPress tab ----------
+
+    [Fact]
+    public void Website_alert_stats_name_group_topics_and_count_a_subscription_under_each_of_its_topics()
+    {
+        using (MariaScratch.Use("r4_comm_alerts"))
+        {
+            NotificationsDatabase.Instance.CreateNotificationTables();
+            NotificationsDatabase.Instance.CreateNotificationGroup(new NotificationsDatabase.NotificationGroup { GroupName = "Prayer Chain", IsActive = true });
+            int group = NotificationsDatabase.Instance.ListGroupChoices().Single().GroupId;
+            ChurchAlertStore.EnsureTables();
+            using (var connection = new MySqlConnector.MySqlConnection("Server=/run/mysqld/mysqld.sock;Protocol=Unix;User ID=root;SslMode=None;Database=r4_comm_alerts"))
+            {
+                connection.Open();
+                new MySqlConnector.MySqlCommand("INSERT INTO web_push_subscriptions (endpoint, p256dh, auth_key, topics) VALUES "
+                    + "('https://push.example/1', 'k', 'a', 'all,g:" + group + "'), ('https://push.example/2', 'k', 'a', 'g:" + group + "');"
+                    + "INSERT INTO web_push_alerts (title, body, topics, status, delivered_count, clicked_count) VALUES ('Prayer', 'Pray', 'g:" + group + "', 'sent', 3, 1)", connection).ExecuteNonQuery();
+            }
+
+            var stats = ChurchAlertStore.TopicStats();
+            ChurchAlertTopicStat all = stats.Single(row => row.Topic == "All church news");
+            Assert.Equal(1, all.Subscribers);
+            Assert.Equal(0, all.Delivered);
+            ChurchAlertTopicStat prayer = stats.Single(row => row.Topic == "Prayer Chain");
+            Assert.Equal((2, 3, 1), (prayer.Subscribers, prayer.Delivered, prayer.Clicked));
+        }
+    }
+
+    [Fact]
+    public void Class_page_keeps_each_study_change_and_undo_puts_the_earlier_text_back()
+    {
+        using (MariaScratch.Use("r4_comm_classpage"))
+        {
+            PrineZoDatabase db = PrineZoDatabase.Instance;
+            db.SaveGroupPage(new GroupPageRecord { GroupType = GroupPageKinds.SundaySchool, GroupId = 5, StudyText = "Ruth 1" }, 7, "Dana Brooks");
+            db.SaveGroupPage(new GroupPageRecord { GroupType = GroupPageKinds.SundaySchool, GroupId = 5, StudyText = "Ruth 2", ShowMap = false }, 7, "Dana Brooks");
+            Assert.False(db.LoadGroupPage(GroupPageKinds.SundaySchool, 5).ShowMap);
+
+            GroupPageEditRow change = db.ListGroupPageEdits(GroupPageKinds.SundaySchool, 5).First(row => row.FieldName == "study_text" && row.NewText == "Ruth 2");
+            Assert.True(db.UndoGroupPageEdit(change.EditId, GroupPageKinds.SundaySchool, 5, 7, "Dana Brooks"));
+            Assert.Equal("Ruth 1", db.LoadGroupPage(GroupPageKinds.SundaySchool, 5).StudyText);
+            // A flag change is kept in the history but is not undone.
+            GroupPageEditRow flag = db.ListGroupPageEdits(GroupPageKinds.SundaySchool, 5).First(row => row.FieldName == "show_map");
+            Assert.False(db.UndoGroupPageEdit(flag.EditId, GroupPageKinds.SundaySchool, 5, 7, "Dana Brooks"));
+        }
+    }
+
+    [Fact]
+    public void Website_setup_starts_with_the_plugin_on_and_the_copy_reads_files_over_sftp_only_with_it_off()
+    {
+        const int church = 990032;
+        string zip = Path.Combine(Path.GetTempPath(), "prinezo-website-" + Guid.NewGuid().ToString("N") + ".zip");
+        try
+        {
+            // Nothing saved yet: the switch shows the plug-in, which is also how the copy is made.
+            using (var setup = new FormWebsiteSetup(church))
+                Assert.True(((PrineZo.UI.RockToggle)setup.Controls.Find("TogglePlugin", true).Single()).Checked);
+            Assert.Equal("The church website address is blank.", WebsiteCopy.CaptureAsync(church, zip, null, CancellationToken.None).GetAwaiter().GetResult().Detail);
+
+            Assert.True(WebsiteSftpSettingsStore.TrySave(church, new WebsiteSftpSettings { HostId = "bluehost", Server = "sftp.example.org", UserName = "office", UsePlugin = false }));
+            WebsiteSftpPasswordMemory.Keep(church, "typed-this-session");
+            var files = new RefusingWebsiteFiles();
+            WebsiteArchiveResult copy = WebsiteCopy.CaptureAsync(church, zip, "https://example.org", CancellationToken.None, files: files).GetAwaiter().GetResult();
+            Assert.Equal("The website was not reached over SFTP.", copy.Detail);
+            // The session's password (Remember off) is the one the copy signs in with.
+            Assert.Equal("typed-this-session", files.Tried.Password);
+        }
+        finally
+        {
+            WebsiteSftpPasswordMemory.Clear(church);
+            File.Delete(PrineZoDataFolder.NewestExisting(WebsiteSftpSettingsStore.FileName(church)));
+        }
+    }
+
+    [Fact]
+    public void Website_backup_window_edits_the_database_job_unless_only_the_files_job_is_on()
+    {
+        const int church = 990033;
+        try
+        {
+            // Each save lands in the job its Include names.
+            Assert.True(WebsiteBackupScheduleStore.TrySave(church, new WebsiteBackupSchedule { Enabled = true, Include = "full", Frequency = "weekly" }));
+            Assert.Equal("full", WebsiteBackupScheduleStore.Read(church).Include);
+
+            Assert.True(WebsiteBackupScheduleStore.TrySave(church, new WebsiteBackupSchedule { Enabled = true, Include = "database", Frequency = "hourly", Minute = 50 }));
+            WebsiteBackupSchedule shown = WebsiteBackupScheduleStore.Read(church);
+            Assert.Equal("database", shown.Include);
+            // Only quarter hours and known frequencies are kept.
+            Assert.Equal((45, "never"), (shown.Minute, shown.Frequency));
+            Assert.Equal("weekly", WebsiteBackupScheduleStore.ReadJobs(church).Files.Frequency);
+        }
+        finally
+        {
+            File.Delete(PrineZoDataFolder.NewestExisting(WebsiteBackupScheduleStore.FileName(church)));
+        }
+    }
+
+    private sealed class RefusingWebsiteFiles : IWebsiteFiles
+    {
+        public WebsiteSftpLogin Tried { get; private set; }
+        public WebsiteConnectResult Connect(WebsiteSftpLogin login) { Tried = login; return new WebsiteConnectResult { Code = "unreachable" }; }
+        public IReadOnlyList<string> List(string remoteDirectory) => throw new InvalidOperationException();
+        public void DownloadTree(string remoteRoot, string localDirectory, CancellationToken cancellationToken) => throw new InvalidOperationException();
+        public void UploadTree(string localDirectory, string remoteRoot, CancellationToken cancellationToken) => throw new InvalidOperationException();
+        public void UploadBytes(string remotePath, byte[] bytes) => throw new InvalidOperationException();
+        public byte[] DownloadBytes(string remotePath) => throw new InvalidOperationException();
+        public void Delete(string remotePath) { }
+        public void Dispose() { }
+    }
 }
