@@ -25,6 +25,10 @@ namespace PrineZo
         private readonly Button ButtonTeachers = new Button();
         private readonly Button ButtonRooms = new Button();
         private readonly Label LabelNote = new Label();
+        private readonly ComboBox ComboBoxTeacher = new ComboBox();
+        private readonly Button ButtonTeacherAdd = new Button();
+        private readonly Button ButtonTeacherRemove = new Button();
+        private readonly System.Collections.Generic.List<int> _listedTeacherIds = new System.Collections.Generic.List<int>();
         private FormTeacher _teachers;
         private FormClassRoom _rooms;
 
@@ -61,7 +65,33 @@ namespace PrineZo
             LabelTeachers.AutoSize = true;
             ListBoxTeachers.Name = "ListBoxTeachers";
             ListBoxTeachers.Location = new Point(330, 40);
-            ListBoxTeachers.Size = new Size(290, 350);
+            ListBoxTeachers.Size = new Size(290, 270);
+            // A teacher from the Teacher window's list is added to the chosen class, or the chosen
+            // teacher taken off it.
+            ComboBoxTeacher.Name = "ComboBoxTeacher";
+            ComboBoxTeacher.DropDownStyle = ComboBoxStyle.DropDownList;
+            ComboBoxTeacher.Location = new Point(330, 318);
+            ComboBoxTeacher.Size = new Size(290, 28);
+            ComboBoxTeacher.Enter += (_, _) =>
+            {
+                ComboBoxTeacher.Items.Clear();
+                foreach (FormChildCheckIn.Teacher teacher in PrineZoDatabase.Instance.ReturnAllTeachers()) ComboBoxTeacher.Items.Add(teacher);
+            };
+            ButtonTeacherAdd.Name = "ButtonTeacherAdd";
+            ButtonTeacherAdd.Text = Strings.SundaySchoolClass_ButtonTeacherAdd_Text;
+            ButtonTeacherAdd.Location = new Point(330, 354);
+            ButtonTeacherAdd.Size = new Size(140, 34);
+            ButtonTeacherAdd.Click += (_, _) => AddTeacher();
+            ButtonTeacherRemove.Name = "ButtonTeacherRemove";
+            ButtonTeacherRemove.Text = Strings.SundaySchoolClass_ButtonTeacherRemove_Text;
+            ButtonTeacherRemove.Location = new Point(480, 354);
+            ButtonTeacherRemove.Size = new Size(140, 34);
+            ButtonTeacherRemove.Click += (_, _) =>
+            {
+                if (ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current && ListBoxTeachers.SelectedIndex >= 0
+                    && new SundaySchoolTeachersDatabase().RemoveTeacherFromClass(current.ID, _listedTeacherIds[ListBoxTeachers.SelectedIndex]))
+                    ShowTeachers();
+            };
 
             ButtonClose.Name = "ButtonClose";
             ButtonClose.Text = Strings.Get("SundaySchoolClass_ButtonSundaySchoolClassClose_Text");
@@ -123,7 +153,7 @@ namespace PrineZo
             LabelNote.Size = new Size(290, 22);
             LabelNote.ForeColor = Color.Firebrick;
 
-            Controls.AddRange(new Control[] { LabelClasses, ListBoxClasses, LabelTeachers, ListBoxTeachers, ButtonClose, TextBoxClassName, ButtonAddNew, ButtonClassCount, ButtonReports, ButtonTeachers, ButtonRooms, LabelNote });
+            Controls.AddRange(new Control[] { LabelClasses, ListBoxClasses, LabelTeachers, ListBoxTeachers, ButtonClose, TextBoxClassName, ButtonAddNew, ButtonClassCount, ButtonReports, ButtonTeachers, ButtonRooms, LabelNote, ComboBoxTeacher, ButtonTeacherAdd, ButtonTeacherRemove });
             Load += (_, _) => ReloadClasses(0);
         }
 
@@ -169,6 +199,27 @@ namespace PrineZo
             }
         }
 
+        private void AddTeacher()
+        {
+            if (!(ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current))
+            {
+                LabelNote.Text = Strings.Get("ClassMap_NeedClass");
+                return;
+            }
+            // A class's teachers are people, so a teacher typed in without being picked from People
+            // cannot be added.
+            if (!(ComboBoxTeacher.SelectedItem is FormChildCheckIn.Teacher teacher) || teacher.PersonId <= 0)
+            {
+                LabelNote.Text = Strings.Get("SundaySchoolClass_NeedTeacherPerson");
+                return;
+            }
+            LabelNote.Text = string.Empty;
+            if (new SundaySchoolTeachersDatabase().AssignTeacherToClass(current.ID, teacher.PersonId) > 0)
+            {
+                ShowTeachers();
+            }
+        }
+
         private void ReloadClasses(int selectClassId)
         {
             ListBoxClasses.BeginUpdate();
@@ -194,6 +245,7 @@ namespace PrineZo
         private void ShowTeachers()
         {
             ListBoxTeachers.Items.Clear();
+            _listedTeacherIds.Clear();
             if (!(ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass selected))
             {
                 return;
@@ -202,6 +254,7 @@ namespace PrineZo
             {
                 string name = (person.FirstName + " " + person.LastName).Trim();
                 ListBoxTeachers.Items.Add(string.IsNullOrWhiteSpace(role) ? name : name + " (" + role.Trim() + ")");
+                _listedTeacherIds.Add(person.PersonId);
             }
         }
     }
