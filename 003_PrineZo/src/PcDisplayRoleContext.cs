@@ -10,6 +10,7 @@ public sealed class PcDisplayRoleContext : ApplicationContext
 {
     private readonly System.Windows.Forms.Timer _timer;
     private bool _schemaApplied;
+    private bool _calendarOpened;
     private FormPcDisplayConnecting? _connecting;
 
     public PcDisplayRoleContext(bool databaseReady)
@@ -56,10 +57,9 @@ public sealed class PcDisplayRoleContext : ApplicationContext
         if (PcDisplayHost.IsCalendarRole)
         {
             PcDisplayHost.PlaceCalendar();
-            // Reading IsOpen is done only for its side effect of opening the calendar; the context
-            // keeps no main form here, so closing the calendar does not end the process through
-            // it.
-            if (MainForm == null) _ = WallCalendarHost.IsOpen;
+            // The calendar is opened once, unless placing it already did; the context keeps no main
+            // form here, so closing the calendar does not end the process through it.
+            if (!_calendarOpened) _calendarOpened = WallCalendarHost.IsOpen || WallCalendarHost.Open();
             return;
         }
         PrineZoMain kiosk = PrineZoMain.Instance;
