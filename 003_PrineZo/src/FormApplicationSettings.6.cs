@@ -309,6 +309,12 @@ namespace PrineZo
             }
         }
 
+        /// <summary>Shows voice support; the window is the one kept for the whole program, so it is not disposed here.</summary>
+        void ButtonVoice_Click(object sender, EventArgs e)
+        {
+            OwnedDialog.Show(this, FormVoiceSupport.Instance);
+        }
+
         /// <summary>
         /// Lets the user enter the LorleVel™ license key; the license form handles its own checks.
         /// </summary>

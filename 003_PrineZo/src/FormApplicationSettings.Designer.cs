@@ -3400,6 +3400,7 @@ namespace PrineZo
             ButtonVoice.AccessibleName = Strings.Get("ApplicationSettings_ButtonVoice_Text");
             ButtonVoice.Name = "ButtonVoice";
             ButtonVoice.TabIndex = 243;
+            ButtonVoice.Click += ButtonVoice_Click;
             //
             // ButtonPrinter
             //
