@@ -30,6 +30,10 @@ public class FormProPresenterSetup : Form
     private bool _screenshotChrome;
     private bool _nurseryHomesSaved;
     private StageUrgentAlertSurface? _urgentSurface;
+    // Whether the urgent-alert and service-order rows are meant to show. Kept apart from the
+    // toggles' Visible, which reads false while the Service tab itself is hidden.
+    private bool _urgentRowShown;
+    private bool _serviceOrderRowShown;
 
     private System.ComponentModel.IContainer components;
     private RockHeaderBar RockHeaderBar;
@@ -512,6 +516,7 @@ public class FormProPresenterSetup : Form
     {
         var software = SoftwareForServiceOrderChrome();
         var chrome = ServiceOrderAdvanceRules.ChromeFor(software);
+        _serviceOrderRowShown = chrome.Visible;
         ToggleServiceOrder.Visible = chrome.Visible;
         ToggleServiceOrder.Enabled = chrome.Enabled;
         ButtonStartServiceOrder.Visible = chrome.Visible;
@@ -1386,6 +1391,7 @@ public class FormProPresenterSetup : Form
         _loading = wasLoading;
 
         var showSwitch = StageUrgentAlert.SwitchVisible(surface);
+        _urgentRowShown = showSwitch;
         ToggleUrgentAlerts.Visible = showSwitch;
         ButtonOpenUrgentAlert.Visible = showSwitch;
         ToggleUrgentAlerts.Enabled = StageUrgentAlert.SwitchEnabled(surface);
@@ -2588,9 +2594,9 @@ public class FormProPresenterSetup : Form
             // in the ApplyFeatureRow calls below depend on it.
             var specs = new List<ServiceFeatureRowLayout.RowSpec>
             {
-                FeatureRow(ToggleHeadcount.Visible, ToggleHeadcount, ButtonClearStage, LabelHeadcountNote, null),
-                FeatureRow(ToggleUrgentAlerts.Visible, ToggleUrgentAlerts, ButtonOpenUrgentAlert, LabelUrgentNote, null),
-                FeatureRow(ToggleServiceOrder.Visible, ToggleServiceOrder, ButtonStartServiceOrder, LabelServiceOrderNote, null),
+                FeatureRow(true, ToggleHeadcount, ButtonClearStage, LabelHeadcountNote, null),
+                FeatureRow(_urgentRowShown, ToggleUrgentAlerts, ButtonOpenUrgentAlert, LabelUrgentNote, null),
+                FeatureRow(_serviceOrderRowShown, ToggleServiceOrder, ButtonStartServiceOrder, LabelServiceOrderNote, null),
                 FeatureRow(true, ToggleClosingSlide, ButtonPreviewClosing, LabelClosingNote, LabelClosingStatus),
                 FeatureRow(true, ToggleBoothWatch, null, LabelBoothHelp, LabelBoothStatus),
                 FeatureRow(true, ToggleScriptureFeed, null, LabelScriptureNote, LabelScriptureStatus),
