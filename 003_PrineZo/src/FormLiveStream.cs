@@ -253,7 +253,9 @@ public partial class FormLiveStream : Form
 
     private void ButtonProPresenterSetup_Click(object? sender, EventArgs e)
     {
-        FormProPresenterSetup.Open();
+        // The button reads FreeShow Setup while FreeShow is the shown choice (ApplyPresentationChrome).
+        if (_shownPresentation == "FreeShow") FormFreeShowSetup.Open();
+        else FormProPresenterSetup.Open();
         RefreshObsSceneOperator();
     }
 
