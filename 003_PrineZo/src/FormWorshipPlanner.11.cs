@@ -698,6 +698,17 @@ namespace PrineZo
                 AddSongAt(at, false, true);
                 return;
             }
+            if (kind == "scripture")
+            {
+                // The passage is chosen in the scripture picker. PlaceItem reads _insertAt, and a
+                // pick that places nothing clears it so a later add does not reuse it.
+                _placed = false;
+                _insertAt = at;
+                AddScripture();
+                if (!_placed) { _insertAt = -1; return; }
+                PersistStructure(PresenterPlanEdit.AfterInsert(airIndex, _selected), airSlide);
+                return;
+            }
             WorshipPlanItem fields = AskFields(kind, null, null);
             if (fields == null)
             {
