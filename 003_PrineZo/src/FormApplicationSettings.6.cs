@@ -309,10 +309,13 @@ namespace PrineZo
             }
         }
 
-        /// <summary>Shows voice support; the window is the one kept for the whole program, so it is not disposed here.</summary>
+        /// <summary>
+        /// Shows voice support in front of this window. It is the one voice window the program
+        /// keeps, whose Close only hides it, so it is shown modeless and not disposed here.
+        /// </summary>
         void ButtonVoice_Click(object sender, EventArgs e)
         {
-            OwnedDialog.Show(this, FormVoiceSupport.Instance);
+            OwnedDialog.ShowOwnedInFront(this, FormVoiceSupport.Instance);
         }
 
         /// <summary>
