@@ -119,6 +119,13 @@ namespace PrineZo
                         Hide();
                     }
                     DetachOwner();
+                    // Under Mono a hidden window that leaves its owner is moved into Mono's hidden
+                    // parent window, and ShowDialog disables every form already open, this one
+                    // too; a fresh handle shows the picker on the desktop and enabled.
+                    if (IsHandleCreated && Type.GetType("Mono.Runtime") != null)
+                    {
+                        RecreateHandle();
+                    }
                     Enabled = true;
                     DialogResult = DialogResult.None;
                     _modalPickClosing = false;
