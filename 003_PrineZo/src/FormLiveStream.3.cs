@@ -155,10 +155,12 @@ namespace PrineZo
             bool isOpenLp = code == "OpenLP";
             bool isFreeShow = code == "FreeShow";
 
-            // The setup button is enabled only while it is visible, so a hidden button cannot be
-            // clicked through a shortcut key.
-            ButtonProPresenterSetup.Visible = PresentationSoftware.ShowsSetup(code);
-            ButtonProPresenterSetup.Enabled = ButtonProPresenterSetup.Visible;
+            // The setup button is enabled only while it is shown, so a hidden button cannot be
+            // clicked through a shortcut key. Both follow the choice, since Visible reads false
+            // until the window itself is on screen.
+            bool showsSetup = PresentationSoftware.ShowsSetup(code);
+            ButtonProPresenterSetup.Visible = showsSetup;
+            ButtonProPresenterSetup.Enabled = showsSetup;
             if (isFreeShow)
             {
                 ButtonProPresenterSetup.Text = Strings.LiveStream_ButtonFreeShowSetup_Text;
