@@ -249,7 +249,10 @@ namespace PrineZo
         private static void PlaceCalendarCore()
         {
             RoleLaunchPlan plan = PlanNow();
-            RolePlacement placement = plan == null ? null : System.Linq.Enumerable.FirstOrDefault(plan.Launch, item => item.Role == PcDisplayRole.Calendar);
+            // Without a display setup (the role started by hand) the calendar the role context
+            // opened is left where it is, as PlaceKiosk leaves the kiosk.
+            if (plan == null) return;
+            RolePlacement placement = System.Linq.Enumerable.FirstOrDefault(plan.Launch, item => item.Role == PcDisplayRole.Calendar);
             if (placement == null)
             {
                 // When the calendar has no placement, its window and blank overlay are both

@@ -57,9 +57,15 @@ public sealed class PcDisplayRoleContext : ApplicationContext
         if (PcDisplayHost.IsCalendarRole)
         {
             PcDisplayHost.PlaceCalendar();
-            // The calendar is opened once, unless placing it already did; the context keeps no main
-            // form here, so closing the calendar does not end the process through it.
-            if (!_calendarOpened) _calendarOpened = WallCalendarHost.IsOpen || WallCalendarHost.Open();
+            // The calendar is opened once, unless placing it already did, and the splash then goes
+            // down; the context keeps no main form here, so closing the calendar does not end the
+            // process through it.
+            if (!_calendarOpened)
+            {
+                _calendarOpened = true;
+                if (!WallCalendarHost.IsOpen) WallCalendarHost.Open();
+                StartupSplash.Close();
+            }
             return;
         }
         PrineZoMain kiosk = PrineZoMain.Instance;
