@@ -72,9 +72,14 @@ public static class LocalDatabaseStartup
     public static bool TryQuiet()
     {
         // This has the same order as EnsureReady, but it never closes splashes or shows the
-        // chooser, so it can run where no window may appear.
+        // chooser, so it can run where no window may appear; a sample database that cannot be
+        // made is logged, not shown in a message box.
         if (TestRun.IsActive)
-            return OpenTestRun();
+        {
+            if (TestRunDatabase.Ensure(out string? message)) return true;
+            SimpleFileLogger.LogWarning("The test run's sample database could not be opened. " + message);
+            return false;
+        }
 
         if (SavedConnectionSkipsChooser())
             return true;
