@@ -297,4 +297,76 @@ public class StreamTests
             new MySqlConnector.MySqlCommand("DROP DATABASE IF EXISTS stream_slide_log", server).ExecuteNonQuery();
         }
     }
+
+    // --- ProPresenter Setup, Live Stream and App Settings: the windows a user opens ------------------
+
+    [Fact]
+    public void Service_tab_shows_headcount_urgent_alert_and_service_order_rows_for_propresenter()
+    {
+        object before = ProgramSettings["PresentationSoftware"];
+        ProgramSettings["PresentationSoftware"] = "ProPresenter";
+        try
+        {
+            using var setup = new FormProPresenterSetup();
+            setup.Show();
+            var tabs = (System.Windows.Forms.TabControl)Named(setup, "Tabs");
+            tabs.SelectedTab = tabs.TabPages["TabPageService"];
+            System.Windows.Forms.Application.DoEvents();
+            // The rows were laid out while the tab was hidden; they still show once it is chosen.
+            foreach (string name in new[] { "ToggleHeadcount", "ToggleUrgentAlerts", "ButtonOpenUrgentAlert", "ToggleServiceOrder" })
+                Assert.True(Named(setup, name).Visible, name);
+            setup.Close();
+        }
+        finally { ProgramSettings["PresentationSoftware"] = before; }
+    }
+
+    [Fact]
+    public void Live_stream_setup_button_is_usable_and_named_for_freeshow_before_the_window_shows()
+    {
+        object before = ProgramSettings["PresentationSoftware"];
+        ProgramSettings["PresentationSoftware"] = "FreeShow";
+        try
+        {
+            using var live = new FormLiveStream(true);
+            var setup = Named(live, "ButtonProPresenterSetup");
+            Assert.True(setup.Enabled);
+            Assert.Equal(Strings.LiveStream_ButtonFreeShowSetup_Text, setup.Text);
+        }
+        finally { ProgramSettings["PresentationSoftware"] = before; }
+    }
+
+    [Fact]
+    public void App_settings_voice_button_shows_voice_support_and_its_close_only_hides_it()
+    {
+        using var settings = new FormApplicationSettings();
+        // Clicked as the button raises it; the settings window itself is not shown here.
+        typeof(System.Windows.Forms.Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .Invoke(Named(settings, "ButtonVoice"), new object[] { EventArgs.Empty });
+        var voice = FormVoiceSupport.Instance;
+        Assert.True(voice.Visible);
+        Assert.True(voice.Enabled);
+        ((System.Windows.Forms.Button)Named(voice, "ButtonClose")).PerformClick();
+        Assert.False(voice.Visible);
+        Assert.False(voice.IsDisposed);
+    }
+
+    // The program's saved settings, changed in memory only so the runner's settings file is left alone.
+    private static System.Configuration.ApplicationSettingsBase ProgramSettings =>
+        (System.Configuration.ApplicationSettingsBase)typeof(PresentationSoftware).Assembly.GetType("PrineZo.Properties.Settings")!.GetProperty("Default")!.GetValue(null)!;
+
+    private static System.Windows.Forms.Control Named(System.Windows.Forms.Control root, string name) =>
+        Below(root).FirstOrDefault(c => c.Name == name) ?? throw new InvalidOperationException("No control named " + name);
+
+    // Tab pages are walked through TabPages, since Mono keeps only the chosen page among Controls.
+    private static IEnumerable<System.Windows.Forms.Control> Below(System.Windows.Forms.Control root)
+    {
+        var children = root is System.Windows.Forms.TabControl tabs
+            ? tabs.TabPages.Cast<System.Windows.Forms.Control>()
+            : root.Controls.Cast<System.Windows.Forms.Control>();
+        foreach (var child in children.ToArray())
+        {
+            yield return child;
+            foreach (var grand in Below(child)) yield return grand;
+        }
+    }
 }
