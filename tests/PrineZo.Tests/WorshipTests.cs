@@ -476,6 +476,48 @@ public class WorshipTests : IDisposable
         form.Close();
     }
 
+    // ---- Planner: a scripture row is chosen in the scripture picker ----
+
+    [Fact]
+    public void Adding_a_scripture_row_opens_the_scripture_picker_and_places_the_chosen_passage()
+    {
+        using var planner = new FormWorshipPlanner(true, null);
+        planner.Show();
+        var items = (List<WorshipPlanItem>)typeof(FormWorshipPlanner).GetField("_items", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(planner)!;
+        int before = items.Count;
+        bool picked = false;
+        // The picker is answered as a user would: a licensed translation, its pasted text, Add.
+        using var answer = new System.Windows.Forms.Timer { Interval = 200 };
+        answer.Tick += (_, _) =>
+        {
+            var picker = System.Windows.Forms.Application.OpenForms.OfType<FormScripturePicker>().FirstOrDefault();
+            answer.Stop();
+            if (picker == null)
+            {
+                // Any other window (the fields editor) is closed, so the test ends instead of waiting.
+                foreach (var open in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToArray())
+                    if (open != planner) open.Close();
+                return;
+            }
+            picked = true;
+            var translation = Below(picker).OfType<System.Windows.Forms.ComboBox>().First(box => box.Name == "ComboScriptureTranslation");
+            translation.SelectedIndex = translation.Items.Cast<object>().ToList().FindIndex(item => item.ToString()!.Contains("(ESV)"));
+            Below(picker).OfType<System.Windows.Forms.TextBox>().First(box => box.Name == "TextScripturePassage").Text = "For God so loved the world.";
+            ((System.Windows.Forms.Button)Below(picker).First(control => control.Name == "ButtonScriptureAdd")).PerformClick();
+        };
+        answer.Start();
+        // What the Add item menu's scripture entry runs.
+        typeof(FormWorshipPlanner).GetMethod("RunInsert", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .Invoke(planner, new object[] { "end", before, "scripture" });
+        answer.Stop();
+        Assert.True(picked);
+        Assert.Equal(before + 1, items.Count);
+        Assert.Equal("scripture", items[^1].Kind);
+        Assert.Equal("John 3:16", items[^1].Scripture);
+        Assert.Contains("For God so loved the world.", items[^1].ItemJson);
+        planner.Close();
+    }
+
     private static IEnumerable<System.Windows.Forms.Control> Below(System.Windows.Forms.Control root)
     {
         foreach (System.Windows.Forms.Control child in root.Controls)
