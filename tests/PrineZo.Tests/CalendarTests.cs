@@ -203,6 +203,34 @@ public class CalendarTests
         Assert.Equal(new[] { "a", "b" }, suggestions.Select(s => s.Event.EventId));
         Assert.Equal("business", suggestions[1].Kind.Code);
     }
+
+    // --- Wall calendar: the calendar display role --------------------------------------------------
+
+    [Fact]
+    public void Calendar_role_opens_the_wall_calendar_once_and_keeps_it_open_without_a_display_setup()
+    {
+        // This PC has no display setup, as when the role is started by hand.
+        Assert.False(File.Exists(ThisPcDisplaysStore.DefaultPath()));
+        var role = typeof(PcDisplayHost).GetProperty(nameof(PcDisplayHost.IsCalendarRole))!;
+        PcDisplayHost.RememberArguments(new[] { "--display-role", "Calendar" });
+        try
+        {
+            using var context = new PcDisplayRoleContext(true);
+            Assert.True(WallCalendarHost.IsOpen);
+            var refresh = typeof(PcDisplayRoleContext).GetMethod("Refresh", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
+            // The next check leaves it open; once closed, it is not opened again.
+            refresh.Invoke(context, null);
+            Assert.True(WallCalendarHost.IsOpen);
+            WallCalendarHost.Close();
+            refresh.Invoke(context, null);
+            Assert.False(WallCalendarHost.IsOpen);
+        }
+        finally
+        {
+            WallCalendarHost.Close();
+            role.SetValue(null, false);
+        }
+    }
 }
 
 // The facility map placer edits copies of the pins; a click on the picture moves the active pin.
