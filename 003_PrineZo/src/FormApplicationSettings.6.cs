@@ -310,6 +310,15 @@ namespace PrineZo
         }
 
         /// <summary>
+        /// Shows voice support in front of this window. It is the one voice window the program
+        /// keeps, whose Close only hides it, so it is shown modeless and not disposed here.
+        /// </summary>
+        void ButtonVoice_Click(object sender, EventArgs e)
+        {
+            OwnedDialog.ShowOwnedInFront(this, FormVoiceSupport.Instance);
+        }
+
+        /// <summary>
         /// Lets the user enter the LorleVel™ license key; the license form handles its own checks.
         /// </summary>
         void ButtonEnterLicense_Click(object sender, EventArgs e)
