@@ -193,7 +193,9 @@ namespace PrineZo
                 using (var cmd = new MySqlCommand(updateQuery, MelronorConnection))
                 {
                     cmd.Parameters.AddWithValue("@id", checkInId);
-                    cmd.Parameters.AddWithValue("@outBy", checkedOutByPersonId);
+                    // Zero is "nobody" and is stored as NULL, which the foreign key to people
+                    // allows.
+                    cmd.Parameters.AddWithValue("@outBy", checkedOutByPersonId > 0 ? checkedOutByPersonId : (object)DBNull.Value);
 
                     int rows = cmd.ExecuteNonQuery();
                     // Zero rows cannot tell a missing id from an already closed record, so one
@@ -206,12 +208,7 @@ namespace PrineZo
                         return false;
                     }
                 }
-                PrineZoMain.Instance.PromptForResponse(
-                   windowText: "Check-Out Success",
-                   labelText: "Child checked out successfully.",
-                   button1Text: "Continue",
-                   displayTextBox: false
-                );
+                // The check-out screen confirms the check-out itself, so no prompt is shown here.
                 return true;
             }
             catch (Exception ex)

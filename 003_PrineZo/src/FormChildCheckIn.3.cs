@@ -642,6 +642,7 @@ namespace PrineZo
             childToCheckOut.DateCheckedOut = DateTime.Now;
 
             PrineZoDatabase.Instance.CheckOutChild(childToCheckOut);
+            RecordCheckOutHistory(childToCheckOut.PersonId);
 
             RefreshCheckInAppearance(childToCheckOut);
 
@@ -657,6 +658,18 @@ namespace PrineZo
             ShowCheckInOrCheckOut(childToCheckOut);
             LabelChildMatchingNumber.Visible = false;
             TextBoxChildMatchingNumber.Visible = false;
+        }
+
+        /// <summary>
+        /// Closes the child's open rows in the check-in history (child_checkins), which the
+        /// check-in opened, so the history records the check-out too.
+        /// </summary>
+        static void RecordCheckOutHistory(int childPersonId)
+        {
+            var history = new ChildCheckInsDatabase();
+            foreach (var open in history.GetCurrentlyCheckedInChildren())
+                if (open.CheckIn.ChildPersonId == childPersonId)
+                    history.RecordChildCheckOut(open.CheckIn.CheckInId, UserContext.Current?.PersonId ?? 0);
         }
 
         private void ButtonChildCheckInClose_Click(object sender, EventArgs e)

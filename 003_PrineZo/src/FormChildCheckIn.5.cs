@@ -239,6 +239,7 @@ namespace PrineZo {
             // Leaves _editingChildId and the nursery actions as they are, so the child stays
             // selected for further actions after check-out.
             PrineZoDatabase.Instance.CheckOutChild(child);
+            RecordCheckOutHistory(child.PersonId);
             child.MatchingNumber = 0;
             _kioskSelected = new KioskChild(child, _kioskSelected.FamilyId);
             _checkedInOnScreen = false;
