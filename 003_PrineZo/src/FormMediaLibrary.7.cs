@@ -367,8 +367,16 @@ namespace PrineZo
             PlaceBeside(_keepClear);
             string seasonKeyBeforePick = _seasonKey;
             // Remember the season key before applying the plan date, so a season change forces a
-            // refilter even on a fresh board.
-            UseSeasonDate(pick.PlanDate);
+            // refilter even on a fresh board. Only a worship pick follows the season of its plan
+            // date (or today's); any other pick, such as a pickup photo, lists every season, since
+            // a picture added without a season tag shows under no season.
+            if (_worshipPick) UseSeasonDate(pick.PlanDate);
+            else if (_seasonFilter != null)
+            {
+                _seasonKey = "all";
+                FillSeasonFilter(MediaSeasonDatabase.Instance.Current, false);
+                ApplySeasonFilter();
+            }
             bool seasonChanged = !string.Equals(
                 seasonKeyBeforePick, _seasonKey, StringComparison.OrdinalIgnoreCase);
             // Without a handle nothing can be shown yet, so loading waits until the form is
