@@ -1198,7 +1198,17 @@ namespace PrineZo
             using (Font font = OutputFonts.Create(LabelSheetLayout.FontPoints(band, minimumPoints), style))
             using (StringFormat format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
             {
+                // Mono's printer graphics lay text out in points (1/72 inch) but lines, pictures
+                // and the text's clip in hundredths of an inch, so there the text is scaled back to
+                // hundredths and left unclipped to stay in its band.
+                System.Drawing.Drawing2D.GraphicsState state = graphics.Save();
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    graphics.ScaleTransform(0.72f, 0.72f);
+                    format.FormatFlags |= StringFormatFlags.NoClip;
+                }
                 graphics.DrawString(text ?? string.Empty, font, brush, band, format);
+                graphics.Restore(state);
             }
         }
 
