@@ -155,6 +155,13 @@ internal static class VbsFormChrome
 
 	public static void Tell(Form owner, string message)
 	{
+		// Mono's own message box throws on a typed "i", and the exception ends every open VBS
+		// dialog and leaves VBS disabled; there the program's own choice box says it instead.
+		if (Type.GetType("Mono.Runtime") != null)
+		{
+			OwnedDialog.ShowChoice(owner, message, Strings.Get("Vbs_Form_Text"), Strings.Get("Common_OK"));
+			return;
+		}
 		OwnedDialog.ShowMessage(owner, message, Strings.Get("Vbs_Form_Text"), MessageBoxButtons.OK, MessageBoxIcon.Information);
 	}
 
