@@ -134,6 +134,29 @@ public class ChildrenTests
         Assert.True(VbsRules.HasConflict(blocks, Block(5, 10, 12, "Hall", "ada")));
     }
 
+    [Fact]
+    public void A_vbs_message_takes_a_typed_i_and_closes_on_its_ok_button()
+    {
+        // Under Mono its own message box threw on the letter i, which ended every open VBS dialog.
+        string shown = null;
+        Exception failed = null;
+        var timer = new System.Windows.Forms.Timer { Interval = 300 };
+        timer.Tick += (_, _) =>
+        {
+            timer.Stop();
+            Form box = Application.OpenForms.Cast<Form>().Last();
+            shown = string.Join(" ", box.Controls.OfType<Control>().Select(control => control.Text));
+            var key = Message.Create(box.Handle, 0x0102, (IntPtr)'i', IntPtr.Zero);
+            try { box.PreProcessMessage(ref key); } catch (Exception ex) { failed = ex; }
+            ((IButtonControl)box.AcceptButton).PerformClick();
+        };
+        timer.Start();
+        typeof(FormVbs).Assembly.GetType("PrineZo.VbsFormChrome")!.GetMethod("Tell")!
+            .Invoke(null, new object[] { null, "Choose a shirt size." });
+        Assert.Null(failed);
+        Assert.Contains("Choose a shirt size.", shown);
+    }
+
     // --- Teams and schedules: blockout dates ---------------------------------------------------------
 
     [Fact]
@@ -188,17 +211,19 @@ public class ChildrenTests
     // --- The jobs against MariaDB: each screen's own database calls, on a scratch database ---------
 
     // The machine's MariaDB is reached as root over its socket; each run starts a fresh database.
-    private static IDisposable ScratchDatabase()
+    // The program remembers the tables it made per database name, so a test whose tables another
+    // test made before takes a name of its own.
+    private static IDisposable ScratchDatabase(string name = "prinezo_children_tests")
     {
         const string server = "Server=/run/mysqld/mysqld.sock;ConnectionProtocol=Unix;User ID=root;SslMode=None;";
         using (var root = new MySqlConnector.MySqlConnection(server))
         {
             root.Open();
             using var command = new MySqlConnector.MySqlCommand(
-                "DROP DATABASE IF EXISTS prinezo_children_tests; CREATE DATABASE prinezo_children_tests;", root);
+                "DROP DATABASE IF EXISTS " + name + "; CREATE DATABASE " + name + ";", root);
             command.ExecuteNonQuery();
         }
-        return PrineZoDatabase.UseConnection(server + "Database=prinezo_children_tests;");
+        return PrineZoDatabase.UseConnection(server + "Database=" + name + ";");
     }
 
     [Fact]
@@ -224,6 +249,47 @@ public class ChildrenTests
         Assert.True(saved.CheckedOut);
         Assert.Equal(0, saved.MatchingNumber);
         Assert.False(db.MatchingNumberIsInUse(482449, child.ID + 1));
+    }
+
+    [Fact]
+    public void Checking_a_child_out_closes_the_check_in_history_row_its_check_in_opened()
+    {
+        using var scope = ScratchDatabase("prinezo_children_checkout_tests");
+        FamilyDatabase.Instance.CreateFamiliesTableWithoutHeadFk();
+        PeopleDatabase.Instance.CreatePeopleTable();
+        int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Brooks" }, out _);
+        int personId = PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person { FamilyId = familyId, FirstName = "Ada", LastName = "Brooks" }, out _, forceNew: true);
+        var history = new ChildCheckInsDatabase();
+        // The program's own history table, whose by-person columns link to people.
+        history.CreateChildCheckInsTable();
+        // The row a check-in writes (CheckInChild remembers each check-in this way).
+        PrineZoDatabase.Instance.RememberChildCheckIn(new PrineZoDatabase.Child { ID = 1, PersonId = personId, MatchingNumber = 482450 });
+        Assert.Equal(personId, Assert.Single(history.GetCurrentlyCheckedInChildren()).CheckIn.ChildPersonId);
+
+        // The check-out screens' own step, with nobody signed in: stored as no person, not refused.
+        typeof(FormChildCheckIn).GetMethod("RecordCheckOutHistory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!
+            .Invoke(null, new object[] { personId });
+        Assert.Empty(history.GetCurrentlyCheckedInChildren());
+    }
+
+    [Fact]
+    public void A_picture_pick_lists_every_season_and_a_worship_pick_opens_on_its_plan_dates_season()
+    {
+        // A picture added without a season tag shows under no single season.
+        Assert.False(ChurchSeasonRules.Shows("advent", 7, new Dictionary<int, string[]>(), null));
+        Assert.True(ChurchSeasonRules.Shows("all", 7, new Dictionary<int, string[]>(), null));
+
+        // The library loads the church's seasons as it opens; loaded first, they come from the cache.
+        using var scope = ScratchDatabase();
+        MediaSeasonDatabase.Instance.LoadAsync().Wait();
+        using var library = new FormMediaLibrary(true);
+        var enter = typeof(FormMediaLibrary).GetMethod("EnterPick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
+        string Season() => (string)typeof(FormMediaLibrary).GetField("_seasonKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(library)!;
+        enter.Invoke(library, new object[] { new MediaLibraryPick { Worship = true, PlanDate = new DateTime(2026, 12, 13) } });
+        Assert.Equal("advent", Season());
+        // The pickup photo's pick (Take photo, Image from File) has no plan date and is no worship pick.
+        enter.Invoke(library, new object[] { new MediaLibraryPick() });
+        Assert.Equal("all", Season());
     }
 
     [Fact]
