@@ -588,6 +588,18 @@ namespace PrineZo
         }
 #nullable restore
 
+        // A hidden form reads every child's Visible as false, so the snapshot keeps each control's
+        // own shown state: Windows Forms holds it in GetState(STATE_VISIBLE = 2), Mono in
+        // VisibleInternal.
+        private static readonly System.Reflection.PropertyInfo OwnVisible = typeof(Control).GetProperty(
+            "VisibleInternal", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        private static readonly System.Reflection.MethodInfo OwnState = typeof(Control).GetMethod(
+            "GetState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(int) }, null);
+
+        private static bool ShownSelf(Control control) => OwnVisible != null
+            ? (bool)OwnVisible.GetValue(control)
+            : OwnState != null ? (bool)OwnState.Invoke(control, new object[] { 2 }) : control.Visible;
+
         private BrowseSnapshot CaptureBrowse()
         {
             Dictionary<string, bool> bar = new Dictionary<string, bool>(StringComparer.Ordinal);
@@ -595,7 +607,7 @@ namespace PrineZo
             {
                 foreach (Control control in RockBottomBar.Controls)
                 {
-                    bar[control.Name] = control.Visible;
+                    bar[control.Name] = ShownSelf(control);
                 }
             }
             List<EditorControlState> editor = new List<EditorControlState>();
@@ -603,7 +615,7 @@ namespace PrineZo
             {
                 foreach (Control control in CardEditor.Controls)
                 {
-                    editor.Add(new EditorControlState(control, control.Bounds, control.Visible));
+                    editor.Add(new EditorControlState(control, control.Bounds, ShownSelf(control)));
                 }
             }
             Control restricted = RockHeaderBar?.Controls["ButtonRestrictedDocuments"];
@@ -628,7 +640,7 @@ namespace PrineZo
                 EditorTitle = CardEditor?.Title ?? string.Empty,
                 Editor = editor,
                 Restricted = restricted,
-                RestrictedVisible = restricted?.Visible == true
+                RestrictedVisible = restricted != null && ShownSelf(restricted)
             };
         }
 

@@ -206,6 +206,21 @@ public class PresentingTests
     }
 
     [Fact]
+    public void A_pick_started_while_the_library_is_hidden_keeps_the_bottom_bar_the_library_shows()
+    {
+        using var scope = ScratchDatabase();
+        using var library = new FormMediaLibrary(false);
+        var snap = typeof(FormMediaLibrary).GetMethod("CaptureBrowse", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(library, null)!;
+        var bar = (Dictionary<string, bool>)snap.GetType().GetProperty("Bar")!.GetValue(snap)!;
+
+        // A hidden form reads every button as hidden; the snapshot keeps what browsing shows.
+        Assert.False(library.Visible);
+        Assert.True(bar["ButtonAdd"]);
+        Assert.True(bar["ButtonClose"]);
+        Assert.False(bar["ButtonChoose"]);
+    }
+
+    [Fact]
     public void Media_is_cleared_for_a_use_only_with_a_known_licence_that_allows_it_and_has_not_run_out()
     {
         var today = new DateTime(2026, 10, 18);
