@@ -55,7 +55,8 @@ namespace PrineZo.Forms
             // before the dialog is shown; designer mode skips it.
             SetupCamera();
             System.Threading.Thread.Sleep(50);
-            StartButton_Click(frameLock, new EventArgs());
+            if (mediaControl != null)
+                StartButton_Click(frameLock, new EventArgs());
         }
 
         protected override void OnShown(EventArgs e)
@@ -80,16 +81,6 @@ namespace PrineZo.Forms
         {
             try
             {
-                // Create the filter graph and capture graph builder
-                filterGraph = (IFilterGraph2)new FilterGraph();
-                captureGraph = (ICaptureGraphBuilder2)new CaptureGraphBuilder2();
-
-                // Obtain the media control interface from the filter graph
-                mediaControl = (IMediaControl)filterGraph;
-
-                // Initialize the capture graph builder
-                captureGraph.SetFiltergraph((IGraphBuilder)filterGraph);
-
                 // List available capture devices
                 DsDevice[] captureDevices = DsDevice.GetDevicesOfCat(FilterCategory.VideoInputDevice);
 
@@ -102,11 +93,21 @@ namespace PrineZo.Forms
 
                 if (captureDevice == null)
                 {
-                    // The method returns without a graph here, so later calls into mediaControl
-                    // throw and are reported by their handlers.
+                    // With no camera no graph is built, so nothing can be started.
                     OwnedDialog.ShowMessage("No video capture devices found!");
+                    startButton.Enabled = false;
                     return;
                 }
+
+                // Create the filter graph and capture graph builder
+                filterGraph = (IFilterGraph2)new FilterGraph();
+                captureGraph = (ICaptureGraphBuilder2)new CaptureGraphBuilder2();
+
+                // Obtain the media control interface from the filter graph
+                mediaControl = (IMediaControl)filterGraph;
+
+                // Initialize the capture graph builder
+                captureGraph.SetFiltergraph((IGraphBuilder)filterGraph);
 
                 IBaseFilter captureFilter;
                 // Create the capture filter from the selected device's moniker
