@@ -375,7 +375,7 @@ namespace PrineZo
             // means no household was chosen.
             if (!AddPersonEntry.CanSave(_childNames.FirstName, _childNames.LastName, true) || string.IsNullOrWhiteSpace(_household.Text))
             {
-                _note.Text = PersonNameRules.Message(_childNames.FirstName, _childNames.LastName) ?? Strings.AddPerson_NeedFields;
+                _note.Text = PersonNameRules.Message(_childNames.FirstName, _childNames.LastName) ?? Strings.CheckIn_NeedFamily;
                 return;
             }
 

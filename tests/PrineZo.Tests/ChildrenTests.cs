@@ -61,6 +61,24 @@ public class ChildrenTests
     };
 
     [Fact]
+    public void A_child_record_with_both_names_and_no_household_asks_for_the_household()
+    {
+        using var record = new FormChildRecord(0, 0, 0);
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        var names = (PrineZo.CustomControls.PersonNameContactControl)typeof(FormChildRecord).GetField("_childNames", flags)!.GetValue(record)!;
+        var note = (System.Windows.Forms.Label)typeof(FormChildRecord).GetField("_note", flags)!.GetValue(record)!;
+        var save = typeof(FormChildRecord).GetMethod("SaveRecord", flags)!;
+        names.SuppressLookup = true;
+        names.FirstName = "Zed";
+
+        save.Invoke(record, null);
+        Assert.Equal(Strings.Get("PersonName_MissingLast"), note.Text);
+        names.LastName = "Leftovers";
+        save.Invoke(record, null);
+        Assert.Equal(Strings.CheckIn_NeedFamily, note.Text);
+    }
+
+    [Fact]
     public void Class_suggestion_ranks_the_narrowest_fitting_class_first_and_skips_closed_ones()
     {
         var person = new ClassAgePerson(5, "Eli", new DateTime(2000, 6, 1), null, null);
