@@ -212,23 +212,11 @@ public class FormLocalRestore : Form
          return;
       }
 
-      using FormRestoreConfirm confirm = new FormRestoreConfirm();
-
-      if (OwnedDialog.ShowDialogInFront(this, confirm) != DialogResult.OK)
+      // A cancelled dialog says nothing; a refused sign-in says why.
+      string? refused = await FormRestoreConfirm.AskAdministratorAsync(this);
+      if (refused != null)
       {
-         return;
-      }
-
-      CurrentUser? login =
-         await AuthService.Instance.LoginAsync(confirm.Username, confirm.Password, confirm.Code, false);
-
-      // All three must hold: a successful sign-in, an administrator account, and the exact word
-      // RESTORE, compared case-sensitively.
-      if (login is null || !login.IsAdmin || !string.Equals(confirm.Confirmation, "RESTORE", StringComparison.Ordinal))
-      {
-         LabelStatus.Text = string.IsNullOrWhiteSpace(AuthService.Instance.LastLoginFailure)
-            ? Strings.Backup_NotAdmin
-            : AuthService.Instance.LastLoginFailure;
+         if (refused.Length > 0) LabelStatus.Text = refused;
 
          return;
       }

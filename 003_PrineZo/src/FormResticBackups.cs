@@ -256,17 +256,11 @@ namespace PrineZo
             }
 
             // As every restore here: a fresh administrator sign-in and the typed word RESTORE.
-            using (var confirm = new FormRestoreConfirm())
+            string refused = await FormRestoreConfirm.AskAdministratorAsync(this);
+            if (refused != null)
             {
-                if (OwnedDialog.ShowDialogInFront(this, confirm) != DialogResult.OK) return;
-                CurrentUser login = await AuthService.Instance.LoginAsync(confirm.Username, confirm.Password, confirm.Code, false);
-                if (login == null || !login.IsAdmin || !string.Equals(confirm.Confirmation, "RESTORE", StringComparison.Ordinal))
-                {
-                    LabelStatus.Text = string.IsNullOrWhiteSpace(AuthService.Instance.LastLoginFailure)
-                        ? Strings.Backup_NotAdmin
-                        : AuthService.Instance.LastLoginFailure;
-                    return;
-                }
+                if (refused.Length > 0) LabelStatus.Text = refused;
+                return;
             }
 
             string connection = ChurchTenantService.Instance.ActiveConnectionString;

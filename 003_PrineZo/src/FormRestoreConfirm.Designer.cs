@@ -57,6 +57,29 @@ protected override void Dispose(bool disposing)
             ActiveControl = TextBoxUsername;
         }
 
+        /// <summary>
+        /// Asks for a fresh administrator sign-in and the typed word RESTORE: null when the restore
+        /// may go on, empty when the dialog was cancelled, otherwise the reason it may not.
+        /// </summary>
+        public static async System.Threading.Tasks.Task<string> AskAdministratorAsync(System.Windows.Forms.IWin32Window owner)
+        {
+            using FormRestoreConfirm confirm = new FormRestoreConfirm();
+            if (OwnedDialog.ShowDialogInFront(owner, confirm) != System.Windows.Forms.DialogResult.OK)
+            {
+                return string.Empty;
+            }
+            PrineZo.Security.CurrentUser login =
+                await PrineZo.Security.AuthService.Instance.LoginAsync(confirm.Username, confirm.Password, confirm.Code, false);
+            // All three must hold: a successful sign-in, an administrator account, and the exact word
+            // RESTORE, compared case-sensitively.
+            if (login != null && login.IsAdmin && string.Equals(confirm.Confirmation, "RESTORE", System.StringComparison.Ordinal))
+            {
+                return null;
+            }
+            string failure = PrineZo.Security.AuthService.Instance.LastLoginFailure;
+            return string.IsNullOrWhiteSpace(failure) ? Strings.Backup_NotAdmin : failure;
+        }
+
         private void FormRestoreConfirm_Shown(object sender, System.EventArgs e)
         {
             // Start in the user name box rather than on a button.
