@@ -590,14 +590,12 @@ namespace PrineZo
 
         // A hidden form reads every child's Visible as false, so the snapshot keeps each control's
         // own shown state: Windows Forms holds it in GetState(STATE_VISIBLE = 2), Mono in
-        // VisibleInternal.
-        private static readonly System.Reflection.PropertyInfo OwnVisible = typeof(Control).GetProperty(
-            "VisibleInternal", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        // VisibleInternal (read as the table-layout patch reads it).
         private static readonly System.Reflection.MethodInfo OwnState = typeof(Control).GetMethod(
             "GetState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(int) }, null);
 
-        private static bool ShownSelf(Control control) => OwnVisible != null
-            ? (bool)OwnVisible.GetValue(control)
+        private static bool ShownSelf(Control control) => MonoTableLayoutVisibleOnly.OwnVisible != null
+            ? (bool)MonoTableLayoutVisibleOnly.OwnVisible.GetValue(control)
             : OwnState != null ? (bool)OwnState.Invoke(control, new object[] { 2 }) : control.Visible;
 
         private BrowseSnapshot CaptureBrowse()

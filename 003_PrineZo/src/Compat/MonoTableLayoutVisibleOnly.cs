@@ -15,7 +15,8 @@ namespace PrineZo;
 // cell in the layout that showing it starts.
 internal static class MonoTableLayoutVisibleOnly
 {
-    static readonly PropertyInfo OwnVisible =
+    /// <summary>Mono's own shown state of a control, whatever its parents show; null elsewhere.</summary>
+    internal static readonly PropertyInfo OwnVisible =
         typeof(Control).GetProperty("VisibleInternal", BindingFlags.Instance | BindingFlags.NonPublic);
 
     [ModuleInitializer]
