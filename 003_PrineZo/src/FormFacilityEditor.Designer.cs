@@ -70,6 +70,12 @@ namespace PrineZo
             this.ButtonPlaceRoom = new PrineZo.UI.RockPillButton();
             this.TextBoxFloorName = new System.Windows.Forms.TextBox();
             this.ButtonAddFloorPlan = new PrineZo.UI.RockPillButton();
+            this.LabelFloorCount = new System.Windows.Forms.Label();
+            this.NumericFloorCount = new System.Windows.Forms.NumericUpDown();
+            this.CheckBoxBasement = new System.Windows.Forms.CheckBox();
+            this.ButtonRenameFloorPlan = new PrineZo.UI.RockPillButton();
+            this.ButtonReplaceFloorPlan = new PrineZo.UI.RockPillButton();
+            this.ButtonDeleteFloorPlan = new PrineZo.UI.RockPillButton();
             this.LabelCalendarId = new System.Windows.Forms.Label();
             this.TextBoxCalendarId = new System.Windows.Forms.TextBox();
             this.ButtonSaveCalendarIds = new PrineZo.UI.RockPillButton();
@@ -526,6 +532,57 @@ namespace PrineZo
             this.ButtonAddFloorPlan.Text = TextOr("FacilityEditor_ButtonAddFloorPlan_Text", "Add plan");
             this.ButtonAddFloorPlan.Click += new System.EventHandler(this.ButtonAddFloorPlan_Click);
             //
+            // LabelFloorCount, NumericFloorCount, CheckBoxBasement
+            //
+            this.PanelBody.Controls.Add(this.LabelFloorCount);
+            this.LabelFloorCount.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point);
+            this.LabelFloorCount.Location = new Point(336, 428);
+            this.LabelFloorCount.Name = "LabelFloorCount";
+            this.LabelFloorCount.Size = new Size(160, 28);
+            this.LabelFloorCount.Text = TextOr("FacilityEditor_LabelFloorCount_Text", "Floors");
+            this.PanelBody.Controls.Add(this.NumericFloorCount);
+            this.NumericFloorCount.Font = new Font("Segoe UI", 13F, FontStyle.Regular, GraphicsUnit.Point);
+            this.NumericFloorCount.Location = new Point(500, 426);
+            this.NumericFloorCount.Minimum = FacilitiesDatabase.MinFloorCount;
+            this.NumericFloorCount.Maximum = FacilitiesDatabase.MaxFloorCount;
+            this.NumericFloorCount.Name = "NumericFloorCount";
+            this.NumericFloorCount.Size = new Size(80, 30);
+            this.NumericFloorCount.TabIndex = 34;
+            this.PanelBody.Controls.Add(this.CheckBoxBasement);
+            this.CheckBoxBasement.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point);
+            this.CheckBoxBasement.Location = new Point(600, 426);
+            this.CheckBoxBasement.Name = "CheckBoxBasement";
+            this.CheckBoxBasement.Size = new Size(200, 30);
+            this.CheckBoxBasement.TabIndex = 35;
+            this.CheckBoxBasement.Text = TextOr("FacilityEditor_CheckBoxBasement_Text", "Basement");
+            //
+            // ButtonRenameFloorPlan, ButtonReplaceFloorPlan, ButtonDeleteFloorPlan
+            //
+            this.PanelBody.Controls.Add(this.ButtonRenameFloorPlan);
+            this.ButtonRenameFloorPlan.Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point);
+            this.ButtonRenameFloorPlan.Location = new Point(336, 460);
+            this.ButtonRenameFloorPlan.Name = "ButtonRenameFloorPlan";
+            this.ButtonRenameFloorPlan.Size = new Size(150, 44);
+            this.ButtonRenameFloorPlan.TabIndex = 36;
+            this.ButtonRenameFloorPlan.Text = TextOr("FacilityEditor_ButtonRenameFloorPlan_Text", "Rename plan");
+            this.ButtonRenameFloorPlan.Click += new System.EventHandler(this.ButtonRenameFloorPlan_Click);
+            this.PanelBody.Controls.Add(this.ButtonReplaceFloorPlan);
+            this.ButtonReplaceFloorPlan.Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point);
+            this.ButtonReplaceFloorPlan.Location = new Point(493, 460);
+            this.ButtonReplaceFloorPlan.Name = "ButtonReplaceFloorPlan";
+            this.ButtonReplaceFloorPlan.Size = new Size(150, 44);
+            this.ButtonReplaceFloorPlan.TabIndex = 37;
+            this.ButtonReplaceFloorPlan.Text = TextOr("FacilityEditor_ButtonReplaceFloorPlan_Text", "New picture");
+            this.ButtonReplaceFloorPlan.Click += new System.EventHandler(this.ButtonReplaceFloorPlan_Click);
+            this.PanelBody.Controls.Add(this.ButtonDeleteFloorPlan);
+            this.ButtonDeleteFloorPlan.Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point);
+            this.ButtonDeleteFloorPlan.Location = new Point(650, 460);
+            this.ButtonDeleteFloorPlan.Name = "ButtonDeleteFloorPlan";
+            this.ButtonDeleteFloorPlan.Size = new Size(150, 44);
+            this.ButtonDeleteFloorPlan.TabIndex = 38;
+            this.ButtonDeleteFloorPlan.Text = TextOr("FacilityEditor_ButtonDeleteFloorPlan_Text", "Delete plan");
+            this.ButtonDeleteFloorPlan.Click += new System.EventHandler(this.ButtonDeleteFloorPlan_Click);
+            //
             // LabelCalendarId
             //
             this.PanelBody.Controls.Add(this.LabelCalendarId);
@@ -681,6 +738,12 @@ namespace PrineZo
         private PrineZo.UI.RockPillButton ButtonPlaceRoom;
         private System.Windows.Forms.TextBox TextBoxFloorName;
         private PrineZo.UI.RockPillButton ButtonAddFloorPlan;
+        private System.Windows.Forms.Label LabelFloorCount;
+        private System.Windows.Forms.NumericUpDown NumericFloorCount;
+        private System.Windows.Forms.CheckBox CheckBoxBasement;
+        private PrineZo.UI.RockPillButton ButtonRenameFloorPlan;
+        private PrineZo.UI.RockPillButton ButtonReplaceFloorPlan;
+        private PrineZo.UI.RockPillButton ButtonDeleteFloorPlan;
         private System.Windows.Forms.Label LabelCalendarId;
         private System.Windows.Forms.TextBox TextBoxCalendarId;
         private PrineZo.UI.RockPillButton ButtonSaveCalendarIds;

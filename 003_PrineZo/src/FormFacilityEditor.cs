@@ -101,6 +101,9 @@ namespace PrineZo
             NumericTeardownBuffer.Value = Clamp(NumericTeardownBuffer, facility.TeardownBufferMinutes);
             CheckBoxFacilityReservable.Checked = facility.IsReservable;
             CheckBoxFacilityActive.Checked = facility.IsActive;
+            _database.GetFacilityFloorSettings(facility.FacilityId, out int floorCount, out bool hasBasement);
+            NumericFloorCount.Value = Clamp(NumericFloorCount, floorCount);
+            CheckBoxBasement.Checked = hasBasement;
             LoadRooms(facility.FacilityId, 0);
             LoadFloorPlans(facility.FacilityId);
         }
@@ -186,6 +189,7 @@ namespace PrineZo
                 if (facilityId <= 0)
                     return;
             }
+            _database.SaveFacilityFloorSettings(facilityId, (int)NumericFloorCount.Value, CheckBoxBasement.Checked);
             LoadFacilities(facilityId);
         }
 
@@ -314,6 +318,52 @@ namespace PrineZo
                 LoadFloorPlans(facility.Value.FacilityId);
                 ComboFloorPlan.SelectedIndex = _floorPlans.FindIndex(p => p.FloorName == floorName);
             }
+        }
+
+        private FacilitiesDatabase.FloorPlan? SelectedFloorPlan()
+        {
+            int index = ComboFloorPlan.SelectedIndex;
+            return index >= 0 && index < _floorPlans.Count ? _floorPlans[index] : null;
+        }
+
+        /// <summary>Gives the chosen plan the name typed beside Add plan.</summary>
+        private void ButtonRenameFloorPlan_Click(object sender, EventArgs e)
+        {
+            FacilitiesDatabase.FloorPlan? plan = SelectedFloorPlan();
+            string floorName = TextBoxFloorName.Text.Trim();
+            if (plan == null || floorName.Length == 0)
+            {
+                TextBoxFloorName.Focus();
+                return;
+            }
+            if (_database.RenameFloorPlan(plan.FloorPlanId, floorName))
+            {
+                TextBoxFloorName.Clear();
+                LoadFloorPlans(plan.FacilityId);
+                ComboFloorPlan.SelectedIndex = _floorPlans.FindIndex(p => p.FloorPlanId == plan.FloorPlanId);
+            }
+        }
+
+        private void ButtonReplaceFloorPlan_Click(object sender, EventArgs e)
+        {
+            FacilitiesDatabase.FloorPlan? plan = SelectedFloorPlan();
+            byte[]? picture = plan == null ? null : ChoosePicture();
+            if (picture != null && _database.ReplaceFloorPlanPicture(plan!.FloorPlanId, picture))
+            {
+                LoadFloorPlans(plan.FacilityId);
+                ComboFloorPlan.SelectedIndex = _floorPlans.FindIndex(p => p.FloorPlanId == plan.FloorPlanId);
+            }
+        }
+
+        private void ButtonDeleteFloorPlan_Click(object sender, EventArgs e)
+        {
+            FacilitiesDatabase.FloorPlan? plan = SelectedFloorPlan();
+            if (plan == null)
+                return;
+            if (OwnedDialog.ShowMessage(DeleteConfirmText.Ask(plan.FloorName ?? string.Empty, null), Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                return;
+            if (_database.DeleteFloorPlan(plan.FloorPlanId))
+                LoadFloorPlans(plan.FacilityId);
         }
 
         private void ButtonPlaceRoom_Click(object sender, EventArgs e)

@@ -38,6 +38,7 @@ public sealed class FormWallCalendar : Form
     private readonly System.Windows.Forms.Timer _idleTimer;
     private readonly System.Windows.Forms.Timer _refreshTimer;
     private readonly List<Font> _fonts = new List<Font>();
+    private readonly string[] _dayNames;
 
     private WallCalendarAppearance _appearance;
     private WallCalendarPalette _palette = WallCalendarTheme.Light;
@@ -50,6 +51,7 @@ public sealed class FormWallCalendar : Form
     private bool _reading;
     private int _idleMinutes;
     private FormWallCalendarEvent? _popup;
+    private FormWallCalendarDay? _day;
 
     public FormWallCalendar()
     {
@@ -80,6 +82,7 @@ public sealed class FormWallCalendar : Form
             Strings.WallCalendar_LabelWed_Text, Strings.WallCalendar_LabelThu_Text, Strings.WallCalendar_LabelFri_Text,
             Strings.WallCalendar_LabelSat_Text,
         };
+        _dayNames = names;
         string[] controlNames = { "LabelSun", "LabelMon", "LabelTue", "LabelWed", "LabelThu", "LabelFri", "LabelSat" };
         for (int i = 0; i < 7; i++)
         {
@@ -389,6 +392,9 @@ public sealed class FormWallCalendar : Form
         for (int c = 0; c < 7; c++) TableDays.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f / 7f));
         for (int r = 0; r < rows; r++) TableDays.RowStyles.Add(new RowStyle(SizeType.Percent, 100f / rows));
 
+        // A week starts on its anchor day, so each column names the day under it (a month starts on Sunday).
+        for (int c = 0; c < 7; c++) TableDayNames.Controls[c].Text = _dayNames[(int)from.AddDays(c).DayOfWeek];
+
         int monthShown = _week ? -1 : new DateTime(_anchor.Year, _anchor.Month, 1).Month;
         for (int i = 0; i < days; i++)
         {
@@ -449,17 +455,31 @@ public sealed class FormWallCalendar : Form
         int lineHeight = Math.Max(1, TextRenderer.MeasureText("Ag", cell.Font).Height);
         int index = WallCalendarDayText.EventIndex(location.Y, cell.Padding.Top, lineHeight, cell.HeaderLineCount);
         var events = EventsOn(date);
-        if (index < 0 || index >= Math.Min(events.Count, cell.EventLineCount)) return;
-        ShowEvent(events[index]);
+        if (index < 0 || index >= cell.EventLineCount) return;
+        // A crowded day's last line reads "+N" and opens the day's list.
+        if (events.Count > cell.EventLineCount && index == cell.EventLineCount - 1) ShowDay(date, events);
+        else ShowEvent(events[index]);
+    }
+
+    private void ShowDay(DateTime date, List<EventsDatabase.WholeChurchEvent> events)
+    {
+        ClosePopup();
+        _day = new FormWallCalendarDay(date, events, _palette, WhenText, ShowEvent, Activity) { TopMost = TopMost };
+        _day.Show(this);
+    }
+
+    private static string WhenText(EventsDatabase.WholeChurchEvent item)
+    {
+        return item.StartDateTime is DateTime start
+            ? start.ToString("dddd, MMMM d, h:mm tt", CultureInfo.CurrentCulture)
+              + (item.EndDateTime is DateTime end && end > start ? " \u2013 " + end.ToString(end.Date == start.Date ? "h:mm tt" : "dddd, MMMM d, h:mm tt", CultureInfo.CurrentCulture) : string.Empty)
+            : string.Empty;
     }
 
     private void ShowEvent(EventsDatabase.WholeChurchEvent item)
     {
         ClosePopup();
-        string when = item.StartDateTime is DateTime start
-            ? start.ToString("dddd, MMMM d, h:mm tt", CultureInfo.CurrentCulture)
-              + (item.EndDateTime is DateTime end && end > start ? " \u2013 " + end.ToString(end.Date == start.Date ? "h:mm tt" : "dddd, MMMM d, h:mm tt", CultureInfo.CurrentCulture) : string.Empty)
-            : string.Empty;
+        string when = WhenText(item);
         _popup = new FormWallCalendarEvent();
         _popup.ApplyTheme(_palette);
         _popup.ApplyScale(WallCalendarFonts.Resolve(_appearance.FontName, _appearance.FontSize, _appearance.FontBold, _appearance.FontItalic,
@@ -477,5 +497,7 @@ public sealed class FormWallCalendar : Form
     {
         if (_popup is not null && !_popup.IsDisposed) _popup.Close();
         _popup = null;
+        if (_day is not null && !_day.IsDisposed) _day.Close();
+        _day = null;
     }
 }

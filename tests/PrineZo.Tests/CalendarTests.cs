@@ -261,6 +261,40 @@ public class CalendarMapPlacerTests
     }
 }
 
+// The wall calendar's week names the day under each column; a crowded day's "+N" lists the day.
+public class CalendarWallTests
+{
+    [Fact]
+    public void Wall_calendar_week_names_the_day_under_each_column_and_a_crowded_days_plus_lists_the_day()
+    {
+        using var calendar = new FormWallCalendar { Size = new Size(1400, 900) };
+        var day = new DateTime(2027, 1, 14);
+        var events = Enumerable.Range(0, 5).Select(i => new EventsDatabase.WholeChurchEvent { EventName = "Event " + i, StartDateTime = day.AddHours(9 + i) }).ToList();
+        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        void Open(bool week, DateTime anchor)
+        {
+            var (from, to) = WallCalendarRange.View(week, anchor);
+            calendar.UseReady(new FormWallCalendar.EventLoad { WeekView = week, Anchor = anchor, From = from, To = to, Events = events, Read = true });
+            typeof(FormWallCalendar).GetMethod("ShowView", flags)!.Invoke(calendar, new object[] { week, anchor });
+        }
+
+        // A week starts on its anchor, a Friday here.
+        Open(true, new DateTime(2027, 1, 1));
+        Control names = calendar.Controls.Find("TableDayNames", false).Single();
+        Assert.Equal(Strings.WallCalendar_LabelFri_Text, names.Controls[0].Text);
+        Assert.Equal(Strings.WallCalendar_LabelSun_Text, names.Controls[2].Text);
+
+        // The month shows four lines, the last "+2"; a tap on it lists all five.
+        Open(false, new DateTime(2027, 1, 1));
+        Assert.Equal(Strings.WallCalendar_LabelSun_Text, names.Controls[0].Text);
+        Control cell = calendar.Controls.Find("TableDays", false).Single().Controls.Cast<Control>().Single(c => (DateTime)c.Tag == day);
+        int line = TextRenderer.MeasureText("Ag", cell.Font).Height;
+        typeof(FormWallCalendar).GetMethod("CellClicked", flags)!.Invoke(calendar, new object[] { cell, day, new Point(10, cell.Padding.Top + line * 4 + line / 2) });
+        using var list = (Form)typeof(FormWallCalendar).GetField("_day", flags)!.GetValue(calendar)!;
+        Assert.Equal(5, ((ListView)list.Controls.Find("ListViewEvents", false).Single()).Items.Count);
+    }
+}
+
 // The calendar jobs that store rows, run on a database of their own on this machine's MariaDB.
 [Collection("Church database")]
 public class CalendarDatabaseTests
@@ -486,6 +520,45 @@ public class CalendarDatabaseTests
                 Assert.True(serving.AssignPerson(slot, 1));
                 Assert.Equal(sunday.ToString("yyyy-MM-dd") + " 9:00 AM  Usher", serving.ListUpcomingSlots().Single(s => s.SlotId == slot).ToString());
                 Assert.Equal("Ruth Abernathy: Pending", serving.ListAssignments(slot).Single().ToString());
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
+
+    [Fact]
+    public void Floor_plan_is_renamed_and_repictured_and_deleting_it_unpins_its_rooms_while_the_floor_count_is_kept_in_range()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_floor_plans");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                var facilities = new FacilitiesDatabase();
+                facilities.CreateFacilityRoomsTable();
+                Run(connection, "INSERT INTO facilities (facility_name) VALUES ('Annex')");
+                Run(connection, "INSERT INTO facilities_rooms (facility_id, room_name) VALUES (1, 'Nursery')");
+                int hall = 1, room = 1;
+                int plan = facilities.AddFloorPlan(hall, "Uper", new byte[] { 1 });
+                Assert.True(facilities.SaveRoomPin(room, plan, 0.5, 0.5));
+
+                Assert.True(facilities.RenameFloorPlan(plan, "Upper"));
+                Assert.True(facilities.ReplaceFloorPlanPicture(plan, new byte[] { 2, 3 }));
+                FacilitiesDatabase.FloorPlan stored = facilities.GetFloorPlans(hall).Single();
+                Assert.Equal("Upper", stored.FloorName);
+                Assert.Equal(new byte[] { 2, 3 }, stored.Picture);
+
+                Assert.True(facilities.DeleteFloorPlan(plan));
+                Assert.Empty(facilities.GetFloorPlans(hall));
+                Assert.False(facilities.GetRoomPins(hall).TryGetValue(room, out var pin) && pin.X.HasValue);
+
+                // Floors run 1 to 20; the basement is kept beside them.
+                Assert.True(facilities.SaveFacilityFloorSettings(hall, 25, true));
+                Assert.True(facilities.GetFacilityFloorSettings(hall, out int floors, out bool basement));
+                Assert.Equal((20, true), (floors, basement));
             }
         }
         finally
