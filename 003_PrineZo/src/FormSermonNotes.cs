@@ -7,6 +7,8 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using DocumentFormat.OpenXml.Packaging;
 using Microsoft.Office.Core;
+using QuestPDF.Fluent;
+using QuestPDF.Helpers;
 using PpApplication = Microsoft.Office.Interop.PowerPoint.Application;
 using PpPresentation = Microsoft.Office.Interop.PowerPoint.Presentation;
 using PpSlide = Microsoft.Office.Interop.PowerPoint.Slide;
@@ -421,8 +423,42 @@ namespace PrineZo
             }
         }
 
-        // The printed notes PDF of the day, made through Word from the notes document; empty when
-        // Word is missing (its message is shown) or the pastor cancelled.
+        /// <summary>
+        /// Prints the same notes to a PDF at <paramref name="pdfPath"/>, as the program's other
+        /// printed pages are made.
+        /// </summary>
+        internal static void WriteNotesPdf(SermonNotesOutline outline, string pdfPath)
+        {
+            QuestPDF.Settings.License = QuestPDF.Infrastructure.LicenseType.Community;
+            IReadOnlyList<SermonDocumentBlock> blocks = SermonDeckLayout.Document(outline);
+            Document.Create(container =>
+            {
+                container.Page(page =>
+                {
+                    page.Size(PageSizes.Letter);
+                    page.Margin(48);
+                    page.DefaultTextStyle(style => style.FontSize(12));
+                    page.Content().Column(column =>
+                    {
+                        foreach (SermonDocumentBlock block in blocks)
+                        {
+                            switch (block.Kind)
+                            {
+                                case "title": column.Item().AlignCenter().Text(block.Text).FontSize(20).Bold(); break;
+                                case "scripture": column.Item().PaddingTop(6).AlignCenter().Text(block.Text).FontSize(14).Italic(); break;
+                                case "date": column.Item().PaddingTop(3).AlignCenter().Text(block.Text); break;
+                                case "heading": column.Item().PaddingTop(12).Text(block.Text).FontSize(14).Bold(); break;
+                                case "note": column.Item().PaddingTop(3).Text(block.Text).FontSize(11).Italic(); break;
+                                default: column.Item().PaddingTop(3).Text(block.Text); break;
+                            }
+                        }
+                    });
+                });
+            }).GeneratePdf(pdfPath);
+        }
+
+        // The day's printed notes: the Word document and its PDF in the Sermon Notes folder. Empty
+        // when the pastor cancelled the choice of sermon.
         private async Task<string> WriteNotesPdfAsync()
         {
             string body = await TakeSermonBodyAsync();
@@ -430,18 +466,9 @@ namespace PrineZo
             {
                 return string.Empty;
             }
-            string docx = NotesPath(".docx");
-            WriteNotesDocument(ParseSermonAnnouncementFields(body), docx);
-            try
-            {
-                PrineZoMain.Instance.CreatePdfFromWordDocument(docx);
-            }
-            catch (OfficeApplicationMissingException missing)
-            {
-                LabelMessages.Text = missing.Message;
-                OfficeApplicationMissing.Show(this, missing.Program);
-                return string.Empty;
-            }
+            SermonNotesOutline outline = ParseSermonAnnouncementFields(body);
+            WriteNotesDocument(outline, NotesPath(".docx"));
+            WriteNotesPdf(outline, NotesPath(".pdf"));
             return NotesPath(".pdf");
         }
 
