@@ -526,4 +526,53 @@ public class WorshipTests : IDisposable
             foreach (var grand in Below(child)) yield return grand;
         }
     }
+
+    // ---- Sermon Notes window: printed notes in message order, the email/draft ask, the shipped scripture words ----
+
+    [Fact]
+    public void Sermon_notes_print_title_then_points_in_message_order_to_docx_and_pdf()
+    {
+        string docx = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "zed-notes-" + Guid.NewGuid().ToString("N") + ".docx");
+        var outline = SermonNotesOutline.Parse("Sermon Title: Zed Test\nMajor Bullet Point 1: First\nMajor Bullet Point 2: Second");
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        typeof(FormSermonNotes).GetMethod("WriteNotesDocument", flags)!.Invoke(null, new object[] { outline, docx });
+        typeof(FormSermonNotes).GetMethod("WriteNotesPdf", flags)!.Invoke(null, new object[] { outline, docx + ".pdf" });
+        using (var document = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(docx, false))
+        {
+            Assert.Equal(new[] { "Zed Test", "First", "Second" },
+                document.MainDocumentPart!.Document.Body!.Elements<DocumentFormat.OpenXml.Wordprocessing.Paragraph>().Select(p => p.InnerText));
+        }
+        Assert.StartsWith("%PDF", System.IO.File.ReadAllText(docx + ".pdf"));
+        System.IO.File.Delete(docx);
+        System.IO.File.Delete(docx + ".pdf");
+    }
+
+    [Fact]
+    public void Same_sunday_email_and_draft_ask_the_pastor_and_only_a_button_caption_is_a_choice()
+    {
+        DateTime day = DateTime.Today.AddDays(7);
+        Assert.True(SermonBodyChoice.NeedsChoice(true, day, true, day));
+        Assert.False(SermonBodyChoice.NeedsChoice(true, day, true, day.AddDays(7)));
+        string useApp = SermonSourcePrompt.AppButton(day), useEmail = SermonSourcePrompt.EmailButton(day.AddDays(-1));
+        Assert.Equal(SermonBodyOrigin.Email, SermonBodyChoice.FromAnswer(useEmail, useApp, useEmail));
+        Assert.Equal(SermonBodyOrigin.Cancelled, SermonBodyChoice.FromAnswer(SermonSourcePrompt.CancelButton(), useApp, useEmail));
+    }
+
+    [Fact]
+    public void Built_scripture_files_give_kjv_and_web_words_and_asv_stays_missing()
+    {
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        var folder = typeof(ScriptureLibrary).GetProperty("Folder", flags)!;
+        object shipped = folder.GetValue(null)!;
+        // The files the PrineZo build wrote beside PrineZo.exe (.ci/scripture).
+        folder.SetValue(null, System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(WorshipTests).Assembly.Location)!, "..", "..", "..", "..", "003_PrineZo", "bin", "Debug", "Scripture")));
+        ((System.Collections.IDictionary)typeof(ScriptureLibrary).GetField("Loaded", flags)!.GetValue(null)!).Clear();
+        string kjv = ScriptureLibrary.Words("kjv", "Song of Songs", 1, 1, 2), web = ScriptureLibrary.Words("web", "Song of Songs", 1, 1, 2);
+        Assert.NotEmpty(kjv);
+        Assert.NotEmpty(web);
+        Assert.NotEqual(kjv, web);
+        Assert.Empty(ScriptureLibrary.Words("asv", "John", 3, 16, 16));
+        folder.SetValue(null, shipped);
+        ((System.Collections.IDictionary)typeof(ScriptureLibrary).GetField("Loaded", flags)!.GetValue(null)!).Clear();
+    }
 }
