@@ -2121,6 +2121,7 @@ namespace PrineZo
             GroupBoxStripeGiving.Title = Strings.Get("ApplicationSettings_GroupBoxStripeGiving_Title");
             GroupBoxStripeGiving.Name = "GroupBoxStripeGiving";
             GroupBoxStripeGiving.TabIndex = 139;
+            GroupBoxStripeGiving.Click += ShowStripeGivingQuestion_Click;
             //
             // LabelStripeFee
             //

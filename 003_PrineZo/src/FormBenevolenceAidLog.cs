@@ -72,6 +72,9 @@ namespace PrineZo
             UI.LorleVelToolTips.Set(ButtonApproveAmount, "WebsiteApproval_ButtonApproveAmount_ToolTip");
             UI.LorleVelToolTips.Set(ButtonDeclineNote, "WebsiteApproval_ButtonDeclineNote_ToolTip");
             UI.LorleVelToolTips.Set(ButtonAskInfo, "WebsiteApproval_ButtonAskInfo_ToolTip");
+            // The window's tooltips are kept under BenevolenceAid_, not under its type name.
+            foreach (Control button in new Control[] { ButtonApply, ButtonMarkCheck, ButtonMarkGiftCard, ButtonMarkVendor, ButtonPrint, ButtonExportCsv, ButtonExportPdf, ButtonHelp, ButtonClose })
+                UI.LorleVelToolTips.Set(button, "BenevolenceAid_" + button.Name + "_ToolTip");
             UI.RockMnemonic.Apply(this);
             BuildStatusFilter();
             BuildGrid();

@@ -838,6 +838,7 @@ public class FormOffering : Form
                         Strings.Get("GivingDrives_OfferingButton_Text"),
                         960,
                         ButtonPurple);
+                ButtonGivingDrives.Name = "ButtonGivingDrives";
                 ButtonGivingDrives.Size =
                         new Size(196,
                                 48);

@@ -18,6 +18,12 @@ namespace PrineZo
         private Label LabelAllocationBalance;
         private Button ButtonSave;
         private Button ButtonCancel;
+        private Label LabelOcrStatus;
+        private Label LabelCloseNames;
+        private ListBox ListBoxCloseNames;
+        private Label LabelCheckFund;
+        private Button ButtonChooseScanner;
+        private Button ButtonLoadPhoto;
 
         private void InitializeComponent()
         {
@@ -34,67 +40,103 @@ namespace PrineZo
             LabelAllocationBalance = new Label();
             ButtonSave = new Button();
             ButtonCancel = new Button();
+            LabelOcrStatus = new Label();
+            LabelCloseNames = new Label();
+            ListBoxCloseNames = new ListBox();
+            LabelCheckFund = new Label();
+            ButtonChooseScanner = new Button();
+            ButtonLoadPhoto = new Button();
             SuspendLayout();
 
-            LabelGiverName.Location = new Point(12, 12);
+            LabelOcrStatus.Location = new Point(12, 12);
+            LabelOcrStatus.Size = new Size(736, 40);
+            LabelOcrStatus.Text = Strings.Get("OfferingCheck_LabelOcrStatus_Text");
+            LabelOcrStatus.Name = "LabelOcrStatus";
+            LabelCloseNames.Location = new Point(480, 60);
+            LabelCloseNames.Size = new Size(268, 24);
+            LabelCloseNames.Text = Strings.Get("OfferingCheck_LabelCloseNames_Text");
+            LabelCloseNames.Name = "LabelCloseNames";
+            ListBoxCloseNames.Location = new Point(480, 86);
+            ListBoxCloseNames.Size = new Size(268, 124);
+            ListBoxCloseNames.Name = "ListBoxCloseNames";
+            ListBoxCloseNames.SelectedIndexChanged += ListBoxCloseNames_SelectedIndexChanged;
+
+            LabelGiverName.Location = new Point(12, 60);
             LabelGiverName.Size = new Size(140, 24);
-            LabelGiverName.Text = "Name";
-            TextBoxGiverName.Location = new Point(160, 10);
-            TextBoxGiverName.Size = new Size(300, 24);
+            LabelGiverName.Text = Strings.Get("OfferingCheck_LabelCheckName_Text");
+            LabelGiverName.Name = "LabelCheckName";
+            TextBoxGiverName.Location = new Point(160, 58);
+            TextBoxGiverName.Size = new Size(310, 24);
             TextBoxGiverName.Name = "TextBoxGiverName";
             TextBoxGiverName.Leave += TextBoxGiverName_Leave;
-            LabelPersonLink.Location = new Point(160, 38);
-            LabelPersonLink.Size = new Size(400, 20);
+            LabelPersonLink.Location = new Point(160, 86);
+            LabelPersonLink.Size = new Size(310, 20);
             LabelPersonLink.Name = "LabelPersonLink";
 
-            LabelCheckNumber.Location = new Point(12, 66);
+            LabelCheckNumber.Location = new Point(12, 114);
             LabelCheckNumber.Size = new Size(140, 24);
-            LabelCheckNumber.Text = "Check number";
-            TextBoxCheckNumber.Location = new Point(160, 64);
+            LabelCheckNumber.Text = Strings.Get("OfferingCheck_LabelCheckNumber_Text");
+            LabelCheckNumber.Name = "LabelCheckNumber";
+            TextBoxCheckNumber.Location = new Point(160, 112);
             TextBoxCheckNumber.Size = new Size(140, 24);
             TextBoxCheckNumber.Name = "TextBoxCheckNumber";
 
-            LabelAmount.Location = new Point(12, 100);
+            LabelAmount.Location = new Point(12, 148);
             LabelAmount.Size = new Size(140, 24);
-            LabelAmount.Text = "Amount";
-            TextBoxAmount.Location = new Point(160, 98);
+            LabelAmount.Text = Strings.Get("OfferingCheck_LabelCheckAmount_Text");
+            LabelAmount.Name = "LabelCheckAmount";
+            TextBoxAmount.Location = new Point(160, 146);
             TextBoxAmount.Size = new Size(140, 24);
             TextBoxAmount.Name = "TextBoxAmount";
             TextBoxAmount.TextChanged += TextBoxAmount_TextChanged;
 
-            PanelAllocations.Location = new Point(12, 134);
-            PanelAllocations.Size = new Size(560, 180);
+            LabelCheckFund.Location = new Point(12, 222);
+            LabelCheckFund.Size = new Size(140, 24);
+            LabelCheckFund.Text = Strings.Get("OfferingCheck_LabelCheckFund_Text");
+            LabelCheckFund.Name = "LabelCheckFund";
+            PanelAllocations.Location = new Point(12, 248);
+            PanelAllocations.Size = new Size(736, 180);
             PanelAllocations.AutoScroll = true;
             PanelAllocations.Name = "PanelAllocations";
 
-            ButtonAddFund.Location = new Point(12, 320);
+            ButtonAddFund.Location = new Point(12, 434);
             ButtonAddFund.Size = new Size(140, 32);
-            ButtonAddFund.Text = "Add Fund";
+            ButtonAddFund.Text = Strings.Get("OfferingCheck_ButtonAddFund_Text");
             ButtonAddFund.Name = "ButtonAddFund";
             ButtonAddFund.Click += ButtonAddFund_Click;
-            ButtonScan.Location = new Point(310, 62);
+            ButtonScan.Location = new Point(12, 184);
             ButtonScan.Size = new Size(150, 28);
             ButtonScan.Text = "Scan Check";
             ButtonScan.Name = "ButtonScan";
             ButtonScan.Click += ButtonScan_Click;
-            LabelAllocationBalance.Location = new Point(160, 326);
+            ButtonChooseScanner.Location = new Point(170, 184);
+            ButtonChooseScanner.Size = new Size(150, 28);
+            ButtonChooseScanner.Text = "Choose Scanner";
+            ButtonChooseScanner.Name = "ButtonChooseScanner";
+            ButtonChooseScanner.Click += ButtonChooseScanner_Click;
+            ButtonLoadPhoto.Location = new Point(328, 184);
+            ButtonLoadPhoto.Size = new Size(142, 28);
+            ButtonLoadPhoto.Text = "Load Photo";
+            ButtonLoadPhoto.Name = "ButtonLoadPhoto";
+            ButtonLoadPhoto.Click += ButtonLoadPhoto_Click;
+            LabelAllocationBalance.Location = new Point(160, 440);
             LabelAllocationBalance.Size = new Size(400, 24);
             LabelAllocationBalance.Name = "LabelAllocationBalance";
 
-            ButtonSave.Location = new Point(292, 366);
+            ButtonSave.Location = new Point(468, 480);
             ButtonSave.Size = new Size(136, 32);
             ButtonSave.Text = "Save";
             ButtonSave.Name = "ButtonSave";
             ButtonSave.Click += ButtonSave_Click;
-            ButtonCancel.Location = new Point(436, 366);
+            ButtonCancel.Location = new Point(612, 480);
             ButtonCancel.Size = new Size(136, 32);
             ButtonCancel.Text = "Cancel";
             ButtonCancel.DialogResult = DialogResult.Cancel;
             ButtonCancel.Name = "ButtonCancel";
 
             CancelButton = ButtonCancel;
-            ClientSize = new Size(584, 410);
-            Controls.AddRange(new Control[] { LabelGiverName, TextBoxGiverName, LabelPersonLink, LabelCheckNumber, TextBoxCheckNumber, ButtonScan, LabelAmount, TextBoxAmount, PanelAllocations, ButtonAddFund, LabelAllocationBalance, ButtonSave, ButtonCancel });
+            ClientSize = new Size(760, 524);
+            Controls.AddRange(new Control[] { LabelOcrStatus, LabelGiverName, TextBoxGiverName, LabelPersonLink, LabelCloseNames, ListBoxCloseNames, LabelCheckNumber, TextBoxCheckNumber, LabelAmount, TextBoxAmount, ButtonScan, ButtonChooseScanner, ButtonLoadPhoto, LabelCheckFund, PanelAllocations, ButtonAddFund, LabelAllocationBalance, ButtonSave, ButtonCancel });
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;

@@ -48,6 +48,16 @@ namespace PrineZo
         private Panel PanelBody;
         private RockBottomBar RockBottomBar;
         private RockPillButton ButtonHelp;
+        private Label LabelAccountant;
+        private TextBox TextBoxAccountantEmail;
+        private Label LabelServiceDay;
+        private ComboBox ComboBoxServiceDay;
+        private Label LabelExportDay;
+        private ComboBox ComboBoxExportDay;
+        private Label LabelFormat;
+        private ComboBox ComboBoxFormat;
+        private Label LabelSchedule;
+        private RockPillButton ButtonEmailSummary;
 
         public FormStripeGiving()
         {
@@ -59,7 +69,7 @@ namespace PrineZo
             this._firstGiftSettings = new FirstGiftThanksSettingsControl
             {
                 Name = "FirstGiftThanksOnStripe",
-                Location = new Point(16, 980)
+                Location = new Point(16, 1250)
             };
             this.PanelBody.Controls.Add(this._firstGiftSettings);
             this.Load += new EventHandler(this.FormStripeGiving_Load);
@@ -100,6 +110,10 @@ namespace PrineZo
             this.CheckBoxAch.Checked = settings.AchEnabled;
             this.CheckBoxAccountantPage.Checked = settings.AccountantPageEnabled;
             this.TextBoxAccountantUser.Text = settings.AccountantUsername;
+            this.TextBoxAccountantEmail.Text = settings.AccountantEmail;
+            this.ComboBoxServiceDay.SelectedIndex = (int)settings.ServiceDay;
+            this.ComboBoxExportDay.SelectedIndex = (int)settings.ExportDay;
+            this.ComboBoxFormat.SelectedIndex = string.Equals(settings.ExportFormat, "pdf", StringComparison.OrdinalIgnoreCase) ? 1 : 0;
             this._passwordHash = settings.AccountantPasswordHash;
             this._connectGrant = settings.ConnectGrant;
             this.ShowStatus(settings);
@@ -113,6 +127,8 @@ namespace PrineZo
             // as "not connected".
             string account = StripeConnect.IsAccountId(settings.ConnectedAccountId) ? settings.ConnectedAccountId : "not connected";
             this.LabelStatus.Text = "Connected account: " + account + "  " + Strings.StripeGiving_TestModeStatus;
+            this.LabelSchedule.Text = Strings.StripeGiving_LabelSchedule_Text + (settings.LastExportDate.HasValue
+                ? " Last sent " + settings.LastExportDate.Value.ToString("d", System.Globalization.CultureInfo.CurrentCulture) + "." : string.Empty);
         }
 
         private void ReloadRecurring()
@@ -164,18 +180,28 @@ namespace PrineZo
                 OwnedDialog.ShowMessage(this, "Enter a password for the accountant download page.", "Stripe giving");
                 return;
             }
-            StripeGivingSettings settings = new StripeGivingSettings
+            string email = this.TextBoxAccountantEmail.Text.Trim();
+            if (email.Length > 0 && !GivingAccountantExport.LooksLikeEmail(email))
             {
-                Enabled = this.CheckBoxEnabled.Checked && StripeConnect.IsAccountId(account),
-                WantsStripeGiving = this.CheckBoxEnabled.Checked,
-                PromptAnswered = true,
-                ConnectedAccountId = account,
-                AchEnabled = this.CheckBoxAch.Checked,
-                AccountantPageEnabled = this.CheckBoxAccountantPage.Checked,
-                AccountantUsername = this.TextBoxAccountantUser.Text.Trim(),
-                AccountantPasswordHash = password.Length > 0 ? hash : string.Empty,
-                ConnectGrant = this._connectGrant
-            };
+                OwnedDialog.ShowMessage(this, "Enter the accountant's email address, like name@example.com, then press Save.", "Stripe giving");
+                return;
+            }
+            // The stored settings are read first so what this window does not show (the last
+            // summary date) is kept.
+            StripeGivingSettings settings = OfferingDatabase.Instance.GetStripeGivingSettings();
+            settings.Enabled = this.CheckBoxEnabled.Checked && StripeConnect.IsAccountId(account);
+            settings.WantsStripeGiving = this.CheckBoxEnabled.Checked;
+            settings.PromptAnswered = true;
+            settings.ConnectedAccountId = account;
+            settings.AchEnabled = this.CheckBoxAch.Checked;
+            settings.AccountantPageEnabled = this.CheckBoxAccountantPage.Checked;
+            settings.AccountantUsername = this.TextBoxAccountantUser.Text.Trim();
+            settings.AccountantPasswordHash = password.Length > 0 ? hash : string.Empty;
+            settings.ConnectGrant = this._connectGrant;
+            settings.AccountantEmail = email;
+            settings.ServiceDay = (DayOfWeek)Math.Max(0, this.ComboBoxServiceDay.SelectedIndex);
+            settings.ExportDay = (DayOfWeek)Math.Max(0, this.ComboBoxExportDay.SelectedIndex);
+            settings.ExportFormat = this.ComboBoxFormat.SelectedIndex == 1 ? "pdf" : "csv";
             string error;
             if (!OfferingDatabase.Instance.SaveStripeGivingSettings(settings, out error))
             {
@@ -252,6 +278,33 @@ namespace PrineZo
             }
         }
 
+        // Sends the last week's summary now, in the saved format, to the saved accountant address.
+        private async void ButtonEmailSummary_Click(object? sender, EventArgs e)
+        {
+            StripeGivingSettings settings = OfferingDatabase.Instance.GetStripeGivingSettings();
+            if (!GivingAccountantExport.LooksLikeEmail(settings.AccountantEmail))
+            {
+                OwnedDialog.ShowMessage(this, "Enter the accountant's email address, like name@example.com, then press Save.", "Stripe giving");
+                return;
+            }
+            this.ButtonEmailSummary.Enabled = false;
+            try
+            {
+                MinistryOutboundMail.SendOutcome outcome = await GivingAccountantExport.SendAsync(settings, DateTime.Today);
+                OwnedDialog.ShowMessage(this, outcome.UserText, MinistryOutboundMail.OutcomeTitle(outcome, "Email accepted", "Email not sent"));
+                this.ShowStatus(OfferingDatabase.Instance.GetStripeGivingSettings());
+            }
+            finally
+            {
+                this.ButtonEmailSummary.Enabled = true;
+            }
+        }
+
+        private void ComboBoxFormat_SelectedIndexChanged(object? sender, EventArgs e)
+        {
+            this.ButtonEmailSummary.Text = this.ComboBoxFormat.SelectedIndex == 1 ? Strings.StripeGiving_Export_EmailPdf_Text : Strings.StripeGiving_Export_EmailCsv_Text;
+        }
+
         private async void ButtonCancelRecurring_Click(object? sender, EventArgs e)
         {
             if (this.GridRecurring.CurrentRow == null || this.GridRecurring.CurrentRow.Index < 0 ||
@@ -309,6 +362,16 @@ namespace PrineZo
         private void InitializeComponent()
         {
             this.ButtonHelp = new RockPillButton();
+            this.LabelAccountant = new Label();
+            this.TextBoxAccountantEmail = new TextBox();
+            this.LabelServiceDay = new Label();
+            this.ComboBoxServiceDay = new ComboBox();
+            this.LabelExportDay = new Label();
+            this.ComboBoxExportDay = new ComboBox();
+            this.LabelFormat = new Label();
+            this.ComboBoxFormat = new ComboBox();
+            this.LabelSchedule = new Label();
+            this.ButtonEmailSummary = new RockPillButton();
             this.RockBottomBar = new RockBottomBar();
             this.ButtonSave = new RockPillButton();
             this.ButtonClose = new RockPillButton();
@@ -616,6 +679,96 @@ namespace PrineZo
             this.ButtonHelp.UseVisualStyleBackColor = false;
             this.ButtonHelp.Click += new EventHandler(this.ButtonHelp_Click);
             // 
+            // LabelAccountant
+            // 
+            this.LabelAccountant.Font = new Font("Segoe UI", 12F);
+            this.LabelAccountant.Location = new Point(24, 976);
+            this.LabelAccountant.Name = "LabelAccountant";
+            this.LabelAccountant.Size = new Size(220, 32);
+            this.LabelAccountant.Text = Strings.StripeGiving_LabelAccountant_Text;
+            // 
+            // TextBoxAccountantEmail
+            // 
+            this.TextBoxAccountantEmail.Font = new Font("Segoe UI", 12F);
+            this.TextBoxAccountantEmail.Location = new Point(260, 972);
+            this.TextBoxAccountantEmail.Name = "TextBoxAccountantEmail";
+            this.TextBoxAccountantEmail.Size = new Size(520, 34);
+            // 
+            // LabelServiceDay
+            // 
+            this.LabelServiceDay.Font = new Font("Segoe UI", 12F);
+            this.LabelServiceDay.Location = new Point(24, 1020);
+            this.LabelServiceDay.Name = "LabelServiceDay";
+            this.LabelServiceDay.Size = new Size(220, 32);
+            this.LabelServiceDay.Text = Strings.StripeGiving_LabelServiceDay_Text;
+            // 
+            // ComboBoxServiceDay
+            // 
+            this.ComboBoxServiceDay.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.ComboBoxServiceDay.Font = new Font("Segoe UI", 12F);
+            this.ComboBoxServiceDay.Items.AddRange(System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.DayNames);
+            this.ComboBoxServiceDay.Location = new Point(260, 1016);
+            this.ComboBoxServiceDay.Name = "ComboBoxServiceDay";
+            this.ComboBoxServiceDay.Size = new Size(260, 34);
+            // 
+            // LabelExportDay
+            // 
+            this.LabelExportDay.Font = new Font("Segoe UI", 12F);
+            this.LabelExportDay.Location = new Point(24, 1064);
+            this.LabelExportDay.Name = "LabelExportDay";
+            this.LabelExportDay.Size = new Size(220, 32);
+            this.LabelExportDay.Text = Strings.StripeGiving_LabelExportDay_Text;
+            // 
+            // ComboBoxExportDay
+            // 
+            this.ComboBoxExportDay.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.ComboBoxExportDay.Font = new Font("Segoe UI", 12F);
+            this.ComboBoxExportDay.Items.AddRange(System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.DayNames);
+            this.ComboBoxExportDay.Location = new Point(260, 1060);
+            this.ComboBoxExportDay.Name = "ComboBoxExportDay";
+            this.ComboBoxExportDay.Size = new Size(260, 34);
+            // 
+            // LabelFormat
+            // 
+            this.LabelFormat.Font = new Font("Segoe UI", 12F);
+            this.LabelFormat.Location = new Point(24, 1108);
+            this.LabelFormat.Name = "LabelFormat";
+            this.LabelFormat.Size = new Size(220, 32);
+            this.LabelFormat.Text = Strings.StripeGiving_LabelFormat_Text;
+            // 
+            // ComboBoxFormat
+            // 
+            this.ComboBoxFormat.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.ComboBoxFormat.Font = new Font("Segoe UI", 12F);
+            this.ComboBoxFormat.Items.AddRange(new object[] { "CSV", "PDF" });
+            this.ComboBoxFormat.Location = new Point(260, 1104);
+            this.ComboBoxFormat.Name = "ComboBoxFormat";
+            this.ComboBoxFormat.Size = new Size(260, 34);
+            this.ComboBoxFormat.SelectedIndexChanged += new EventHandler(this.ComboBoxFormat_SelectedIndexChanged);
+            // 
+            // LabelSchedule
+            // 
+            this.LabelSchedule.Font = new Font("Segoe UI", 11F);
+            this.LabelSchedule.Location = new Point(24, 1148);
+            this.LabelSchedule.Name = "LabelSchedule";
+            this.LabelSchedule.Size = new Size(1090, 36);
+            this.LabelSchedule.Text = Strings.StripeGiving_LabelSchedule_Text;
+            // 
+            // ButtonEmailSummary
+            // 
+            this.ButtonEmailSummary.BackColor = Color.WhiteSmoke;
+            this.ButtonEmailSummary.FlatStyle = FlatStyle.Popup;
+            this.ButtonEmailSummary.Font = new Font("Segoe UI Semibold", 12F);
+            this.ButtonEmailSummary.Location = new Point(24, 1188);
+            this.ButtonEmailSummary.Name = "ButtonEmailSummary";
+            this.ButtonEmailSummary.CenterText = true;
+            this.ButtonEmailSummary.IsLight = true;
+            this.ButtonEmailSummary.ForeColor = RockTheme.Header;
+            this.ButtonEmailSummary.Size = new Size(520, 48);
+            this.ButtonEmailSummary.Text = Strings.StripeGiving_Export_EmailCsv_Text;
+            this.ButtonEmailSummary.UseVisualStyleBackColor = false;
+            this.ButtonEmailSummary.Click += new EventHandler(this.ButtonEmailSummary_Click);
+            // 
             // FormStripeGiving
             // 
             this.AutoScaleDimensions = new SizeF(96F, 96F);
@@ -648,6 +801,8 @@ namespace PrineZo
             this.PanelBody.Controls.Add(this.LabelRecurring);
             this.PanelBody.Controls.Add(this.GridRecurring);
             this.PanelBody.Controls.Add(this.ButtonCancelRecurring);
+            this.PanelBody.Controls.AddRange(new Control[] { this.LabelAccountant, this.TextBoxAccountantEmail, this.LabelServiceDay, this.ComboBoxServiceDay,
+                this.LabelExportDay, this.ComboBoxExportDay, this.LabelFormat, this.ComboBoxFormat, this.LabelSchedule, this.ButtonEmailSummary });
             this.Controls.Add(this.PanelBody);
             this.Controls.Add(this.RockBottomBar);
             this.Controls.Add(this.RockHeaderBar);

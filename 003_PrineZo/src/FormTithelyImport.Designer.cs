@@ -9,8 +9,11 @@ namespace PrineZo
         private Button ButtonChooseFile;
         private DataGridView GridRows;
         private Label LabelSummary;
-        private Label LabelFund;
-        private ComboBox ComboBoxFund;
+        private Label LabelImportHelp;
+        private Label LabelFile;
+        private Label LabelFundTitle;
+        private FlowLayoutPanel PanelFundMap;
+        private Label LabelFundMapEmpty;
         private Button ButtonImport;
         private Button ButtonClose;
 
@@ -20,25 +23,36 @@ namespace PrineZo
             ButtonChooseFile = new Button();
             GridRows = new DataGridView();
             LabelSummary = new Label();
-            LabelFund = new Label();
-            ComboBoxFund = new ComboBox();
+            LabelImportHelp = new Label();
+            LabelFile = new Label();
+            LabelFundTitle = new Label();
+            PanelFundMap = new FlowLayoutPanel();
+            LabelFundMapEmpty = new Label();
             ButtonImport = new Button();
             ButtonClose = new Button();
             ((System.ComponentModel.ISupportInitialize)GridRows).BeginInit();
             SuspendLayout();
 
-            LabelColumns.Location = new Point(12, 12);
-            LabelColumns.Size = new Size(736, 48);
+            LabelImportHelp.Location = new Point(12, 12);
+            LabelImportHelp.Size = new Size(776, 40);
+            LabelImportHelp.Text = Strings.Get("TithelyImport_LabelImportHelp_Text");
+            LabelImportHelp.Name = "LabelImportHelp";
+            LabelColumns.Location = new Point(12, 56);
+            LabelColumns.Size = new Size(776, 48);
             LabelColumns.Name = "LabelColumns";
 
-            ButtonChooseFile.Location = new Point(12, 64);
+            ButtonChooseFile.Location = new Point(12, 108);
             ButtonChooseFile.Size = new Size(180, 32);
             ButtonChooseFile.Text = "Choose CSV File";
             ButtonChooseFile.Name = "ButtonChooseFile";
             ButtonChooseFile.Click += ButtonChooseFile_Click;
+            LabelFile.Location = new Point(200, 114);
+            LabelFile.Size = new Size(588, 24);
+            LabelFile.Text = Strings.Get("TithelyImport_LabelFile_Text");
+            LabelFile.Name = "LabelFile";
 
-            GridRows.Location = new Point(12, 104);
-            GridRows.Size = new Size(736, 300);
+            GridRows.Location = new Point(12, 148);
+            GridRows.Size = new Size(776, 240);
             GridRows.AllowUserToAddRows = false;
             GridRows.AllowUserToDeleteRows = false;
             GridRows.ReadOnly = true;
@@ -52,33 +66,40 @@ namespace PrineZo
             GridRows.Columns.Add("Fund", "Tithe.ly fund");
             GridRows.Columns.Add("Status", "Status");
 
-            LabelSummary.Location = new Point(12, 410);
-            LabelSummary.Size = new Size(736, 24);
+            LabelSummary.Location = new Point(12, 394);
+            LabelSummary.Size = new Size(776, 24);
             LabelSummary.Name = "LabelSummary";
 
-            LabelFund.Location = new Point(12, 442);
-            LabelFund.Size = new Size(300, 24);
-            LabelFund.Text = "Fund when the Tithe.ly fund is not in Offering";
-            ComboBoxFund.Location = new Point(318, 440);
-            ComboBoxFund.Size = new Size(220, 24);
-            ComboBoxFund.DropDownStyle = ComboBoxStyle.DropDownList;
-            ComboBoxFund.Name = "ComboBoxFund";
+            LabelFundTitle.Location = new Point(12, 424);
+            LabelFundTitle.Size = new Size(776, 24);
+            LabelFundTitle.Text = Strings.Get("TithelyImport_LabelFundTitle_Text");
+            LabelFundTitle.Name = "LabelFundTitle";
+            PanelFundMap.Location = new Point(12, 452);
+            PanelFundMap.Size = new Size(790, 150);
+            PanelFundMap.AutoScroll = true;
+            PanelFundMap.FlowDirection = FlowDirection.TopDown;
+            PanelFundMap.WrapContents = false;
+            PanelFundMap.Name = "PanelFundMap";
+            LabelFundMapEmpty.Location = new Point(12, 452);
+            LabelFundMapEmpty.Size = new Size(776, 48);
+            LabelFundMapEmpty.Text = Strings.Get("TithelyImport_LabelFundMapEmpty_Text");
+            LabelFundMapEmpty.Name = "LabelFundMapEmpty";
 
-            ButtonImport.Location = new Point(440, 476);
+            ButtonImport.Location = new Point(480, 612);
             ButtonImport.Size = new Size(150, 32);
             ButtonImport.Text = "Import";
             ButtonImport.Name = "ButtonImport";
             ButtonImport.Click += ButtonImport_Click;
 
-            ButtonClose.Location = new Point(598, 476);
+            ButtonClose.Location = new Point(638, 612);
             ButtonClose.Size = new Size(150, 32);
             ButtonClose.Text = "Close";
             ButtonClose.DialogResult = DialogResult.Cancel;
             ButtonClose.Name = "ButtonClose";
 
             CancelButton = ButtonClose;
-            ClientSize = new Size(760, 520);
-            Controls.AddRange(new Control[] { LabelColumns, ButtonChooseFile, GridRows, LabelSummary, LabelFund, ComboBoxFund, ButtonImport, ButtonClose });
+            ClientSize = new Size(810, 656);
+            Controls.AddRange(new Control[] { LabelImportHelp, LabelColumns, ButtonChooseFile, LabelFile, GridRows, LabelSummary, LabelFundTitle, LabelFundMapEmpty, PanelFundMap, ButtonImport, ButtonClose });
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;

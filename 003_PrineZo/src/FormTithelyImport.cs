@@ -8,8 +8,8 @@ namespace PrineZo
 {
     /// <summary>
     /// Imports a Tithe.ly CSV export into Offering: reads the file, previews each row (match,
-    /// duplicate, invalid), and imports the rows marked to import. A row's Tithe.ly fund goes to the
-    /// Offering fund of the same name, else to the fund chosen here.
+    /// duplicate, invalid), and imports the rows marked to import. Each Tithe.ly fund in the file
+    /// has a row in the fund map; it starts on the Offering fund of the same name, else the first.
     /// </summary>
     public partial class FormTithelyImport : Form
     {
@@ -21,15 +21,6 @@ namespace PrineZo
             InitializeComponent();
             LabelColumns.Text = TithelyCsv.DescribeExpectedColumns();
             _funds = OfferingDatabase.Instance.GetFunds(true);
-            foreach (OfferingDatabase.OfferingFund fund in _funds)
-            {
-                ComboBoxFund.Items.Add(new FundItem(fund));
-            }
-
-            if (ComboBoxFund.Items.Count > 0)
-            {
-                ComboBoxFund.SelectedIndex = 0;
-            }
         }
 
         private void ButtonChooseFile_Click(object sender, EventArgs e)
@@ -41,6 +32,7 @@ namespace PrineZo
                     return;
                 }
 
+                LabelFile.Text = Strings.Get("TithelyImport_LabelFile_Text") + ": " + System.IO.Path.GetFileName(dialog.FileName);
                 TithelyCsvFile file = TithelyCsv.ReadFile(dialog.FileName);
                 OfferingDatabase.TithelyImportKeys keys = OfferingDatabase.Instance.GetTithelyImportKeys();
                 _preview = TithelyImportSession.Build(file, PeopleDatabase.Instance.GetAllPeople(), keys.TransactionIds, keys.Fingerprints);
@@ -51,6 +43,8 @@ namespace PrineZo
         private void ShowPreview()
         {
             GridRows.Rows.Clear();
+            PanelFundMap.Controls.Clear();
+            LabelFundMapEmpty.Visible = true;
             if (_preview == null)
             {
                 return;
@@ -75,6 +69,25 @@ namespace PrineZo
 
             LabelSummary.Text = string.Format(CultureInfo.CurrentCulture, "{0} to import, {1} already imported, {2} not readable.",
                 _preview.Rows.Count(row => row.Import), _preview.Rows.Count(row => row.Duplicate), _preview.Rows.Count(row => row.Invalid));
+
+            foreach (string source in _preview.FundSources)
+            {
+                var mapRow = new CustomControls.TithelyFundMapRow();
+                mapRow.Bind(source);
+                foreach (OfferingDatabase.OfferingFund fund in _funds)
+                {
+                    mapRow.FundCombo.Items.Add(new FundItem(fund));
+                }
+
+                if (_funds.Count > 0)
+                {
+                    mapRow.FundCombo.SelectedIndex = Math.Max(0, _funds.FindIndex(fund => string.Equals(fund.Name, source.Trim(), StringComparison.OrdinalIgnoreCase)));
+                }
+
+                PanelFundMap.Controls.Add(mapRow);
+            }
+
+            LabelFundMapEmpty.Visible = PanelFundMap.Controls.Count == 0;
         }
 
         private void ButtonImport_Click(object sender, EventArgs e)
@@ -85,9 +98,9 @@ namespace PrineZo
                 return;
             }
 
-            if (!(ComboBoxFund.SelectedItem is FundItem fallback))
+            if (PanelFundMap.Controls.OfType<CustomControls.TithelyFundMapRow>().Any(mapRow => !(mapRow.FundCombo.SelectedItem is FundItem)))
             {
-                Tell("Choose the fund for gifts whose Tithe.ly fund is not in Offering.");
+                Tell("Choose the Offering fund for each Tithe.ly fund.");
                 return;
             }
 
@@ -96,7 +109,7 @@ namespace PrineZo
                 .Select(row => new OfferingDatabase.TithelyGiftWrite
                 {
                     OfferingDate = row.GiftDate.Value.Date,
-                    FundId = FundFor(row.SourceFund, fallback.Fund.FundId),
+                    FundId = FundFor(row.SourceFund),
                     PersonId = row.PersonId,
                     GiverName = row.DonorName,
                     DonorEmail = row.Email,
@@ -119,18 +132,18 @@ namespace PrineZo
             Close();
         }
 
-        private int FundFor(string sourceFund, int fallbackFundId)
+        // The Offering fund picked in the fund map for this Tithe.ly fund.
+        private int FundFor(string sourceFund)
         {
-            string name = (sourceFund ?? string.Empty).Trim();
-            foreach (OfferingDatabase.OfferingFund fund in _funds)
+            foreach (CustomControls.TithelyFundMapRow mapRow in PanelFundMap.Controls)
             {
-                if (string.Equals(fund.Name, name, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(mapRow.SourceFund, sourceFund, StringComparison.OrdinalIgnoreCase) && mapRow.FundCombo.SelectedItem is FundItem item)
                 {
-                    return fund.FundId;
+                    return item.Fund.FundId;
                 }
             }
 
-            return fallbackFundId;
+            return 0;
         }
 
         private static int? CurrentUserId()

@@ -127,6 +127,43 @@ public static class GivingAccountantExport
         return (Sorted(byFund), Sorted(byDonor));
     }
 
+    private static DateTime _triedOn = DateTime.MinValue;
+
+    /// <summary>
+    /// Called by the office timer: on the export day, once, e-mails the summary to the accountant
+    /// when an address is saved and it was not sent today. One try a day while the program runs.
+    /// </summary>
+    public static async Task SendIfDueAsync(DateTime today)
+    {
+        StripeGivingSettings settings = OfferingDatabase.Instance.GetStripeGivingSettings();
+        if (!LooksLikeEmail(settings.AccountantEmail) || today.DayOfWeek != settings.ExportDay
+            || settings.LastExportDate?.Date == today.Date || _triedOn == today.Date) { return; }
+        _triedOn = today.Date;
+        SimpleFileLogger.LogInfo("Giving summary for the accountant: " + (await SendAsync(settings, today).ConfigureAwait(true)).UserText);
+    }
+
+    /// <summary>
+    /// E-mails the week ending on the last service day (on or before today) as CSV or PDF, through
+    /// the program's mail path, and records the send when the mail is accepted or queued.
+    /// </summary>
+    public static async Task<MinistryOutboundMail.SendOutcome> SendAsync(StripeGivingSettings settings, DateTime today)
+    {
+        DateTime end = today.Date.AddDays(-(((int)today.DayOfWeek - (int)settings.ServiceDay + 7) % 7));
+        DateTime start = end.AddDays(-6);
+        List<GivingExportRow> rows = RowsFrom(OfferingDatabase.Instance.GetGiftsForRange(start, end));
+        bool pdf = string.Equals(settings.ExportFormat, "pdf", StringComparison.OrdinalIgnoreCase);
+        string path = Path.Combine(Path.GetTempPath(), "giving-summary-" + start.ToString("yyyyMMdd", CultureInfo.InvariantCulture)
+            + "-" + end.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + (pdf ? ".pdf" : ".csv"));
+        File.WriteAllBytes(path, pdf
+            ? GivingAccountantPdf.Build(FormApplicationSettings.Instance?.UserSettings?.MinistryName ?? string.Empty, start, end, rows)
+            : Encoding.UTF8.GetBytes(BuildCsv(rows)));
+        MinistryOutboundMail.SendOutcome outcome = await MinistryOutboundMail.SendFilesAsync("Giving summary", settings.AccountantEmail,
+            "Giving summary " + start.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + " through " + end.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+            EmailBody(start, end, rows), new[] { new MinistryOutboundMail.OutgoingFile(path, pdf ? "application" : "text", pdf ? "pdf" : "csv") }).ConfigureAwait(true);
+        if (outcome.Accepted || outcome.Queued) { OfferingDatabase.Instance.MarkGivingExportSent(today); }
+        return outcome;
+    }
+
     private static GivingExportRow Line(OfferingDatabase.OfferingGift gift, string source, string fund, decimal amount, string reference) =>
         new()
         {

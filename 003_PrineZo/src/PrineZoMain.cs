@@ -755,6 +755,8 @@ namespace PrineZo
                     {
                         SimpleFileLogger.LogError("Installed program access offer failed", ex);
                     }
+                    // The one-time question whether to take gifts online; it does nothing once answered.
+                    FormStripeGivingAsk.OfferOnce(this, ChurchFeatureSetup.IsOn("Offering") && PrineZo.Security.ScreenAccessRuntime.MayOpenModule("Offering"));
                 }));
             };
             Shown += handler;

@@ -32,6 +32,8 @@ public static class TithelyOfficeTimer
         {
             // ConfigureAwait(true) resumes on the UI thread that raised the Windows Forms tick.
             await TithelySyncService.RunNightlyIfDueAsync().ConfigureAwait(true);
+            // The accountant's giving summary goes out on its export day from the same tick.
+            await GivingAccountantExport.SendIfDueAsync(DateTime.Today).ConfigureAwait(true);
         }
         finally
         {

@@ -41,6 +41,7 @@ namespace PrineZo.Forms
         private RockPillButton ButtonApproveAmendment;
         private RockPillButton ButtonAdoptAmendment;
         private RockPillButton ButtonSendAmendmentBack;
+        private RockPillButton ButtonRemoveIncome;
         private RockPillButton ButtonHelp;
         private RockPillButton ButtonClose;
         private RockBottomBar RockBottomBar;
@@ -286,6 +287,16 @@ namespace PrineZo.Forms
             });
         }
 
+        private void ButtonRemoveIncome_Click(object sender, EventArgs e)
+        {
+            if (!_canEdit)
+            {
+                Tell(Strings.Get("Budget_NeedEdit"));
+                return;
+            }
+            RunAmendment(_budgets.RemoveIncomeLine);
+        }
+
         private void ButtonSendAmendmentBack_Click(object sender, EventArgs e)
         {
             // Sending back uses the same approve permission as approving.
@@ -367,6 +378,9 @@ namespace PrineZo.Forms
             NumericAmount.Enabled = _canEdit;
             TextBoxNotes.ReadOnly = !_canEdit;
             ButtonSave.Enabled = _canEdit;
+            // Only a saved income line of a Draft budget can be removed.
+            ButtonRemoveIncome.Visible = !_newIncome && _line.Kind == "Income" && _budgetStatus == "Draft";
+            ButtonRemoveIncome.Enabled = _canEdit;
 
             // A new income line has no LineId yet, so comments stay disabled until it is saved;
             // the click handler also rejects LineId of zero or less.
@@ -480,6 +494,7 @@ namespace PrineZo.Forms
             ButtonApproveAmendment = new RockPillButton();
             ButtonAdoptAmendment = new RockPillButton();
             ButtonSendAmendmentBack = new RockPillButton();
+            ButtonRemoveIncome = new RockPillButton();
             ButtonHelp = new RockPillButton();
             ButtonClose = new RockPillButton();
             RockBottomBar = new RockBottomBar();
@@ -646,6 +661,17 @@ namespace PrineZo.Forms
             ButtonAddComment.Text = Strings.Get("BudgetLine_ButtonAddComment_Text");
             ButtonAddComment.Click += ButtonAddComment_Click;
             // 
+            // ButtonRemoveIncome
+            // 
+            ButtonRemoveIncome.CenterText = true;
+            ButtonRemoveIncome.Font = new System.Drawing.Font("Segoe UI Semibold", 11f);
+            ButtonRemoveIncome.IsLight = true;
+            ButtonRemoveIncome.Location = new System.Drawing.Point(394, 8);
+            ButtonRemoveIncome.Name = "ButtonRemoveIncome";
+            ButtonRemoveIncome.Size = new System.Drawing.Size(230, 48);
+            ButtonRemoveIncome.Text = "Remove Income Line";
+            ButtonRemoveIncome.Click += ButtonRemoveIncome_Click;
+            // 
             // ButtonApproveAmendment
             // 
             ButtonApproveAmendment.CenterText = true;
@@ -707,6 +733,7 @@ namespace PrineZo.Forms
             RockBottomBar.BackColor = RockTheme.Header;
             RockBottomBar.Controls.Add(ButtonSave);
             RockBottomBar.Controls.Add(ButtonAddComment);
+            RockBottomBar.Controls.Add(ButtonRemoveIncome);
             RockBottomBar.Controls.Add(ButtonApproveAmendment);
             RockBottomBar.Controls.Add(ButtonAdoptAmendment);
             RockBottomBar.Controls.Add(ButtonSendAmendmentBack);
