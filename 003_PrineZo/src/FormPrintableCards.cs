@@ -88,6 +88,7 @@ namespace PrineZo
             NumericHeight.Value = (decimal)card.Height;
             TextBoxLink.Text = card.Url;
             LabelFund.Visible = ComboBoxFund.Visible = card.Kind == "offering";
+            NumericWidth.Enabled = NumericHeight.Enabled = card.Size == "custom";
             ComboBoxFund.SelectedIndex = -1;
             NumericSheets.Value = _sheets.TryGetValue(card.Id, out int sheets) ? sheets : 0;
             _filling = false;
@@ -125,6 +126,10 @@ namespace PrineZo
             if (!_filling && ComboBoxFund.SelectedItem is FundItem item)
             {
                 TextBoxLink.Text = AddressFor(item);
+                if (TextBoxLink.Text.Length == 0)
+                {
+                    OwnedDialog.ShowMessage(this, "Save the church website or the giving page address first (Giving link).", Text);
+                }
             }
         }
 

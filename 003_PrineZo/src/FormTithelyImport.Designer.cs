@@ -38,21 +38,21 @@ namespace PrineZo
             LabelImportHelp.Text = Strings.Get("TithelyImport_LabelImportHelp_Text");
             LabelImportHelp.Name = "LabelImportHelp";
             LabelColumns.Location = new Point(12, 56);
-            LabelColumns.Size = new Size(776, 48);
+            LabelColumns.Size = new Size(776, 80);
             LabelColumns.Name = "LabelColumns";
 
-            ButtonChooseFile.Location = new Point(12, 108);
+            ButtonChooseFile.Location = new Point(12, 140);
             ButtonChooseFile.Size = new Size(180, 32);
             ButtonChooseFile.Text = "Choose CSV File";
             ButtonChooseFile.Name = "ButtonChooseFile";
             ButtonChooseFile.Click += ButtonChooseFile_Click;
-            LabelFile.Location = new Point(200, 114);
+            LabelFile.Location = new Point(200, 146);
             LabelFile.Size = new Size(588, 24);
             LabelFile.Text = Strings.Get("TithelyImport_LabelFile_Text");
             LabelFile.Name = "LabelFile";
 
-            GridRows.Location = new Point(12, 148);
-            GridRows.Size = new Size(776, 240);
+            GridRows.Location = new Point(12, 180);
+            GridRows.Size = new Size(776, 208);
             GridRows.AllowUserToAddRows = false;
             GridRows.AllowUserToDeleteRows = false;
             GridRows.ReadOnly = true;
