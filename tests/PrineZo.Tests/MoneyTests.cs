@@ -443,6 +443,92 @@ public class MoneyTests
             Assert.Contains("2026-12-13,Check,Carl Dunn,,Roof,40.00", csv);
         }
     }
+
+    // --- Offering check window, Tithe.ly fund map, accountant summary, budget income, cards --------
+
+    [Fact]
+    public void Check_text_gives_the_amount_and_the_memo_split_and_a_repeated_check_number_is_found()
+    {
+        OfferingOcrResult read = OfferingOcr.InterpretRecognizedText("Check No. 1042  Pay $125.00\nMemo: 75 General 50 Building");
+        Assert.Equal(125m, read.SuggestedAmount);
+        List<OfferingOcrFundLine> split = GrokVisionFundSplitOcr.TryReadLocalMemo(read.RawText, new[] { "General", "Building" }, 125m);
+        Assert.Equal(new[] { ("General", 75m), ("Building", 50m) }, split.Select(line => (line.FundName, line.Amount)));
+
+        var listed = new List<OfferingDatabase.OfferingGift> { new OfferingDatabase.OfferingGift { GiftId = 4, CheckNumber = "1042", GiverName = "Zed Helperoff" } };
+        Assert.Single(OfferingDuplicateCheck.Find(" 1042 ", listed, null));
+        Assert.Empty(OfferingDuplicateCheck.Find("1043", listed, null));
+    }
+
+    [Fact]
+    public void Tithely_fund_map_lists_each_importable_fund_once_in_file_order()
+    {
+        var file = TithelyCsv.Parse("Date,Name,Email,Amount,Fund,Transaction ID,Status\n" +
+            "12/13/2026,Zed Online,z@example.org,30.00,Tithes and Offerings,tx_1,succeeded\n" +
+            "12/13/2026,Zed Online,z@example.org,20.00,Building,tx_2,succeeded\n" +
+            "12/13/2026,Zed Online,z@example.org,10.00,tithes and offerings,tx_3,succeeded\n" +
+            "12/13/2026,Zed Online,z@example.org,5.00,Missions,tx_4,failed\n");
+        TithelyPreview preview = TithelyImportSession.Build(file, new List<PeopleDatabase.Person>(), new string[0], new string[0]);
+        Assert.Equal(new[] { "Tithes and Offerings", "Building" }, preview.FundSources);
+    }
+
+    [Fact]
+    public async System.Threading.Tasks.Task Accountant_summary_fields_are_saved_and_nothing_is_sent_off_the_export_day()
+    {
+        using (MariaScratch.Use("r5_money_summary"))
+        {
+            OfferingDatabase db = OfferingDatabase.Instance;
+            db.EnsureSchema();
+            db.EnsureGivingFeatureTables();
+            StripeGivingSettings settings = db.GetStripeGivingSettings();
+            settings.AccountantEmail = "books@example.org";
+            settings.ExportFormat = "pdf";
+            settings.ExportDay = DayOfWeek.Tuesday;
+            settings.ServiceDay = DayOfWeek.Saturday;
+            Assert.True(db.SaveStripeGivingSettings(settings, out string error), error);
+            db.MarkGivingExportSent(new DateTime(2026, 12, 8, 9, 30, 0));
+
+            StripeGivingSettings stored = db.GetStripeGivingSettings();
+            Assert.Equal(("books@example.org", "pdf", DayOfWeek.Tuesday, DayOfWeek.Saturday), (stored.AccountantEmail, stored.ExportFormat, stored.ExportDay, stored.ServiceDay));
+            Assert.Equal(new DateTime(2026, 12, 8), stored.LastExportDate);
+            Assert.False(GivingAccountantExport.LooksLikeEmail("books-at-example"));
+            // Sunday 13 December is not the Tuesday export day: no send, the last date stays.
+            await GivingAccountantExport.SendIfDueAsync(new DateTime(2026, 12, 13));
+            Assert.Equal(new DateTime(2026, 12, 8), db.GetStripeGivingSettings().LastExportDate);
+        }
+    }
+
+    [Fact]
+    public void Draft_income_line_is_removed_but_not_from_a_stale_copy_or_a_submitted_budget()
+    {
+        using (MariaScratch.Use("r5_money_budget_remove"))
+        {
+            ExpensesDatabase.Instance.EnsureSchema();
+            BudgetDatabase db = BudgetDatabase.Instance;
+            int budgetId = db.EnsureBudget(2026, 1, "admin");
+            Assert.True(db.AddIncomeLine(budgetId, "General", 500m, 1, "admin").Ok);
+            Assert.True(db.AddIncomeLine(budgetId, "Building", 200m, 1, "admin").Ok);
+            BudgetLineModel general = db.Load(2026).Lines.Single(l => l.Name == "General");
+
+            Assert.True(db.RemoveIncomeLine(general.LineId, general.RowVersion + 1, 1, "admin").Conflict);
+            Assert.Equal(BudgetCodes.Removed, db.RemoveIncomeLine(general.LineId, general.RowVersion, 1, "admin").Code);
+            Assert.DoesNotContain(db.Load(2026).Lines, l => l.Name == "General");
+
+            BudgetModel budget = db.Load(2026);
+            Assert.True(db.Submit(budget.BudgetId, budget.RowVersion, 1, "admin").Ok);
+            BudgetLineModel building = db.Load(2026).Lines.Single(l => l.Name == "Building");
+            Assert.Equal("WrongStatus", db.RemoveIncomeLine(building.LineId, building.RowVersion, 1, "admin").Code);
+        }
+    }
+
+    [Fact]
+    public void Cards_of_one_trim_share_sheets_and_a_sheet_count_gives_every_copy_that_fits()
+    {
+        PrintableCard visitor = PrintableCardCatalog.Create("visitor");
+        PrintableCard building = PrintableCardCatalog.Create("offering");
+        Assert.Equal(8, PrintableCardCatalog.CardsForSheets(2, building.Width, building.Height));   // 3 × 5: 4 a sheet
+        Assert.Equal(2, PrintableCardCatalog.SheetCount(new[] { (visitor, 3), (building, 2) }));
+        Assert.Equal(0, PrintableCardCatalog.SheetCount(new[] { (visitor, 0) }));
+    }
 }
 
 // A scratch MariaDB database on this machine (root over the local socket), made empty for one test,
