@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace PrineZo
 {
     /// <summary>
-    /// Registers a visitor at the welcome desk: a first visit makes the household, the person and
-    /// the visitor row; a returning visitor (same first and last name) gets the visit counted.
+    /// Registers a visitor at the welcome desk: the name, the household (an existing one or a new
+    /// one with this person's address), the visitor details and the visitor row. A returning
+    /// visitor is loaded from the visitor list or the name matches, or found by first and last
+    /// name, and gets the visit counted.
     /// </summary>
     public sealed class FormVisitor : Form
     {
@@ -15,16 +18,49 @@ namespace PrineZo
 
         private readonly TextBox TextBoxFirstName = new TextBox();
         private readonly TextBox TextBoxLastName = new TextBox();
+        private readonly TextBox TextBoxPreferredName = new TextBox();
+        private readonly ListBox ListBoxMatches = new ListBox();
+        private readonly ComboBox ComboBoxHousehold = new ComboBox();
+        private readonly Button ButtonChooseHousehold = new Button();
+        private readonly Button ButtonMoreDetails = new Button();
+        private readonly TextBox TextBoxStreet = new TextBox();
+        private readonly TextBox TextBoxApartment = new TextBox();
+        private readonly TextBox TextBoxCity = new TextBox();
+        private readonly TextBox TextBoxState = new TextBox();
+        private readonly TextBox TextBoxZip = new TextBox();
+        private readonly TextBox TextBoxCountry = new TextBox();
         private readonly TextBox TextBoxEmail = new TextBox();
         private readonly TextBox TextBoxCellPhone = new TextBox();
         private readonly ComboBox ComboBoxHowHeard = new ComboBox();
+        private readonly DateTimePicker DateTimePickerFirstVisit = new DateTimePicker();
+        private readonly CheckBox CheckBoxVisitorFlag = new CheckBox();
         private readonly CheckBox CheckBoxContactVisitor = new CheckBox();
         private readonly TextBox TextBoxComments = new TextBox();
+        private readonly ListBox ListBoxVisitors = new ListBox();
+        private readonly Label LabelVisitorID = new Label();
+        private readonly Label LabelVisitorNumberVisits = new Label();
+        private readonly Label LabelVisitorDateLastVisit = new Label();
         private readonly Label LabelStatus = new Label();
         private readonly Button ButtonRegisterVisitor = new Button();
+        private readonly Button ButtonPrintVisitorLabel = new Button();
+        private readonly Button ButtonVisitorRemove = new Button();
         private readonly Button ButtonPersonClearForm = new Button();
+        private readonly Button ButtonAddAnother = new Button();
+        private readonly Button ButtonTabBack = new Button();
+        private readonly Button ButtonTabNext = new Button();
+        private readonly Button ButtonVirtualKeyboard = new Button();
         private readonly Button ButtonVisitorClose = new Button();
         private readonly Button ButtonVisitorHelp = new Button();
+
+        // The household: 0 none chosen yet, NewHousehold for "New household", otherwise its id.
+        private const int NewHousehold = -1;
+        private int _familyId;
+        private int _personId;
+        private PrineZoDatabase.Visitor? _visitor;
+        private string _storedHeard = string.Empty;
+        private PeopleDatabase.Person _details = new PeopleDatabase.Person();
+        private Control _lastInput;
+        private bool _filling;
 
         /// <summary>The one visitor window; a closed one is replaced.</summary>
         public static FormVisitor Instance
@@ -46,61 +82,147 @@ namespace PrineZo
             StartPosition = FormStartPosition.CenterScreen;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
-            ClientSize = new Size(520, 430);
+            Font = new Font("Segoe UI", 11F);
+            ClientSize = new Size(1434, 740);
 
-            int y = 20;
-            AddRow("Visitor_LabelFirstName_Text", TextBoxFirstName, ref y);
-            AddRow("Visitor_LabelLastName_Text", TextBoxLastName, ref y);
-            AddRow("Visitor_LabelEmail_Text", TextBoxEmail, ref y);
-            AddRow("Visitor_LabelCellPhone_Text", TextBoxCellPhone, ref y);
-            ComboBoxHowHeard.DropDownStyle = ComboBoxStyle.DropDownList;
-            AddRow("Visitor_HowHeard", ComboBoxHowHeard, ref y);
-            TextBoxComments.Multiline = true;
-            TextBoxComments.Height = 70;
-            AddRow("Visitor_LabelComments_Text", TextBoxComments, ref y);
+            // The name and household, laid out as on People.
+            var name = new GroupBox { Bounds = new Rectangle(12, 8, 950, 172) };
+            Place(name, "Visitor_LabelFirstName_Text", TextBoxFirstName, 20, 26, 300);
+            Place(name, "Visitor_LabelLastName_Text", TextBoxLastName, 470, 26, 330);
+            Place(name, "Visitor_label2_Text", TextBoxPreferredName, 20, 64, 300);
+            name.Controls.Add(new Label { Text = Strings.Get("Visitor__labelHousehold_Text"), Bounds = AddPersonLayout.HouseholdLabel, TextAlign = ContentAlignment.MiddleLeft });
+            ComboBoxHousehold.Name = "ComboBoxHousehold";
+            ComboBoxHousehold.Bounds = AddPersonLayout.HouseholdPick;
+            ComboBoxHousehold.DropDownStyle = ComboBoxStyle.DropDownList;
+            ComboBoxHousehold.SelectedIndexChanged += ComboBoxHousehold_SelectedIndexChanged;
+            name.Controls.Add(ComboBoxHousehold);
+            AddButton(name, ButtonChooseHousehold, "ButtonChooseHousehold", "Visitor__buttonChooseHousehold_Text", AddPersonLayout.ChooseHousehold, ButtonChooseHousehold_Click);
+            AddButton(name, ButtonMoreDetails, "ButtonMoreDetails", "Visitor__buttonMoreDetails_Text", AddPersonLayout.MoreDetailsButton, ButtonMoreDetails_Click);
+            Controls.Add(name);
+            ListBoxMatches.Name = "ListBoxMatches";
+            ListBoxMatches.Bounds = new Rectangle(158, 66, 460, 150);
+            ListBoxMatches.Visible = false;
+            ListBoxMatches.Click += ListBoxMatches_Click;
+            Controls.Add(ListBoxMatches);
+            TextBoxFirstName.TextChanged += (_, _) => ShowMatches();
+            TextBoxLastName.TextChanged += (_, _) => ShowMatches();
 
+            var address = new GroupBox { Text = Strings.Get("Visitor_GroupBoxPhysicalAddress_Title"), Bounds = new Rectangle(12, 186, 950, 110) };
+            Place(address, "Visitor_label16_Text", TextBoxStreet, 20, 28, 450);
+            Place(address, "Visitor_label17_Text", TextBoxApartment, 610, 28, 200, 110);
+            Place(address, "Visitor_label18_Text", TextBoxCity, 20, 68, 250);
+            Place(address, "Visitor_label19_Text", TextBoxState, 410, 68, 70, 60);
+            Place(address, "Visitor_label20_Text", TextBoxZip, 560, 68, 100, 40);
+            Place(address, "Visitor_Country_Text", TextBoxCountry, 716, 68, 124, 80);
+            Controls.Add(address);
+
+            var contact = new Panel { Bounds = new Rectangle(12, 302, 950, 150) };
+            Place(contact, "Visitor_LabelCellPhone_Text", TextBoxCellPhone, 20, 6, 300);
+            Place(contact, "Visitor_LabelEmail_Text", TextBoxEmail, 470, 6, 330);
             CheckBoxContactVisitor.Name = "CheckBoxContactVisitor";
             CheckBoxContactVisitor.Text = Strings.Get("Visitor_CheckBoxContactVisitor_Text");
-            CheckBoxContactVisitor.Location = new Point(170, y);
+            CheckBoxContactVisitor.Location = new Point(146, 44);
             CheckBoxContactVisitor.AutoSize = true;
-            Controls.Add(CheckBoxContactVisitor);
-            y += 34;
+            contact.Controls.Add(CheckBoxContactVisitor);
+            TextBoxComments.Multiline = true;
+            Place(contact, "Visitor_LabelComments_Text", TextBoxComments, 20, 80, 784);
+            TextBoxComments.Height = 64;
+            Controls.Add(contact);
 
+            // The visitor answers and the save and print buttons, laid out by VisitorEntryLayout.
+            var controls = new GroupBox { Text = Strings.Get("Visitor_GroupBoxControls_Title"), Bounds = new Rectangle(12, 458, 720, 200) };
+            AddButton(controls, ButtonRegisterVisitor, "ButtonRegisterVisitor", "Visitor_ButtonRegisterVisitor_Text", VisitorEntryLayout.Register, ButtonRegisterVisitor_Click);
+            AddButton(controls, ButtonPrintVisitorLabel, "ButtonPrintVisitorLabel", "Visitor_ButtonPrintVisitorLabel_Text", VisitorEntryLayout.Print, ButtonPrintVisitorLabel_Click);
+            controls.Controls.Add(new Label { Text = Strings.Get("Visitor_HowHeard"), Bounds = new Rectangle(VisitorEntryLayout.HowHeard.X, VisitorEntryLayout.FirstVisitLabel.Y, VisitorEntryLayout.HowHeard.Width, VisitorEntryLayout.FirstVisitLabel.Height) });
+            ComboBoxHowHeard.Name = "ComboBoxHowHeard";
+            ComboBoxHowHeard.DropDownStyle = ComboBoxStyle.DropDownList;
+            ComboBoxHowHeard.Bounds = VisitorEntryLayout.HowHeard;
+            // One caption for each of VisitorEntry.HeardKeys, in the same order; the blank key shows blank.
+            ComboBoxHowHeard.Items.AddRange(new object[] { string.Empty, Strings.Get("Visitor_HeardFriend"), Strings.Get("Visitor_HeardWebsite"),
+                Strings.Get("Visitor_HeardDriveBy"), Strings.Get("Visitor_HeardInvitation"), Strings.Get("Visitor_HeardOther") });
+            controls.Controls.Add(ComboBoxHowHeard);
+            controls.Controls.Add(new Label { Text = Strings.Get("Visitor_FirstVisit"), Bounds = VisitorEntryLayout.FirstVisitLabel });
+            DateTimePickerFirstVisit.Name = "DateTimePickerFirstVisit";
+            DateTimePickerFirstVisit.Format = DateTimePickerFormat.Short;
+            DateTimePickerFirstVisit.Bounds = VisitorEntryLayout.FirstVisit;
+            controls.Controls.Add(DateTimePickerFirstVisit);
+            CheckBoxVisitorFlag.Name = "CheckBoxVisitorFlag";
+            CheckBoxVisitorFlag.Text = Strings.Get("Visitor_Flag");
+            CheckBoxVisitorFlag.Bounds = VisitorEntryLayout.VisitorFlag;
+            controls.Controls.Add(CheckBoxVisitorFlag);
+            Controls.Add(controls);
+
+            AddButton(this, ButtonTabBack, "ButtonTabBack", "Visitor_ButtonTabBack_Text", new Rectangle(748, 466, 214, 48), (_, _) => MoveFocus(false));
+            AddButton(this, ButtonTabNext, "ButtonTabNext", "Visitor_ButtonTabNext_Text", new Rectangle(748, 524, 214, 48), (_, _) => MoveFocus(true));
+            AddButton(this, ButtonVirtualKeyboard, "ButtonVirtualKeyboard", "Visitor_ButtonVirtualKeyboard_Text", new Rectangle(748, 582, 214, 48), ButtonVirtualKeyboard_Click);
+
+            var stats = new GroupBox { Text = Strings.Get("Visitor_GroupBoxVisitorSelectionAndStats_Title"), Bounds = new Rectangle(975, 8, 447, 650) };
+            ListBoxVisitors.Name = "ListBoxVisitors";
+            ListBoxVisitors.Bounds = new Rectangle(12, 28, 423, 460);
+            ListBoxVisitors.IntegralHeight = false;
+            ListBoxVisitors.Sorted = true;
+            ListBoxVisitors.SelectedIndexChanged += ListBoxVisitors_SelectedIndexChanged;
+            stats.Controls.Add(ListBoxVisitors);
+            LabelVisitorID.Bounds = new Rectangle(12, 496, 423, 26);
+            LabelVisitorNumberVisits.Bounds = new Rectangle(12, 524, 423, 26);
+            LabelVisitorDateLastVisit.Bounds = new Rectangle(12, 552, 423, 26);
+            stats.Controls.Add(LabelVisitorID);
+            stats.Controls.Add(LabelVisitorNumberVisits);
+            stats.Controls.Add(LabelVisitorDateLastVisit);
+            AddButton(stats, ButtonVisitorRemove, "ButtonVisitorRemove", "Visitor_ButtonVisitorRemove_Text", new Rectangle(12, 588, 205, 48), ButtonVisitorRemove_Click);
+            AddButton(stats, ButtonPersonClearForm, "ButtonPersonClearForm", "Visitor_ButtonPersonClearForm_Text", new Rectangle(230, 588, 205, 48), (_, _) => Initialize());
+            Controls.Add(stats);
+
+            var bottom = new Panel { Dock = DockStyle.Bottom, Height = 72 };
+            AddButton(bottom, ButtonVisitorHelp, "ButtonVisitorHelp", "Visitor_ButtonVisitorHelp_Text", VisitorEntryLayout.Help, ButtonVisitorHelp_Click);
+            AddButton(bottom, ButtonAddAnother, "ButtonAddAnother", "AddPerson_AddToHousehold", VisitorEntryLayout.AddAnother, (_, _) => StartAnotherInHousehold());
             LabelStatus.Name = "LabelStatus";
-            LabelStatus.Location = new Point(20, y);
-            LabelStatus.Size = new Size(480, 40);
-            Controls.Add(LabelStatus);
-
-            AddButton(ButtonRegisterVisitor, "ButtonRegisterVisitor", "Visitor_ButtonRegisterVisitor_Text", 20);
-            AddButton(ButtonPersonClearForm, "ButtonPersonClearForm", "Visitor_ButtonPersonClearForm_Text", 142);
-            AddButton(ButtonVisitorHelp, "ButtonVisitorHelp", "Visitor_ButtonVisitorHelp_Text", 264);
-            AddButton(ButtonVisitorClose, "ButtonVisitorClose", "Visitor_ButtonVisitorClose_Text", 386);
+            LabelStatus.Bounds = VisitorEntryLayout.Note;
+            LabelStatus.TextAlign = ContentAlignment.MiddleLeft;
+            bottom.Controls.Add(LabelStatus);
+            AddButton(bottom, ButtonVisitorClose, "ButtonVisitorClose", "Visitor_ButtonVisitorClose_Text", VisitorEntryLayout.Close, ButtonVisitorClose_Click);
+            Controls.Add(bottom);
             ButtonVisitorHelp.AccessibleName = Strings.Get("Visitor_ButtonVisitorHelp_AccessibleName");
-            ButtonRegisterVisitor.Click += ButtonRegisterVisitor_Click;
-            ButtonPersonClearForm.Click += (_, _) => Initialize();
-            ButtonVisitorHelp.Click += ButtonVisitorHelp_Click;
-            ButtonVisitorClose.Click += (_, _) => Close();
             AcceptButton = ButtonRegisterVisitor;
+            ListBoxMatches.BringToFront();
+
+            foreach (Control input in new Control[] { TextBoxFirstName, TextBoxLastName, TextBoxPreferredName, TextBoxStreet, TextBoxApartment, TextBoxCity, TextBoxState, TextBoxZip, TextBoxCountry, TextBoxCellPhone, TextBoxEmail, TextBoxComments })
+            {
+                input.Enter += (_, _) => _lastInput = input;
+                input.TextChanged += (_, _) => RefreshSaveButton();
+            }
+            foreach (Control input in new Control[] { ComboBoxHousehold, ComboBoxHowHeard, DateTimePickerFirstVisit, CheckBoxVisitorFlag, CheckBoxContactVisitor })
+            {
+                input.Enter += (_, _) => _lastInput = input;
+            }
 
             Initialize();
         }
 
-        /// <summary>Empties the form for the next visitor.</summary>
+        /// <summary>Empties the form for the next visitor and reloads the households and the visitor list.</summary>
         public void Initialize()
         {
-            TextBoxFirstName.Text = string.Empty;
-            TextBoxLastName.Text = string.Empty;
-            TextBoxEmail.Text = string.Empty;
-            TextBoxCellPhone.Text = string.Empty;
-            TextBoxComments.Text = string.Empty;
-            CheckBoxContactVisitor.Checked = false;
-            ComboBoxHowHeard.Items.Clear();
-            foreach (string key in new[] { "Visitor_HeardFriend", "Visitor_HeardWebsite", "Visitor_HeardDriveBy", "Visitor_HeardInvitation", "Visitor_HeardOther" })
+            _filling = true;
+            _personId = 0;
+            _visitor = null;
+            _storedHeard = string.Empty;
+            _details = new PeopleDatabase.Person();
+            foreach (TextBox box in new[] { TextBoxFirstName, TextBoxLastName, TextBoxPreferredName, TextBoxEmail, TextBoxCellPhone, TextBoxComments })
             {
-                ComboBoxHowHeard.Items.Add(Strings.Get(key));
+                box.Text = string.Empty;
             }
+            CheckBoxContactVisitor.Checked = false;
+            CheckBoxVisitorFlag.Checked = true;
             ComboBoxHowHeard.SelectedIndex = -1;
+            DateTimePickerFirstVisit.Value = DateTime.Now.Date;
+            FillHouseholds();
+            ShowHousehold(0);
+            FillVisitorList();
+            ShowStats();
+            ListBoxMatches.Visible = false;
+            _filling = false;
             LabelStatus.Text = string.Empty;
+            RefreshSaveButton();
             if (IsHandleCreated)
             {
                 TextBoxFirstName.Focus();
@@ -119,10 +241,23 @@ namespace PrineZo
             base.OnFormClosing(e);
         }
 
+        private void ButtonVisitorClose_Click(object sender, EventArgs e)
+        {
+            // A started name or household that was never saved is not dropped without asking.
+            bool started = _personId == 0 && (TextBoxFirstName.Text.Trim().Length > 0 || TextBoxLastName.Text.Trim().Length > 0 || _familyId != 0);
+            if (started && PrineZoMain.Instance.PromptForResponse(Text, "This visitor is not saved yet. Close without saving?", "Yes", false, "", "No") != "Yes")
+            {
+                return;
+            }
+            Close();
+        }
+
         private void ButtonRegisterVisitor_Click(object sender, EventArgs e)
         {
             string first = TextBoxFirstName.Text.Trim();
             string last = TextBoxLastName.Text.Trim();
+            string email = TextBoxEmail.Text.Trim();
+            string phone = TextBoxCellPhone.Text.Trim();
             if (first.Length == 0)
             {
                 LabelStatus.Text = Strings.Get("Visitor_NeedFirstName");
@@ -131,8 +266,9 @@ namespace PrineZo
             }
 
             DateTime today = DateTime.Now.Date;
-            string howHeard = ComboBoxHowHeard.SelectedItem as string ?? string.Empty;
-            PrineZoDatabase.Visitor? found = last.Length > 0 ? PrineZoDatabase.Instance.FindVisitorByName(first, last) : null;
+            string howHeard = ComboBoxHowHeard.SelectedIndex > 0 ? VisitorEntry.HeardKeys[ComboBoxHowHeard.SelectedIndex]
+                : VisitorEntry.IsKnownHeard(_storedHeard) ? VisitorEntry.HeardBlank : _storedHeard;
+            PrineZoDatabase.Visitor? found = _personId == 0 && last.Length > 0 ? PrineZoDatabase.Instance.FindVisitorByName(first, last) : null;
             if (found.HasValue)
             {
                 PrineZoDatabase.Visitor returning = found.Value;
@@ -150,54 +286,427 @@ namespace PrineZo
                     Strings.Get("Visitor_Returning"), first + " " + last, returning.NumberOfVisits);
                 return;
             }
-
-            int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = last.Length > 0 ? last : first }, out _);
-            if (familyId <= 0)
+            if (last.Length == 0)
             {
-                LabelStatus.Text = Strings.Get("Visitor_NotSaved");
+                LabelStatus.Text = Strings.Get("Person_VisitorDetails_NeedName");
+                TextBoxLastName.Focus();
                 return;
             }
-            int personId = PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person
+            if (_familyId == 0)
             {
-                FamilyId = familyId,
-                FirstName = first,
-                MiddleName = string.Empty,
-                LastName = last,
-                PreferredName = first,
-                Gender = string.Empty,
-                MaritalStatus = string.Empty,
-                Email = TextBoxEmail.Text.Trim(),
-                CellPhone = TextBoxCellPhone.Text.Trim(),
-                Comments = string.Empty,
-            }, out List<PeopleDatabase.Person> _, forceNew: true, allowBlankLast: true);
+                LabelStatus.Text = Strings.Get("Person_VisitorDetails_NeedHousehold");
+                ComboBoxHousehold.Focus();
+                return;
+            }
+            if (!PersonValidator.TryValidateContact(phone, email, out string problem))
+            {
+                LabelStatus.Text = problem;
+                return;
+            }
+            if (phone.Length > 0 && PersonValidator.TryFormatPhone(phone, out string formatted, out _))
+            {
+                phone = formatted;
+            }
+
+            int familyId = SaveHousehold(last, phone);
+            bool knownPerson = _personId > 0;
+            int personId = familyId <= 0 ? 0 : SavePerson(familyId, first, last, email, phone);
             if (personId <= 0)
             {
                 LabelStatus.Text = Strings.Get("Visitor_NotSaved");
                 return;
             }
-
-            PrineZoDatabase.Instance.CreateVisitor(new PrineZoDatabase.Visitor
+            _personId = personId;
+            _familyId = familyId;
+            if (!CheckBoxVisitorFlag.Checked)
             {
-                PersonId = personId,
-                PleaseContact = CheckBoxContactVisitor.Checked,
-                AttendanceDate = today,
-                FirstAttendanceDate = today,
-                LastAttendanceDate = today,
-                NumberOfVisits = 1,
-                HowHeard = howHeard,
-                Comments = TextBoxComments.Text.Trim(),
-            });
-            // "Contact visitor" is the visitor's consent, as at the door (canvass): email for a typed
-            // address, text and call for a typed phone; it starts the welcome series and the follow-up.
-            if (CheckBoxContactVisitor.Checked)
-            {
-                string email = TextBoxEmail.Text.Trim();
-                string phone = TextBoxCellPhone.Text.Trim();
-                VisitorWelcomeService.Capture(personId, email, phone, today, email.Length > 0, phone.Length > 0, phone.Length > 0,
-                    VisitorFollowUpPolicy.KioskSource, DateTime.Now);
+                LabelStatus.Text = Strings.Get("Visitor_SavedFamily");
+                FillHouseholds();
+                ShowStats();
+                return;
             }
+
+            if (_visitor.HasValue)
+            {
+                PrineZoDatabase.Visitor returning = _visitor.Value;
+                returning.AttendanceDate = today;
+                returning.LastAttendanceDate = today;
+                returning.FirstAttendanceDate = VisitorEntry.FirstVisit(DateTimePickerFirstVisit.Value, returning.FirstAttendanceDate);
+                returning.NumberOfVisits = returning.NumberOfVisits + 1;
+                returning.PleaseContact = returning.PleaseContact || CheckBoxContactVisitor.Checked;
+                returning.HowHeard = howHeard;
+                returning.Comments = TextBoxComments.Text.Trim();
+                PrineZoDatabase.Instance.UpdateVisitor(returning);
+                if (CheckBoxContactVisitor.Checked)
+                    PrineZoDatabase.Instance.OpenVisitorFollowUp(personId, VisitorFollowUpPolicy.KioskSource,
+                        PrineZoDatabase.Instance.ReadVisitorWelcomeSettings().RepeatFollowUp, DateTime.Now);
+                LabelStatus.Text = string.Format(System.Globalization.CultureInfo.CurrentCulture,
+                    Strings.Get("Visitor_Returning"), first + " " + last, returning.NumberOfVisits);
+            }
+            else
+            {
+                // A person already on file may have been recorded (a kiosk or class visit) on the
+                // first-visit date; that saved time stands.
+                DateTime? recorded = knownPerson
+                    ? new VisitorAttendanceDatabase().GetVisitorsForDate(DateTimePickerFirstVisit.Value)
+                        .Where(row => row.Person.PersonId == personId).Select(row => (DateTime?)row.Attendance.AttendanceDate).FirstOrDefault()
+                    : null;
+                PrineZoDatabase.Instance.CreateVisitor(new PrineZoDatabase.Visitor
+                {
+                    PersonId = personId,
+                    PleaseContact = CheckBoxContactVisitor.Checked,
+                    AttendanceDate = today,
+                    FirstAttendanceDate = VisitorEntry.FirstVisit(DateTimePickerFirstVisit.Value, recorded),
+                    LastAttendanceDate = today,
+                    NumberOfVisits = 1,
+                    HowHeard = howHeard,
+                    Comments = TextBoxComments.Text.Trim(),
+                });
+                // A canvassed prospect who comes in becomes a visitor: the door's answers move over.
+                if (knownPerson)
+                {
+                    CanvassDatabase.Instance.ConvertProspectToVisitor(personId);
+                }
+                // "Contact visitor" is the visitor's consent, as at the door (canvass): email for a typed
+                // address, text and call for a typed phone; it starts the welcome series and the follow-up.
+                if (CheckBoxContactVisitor.Checked)
+                {
+                    VisitorWelcomeService.Capture(personId, email, phone, today, email.Length > 0, phone.Length > 0, phone.Length > 0,
+                        VisitorFollowUpPolicy.KioskSource, DateTime.Now);
+                }
+                LabelStatus.Text = Strings.Get("Visitor_FirstVisit") + ": " + (first + " " + last).Trim();
+            }
+            string status = LabelStatus.Text;
+            _visitor = PrineZoDatabase.Instance.FindVisitorByPersonId(personId);
+            FillHouseholds();
+            FillVisitorList();
+            ShowStats();
+            LabelStatus.Text = status;
+        }
+
+        /// <summary>
+        /// The chosen household, with the address on screen: "New household" is added under this
+        /// person's last name and phone; a household on file is updated when its address changed.
+        /// </summary>
+        private int SaveHousehold(string last, string phone)
+        {
+            FamilyDatabase.Family family = _familyId > 0 ? FamilyDatabase.Instance.GetFamilyById(_familyId) : new FamilyDatabase.Family { FamilyName = last, HomePhone = phone };
+            bool changed = (family.Address ?? string.Empty) != TextBoxStreet.Text.Trim() || (family.ApartmentNumber ?? string.Empty) != TextBoxApartment.Text.Trim()
+                || (family.City ?? string.Empty) != TextBoxCity.Text.Trim() || (family.State ?? string.Empty) != TextBoxState.Text.Trim()
+                || (family.Zip ?? string.Empty) != TextBoxZip.Text.Trim() || (family.Country ?? string.Empty) != TextBoxCountry.Text.Trim();
+            family.Address = TextBoxStreet.Text.Trim();
+            family.ApartmentNumber = TextBoxApartment.Text.Trim();
+            family.City = TextBoxCity.Text.Trim();
+            family.State = TextBoxState.Text.Trim();
+            family.Zip = TextBoxZip.Text.Trim();
+            family.Country = TextBoxCountry.Text.Trim();
+            if (_familyId == NewHousehold)
+            {
+                // The visitor asked for a new household, so a same-named one on file is not reused.
+                return FamilyDatabase.Instance.AddFamily(family, out _, allowDuplicateName: true);
+            }
+            if (family.FamilyId <= 0) return 0;
+            return !changed || FamilyDatabase.Instance.UpdateFamily(family) ? family.FamilyId : 0;
+        }
+
+        /// <summary>Adds the person on screen, or saves the changes to the one loaded.</summary>
+        private int SavePerson(int familyId, string first, string last, string email, string phone)
+        {
+            PeopleDatabase.Person person = _personId > 0 ? PeopleDatabase.Instance.GetPersonById(_personId) : new PeopleDatabase.Person { MaritalStatus = string.Empty, Comments = string.Empty };
+            person.FamilyId = familyId;
+            person.FirstName = first;
+            person.LastName = last;
+            person.PreferredName = TextBoxPreferredName.Text.Trim().Length > 0 ? TextBoxPreferredName.Text.Trim() : first;
+            person.Email = email;
+            person.CellPhone = phone;
+            person.Prefix = _details.Prefix ?? string.Empty;
+            person.MiddleName = _details.MiddleName ?? string.Empty;
+            person.Suffix = _details.Suffix ?? string.Empty;
+            person.Gender = _details.Gender ?? string.Empty;
+            person.BirthDate = _details.BirthDate;
+            if (_personId > 0)
+            {
+                return PeopleDatabase.Instance.UpdatePerson(person) ? _personId : 0;
+            }
+            return PeopleDatabase.Instance.AddPerson(person, out List<PeopleDatabase.Person> _, forceNew: true);
+        }
+
+        /// <summary>Shows a registered visitor or a person on file (no visitor row yet) on the screen.</summary>
+        private void LoadPerson(int personId, PrineZoDatabase.Visitor? visitor)
+        {
+            PeopleDatabase.Person person = PeopleDatabase.Instance.GetPersonById(personId, false);
+            if (person.PersonId <= 0) return;
+            _filling = true;
+            _personId = person.PersonId;
+            _visitor = visitor;
+            _details = person;
+            TextBoxFirstName.Text = person.FirstName ?? string.Empty;
+            TextBoxLastName.Text = person.LastName ?? string.Empty;
+            TextBoxPreferredName.Text = person.PreferredName == person.FirstName ? string.Empty : person.PreferredName ?? string.Empty;
+            TextBoxEmail.Text = person.Email ?? string.Empty;
+            TextBoxCellPhone.Text = person.CellPhone ?? string.Empty;
+            if (ComboBoxHousehold.Items.OfType<HouseholdChoice>().All(choice => choice.FamilyId != person.FamilyId)) FillHouseholds();
+            ShowHousehold(person.FamilyId);
+            CheckBoxVisitorFlag.Checked = true;
+            _storedHeard = visitor?.HowHeard ?? string.Empty;
+            ComboBoxHowHeard.SelectedIndex = VisitorEntry.IsKnownHeard(_storedHeard) && _storedHeard.Length > 0 ? Array.IndexOf(VisitorEntry.HeardKeys, _storedHeard) : -1;
+            DateTimePickerFirstVisit.Value = visitor.HasValue && visitor.Value.FirstAttendanceDate.Year > 1900 ? visitor.Value.FirstAttendanceDate : DateTime.Now.Date;
+            CheckBoxContactVisitor.Checked = visitor?.PleaseContact ?? false;
+            TextBoxComments.Text = visitor?.Comments ?? string.Empty;
+            ListBoxMatches.Visible = false;
+            _filling = false;
+            ShowStats();
+            LabelStatus.Text = string.Empty;
+            RefreshSaveButton();
+        }
+
+        /// <summary>Keeps the household and the last name for the next person of the same household.</summary>
+        private void StartAnotherInHousehold()
+        {
+            int familyId = _familyId;
+            string last = TextBoxLastName.Text;
             Initialize();
-            LabelStatus.Text = Strings.Get("Visitor_FirstVisit") + ": " + (first + " " + last).Trim();
+            _filling = true;
+            TextBoxLastName.Text = last;
+            ShowHousehold(familyId);
+            _filling = false;
+            RefreshSaveButton();
+        }
+
+        private void FillHouseholds()
+        {
+            List<FamilyDatabase.Family> families = new List<FamilyDatabase.Family>();
+            try
+            {
+                families = FamilyDatabase.Instance.GetAllFamilies();
+            }
+            catch (Exception exception)
+            {
+                SimpleFileLogger.LogError("Households could not be listed", exception);
+            }
+            bool filling = _filling;
+            _filling = true;
+            ComboBoxHousehold.BeginUpdate();
+            ComboBoxHousehold.Items.Clear();
+            ComboBoxHousehold.Items.Add(new HouseholdChoice(NewHousehold, Strings.Get("AddPerson_NewHousehold")));
+            foreach (FamilyDatabase.Family family in families.OrderBy(family => family.FamilyName ?? string.Empty, StringComparer.CurrentCultureIgnoreCase))
+            {
+                ComboBoxHousehold.Items.Add(new HouseholdChoice(family.FamilyId, family.FamilyName ?? string.Empty));
+            }
+            ComboBoxHousehold.EndUpdate();
+            ComboBoxHousehold.SelectedIndex = ComboBoxHousehold.Items.OfType<HouseholdChoice>().ToList().FindIndex(choice => choice.FamilyId == _familyId);
+            _filling = filling;
+        }
+
+        /// <summary>Selects the household and shows its address (a new household starts blank).</summary>
+        private void ShowHousehold(int familyId)
+        {
+            bool filling = _filling;
+            _filling = true;
+            _familyId = familyId;
+            ComboBoxHousehold.SelectedIndex = ComboBoxHousehold.Items.OfType<HouseholdChoice>().ToList().FindIndex(choice => choice.FamilyId == familyId);
+            FamilyDatabase.Family family = familyId > 0 ? FamilyDatabase.Instance.GetFamilyById(familyId) : new FamilyDatabase.Family();
+            TextBoxStreet.Text = family.Address ?? string.Empty;
+            TextBoxApartment.Text = family.ApartmentNumber ?? string.Empty;
+            TextBoxCity.Text = family.City ?? string.Empty;
+            TextBoxState.Text = family.State ?? string.Empty;
+            TextBoxZip.Text = family.Zip ?? string.Empty;
+            TextBoxCountry.Text = family.Country ?? string.Empty;
+            _filling = filling;
+            RefreshSaveButton();
+        }
+
+        private void ComboBoxHousehold_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (_filling || ComboBoxHousehold.SelectedItem is not HouseholdChoice choice) return;
+            ShowHousehold(choice.FamilyId);
+        }
+
+        private void ButtonChooseHousehold_Click(object sender, EventArgs e)
+        {
+            using (var form = new PrineZo.Forms.FormFamily())
+            {
+                if (_familyId <= 0 || !form.SelectHousehold(_familyId))
+                {
+                    form.FillEmptyFamilyName(TextBoxLastName.Text);
+                }
+                string name = (TextBoxFirstName.Text + " " + TextBoxLastName.Text).Trim();
+                if (name.Length > 0)
+                {
+                    form.SetPendingPerson(_personId, name);
+                }
+                if (OwnedDialog.Show(this, form) != DialogResult.OK || form._selectedFamilyId <= 0) return;
+                FillHouseholds();
+                if (form.StartPersonEntry)
+                {
+                    // "Add person to this household" opens a new person on People, as from Manage Households.
+                    PrineZo.Forms.FormPeople.ShowNewPersonInHousehold(form._selectedFamilyId);
+                    return;
+                }
+                ShowHousehold(form._selectedFamilyId);
+            }
+        }
+
+        /// <summary>Visitor details: prefix, middle name, suffix, gender (required) and date of birth.</summary>
+        private void ButtonMoreDetails_Click(object sender, EventArgs e)
+        {
+            using (var details = new Form { Text = Strings.Get("Person_VisitorDetails_Title"), FormBorderStyle = FormBorderStyle.FixedDialog, MaximizeBox = false, MinimizeBox = false, StartPosition = FormStartPosition.CenterParent, Font = Font, ClientSize = new Size(520, 300) })
+            {
+                ComboBox Choice(string captionKey, int y, string value, params string[] items)
+                {
+                    var box = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Bounds = new Rectangle(180, y, 300, 30) };
+                    box.Items.AddRange(items);
+                    box.SelectedIndex = Math.Max(0, Array.IndexOf(items, value ?? string.Empty));
+                    details.Controls.Add(new Label { Text = Strings.Get(captionKey), Bounds = new Rectangle(20, y + 3, 150, 26) });
+                    details.Controls.Add(box);
+                    return box;
+                }
+                ComboBox prefix = Choice("AddPerson_Prefix", 20, _details.Prefix, "", "Mr.", "Mrs.", "Ms.", "Dr.", "Pastor", "Rev.");
+                var middle = new TextBox { Text = _details.MiddleName ?? string.Empty, Bounds = new Rectangle(180, 60, 300, 30) };
+                details.Controls.Add(new Label { Text = Strings.Get("AddPerson_Middle"), Bounds = new Rectangle(20, 63, 150, 26) });
+                details.Controls.Add(middle);
+                ComboBox suffix = Choice("AddPerson_Suffix", 100, _details.Suffix, "", "Jr.", "Sr.", "II", "III", "IV");
+                // Stored as Male or Female; shown in the screen's language.
+                ComboBox gender = Choice("AddPerson_Gender", 140, _details.Gender == "Male" ? Strings.AddPerson_Male : _details.Gender == "Female" ? Strings.AddPerson_Female : "", "", Strings.AddPerson_Male, Strings.AddPerson_Female);
+                var birth = new DateTimePicker { Format = DateTimePickerFormat.Short, ShowCheckBox = true, Bounds = new Rectangle(180, 180, 300, 30) };
+                birth.Value = _details.BirthDate ?? DateTime.Now.Date;
+                birth.Checked = _details.BirthDate.HasValue;
+                details.Controls.Add(new Label { Text = Strings.Get("AddPerson_BirthDate"), Bounds = new Rectangle(20, 183, 150, 26) });
+                details.Controls.Add(birth);
+                var save = new Button { Text = Strings.Get("AddPerson_Done"), Bounds = new Rectangle(180, 236, 140, 44) };
+                var cancel = new Button { Text = Strings.Get("Visitor_ButtonVisitorClose_Text"), Bounds = new Rectangle(340, 236, 140, 44), DialogResult = DialogResult.Cancel };
+                save.Click += (_, _) =>
+                {
+                    if (gender.SelectedIndex <= 0)
+                    {
+                        OwnedDialog.ShowMessage(details, Strings.Get("Person_VisitorDetails_GenderRequired"), details.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        return;
+                    }
+                    details.DialogResult = DialogResult.OK;
+                };
+                details.Controls.Add(save);
+                details.Controls.Add(cancel);
+                details.CancelButton = cancel;
+                if (OwnedDialog.Show(this, details) != DialogResult.OK) return;
+                _details.Prefix = (string)prefix.SelectedItem;
+                _details.MiddleName = middle.Text.Trim();
+                _details.Suffix = (string)suffix.SelectedItem;
+                _details.Gender = gender.SelectedIndex == 1 ? "Male" : "Female";
+                _details.BirthDate = birth.Checked ? birth.Value.Date : (DateTime?)null;
+            }
+        }
+
+        /// <summary>Every visitor with the visit count and the last visit, by name.</summary>
+        private void FillVisitorList()
+        {
+            var names = new Dictionary<int, PeopleDatabase.Person>();
+            try
+            {
+                foreach (PrineZoDatabase.VisitorPersonLink link in PrineZoDatabase.Instance.ListVisitorPeople())
+                {
+                    if (link.Person.PersonId > 0) names[link.VisitorPersonId] = link.Person;
+                }
+            }
+            catch (Exception exception)
+            {
+                SimpleFileLogger.LogError("Visitors could not be listed", exception);
+            }
+            ListBoxVisitors.BeginUpdate();
+            ListBoxVisitors.Items.Clear();
+            foreach (PrineZoDatabase.Visitor visitor in PrineZoDatabase.Instance.GetAllVisitors())
+            {
+                if (names.TryGetValue(visitor.PersonId, out PeopleDatabase.Person person))
+                    ListBoxVisitors.Items.Add(new VisitorRow(visitor, person));
+            }
+            ListBoxVisitors.EndUpdate();
+        }
+
+        private void ListBoxVisitors_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (_filling || ListBoxVisitors.SelectedItem is not VisitorRow row) return;
+            LoadPerson(row.Visitor.PersonId, row.Visitor);
+        }
+
+        /// <summary>Selection &amp; Stats: the visitor id, the visits and the last visit (a later recorded attendance counts).</summary>
+        private void ShowStats()
+        {
+            DateTime? last = _visitor?.LastAttendanceDate;
+            if (_personId > 0)
+            {
+                foreach (VisitorAttendanceDatabase.VisitorAttendance attendance in new VisitorAttendanceDatabase().GetAttendanceHistoryForVisitor(_personId, 1))
+                {
+                    if (!last.HasValue || attendance.AttendanceDate > last.Value) last = attendance.AttendanceDate;
+                }
+            }
+            LabelVisitorID.Text = Strings.Get("Visitor_LabelVisitorID_Text") + ": " + (_visitor.HasValue ? _visitor.Value.ID.ToString(System.Globalization.CultureInfo.CurrentCulture) : string.Empty);
+            LabelVisitorNumberVisits.Text = Strings.Get("Visitor_LabelVisitorNumberVisits_Text") + ": " + (_visitor.HasValue ? _visitor.Value.NumberOfVisits.ToString(System.Globalization.CultureInfo.CurrentCulture) : string.Empty);
+            LabelVisitorDateLastVisit.Text = Strings.Get("Visitor_LabelVisitorDateLastVisit_Text") + ": " + (last.HasValue ? last.Value.ToShortDateString() : string.Empty);
+            ButtonVisitorRemove.Enabled = _visitor.HasValue;
+        }
+
+        /// <summary>Two letters in either name box list the people on file whose names start that way.</summary>
+        private void ShowMatches()
+        {
+            if (_filling || _personId > 0) return;
+            List<PeopleDatabase.Person> people = PeopleDatabase.Instance.SearchPeopleByNamePrefix(TextBoxFirstName.Text, TextBoxLastName.Text);
+            ListBoxMatches.Items.Clear();
+            foreach (PeopleDatabase.Person person in people)
+            {
+                ListBoxMatches.Items.Add(new MatchRow(person));
+            }
+            ListBoxMatches.Visible = people.Count > 0;
+        }
+
+        private void ListBoxMatches_Click(object sender, EventArgs e)
+        {
+            if (ListBoxMatches.SelectedItem is not MatchRow row) return;
+            LoadPerson(row.Person.PersonId, PrineZoDatabase.Instance.FindVisitorByPersonId(row.Person.PersonId));
+        }
+
+        /// <summary>Mark as Present stays off until a first name, a last name and a household are set.</summary>
+        private void RefreshSaveButton()
+        {
+            if (_filling) return;
+            bool named = TextBoxFirstName.Text.Trim().Length > 0 && TextBoxLastName.Text.Trim().Length > 0;
+            ButtonRegisterVisitor.Enabled = named && _familyId != 0;
+            ButtonAddAnother.Enabled = _familyId != 0;
+        }
+
+        private void ButtonPrintVisitorLabel_Click(object sender, EventArgs e)
+        {
+            string first = TextBoxFirstName.Text.Trim();
+            string last = TextBoxLastName.Text.Trim();
+            string name = (first + " " + last).Trim();
+            if (PrineZoMain.Instance.PromptForResponse(Strings.Get("Visitor_ButtonPrintVisitorLabel_Text"), "Print a visitor label for " + (name.Length > 0 ? name : Strings.Gen_Label_VisitorName) + "?", "Yes", false, "", "No") != "Yes")
+            {
+                return;
+            }
+            FormLabelPrinter.Instance.PrintVisitorLabel(first, last);
+        }
+
+        private void ButtonVisitorRemove_Click(object sender, EventArgs e)
+        {
+            if (!_visitor.HasValue) return;
+            string name = (TextBoxFirstName.Text + " " + TextBoxLastName.Text).Trim();
+            if (PrineZoMain.Instance.PromptForResponse(Strings.Get("Visitor_ButtonVisitorRemove_Text"), "Remove the visitor entry for " + name + "? The person stays in People.", "Yes", false, "", "No") != "Yes")
+            {
+                return;
+            }
+            if (PrineZoDatabase.Instance.DeleteVisitor(_visitor.Value.ID))
+            {
+                Initialize();
+            }
+        }
+
+        private void MoveFocus(bool forward)
+        {
+            SelectNextControl(_lastInput ?? TextBoxFirstName, forward, true, true, true);
+        }
+
+        private void ButtonVirtualKeyboard_Click(object sender, EventArgs e)
+        {
+            (_lastInput ?? TextBoxFirstName).Focus();
+            Utilities.Instance.ShowTouchKeyboard();
         }
 
         private void ButtonVisitorHelp_Click(object sender, EventArgs e)
@@ -209,28 +718,66 @@ namespace PrineZo
             }
         }
 
-        private void AddRow(string labelKey, Control box, ref int y)
+        private static void Place(Control parent, string labelKey, Control box, int x, int y, int width, int labelWidth = 120)
         {
-            var label = new Label
+            parent.Controls.Add(new Label
             {
                 Text = Strings.Get(labelKey),
-                Location = new Point(20, y + 3),
-                Size = new Size(145, 24),
-            };
-            box.Location = new Point(170, y);
-            box.Width = 330;
-            Controls.Add(label);
-            Controls.Add(box);
-            y += Math.Max(34, box.Height + 10);
+                Location = new Point(x, y + 3),
+                Size = new Size(labelWidth, 24),
+            });
+            box.Location = new Point(x + labelWidth + 6, y);
+            box.Width = width;
+            parent.Controls.Add(box);
         }
 
-        private void AddButton(Button button, string name, string textKey, int x)
+        private static void AddButton(Control parent, Button button, string name, string textKey, Rectangle bounds, EventHandler click)
         {
             button.Name = name;
             button.Text = Strings.Get(textKey);
-            button.Location = new Point(x, ClientSize.Height - 50);
-            button.Size = new Size(114, 34);
-            Controls.Add(button);
+            button.Bounds = bounds;
+            button.Click += click;
+            parent.Controls.Add(button);
+        }
+
+        private sealed class HouseholdChoice
+        {
+            public HouseholdChoice(int familyId, string name)
+            {
+                FamilyId = familyId;
+                Name = name;
+            }
+
+            public int FamilyId { get; }
+            public string Name { get; }
+            public override string ToString() => Name;
+        }
+
+        private sealed class VisitorRow
+        {
+            public VisitorRow(PrineZoDatabase.Visitor visitor, PeopleDatabase.Person person)
+            {
+                Visitor = visitor;
+                Person = person;
+            }
+
+            public PrineZoDatabase.Visitor Visitor { get; }
+            public PeopleDatabase.Person Person { get; }
+
+            public override string ToString() => (Person.FirstName + " " + Person.LastName).Trim() + " — "
+                + Strings.Get("Visitor_LabelVisitorNumberVisits_Text") + ": " + Visitor.NumberOfVisits + ", "
+                + Strings.Get("Visitor_LabelVisitorDateLastVisit_Text") + ": " + Visitor.LastAttendanceDate.ToShortDateString();
+        }
+
+        private sealed class MatchRow
+        {
+            public MatchRow(PeopleDatabase.Person person)
+            {
+                Person = person;
+            }
+
+            public PeopleDatabase.Person Person { get; }
+            public override string ToString() => Person.SearchLabel;
         }
     }
 }

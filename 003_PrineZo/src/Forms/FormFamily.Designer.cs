@@ -30,6 +30,11 @@ namespace PrineZo.Forms
         private Button ButtonLastNames;
         private Button ButtonHelp;
         private Button ButtonClose;
+        private Label LabelMergeTarget;
+        private ComboBox ComboBoxMergeTarget;
+        private Button ButtonMerge;
+        private Button ButtonFamilyRemove;
+        private Button ButtonDeleteEmpty;
 
         protected override void Dispose(bool disposing)
         {
@@ -69,6 +74,11 @@ namespace PrineZo.Forms
             ButtonLastNames = new Button();
             ButtonHelp = new Button();
             ButtonClose = new Button();
+            LabelMergeTarget = new Label();
+            ComboBoxMergeTarget = new ComboBox();
+            ButtonMerge = new Button();
+            ButtonFamilyRemove = new Button();
+            ButtonDeleteEmpty = new Button();
             SuspendLayout();
 
             LabelSearch.Name = "LabelSearch";
@@ -117,12 +127,20 @@ namespace PrineZo.Forms
             LabelPeople.Size = new Size(500, 26);
             ListBoxPeople.Name = "ListBoxPeople";
             ListBoxPeople.Location = new Point(390, top + 32);
-            ListBoxPeople.Size = new Size(500, 552 - (top + 32));
+            ListBoxPeople.Size = new Size(500, 508 - (top + 32));
             ListBoxPeople.IntegralHeight = false;
+            LabelMergeTarget.Name = "LabelMergeTarget";
+            LabelMergeTarget.Text = "Merge into";
+            LabelMergeTarget.Location = new Point(390, 522);
+            LabelMergeTarget.Size = new Size(140, 26);
+            ComboBoxMergeTarget.Name = "ComboBoxMergeTarget";
+            ComboBoxMergeTarget.DropDownStyle = ComboBoxStyle.DropDownList;
+            ComboBoxMergeTarget.Location = new Point(540, 518);
+            ComboBoxMergeTarget.Size = new Size(350, 30);
 
-            Button[] buttons = { ButtonSaveHousehold, ButtonAddPerson, ButtonNewHousehold, ButtonCouples, ButtonLastNames, ButtonHelp, ButtonClose };
-            string[] names = { "ButtonSaveHousehold", "ButtonAddPerson", "ButtonNewHousehold", "ButtonCouples", "ButtonLastNames", "ButtonHelp", "ButtonClose" };
-            string[] captions = { "Save Family / Continue", "Add person to this household", "Clear Form", "Couples", "Household names", "Help", "Close" };
+            Button[] buttons = { ButtonSaveHousehold, ButtonAddPerson, ButtonNewHousehold, ButtonCouples, ButtonLastNames, ButtonMerge, ButtonFamilyRemove, ButtonDeleteEmpty, ButtonHelp, ButtonClose };
+            string[] names = { "ButtonSaveHousehold", "ButtonAddPerson", "ButtonNewHousehold", "ButtonCouples", "ButtonLastNames", "ButtonMerge", "ButtonFamilyRemove", "ButtonDeleteEmpty", "ButtonHelp", "ButtonClose" };
+            string[] captions = { "Save Family / Continue", "Add person to this household", "Clear Form", "Couples", "Household names", "Merge into", Strings.Get("Family_ButtonFamilyRemove_Text"), "Delete all empty households", "Help", "Close" };
             for (int i = 0; i < buttons.Length; i++)
             {
                 buttons[i].Name = names[i];
@@ -137,17 +155,22 @@ namespace PrineZo.Forms
             ButtonCouples.Click += ButtonCouples_Click;
             ButtonLastNames.Click += ButtonLastNames_Click;
             ButtonHelp.Click += ButtonHelp_Click;
+            ButtonMerge.Click += ButtonMerge_Click;
+            ButtonFamilyRemove.Click += ButtonFamilyRemove_Click;
+            ButtonDeleteEmpty.Click += ButtonDeleteEmpty_Click;
             ButtonClose.DialogResult = DialogResult.Cancel;
 
             CancelButton = ButtonClose;
             AutoScaleMode = AutoScaleMode.Dpi;
-            ClientSize = new Size(910, 730);
+            ClientSize = new Size(910, 780);
             Controls.Add(LabelSearch);
             Controls.Add(TextBoxSearch);
             Controls.Add(ListBoxHouseholds);
             Controls.Add(LabelPending);
             Controls.Add(LabelPeople);
             Controls.Add(ListBoxPeople);
+            Controls.Add(LabelMergeTarget);
+            Controls.Add(ComboBoxMergeTarget);
             Font = new Font("Segoe UI", 11F);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;

@@ -18,6 +18,7 @@ namespace PrineZo.Forms
         private int _pendingPersonId;
         private List<FamilyDatabase.Family> _families = new List<FamilyDatabase.Family>();
         private bool _filling;
+        private Dictionary<int, int> _counts = new Dictionary<int, int>();
 
         /// <summary>True when the staff asked to add a new person to the chosen household.</summary>
         public bool StartPersonEntry { get; private set; }
@@ -25,6 +26,13 @@ namespace PrineZo.Forms
         public FormFamily()
         {
             InitializeComponent();
+            ReloadHouseholds();
+            ShowHousehold(new FamilyDatabase.Family());
+        }
+
+        /// <summary>Reads the households and how many people each holds, then lists them.</summary>
+        private void ReloadHouseholds()
+        {
             try
             {
                 _families = FamilyDatabase.Instance.GetAllFamilies()
@@ -35,8 +43,8 @@ namespace PrineZo.Forms
             {
                 SimpleFileLogger.LogError("Households could not be listed", exception);
             }
+            _counts = FamilyDatabase.Instance.GetMemberCounts(_families.Select(family => family.FamilyId));
             FillList();
-            ShowHousehold(new FamilyDatabase.Family());
         }
 
         /// <summary>Loads a household on file; false when no household has that id.</summary>
@@ -74,7 +82,7 @@ namespace PrineZo.Forms
             {
                 if (search.Length > 0 && (family.FamilyName ?? string.Empty).IndexOf(search, StringComparison.CurrentCultureIgnoreCase) < 0)
                     continue;
-                ListBoxHouseholds.Items.Add(new HouseholdItem(family));
+                ListBoxHouseholds.Items.Add(new HouseholdItem(family, _counts.TryGetValue(family.FamilyId, out int members) ? members : 0));
             }
             ListBoxHouseholds.EndUpdate();
             _filling = false;
@@ -97,6 +105,12 @@ namespace PrineZo.Forms
                     ListBoxPeople.Items.Add((person.FirstName + " " + person.LastName).Trim());
             }
             ButtonCouples.Enabled = family.FamilyId > 0;
+            LabelPeople.Text = "People in this household: " + ListBoxPeople.Items.Count;
+            ComboBoxMergeTarget.Items.Clear();
+            foreach (FamilyDatabase.Family other in _families.Where(other => HouseholdAdmin.CanMerge(family.FamilyId, other.FamilyId)))
+                ComboBoxMergeTarget.Items.Add(new HouseholdItem(other, _counts.TryGetValue(other.FamilyId, out int members) ? members : 0));
+            ButtonMerge.Enabled = family.FamilyId > 0;
+            ButtonFamilyRemove.Enabled = family.FamilyId > 0 && ListBoxPeople.Items.Count == 0;
         }
 
         private void TextBoxSearch_TextChanged(object sender, EventArgs e)
@@ -188,6 +202,56 @@ namespace PrineZo.Forms
             return true;
         }
 
+        /// <summary>Moves everyone into the household picked under Merge into, then deletes this one.</summary>
+        private void ButtonMerge_Click(object sender, EventArgs e)
+        {
+            if (ComboBoxMergeTarget.SelectedItem is not HouseholdItem target || !HouseholdAdmin.CanMerge(_loadedFamilyId, target.Family.FamilyId))
+            {
+                OwnedDialog.ShowMessage(this, "Pick the household to merge into.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            string name = TextBoxFamilyName.Text.Trim();
+            if (OwnedDialog.ShowMessage(this, "Move everyone in " + name + " into " + target.Family.FamilyName + " and delete " + name + "?", Text,
+                    MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
+            if (!FamilyDatabase.Instance.MergeFamily(_loadedFamilyId, target.Family.FamilyId))
+            {
+                OwnedDialog.ShowMessage(this, "The households could not be merged. Nothing was changed.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            ReloadHouseholds();
+            SelectHousehold(target.Family.FamilyId);
+        }
+
+        /// <summary>Remove Entry: deletes this household once it has no people.</summary>
+        private void ButtonFamilyRemove_Click(object sender, EventArgs e)
+        {
+            if (_loadedFamilyId <= 0 || ListBoxPeople.Items.Count > 0) return;
+            if (OwnedDialog.ShowMessage(this, "Delete the household " + TextBoxFamilyName.Text.Trim() + "? It has no people.", Text,
+                    MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
+            if (!FamilyDatabase.Instance.DeleteFamily(_loadedFamilyId)) return;
+            ReloadHouseholds();
+            ShowHousehold(new FamilyDatabase.Family());
+        }
+
+        private void ButtonDeleteEmpty_Click(object sender, EventArgs e)
+        {
+            List<int> empty = FamilyDatabase.Instance.ListEmptyFamilyIds();
+            if (empty.Count == 0)
+            {
+                OwnedDialog.ShowMessage(this, "Every household has people in it; there is nothing to delete.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            if (OwnedDialog.ShowMessage(this, "Delete the " + empty.Count + " households that have no people?", Text,
+                    MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
+            // Counted again after the question, so a household that gained a person meanwhile stays.
+            Dictionary<int, int> counts = FamilyDatabase.Instance.GetMemberCounts(empty);
+            int deleted = HouseholdAdmin.EmptyFamilyIds(empty.Select(id => new HouseholdAdmin.Headcount { FamilyId = id, Members = counts.TryGetValue(id, out int members) ? members : 0 }))
+                .Count(id => FamilyDatabase.Instance.DeleteFamily(id));
+            ReloadHouseholds();
+            ShowHousehold(new FamilyDatabase.Family());
+            OwnedDialog.ShowMessage(this, deleted + " empty households were deleted.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
         private void ButtonCouples_Click(object sender, EventArgs e)
         {
             if (_loadedFamilyId <= 0) return;
@@ -209,17 +273,20 @@ namespace PrineZo.Forms
 
         private sealed class HouseholdItem
         {
-            public HouseholdItem(FamilyDatabase.Family family)
+            public HouseholdItem(FamilyDatabase.Family family, int members)
             {
                 Family = family;
+                Members = members;
             }
 
             public FamilyDatabase.Family Family { get; }
+            public int Members { get; }
 
             public override string ToString()
             {
                 string place = string.Join(", ", new[] { Family.City, Family.State }.Where(part => !string.IsNullOrWhiteSpace(part)));
-                return place.Length == 0 ? Family.FamilyName ?? string.Empty : (Family.FamilyName ?? string.Empty) + " — " + place;
+                string people = " (" + Members + (Members == 1 ? " person)" : " people)");
+                return (place.Length == 0 ? Family.FamilyName ?? string.Empty : (Family.FamilyName ?? string.Empty) + " — " + place) + people;
             }
         }
     }
