@@ -705,8 +705,9 @@ namespace PrineZo
 
         private void ButtonVirtualKeyboard_Click(object sender, EventArgs e)
         {
+            // The keyboard types into the field that had focus before the button was pressed.
             (_lastInput ?? TextBoxFirstName).Focus();
-            Utilities.Instance.ShowTouchKeyboard();
+            KioskOnScreenKeyboard.ShowAppKeyboard(this);
         }
 
         private void ButtonVisitorHelp_Click(object sender, EventArgs e)

@@ -233,6 +233,8 @@ public class PeopleTests
                 T Part<T>(string name) => (T)typeof(FormVisitor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(form)!;
                 void Register(string first, string last)
                 {
+                    form.Initialize();
+                    Part<ComboBox>("ComboBoxHousehold").SelectedIndex = 0;
                     Part<TextBox>("TextBoxFirstName").Text = first;
                     Part<TextBox>("TextBoxLastName").Text = last;
                     typeof(FormVisitor).GetMethod("ButtonRegisterVisitor_Click", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(form, new object[] { form, EventArgs.Empty });
@@ -264,6 +266,8 @@ public class PeopleTests
                 T Part<T>(string name) => (T)typeof(FormVisitor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(form)!;
                 void Register(string first, string email, bool contact)
                 {
+                    form.Initialize();
+                    Part<ComboBox>("ComboBoxHousehold").SelectedIndex = 0;
                     Part<TextBox>("TextBoxFirstName").Text = first;
                     Part<TextBox>("TextBoxLastName").Text = "Quince";
                     Part<TextBox>("TextBoxEmail").Text = email;
@@ -283,6 +287,101 @@ public class PeopleTests
             }
         }
         finally { DropDatabase(connection); }
+    }
+
+    [Fact]
+    public void Visitor_desk_stores_the_how_heard_key_and_the_new_household_address_and_lists_the_visitor()
+    {
+        string connection = FreshDatabase("prinezo_test_visitor_desk");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                FormVisitor form = FormVisitor.Instance;
+                T Part<T>(string name) => (T)typeof(FormVisitor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(form)!;
+                void Save() => typeof(FormVisitor).GetMethod("ButtonRegisterVisitor_Click", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(form, new object[] { form, EventArgs.Empty });
+                form.Initialize();
+                Part<TextBox>("TextBoxFirstName").Text = "Lena";
+                Part<TextBox>("TextBoxLastName").Text = "Orchard";
+                // No household chosen yet: nothing is written.
+                Save();
+                Assert.Equal(Strings.Get("Person_VisitorDetails_NeedHousehold"), Part<Label>("LabelStatus").Text);
+                Assert.Empty(PeopleDatabase.Instance.GetPeopleByName("Lena", "Orchard", ""));
+
+                Part<ComboBox>("ComboBoxHousehold").SelectedIndex = 0;
+                Part<TextBox>("TextBoxStreet").Text = "5 Elm St";
+                Part<ComboBox>("ComboBoxHowHeard").SelectedIndex = Array.IndexOf(VisitorEntry.HeardKeys, VisitorEntry.HeardDriveBy);
+                Save();
+                PrineZoDatabase.Visitor visitor = PrineZoDatabase.Instance.FindVisitorByName("Lena", "Orchard")!.Value;
+                Assert.Equal(VisitorEntry.HeardDriveBy, visitor.HowHeard);
+                Assert.Equal("5 Elm St", FamilyDatabase.Instance.GetFamilyById(PeopleDatabase.Instance.GetPersonById(visitor.PersonId, false).FamilyId).Address);
+                Assert.StartsWith("Lena Orchard", Assert.Single(Part<ListBox>("ListBoxVisitors").Items).ToString());
+                form.Dispose();
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
+
+    [Fact]
+    public void First_visit_keeps_a_time_already_recorded_that_day_and_an_old_caption_is_not_a_how_heard_key()
+    {
+        var recorded = new DateTime(2026, 3, 1, 10, 30, 0);
+        Assert.Equal(recorded, VisitorEntry.FirstVisit(new DateTime(2026, 3, 1, 18, 0, 0), recorded));
+        Assert.Equal(new DateTime(2026, 3, 8), VisitorEntry.FirstVisit(new DateTime(2026, 3, 8, 9, 0, 0), recorded));
+        Assert.Equal(new DateTime(1900, 1, 1), VisitorEntry.FirstVisit(new DateTime(1900, 1, 1), new DateTime(1900, 1, 1, 8, 0, 0)));
+        Assert.True(VisitorEntry.IsKnownHeard(null));
+        Assert.False(VisitorEntry.IsKnownHeard("Heard friend"));
+    }
+
+    [Fact]
+    public void Household_window_counts_people_merges_into_another_household_and_deletes_only_empty_ones()
+    {
+        string connection = FreshDatabase("prinezo_test_households");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                int Household(string name, string first)
+                {
+                    int id = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = name }, out _);
+                    if (first.Length > 0)
+                        PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person { FamilyId = id, FirstName = first, LastName = name, Gender = "", Email = "", CellPhone = "", Comments = "" }, out List<PeopleDatabase.Person> _, forceNew: true);
+                    return id;
+                }
+                int ames = Household("Ames", "Ada"), birch = Household("Birch", "Bo"), cole = Household("Cole", "");
+
+                using (var window = new PrineZo.Forms.FormFamily())
+                {
+                    var list = (ListBox)typeof(PrineZo.Forms.FormFamily).GetField("ListBoxHouseholds", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(window)!;
+                    Assert.Equal(new[] { "Ames (1 person)", "Birch (1 person)", "Cole (0 people)" }, list.Items.Cast<object>().Select(item => item.ToString()));
+                }
+                Assert.True(FamilyDatabase.Instance.MergeFamily(birch, ames));
+                Assert.Equal(2, FamilyDatabase.Instance.GetMemberCounts(new[] { ames })[ames]);
+                List<int> empty = FamilyDatabase.Instance.ListEmptyFamilyIds();
+                Dictionary<int, int> counts = FamilyDatabase.Instance.GetMemberCounts(empty);
+                Assert.Equal(new[] { cole }, HouseholdAdmin.EmptyFamilyIds(empty.Select(id => new HouseholdAdmin.Headcount { FamilyId = id, Members = counts.TryGetValue(id, out int n) ? n : 0 })));
+                Assert.True(FamilyDatabase.Instance.DeleteFamily(cole));
+                Assert.Equal(new[] { "Ames" }, FamilyDatabase.Instance.GetAllFamilies().Select(family => family.FamilyName));
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
+
+    [Fact]
+    public void A_household_is_never_merged_into_itself_and_a_headcount_with_people_is_not_empty()
+    {
+        Assert.False(HouseholdAdmin.CanMerge(5, 5));
+        Assert.False(HouseholdAdmin.CanMerge(0, 7));
+        Assert.False(FamilyDatabase.Instance.MergeFamily(5, 5));
+        Assert.Equal(new[] { 3 }, HouseholdAdmin.EmptyFamilyIds(new[]
+        {
+            new HouseholdAdmin.Headcount { FamilyId = 3, Members = 0 },
+            new HouseholdAdmin.Headcount { FamilyId = 4, Members = 2 },
+            new HouseholdAdmin.Headcount { FamilyId = 0, Members = 0 },
+        }));
+        Assert.Empty(HouseholdAdmin.EmptyFamilyIds(null));
     }
 
     [Fact]

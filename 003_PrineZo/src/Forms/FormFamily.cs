@@ -241,7 +241,7 @@ namespace PrineZo.Forms
                 OwnedDialog.ShowMessage(this, "Every household has people in it; there is nothing to delete.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
-            if (OwnedDialog.ShowMessage(this, "Delete the " + empty.Count + " households that have no people?", Text,
+            if (OwnedDialog.ShowMessage(this, "Households with no people: " + empty.Count + ". Delete them all?", Text,
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
             // Counted again after the question, so a household that gained a person meanwhile stays.
             Dictionary<int, int> counts = FamilyDatabase.Instance.GetMemberCounts(empty);
@@ -249,7 +249,7 @@ namespace PrineZo.Forms
                 .Count(id => FamilyDatabase.Instance.DeleteFamily(id));
             ReloadHouseholds();
             ShowHousehold(new FamilyDatabase.Family());
-            OwnedDialog.ShowMessage(this, deleted + " empty households were deleted.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            OwnedDialog.ShowMessage(this, "Empty households deleted: " + deleted + ".", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
         private void ButtonCouples_Click(object sender, EventArgs e)
