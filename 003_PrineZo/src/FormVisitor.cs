@@ -706,7 +706,7 @@ namespace PrineZo
         private void ButtonVirtualKeyboard_Click(object sender, EventArgs e)
         {
             // The keyboard types into the field that had focus before the button was pressed.
-            (_lastInput ?? TextBoxFirstName).Focus();
+            ActiveControl = _lastInput ?? TextBoxFirstName;
             KioskOnScreenKeyboard.ShowAppKeyboard(this);
         }
 
