@@ -19,7 +19,8 @@ namespace PrineZo
         private readonly TextBox TextBoxFirstName = new TextBox();
         private readonly TextBox TextBoxLastName = new TextBox();
         private readonly TextBox TextBoxPreferredName = new TextBox();
-        private readonly ListBox ListBoxMatches = new ListBox();
+        private readonly PersonTypeAhead _firstAhead;
+        private readonly PersonTypeAhead _lastAhead;
         private readonly ComboBox ComboBoxHousehold = new ComboBox();
         private readonly Button ButtonChooseHousehold = new Button();
         private readonly Button ButtonMoreDetails = new Button();
@@ -99,13 +100,11 @@ namespace PrineZo
             AddButton(name, ButtonChooseHousehold, "ButtonChooseHousehold", "Visitor__buttonChooseHousehold_Text", AddPersonLayout.ChooseHousehold, ButtonChooseHousehold_Click);
             AddButton(name, ButtonMoreDetails, "ButtonMoreDetails", "Visitor__buttonMoreDetails_Text", AddPersonLayout.MoreDetailsButton, ButtonMoreDetails_Click);
             Controls.Add(name);
-            ListBoxMatches.Name = "ListBoxMatches";
-            ListBoxMatches.Bounds = new Rectangle(158, 66, 460, 150);
-            ListBoxMatches.Visible = false;
-            ListBoxMatches.Click += ListBoxMatches_Click;
-            Controls.Add(ListBoxMatches);
-            TextBoxFirstName.TextChanged += (_, _) => ShowMatches();
-            TextBoxLastName.TextChanged += (_, _) => ShowMatches();
+            // Two letters in either name box list the people on file under it; a pick loads that person.
+            _firstAhead = new PersonTypeAhead(TextBoxFirstName, this);
+            _lastAhead = new PersonTypeAhead(TextBoxLastName, this);
+            _firstAhead.Picked += (_, _) => PickMatch(_firstAhead);
+            _lastAhead.Picked += (_, _) => PickMatch(_lastAhead);
 
             var address = new GroupBox { Text = Strings.Get("Visitor_GroupBoxPhysicalAddress_Title"), Bounds = new Rectangle(12, 186, 950, 110) };
             Place(address, "Visitor_label16_Text", TextBoxStreet, 20, 28, 450);
@@ -184,7 +183,6 @@ namespace PrineZo
             Controls.Add(bottom);
             ButtonVisitorHelp.AccessibleName = Strings.Get("Visitor_ButtonVisitorHelp_AccessibleName");
             AcceptButton = ButtonRegisterVisitor;
-            ListBoxMatches.BringToFront();
 
             foreach (Control input in new Control[] { TextBoxFirstName, TextBoxLastName, TextBoxPreferredName, TextBoxStreet, TextBoxApartment, TextBoxCity, TextBoxState, TextBoxZip, TextBoxCountry, TextBoxCellPhone, TextBoxEmail, TextBoxComments })
             {
@@ -219,7 +217,8 @@ namespace PrineZo
             ShowHousehold(0);
             FillVisitorList();
             ShowStats();
-            ListBoxMatches.Visible = false;
+            _firstAhead.Hide();
+            _lastAhead.Hide();
             _filling = false;
             LabelStatus.Text = string.Empty;
             RefreshSaveButton();
@@ -390,23 +389,21 @@ namespace PrineZo
         /// </summary>
         private int SaveHousehold(string last, string phone)
         {
-            FamilyDatabase.Family family = _familyId > 0 ? FamilyDatabase.Instance.GetFamilyById(_familyId) : new FamilyDatabase.Family { FamilyName = last, HomePhone = phone };
-            bool changed = (family.Address ?? string.Empty) != TextBoxStreet.Text.Trim() || (family.ApartmentNumber ?? string.Empty) != TextBoxApartment.Text.Trim()
-                || (family.City ?? string.Empty) != TextBoxCity.Text.Trim() || (family.State ?? string.Empty) != TextBoxState.Text.Trim()
-                || (family.Zip ?? string.Empty) != TextBoxZip.Text.Trim() || (family.Country ?? string.Empty) != TextBoxCountry.Text.Trim();
-            family.Address = TextBoxStreet.Text.Trim();
-            family.ApartmentNumber = TextBoxApartment.Text.Trim();
-            family.City = TextBoxCity.Text.Trim();
-            family.State = TextBoxState.Text.Trim();
-            family.Zip = TextBoxZip.Text.Trim();
-            family.Country = TextBoxCountry.Text.Trim();
+            string street = TextBoxStreet.Text.Trim(), apartment = TextBoxApartment.Text.Trim(), city = TextBoxCity.Text.Trim(),
+                state = TextBoxState.Text.Trim(), zip = TextBoxZip.Text.Trim(), country = TextBoxCountry.Text.Trim();
             if (_familyId == NewHousehold)
             {
                 // The visitor asked for a new household, so a same-named one on file is not reused.
-                return FamilyDatabase.Instance.AddFamily(family, out _, allowDuplicateName: true);
+                return FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family
+                {
+                    FamilyName = last, HomePhone = phone, Address = street, ApartmentNumber = apartment, City = city, State = state, Zip = zip, Country = country,
+                }, out _, allowDuplicateName: true);
             }
+            FamilyDatabase.Family family = FamilyDatabase.Instance.GetFamilyById(_familyId);
             if (family.FamilyId <= 0) return 0;
-            return !changed || FamilyDatabase.Instance.UpdateFamily(family) ? family.FamilyId : 0;
+            bool same = (family.Address ?? string.Empty) == street && (family.ApartmentNumber ?? string.Empty) == apartment && (family.City ?? string.Empty) == city
+                && (family.State ?? string.Empty) == state && (family.Zip ?? string.Empty) == zip && (family.Country ?? string.Empty) == country;
+            return same || HouseholdAddress.Save(family.FamilyId, street, apartment, city, state, zip, country, out _) ? family.FamilyId : 0;
         }
 
         /// <summary>Adds the person on screen, or saves the changes to the one loaded.</summary>
@@ -440,8 +437,8 @@ namespace PrineZo
             _personId = person.PersonId;
             _visitor = visitor;
             _details = person;
-            TextBoxFirstName.Text = person.FirstName ?? string.Empty;
-            TextBoxLastName.Text = person.LastName ?? string.Empty;
+            _firstAhead.SetPerson(person, person.FirstName);
+            _lastAhead.SetPerson(person, person.LastName);
             TextBoxPreferredName.Text = person.PreferredName == person.FirstName ? string.Empty : person.PreferredName ?? string.Empty;
             TextBoxEmail.Text = person.Email ?? string.Empty;
             TextBoxCellPhone.Text = person.CellPhone ?? string.Empty;
@@ -453,7 +450,6 @@ namespace PrineZo
             DateTimePickerFirstVisit.Value = visitor.HasValue && visitor.Value.FirstAttendanceDate.Year > 1900 ? visitor.Value.FirstAttendanceDate : DateTime.Now.Date;
             CheckBoxContactVisitor.Checked = visitor?.PleaseContact ?? false;
             TextBoxComments.Text = visitor?.Comments ?? string.Empty;
-            ListBoxMatches.Visible = false;
             _filling = false;
             ShowStats();
             LabelStatus.Text = string.Empty;
@@ -467,7 +463,7 @@ namespace PrineZo
             string last = TextBoxLastName.Text;
             Initialize();
             _filling = true;
-            TextBoxLastName.Text = last;
+            _lastAhead.SetPerson(null, last);
             ShowHousehold(familyId);
             _filling = false;
             RefreshSaveButton();
@@ -644,23 +640,10 @@ namespace PrineZo
             ButtonVisitorRemove.Enabled = _visitor.HasValue;
         }
 
-        /// <summary>Two letters in either name box list the people on file whose names start that way.</summary>
-        private void ShowMatches()
+        private void PickMatch(PersonTypeAhead ahead)
         {
-            if (_filling || _personId > 0) return;
-            List<PeopleDatabase.Person> people = PeopleDatabase.Instance.SearchPeopleByNamePrefix(TextBoxFirstName.Text, TextBoxLastName.Text);
-            ListBoxMatches.Items.Clear();
-            foreach (PeopleDatabase.Person person in people)
-            {
-                ListBoxMatches.Items.Add(new MatchRow(person));
-            }
-            ListBoxMatches.Visible = people.Count > 0;
-        }
-
-        private void ListBoxMatches_Click(object sender, EventArgs e)
-        {
-            if (ListBoxMatches.SelectedItem is not MatchRow row) return;
-            LoadPerson(row.Person.PersonId, PrineZoDatabase.Instance.FindVisitorByPersonId(row.Person.PersonId));
+            if (ahead.Selected is not PeopleDatabase.Person person) return;
+            LoadPerson(person.PersonId, PrineZoDatabase.Instance.FindVisitorByPersonId(person.PersonId));
         }
 
         /// <summary>Mark as Present stays off until a first name, a last name and a household are set.</summary>
@@ -768,17 +751,6 @@ namespace PrineZo
             public override string ToString() => (Person.FirstName + " " + Person.LastName).Trim() + " — "
                 + Strings.Get("Visitor_LabelVisitorNumberVisits_Text") + ": " + Visitor.NumberOfVisits + ", "
                 + Strings.Get("Visitor_LabelVisitorDateLastVisit_Text") + ": " + Visitor.LastAttendanceDate.ToShortDateString();
-        }
-
-        private sealed class MatchRow
-        {
-            public MatchRow(PeopleDatabase.Person person)
-            {
-                Person = person;
-            }
-
-            public PeopleDatabase.Person Person { get; }
-            public override string ToString() => Person.SearchLabel;
         }
     }
 }
