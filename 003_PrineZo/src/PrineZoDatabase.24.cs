@@ -185,7 +185,17 @@ namespace PrineZo
             {
                 // The LEFT JOIN keeps visitors whose person is missing from people. For those rows
                 // LinkedPersonId is NULL, so they come back with an empty Person.
-                string query = VisitorLookupSql.ListByPersonId;
+                string query = @"
+SELECT v.person_id AS VisitorPersonId,
+       p.PersonId AS LinkedPersonId,
+       p.FamilyId,
+       p.FirstName,
+       p.LastName,
+       p.CellPhone,
+       p.Email,
+       p.Comments
+FROM visitors v
+LEFT JOIN people p ON p.PersonId = v.person_id";
 
                 using (MySqlCommand command = new MySqlCommand(query, MelronorConnection))
                 using (MySqlDataReader reader = command.ExecuteReader())
@@ -243,7 +253,15 @@ namespace PrineZo
                 // The match ignores case and surrounding spaces on both sides. When several people
                 // share the name, the lowest PersonId wins. Visitors whose person_id has no people
                 // row are never found here.
-                string query = VisitorLookupSql.OneByPersonName;
+                string query = @"
+SELECT v.id, v.person_id, v.please_contact, v.attendance_date, v.last_attendance_date,
+       v.first_attendance_date, v.number_visits, v.comments, v.how_heard
+FROM visitors v
+INNER JOIN people p ON p.PersonId = v.person_id
+WHERE LOWER(TRIM(p.FirstName)) = LOWER(TRIM(@FirstName))
+  AND LOWER(TRIM(p.LastName)) = LOWER(TRIM(@LastName))
+ORDER BY p.PersonId
+LIMIT 1";
                 using (MySqlCommand command = new MySqlCommand(query, MelronorConnection))
                 {
                     command.Parameters.AddWithValue("@FirstName", firstName ?? string.Empty);
