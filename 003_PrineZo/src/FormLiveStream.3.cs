@@ -291,10 +291,13 @@ namespace PrineZo
             // Gaps of up to 8 pixels are left alone, so small layout rounding does not make the
             // window grow. For example, a preferred height of 530 and a client height of 500 adds
             // 30 pixels.
+            // Never past the screen's working area, so the bottom bar's Close stays in reach.
+            Rectangle area = Screen.FromControl(this).WorkingArea;
             if (shortfall > 8)
             {
-                ClientSize = new Size(ClientSize.Width, ClientSize.Height + shortfall);
+                ClientSize = new Size(ClientSize.Width, Math.Min(ClientSize.Height + shortfall, area.Height - (Height - ClientSize.Height)));
             }
+            Top = Math.Max(area.Top, Math.Min(Top, area.Bottom - Height));
         }
 
         /// <summary>Advances the service order by one item and shows how that went.</summary>

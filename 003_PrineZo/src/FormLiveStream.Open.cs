@@ -39,7 +39,7 @@ public partial class FormLiveStream
         ScriptureListen.StartLive(screenSample);
         RefreshObsSceneOperator();
         ApplyStepGates();
-        Shown += (_, _) => TryConnectObsWhenAlreadyRunning();
+        Shown += (_, _) => { FitStreamPage(); TryConnectObsWhenAlreadyRunning(); };
         if (screenSample)
         {
             ShowSampleStream();

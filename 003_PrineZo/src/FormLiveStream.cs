@@ -290,15 +290,27 @@ public partial class FormLiveStream : Form
         }
 
         bool starting = command == StreamToggleCommand.Start;
+        string service = StreamProviders.DisplayName(StreamProviders.ActiveId());
+        string appSettings = Strings.Get("ApplicationSettings_Form_Text"), streamTab = Strings.ApplicationSettings_TabPageStream_Text;
+        string blocker = starting ? StreamCredentialCheck.EmptyMessage(StreamCredentialCheck.Missing(StreamProviders.CurrentIngestUrl(), StreamProviders.CurrentStreamKey()),
+            service, appSettings, streamTab, Strings.Get("ApplicationSettings_TabPage" + (StreamProviders.ActiveId() == StreamProviderIds.Mux ? "MuxCom" : StreamProviders.ActiveId()) + "_Text"),
+            Strings.Get("LiveStream_StreamKeyEmpty"), Strings.Get("LiveStream_StreamServerEmpty"), Strings.Get("LiveStream_StreamServerAndKeyEmpty")) : "";
+        if (blocker.Length > 0)
+        {
+            OwnedDialog.ShowMessage(this, blocker, "Live Stream", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            return;
+        }
         SetStreamPhase(starting ? StreamTogglePhase.Starting : StreamTogglePhase.Stopping);
         Exception? error = null;
         ObsSyncReport? notConnected = null;
+        bool rejected = false;
         await Task.Run(() =>
         {
             try
             {
                 notConnected = ConnectObsForScripture();
                 if (notConnected == null) obs!.SendRequest(starting ? "StartStream" : "StopStream");
+                rejected = notConnected == null && StreamToggle.StartWasRejected(starting, StreamToggle.FromStatus(obs!.GetStreamStatus().IsActive, false));
             }
             catch (Exception ex)
             {
@@ -307,13 +319,18 @@ public partial class FormLiveStream : Form
         });
         if (IsDisposed) return;
         if (notConnected != null) ShowObsSyncStatus(notConnected);
-        if (error != null || notConnected != null)
+        if (error != null || notConnected != null || rejected)
         {
             SimpleFileLogger.LogWarning("Live Stream: OBS " + (starting ? "start" : "stop") + " failed: "
                 + StreamToggle.FailureReason(error, notConnected?.Status), null);
             SetStreamPhase(starting ? StreamToggle.AfterStartFailed() : StreamToggle.AfterStopFailed());
+            OwnedDialog.ShowMessage(this, notConnected != null
+                ? StreamCredentialCheck.ConnectFailedMessage(service, appSettings, streamTab, Strings.Get("LiveStream_StreamConnectFailed"))
+                : string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.Get(starting ? "LiveStream_StreamStartFailed" : "LiveStream_StreamStopFailed"), StreamToggle.FailureReason(error, null)),
+                "Live Stream", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             return;
         }
+        if (starting) ChurchAlertStore.TryQueueLivestream();
         SetStreamPhase(starting ? StreamTogglePhase.Stop : StreamTogglePhase.Start);
     }
 

@@ -138,7 +138,7 @@ namespace PrineZo.Forms
 
             TextBoxCount.Text = _loaded != null && _loaded.InPerson.HasValue
                 ? _loaded.InPerson.Value.ToString(CultureInfo.InvariantCulture)
-                : string.Empty;
+                : WorshipServiceHeadcountRules.PromptDefault(WorshipHeadcountDatabase.Instance.CountChildrenCheckedIn(sunday));
 
             TextBoxOnline.Text = _loaded != null && _loaded.OnlineViewers.HasValue
                 ? _loaded.OnlineViewers.Value.ToString(CultureInfo.InvariantCulture)

@@ -29,8 +29,12 @@ namespace PrineZo.HelpForms
             Controls.Add(_pdfView);
 
             PdfViewerWindowSize.Remembered remembered = PdfViewerWindowSize.Load(null);
-            if (remembered.HasSize) Size = new Size(remembered.Width, remembered.Height);
-            if (remembered.Maximized) WindowState = FormWindowState.Maximized;
+            // Opens inside the screen's working area, a remembered size clamped to it.
+            PdfViewerWindowLayout.Placement placement = PdfViewerWindowLayout.Open(Screen.FromPoint(Cursor.Position).WorkingArea, true,
+                remembered.Width, remembered.Height, remembered.HasSize, remembered.Maximized, DeviceDpi);
+            StartPosition = FormStartPosition.Manual;
+            Bounds = placement.Bounds;
+            if (placement.Maximized) WindowState = FormWindowState.Maximized;
         }
 
         /// <summary>Opens the viewer beside its owner.</summary>
