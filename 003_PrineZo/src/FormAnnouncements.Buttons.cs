@@ -113,31 +113,36 @@ namespace PrineZo
         }
 
         /// <summary>
-        /// Shows what the recurring slides will say for the coming Sunday, read the same way the
-        /// deck is built: the deacon of the month, the nursery, security, trustees and staff.
+        /// Opens Recurring Slides for the coming Sunday: each recurring slide read the same way the
+        /// deck is built, where a name on it is corrected and the church-contact screenshot is set.
         /// </summary>
         private void ButtonRecurringSlides_Click(object sender, EventArgs e)
         {
             DateTime nextSunday = GetNextSunday(DateTime.Today);
-            var lines = new List<string>();
-            void Add(string title, Func<string> read)
+            using (FormRecurringSlides form = new FormRecurringSlides(key => RecurringSlideFor(key, nextSunday)))
             {
-                string text;
-                try { text = (read() ?? string.Empty).Trim(); }
-                catch (Exception ex)
-                {
-                    SimpleFileLogger.LogWarning(title + " could not be read for the recurring slides.", ex);
-                    text = string.Empty;
-                }
-                lines.Add(title + ": " + (text.Length == 0 ? "\u2014" : text.Replace("\r\n", "; ").Replace("\n", "; ")));
+                OwnedDialog.ShowDialogInFront(this, form);
             }
-            Add(Strings.Get("Recurring_KindDeacon"), () => DeaconNameForSlide(nextSunday));
-            Add(Strings.Get("Recurring_KindNursery"), () => NurserySlideText(nextSunday));
-            Add(Strings.Get("Recurring_KindSecurity"), () => string.Join(", ", SecuritySlide(nextSunday).Lines.Select(line => line.Name)));
-            Add("Trustees", () => string.Join(", ", TrusteeSlide().Lines.Select(line => line.Name)));
-            Add("Staff", () => string.Join(", ", StaffSlide().Lines.Select(line => line.Name)));
-            Instance.Ask(Strings.Get("Recurring_Form_Text"), string.Join(Environment.NewLine, lines), "Continue",
-                false, "", "", false, "", true);
+        }
+
+        /// <summary>One recurring slide by its notes key, as the deck build reads it; the deacon
+        /// slide lists the whole rotation so a later month's name can be corrected too.</summary>
+        internal static RecurringSlideContent RecurringSlideFor(string key, DateTime sunday)
+        {
+            switch (key)
+            {
+                case AnnouncementSlideNotesDatabase.ChurchContact: return ChurchContactSlide();
+                case AnnouncementSlideNotesDatabase.Deacon:
+                    List<DeaconSlideSource> sources = DeaconSources();
+                    Dictionary<string, string> overrides = AnnouncementSlideNotesDatabase.Instance.Read("deacon");
+                    RecurringSlideContent deacon = RecurringSlideRegistry.Deacon(sources, sunday.Year, sunday.Month, overrides, RecurringSlideLabels.Current);
+                    return new RecurringSlideContent { Kind = deacon.Kind, Title = deacon.Title, Body = deacon.Body, Period = deacon.Period,
+                        Lines = RecurringSlideRegistry.DeaconRoster(sources, overrides) };
+                case AnnouncementSlideNotesDatabase.Nursery: return NurserySlide(sunday) ?? new RecurringSlideContent();
+                case AnnouncementSlideNotesDatabase.Security: return SecuritySlide(sunday);
+                case AnnouncementSlideNotesDatabase.Trustees: return TrusteeSlide();
+                default: return StaffSlide();
+            }
         }
 
         private void ButtonUpcomingEvents_Click(object sender, EventArgs e)

@@ -584,6 +584,15 @@ namespace PrineZo
 
         static string DeaconNameForSlide(DateTime announcementDate)
         {
+            List<DeaconSlideSource> sources = DeaconSources();
+            Dictionary<string, string> overrides = AnnouncementSlideNotesDatabase.Instance.Read("deacon");
+            RecurringSlideContent content = RecurringSlideRegistry.Deacon(
+                sources, announcementDate.Year, announcementDate.Month, overrides, RecurringSlideLabels.Current);
+            return content.Lines.Count == 0 ? string.Empty : content.Lines[0].Name;
+        }
+
+        static List<DeaconSlideSource> DeaconSources()
+        {
             List<DeaconsDatabase.DeaconRotationEntry> roster = DeaconsDatabase.Instance.GetMonthRotation();
             List<DeaconSlideSource> sources = new List<DeaconSlideSource>();
             if (roster != null)
@@ -600,10 +609,7 @@ namespace PrineZo
                     });
                 }
             }
-            Dictionary<string, string> overrides = AnnouncementSlideNotesDatabase.Instance.Read("deacon");
-            RecurringSlideContent content = RecurringSlideRegistry.Deacon(
-                sources, announcementDate.Year, announcementDate.Month, overrides, RecurringSlideLabels.Current);
-            return content.Lines.Count == 0 ? string.Empty : content.Lines[0].Name;
+            return sources;
         }
 
         static string AskDeaconName()
@@ -785,9 +791,15 @@ namespace PrineZo
 
         static string NurserySlideText(DateTime announcementDate)
         {
+            return NurserySlide(announcementDate)?.Body ?? string.Empty;
+        }
+
+        /// <summary>The nursery slide for the month, or null when the schedule cannot be read.</summary>
+        static RecurringSlideContent NurserySlide(DateTime announcementDate)
+        {
             List<NurseryScheduleDatabase.NurseryWeekServer> saved =
                 NurseryScheduleDatabase.Instance.GetServersForMonth(announcementDate.Year, announcementDate.Month);
-            if (saved == null) return string.Empty;
+            if (saved == null) return null;
             List<NurserySlideSource> sources = new List<NurserySlideSource>();
             foreach (NurseryScheduleDatabase.NurseryWeekServer server in saved)
             {
@@ -800,7 +812,7 @@ namespace PrineZo
                 });
             }
             Dictionary<string, string> overrides = AnnouncementSlideNotesDatabase.Instance.Read("nursery");
-            return RecurringSlideRegistry.Nursery(sources, announcementDate.Year, announcementDate.Month, overrides, RecurringSlideLabels.Current).Body;
+            return RecurringSlideRegistry.Nursery(sources, announcementDate.Year, announcementDate.Month, overrides, RecurringSlideLabels.Current);
         }
     }
 }

@@ -293,7 +293,8 @@ public partial class FormAnnouncements : Form
             AnnouncementSlideNotesDatabase.Instance.Read("staff"), RecurringSlideLabels.Current);
     }
 
-    private void ApplyChurchContactSlide(PpPresentation pptPresentation, int slidesInsertedAfterNursery, int insertedSlides)
+    /// <summary>The church-contact slide: the stay-in-touch title with the website and phone.</summary>
+    private static RecurringSlideContent ChurchContactSlide()
     {
         var website = string.Empty;
         var phone = string.Empty;
@@ -309,8 +310,12 @@ public partial class FormAnnouncements : Form
             website = string.Empty;
             phone = string.Empty;
         }
+        return RecurringSlideRegistry.ChurchContact(website, phone, RecurringSlideLabels.Current);
+    }
 
-        var content = RecurringSlideRegistry.ChurchContact(website, phone, RecurringSlideLabels.Current);
+    private void ApplyChurchContactSlide(PpPresentation pptPresentation, int slidesInsertedAfterNursery, int insertedSlides)
+    {
+        var content = ChurchContactSlide();
         var existing = FindSlide(pptPresentation, RecurringSlideRegistry.ChurchContactMarkers);
         // A missing template slide is not inserted here. The registry gives an existing position
         // to overwrite instead.
