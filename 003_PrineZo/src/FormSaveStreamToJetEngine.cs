@@ -93,7 +93,7 @@ public partial class FormSaveStreamToJetEngine : Form
             MuxHelper.AssetResponse? asset = await MuxHelper.MuxAssetEmbed.GetPublicAssetForDateAsync(day);
             if (IsDisposed) return;
             LabelMuxAsset.Text = asset == null ? Strings.Get("Headcount_ReasonNoRecording")
-                : (asset.Title.Length > 0 ? asset.Title : asset.Id ?? string.Empty) + " (" + asset.CreatedAt + ")";
+                : (asset.Title.Length > 0 ? asset.Title : asset.Id ?? string.Empty);
         }
         WorshipDeckFiles Find() => WorshipDeckResolve.Load(day, LiveStreamDeckDownload.FolderFor(LiveStreamDeckArea.Announcements) ?? "",
             LiveStreamDeckDownload.FolderFor(LiveStreamDeckArea.PrayerRequests) ?? "", LiveStreamDeckDownload.FolderFor(LiveStreamDeckArea.Sermon) ?? "",

@@ -350,6 +350,85 @@ public class StreamTests
         Assert.False(voice.IsDisposed);
     }
 
+    // --- Recurring Slides, Save Stream, stream start, headcount and windows that fit the screen -------
+
+    [Fact]
+    public void A_name_saved_on_the_deacon_slide_replaces_the_roster_name_and_a_blank_one_brings_it_back()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_stream_recurring");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                var rotation = new[] { new DeaconSlideSource { PersonId = 7, Name = "Zed Helper", SortOrder = 1, AnchorYear = 2026, AnchorMonth = 12 } };
+                var notes = AnnouncementSlideNotesDatabase.Instance;
+                Assert.True(notes.Save(AnnouncementSlideNotesDatabase.Deacon, RecurringSlideRegistry.DeaconKey(7), "  Zed Q. Helper "));
+                Assert.Equal("Zed Q. Helper", RecurringSlideRegistry.DeaconRoster(rotation, notes.Read("deacon")).Single().Name);
+                Assert.True(notes.Save(AnnouncementSlideNotesDatabase.Deacon, RecurringSlideRegistry.DeaconKey(7), " "));
+                Assert.Equal("Zed Helper", RecurringSlideRegistry.DeaconRoster(rotation, notes.Read("deacon")).Single().Name);
+            }
+        }
+        finally { LocalScratchDatabase.DropDatabase(connection); }
+    }
+
+    [Fact]
+    public void Save_stream_takes_the_public_recording_of_the_sermon_day_and_opens_the_mailbox_only_for_a_missing_pdf()
+    {
+        static MuxHelper.AssetResponse Asset(string id, long created, string policy) => new MuxHelper.AssetResponse
+        { Id = id, CreatedAt = created.ToString(), PlaybackIds = new List<MuxHelper.PlaybackId> { new MuxHelper.PlaybackId { Id = "p" + id, Policy = policy } } };
+        // 1700000000 is 2023-11-14 22:13 UTC; the later one that day wins, a signed one never does.
+        var assets = new[] { Asset("a", 1700000000, "public"), Asset("b", 1700003000, "public"), Asset("c", 1700004000, "signed"), Asset("d", 1700100000, "public") };
+        Assert.Equal("b", MuxHelper.MuxAssetEmbed.MatchPublicAssetForDate(assets, new DateTime(2023, 11, 14))!.Id);
+        Assert.Null(MuxHelper.MuxAssetEmbed.MatchPublicAssetForDate(assets, new DateTime(2023, 11, 13)));
+        Assert.False(SaveStreamPdfFetch.NeedsMailbox(true, true));
+        Assert.True(SaveStreamPdfFetch.NeedsMailbox(true, false));
+        Assert.False(SaveStreamThumbnail.ShouldGenerateOnOpen(true, " "));
+    }
+
+    [Fact]
+    public void Stream_start_names_the_missing_server_for_the_service_and_a_start_obs_left_stopped_was_rejected()
+    {
+        string blocker = StreamCredentialCheck.EmptyMessage(StreamCredentialCheck.Missing(" ", "key"), "MUX.com", "App Settings", "Stream", "MUX.com tab",
+            Strings.Get("LiveStream_StreamKeyEmpty"), Strings.Get("LiveStream_StreamServerEmpty"), Strings.Get("LiveStream_StreamServerAndKeyEmpty"));
+        Assert.StartsWith("MUX.com has no stream server address", blocker);
+        Assert.Contains("App Settings", blocker);
+        Assert.Equal("", StreamCredentialCheck.EmptyMessage(StreamCredentialMissing.None, "MUX.com", "", "", "", "{0}", "{0}", "{0}"));
+        Assert.True(StreamToggle.StartWasRejected(true, StreamToggle.FromStatus(isActive: false, isReconnecting: false)));
+        Assert.False(StreamToggle.StartWasRejected(true, StreamToggle.FromStatus(isActive: true, isReconnecting: false)));
+    }
+
+    [Fact]
+    public void Headcount_starts_from_the_children_checked_in_that_day_and_stays_blank_with_none()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_stream_headcount");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                using (var db = new MySqlConnector.MySqlConnection(connection))
+                {
+                    db.Open();
+                    new MySqlConnector.MySqlCommand("CREATE TABLE children (checked_in BOOLEAN, date_checked_in DATETIME); INSERT INTO children VALUES "
+                        + "(1, '2026-12-13 09:30'), (1, '2026-12-13 10:45'), (0, '2026-12-13 09:00'), (1, '2026-12-12 18:00')", db).ExecuteNonQuery();
+                }
+                var sunday = new DateTime(2026, 12, 13);
+                Assert.Equal("2", WorshipServiceHeadcountRules.PromptDefault(WorshipHeadcountDatabase.Instance.CountChildrenCheckedIn(sunday)));
+                Assert.Equal("", WorshipServiceHeadcountRules.PromptDefault(WorshipHeadcountDatabase.Instance.CountChildrenCheckedIn(sunday.AddDays(7))));
+            }
+        }
+        finally { LocalScratchDatabase.DropDatabase(connection); }
+    }
+
+    [Fact]
+    public void Tall_song_editor_and_pdf_viewer_open_inside_the_working_area()
+    {
+        var area = new System.Drawing.Rectangle(0, 0, 1920, 1050);
+        var editor = WorshipSongDialogPlace.ClearOf(new System.Drawing.Rectangle(0, 100, 700, 900), System.Drawing.Rectangle.Empty, area, new System.Drawing.Size(1136, 1692));
+        Assert.True(area.Contains(editor), editor.ToString());
+        var viewer = PrineZo.HelpForms.PdfViewerWindowLayout.Open(area, true, 900, 1400, true, false, 96).Bounds;
+        Assert.True(area.Contains(viewer), viewer.ToString());
+    }
+
     // The program's saved settings, changed in memory only so the runner's settings file is left alone.
     private static System.Configuration.ApplicationSettingsBase ProgramSettings =>
         (System.Configuration.ApplicationSettingsBase)typeof(PresentationSoftware).Assembly.GetType("PrineZo.Properties.Settings")!.GetProperty("Default")!.GetValue(null)!;
