@@ -277,7 +277,7 @@ namespace PrineZo
                 LibrarySongCatalog.Read(_items),
                 ServiceDay()))
             {
-                editor.Shown += (_, _) => editor.Bounds = WorshipSongDialogPlace.ClearOf(OrderScreen(), Rectangle.Empty, Screen.FromControl(editor).WorkingArea, editor.Size);
+                editor.Shown += (_, _) => editor.Bounds = WorshipSongDialogPlace.ClearOf(OrderScreen(), OrderScreen(), Screen.FromControl(editor).WorkingArea, editor.Size);
                 DialogResult result = OwnedDialog.ShowDialogInFront(ActionForm, editor);
                 // A song removed from the library ends the add even if the dialog returned OK,
                 // because the new line would point at a song that is gone.
@@ -376,7 +376,7 @@ namespace PrineZo
                 LibrarySongCatalog.Read(_items),
                 ServiceDay()))
             {
-                editor.Shown += (_, _) => editor.Bounds = WorshipSongDialogPlace.ClearOf(OrderScreen(), Rectangle.Empty, Screen.FromControl(editor).WorkingArea, editor.Size);
+                editor.Shown += (_, _) => editor.Bounds = WorshipSongDialogPlace.ClearOf(OrderScreen(), OrderScreen(), Screen.FromControl(editor).WorkingArea, editor.Size);
                 DialogResult result = OwnedDialog.ShowDialogInFront(ActionForm, editor);
                 // When the song is removed from the library the plan line is kept as it is, so a
                 // past service still has its words; the status names it by the line title, or by

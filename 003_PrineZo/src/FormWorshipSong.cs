@@ -266,7 +266,8 @@ namespace PrineZo
             _save.Location = new Point(Math.Max(0, help.Left - 12 - _save.Width), help.Top);
             help.Anchor = AnchorStyles.Top | AnchorStyles.Left; close.Anchor = AnchorStyles.Top | AnchorStyles.Left; _save.Anchor = AnchorStyles.Top | AnchorStyles.Left;
 
-            _body = new Panel { Name = "PanelSongBody", Dock = DockStyle.Fill, AutoScroll = false, BackColor = UI.RockTheme.Page };
+            // Scrolls only when the screen's working area cuts the window shorter than its fields.
+            _body = new Panel { Name = "PanelSongBody", Dock = DockStyle.Fill, AutoScroll = true, BackColor = UI.RockTheme.Page };
             Panel body = _body;
             Controls.Add(body);
             body.BringToFront();
