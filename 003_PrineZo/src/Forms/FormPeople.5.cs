@@ -295,7 +295,7 @@ namespace PrineZo.Forms {
             {
                 ClearInlineNote();
             }
-            RefreshAddPersonButton();
+            HighlightRequired();
             ShowPersonPhoto();
             RefreshClassSuggestions();
         }

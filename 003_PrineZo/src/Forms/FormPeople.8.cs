@@ -649,7 +649,9 @@ namespace PrineZo.Forms
             {
                 var lbl = PinLabel(caption, pad + cIdx * (col + gap),
                     4 + rIdx * rowPitch, col, labelH);
-                lbl.Font = new Font("Segoe UI", 12f);
+                // A 12 pt caption is taller than the 18 px caption row of a short card, and is then
+                // not drawn at all, so short cards use 9 pt.
+                lbl.Font = new Font("Segoe UI", tall ? 12f : 9f);
                 lbl.ForeColor = RockTheme.LabelMuted;
                 lbl.BackColor = RockTheme.Card;
                 if (box != null) Place(box, pad + cIdx * (col + gap), 4 + rIdx * rowPitch + labelH + 2, col, boxH);
