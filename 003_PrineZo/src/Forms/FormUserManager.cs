@@ -1,7 +1,11 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
+using PrineZo.Security;
+using PrineZo.UI;
 using PrineZo.ViewModels;
 
 namespace PrineZo.Forms
@@ -24,6 +28,10 @@ namespace PrineZo.Forms
         private readonly ComboBox ComboBoxPerson = new ComboBox();
         private readonly Button ButtonRoles = new Button();
         private readonly Label LabelStatus = new Label();
+        private readonly Label LabelPasswordStatus = new Label();
+        private readonly Label LabelSignInHelp = new Label();
+        private readonly Button ButtonEmailSignInInfo = new Button();
+        private readonly Button ButtonTurnOffSecondStep = new Button();
         private readonly Button ButtonSave = new Button();
         private readonly Button ButtonUserClearForm = new Button();
         private readonly Button ButtonDelete = new Button();
@@ -91,10 +99,33 @@ namespace PrineZo.Forms
             CheckBoxIsActive.AutoSize = true;
             Controls.Add(CheckBoxIsActive);
 
+            LabelPasswordStatus.Name = "LabelPasswordStatus";
+            LabelPasswordStatus.Location = new Point(340, y + 32);
+            LabelPasswordStatus.Size = new Size(400, 24);
+            Controls.Add(LabelPasswordStatus);
+
             LabelStatus.Name = "LabelStatus";
-            LabelStatus.Location = new Point(340, y + 40);
-            LabelStatus.Size = new Size(400, 60);
+            LabelStatus.Location = new Point(340, y + 58);
+            LabelStatus.Size = new Size(400, 48);
             Controls.Add(LabelStatus);
+
+            // The chosen user's sign-in: e-mail them a temporary password, or turn off their second step.
+            LabelSignInHelp.Name = "LabelSignInHelp";
+            LabelSignInHelp.Text = Strings.UserManager_SignInHelp;
+            LabelSignInHelp.Location = new Point(340, 326);
+            LabelSignInHelp.Size = new Size(400, 48);
+            Controls.Add(LabelSignInHelp);
+            ButtonEmailSignInInfo.Name = "ButtonEmailSignInInfo";
+            ButtonEmailSignInInfo.Text = Strings.UserManager_ButtonEmailSignInInfo_Text;
+            ButtonEmailSignInInfo.SetBounds(340, 378, 198, 34);
+            ButtonEmailSignInInfo.Click += async (_, _) => await EmailSignInInfoAsync();
+            Controls.Add(ButtonEmailSignInInfo);
+            ButtonTurnOffSecondStep.Name = "ButtonTurnOffSecondStep";
+            ButtonTurnOffSecondStep.Text = Strings.UserManager_ButtonTurnOffSecondStep_Text;
+            ButtonTurnOffSecondStep.SetBounds(542, 378, 198, 34);
+            LorleVelToolTips.Set(ButtonTurnOffSecondStep, "UserManager_ButtonTurnOffSecondStep_ToolTip");
+            ButtonTurnOffSecondStep.Click += (_, _) => TurnOffSecondStep();
+            Controls.Add(ButtonTurnOffSecondStep);
 
             AddButton(ButtonSave, "ButtonSave", Strings.Get("UserManager_btnSaveUpdate_Text"), 340);
             AddButton(ButtonUserClearForm, "ButtonUserClearForm", Strings.Get("UserManager_ButtonUserClearForm_Text"), 445);
@@ -152,6 +183,8 @@ namespace PrineZo.Forms
                 ComboBoxPerson.Enabled = _viewModel.SelectedUser == null;
                 if (_viewModel.SelectedUser != null) ComboBoxPerson.SelectedValue = _viewModel.SelectedUser.PersonId;
                 TextBoxNewPassword.Text = _viewModel.NewPassword;
+                LabelPasswordStatus.Text = _viewModel.SelectedUser == null ? string.Empty
+                    : _viewModel.SelectedUser.HasPassword ? Strings.Get("UserManager_PasswordIsSet") : Strings.Get("UserManager_NoPasswordSet");
                 CheckBoxIsActive.Checked = _viewModel.IsActive;
                 int roleIndex = UserManagerViewModel.IndexForRole(_viewModel.Roles, _viewModel.SelectedRoleId, null);
                 if (roleIndex >= 0 && roleIndex < ComboBoxRole.Items.Count)
@@ -163,6 +196,93 @@ namespace PrineZo.Forms
             {
                 _showing = false;
             }
+        }
+
+        /// <summary>
+        /// E-mails the chosen user a temporary password made from their names (SignInPassword), which
+        /// must be changed at the next sign-in. When the mail is not sent, the old password is put back.
+        /// </summary>
+        private async Task EmailSignInInfoAsync()
+        {
+            var user = _viewModel.SelectedUser;
+            if (user == null)
+            {
+                Tell(Strings.SignInMail_SelectUser);
+                return;
+            }
+            if (!UserContext.CanUpdate("UserManagement"))
+            {
+                Tell(Strings.SignInMail_Denied);
+                return;
+            }
+            PeopleDatabase.Person person = PeopleDatabase.Instance.GetPersonById(user.PersonId, false);
+            string name = SignInPassword.DisplayName(person.FirstName, person.LastName, user.FullName, user.Username);
+            string email = (person.Email ?? string.Empty).Trim();
+            if (!SignInPassword.HasEmail(email))
+            {
+                Tell(SignInPassword.MissingEmailMessage(name));
+                return;
+            }
+            string password = SignInPassword.FromNames(person.FirstName, person.LastName);
+            if (password.Length == 0)
+            {
+                Tell(SignInPassword.NoNameMessage(name));
+                return;
+            }
+            if (OwnedDialog.ShowMessage(this, SignInPassword.ConfirmMessage(name, email), Strings.SignInMail_Title,
+                    MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+            {
+                return;
+            }
+
+            int hours = SignInSecurityDatabase.Load().TempPasswordHours;
+            var users = new UsersDatabase();
+            // The old stamp is read first, so it can be put back when the mail does not go.
+            UsersDatabase.SignInPasswordStamp previous = users.ReadSignInPasswordStamp(user.UserId);
+            if (!users.SetSignInPassword(user.UserId, password, SignInPassword.ExpiresAt(DateTime.Now, hours)))
+            {
+                Tell(string.Format(CultureInfo.CurrentCulture, Strings.SignInMail_NotSaved, name, email));
+                return;
+            }
+            CultureInfo culture = OverdueAlertLanguage.CultureFor(
+                PrineZoDatabase.Instance.ReadSavedAlertLanguage(user.PersonId), OverdueAlertLanguage.ReadChurchDefault());
+            SignInPassword.SignInEmail mail = SignInPassword.Compose(ChurchTenantService.Instance.DisplayName, user.Username, culture, hours);
+            bool sent = await BrevoEmail.Instance.SendChurchNotificationAsync(mail.Subject, [email], mail.Body, showErrors: false);
+            string outcome = sent ? Strings.SignInMail_Sent
+                : users.RestoreSignInPasswordStamp(user.UserId, previous) ? Strings.SignInMail_NotSent : Strings.SignInMail_NotRestored;
+            SimpleFileLogger.LogInfo("Manage Users: sign-in e-mail for user " + user.UserId.ToString(CultureInfo.InvariantCulture) + (sent ? " sent." : " not sent."));
+            Tell(string.Format(CultureInfo.CurrentCulture, outcome, name, email));
+        }
+
+        /// <summary>Clears the chosen user's second sign-in step, for someone who lost their authenticator.</summary>
+        private void TurnOffSecondStep()
+        {
+            var user = _viewModel.SelectedUser;
+            if (user == null)
+            {
+                Tell(Strings.SignInMail_SelectUser);
+                return;
+            }
+            var secondStep = new SecondSignInDatabase();
+            SecondSignInState state = secondStep.Load(user.UserId);
+            if (state != null && !state.TotpConfirmed && state.RecoveryHashes.Count == 0)
+            {
+                Tell(string.Format(CultureInfo.CurrentCulture, Strings.UserManager_SecondStepNone, user.Username), Text);
+                return;
+            }
+            if (OwnedDialog.ShowMessage(this, string.Format(CultureInfo.CurrentCulture, Strings.UserManager_SecondStepConfirm, user.Username),
+                    Text, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes)
+            {
+                return;
+            }
+            Tell(secondStep.Clear(user.UserId)
+                ? string.Format(CultureInfo.CurrentCulture, Strings.UserManager_SecondStepCleared, user.Username)
+                : Strings.SecondStep_NotSaved, Text);
+        }
+
+        private void Tell(string message, string caption = null)
+        {
+            OwnedDialog.ShowMessage(this, message, caption ?? Strings.SignInMail_Title, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
         private void ReadFields()

@@ -395,6 +395,14 @@ namespace PrineZo
             Execute("UPDATE user_second_step SET trusted_hash = '', trusted_until_utc = NULL WHERE user_id = @user;", userId, null);
         }
 
+        /// <summary>A manager turns off another person's second step (Manage Users): the step and its
+        /// recovery codes are removed, so the person starts again as one with nothing set up.</summary>
+        public bool Clear(int userId)
+        {
+            return Execute("DELETE FROM second_sign_in_recovery WHERE user_id = @user;", userId, null)
+                && Execute("DELETE FROM user_second_step WHERE user_id = @user;", userId, null);
+        }
+
         /// <summary>Active users who may manage users: an admin role, or a role with UserManagement on.</summary>
         public int CountUserManagementPeople()
         {
