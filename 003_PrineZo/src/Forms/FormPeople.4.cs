@@ -269,6 +269,12 @@ namespace PrineZo.Forms
                 return false;
             }
 
+            if (!SaveOverdueChoice())
+            {
+                problem = "The person was saved, but the overdue alert choice could not be stored.";
+                return false;
+            }
+
             if (!TrySaveDeceased(_currentPersonId, out string deceasedSaveProblem))
             {
                 problem = deceasedSaveProblem;

@@ -717,6 +717,22 @@ public partial class FormPeople : Form
         PlacePeopleDirectorySwitches(host, rows);
     }
 
+    /// <summary>The overdue-alert choice, full width at the given top, under the switches; returns its bottom.</summary>
+    private int PlaceOverdueChoice(Control host, int top)
+    {
+        int width = Math.Max(120, host.Width - 8);
+        _overdueChoice.Bounds = new Rectangle(4, top, width, 168);
+        _overdueChoice.Controls["_overdueTitle"].Bounds = new Rectangle(0, 0, width, 30);
+        _overdueChoice.Controls["_overdueNote"].Bounds = new Rectangle(0, 30, width, 58);
+        _overdueChoice.Controls["_overdueChannels"].Bounds = new Rectangle(0, 90, width, 36);
+        _overdueChoice.Controls["_overdueCadences"].Bounds = new Rectangle(0, 128, width, 36);
+        RadioButton[] row = [_overdueEmail, _overdueText, _overdueInApp];
+        for (int i = 0; i < row.Length; i++) row[i].Bounds = new Rectangle(i * width / 3, 0, width / 3, 34);
+        _overdueDaily.Bounds = new Rectangle(0, 0, width / 2, 34);
+        _overdueEach.Bounds = new Rectangle(width / 2, 0, width / 2, 34);
+        return _overdueChoice.Bottom;
+    }
+
     private void PlaceSwitchGrid(Control host)
     {
         const int noteHeight = 32;
@@ -771,6 +787,7 @@ public partial class FormPeople : Form
             PlaceToggle(toggles[index], new Rectangle(4, top, switchWidth, height));
             top += height + verticalGap;
         }
+        if (_overdueChoice != null) top = PlaceOverdueChoice(host, top) + verticalGap;
 
         int bottom = top + 8;
         int available = Math.Max(rowHeight, PanelBody.ClientSize.Height - host.Top - 4);
@@ -813,6 +830,7 @@ public partial class FormPeople : Form
         }
 
         int bottom = PeopleFormLayout.DirectoryRowsBottom(slots);
+        if (_overdueChoice != null) bottom = PlaceOverdueChoice(host, bottom + 8) + 8;
         // The host only grows, so it still holds the directory rows.
         if (bottom > host.Height)
         {

@@ -37,6 +37,8 @@ public partial class FormPeople : Form
     private CheckBox _peopleShowEmail;
     private CheckBox _peopleShowPhone;
     private CheckBox _peopleShowAddress;
+    private Panel _overdueChoice;
+    private RadioButton _overdueEmail, _overdueText, _overdueInApp, _overdueDaily, _overdueEach;
     private ClassAgeSuggestBoard _classAge;
     private ComboBox _gradeList;
     private Label _gradeLabel;
@@ -292,6 +294,20 @@ public partial class FormPeople : Form
         column.Controls.Add(_peopleShowEmail);
         column.Controls.Add(_peopleShowPhone);
         column.Controls.Add(_peopleShowAddress);
+        //How this person is told about overdue work (PrineZoDatabase.SaveOverdueAlertPreference), under the switches
+        _overdueChoice = new Panel { Name = nameof(_overdueChoice), BackColor = RockTheme.Page };
+        var channels = new Panel { Name = "_overdueChannels" };
+        var cadences = new Panel { Name = "_overdueCadences" };
+        _overdueEmail = OverdueRadio(channels, nameof(_overdueEmail), Strings.Person_OverdueEmail, "Person_OverdueEmail_ToolTip");
+        _overdueText = OverdueRadio(channels, nameof(_overdueText), Strings.Person_OverdueText, "Person_OverdueText_ToolTip");
+        _overdueInApp = OverdueRadio(channels, nameof(_overdueInApp), Strings.Person_OverdueInApp, "Person_OverdueInApp_ToolTip");
+        _overdueDaily = OverdueRadio(cadences, nameof(_overdueDaily), Strings.Person_OverdueDaily, "Person_OverdueDaily_ToolTip");
+        _overdueEach = OverdueRadio(cadences, nameof(_overdueEach), Strings.Person_OverdueEach, "Person_OverdueEach_ToolTip");
+        _overdueChoice.Controls.Add(new Label { Name = "_overdueTitle", Text = Strings.Person_OverdueTitle, Font = new Font("Segoe UI Semibold", 14F), AutoEllipsis = true });
+        _overdueChoice.Controls.Add(new Label { Name = "_overdueNote", Text = Strings.Person_OverdueNote, Font = new Font("Segoe UI", 10F) });
+        _overdueChoice.Controls.Add(channels);
+        _overdueChoice.Controls.Add(cadences);
+        column.Controls.Add(_overdueChoice);
         PanelBody.Controls.Add(column);
         // Brought to the front so the column draws above body controls that overlap its bounds.
         column.BringToFront();
@@ -299,6 +315,14 @@ public partial class FormPeople : Form
         TextBoxPersonEmail.TextChanged += (_, _) => ShowPeopleNewsletterEnabled();
         // Id 0 shows the defaults until a person is loaded.
         ShowPeopleNewsletter(0);
+    }
+
+    private static RadioButton OverdueRadio(Panel group, string name, string caption, string toolTipKey)
+    {
+        var radio = new RadioButton { Name = name, Text = caption, Font = new Font("Segoe UI", 11F), AutoEllipsis = true };
+        LorleVelToolTips.Set(radio, toolTipKey);
+        group.Controls.Add(radio);
+        return radio;
     }
 
     private CheckBox PeopleChoice(string name, int top, string caption, int height)
@@ -349,6 +373,27 @@ public partial class FormPeople : Form
         if (_peopleAllowCall != null) _peopleAllowCall.Checked = outreach.AllowCall;
         ShowPeopleDirectoryChoices(personId);
         ShowPeopleNewsletterEnabled();
+        // A person with no stored choice (or none yet) shows the engine's default: e-mail, once a day.
+        var overdue = personId > 0 ? PrineZoDatabase.Instance.ReadOverdueAlertPreference(personId) : OverdueAlertPreference.CreateDefault();
+        if (_overdueEmail != null)
+        {
+            _overdueText.Checked = overdue.Channel == "text";
+            _overdueInApp.Checked = overdue.Channel == "inapp";
+            _overdueEmail.Checked = overdue.Channel == "email";
+            _overdueEach.Checked = overdue.Cadence == "each";
+            _overdueDaily.Checked = overdue.Cadence == "daily";
+        }
+    }
+
+    /// <summary>Saves the person's overdue-alert channel and cadence.</summary>
+    private bool SaveOverdueChoice()
+    {
+        if (_overdueEmail == null || _currentPersonId <= 0) return _overdueEmail == null;
+        return PrineZoDatabase.Instance.SaveOverdueAlertPreference(_currentPersonId, new OverdueAlertPreference
+        {
+            Channel = _overdueText.Checked ? "text" : _overdueInApp.Checked ? "inapp" : "email",
+            Cadence = _overdueEach.Checked ? "each" : "daily"
+        });
     }
 
     /// <summary>Without an email address the newsletter switch is off and disabled, and its note says why.</summary>
