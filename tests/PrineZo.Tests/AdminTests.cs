@@ -373,4 +373,48 @@ public class AdminTests
         Assert.True(kept.Ok);
         Assert.Equal("Hi {FirstName}, join us Saturday!", kept.Text);
     }
+
+    // --- Manage Users: Email Sign-in Info -----------------------------------------------------------
+
+    [Fact]
+    public void Email_sign_in_info_stores_a_temporary_password_that_must_be_changed_and_an_unsent_mail_puts_the_old_one_back()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_sign_in_mail");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Helperpeople" }, out _);
+                int amy = PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person { FamilyId = familyId, FirstName = "Amy", LastName = "Helperpeople" }, out _, forceNew: true);
+                var users = new UsersDatabase();
+                int userId = users.CreateUser(amy, "amyhelper", "Amy-Helper-2026!", showSuccessMessage: false);
+                UsersDatabase.SignInPasswordStamp previous = users.ReadSignInPasswordStamp(userId);
+                Assert.True(users.SetSignInPassword(userId, Security.SignInPassword.FromNames("Amy", "Helperpeople"), Security.SignInPassword.ExpiresAt(System.DateTime.Now)));
+                Security.CurrentUser? temporary = Security.AuthService.Instance.Login("amyhelper", "amyhelperpeople");
+                Assert.True(temporary!.MustChangePassword);
+                Assert.True(users.RestoreSignInPasswordStamp(userId, previous));
+                Assert.Null(Security.AuthService.Instance.Login("amyhelper", "amyhelperpeople"));
+                Assert.False(Security.AuthService.Instance.Login("amyhelper", "Amy-Helper-2026!")!.MustChangePassword);
+            }
+        }
+        finally
+        {
+            Security.UserContext.Clear();
+            LocalScratchDatabase.DropDatabase(connection);
+        }
+    }
+
+    [Fact]
+    public void Sign_in_mail_needs_an_email_and_a_name_and_tells_the_user_name_and_how_long_the_password_lasts()
+    {
+        Assert.False(Security.SignInPassword.HasEmail("  "));
+        Assert.Equal(string.Empty, Security.SignInPassword.FromNames("", " "));
+        Assert.Equal("jeanlucobrien", Security.SignInPassword.FromNames("Jean-Luc", "O'Brien"));
+        Assert.StartsWith("Zed Helperpeople has no e-mail address.", Security.SignInPassword.MissingEmailMessage("Zed Helperpeople"));
+        Security.SignInPassword.SignInEmail mail = Security.SignInPassword.Compose("", "amyhelper", null, 72);
+        Assert.Contains("Your church has given you a sign-in", mail.Body);
+        Assert.Contains("amyhelper", mail.Body);
+        Assert.Contains("3 days", mail.Body);
+    }
 }

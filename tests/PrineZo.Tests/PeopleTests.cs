@@ -406,4 +406,65 @@ public class PeopleTests
         }
         finally { DropDatabase(connection); }
     }
+
+    // --- People: a chosen household, the missing-name refusal, the overdue-alert choice, the address label ---
+
+    [Fact]
+    public void Choosing_a_household_turns_Save_on_for_a_named_person_and_a_missing_first_name_says_what_to_type()
+    {
+        string connection = FreshDatabase("prinezo_test_people_choose_household");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                Security.UserContext.Set(new Security.CurrentUser(1, 0, "office.admin", null, "Administrator", true, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>()));
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Helperpeople", City = "Springfield" }, out _);
+                using var people = new PrineZo.Forms.FormPeople();
+                people.Show();
+                T Field<T>(string name) => (T)typeof(PrineZo.Forms.FormPeople).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(people)!;
+                people.TextBoxPersonFirstName.Text = "Zed";
+                people.TextBoxPersonLastName.Text = "Helperpeople";
+                Assert.False(Field<Button>("ButtonPeopleSave").Enabled);
+                typeof(PrineZo.Forms.FormPeople).GetMethod("ApplyChosenHousehold", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(people, new object[] { familyId });
+                Assert.True(Field<Button>("ButtonPeopleSave").Enabled);
+                Assert.Equal("The first name is empty. Type the person's first name.", PersonNameRules.Message(" ", "Helperpeople"));
+            }
+        }
+        finally
+        {
+            Security.UserContext.Clear();
+            DropDatabase(connection);
+        }
+    }
+
+    [Fact]
+    public void A_persons_overdue_alert_choice_is_saved_and_an_unknown_channel_reads_back_as_email()
+    {
+        string connection = FreshDatabase("prinezo_test_people_overdue_choice");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Helperpeople" }, out _);
+                int amy = PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person { FamilyId = familyId, FirstName = "Amy", LastName = "Helperpeople" }, out _, forceNew: true);
+                Assert.True(PrineZoDatabase.Instance.SaveOverdueAlertPreference(amy, new OverdueAlertPreference { Channel = "text", Cadence = "each" }));
+                OverdueAlertPreference saved = PrineZoDatabase.Instance.ReadOverdueAlertPreference(amy);
+                Assert.Equal(("text", "each"), (saved.Channel, saved.Cadence));
+                Assert.True(PrineZoDatabase.Instance.SaveOverdueAlertPreference(amy, new OverdueAlertPreference { Channel = "fax", Cadence = "weekly" }));
+                saved = PrineZoDatabase.Instance.ReadOverdueAlertPreference(amy);
+                Assert.Equal(("email", "daily"), (saved.Channel, saved.Cadence));
+                Assert.False(PrineZoDatabase.Instance.SaveOverdueAlertPreference(0, null));
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
+
+    [Fact]
+    public void A_household_address_names_the_apartment_with_the_Apt_label()
+    {
+        var family = new FamilyDatabase.Family { FamilyId = 1, Address = "12 Helper Lane", ApartmentNumber = "4", City = "Springfield", State = "IL", Zip = "62701" };
+        Assert.Equal("12 Helper Lane, Apt 4, Springfield, IL 62701", PersonDetailsHandoff.FormatAddress(family));
+    }
 }
