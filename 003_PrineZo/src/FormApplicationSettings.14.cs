@@ -562,6 +562,92 @@ namespace PrineZo
                 LabelCloudNotificationStatus.Text = on ? Strings.CloudNotifications_Status_On : Strings.CloudNotifications_Status_Off;
         }
 
+        /// <summary>The person's own flip of the watcher switch claims or gives up the forms mailbox for this PC.</summary>
+        void CheckBoxNotificationPrimary_CheckedChanged(object sender, EventArgs e)
+        {
+            if (_showingNotificationWatcher) return;
+            bool watch = CheckBoxNotificationPrimary.Checked;
+            StartupSteps.RunOffUi("Notification mailbox switch", () =>
+            {
+                if (watch) NotificationPrimaryCoordinator.UserWantsToWatch(this);
+                else NotificationPrimaryCoordinator.UserWantsToStop(this);
+            });
+        }
+
+        /// <summary>Has the hosted service try the church database; a good check gives the ticket the cloud switch needs.</summary>
+        async void ButtonCheckCloudDatabase_Click(object sender, EventArgs e)
+        {
+            var login = new MySqlConnector.MySqlConnectionStringBuilder(PrineZoDatabase.ConnectionAuthorization);
+            CloudNotificationCallResult result = await CallCloudAsync(() => HostedServiceClient.ProbeDatabaseAsync(login.Server, (int)login.Port, login.Database, login.UserID, login.Password, System.Threading.CancellationToken.None));
+            if (result == null) return;
+            _cloudProbeToken = result.Token ?? string.Empty;
+            ShowCloudResult(result, _cloudProbeToken.Length > 0 ? Strings.CloudNotifications_Status_Off : Strings.CloudNotifications_Status_NeedCheck);
+        }
+
+        /// <summary>Turns cloud sending on or off at the hosted service, then records it; a failed call puts the switch back.</summary>
+        async void CheckBoxCloudNotifications_CheckedChanged(object sender, EventArgs e)
+        {
+            if (_showingCloudSwitch) return;
+            bool on = CheckBoxCloudNotifications.Checked;
+            string apiKey = (HostedDatabaseSettings.Read()?.ApiKey ?? string.Empty).Trim();
+            CloudNotificationCallResult result = null;
+            if (on && _cloudProbeToken.Length == 0)
+                LabelCloudNotificationStatus.Text = Strings.CloudNotifications_Status_NeedCheck;
+            else if (!on && apiKey.Length == 0)
+                LabelCloudNotificationStatus.Text = Strings.CloudNotifications_Status_NeedKeys;
+            else
+                result = await CallCloudAsync(() => on
+                    ? HostedServiceClient.EnableCloudNotificationsAsync(apiKey, new
+                    {
+                        probeToken = _cloudProbeToken,
+                        secrets = new
+                        {
+                            brevoApiKey = UserSettings.BrevoApiKey,
+                            twilioAccountSid = UserSettings.TwilioAccountSid,
+                            twilioAuthToken = UserSettings.TwilioAuthToken,
+                            twilioFrom = UserSettings.TwilioFromPhoneNumber,
+                            twilioFlowSid = UserSettings.TwilioStudioFlowSid,
+                            notificationPin = ChurchSecretStore.ReadActive(ChurchSecretStore.NotificationPin)
+                        }
+                    }, System.Threading.CancellationToken.None)
+                    : HostedServiceClient.DisableCloudNotificationsAsync(apiKey, System.Threading.CancellationToken.None));
+            if (result == null || result.Enabled != on || !CloudNotificationSettings.SetEnabled(on))
+            {
+                if (result != null) ShowCloudResult(result, Strings.CloudNotifications_Status_NeedKeys);
+                _showingCloudSwitch = true;
+                CheckBoxCloudNotifications.Checked = !on;
+                _showingCloudSwitch = false;
+                return;
+            }
+            if (on) StartupSteps.RunOffUi("Cloud notifications", NotificationPrimaryCoordinator.ReleaseForCloud);
+            else NotificationPrimaryCoordinator.RefreshStatus();
+            ShowCloudResult(result, on ? Strings.CloudNotifications_Status_On : Strings.CloudNotifications_Status_Off);
+        }
+
+        /// <summary>Runs one hosted-service call; no answer shows the unreachable line and returns null.</summary>
+        async System.Threading.Tasks.Task<CloudNotificationCallResult> CallCloudAsync(Func<System.Threading.Tasks.Task<CloudNotificationCallResult>> call)
+        {
+            CloudNotificationCallResult result = null;
+            try
+            {
+                result = await call();
+            }
+            catch (Exception ex)
+            {
+                SimpleFileLogger.LogWarning("App Settings: the LorleVel™ service did not answer about cloud notifications.", ex);
+            }
+            if (result == null && !IsDisposed) LabelCloudNotificationStatus.Text = Strings.CloudNotifications_Status_Unreachable;
+            return result;
+        }
+
+        /// <summary>The service's own reason or last error wins over the line the step would show.</summary>
+        void ShowCloudResult(CloudNotificationCallResult result, string line)
+        {
+            string error = string.IsNullOrWhiteSpace(result.Reason) ? result.LastError : result.Reason;
+            LabelCloudNotificationStatus.Text = string.IsNullOrWhiteSpace(error) ? line
+                : string.Format(CultureInfo.CurrentCulture, Strings.CloudNotifications_Status_LastError, error);
+        }
+
         /// <summary>Only administrators handle the website sign-in code key; others are told so.</summary>
         bool SecondStepAdmin()
         {

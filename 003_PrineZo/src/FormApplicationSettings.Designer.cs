@@ -1749,6 +1749,7 @@ namespace PrineZo
             CheckBoxNotificationPrimary.AccessibleName = Strings.Get("ApplicationSettings_CheckBoxNotificationPrimary_AccessibleName");
             CheckBoxNotificationPrimary.Name = "CheckBoxNotificationPrimary";
             CheckBoxNotificationPrimary.TabIndex = 109;
+            CheckBoxNotificationPrimary.CheckedChanged += CheckBoxNotificationPrimary_CheckedChanged;
             //
             // ButtonOpenOverdueAlerts
             //
@@ -1787,6 +1788,7 @@ namespace PrineZo
             CheckBoxCloudNotifications.AccessibleName = Strings.Get("ApplicationSettings_CheckBoxCloudNotifications_AccessibleName");
             CheckBoxCloudNotifications.Name = "CheckBoxCloudNotifications";
             CheckBoxCloudNotifications.TabIndex = 112;
+            CheckBoxCloudNotifications.CheckedChanged += CheckBoxCloudNotifications_CheckedChanged;
             //
             // ButtonCheckCloudDatabase
             //
@@ -1801,6 +1803,7 @@ namespace PrineZo
             ButtonCheckCloudDatabase.AccessibleName = Strings.Get("ApplicationSettings_ButtonCheckCloudDatabase_Text");
             ButtonCheckCloudDatabase.Name = "ButtonCheckCloudDatabase";
             ButtonCheckCloudDatabase.TabIndex = 113;
+            ButtonCheckCloudDatabase.Click += ButtonCheckCloudDatabase_Click;
             //
             // LabelCloudNotificationStatus
             //

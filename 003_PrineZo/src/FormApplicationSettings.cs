@@ -291,6 +291,7 @@ namespace PrineZo
         private bool _fillingKeyboardChoices;
         private bool _showingNotificationWatcher;
         private bool _showingCloudSwitch;
+        private string _cloudProbeToken = string.Empty;
 
         private bool _fillingStreamChoices;
         private bool _screenshotChoicesHeld;

@@ -24,16 +24,44 @@ namespace PrineZo
         private readonly TextBox TextBoxMessage = new TextBox();
         private readonly CheckBox CheckBoxEmail = new CheckBox();
         private readonly CheckBox CheckBoxText = new CheckBox();
+        private readonly CheckBox CheckBoxVoice = new CheckBox();
+        private readonly CheckBox CheckBoxAll = new CheckBox();
+        private readonly CheckBox CheckBoxEveryone = new CheckBox();
         private readonly Label LabelStatus = new Label();
         private readonly Label LabelPiperNote = new Label();
+        private readonly Label LabelMessage = new Label();
+        private readonly Label LabelCharacters = new Label();
         private readonly Button ButtonSend = new Button();
         private readonly Button ButtonClose = new Button();
         private readonly Button ButtonEmailPolls = new Button();
         private readonly Button ButtonEmailResults = new Button();
         private readonly Button ButtonWriteNewsletter = new Button();
         private readonly Button ButtonShowGroups = new Button();
+        private readonly Button ButtonConfigureRecipients = new Button();
+        private readonly Button ButtonClearMessage = new Button();
+        private readonly Button ButtonLoadMessage = new Button();
+        private readonly Button ButtonSpeakMessage = new Button();
+        private readonly Button ButtonRecordMessage = new Button();
+        private readonly Button ButtonGroupSelectionAllOff = new Button();
+        private readonly Button ButtonMessageTypeAllOff = new Button();
         private readonly Button ButtonWebsiteAlertStats = new Button();
         private readonly Button ButtonNotificationsHelp = new Button();
+        private readonly Label LabelWebsiteTitle = new Label();
+        private readonly TextBox TextBoxWebsiteTitle = new TextBox();
+        private readonly Label LabelWebsiteLink = new Label();
+        private readonly TextBox TextBoxWebsiteLink = new TextBox();
+        private readonly CheckBox CheckBoxSendLater = new CheckBox();
+        private readonly Label LabelSendLater = new Label();
+        private readonly DateTimePicker PickerSendAt = new DateTimePicker();
+        private readonly CheckBox CheckBoxUrgent = new CheckBox();
+        private readonly Label LabelUrgent = new Label();
+        private readonly CheckBox CheckBoxAllNews = new CheckBox();
+        private readonly Label LabelAllNews = new Label();
+        private readonly UI.RockCardPanel CardMessage = new UI.RockCardPanel();
+        private readonly UI.RockCardPanel CardGroups = new UI.RockCardPanel();
+        private readonly UI.RockCardPanel CardTypes = new UI.RockCardPanel();
+        private readonly UI.RockCardPanel CardWebsite = new UI.RockCardPanel();
+        private readonly Button[] _bottomBar;
         private bool _sending;
 
         /// <summary>The one notifications window; a closed one is replaced.</summary>
@@ -54,93 +82,293 @@ namespace PrineZo
             Name = "FormNotifications";
             Text = Strings.Get("Notifications_Form_Text");
             StartPosition = FormStartPosition.CenterScreen;
-            ClientSize = new Size(870, 520);
+            BackColor = UI.RockTheme.Page;
 
-            CheckedListBoxGroups.Name = "CheckedListBoxGroups";
-            CheckedListBoxGroups.CheckOnClick = true;
-            CheckedListBoxGroups.Location = new Point(20, 20);
-            CheckedListBoxGroups.Size = new Size(240, 400);
-
+            // Message card: the caption, the message and its character count.
+            CardMessage.Name = "CardMessage";
+            CardMessage.CompactTitle = true;
+            LabelMessage.Name = "LabelMessage";
+            LabelMessage.Text = Strings.Get("Notifications_LabelNotifications_Text");
             TextBoxMessage.Name = "TextBoxMessage";
             TextBoxMessage.Multiline = true;
             TextBoxMessage.ScrollBars = ScrollBars.Vertical;
-            TextBoxMessage.Location = new Point(280, 20);
-            TextBoxMessage.Size = new Size(420, 320);
+            TextBoxMessage.TextChanged += (_, _) => ShowCharacterCount();
+            LabelCharacters.Name = "LabelCharacters";
+            CardMessage.Controls.AddRange(new Control[] { LabelMessage, TextBoxMessage, LabelCharacters });
 
+            // Group Selection card: the groups, Everyone and All Off.
+            CardGroups.Name = "CardGroups";
+            CardGroups.CompactTitle = true;
+            CardGroups.Title = Strings.Get("Notifications_ButtonGroups_Title");
+            CheckedListBoxGroups.Name = "CheckedListBoxGroups";
+            CheckedListBoxGroups.CheckOnClick = true;
+            CheckBoxEveryone.Name = "CheckBoxEveryone";
+            CheckBoxEveryone.Text = Strings.Get("Notifications_SG71CheckBoxEveryone_Text");
+            CheckBoxEveryone.Click += (_, _) => CheckAllGroups(CheckBoxEveryone.Checked);
+            ButtonGroupSelectionAllOff.Name = "ButtonGroupSelectionAllOff";
+            ButtonGroupSelectionAllOff.Text = Strings.Get("Notifications_ButtonGroupSelectionAllOff_Text");
+            ButtonGroupSelectionAllOff.Click += (_, _) => CheckAllGroups(false);
+            CardGroups.Controls.AddRange(new Control[] { CheckedListBoxGroups, CheckBoxEveryone, ButtonGroupSelectionAllOff });
+
+            // Message Type card: All, Voice, Email and SMS, and All Off.
+            CardTypes.Name = "CardTypes";
+            CardTypes.CompactTitle = true;
+            CardTypes.Title = Strings.Get("Notifications_GroupBoxControls_Title");
+            CheckBoxAll.Name = "CheckBoxAll";
+            CheckBoxAll.Text = Strings.Get("EmailResults_Kind_All");
+            CheckBoxAll.Click += (_, _) => CheckMessageTypes(CheckBoxAll.Checked);
+            CheckBoxVoice.Name = "CheckBoxVoice";
+            CheckBoxVoice.Text = Strings.Get("GroupSubscriptions_ColumnVoice");
             CheckBoxEmail.Name = "CheckBoxEmail";
             CheckBoxEmail.Text = Strings.Get("Notifications_CheckBoxEmail_Text");
             CheckBoxEmail.Checked = true;
-            CheckBoxEmail.AutoSize = true;
-            CheckBoxEmail.Location = new Point(280, 352);
-
             CheckBoxText.Name = "CheckBoxText";
             CheckBoxText.Text = Strings.Get("Notifications_CheckBoxText_Text");
             CheckBoxText.Checked = true;
-            CheckBoxText.AutoSize = true;
-            CheckBoxText.Location = new Point(420, 352);
-
             LabelPiperNote.Name = "LabelPiperNote";
             LabelPiperNote.Text = Strings.Get("Notifications_PiperNote");
-            LabelPiperNote.Location = new Point(280, 384);
-            LabelPiperNote.Size = new Size(420, 36);
             LabelPiperNote.Visible = false;
+            ButtonMessageTypeAllOff.Name = "ButtonMessageTypeAllOff";
+            ButtonMessageTypeAllOff.Text = Strings.Get("Notifications_ButtonMessageTypeAllOff_Text");
+            ButtonMessageTypeAllOff.Click += (_, _) => CheckMessageTypes(false);
+            CardTypes.Controls.AddRange(new Control[] { CheckBoxAll, CheckBoxVoice, CheckBoxEmail, CheckBoxText, LabelPiperNote, ButtonMessageTypeAllOff });
+
+            // Website card: an alert for the church website's subscribers, sent with the message.
+            CardWebsite.Name = "CardWebsite";
+            CardWebsite.CompactTitle = true;
+            CardWebsite.Title = Strings.Get("Notifications_groupBox2_Title");
+            LabelWebsiteTitle.Name = "LabelWebsiteTitle";
+            LabelWebsiteTitle.Text = Strings.Get("Notifications_label10_Text");
+            TextBoxWebsiteTitle.Name = "TextBoxWebsiteTitle";
+            LabelWebsiteLink.Name = "LabelWebsiteLink";
+            LabelWebsiteLink.Text = Strings.Get("Notifications_label11_Text");
+            TextBoxWebsiteLink.Name = "TextBoxWebsiteLink";
+            CheckBoxSendLater.Name = "CheckBoxSendLater";
+            CheckBoxSendLater.CheckedChanged += (_, _) => PickerSendAt.Enabled = CheckBoxSendLater.Checked;
+            LabelSendLater.Name = "LabelSendLater";
+            LabelSendLater.Text = Strings.Get("Notifications_label12_Text");
+            PickerSendAt.Name = "PickerSendAt";
+            PickerSendAt.Format = DateTimePickerFormat.Custom;
+            PickerSendAt.CustomFormat = "g";
+            PickerSendAt.Enabled = false;
+            CheckBoxUrgent.Name = "CheckBoxUrgent";
+            LabelUrgent.Name = "LabelUrgent";
+            LabelUrgent.Text = Strings.Get("Notifications_label13_Text");
+            CheckBoxAllNews.Name = "CheckBoxAllNews";
+            LabelAllNews.Name = "LabelAllNews";
+            LabelAllNews.Text = Strings.Get("WebsiteAlertStats_AllChurchNews");
+            // The website alerts go to subscribers of these same groups, so their counts and
+            // reminder switches open from here (for those with Notifications access).
+            ButtonWebsiteAlertStats.Name = "ButtonWebsiteAlertStats";
+            ButtonWebsiteAlertStats.Text = Strings.Get("WebsiteAlertStats_Form_Text");
+            ButtonWebsiteAlertStats.Click += (_, _) => FormWebsiteAlertStats.ShowForCurrentUser(this);
+            CardWebsite.Controls.AddRange(new Control[] { LabelWebsiteTitle, TextBoxWebsiteTitle, LabelWebsiteLink, TextBoxWebsiteLink, CheckBoxSendLater, LabelSendLater,
+                PickerSendAt, CheckBoxUrgent, LabelUrgent, CheckBoxAllNews, LabelAllNews, ButtonWebsiteAlertStats });
 
             LabelStatus.Name = "LabelStatus";
-            LabelStatus.Location = new Point(20, 432);
-            LabelStatus.Size = new Size(340, 60);
 
             ButtonSend.Name = "ButtonSend";
             ButtonSend.Text = Strings.Get("Notifications_ButtonSendNotificationsOut_Text");
-            ButtonSend.Location = new Point(370, 460);
-            ButtonSend.Size = new Size(200, 34);
             ButtonSend.Click += ButtonSend_Click;
 
             ButtonClose.Name = "ButtonClose";
             ButtonClose.Text = Strings.Get("Notifications_ButtonNotificationsClose_Text");
-            ButtonClose.Location = new Point(580, 460);
-            ButtonClose.Size = new Size(120, 34);
             ButtonClose.Click += (_, _) => Close();
 
             ButtonNotificationsHelp.Name = "ButtonNotificationsHelp";
             ButtonNotificationsHelp.Text = Strings.Get("Notifications_ButtonNotificationsHelp_Text");
             ButtonNotificationsHelp.AccessibleName = Strings.Get("Notifications_ButtonNotificationsHelp_AccessibleName");
-            ButtonNotificationsHelp.Location = new Point(720, 460);
-            ButtonNotificationsHelp.Size = new Size(130, 34);
             ButtonNotificationsHelp.Click += ButtonNotificationsHelp_Click;
 
-            // The website alerts go to subscribers of these same groups, so their counts and
-            // reminder switches open from here (for those with Notifications access).
-            ButtonWebsiteAlertStats.Name = "ButtonWebsiteAlertStats";
-            ButtonWebsiteAlertStats.Text = Strings.Get("WebsiteAlertStats_Form_Text");
-            ButtonWebsiteAlertStats.Location = new Point(720, 196);
-            ButtonWebsiteAlertStats.Size = new Size(130, 34);
-            ButtonWebsiteAlertStats.Click += (_, _) => FormWebsiteAlertStats.ShowForCurrentUser(this);
+            // The message's own commands.
+            AddCommand(ButtonRecordMessage, "ButtonRecordMessage", "Notifications_ButtonRecordMessage_Text", ButtonRecordMessage_Click);
+            AddCommand(ButtonLoadMessage, "ButtonLoadMessage", "Notifications_ButtonLoadMessage_Text", ButtonLoadMessage_Click);
+            AddCommand(ButtonSpeakMessage, "ButtonSpeakMessage", "Notifications_ButtonSpeakMessage_Text",
+                (_, _) => FormVoiceSupport.Instance.Say(TextBoxMessage.Text, true, true));
+            AddCommand(ButtonClearMessage, "ButtonClearMessage", "Notifications_ButtonClearMessage_Text", (_, _) => TextBoxMessage.Clear());
 
-            // Polls, results, the newsletter and the groups open from here.
-            AddOpener(ButtonEmailPolls, "ButtonEmailPolls", "Notifications_ButtonEmailPolls_Text", 20, () => new Forms.FormEmailPolls());
-            AddOpener(ButtonEmailResults, "ButtonEmailResults", "Notifications_ButtonEmailResults_Text", 64, () => new FormEmailResults());
-            AddOpener(ButtonWriteNewsletter, "ButtonWriteNewsletter", "Notifications_ButtonWriteNewsletter_Text", 108, () => new FormNewsletter());
-            AddOpener(ButtonShowGroups, "ButtonShowGroups", "Notifications_ButtonShowGroups_Text", 152, () => Forms.FormNotificationGroups.Instance);
+            // Subscriptions, groups, polls, results and the newsletter open from here.
+            AddOpener(ButtonConfigureRecipients, "ButtonConfigureRecipients", "Notifications_ButtonConfigureReceipients_Text", () => Forms.FormGroupSubscriptions.Instance);
+            AddOpener(ButtonShowGroups, "ButtonShowGroups", "Notifications_ButtonShowGroups_Text", () => Forms.FormNotificationGroups.Instance);
+            AddOpener(ButtonEmailPolls, "ButtonEmailPolls", "Notifications_ButtonEmailPolls_Text", () => new Forms.FormEmailPolls());
+            AddOpener(ButtonEmailResults, "ButtonEmailResults", "Notifications_ButtonEmailResults_Text", () => new FormEmailResults());
+            AddOpener(ButtonWriteNewsletter, "ButtonWriteNewsletter", "Notifications_ButtonWriteNewsletter_Text", () => new FormNewsletter());
 
-            Controls.AddRange(new Control[] { CheckedListBoxGroups, TextBoxMessage, CheckBoxEmail, CheckBoxText, LabelPiperNote, LabelStatus, ButtonSend, ButtonClose,
-                ButtonEmailPolls, ButtonEmailResults, ButtonWriteNewsletter, ButtonShowGroups, ButtonWebsiteAlertStats, ButtonNotificationsHelp });
+            _bottomBar = new[] { ButtonRecordMessage, ButtonLoadMessage, ButtonSpeakMessage, ButtonClearMessage, ButtonConfigureRecipients, ButtonShowGroups,
+                ButtonEmailPolls, ButtonEmailResults, ButtonWriteNewsletter, ButtonNotificationsHelp, ButtonClose };
+            Controls.AddRange(new Control[] { CardMessage, CardGroups, CardTypes, CardWebsite, LabelStatus, ButtonSend });
+            Controls.AddRange(_bottomBar);
+            foreach (CheckBox box in new[] { CheckBoxEveryone, CheckBoxAll, CheckBoxVoice, CheckBoxEmail, CheckBoxText, CheckBoxSendLater, CheckBoxUrgent, CheckBoxAllNews })
+                box.BackColor = UI.RockTheme.Card;
+
+            // The window opens at the layout's design size, the pill rows under the cards.
+            ClientSize = new Size(UI.NotificationsScreenLayout.DesignWidth + 16,
+                UI.NotificationsScreenLayout.DesignHeight + BottomBar(UI.NotificationsScreenLayout.DesignWidth + 16).Height);
+            MinimumSize = Size;
+            Resize += (_, _) => PlaceControls();
+            PlaceControls();
+            ShowCharacterCount();
+
             // The window is hidden, not closed, so the groups are read again each time it is shown.
             VisibleChanged += (_, _) => { if (Visible) ReloadGroupsForCapture(); };
             // Groups made or renamed in a window opened from here show when this one is back in front.
             Activated += (_, _) => ReloadGroupsForCapture();
         }
 
-        private void AddOpener(Button button, string name, string textKey, int top, Func<Form> open)
+        private void AddCommand(Button button, string name, string textKey, EventHandler click)
         {
             button.Name = name;
             button.Text = Strings.Get(textKey);
-            button.Location = new Point(720, top);
-            button.Size = new Size(130, 34);
-            button.Click += (_, _) =>
+            button.Click += click;
+        }
+
+        private void AddOpener(Button button, string name, string textKey, Func<Form> open)
+        {
+            AddCommand(button, name, textKey, (_, _) =>
             {
                 Form form = open();
                 if (form.Visible) form.Activate(); else form.Show(this);
-            };
+            });
+        }
+
+        private UI.NotificationsScreenLayout.BottomBar BottomBar(int width)
+        {
+            var pills = _bottomBar.Select(button => new UI.NotificationsScreenLayout.BottomPill(
+                TextRenderer.MeasureText(button.Text, button.Font).Width + 32, button == ButtonNotificationsHelp, button == ButtonClose)).ToList();
+            return UI.NotificationsScreenLayout.PlanBottomBar(width, pills);
+        }
+
+        /// <summary>Places the cards, their fields and the bottom pills for the window's size.</summary>
+        private void PlaceControls()
+        {
+            const int m = UI.NotificationsScreenLayout.Margin;
+            const int top = UI.NotificationsScreenLayout.MessageLabelMinHeight + m;
+            const int row = 36;
+            UI.NotificationsScreenLayout.BottomBar bar = BottomBar(ClientSize.Width);
+            int barTop = ClientSize.Height - bar.Height;
+            for (int i = 0; i < _bottomBar.Length; i++)
+            {
+                Rectangle pill = bar.Bounds[i];
+                pill.Offset(0, barTop);
+                _bottomBar[i].Bounds = pill;
+            }
+
+            UI.NotificationsScreenLayout.Cards cards = UI.NotificationsScreenLayout.Plan(ClientSize.Width, barTop);
+            ButtonSend.Bounds = cards.Send;
+            CardMessage.Bounds = cards.Message;
+            CardGroups.Bounds = cards.Groups;
+            CardTypes.Bounds = cards.Types;
+            CardWebsite.Bounds = cards.Website;
+            LabelStatus.Bounds = cards.DesignPlaces
+                ? new Rectangle(cards.Message.Left, cards.Send.Top, cards.Send.Left - cards.Message.Left - m, cards.Message.Top - cards.Send.Top - m)
+                : new Rectangle(cards.Message.Left, barTop - row, cards.Message.Width, row);
+
+            int width = CardMessage.Width - m * 2;
+            LabelMessage.SetBounds(m, m, width, UI.NotificationsScreenLayout.MessageLabelMinHeight);
+            int countHeight = CharacterLabelHeight(width);
+            LabelCharacters.SetBounds(m, CardMessage.Height - m - countHeight, width, countHeight);
+            TextBoxMessage.SetBounds(m, LabelMessage.Bottom + 4, width, Math.Max(row, LabelCharacters.Top - LabelMessage.Bottom - 8));
+
+            width = CardGroups.Width - m * 2;
+            ButtonGroupSelectionAllOff.SetBounds(m, CardGroups.Height - m - row, width, row);
+            CheckBoxEveryone.SetBounds(m, ButtonGroupSelectionAllOff.Top - 4 - row, width, row);
+            CheckedListBoxGroups.SetBounds(m, top, width, Math.Max(row, CheckBoxEveryone.Top - 4 - top));
+
+            width = CardTypes.Width - m * 2;
+            int y = top;
+            foreach (CheckBox box in new[] { CheckBoxAll, CheckBoxVoice, CheckBoxEmail, CheckBoxText })
+            {
+                box.SetBounds(m, y, width, row);
+                y += row + 4;
+            }
+            ButtonMessageTypeAllOff.Bounds = UI.NotificationsScreenLayout.MessageTypeAllOff(CardTypes.Width, CardTypes.Height, row);
+            LabelPiperNote.SetBounds(m, y, width, Math.Max(0, ButtonMessageTypeAllOff.Top - y - 4));
+
+            UI.NotificationsScreenLayout.WebsiteRows rows = UI.NotificationsScreenLayout.PlaceWebsite(CardWebsite.Width, CardWebsite.Height);
+            LabelWebsiteTitle.Bounds = rows.TitleLabel;
+            TextBoxWebsiteTitle.Bounds = rows.TitleBox;
+            LabelWebsiteLink.Bounds = rows.LinkLabel;
+            TextBoxWebsiteLink.Bounds = rows.LinkBox;
+            CheckBoxSendLater.Bounds = rows.SendLater;
+            LabelSendLater.Bounds = rows.SendLaterLabel;
+            PickerSendAt.Bounds = rows.Schedule;
+            CheckBoxUrgent.Bounds = rows.Urgent;
+            LabelUrgent.Bounds = rows.UrgentLabel;
+            CheckBoxAllNews.Bounds = rows.AllNews;
+            LabelAllNews.Bounds = rows.AllNewsLabel;
+            ButtonWebsiteAlertStats.Bounds = rows.Stats;
+        }
+
+        private int CharacterLabelHeight(int width)
+        {
+            Size line = TextRenderer.MeasureText(LabelCharacters.Text, LabelCharacters.Font);
+            Size wrapped = TextRenderer.MeasureText(LabelCharacters.Text, LabelCharacters.Font, new Size(Math.Max(1, width), int.MaxValue), TextFormatFlags.WordBreak);
+            return UI.NotificationsScreenLayout.MessageLabelHeight(line.Width, line.Height, width, wrapped.Height);
+        }
+
+        private void ShowCharacterCount()
+        {
+            LabelCharacters.Text = string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.Get("Notifications_label1_Text"), TextBoxMessage.TextLength);
+        }
+
+        /// <summary>Everyone ticks every group; All Off clears them and Everyone.</summary>
+        private void CheckAllGroups(bool on)
+        {
+            for (int i = 0; i < CheckedListBoxGroups.Items.Count; i++)
+                CheckedListBoxGroups.SetItemChecked(i, on);
+            CheckBoxEveryone.Checked = on;
+        }
+
+        /// <summary>All ticks Voice, Email and SMS; All Off clears the four.</summary>
+        private void CheckMessageTypes(bool on)
+        {
+            CheckBoxAll.Checked = on;
+            CheckBoxVoice.Checked = on;
+            CheckBoxEmail.Checked = on;
+            CheckBoxText.Checked = on;
+        }
+
+        /// <summary>Saves the message as a spoken MP3: the church's name, then the message, said twice.</summary>
+        private async void ButtonRecordMessage_Click(object sender, EventArgs e)
+        {
+            using SaveFileDialog dialog = new SaveFileDialog { Filter = "MP3 (*.mp3)|*.mp3", FileName = "notification.mp3" };
+            if (OwnedDialog.ShowFileDialog(this, dialog) != DialogResult.OK) return;
+            string prefixPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lorlevel-notification-prefix.mp3");
+            string messagePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lorlevel-notification-message.mp3");
+            try
+            {
+                System.IO.File.Delete(prefixPath);
+                System.IO.File.Delete(messagePath);
+                // CreateMp3FromText tells the person itself when a file could not be made.
+                await FormVoiceSupport.Instance.CreateMp3FromText(TextBoxMessage.Text, messagePath);
+                if (!System.IO.File.Exists(messagePath)) return;
+                await FormVoiceSupport.Instance.CreateMp3FromText(ChurchTenantService.Instance.ChurchNameOrDefault, prefixPath);
+                if (!System.IO.File.Exists(prefixPath)) return;
+                using (var prefix = System.IO.File.OpenRead(prefixPath))
+                using (var message = System.IO.File.OpenRead(messagePath))
+                using (System.IO.Stream joined = NotificationAudioHelper.ConcatenateMp3Streams(prefix, message))
+                using (var output = System.IO.File.Create(dialog.FileName))
+                    joined.CopyTo(output);
+            }
+            catch (Exception ex)
+            {
+                SimpleFileLogger.LogError("The spoken notification could not be saved.", ex);
+            }
+        }
+
+        /// <summary>Opens a message saved as a text file into the message box.</summary>
+        private void ButtonLoadMessage_Click(object sender, EventArgs e)
+        {
+            using OpenFileDialog dialog = new OpenFileDialog { Filter = "Text (*.txt)|*.txt" };
+            if (OwnedDialog.ShowFileDialog(this, dialog) != DialogResult.OK) return;
+            try
+            {
+                TextBoxMessage.Text = System.IO.File.ReadAllText(dialog.FileName);
+            }
+            catch (Exception ex)
+            {
+                SimpleFileLogger.LogError("A saved notification message could not be opened.", ex);
+            }
         }
 
         /// <summary>Lists the notification groups again.</summary>
@@ -260,7 +488,8 @@ namespace PrineZo
                 return;
             }
             string[] groups = CheckedListBoxGroups.CheckedItems.Cast<string>().ToArray();
-            if (groups.Length == 0 || TextBoxMessage.Text.Trim().Length == 0)
+            bool website = TextBoxWebsiteTitle.Text.Trim().Length > 0;
+            if ((groups.Length == 0 && !(website && CheckBoxAllNews.Checked)) || TextBoxMessage.Text.Trim().Length == 0)
             {
                 LabelStatus.Text = Strings.Get("Notifications_NeedGroupAndMessage");
                 return;
@@ -269,7 +498,17 @@ namespace PrineZo
             ButtonSend.Enabled = false;
             try
             {
-                await SendNotificationsAsync(false, groups, TextBoxMessage.Text.Trim(), CheckBoxEmail.Checked, CheckBoxText.Checked, true);
+                // The website alert goes to the site's subscribers of the chosen groups (and all
+                // church news); a queued alert clears the card.
+                if (website && ChurchAlertStore.QueueManual(TextBoxWebsiteTitle.Text.Trim(), TextBoxMessage.Text.Trim(), TextBoxWebsiteLink.Text.Trim(),
+                        ChurchAlertStore.TopicsForChoices(groups.Select(name => new ChurchAlertRules.Choice { Name = name, FromRoster = TeamNotifyGroups.TryTeamName(name, out _) }), CheckBoxAllNews.Checked),
+                        CheckBoxUrgent.Checked, CheckBoxSendLater.Checked ? PickerSendAt.Value : (DateTime?)null, Security.UserContext.Current?.Username))
+                {
+                    TextBoxWebsiteTitle.Clear();
+                    TextBoxWebsiteLink.Clear();
+                }
+                if (groups.Length > 0)
+                    await SendNotificationsAsync(CheckBoxVoice.Checked, groups, TextBoxMessage.Text.Trim(), CheckBoxEmail.Checked, CheckBoxText.Checked, true);
             }
             finally
             {

@@ -783,6 +783,7 @@ namespace PrineZo
 				SignInSplash.Close();
 				SignInSplash.BringForward(this);
 			}
+			PrineZo.Forms.FormMemberPoll.ShowUnread(this);
 		}
 
 		public void ShowSignedInUser()

@@ -633,6 +633,8 @@ namespace PrineZo
                 }));
             }
 
+            // Polls sent in the app to the person who signed in at startup show once the menu is up.
+            BeginInvoke(new Action(() => PrineZo.Forms.FormMemberPoll.ShowUnread(this)));
             SignInSplash.Report("SignInSplash_OpeningMainMenu");
             SimpleFileLogger.LogInfo("Main menu load finished.");
         }

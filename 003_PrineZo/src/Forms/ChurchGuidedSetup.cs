@@ -35,7 +35,9 @@ namespace PrineZo.Forms
             // Planned against the choice saved before this one, so only newly switched-on
             // features get steps.
             AccountStepChoice plan = ChurchFeatureSetup.PlanAccountSteps(selected, configured, stored, ChurchFeatureSetup.ReadSavedSetting);
+            bool notificationsWereOn = ChurchFeatureSetup.IsOn("Notifications");
             ChurchFeatureSetup.SaveSelection(selected);
+            NotificationPrimaryCoordinator.OnNotificationsFeatureSaved(notificationsWereOn, ChurchFeatureSetup.IsOn("Notifications"), owner);
             StreamProviders.SaveEnabled(streamProviders);
 
             IReadOnlyList<CredentialStep> steps = plan.StepsReplacingSaved;

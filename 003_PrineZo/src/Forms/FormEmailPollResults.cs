@@ -31,6 +31,7 @@ namespace PrineZo.Forms
         private readonly ListBox ListWaiting = new ListBox();
         private readonly Label LabelStatus = new Label();
         private readonly Button ButtonExport = new Button();
+        private readonly Button ButtonReminder = new Button();
         private readonly Button ButtonHelp = new Button();
         private readonly Button ButtonClose = new Button();
 
@@ -94,13 +95,19 @@ namespace PrineZo.Forms
             ButtonExport.Size = new Size(120, 34);
             ButtonExport.Click += ButtonExport_Click;
 
+            ButtonReminder.Name = "ButtonReminder";
+            ButtonReminder.Text = Strings.Get("EmailPollResults_ButtonReminder_Text");
+            ButtonReminder.Location = new Point(430, 514);
+            ButtonReminder.Size = new Size(120, 34);
+            ButtonReminder.Click += ButtonReminder_Click;
+
             ButtonClose.Name = "ButtonClose";
             ButtonClose.Text = Strings.Get("EmailPollResults_ButtonClose_Text");
             ButtonClose.Location = new Point(690, 514);
             ButtonClose.Size = new Size(110, 34);
             ButtonClose.DialogResult = DialogResult.Cancel;
 
-            Controls.AddRange(new Control[] { LabelQuestion, LabelCounts, ListCounts, LabelAnswered, ListAnswered, LabelWaiting, ListWaiting, LabelStatus, ButtonHelp, ButtonExport, ButtonClose });
+            Controls.AddRange(new Control[] { LabelQuestion, LabelCounts, ListCounts, LabelAnswered, ListAnswered, LabelWaiting, ListWaiting, LabelStatus, ButtonHelp, ButtonReminder, ButtonExport, ButtonClose });
             CancelButton = ButtonClose;
 
             Shown += async (_, _) => await LoadResultsAsync().ConfigureAwait(true);
@@ -120,6 +127,7 @@ namespace PrineZo.Forms
             {
                 LabelQuestion.Text = Strings.Get("EmailPollResults_EmptyQuestion");
                 ButtonExport.Enabled = false;
+                ButtonReminder.Enabled = false;
                 return;
             }
 
@@ -184,6 +192,58 @@ namespace PrineZo.Forms
             IEnumerable<string> labels = EmailPollRules.SplitKeys(storedKeys)
                 .Select(key => _record.Definition.Options.FirstOrDefault(option => option.Key == key)?.Label ?? key);
             return string.Join(", ", labels);
+        }
+
+        /// <summary>Mails the poll again to the people under Waiting, after asking.</summary>
+        private async void ButtonReminder_Click(object sender, EventArgs e)
+        {
+            if (_record == null) return;
+            int waiting = ListWaiting.Items.Count;
+            if (waiting == 0)
+            {
+                OwnedDialog.ShowMessage(this, Strings.Get("EmailPollResults_NoReminder"), Text);
+                return;
+            }
+            if (OwnedDialog.ShowMessage(this, string.Format(CultureInfo.CurrentCulture, Strings.Get("EmailPollResults_ConfirmReminder"), waiting),
+                    Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes) return;
+            ButtonReminder.Enabled = false;
+            (int sent, int failed) = await SendReminderAsync(_record, _votes).ConfigureAwait(true);
+            if (IsDisposed) return;
+            ButtonReminder.Enabled = true;
+            OwnedDialog.ShowMessage(this, string.Format(CultureInfo.CurrentCulture, Strings.Get("EmailPollResults_ReminderSent"), sent, failed), Text);
+        }
+
+        /// <summary>
+        /// Mails the poll's ballot again, one mail per person, to those who have not answered. The
+        /// poll counts as reminded once a mail was accepted.
+        /// </summary>
+        internal static async Task<(int Sent, int Failed)> SendReminderAsync(EmailPollRecord record, IReadOnlyList<EmailPollVote> votes)
+        {
+            string siteBase = ChurchTenantService.Instance.AnnouncementsApiUrl;
+            string apiKey = ChurchSecretStore.ReadActive("announcements-api-key");
+            string subject = EmailPollMail.Subject(ChurchTenantService.Instance.DisplayName, record.Definition.Question);
+            EmailSendBatch batch = EmailCampaignTracking.Begin(new EmailSendRequest
+            {
+                Kind = EmailSendKind.Poll,
+                Subject = subject,
+                ExternalRef = record.Definition.PollId.ToString(CultureInfo.InvariantCulture)
+            });
+            int sent = 0;
+            int failed = 0;
+            foreach (EmailPollPerson person in EmailPollRules.NonResponders(record.Recipients, votes))
+            {
+                string html = EmailPollMail.Html(record.Definition.Question, EmailPollMail.Links(siteBase, apiKey, record.Definition, person.PersonId));
+                EmailPreparedMessage message = html.Length == 0 ? null : batch.Prepare(new EmailRecipientRef
+                {
+                    PersonId = person.PersonId > 0 ? person.PersonId : null,
+                    Email = person.Email,
+                    DisplayName = person.Name
+                }, html, true);
+                if (message == null || message.Skip || !(await EmailCampaignMail.SendAsync(batch, message, subject).ConfigureAwait(true)).Accepted) failed++;
+                else sent++;
+            }
+            if (sent > 0) EmailPollStore.MarkReminderSent(record.Definition.PollId);
+            return (sent, failed);
         }
 
         private void ButtonExport_Click(object sender, EventArgs e)

@@ -133,6 +133,24 @@ namespace PrineZo.Forms
             Close();
         }
 
+        /// <summary>
+        /// Shows the signed-in person each poll sent to them in the app, newest first; their
+        /// notices then count as read.
+        /// </summary>
+        public static void ShowUnread(Form owner)
+        {
+            int personId = Security.UserContext.Current?.PersonId ?? 0;
+            List<int> pollIds = EmailPollStore.UnreadNoticePolls(personId);
+            foreach (int pollId in pollIds)
+            {
+                EmailPollRecord record = EmailPollStore.Get(pollId);
+                if (record == null) continue;
+                using (var form = new FormMemberPoll(record.Definition, personId))
+                    OwnedDialog.Show(owner, form);
+            }
+            if (pollIds.Count > 0) EmailPollStore.MarkNoticesRead(personId);
+        }
+
         public static void ShowSample(Form owner)
         {
             var poll = new EmailPollDefinition

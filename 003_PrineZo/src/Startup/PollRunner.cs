@@ -80,6 +80,14 @@ namespace PrineZo
                     if (votes != null)
                         EmailPollStore.ReplaceVotes(poll.PollId, votes);
                 }
+
+                // A poll saved with Remind on is mailed again to its waiting people in its last day.
+                foreach (int pollId in EmailPollStore.ReminderPollIds())
+                {
+                    EmailPollRecord record = EmailPollStore.Get(pollId);
+                    if (record != null && EmailPollRules.ReminderIsDue(record.Definition.RemindBeforeClose, false, record.Definition.ClosesAtUtc, now))
+                        await Forms.FormEmailPollResults.SendReminderAsync(record, EmailPollStore.Votes(pollId)).ConfigureAwait(false);
+                }
             }
             catch (Exception ex)
             {
