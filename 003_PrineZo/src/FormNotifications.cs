@@ -149,7 +149,7 @@ namespace PrineZo
             LabelSendLater.Text = Strings.Get("Notifications_label12_Text");
             PickerSendAt.Name = "PickerSendAt";
             PickerSendAt.Format = DateTimePickerFormat.Custom;
-            PickerSendAt.CustomFormat = "g";
+            PickerSendAt.CustomFormat = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + " " + System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern;
             PickerSendAt.Enabled = false;
             CheckBoxUrgent.Name = "CheckBoxUrgent";
             LabelUrgent.Name = "LabelUrgent";

@@ -783,7 +783,8 @@ namespace PrineZo
 				SignInSplash.Close();
 				SignInSplash.BringForward(this);
 			}
-			PrineZo.Forms.FormMemberPoll.ShowUnread(this);
+			// Polls sent in the app to the person now signed in show once the menu is back.
+			BeginInvoke(new System.Action(() => PrineZo.Forms.FormMemberPoll.ShowUnread(this)));
 		}
 
 		public void ShowSignedInUser()
