@@ -619,3 +619,115 @@ public class CommunicationTests
         public void Dispose() { }
     }
 }
+
+// Notifications, polls and website alerts against a scratch church database.
+[Collection("Church database")]
+public class CommunicationDatabaseTests
+{
+    [Fact]
+    public void Poll_with_remind_on_is_due_in_its_last_day_and_leaves_the_list_once_reminded()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_poll_reminder");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                DateTime closes = DateTime.UtcNow.AddHours(20);
+                var options = EmailPollRules.YesNoOptions(false, "Yes", "No", "Maybe");
+                int poll = EmailPollStore.Save(0, "Set up chairs?", EmailPollKind.YesNo, false, closes, EmailPollAudienceKind.SelectedPeople, 0, "", options, remindBeforeClose: true);
+                Assert.True(EmailPollStore.MarkSent(poll, new[] { new EmailPollPerson { PersonId = 5, Name = "Ann", Email = "ann@example.org" } }));
+                Assert.Contains(poll, EmailPollStore.ReminderPollIds());
+                EmailPollRecord record = EmailPollStore.Get(poll);
+                Assert.True(EmailPollRules.ReminderIsDue(record.Definition.RemindBeforeClose, false, record.Definition.ClosesAtUtc, DateTime.UtcNow));
+                // Two days before the close it is not due yet.
+                Assert.False(EmailPollRules.ReminderIsDue(true, false, closes, closes.AddDays(-2)));
+                // Ann has not answered, so she is the one the Reminder button mails.
+                Assert.Equal(new[] { 5 }, EmailPollRules.NonResponders(record.Recipients, EmailPollStore.Votes(poll)).Select(p => p.PersonId));
+
+                EmailPollStore.MarkReminderSent(poll);
+                Assert.DoesNotContain(poll, EmailPollStore.ReminderPollIds());
+            }
+        }
+        finally
+        {
+            LocalScratchDatabase.DropDatabase(connection);
+        }
+    }
+
+    [Fact]
+    public void Poll_shared_in_the_app_is_unread_for_its_person_until_shown_and_a_second_share_adds_nothing()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_poll_notices");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                var noah = new[] { new EmailPollPerson { PersonId = 11, Name = "Noah" } };
+                EmailPollStore.AddNotices(3, "Picnic?", noah);
+                EmailPollStore.AddNotices(4, "Chairs?", noah);
+                // The newest notice comes first; another person has none.
+                Assert.Equal(new[] { 4, 3 }, EmailPollStore.UnreadNoticePolls(11));
+                Assert.Empty(EmailPollStore.UnreadNoticePolls(12));
+
+                EmailPollStore.MarkNoticesRead(11);
+                EmailPollStore.AddNotices(3, "Picnic?", noah);
+                // A read notice stays read when the poll is shared again.
+                Assert.Empty(EmailPollStore.UnreadNoticePolls(11));
+                Assert.True(EmailPollStore.SaveLocalVote(3, 11, "yes", DateTime.UtcNow));
+                Assert.Equal("yes", EmailPollStore.Votes(3).Single().OptionKey);
+            }
+        }
+        finally
+        {
+            LocalScratchDatabase.DropDatabase(connection);
+        }
+    }
+
+    [Fact]
+    public void Website_alert_from_the_notifications_screen_is_queued_for_all_church_news_and_an_unknown_group_adds_no_topic()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_website_alert");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                string topics = ChurchAlertStore.TopicsForChoices(new[] { new ChurchAlertRules.Choice { Name = "No Such Group" } }, true);
+                Assert.Equal("all", topics);
+                Assert.True(ChurchAlertStore.QueueManual("Choir moved", "Practice is at 7 pm.", "https://example.org/choir", topics, true, null, "admin"));
+
+                using var read = new MySqlConnector.MySqlConnection(connection);
+                read.Open();
+                using var reader = new MySqlConnector.MySqlCommand("SELECT title, topics, urgent, source, status, public_alert FROM web_push_alerts", read).ExecuteReader();
+                Assert.True(reader.Read());
+                Assert.Equal(("Choir moved", "all", true, "manual", "pending", true),
+                    (reader.GetString(0), reader.GetString(1), reader.GetBoolean(2), reader.GetString(3), reader.GetString(4), reader.GetBoolean(5)));
+            }
+        }
+        finally
+        {
+            LocalScratchDatabase.DropDatabase(connection);
+        }
+    }
+
+    [Fact]
+    public void Cloud_switch_saved_on_leaves_the_mailbox_to_the_service_and_off_gives_it_back_to_a_pc()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_cloud_switch");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                Assert.True(CloudNotificationSettings.ThisPcShouldWatch());
+                Assert.True(CloudNotificationSettings.SetEnabled(true));
+                Assert.False(CloudNotificationSettings.ThisPcShouldWatch());
+                Assert.True(CloudNotificationSettings.SetEnabled(false));
+                Assert.False(CloudNotificationSettings.IsEnabled());
+            }
+        }
+        finally
+        {
+            LocalScratchDatabase.DropDatabase(connection);
+        }
+    }
+}
