@@ -303,10 +303,11 @@ namespace PrineZo.Forms {
         /// <summary>From Manage Households: add someone to that family (new person off-list).</summary>
         public static void ShowNewPersonInHousehold(int familyId)
         {
-            // The shared instance is loaded first and then brought to the front.
+            // The shared instance is brought to the front first: its first showing loads the form
+            // and clears it, so the household is filled in after that.
             FormPeople people = Instance;
-            people.BeginNewPersonInHousehold(familyId);
             PrineZoMain.Instance.ShowInFront(people);
+            people.BeginNewPersonInHousehold(familyId);
         }
 
         public void BeginNewPersonInHousehold(int familyId)
