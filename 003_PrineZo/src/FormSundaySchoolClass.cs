@@ -28,7 +28,28 @@ namespace PrineZo
         private readonly ComboBox ComboBoxTeacher = new ComboBox();
         private readonly Button ButtonTeacherAdd = new Button();
         private readonly Button ButtonTeacherRemove = new Button();
-        private readonly System.Collections.Generic.List<int> _listedTeacherIds = new System.Collections.Generic.List<int>();
+        private readonly TextBox TextBoxTeacherSearch = new TextBox();
+        private readonly Button ButtonTeacherSearch = new Button();
+        private readonly ComboBox ComboBoxTeacherRole = new ComboBox();
+        private readonly GroupBox groupBox2 = new GroupBox();
+        private readonly GroupBox groupBoxTeachers = new GroupBox();
+        private readonly GroupBox groupBoxMembers = new GroupBox();
+        private readonly ComboBox ComboBoxLinkedRoom = new ComboBox();
+        private readonly TextBox TextBoxBuilding = new TextBox();
+        private readonly TextBox TextBoxRoom = new TextBox();
+        private readonly TextBox TextBoxDescription = new TextBox();
+        private readonly TextBox TextBoxAgeMin = new TextBox();
+        private readonly TextBox TextBoxAgeMax = new TextBox();
+        private readonly CheckBox CheckBoxClassActive = new CheckBox();
+        private readonly Button ButtonUpdate = new Button();
+        private readonly Button ButtonDelete = new Button();
+        private readonly Button ButtonClear = new Button();
+        private readonly ListBox ListBoxMembers = new ListBox();
+        private readonly TextBox TextBoxPerson = new TextBox();
+        private readonly ComboBox ComboBoxPerson = new ComboBox();
+        private readonly TextBox TextBoxFamily = new TextBox();
+        private readonly ComboBox ComboBoxFamily = new ComboBox();
+        private readonly System.Collections.Generic.List<int> _listedMemberIds = new System.Collections.Generic.List<int>();
         private FormTeacher _teachers;
         private FormClassRoom _rooms;
 
@@ -50,69 +71,125 @@ namespace PrineZo
             Name = "FormSundaySchoolClass";
             Text = Strings.Get("SundaySchoolClass_Form_Text");
             StartPosition = FormStartPosition.CenterScreen;
-            ClientSize = new Size(640, 520);
+            ClientSize = new Size(1180, 720);
 
             LabelClasses.Text = Strings.Get("ClassCount_ColClass");
             LabelClasses.Location = new Point(20, 16);
             LabelClasses.AutoSize = true;
             ListBoxClasses.Name = "ListBoxClasses";
             ListBoxClasses.Location = new Point(20, 40);
-            ListBoxClasses.Size = new Size(290, 350);
-            ListBoxClasses.SelectedIndexChanged += (_, _) => ShowTeachers();
+            ListBoxClasses.Size = new Size(260, 560);
+            ListBoxClasses.SelectedIndexChanged += (_, _) => ShowClass();
 
-            LabelTeachers.Text = Strings.Get("SundaySchoolClass_groupBoxTeachers_Title");
-            LabelTeachers.Location = new Point(330, 16);
-            LabelTeachers.AutoSize = true;
-            ListBoxTeachers.Name = "ListBoxTeachers";
-            ListBoxTeachers.Location = new Point(330, 40);
-            ListBoxTeachers.Size = new Size(290, 270);
-            // A teacher from the Teacher window's list is added to the chosen class, or the chosen
-            // teacher taken off it.
-            ComboBoxTeacher.Name = "ComboBoxTeacher";
-            ComboBoxTeacher.DropDownStyle = ComboBoxStyle.DropDownList;
-            ComboBoxTeacher.Location = new Point(330, 318);
-            ComboBoxTeacher.Size = new Size(290, 28);
-            ComboBoxTeacher.Enter += (_, _) =>
+            // The chosen class: name, linked room (which fills Building and Room), description, ages
+            // and Active. Add New, Update, Delete and Clear work on these fields.
+            Put(this, groupBox2, "groupBox2", Strings.SundaySchoolClass_groupBox2_Title, 295, 10, 420, 430);
+            Put(groupBox2, new Label(), "label1", Strings.SundaySchoolClass_label1_Text, 10, 33, 115);
+            // A new class is named here; the database refuses a name already in use.
+            Put(groupBox2, TextBoxClassName, "TextBoxClassName", string.Empty, 130, 30, 275);
+            Put(groupBox2, new Label(), "labelLinkedRoom", Strings.SundaySchoolClass_labelLinkedRoom_Text, 10, 68, 115);
+            Put(groupBox2, ComboBoxLinkedRoom, "ComboBoxLinkedRoom", string.Empty, 130, 65, 275);
+            ComboBoxLinkedRoom.DropDownStyle = ComboBoxStyle.DropDownList;
+            ComboBoxLinkedRoom.DropDown += (_, _) => FillRooms(ComboBoxLinkedRoom.SelectedItem is SundaySchoolRoomPick room ? room.RoomId : 0);
+            ComboBoxLinkedRoom.SelectionChangeCommitted += (_, _) =>
             {
-                ComboBoxTeacher.Items.Clear();
-                foreach (FormChildCheckIn.Teacher teacher in PrineZoDatabase.Instance.ReturnAllTeachers()) ComboBoxTeacher.Items.Add(teacher);
+                if (ComboBoxLinkedRoom.SelectedItem is SundaySchoolRoomPick room && room.RoomId > 0)
+                {
+                    TextBoxBuilding.Text = room.FacilityName;
+                    TextBoxRoom.Text = string.IsNullOrWhiteSpace(room.RoomNumber) ? room.RoomName : room.RoomNumber;
+                }
             };
-            ButtonTeacherAdd.Name = "ButtonTeacherAdd";
-            ButtonTeacherAdd.Text = Strings.SundaySchoolClass_ButtonTeacherAdd_Text;
-            ButtonTeacherAdd.Location = new Point(330, 354);
-            ButtonTeacherAdd.Size = new Size(140, 34);
-            ButtonTeacherAdd.Click += (_, _) => AddTeacher();
-            ButtonTeacherRemove.Name = "ButtonTeacherRemove";
-            ButtonTeacherRemove.Text = Strings.SundaySchoolClass_ButtonTeacherRemove_Text;
-            ButtonTeacherRemove.Location = new Point(480, 354);
-            ButtonTeacherRemove.Size = new Size(140, 34);
-            ButtonTeacherRemove.Click += (_, _) =>
+            Put(groupBox2, new Label(), "label2", Strings.SundaySchoolClass_label2_Text, 10, 103, 115);
+            Put(groupBox2, TextBoxBuilding, "TextBoxBuilding", string.Empty, 130, 100, 275);
+            Put(groupBox2, new Label(), "label5", Strings.SundaySchoolClass_label5_Text, 10, 138, 115);
+            Put(groupBox2, TextBoxRoom, "TextBoxRoom", string.Empty, 130, 135, 275);
+            Put(groupBox2, new Label(), "labelDescription", Strings.SundaySchoolClass_labelDescription_Text, 10, 173, 115);
+            Put(groupBox2, TextBoxDescription, "TextBoxDescription", string.Empty, 130, 170, 275);
+            Put(groupBox2, new Label(), "labelAgeMin", Strings.SundaySchoolClass_labelAgeMin_Text, 10, 208, 115);
+            Put(groupBox2, TextBoxAgeMin, "TextBoxAgeMin", string.Empty, 130, 205, 60);
+            Put(groupBox2, new Label(), "labelAgeTo", Strings.SundaySchoolClass_labelAgeTo_Text, 205, 208, 125);
+            Put(groupBox2, TextBoxAgeMax, "TextBoxAgeMax", string.Empty, 335, 205, 70);
+            Put(groupBox2, CheckBoxClassActive, "CheckBoxClassActive", Strings.SundaySchoolClass_CheckBoxClassActive_Text, 130, 240, 200);
+            CheckBoxClassActive.Checked = true;
+            Put(groupBox2, ButtonAddNew, "ButtonAddNew", Strings.SundaySchoolClass_ButtonSundaySchoolClassAddNew_Text, 10, 280, 95, 34).Click += (_, _) => AddClass();
+            Put(groupBox2, ButtonUpdate, "ButtonUpdate", Strings.SundaySchoolClass_ButtonSundaySchoolClassUpdate_Text, 110, 280, 95, 34).Click += (_, _) => UpdateClass();
+            Put(groupBox2, ButtonDelete, "ButtonDelete", Strings.SundaySchoolClass_ButtonSundaySchoolClassDelete_Text, 210, 280, 95, 34).Click += (_, _) => DeleteClass();
+            Put(groupBox2, ButtonClear, "ButtonClear", Strings.SundaySchoolClass_ButtonSundaySchoolClassClear_Text, 310, 280, 95, 34).Click += (_, _) => ListBoxClasses.ClearSelected();
+            LabelNote.Name = "LabelNote";
+            LabelNote.Location = new Point(10, 325);
+            LabelNote.Size = new Size(395, 44);
+            LabelNote.ForeColor = Color.Firebrick;
+            groupBox2.Controls.Add(LabelNote);
+
+            // Teachers are people: search, choose Lead or Assistant, and Add; Remove takes the chosen
+            // teacher off the class.
+            Put(this, groupBoxTeachers, "groupBoxTeachers", Strings.SundaySchoolClass_groupBoxTeachers_Title, 730, 10, 430, 300);
+            Put(groupBoxTeachers, ListBoxTeachers, "ListBoxTeachers", string.Empty, 10, 25, 410, 120);
+            Put(groupBoxTeachers, TextBoxTeacherSearch, "TextBoxTeacherSearch", string.Empty, 10, 158, 270);
+            Put(groupBoxTeachers, ButtonTeacherSearch, "ButtonTeacherSearch", Strings.SundaySchoolClass_ButtonTeacherSearch_Text, 290, 155, 130, 34).Click += (_, _) =>
+                Fill(ComboBoxTeacher, PrineZoDatabase.Instance.SearchSundaySchoolPeople(TextBoxTeacherSearch.Text));
+            Put(groupBoxTeachers, ComboBoxTeacher, "ComboBoxTeacher", string.Empty, 10, 197, 270);
+            ComboBoxTeacher.DropDownStyle = ComboBoxStyle.DropDownList;
+            Put(groupBoxTeachers, ComboBoxTeacherRole, "ComboBoxTeacherRole", string.Empty, 290, 197, 130);
+            ComboBoxTeacherRole.DropDownStyle = ComboBoxStyle.DropDownList;
+            ComboBoxTeacherRole.Items.AddRange(new object[] { "Lead", "Assistant" });
+            ComboBoxTeacherRole.SelectedIndex = 0;
+            Put(groupBoxTeachers, ButtonTeacherAdd, "ButtonTeacherAdd", Strings.SundaySchoolClass_ButtonTeacherAdd_Text, 10, 240, 140, 34).Click += (_, _) => AddTeacher();
+            Put(groupBoxTeachers, ButtonTeacherRemove, "ButtonTeacherRemove", Strings.SundaySchoolClass_ButtonTeacherRemove_Text, 160, 240, 140, 34).Click += (_, _) =>
             {
-                if (ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current && ListBoxTeachers.SelectedIndex >= 0
-                    && new SundaySchoolTeachersDatabase().RemoveTeacherFromClass(current.ID, _listedTeacherIds[ListBoxTeachers.SelectedIndex]))
+                if (ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current && ListBoxTeachers.SelectedItem is SundaySchoolTeacherPick teacher
+                    && PrineZoDatabase.Instance.RemoveSundaySchoolTeacher(current.ID, teacher.PersonId))
                     ShowTeachers();
             };
 
-            ButtonClose.Name = "ButtonClose";
-            ButtonClose.Text = Strings.Get("SundaySchoolClass_ButtonSundaySchoolClassClose_Text");
-            ButtonClose.Location = new Point(500, 465);
-            ButtonClose.Size = new Size(120, 34);
-            ButtonClose.Click += (_, _) => Close();
+            // Members: a person, or everyone in a family, is enrolled; End Enrollment marks the
+            // chosen member inactive and keeps the attendance already taken.
+            Put(this, groupBoxMembers, "groupBoxMembers", Strings.SundaySchoolClass_groupBoxMembers_Title, 730, 320, 430, 330);
+            Put(groupBoxMembers, ListBoxMembers, "ListBoxMembers", string.Empty, 10, 25, 410, 120);
+            Put(groupBoxMembers, new Label(), "labelPerson", Strings.SundaySchoolClass_labelPerson_Text, 10, 158, 70);
+            Put(groupBoxMembers, TextBoxPerson, "TextBoxPerson", string.Empty, 80, 155, 200);
+            Put(groupBoxMembers, new Button(), "ButtonMemberSearch", Strings.SundaySchoolClass_ButtonMemberSearch_Text, 290, 152, 130, 32).Click += (_, _) =>
+                Fill(ComboBoxPerson, PrineZoDatabase.Instance.SearchSundaySchoolPeople(TextBoxPerson.Text));
+            Put(groupBoxMembers, ComboBoxPerson, "ComboBoxPerson", string.Empty, 80, 190, 200).DropDownStyle = ComboBoxStyle.DropDownList;
+            Put(groupBoxMembers, new Button(), "ButtonMemberAdd", Strings.SundaySchoolClass_ButtonMemberAdd_Text, 290, 187, 130, 32).Click += (_, _) =>
+            {
+                if (ComboBoxPerson.SelectedItem is SundaySchoolPersonPick person) Enroll(new[] { person });
+            };
+            Put(groupBoxMembers, new Label(), "labelFamily", Strings.SundaySchoolClass_labelFamily_Text, 10, 228, 70);
+            Put(groupBoxMembers, TextBoxFamily, "TextBoxFamily", string.Empty, 80, 225, 200);
+            Put(groupBoxMembers, new Button(), "ButtonFamilySearch", Strings.SundaySchoolClass_ButtonFamilySearch_Text, 290, 222, 130, 32).Click += (_, _) =>
+                Fill(ComboBoxFamily, PrineZoDatabase.Instance.SearchSundaySchoolFamilies(TextBoxFamily.Text));
+            Put(groupBoxMembers, ComboBoxFamily, "ComboBoxFamily", string.Empty, 80, 260, 200).DropDownStyle = ComboBoxStyle.DropDownList;
+            Put(groupBoxMembers, new Button(), "ButtonFamilyAdd", Strings.SundaySchoolClass_ButtonFamilyAdd_Text, 290, 257, 130, 32).Click += (_, _) =>
+            {
+                if (ComboBoxFamily.SelectedItem is SundaySchoolFamilyPick family) Enroll(PrineZoDatabase.Instance.ListSundaySchoolFamilyMembers(family.FamilyId));
+            };
+            Put(groupBoxMembers, new Button(), "ButtonEndEnrollment", Strings.SundaySchoolClass_ButtonEndEnrollment_Text, 10, 292, 200, 32).Click += (_, _) =>
+            {
+                if (ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current && ListBoxMembers.SelectedIndex >= 0
+                    && PrineZoDatabase.Instance.EndSundaySchoolEnrollment(current.ID, _listedMemberIds[ListBoxMembers.SelectedIndex]))
+                    ShowMembers();
+            };
 
-            // A new class is named here; the database refuses a name already in use.
-            TextBoxClassName.Name = "TextBoxClassName";
-            TextBoxClassName.Location = new Point(20, 405);
-            TextBoxClassName.Size = new Size(290, 28);
-            ButtonAddNew.Name = "ButtonAddNew";
-            ButtonAddNew.Text = Strings.Get("SundaySchoolClass_ButtonSundaySchoolClassAddNew_Text");
-            ButtonAddNew.Location = new Point(330, 402);
-            ButtonAddNew.Size = new Size(160, 34);
-            ButtonAddNew.Click += (_, _) => AddClass();
-            // The chosen class's own page (Sunday School is the group kind that has one).
+            // The chosen class's roll for a Sunday, its printed roster, its prayer requests and its
+            // own page (Sunday School is the group kind that has one).
+            Put(this, new Button(), "ButtonAttendance", Strings.SundaySchoolClass_ButtonAttendance_Text, 295, 455, 130, 40).Click += (_, _) =>
+            {
+                if (!(ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current)) { LabelNote.Text = Strings.Get("ClassMap_NeedClass"); return; }
+                using var form = new FormSundaySchoolAttendance(current.ID);
+                OwnedDialog.Show(this, form);
+                ShowMembers();
+            };
+            Put(this, new Button(), "ButtonRoster", Strings.SundaySchoolClass_ButtonRoster_Text, 435, 455, 130, 40).Click += (_, _) => PrintRoster();
+            Put(this, new Button(), "ButtonPrayerRequests", Strings.SundaySchoolClass_LabelPrayerRequestSelect_Text, 575, 455, 140, 40).Click += (_, _) =>
+            {
+                int classId = ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current ? current.ID : 0;
+                FormClassGroupPrayer.ShowForClass(this, classId, TextBoxClassName.Text.Trim());
+            };
             ButtonClassPage.Name = "ButtonClassPage";
             ButtonClassPage.Text = Strings.Get("ClassPage_Form_Text");
-            ButtonClassPage.Location = new Point(500, 402);
-            ButtonClassPage.Size = new Size(120, 34);
+            ButtonClassPage.Location = new Point(295, 505);
+            ButtonClassPage.Size = new Size(130, 40);
             ButtonClassPage.Click += (_, _) =>
             {
                 if (ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current)
@@ -121,15 +198,16 @@ namespace PrineZo
                     LabelNote.Text = Strings.Get("ClassMap_NeedClass");
             };
             Controls.Add(ButtonClassPage);
+
             ButtonClassCount.Name = "ButtonClassCount";
             ButtonClassCount.Text = Strings.Get("ClassCount_Form_Text");
-            ButtonClassCount.Location = new Point(20, 465);
-            ButtonClassCount.Size = new Size(140, 34);
+            ButtonClassCount.Location = new Point(20, 665);
+            ButtonClassCount.Size = new Size(140, 40);
             ButtonClassCount.Click += (_, _) => { using var form = new FormSundaySchoolClassCount(); OwnedDialog.Show(this, form); };
             ButtonReports.Name = "ButtonReports";
             ButtonReports.Text = Strings.Get("SundaySchoolClass_ButtonReports_Text");
-            ButtonReports.Location = new Point(170, 465);
-            ButtonReports.Size = new Size(140, 34);
+            ButtonReports.Location = new Point(170, 665);
+            ButtonReports.Size = new Size(140, 40);
             ButtonReports.Click += (_, _) =>
             {
                 int classId = ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current ? current.ID : 0;
@@ -140,21 +218,34 @@ namespace PrineZo
             // on Close to be shown again, so each is kept and shown beside this one.
             ButtonTeachers.Name = "ButtonTeachers";
             ButtonTeachers.Text = Strings.Get("Teacher_Form_Text");
-            ButtonTeachers.Location = new Point(320, 465);
-            ButtonTeachers.Size = new Size(85, 34);
+            ButtonTeachers.Location = new Point(320, 665);
+            ButtonTeachers.Size = new Size(120, 40);
             ButtonTeachers.Click += (_, _) => OwnedDialog.ShowOwnedInFront(this, _teachers = _teachers == null || _teachers.IsDisposed ? new FormTeacher() : _teachers);
             ButtonRooms.Name = "ButtonRooms";
             ButtonRooms.Text = Strings.Get("ClassRoom_Form_Text");
-            ButtonRooms.Location = new Point(410, 465);
-            ButtonRooms.Size = new Size(85, 34);
+            ButtonRooms.Location = new Point(450, 665);
+            ButtonRooms.Size = new Size(120, 40);
             ButtonRooms.Click += (_, _) => OwnedDialog.ShowOwnedInFront(this, _rooms = _rooms == null || _rooms.IsDisposed ? new FormClassRoom() : _rooms);
-            LabelNote.Name = "LabelNote";
-            LabelNote.Location = new Point(330, 440);
-            LabelNote.Size = new Size(290, 22);
-            LabelNote.ForeColor = Color.Firebrick;
+            Put(this, new Button(), "ButtonSundaySchoolHelp", Strings.SundaySchoolClass_ButtonSundaySchoolHelp_Text, 730, 665, 100, 40).Click += (_, _) =>
+            {
+                using var help = new HelpForms.FormSundaySchoolHelp();
+                OwnedDialog.Show(this, help);
+            };
+            Controls.Find("ButtonSundaySchoolHelp", false)[0].AccessibleName = Strings.SundaySchoolClass_ButtonSundaySchoolHelp_AccessibleName;
+            Put(this, new Button(), "ButtonShowVirtualKeyboard", Strings.SundaySchoolClass_ButtonShowVirtualKeyboard_Text, 840, 665, 190, 40).Click += (_, _) => KioskOnScreenKeyboard.ShowAppKeyboard(this);
 
-            Controls.AddRange(new Control[] { LabelClasses, ListBoxClasses, LabelTeachers, ListBoxTeachers, ButtonClose, TextBoxClassName, ButtonAddNew, ButtonClassCount, ButtonReports, ButtonTeachers, ButtonRooms, LabelNote, ComboBoxTeacher, ButtonTeacherAdd, ButtonTeacherRemove });
-            Load += (_, _) => ReloadClasses(0);
+            ButtonClose.Name = "ButtonClose";
+            ButtonClose.Text = Strings.Get("SundaySchoolClass_ButtonSundaySchoolClassClose_Text");
+            ButtonClose.Location = new Point(1040, 665);
+            ButtonClose.Size = new Size(120, 40);
+            ButtonClose.Click += (_, _) => Close();
+
+            Controls.AddRange(new Control[] { LabelClasses, ListBoxClasses, ButtonClose, ButtonClassCount, ButtonReports, ButtonTeachers, ButtonRooms });
+            Load += (_, _) =>
+            {
+                FillRooms(0);
+                ReloadClasses(0);
+            };
         }
 
         /// <summary>Selects the class and lists its teachers.</summary>
@@ -191,11 +282,87 @@ namespace PrineZo
                 return;
             }
             LabelNote.Text = string.Empty;
-            int newId = new SundaySchoolClassesDatabase().AddSundaySchoolClass(new SundaySchoolClassesDatabase.SundaySchoolClass { ClassName = name });
+            // The add refuses a name already in use; the description, ages, room link and Active
+            // are then stored on the new row.
+            SundaySchoolClassesDatabase.SundaySchoolClass added = ReadForm(new SundaySchoolClassesDatabase.SundaySchoolClass());
+            int newId = new SundaySchoolClassesDatabase().AddSundaySchoolClass(added);
             if (newId > 0)
             {
-                TextBoxClassName.Clear();
+                added.ID = newId;
+                PrineZoDatabase.Instance.UpdateSundaySchoolClass(added);
                 ReloadClasses(newId);
+            }
+        }
+
+        private void UpdateClass()
+        {
+            if (!(ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current))
+            {
+                LabelNote.Text = Strings.Get("ClassMap_NeedClass");
+                return;
+            }
+            string name = TextBoxClassName.Text.Trim();
+            if (name.Length == 0)
+            {
+                LabelNote.Text = Strings.Get("TeamSetup_NameRequired_Text");
+                return;
+            }
+            // A new name must differ from every other class's, whatever its capitalization.
+            if (!string.Equals(name, current.ClassName, StringComparison.OrdinalIgnoreCase) && new SundaySchoolClassesDatabase().DoesClassExist(name))
+            {
+                OwnedDialog.ShowMessage($"A class named '{name}' already exists.", "Duplicate Class", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            PrineZoDatabase.Instance.UpdateSundaySchoolClass(ReadForm(current));
+            ReloadClasses(current.ID);
+        }
+
+        private void DeleteClass()
+        {
+            if (!(ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current))
+            {
+                LabelNote.Text = Strings.Get("ClassMap_NeedClass");
+                return;
+            }
+            // Its teachers, enrollment, attendance and class counts go with it.
+            if (PrineZoMain.Instance.PromptForResponse(Text, DeleteConfirmText.Ask(current.ClassName, Strings.Get("Delete_NoteCannotUndo")), "Yes", false, "", "No") != "Yes")
+            {
+                return;
+            }
+            PrineZoDatabase.Instance.DeleteSundaySchoolClass(current.ID);
+            ReloadClasses(0);
+        }
+
+        /// <summary>The fields as a class row; what the screen does not show (grades, schedule) is kept.</summary>
+        private SundaySchoolClassesDatabase.SundaySchoolClass ReadForm(SundaySchoolClassesDatabase.SundaySchoolClass row)
+        {
+            row.ClassName = TextBoxClassName.Text.Trim();
+            row.BuildingName = TextBoxBuilding.Text.Trim();
+            row.RoomNumber = TextBoxRoom.Text.Trim();
+            row.Description = TextBoxDescription.Text.Trim();
+            // A blank age is not used.
+            row.AgeMin = int.TryParse(TextBoxAgeMin.Text.Trim(), out int ageMin) ? ageMin : null;
+            row.AgeMax = int.TryParse(TextBoxAgeMax.Text.Trim(), out int ageMax) ? ageMax : null;
+            row.IsActive = CheckBoxClassActive.Checked;
+            row.FacilityRoomId = ComboBoxLinkedRoom.SelectedItem is SundaySchoolRoomPick room && room.RoomId > 0 ? room.RoomId : null;
+            return row;
+        }
+
+        /// <summary>"(No linked room)" and the active Facilities rooms.</summary>
+        private void FillRooms(int selectRoomId)
+        {
+            ComboBoxLinkedRoom.Items.Clear();
+            ComboBoxLinkedRoom.Items.Add(new SundaySchoolRoomPick());
+            foreach (SundaySchoolRoomPick room in PrineZoDatabase.Instance.ListActiveSundaySchoolRooms()) ComboBoxLinkedRoom.Items.Add(room);
+            SelectRoom(selectRoomId);
+        }
+
+        private void SelectRoom(int roomId)
+        {
+            ComboBoxLinkedRoom.SelectedIndex = 0;
+            for (int i = 0; i < ComboBoxLinkedRoom.Items.Count; i++)
+            {
+                if (((SundaySchoolRoomPick)ComboBoxLinkedRoom.Items[i]).RoomId == roomId) ComboBoxLinkedRoom.SelectedIndex = i;
             }
         }
 
@@ -206,18 +373,69 @@ namespace PrineZo
                 LabelNote.Text = Strings.Get("ClassMap_NeedClass");
                 return;
             }
-            // A class's teachers are people, so a teacher typed in without being picked from People
-            // cannot be added.
-            if (!(ComboBoxTeacher.SelectedItem is FormChildCheckIn.Teacher teacher) || teacher.PersonId <= 0)
+            // A class's teachers are people, so a teacher must be found in People and picked.
+            if (!(ComboBoxTeacher.SelectedItem is SundaySchoolPersonPick person))
             {
                 LabelNote.Text = Strings.Get("SundaySchoolClass_NeedTeacherPerson");
                 return;
             }
             LabelNote.Text = string.Empty;
-            if (new SundaySchoolTeachersDatabase().AssignTeacherToClass(current.ID, teacher.PersonId) > 0)
+            if (PrineZoDatabase.Instance.SetSundaySchoolTeacher(current.ID, person.PersonId, ComboBoxTeacherRole.SelectedItem as string))
             {
                 ShowTeachers();
             }
+        }
+
+        private void Enroll(System.Collections.Generic.IEnumerable<SundaySchoolPersonPick> people)
+        {
+            if (!(ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current))
+            {
+                LabelNote.Text = Strings.Get("ClassMap_NeedClass");
+                return;
+            }
+            foreach (SundaySchoolPersonPick person in people) PrineZoDatabase.Instance.EnrollSundaySchoolPerson(current.ID, person.PersonId);
+            ShowMembers();
+        }
+
+        private void PrintRoster()
+        {
+            if (!(ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current))
+            {
+                LabelNote.Text = Strings.Get("ClassMap_NeedClass");
+                return;
+            }
+            byte[] pdf = SundaySchoolReports.BuildRosterPdf(new SundaySchoolRosterDocument
+            {
+                ClassName = current.ClassName,
+                Location = FormSundaySchoolAttendance.LocationOf(current),
+                Description = current.Description ?? string.Empty,
+                AgeRange = ClassAgeGradeText.Line(current.AgeMin, current.AgeMax, current.GradeMin, current.GradeMax),
+                Teachers = FormSundaySchoolAttendance.TeacherLines(current.ID),
+                Members = PrineZoDatabase.Instance.ListActiveSundaySchoolMembers(current.ID).ConvertAll(member => new SundaySchoolReportLine
+                {
+                    Name = member.ToString(),
+                    Detail = SundaySchoolNames.RosterAgeText(member.BirthDate),
+                    Phone = member.CellPhone,
+                    Email = member.Email
+                })
+            });
+            SundaySchoolPrint.Offer(this, pdf, "Sunday School Roster", "SundaySchoolRoster.pdf");
+        }
+
+        private static void Fill<T>(ComboBox box, System.Collections.Generic.List<T> items)
+        {
+            box.Items.Clear();
+            foreach (T item in items) box.Items.Add(item);
+            if (box.Items.Count > 0) box.SelectedIndex = 0;
+        }
+
+        internal static T Put<T>(Control parent, T control, string name, string text, int x, int y, int width, int height = 28) where T : Control
+        {
+            control.Name = name;
+            control.Text = text;
+            control.SetBounds(x, y, width, height);
+            parent.Controls.Add(control);
+            return control;
         }
 
         private void ReloadClasses(int selectClassId)
@@ -239,22 +457,49 @@ namespace PrineZo
             {
                 ListBoxClasses.EndUpdate();
             }
+            ShowClass();
+        }
+
+        /// <summary>The chosen class's fields, teachers and members; all blank when none is chosen.</summary>
+        private void ShowClass()
+        {
+            LabelNote.Text = string.Empty;
+            SundaySchoolClassesDatabase.SundaySchoolClass current = ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass selected ? selected : new SundaySchoolClassesDatabase.SundaySchoolClass();
+            TextBoxClassName.Text = current.ClassName ?? string.Empty;
+            TextBoxBuilding.Text = current.BuildingName ?? string.Empty;
+            TextBoxRoom.Text = current.RoomNumber ?? string.Empty;
+            TextBoxDescription.Text = current.Description ?? string.Empty;
+            TextBoxAgeMin.Text = current.AgeMin?.ToString() ?? string.Empty;
+            TextBoxAgeMax.Text = current.AgeMax?.ToString() ?? string.Empty;
+            CheckBoxClassActive.Checked = current.IsActive;
+            SelectRoom(current.FacilityRoomId ?? 0);
             ShowTeachers();
+            ShowMembers();
         }
 
         private void ShowTeachers()
         {
             ListBoxTeachers.Items.Clear();
-            _listedTeacherIds.Clear();
             if (!(ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass selected))
             {
                 return;
             }
-            foreach ((PeopleDatabase.Person person, string role) in new SundaySchoolTeachersDatabase().GetTeachersForClass(selected.ID))
+            foreach (SundaySchoolTeacherPick teacher in PrineZoDatabase.Instance.ListSundaySchoolTeachers(selected.ID)) ListBoxTeachers.Items.Add(teacher);
+        }
+
+        /// <summary>Active members, each with the Sundays they were marked present in this class.</summary>
+        private void ShowMembers()
+        {
+            ListBoxMembers.Items.Clear();
+            _listedMemberIds.Clear();
+            if (!(ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass selected))
             {
-                string name = (person.FirstName + " " + person.LastName).Trim();
-                ListBoxTeachers.Items.Add(string.IsNullOrWhiteSpace(role) ? name : name + " (" + role.Trim() + ")");
-                _listedTeacherIds.Add(person.PersonId);
+                return;
+            }
+            foreach (SundaySchoolMemberPick member in PrineZoDatabase.Instance.ListActiveSundaySchoolMembers(selected.ID))
+            {
+                ListBoxMembers.Items.Add(member + " (" + Strings.Gen_Pdf_Present + " " + PrineZoDatabase.Instance.CountPresentSundaySchoolAttendance(member.PersonId, selected.ID) + ")");
+                _listedMemberIds.Add(member.PersonId);
             }
         }
     }

@@ -6,9 +6,9 @@ using System.Windows.Forms;
 namespace PrineZo
 {
     /// <summary>
-    /// Marks a Sunday School visitor present today: search the directory and add the person
-    /// found, or type a new visitor's name and phone to create them. Each add writes one visitor
-    /// attendance row for today.
+    /// Marks a visitor present on one class's roll for one Sunday: search the directory and add the
+    /// person found, or type a new visitor's name and phone to create them in the Guests family.
+    /// Each add writes one visitor row on that Sunday's roll; it does not enroll anyone.
     /// </summary>
     public sealed class FormSundaySchoolVisitor : Form
     {
@@ -24,9 +24,18 @@ namespace PrineZo
         private readonly Button ButtonVisitorClose = new Button();
         private readonly Label LabelStatus = new Label();
         private readonly List<PeopleDatabase.Person> _found = new List<PeopleDatabase.Person>();
+        private readonly int _classId;
+        private readonly DateTime _sessionDate;
 
         public FormSundaySchoolVisitor()
+            : this(0, DateTime.Today)
         {
+        }
+
+        public FormSundaySchoolVisitor(int classId, DateTime sessionDate)
+        {
+            _classId = classId;
+            _sessionDate = sessionDate.Date;
             Name = "FormSundaySchoolVisitor";
             Text = Strings.Get("SundaySchoolVisitor_Form_Text");
             StartPosition = FormStartPosition.CenterScreen;
@@ -36,7 +45,7 @@ namespace PrineZo
             AddLabel("LabelPageTitle", "SundaySchoolVisitor_LabelPageTitle_Text", 20, 12, 860);
             AddLabel("LabelSearch", "SundaySchoolVisitor_LabelSearch_Text", 20, 56, 420);
             Place(TextBoxSearch, "TextBoxSearch", 20, 88, 300);
-            PlaceButton(ButtonSearch, "ButtonSearch", "SundaySchoolVisitor_ButtonSearch_Text", 330, 84, 130, (_, _) => Search());
+            PlaceButton(ButtonSearch, "ButtonSearch", "SundaySchoolVisitor_ButtonSearch_Text", 330, 84, 130, (_, _) => Search(TextBoxSearch.Text));
             ListBoxPeople.Name = "ListBoxPeople";
             ListBoxPeople.SetBounds(20, 130, 440, 330);
             Controls.Add(ListBoxPeople);
@@ -55,10 +64,21 @@ namespace PrineZo
             LabelStatus.SetBounds(20, 520, 600, 60);
             Controls.Add(LabelStatus);
             PlaceButton(ButtonVisitorHelp, "ButtonVisitorHelp", "SundaySchoolVisitor_ButtonVisitorHelp_Text", 630, 530, 120, (_, _) =>
-                PrineZo.HelpForms.FormGeneralHelp.Show(this, Text, Strings.Get("SundaySchoolVisitor_Help"), "Sunday School", null, null));
+            {
+                using var help = new PrineZo.HelpForms.FormSundaySchoolHelp(PrineZo.HelpForms.FormSundaySchoolHelp.VisitorHelpText);
+                OwnedDialog.Show(this, help);
+            });
             ButtonVisitorHelp.AccessibleName = Strings.Get("SundaySchoolVisitor_ButtonVisitorHelp_AccessibleName");
             PlaceButton(ButtonVisitorClose, "ButtonVisitorClose", "SundaySchoolVisitor_ButtonVisitorClose_Text", 760, 530, 120, (_, _) => Close());
             AcceptButton = ButtonSearch;
+            // Two letters in Search, or in the first or last name box, fill the result list.
+            foreach (TextBox box in new[] { TextBoxSearch, TextBoxFirstName, TextBoxLastName })
+            {
+                box.TextChanged += (_, _) =>
+                {
+                    if (box.Text.Trim().Length >= 2) Search(box.Text);
+                };
+            }
         }
 
         private void AddLabel(string name, string key, int x, int y, int width)
@@ -82,11 +102,11 @@ namespace PrineZo
             Controls.Add(button);
         }
 
-        private void Search()
+        private void Search(string text)
         {
             _found.Clear();
             ListBoxPeople.Items.Clear();
-            string term = TextBoxSearch.Text.Trim();
+            string term = text.Trim();
             if (term.Length == 0)
             {
                 return;
@@ -118,20 +138,8 @@ namespace PrineZo
                 TextBoxFirstName.Focus();
                 return;
             }
-            int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = last.Length > 0 ? last : first }, out _);
-            int personId = familyId <= 0 ? 0 : PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person
-            {
-                FamilyId = familyId,
-                FirstName = first,
-                MiddleName = string.Empty,
-                LastName = last,
-                PreferredName = first,
-                Gender = string.Empty,
-                MaritalStatus = string.Empty,
-                Email = string.Empty,
-                CellPhone = TextBoxPhone.Text.Trim(),
-                Comments = string.Empty,
-            }, out List<PeopleDatabase.Person> _, forceNew: true, allowBlankLast: true);
+            // The new person is stored in the Guests family.
+            int personId = PrineZoDatabase.Instance.CreateSundaySchoolGuest(first, last, TextBoxPhone.Text.Trim());
             if (personId <= 0)
             {
                 LabelStatus.Text = Strings.Get("Visitor_NotSaved");
@@ -149,14 +157,8 @@ namespace PrineZo
             {
                 return;
             }
-            int id = new VisitorAttendanceDatabase().RecordVisitorAttendance(new VisitorAttendanceDatabase.VisitorAttendance
-            {
-                VisitorPersonId = personId,
-                AttendanceDate = DateTime.Today,
-                Comments = string.Empty,
-                CreatedAt = DateTime.Now
-            });
-            LabelStatus.Text = id > 0 ? name : Strings.Get("Visitor_NotSaved");
+            bool saved = PrineZoDatabase.Instance.AddSundaySchoolVisitor(_classId, _sessionDate, personId);
+            LabelStatus.Text = saved ? name : Strings.Get("Visitor_NotSaved");
         }
     }
 }
