@@ -353,4 +353,97 @@ public class ChildrenTests
         Assert.True(listed.Active);
         Assert.False(listed.Answered);
     }
+
+    // --- Sunday School: the class screen and the attendance roll ----------------------------------
+
+    [Fact]
+    public void A_sunday_school_roll_with_a_visitor_saved_from_the_attendance_window_is_what_the_reports_read()
+    {
+        using var scope = ScratchDatabase("prinezo_children_ss_roll_tests");
+        var db = PrineZoDatabase.Instance;
+        int classId = db.AddSundaySchoolClass(new SundaySchoolClassesDatabase.SundaySchoolClass { ClassName = "Juniors" });
+        int ann = db.CreateSundaySchoolGuest("Ann", "Zedroll", ""), ben = db.CreateSundaySchoolGuest("Ben", "Zedroll", "");
+        Assert.True(db.EnrollSundaySchoolPerson(classId, ann) && db.EnrollSundaySchoolPerson(classId, ben));
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        DateTime sunday = WorshipServiceHeadcountRules.PreviousSunday(DateTime.Today);
+        using var roll = new FormSundaySchoolAttendance(classId);
+        List<PrineZo.CustomControls.SundaySchoolAttendanceRollRow> Rows() =>
+            roll.Controls.Find("PanelRoll", false).Single().Controls.Cast<PrineZo.CustomControls.SundaySchoolAttendanceRollRow>().ToList();
+        // A Sunday not saved yet starts everyone Absent; Ann is marked Present.
+        Assert.Equal(new[] { false, false }, Rows().Select(row => row.Present));
+        typeof(PrineZo.CustomControls.SundaySchoolAttendanceRollRow).GetMethod("ButtonPresent_Click", flags)!.Invoke(Rows()[0], new object?[] { null, EventArgs.Empty });
+
+        // A new visitor from the visitor window joins this Sunday's class roll, present; Ann's mark not saved yet stays.
+        using (var visitor = new FormSundaySchoolVisitor(classId, sunday))
+        {
+            ((TextBox)visitor.Controls.Find("TextBoxFirstName", false).Single()).Text = "Vic";
+            ((TextBox)visitor.Controls.Find("TextBoxLastName", false).Single()).Text = "Zedroll";
+            typeof(FormSundaySchoolVisitor).GetMethod("CreateVisitor", flags)!.Invoke(visitor, null);
+        }
+        typeof(FormSundaySchoolAttendance).GetMethod("LoadRoll", flags)!.Invoke(roll, new object[] { true });
+        Assert.Equal(new[] { true, false, true }, Rows().Select(row => row.Present));
+        Assert.True(Rows()[2].IsVisitor);
+
+        // Save's "saved" notice is answered as a user would, by closing it.
+        using var answer = AnswerNotices();
+        typeof(FormSundaySchoolAttendance).GetMethod("Save", flags)!.Invoke(roll, null);
+        var people = new List<SundaySchoolRangePerson>();
+        var sessions = new List<SundaySchoolRangeSession>();
+        db.LoadSundaySchoolRangeReport(classId, sunday, sunday, people, sessions);
+        Assert.Equal(2, Assert.Single(sessions).PresentCount);
+        Assert.Equal(ben, Assert.Single(db.ListSundaySchoolAbsentees(classId, 1, 4)).PersonId);
+
+        // Ending Ann's enrollment takes her off the next roll and keeps the Sunday she was present.
+        Assert.True(db.EndSundaySchoolEnrollment(classId, ann));
+        Assert.Equal(ben, Assert.Single(db.ListActiveSundaySchoolMembers(classId)).PersonId);
+        Assert.Equal(1, db.CountPresentSundaySchoolAttendance(ann, classId));
+    }
+
+    // Closes each notice (FormPromptResponse) shortly after it opens.
+    private static System.Windows.Forms.Timer AnswerNotices()
+    {
+        var answer = new System.Windows.Forms.Timer { Interval = 200 };
+        answer.Tick += (_, _) =>
+        {
+            foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                if (open is FormPromptResponse) open.Close();
+        };
+        answer.Start();
+        return answer;
+    }
+
+    [Fact]
+    public void The_sunday_school_class_screen_stores_the_linked_room_ages_and_Active_and_a_teacher_as_Assistant()
+    {
+        using var scope = ScratchDatabase("prinezo_children_ss_class_tests");
+        using var answer = AnswerNotices();
+        var facilities = new FacilitiesDatabase();
+        int roomId = facilities.AddRoomToFacility(facilities.AddFacility(new FacilitiesDatabase.Facility { FacilityName = "Education Wing" }),
+            new FacilitiesDatabase.FacilityRoom { RoomName = "Juniors Room", RoomNumber = "107" });
+        int classId = PrineZoDatabase.Instance.AddSundaySchoolClass(new SundaySchoolClassesDatabase.SundaySchoolClass { ClassName = "Juniors" });
+        int tess = PrineZoDatabase.Instance.CreateSundaySchoolGuest("Tess", "Zedclass", "");
+        FormSundaySchoolClass screen = FormSundaySchoolClass.Instance;
+        screen.Show();
+        screen.ShowTeachersForClass(classId);
+        T Find<T>(string name) where T : Control => (T)screen.Controls.Find(name, true).Single();
+
+        // Picking the linked room fills Building and Room; a blank oldest age is not used.
+        ComboBox rooms = Find<ComboBox>("ComboBoxLinkedRoom");
+        rooms.SelectedIndex = 1;
+        typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(rooms, new object[] { EventArgs.Empty });
+        Find<TextBox>("TextBoxAgeMin").Text = "6";
+        Find<CheckBox>("CheckBoxClassActive").Checked = false;
+        Find<Button>("ButtonUpdate").PerformClick();
+        var saved = new SundaySchoolClassesDatabase().GetAllSundaySchoolClasses().Single();
+        Assert.Equal((roomId, "Education Wing", "107", 6, (int?)null, false), (saved.FacilityRoomId!.Value, saved.BuildingName, saved.RoomNumber, saved.AgeMin!.Value, saved.AgeMax, saved.IsActive));
+
+        // A teacher is searched in People and added in the role chosen.
+        Find<TextBox>("TextBoxTeacherSearch").Text = "Tess";
+        Find<Button>("ButtonTeacherSearch").PerformClick();
+        Find<ComboBox>("ComboBoxTeacherRole").SelectedItem = "Assistant";
+        Find<Button>("ButtonTeacherAdd").PerformClick();
+        SundaySchoolTeacherPick teacher = Assert.Single(PrineZoDatabase.Instance.ListSundaySchoolTeachers(classId));
+        Assert.Equal((tess, "Assistant"), (teacher.PersonId, teacher.Role));
+        screen.Dispose();
+    }
 }
