@@ -183,8 +183,9 @@ namespace PrineZo
             Put(this, new Button(), "ButtonRoster", Strings.SundaySchoolClass_ButtonRoster_Text, 435, 455, 130, 40).Click += (_, _) => PrintRoster();
             Put(this, new Button(), "ButtonPrayerRequests", Strings.SundaySchoolClass_LabelPrayerRequestSelect_Text, 575, 455, 140, 40).Click += (_, _) =>
             {
-                int classId = ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass current ? current.ID : 0;
-                FormClassGroupPrayer.ShowForClass(this, classId, TextBoxClassName.Text.Trim());
+                // With no class chosen the prayer window says to choose one.
+                SundaySchoolClassesDatabase.SundaySchoolClass current = ListBoxClasses.SelectedItem is SundaySchoolClassesDatabase.SundaySchoolClass selected ? selected : new SundaySchoolClassesDatabase.SundaySchoolClass();
+                FormClassGroupPrayer.ShowForClass(this, current.ID, current.ClassName);
             };
             ButtonClassPage.Name = "ButtonClassPage";
             ButtonClassPage.Text = Strings.Get("ClassPage_Form_Text");
