@@ -359,7 +359,7 @@ public class ChildrenTests
     [Fact]
     public void A_sunday_school_roll_with_a_visitor_saved_from_the_attendance_window_is_what_the_reports_read()
     {
-        using var scope = ScratchDatabase("prinezo_children_ss_roll_tests");
+        using var scope = SundaySchoolScratch("prinezo_children_ss_roll_tests");
         var db = PrineZoDatabase.Instance;
         int classId = db.AddSundaySchoolClass(new SundaySchoolClassesDatabase.SundaySchoolClass { ClassName = "Juniors" });
         int ann = db.CreateSundaySchoolGuest("Ann", "Zedroll", ""), ben = db.CreateSundaySchoolGuest("Ben", "Zedroll", "");
@@ -399,6 +399,18 @@ public class ChildrenTests
         Assert.Equal(1, db.CountPresentSundaySchoolAttendance(ann, classId));
     }
 
+    // The roster tables are made once per database object, so a scratch database needs them made
+    // again, and the next database after it too.
+    private static IDisposable SundaySchoolScratch(string name)
+    {
+        var ready = typeof(PrineZoDatabase).GetField("_sundaySchoolRosterReady", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
+        ready.SetValue(PrineZoDatabase.Instance, false);
+        IDisposable scope = ScratchDatabase(name);
+        var leave = new System.ComponentModel.Component();
+        leave.Disposed += (_, _) => { scope.Dispose(); ready.SetValue(PrineZoDatabase.Instance, false); };
+        return leave;
+    }
+
     // Closes each notice (FormPromptResponse) shortly after it opens.
     private static System.Windows.Forms.Timer AnswerNotices()
     {
@@ -415,7 +427,7 @@ public class ChildrenTests
     [Fact]
     public void The_sunday_school_class_screen_stores_the_linked_room_ages_and_Active_and_a_teacher_as_Assistant()
     {
-        using var scope = ScratchDatabase("prinezo_children_ss_class_tests");
+        using var scope = SundaySchoolScratch("prinezo_children_ss_class_tests");
         using var answer = AnswerNotices();
         var facilities = new FacilitiesDatabase();
         int roomId = facilities.AddRoomToFacility(facilities.AddFacility(new FacilitiesDatabase.Facility { FacilityName = "Education Wing" }),
