@@ -85,7 +85,7 @@ namespace PrineZo
                 var text = LineText(kind, card, church);
                 if (text.Length == 0) continue;
                 using var font = new Font("Segoe UI", PointsFor(kind, fit), kind == ConnectTextKind.Title ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Point);
-                y += g.MeasureString(text, font, new SizeF(width, 100f)).Height + Gap;
+                y += PrintableCardCatalog.TextInches(g, text, font, new RectangleF(0, 0, width, 100f)).Height + Gap;
             }
             return y;
         }
@@ -140,8 +140,8 @@ namespace PrineZo
                 var text = LineText(kind, card, church);
                 if (text.Length == 0) continue;
                 using var font = new Font("Segoe UI", PointsFor(kind, fit), kind == ConnectTextKind.Title ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Point);
-                var h = g.MeasureString(text, font, new SizeF(width, 100f)).Height;
-                g.DrawString(text, font, Brushes.Black, new RectangleF(Pad, y, width, h + 0.02f), format);
+                var h = PrintableCardCatalog.TextInches(g, text, font, new RectangleF(0, 0, width, 100f)).Height;
+                PrintableCardCatalog.TextInches(g, text, font, new RectangleF(Pad, y, width, h + 0.02f), Brushes.Black, format);
                 y += h + Gap;
             }
         }

@@ -1051,14 +1051,29 @@ namespace PrineZo
             if (string.IsNullOrWhiteSpace(text)) return 0;
             // Height is measured at the given width with up to 40 inches of room; 0.04 is added as
             // spacing after the block.
-            return g.MeasureString(text, font, new SizeF(Math.Max(0.2f, width), 40f)).Height + 0.04f;
+            return TextInches(g, text, font, new RectangleF(0, 0, Math.Max(0.2f, width), 40f)).Height + 0.04f;
+        }
+
+        // Text is measured and drawn in pixels with a pixel-sized font, the box given in inches:
+        // Mono's libgdiplus lays text out in pixels whatever the page unit and sizes point fonts at
+        // 96 dpi, so in inches a title wrapped one letter a line in the corner. A brush draws it.
+        internal static SizeF TextInches(Graphics g, string text, Font font, RectangleF box, Brush? brush = null, StringFormat? format = null)
+        {
+            var unit = g.PageUnit;
+            g.PageUnit = GraphicsUnit.Pixel;
+            float dx = g.DpiX, dy = g.DpiY;
+            using var pixels = new Font(font.FontFamily, font.SizeInPoints * dy / 72f, font.Style, GraphicsUnit.Pixel);
+            var size = g.MeasureString(text, pixels, new SizeF(box.Width * dx, box.Height * dy));
+            if (brush != null) g.DrawString(text, pixels, brush, new RectangleF(box.X * dx, box.Y * dy, box.Width * dx, box.Height * dy), format);
+            g.PageUnit = unit;
+            return new SizeF(size.Width / dx, size.Height / dy);
         }
 
         private static float DrawBlock(Graphics g, string text, Font font, Brush brush, float x, float y, float width)
         {
             if (string.IsNullOrWhiteSpace(text)) return y;
             var height = Block(g, text, font, width);
-            g.DrawString(text, font, brush, new RectangleF(x, y, width, Math.Max(0.12f, height)));
+            TextInches(g, text, font, new RectangleF(x, y, width, Math.Max(0.12f, height)), brush);
             return y + height;
         }
 
@@ -1069,7 +1084,7 @@ namespace PrineZo
             // An empty footer, or one that would start at or below the bottom pad, is not drawn.
             if (text.Length == 0 || y >= bottom) return;
             var height = FooterHeight(g, text, font, width);
-            g.DrawString(text, font, brush, new RectangleF(x, y, width, height + 0.02f));
+            TextInches(g, text, font, new RectangleF(x, y, width, height + 0.02f), brush);
         }
 
         private static string ClassicName(PrintableCard card, MinistryCardIdentity church) =>
@@ -1170,7 +1185,7 @@ namespace PrineZo
         private static float FooterHeight(Graphics g, string text, Font font, float width)
         {
             if (text.Length == 0) return 0;
-            return g.MeasureString(text, font, new SizeF(Math.Max(0.2f, width), 40f)).Height;
+            return TextInches(g, text, font, new RectangleF(0, 0, Math.Max(0.2f, width), 40f)).Height;
         }
 
         private static int Along(double area, double size)
