@@ -691,14 +691,14 @@ namespace PrineZo
 
         public static void PaintPrintedSheet(Graphics graphics, PageSettings settings, Bitmap page)
         {
-            // The printer graphics is reset and scaled to inches (a printer's Display unit is a
-            // hundredth of an inch), so the slice's destination, which is in inches, lands at true
-            // size. Mono's printer surface drops an image drawn with PageUnit Inch, so the scale is
-            // a transform.
+            // The printer graphics is reset and scaled from points to inches, so the slice's
+            // destination, which is in inches, lands at true size. Mono's printer surface drops an
+            // image drawn with PageUnit Inch and takes its Display unit as a point, not a hundredth
+            // of an inch, so the unit is Point and the scale is a transform.
             graphics.ResetTransform();
-            graphics.PageUnit = GraphicsUnit.Display;
+            graphics.PageUnit = GraphicsUnit.Point;
             graphics.PageScale = 1f;
-            graphics.ScaleTransform(100f, 100f);
+            graphics.ScaleTransform(72f, 72f);
             graphics.ResetClip();
 
             // If the bitmap has no usable resolution, dpi is worked out from its pixel size over
