@@ -529,6 +529,16 @@ public class MoneyTests
         Assert.Equal(2, PrintableCardCatalog.SheetCount(new[] { (visitor, 3), (building, 2) }));
         Assert.Equal(0, PrintableCardCatalog.SheetCount(new[] { (visitor, 0) }));
     }
+
+    [Fact]
+    public void A_card_face_draws_its_title_across_the_card_not_one_letter_a_line_in_its_corner()
+    {
+        PrintableCard visitor = PrintableCardCatalog.Create("visitor");   // 3 × 5 and no QR link: only text is drawn
+        using (System.Drawing.Bitmap face = PrintableCardCatalog.DrawCard(visitor, new MinistryCardIdentity(), 96))
+        {
+            Assert.Contains(Enumerable.Range(face.Width / 2, face.Width / 2), x => Enumerable.Range(0, face.Height).Any(y => face.GetPixel(x, y).R < 128));
+        }
+    }
 }
 
 // A scratch MariaDB database on this machine (root over the local socket), made empty for one test,
