@@ -406,6 +406,8 @@ public class ChildrenTests
         var ready = typeof(PrineZoDatabase).GetField("_sundaySchoolRosterReady", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
         ready.SetValue(PrineZoDatabase.Instance, false);
         IDisposable scope = ScratchDatabase(name);
+        // The class screen reads households and people, which start-up makes.
+        ChurchDatabaseBootstrap.ApplyStartupSchema();
         var leave = new System.ComponentModel.Component();
         leave.Disposed += (_, _) => { scope.Dispose(); ready.SetValue(PrineZoDatabase.Instance, false); };
         return leave;
