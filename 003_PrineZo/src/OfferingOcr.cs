@@ -37,6 +37,11 @@ public static class OfferingOcr
         @"\$\s*\d{1,3}(?:,\d{3})*(?:\.\d{2})?(?!\d)|\$\s*\d+(?:\.\d{2})?(?!\d)|(?<![\d.,])\d{1,3}(?:,\d{3})*\.\d{2}(?!\d)|(?<![\d.,])\d+\.\d{2}(?!\d)",
         System.Text.RegularExpressions.RegexOptions.CultureInvariant);
 
+    // A check number ends its line, alone or after "No." or "#".
+    private static readonly System.Text.RegularExpressions.Regex CheckNumberRegex = new(
+        @"(?:\bNo\.?|#|^)[ \t]*(\d{3,6})[ \t]*$",
+        System.Text.RegularExpressions.RegexOptions.CultureInvariant | System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Multiline);
+
     /// <summary>
     /// A positive dollar amount with at most two decimals: "25", "25.00", "$1,234.56". Blank,
     /// zero, negative or other text is refused.
@@ -68,7 +73,8 @@ public static class OfferingOcr
 
     /// <summary>
     /// Suggests the gift amount in recognized text: the first figure written with a dollar sign,
-    /// else the first figure with cents. Nothing is suggested when no figure is found.
+    /// else the first figure with cents. Nothing is suggested when no figure is found. The check number
+    /// is the first line-ending number after "No.", "#" or alone; each line without figures may be a name.
     /// </summary>
     public static OfferingOcrResult InterpretRecognizedText(string? text)
     {
@@ -93,11 +99,14 @@ public static class OfferingOcr
         }
 
         decimal? suggested = withSign ?? withCents;
+        System.Text.RegularExpressions.Match number = CheckNumberRegex.Match(raw);
         return new OfferingOcrResult
         {
             Read = raw.Trim().Length > 0,
             RawText = raw,
             SuggestedAmount = suggested,
+            SuggestedCheckNumber = number.Success ? number.Groups[1].Value : string.Empty,
+            SuggestedNames = raw.Split('\n').Select(line => line.Trim()).Where(line => line.Length > 0 && !line.Any(char.IsDigit)).ToList(),
         };
     }
 }

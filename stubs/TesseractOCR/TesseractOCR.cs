@@ -1,7 +1,10 @@
-// A plain stand-in of the TesseractOCR package (not served by any registry). The Tesseract native
-// engine is not available here, so making an engine fails and no text is read. Only the members this
-// program calls are here.
+// A stand-in of the TesseractOCR package (not served by any registry) that hands on to Debian's
+// Tesseract: each picture is read by the `tesseract` command (packages tesseract-ocr, tesseract-ocr-eng)
+// with the caller's data folder and page-segmentation mode. Making an engine fails when the command is
+// not installed. Only the members this program calls are here.
 using System;
+using System.IO;
+using System.Linq;
 
 namespace TesseractOCR.Enums
 {
@@ -31,11 +34,14 @@ namespace TesseractOCR.Pix
 {
     public sealed class Image : IDisposable
     {
-        private Image()
+        private Image(byte[] bytes)
         {
+            Bytes = bytes;
         }
 
-        public static Image LoadFromMemory(byte[] bytes) => new Image();
+        internal byte[] Bytes { get; }
+
+        public static Image LoadFromMemory(byte[] bytes) => new Image(bytes);
 
         public void Dispose()
         {
@@ -49,11 +55,12 @@ namespace TesseractOCR
 
     public sealed class Page : IDisposable
     {
-        private Page()
+        internal Page(string text)
         {
+            Text = text;
         }
 
-        public string Text => string.Empty;
+        public string Text { get; }
 
         public void Dispose()
         {
@@ -62,12 +69,40 @@ namespace TesseractOCR
 
     public sealed class Engine : IDisposable
     {
+        private readonly string _program;
+        private readonly string _dataPath;
+
         public Engine(string dataPath, Language language, EngineMode engineMode = EngineMode.Default)
         {
-            throw new DllNotFoundException("The Tesseract engine is not available on this machine.");
+            _program = (Environment.GetEnvironmentVariable("PATH") ?? "/usr/bin").Split(':').Select(folder => Path.Combine(folder, "tesseract")).FirstOrDefault(File.Exists)
+                ?? throw new DllNotFoundException("Tesseract is not installed (Debian packages tesseract-ocr, tesseract-ocr-eng).");
+            _dataPath = dataPath;
         }
 
-        public Page Process(Pix.Image image, PageSegMode? pageSegMode = null) => throw new InvalidOperationException("The Tesseract engine is not available on this machine.");
+        /// <summary>The picture's text as the tesseract command prints it.</summary>
+        public Page Process(Pix.Image image, PageSegMode? pageSegMode = null)
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(file, image.Bytes);
+                string arguments = "\"" + file + "\" stdout -l eng" + (pageSegMode.HasValue ? " --psm " + (int)pageSegMode.Value : string.Empty)
+                    + (string.IsNullOrEmpty(_dataPath) ? string.Empty : " --tessdata-dir \"" + _dataPath + "\"");
+                var start = new System.Diagnostics.ProcessStartInfo(_program, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+                using (var run = System.Diagnostics.Process.Start(start))
+                {
+                    var errors = run.StandardError.ReadToEndAsync();
+                    string text = run.StandardOutput.ReadToEnd();
+                    run.WaitForExit();
+                    if (run.ExitCode != 0) throw new InvalidOperationException("Tesseract could not read the picture: " + errors.Result.Trim());
+                    return new Page(text);
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
 
         public void Dispose()
         {

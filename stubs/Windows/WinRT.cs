@@ -1,7 +1,8 @@
 // A plain stand-in of the Windows Runtime (WinRT) APIs this program calls: async operations, memory
 // streams and buffers, bitmaps, OCR (Windows.Media.Ocr), face finding (Windows.Media.FaceAnalysis) and
-// PDF pages (Windows.Data.Pdf). WinRT is part of a Windows host that does not run here: OCR offers no
-// language (no engine), face finding is not supported, and PDF pages are handed on to the PdfiumViewer
+// PDF pages (Windows.Data.Pdf). WinRT is part of a Windows host that does not run here: OCR is handed on
+// to Debian's Tesseract through the TesseractOCR stand-in in stubs/TesseractOCR (no engine when it is not
+// installed), face finding is not supported, and PDF pages are handed on to the PdfiumViewer
 // replacement in stubs/PdfiumViewer. Only the members this program calls are here.
 using System;
 using System.IO;
@@ -282,15 +283,18 @@ namespace Windows.Graphics.Imaging
         public static Guid PngEncoderId { get; } = new Guid("27949969-876a-41d7-9447-568f6a35a4dc");
     }
 
-    /// <summary>Pixels held in memory (nothing on this machine reads them).</summary>
+    /// <summary>Pixels held in memory: a decoded picture keeps its pixels for the OCR engine.</summary>
     public sealed class SoftwareBitmap : IDisposable
     {
-        private SoftwareBitmap(BitmapPixelFormat format, int width, int height)
+        private SoftwareBitmap(BitmapPixelFormat format, int width, int height, System.Drawing.Bitmap picture = null)
         {
             BitmapPixelFormat = format;
             PixelWidth = width;
             PixelHeight = height;
+            Picture = picture;
         }
+
+        internal System.Drawing.Bitmap Picture { get; }
 
         public BitmapPixelFormat BitmapPixelFormat { get; }
         public int PixelWidth { get; }
@@ -299,11 +303,9 @@ namespace Windows.Graphics.Imaging
         public static SoftwareBitmap CreateCopyFromBuffer(IBuffer source, BitmapPixelFormat format, int width, int height) =>
             new SoftwareBitmap(format, width, height);
 
-        internal static SoftwareBitmap Create(BitmapPixelFormat format, int width, int height) => new SoftwareBitmap(format, width, height);
+        internal static SoftwareBitmap Create(BitmapPixelFormat format, System.Drawing.Image image) => new SoftwareBitmap(format, image.Width, image.Height, new System.Drawing.Bitmap(image));
 
-        public void Dispose()
-        {
-        }
+        public void Dispose() => Picture?.Dispose();
     }
 
     public sealed class BitmapDecoder
@@ -322,7 +324,7 @@ namespace Windows.Graphics.Imaging
             Async.From(() =>
             {
                 using (var image = System.Drawing.Image.FromStream(new MemoryStream(_bytes)))
-                    return SoftwareBitmap.Create(pixelFormat, image.Width, image.Height);
+                    return SoftwareBitmap.Create(pixelFormat, image);
             });
     }
 }
@@ -336,16 +338,33 @@ namespace Windows.Media.Ocr
         public string Text { get; internal set; } = string.Empty;
     }
 
+    /// <summary>Reads a picture's text through the TesseractOCR stand-in (Debian's Tesseract).</summary>
     public sealed class OcrEngine
     {
-        private OcrEngine()
+        private readonly TesseractOCR.Engine _engine;
+
+        private OcrEngine(TesseractOCR.Engine engine)
         {
+            _engine = engine;
         }
 
-        /// <summary>Null: no OCR language is installed on this machine.</summary>
-        public static OcrEngine TryCreateFromUserProfileLanguages() => null;
+        /// <summary>Null when Tesseract is not installed on this machine.</summary>
+        public static OcrEngine TryCreateFromUserProfileLanguages()
+        {
+            try { return new OcrEngine(new TesseractOCR.Engine(null, TesseractOCR.Enums.Language.English)); }
+            catch (DllNotFoundException) { return null; }
+        }
 
-        public IAsyncOperation<OcrResult> RecognizeAsync(SoftwareBitmap bitmap) => Async.Done(new OcrResult());
+        public IAsyncOperation<OcrResult> RecognizeAsync(SoftwareBitmap bitmap) => Async.From(() =>
+        {
+            using (var png = new MemoryStream())
+            {
+                bitmap.Picture.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                using (var image = TesseractOCR.Pix.Image.LoadFromMemory(png.ToArray()))
+                using (var page = _engine.Process(image))
+                    return new OcrResult { Text = page.Text.Trim() };
+            }
+        });
     }
 }
 

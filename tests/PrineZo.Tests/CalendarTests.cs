@@ -596,4 +596,23 @@ public class CalendarDatabaseTests
         foreach (string code in codes.Concat(new[] { "Saved", "Conflict", "RoomBlocked", "RemoveBlocked" }))
             Assert.NotEqual(code, YearPlanMessages.For(code));
     }
+
+    [Fact]
+    public void Clerk_sign_in_sheet_printed_and_scanned_gives_its_layout_code_back()
+    {
+        var people = new[] { new SignInPerson { PersonId = 1, First = "Ada", Last = "Ocrline", Voting = true } };
+        List<SignInSide> sides = ClerkRollRules.Place(people, 41, ClerkRollRules.DefaultWriteInLines);
+        ClerkRollRules.Stamp(sides, 9, 41);
+        byte[] pdf = ClerkSignInPdf.Build("Grace Church", "Business meeting", "March 1, 2026", "Hall", sides, System.Globalization.CultureInfo.InvariantCulture);
+        using var document = PdfiumViewer.PdfDocument.Load(new MemoryStream(pdf));
+        using var scan = new System.Drawing.Bitmap(document.Render(0, 120f, 120f, PdfiumViewer.PdfRenderFlags.None));
+        // Under the console runner the program's folder is the runner's: tessdata/ is beside the tests.
+        object before = AppDomain.CurrentDomain.GetData("APP_CONTEXT_BASE_DIRECTORY");
+        AppDomain.CurrentDomain.SetData("APP_CONTEXT_BASE_DIRECTORY", Path.GetDirectoryName(typeof(ClerkRollOcr).Assembly.Location) + "/");
+        string visible;
+        try { visible = ClerkRollOcr.Read(ClerkRollImage.CodePng(scan, out _)); }
+        finally { AppDomain.CurrentDomain.SetData("APP_CONTEXT_BASE_DIRECTORY", before); }
+        Assert.True(ClerkRollRules.TryMatch(visible, 41, out int layoutId, out int page, out bool front, out _), visible);
+        Assert.Equal((9, 1, true), (layoutId, page, front));
+    }
 }

@@ -539,6 +539,28 @@ public class MoneyTests
             Assert.Contains(Enumerable.Range(face.Width / 2, face.Width / 2), x => Enumerable.Range(0, face.Height).Any(y => face.GetPixel(x, y).R < 128));
         }
     }
+
+    [Fact]
+    public void A_check_picture_is_read_into_its_amount_and_check_number_the_way_check_reading_does()
+    {
+        string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ocr-check-" + Guid.NewGuid().ToString("N") + ".jpg");
+        using (var check = new System.Drawing.Bitmap(1400, 600))
+        using (var paint = System.Drawing.Graphics.FromImage(check))
+        using (var font = new System.Drawing.Font("DejaVu Sans", 28f))
+        using (var png = new System.IO.MemoryStream())
+        {
+            paint.Clear(System.Drawing.Color.White);
+            paint.DrawString("Check No. 2318", font, System.Drawing.Brushes.Black, 60, 60);
+            paint.DrawString("Pay to the order of Grace Church   $125.00", font, System.Drawing.Brushes.Black, 60, 250);
+            check.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            Assert.True(OfferingImages.TryNormalize(png.ToArray(), out byte[] jpeg, out _));
+            System.IO.File.WriteAllBytes(path, jpeg);
+        }
+        OfferingOcrResult read = OfferingOcr.InterpretRecognizedText(AnnouncementSlideOcr.ReadFileAsync(path).GetAwaiter().GetResult());
+        System.IO.File.Delete(path);
+        Assert.Equal(125.00m, read.SuggestedAmount);
+        Assert.Equal("2318", read.SuggestedCheckNumber);
+    }
 }
 
 // A scratch MariaDB database on this machine (root over the local socket), made empty for one test,
