@@ -265,6 +265,15 @@ namespace PrineZo
             WorshipChrome.Place(bar, help, close);
             _save.Location = new Point(Math.Max(0, help.Left - 12 - _save.Width), help.Top);
             help.Anchor = AnchorStyles.Top | AnchorStyles.Left; close.Anchor = AnchorStyles.Top | AnchorStyles.Left; _save.Anchor = AnchorStyles.Top | AnchorStyles.Left;
+            // A window the working area cuts narrower lays its title, buttons and body out to the
+            // width it has.
+            Resize += delegate
+            {
+                _header.Controls["LabelTitle"].Width = Math.Max(200, ClientSize.Width - 280);
+                WorshipChrome.Place(bar, help, close);
+                _save.Location = new Point(Math.Max(0, help.Left - 12 - _save.Width), help.Top);
+                QueueSeatFooter();
+            };
 
             // Scrolls only when the screen's working area cuts the window shorter than its fields.
             _body = new Panel { Name = "PanelSongBody", Dock = DockStyle.Fill, AutoScroll = true, BackColor = UI.RockTheme.Page };
@@ -418,6 +427,8 @@ namespace PrineZo
             }
             body.Controls.Add(_lyricsHeading);
             _sections = new SongLyricEditorPanel();
+            // Only the panel's height is a floor; its width follows the window's.
+            _sections.MinimumSize = new Size(0, _sections.MinimumSize.Height);
             _sections.PreviewChanged += delegate { _look.RefreshSample(); };
             _sections.Notice += (_, text) => _status.Text = text;
             body.Controls.Add(_sections);
@@ -688,9 +699,11 @@ namespace PrineZo
                 int delta = want - clientH;
                 // The window grows or shrinks so that the status line just fits. Differences of 2
                 // px or less are ignored so the layout does not jitter, the height never goes
-                // below 480, and nothing is resized while the body is still near zero height.
+                // below 480 nor past the working area's bottom (the body scrolls instead), and
+                // nothing is resized while the body is still near zero height.
                 if (Math.Abs(delta) > 2 && clientH > 80)
-                    ClientSize = new Size(ClientSize.Width, Math.Max(480, ClientSize.Height + delta));
+                    ClientSize = new Size(ClientSize.Width, Math.Max(480, Math.Min(ClientSize.Height + delta,
+                        Screen.FromControl(this).WorkingArea.Bottom - Top - (Height - ClientSize.Height))));
             }
             finally
             {

@@ -215,7 +215,22 @@ namespace PrineZo
                 dialog.StartPosition = FormStartPosition.CenterScreen;
                 dialog.Shown += BringForward;
             }
-            return form != null ? dialog.ShowDialog(form) : dialog.ShowDialog();
+            bool centred = form != null && dialog.StartPosition == FormStartPosition.CenterParent, ownerEnabled = form != null && form.Enabled;
+            if (centred)
+            {
+                // Centred on the owner but kept inside the working area, as Windows does; Mono
+                // would put a tall dialog's header above the screen.
+                Rectangle area = DialogScreenHost.WorkingArea(form, dialog);
+                dialog.StartPosition = FormStartPosition.Manual;
+                dialog.Location = new Point(Math.Max(area.Left, Math.Min(form.Left + (form.Width - dialog.Width) / 2, area.Right - dialog.Width)),
+                    Math.Max(area.Top, Math.Min(form.Top + (form.Height - dialog.Height) / 2, area.Bottom - dialog.Height)));
+            }
+            DialogResult result = form != null ? dialog.ShowDialog(form) : dialog.ShowDialog();
+            if (centred && !dialog.IsDisposed) dialog.StartPosition = FormStartPosition.CenterParent;
+            // Mono can leave the owner disabled once the dialog returns (a dialog closed by
+            // hiding it); Windows gives it back.
+            if (ownerEnabled && !form.IsDisposed) form.Enabled = true;
+            return result;
         }
 
         private static void ShowModeless(IWin32Window owner, Form form)

@@ -401,4 +401,18 @@ public class UiKitTests
             form.Close();
         }
     }
+
+    [Fact]
+    public void A_dialog_closed_by_hiding_it_gives_its_owner_back_and_opens_inside_the_working_area()
+    {
+        using var owner = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(100, 0), Size = new Size(400, 300) };
+        using var dialog = new Form { StartPosition = FormStartPosition.CenterParent, Size = new Size(300, 900) };
+        owner.Show();
+        // Hidden once shown, as the shared Prayer Requests window's Close hides it.
+        dialog.Shown += (_, _) => dialog.BeginInvoke(new Action(dialog.Hide));
+        OwnedDialog.ShowDialogInFront(owner, dialog);
+        Assert.True(owner.Enabled, "the owner stays disabled after its dialog returned");
+        Assert.True(dialog.Top >= Screen.FromControl(owner).WorkingArea.Top, "the dialog opened above the screen at " + dialog.Top);
+        owner.Close();
+    }
 }
