@@ -211,7 +211,8 @@ namespace PrineZo
 
             // The window is hidden, not closed, so the groups are read again each time it is shown.
             VisibleChanged += (_, _) => { if (Visible) ReloadGroupsForCapture(); };
-            // Groups made or renamed in a window opened from here show when this one is back in front.
+            // Groups made or renamed in a window opened from here show when this one is back in front,
+            // and when that window closes, as Mono may not raise Activated then.
             Activated += (_, _) => ReloadGroupsForCapture();
         }
 
@@ -227,7 +228,9 @@ namespace PrineZo
             AddCommand(button, name, textKey, (_, _) =>
             {
                 Form form = open();
-                if (form.Visible) form.Activate(); else form.Show(this);
+                if (form.Visible) { form.Activate(); return; }
+                form.FormClosed += (_, _) => { if (!IsDisposed) ReloadGroupsForCapture(); };
+                form.Show(this);
             });
         }
 

@@ -730,4 +730,29 @@ public class CommunicationDatabaseTests
             LocalScratchDatabase.DropDatabase(connection);
         }
     }
+
+    [Fact]
+    public void A_group_saved_in_Show_Groups_is_in_Group_Selection_once_that_window_closes()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_new_group_listed");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                using FormNotifications notifications = FormNotifications.Instance;
+                notifications.Show();
+                T Part<T>(string name) => (T)typeof(FormNotifications).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(notifications)!;
+                Part<System.Windows.Forms.Button>("ButtonShowGroups").PerformClick();
+                Assert.True(Forms.FormNotificationGroups.Instance.Visible);
+                NotificationsDatabase.Instance.SaveNotificationGroup(new NotificationsDatabase.NotificationGroup { GroupName = "Hg Group Test", IsActive = true });
+                Forms.FormNotificationGroups.Instance.Close();
+                Assert.Contains("Hg Group Test", Part<System.Windows.Forms.CheckedListBox>("CheckedListBoxGroups").Items.Cast<string>());
+            }
+        }
+        finally
+        {
+            LocalScratchDatabase.DropDatabase(connection);
+        }
+    }
 }

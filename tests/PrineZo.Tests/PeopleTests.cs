@@ -393,7 +393,7 @@ public class PeopleTests
             using (PrineZoDatabase.UseConnection(connection))
             {
                 ChurchDatabaseBootstrap.ApplyStartupSchema();
-                // Made as the household window makes it: a state and a home phone, no country.
+                // Made as the household window made it before it kept a country: a state and a home phone, no country.
                 int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family
                 {
                     FamilyName = "Quillfeather", Address = "88 Prairie Ln", City = "Springfield", State = "IL", Zip = "62704", HomePhone = "(217) 555-0134",
@@ -565,5 +565,31 @@ public class PeopleTests
     {
         var family = new FamilyDatabase.Family { FamilyId = 1, Address = "12 Helper Lane", ApartmentNumber = "4", City = "Springfield", State = "IL", Zip = "62701" };
         Assert.Equal("12 Helper Lane, Apt 4, Springfield, IL 62701", PersonDetailsHandoff.FormatAddress(family));
+    }
+
+    [Fact]
+    public void A_state_chosen_in_the_household_window_is_the_state_People_shows_for_that_household()
+    {
+        string connection = FreshDatabase("prinezo_test_household_state");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                using var window = new PrineZo.Forms.FormFamily();
+                T Part<T>(string name) => (T)typeof(PrineZo.Forms.FormFamily).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(window)!;
+                Part<TextBox>("TextBoxFamilyName").Text = "Hgstate Test";
+                Part<ComboBox>("ComboBoxCountry").SelectedItem = "United States - US";
+                Part<ComboBox>("ComboBoxState").SelectedItem = "Illinois - IL";
+                Assert.True((bool)typeof(PrineZo.Forms.FormFamily).GetMethod("SaveHousehold", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(window, null)!);
+
+                using var people = new PrineZo.Forms.FormPeople();
+                people.Show();
+                people.BeginNewPersonInHousehold(window._selectedFamilyId);
+                var state = (ComboBox)typeof(PrineZo.Forms.FormPeople).GetField("ComboBoxPersonStateRegion", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(people)!;
+                Assert.Equal("Illinois - IL", state.SelectedItem);
+            }
+        }
+        finally { DropDatabase(connection); }
     }
 }

@@ -16,9 +16,11 @@ namespace PrineZo.Forms
         private Label LabelCity;
         private TextBox TextBoxCity;
         private Label LabelState;
-        private TextBox TextBoxState;
+        private ComboBox ComboBoxState;
         private Label LabelZip;
         private TextBox TextBoxZip;
+        private Label LabelCountry;
+        private ComboBox ComboBoxCountry;
         private Label LabelHomePhone;
         private TextBox TextBoxHomePhone;
         private Label LabelPeople;
@@ -60,9 +62,11 @@ namespace PrineZo.Forms
             LabelCity = new Label();
             TextBoxCity = new TextBox();
             LabelState = new Label();
-            TextBoxState = new TextBox();
+            ComboBoxState = new ComboBox();
             LabelZip = new Label();
             TextBoxZip = new TextBox();
+            LabelCountry = new Label();
+            ComboBoxCountry = new ComboBox();
             LabelHomePhone = new Label();
             TextBoxHomePhone = new TextBox();
             LabelPeople = new Label();
@@ -100,13 +104,13 @@ namespace PrineZo.Forms
             LabelPending.Size = new Size(500, 26);
 
             int top = 50;
-            void Row(Label label, TextBox box, string name, string caption)
+            void Row(Label label, Control box, string name, string caption)
             {
                 label.Name = "Label" + name;
                 label.Text = caption;
                 label.Location = new Point(390, top + 4);
                 label.Size = new Size(140, 26);
-                box.Name = "TextBox" + name;
+                box.Name = (box is ComboBox ? "ComboBox" : "TextBox") + name;
                 box.Location = new Point(540, top);
                 box.Size = new Size(350, 30);
                 top += 40;
@@ -117,8 +121,10 @@ namespace PrineZo.Forms
             Row(LabelAddress, TextBoxAddress, "Address", "Street address");
             Row(LabelApartment, TextBoxApartment, "Apartment", "Apartment");
             Row(LabelCity, TextBoxCity, "City", "City");
-            Row(LabelState, TextBoxState, "State", "State");
+            Row(LabelState, ComboBoxState, "State", "State");
             Row(LabelZip, TextBoxZip, "Zip", "ZIP code");
+            Row(LabelCountry, ComboBoxCountry, "Country", "Country");
+            ComboBoxState.DropDownStyle = ComboBoxCountry.DropDownStyle = ComboBoxStyle.DropDownList;
             Row(LabelHomePhone, TextBoxHomePhone, "HomePhone", "Home phone");
 
             LabelPeople.Name = "LabelPeople";

@@ -19,6 +19,7 @@ namespace PrineZo.Forms
         private List<FamilyDatabase.Family> _families = new List<FamilyDatabase.Family>();
         private bool _filling;
         private Dictionary<int, int> _counts = new Dictionary<int, int>();
+        private readonly CountryStateSelector _countryState = new CountryStateSelector();
 
         /// <summary>True when the staff asked to add a new person to the chosen household.</summary>
         public bool StartPersonEntry { get; private set; }
@@ -26,6 +27,7 @@ namespace PrineZo.Forms
         public FormFamily()
         {
             InitializeComponent();
+            _countryState.Initialize(ComboBoxCountry, ComboBoxState);
             ReloadHouseholds();
             ShowHousehold(new FamilyDatabase.Family());
         }
@@ -95,7 +97,11 @@ namespace PrineZo.Forms
             TextBoxAddress.Text = family.Address ?? string.Empty;
             TextBoxApartment.Text = family.ApartmentNumber ?? string.Empty;
             TextBoxCity.Text = family.City ?? string.Empty;
-            TextBoxState.Text = family.State ?? string.Empty;
+            // As on People: a state kept without a country (older households) is found in the ministry's country.
+            if (string.IsNullOrWhiteSpace(family.Country) && !string.IsNullOrWhiteSpace(family.State))
+                _countryState.SelectSavedOrMinistry(family.Country, family.State);
+            else
+                _countryState.SelectCountryAndRegion(family.Country, family.State);
             TextBoxZip.Text = family.Zip ?? string.Empty;
             TextBoxHomePhone.Text = family.HomePhone ?? string.Empty;
             ListBoxPeople.Items.Clear();
@@ -176,8 +182,13 @@ namespace PrineZo.Forms
             family.Address = TextBoxAddress.Text.Trim();
             family.ApartmentNumber = TextBoxApartment.Text.Trim();
             family.City = TextBoxCity.Text.Trim();
-            family.State = TextBoxState.Text.Trim();
             family.Zip = TextBoxZip.Text.Trim();
+            // State and country are stored as People stores them; with no country shown the household keeps its own.
+            if (ComboBoxCountry.SelectedItem != null)
+            {
+                family.State = CountryStateSelector.NormalizeStoredRegion(ComboBoxState.SelectedItem?.ToString());
+                family.Country = ComboBoxCountry.SelectedItem.ToString();
+            }
             family.HomePhone = phone;
 
             if (_loadedFamilyId > 0 && family.FamilyId > 0)

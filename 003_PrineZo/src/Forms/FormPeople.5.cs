@@ -74,8 +74,8 @@ namespace PrineZo.Forms {
         }
 
         /// <summary>
-        /// The household window keeps no country, so a household with a state but no country is
-        /// shown in the ministry's country, where its state can be found.
+        /// Households saved before the household window kept a country have a state but no country;
+        /// such a household is shown in the ministry's country, where its state can be found.
         /// </summary>
         private void SelectHouseholdRegion(string country, string state)
         {
@@ -317,9 +317,10 @@ namespace PrineZo.Forms {
             if (!ConfirmStartAnotherPerson()) return;
 
             // Reads the household straight from the database rather than the cache, and stops if
-            // it no longer exists.
+            // it no longer exists; the fresh row replaces the cached one, which FillAddress reads.
             FamilyDatabase.Family hh = FamilyDatabase.Instance.GetFamilyById(familyId);
             if (hh.FamilyId <= 0) return;
+            if (_familiesById != null) _familiesById[hh.FamilyId] = hh;
             ClearForm();
             _newHousehold = false;
             string lastName = FillAddress(hh.FamilyId);
