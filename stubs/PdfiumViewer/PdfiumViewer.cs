@@ -201,6 +201,13 @@ namespace PdfiumViewer
                 bool range = PrinterSettings.PrintRange == PrintRange.SomePages;
                 _page = range ? Math.Max(0, PrinterSettings.FromPage - 1) : 0;
                 _last = range ? Math.Min(_document.PageCount - 1, PrinterSettings.ToPage - 1) : _document.PageCount - 1;
+                // Each job goes on paper of the PDF's own page size: Mono gives every printer
+                // settings object after its first an A4 default, which would shrink a Letter sheet.
+                if (_document.PageCount > 0)
+                {
+                    SizeF size = _document.PageSizes[Math.Min(_page, _document.PageCount - 1)];
+                    DefaultPageSettings.PaperSize = new PaperSize("PDF page", (int)Math.Round(size.Width * 100 / 72), (int)Math.Round(size.Height * 100 / 72));
+                }
                 base.OnBeginPrint(e);
             }
 
