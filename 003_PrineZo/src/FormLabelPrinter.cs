@@ -254,55 +254,7 @@ namespace PrineZo
                 }
                 doc.PrintPage += (s, args) =>
                 {
-                    Graphics g = args.Graphics;
-
-                    // Printable area inside margins
-                    Rectangle area = args.MarginBounds;
-
-                    // Inner border rectangle (inside margin)
-                    Rectangle border = new Rectangle(area.Left + 2, area.Top + 10,
-                                                     area.Width - 10, area.Height - 20);
-                    using (Pen borderPen = new Pen(Color.Black, 5))
-                        g.DrawRectangle(borderPen, border);
-
-                    // Start Y inside the border with padding
-                    float y = border.Top + 40;
-
-                    // --- VISITOR ---
-                    using (Font bigFont = OutputFonts.Create(32, FontStyle.Bold))
-                    using (StringFormat center = new StringFormat { Alignment = StringAlignment.Center })
-                    {
-                        g.DrawString(Strings.Gen_Label_Visitor, bigFont, Brushes.DarkRed,
-                                     border.Left + border.Width / 2f, y, center);
-                        y += 70;
-                    }
-
-                    // --- NAME ---
-                    using (Font nameFont = OutputFonts.Create(26, FontStyle.Bold))
-                    using (StringFormat center = new StringFormat { Alignment = StringAlignment.Center })
-                    {
-                        g.DrawString(visitorFullName, nameFont, Brushes.Black,
-                                     border.Left + border.Width / 2f, y, center);
-                        y += 60;
-                    }
-
-                    // --- WE'RE GLAD... ---
-                    using (Font subFont = OutputFonts.Create(20, FontStyle.Italic))
-                    using (StringFormat center = new StringFormat { Alignment = StringAlignment.Center })
-                    {
-                        g.DrawString(ChurchTenantService.Instance.VisitorLabelWelcome, subFont, Brushes.Gray,
-                                     border.Left + border.Width / 2f, y, center);
-                        y += 60;
-                    }
-
-                    // --- TIMESTAMP ---
-                    string timestamp = DateTime.Now.ToString("MMM dd, yyyy - hh:mm tt",
-                      CultureInfo.CurrentCulture);
-                    using (Font dateFont = OutputFonts.Create(14))
-                        g.DrawString(timestamp, dateFont, Brushes.Black,
-                                     border.Left + 60, border.Bottom - 40);
-
-
+                    DrawVisitorLabel(args.Graphics, args.MarginBounds, visitorFullName);
                     args.HasMorePages = false;
                 };
 
@@ -314,6 +266,52 @@ namespace PrineZo
                           "Print Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
+        public static void DrawVisitorLabel(Graphics g, Rectangle area, string visitorFullName)
+        {
+            // Inner border rectangle (inside margin)
+            Rectangle border = new Rectangle(area.Left + 2, area.Top + 10,
+                                             area.Width - 10, area.Height - 20);
+            using (Pen borderPen = new Pen(Color.Black, 5))
+                g.DrawRectangle(borderPen, border);
+
+            // The text is laid out in inches and drawn through PrintableCardCatalog.TextInches, as
+            // on the printable cards, each line below the one before. Mono's printer graphics
+            // takes text positions and pixel font sizes in points whatever the page unit, so there
+            // the pixels are scaled to points and the text is left unclipped.
+            float left = border.Left / 100f + 0.1f, width = border.Width / 100f - 0.2f;
+            float Line(string text, Font font, Brush brush, float x, float y, StringFormat format)
+            {
+                System.Drawing.Drawing2D.GraphicsState state = g.Save();
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    g.ScaleTransform(72f / g.DpiX, 72f / g.DpiY);
+                    format.FormatFlags |= StringFormatFlags.NoClip;
+                }
+                float height = PrintableCardCatalog.TextInches(g, text, font, new RectangleF(x, y, left + width - x, 3f), brush, format).Height;
+                g.Restore(state);
+                return height;
+            }
+
+            // Start Y inside the border with padding
+            float y = border.Top / 100f + 0.15f;
+            using (StringFormat center = new StringFormat { Alignment = StringAlignment.Center })
+            {
+                using (Font bigFont = OutputFonts.Create(32, FontStyle.Bold))
+                    y += Line(Strings.Gen_Label_Visitor, bigFont, Brushes.DarkRed, left, y, center);
+                using (Font nameFont = OutputFonts.Create(26, FontStyle.Bold))
+                    y += Line(visitorFullName, nameFont, Brushes.Black, left, y, center) + 0.05f;
+                using (Font subFont = OutputFonts.Create(20, FontStyle.Italic))
+                    Line(ChurchTenantService.Instance.VisitorLabelWelcome, subFont, Brushes.Gray, left, y, center);
+            }
+
+            // The time stamp sits on the bottom of the border.
+            string timestamp = DateTime.Now.ToString("MMM dd, yyyy - hh:mm tt",
+              CultureInfo.CurrentCulture);
+            using (Font dateFont = OutputFonts.Create(14))
+            using (StringFormat format = new StringFormat())
+                Line(timestamp, dateFont, Brushes.Black, border.Left / 100f + 0.6f, border.Bottom / 100f - 0.35f, format);
+        }
+
         public void PrintChildLabel(PrineZoDatabase.Child child, PrineZoDatabase.AuthorizedPickup authorizedPickup, string matchingNumber)
         {
             // An ID of 0 is treated as an unsaved record and refused, just like a blank first

@@ -100,7 +100,7 @@ public partial class FormSaveStreamToJetEngine : Form
             LiveStreamDeckDownload.FolderFor(LiveStreamDeckArea.SermonNotes) ?? "", SlideLibraryLayout.DefaultMediaRoot());
         WorshipDeckFiles files = Find();
         var mailbox = FormsMailboxLogin.ForActiveChurch();
-        if (SaveStreamPdfFetch.NeedsMailbox(files.AnnouncePdf.Length > 0, files.SermonPdf.Length > 0) && mailbox.IsReady)
+        if (SaveStreamPdfFetch.NeedsMailbox(files.AnnouncePdf.Length > 0, files.Located.SermonPdf.Length > 0) && mailbox.IsReady)
         {
             LiveStreamDeckDownloadOutcome outcome = await LiveStreamDeckDownload.DownloadAsync(mailbox.Host, mailbox.Port, mailbox.Address, mailbox.Password,
                 TimeSpan.FromSeconds(60), text => BeginInvoke(new Action(() => LabelStatus.Text = text)), CancellationToken.None);
@@ -110,7 +110,7 @@ public partial class FormSaveStreamToJetEngine : Form
             files = Find();
         }
         if (TextBoxAnnouncementsFile.Text.Trim().Length == 0) TextBoxAnnouncementsFile.Text = files.AnnouncePdf;
-        if (TextBoxSermonNotesFile.Text.Trim().Length == 0) TextBoxSermonNotesFile.Text = files.SermonPdf;
+        if (TextBoxSermonNotesFile.Text.Trim().Length == 0) TextBoxSermonNotesFile.Text = files.Located.SermonPdf;
     }
 
     private string ScriptureText() => string.Join("; ", ListBoxScripture.Items.Cast<string>()

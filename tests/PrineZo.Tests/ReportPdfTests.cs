@@ -52,4 +52,41 @@ public class ReportPdfTests
         using var copy = PdfiumViewer.PdfDocument.Load(new MemoryStream(stamped));
         Assert.Equal(1, copy.PageCount);
     }
+
+    // A visitor label printed on a 4 by 3 inch page keeps its title at 32 points ("Visitor" is about
+    // 99 points wide) and a long name, the welcome line and the time stamp inside its border.
+    [Fact]
+    public void Visitor_label_prints_at_true_size_inside_its_border()
+    {
+        string ps = Path.Combine(Path.GetTempPath(), "prinezo-label-" + Guid.NewGuid().ToString("N") + ".ps"), pdf = Path.ChangeExtension(ps, ".pdf");
+        var label = new System.Drawing.Printing.PrintDocument();
+        // Mono writes the file and then sends it to the printer; CUPS refuses a job of no copies.
+        label.PrinterSettings.PrintToFile = true;
+        label.PrinterSettings.Copies = 0;
+        label.PrinterSettings.PrintFileName = ps;
+        label.DefaultPageSettings.PaperSize = new System.Drawing.Printing.PaperSize("Visitor label", 400, 300);
+        label.DefaultPageSettings.Margins = new System.Drawing.Printing.Margins(8, 8, 8, 8);
+        label.PrintPage += (_, args) => FormLabelPrinter.DrawVisitorLabel(args.Graphics, args.MarginBounds, "Bartholomew-Lbl Vandenberghe-Lblstream");
+        try
+        {
+            label.Print();
+            Process.Start("ps2pdf", "\"" + ps + "\" \"" + pdf + "\"").WaitForExit();
+            var read = Process.Start(new ProcessStartInfo("pdftotext", "-bbox \"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+            var words = System.Text.RegularExpressions.Regex.Matches(read.StandardOutput.ReadToEnd(), "xMin=\"([\\d.-]+)\" yMin=\"([\\d.-]+)\" xMax=\"([\\d.-]+)\" yMax=\"([\\d.-]+)\">([^<]*)<")
+                .Cast<System.Text.RegularExpressions.Match>().Select(m => (Text: m.Groups[5].Value, Box: Enumerable.Range(1, 4).Select(i => double.Parse(m.Groups[i].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray())).ToList();
+            string all = string.Join(" ", words.Select(w => w.Text));
+            Assert.Contains("Bartholomew-Lbl", all);
+            Assert.Contains("Welcome", all);
+            Assert.Contains(DateTime.Now.Year.ToString(), all);
+            // The border runs from 0.1 to 3.84 inches across and 0.18 to 2.82 down, in points.
+            Assert.All(words, w => Assert.True(w.Box[0] >= 7 && w.Box[2] <= 277 && w.Box[1] >= 13 && w.Box[3] <= 203, w.Text));
+            double[] title = words.First(w => w.Text == Strings.Gen_Label_Visitor).Box;
+            Assert.InRange(title[2] - title[0], 90, 110);
+        }
+        finally
+        {
+            File.Delete(ps);
+            File.Delete(pdf);
+        }
+    }
 }

@@ -429,6 +429,39 @@ public class StreamTests
         Assert.True(area.Contains(viewer), viewer.ToString());
     }
 
+    // Save Stream fills its notes box with the sermon notes PDF found in the notes folder, not the
+    // sermon deck's PDF (there is none here).
+    [Fact]
+    public void Save_stream_notes_box_gets_the_located_sermon_notes_pdf()
+    {
+        string notes = Path.Combine(Path.GetTempPath(), "prinezo-notes-" + Guid.NewGuid().ToString("N"));
+        DateTime day = DateTime.Today.AddDays(-1);
+        string pdf = Path.Combine(notes, "Sermon Notes for " + day.ToString("MMM dd, yyyy", System.Globalization.CultureInfo.InvariantCulture) + ".pdf");
+        Directory.CreateDirectory(notes);
+        File.WriteAllText(pdf, "%PDF-1.4");
+        var settings = FormApplicationSettings.Instance.UserSettings;
+        string before = settings.PathToSermonNotes;
+        object[] providers = { ProgramSettings["EnabledStreamProviders"], ProgramSettings["ActiveStreamProvider"] };
+        settings.PathToSermonNotes = notes;
+        // YouTube, so no Mux recording is looked up (without a Mux token that shows a message).
+        ProgramSettings["EnabledStreamProviders"] = ProgramSettings["ActiveStreamProvider"] = StreamProviderIds.YouTube;
+        var form = FormSaveStreamToJetEngine.Instance();
+        try
+        {
+            // A new date (the window opens on today) reads that day's files.
+            ((System.Windows.Forms.DateTimePicker)Named(form, "DateTimePickerSermonDate")).Value = day;
+            Assert.Equal(pdf, Named(form, "TextBoxSermonNotesFile").Text);
+        }
+        finally
+        {
+            settings.PathToSermonNotes = before;
+            ProgramSettings["EnabledStreamProviders"] = providers[0];
+            ProgramSettings["ActiveStreamProvider"] = providers[1];
+            form.Dispose();
+            Directory.Delete(notes, true);
+        }
+    }
+
     // The program's saved settings, changed in memory only so the runner's settings file is left alone.
     private static System.Configuration.ApplicationSettingsBase ProgramSettings =>
         (System.Configuration.ApplicationSettingsBase)typeof(PresentationSoftware).Assembly.GetType("PrineZo.Properties.Settings")!.GetProperty("Default")!.GetValue(null)!;
