@@ -69,7 +69,7 @@ public static class CalendarMailDelivery
         if (!TryMailbox(raw, out address, out _))
         {
             address = string.Empty;
-            error = "The destination is not a valid email address, so the calendar was not sent.";
+            error = "The recipient's email address is blank or not valid, so the message was not sent.";
             return false;
         }
         error = string.Empty;

@@ -143,7 +143,7 @@ public partial class FormSaveStreamToJetEngine : Form
         string title = TextBoxSermonTitle.Text.Trim();
         if (title.Length == 0)
         {
-            LabelStatus.Text = Strings.SaveStreamToJetEngine_LabelSermonTitle_Text;
+            LabelStatus.Text = Strings.Get("SaveStreamToJetEngine_TitleNeeded");
             TextBoxSermonTitle.Focus();
             return;
         }

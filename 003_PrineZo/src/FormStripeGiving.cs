@@ -148,6 +148,10 @@ namespace PrineZo
                     row.Status
                 };
             }).ToList();
+            // The columns take the anonymous type's property names; these give them words.
+            this.GridRecurring.Columns["GiverName"].HeaderText = Strings.Get("StripeGiving_ColumnGiver");
+            this.GridRecurring.Columns["FundName"].HeaderText = Strings.Get("StripeGiving_ColumnFund");
+            this.GridRecurring.Columns["IntervalUnit"].HeaderText = Strings.Get("StripeGiving_ColumnEvery");
         }
 
         private void ButtonSave_Click(object? sender, EventArgs e)
