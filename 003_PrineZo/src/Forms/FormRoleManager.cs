@@ -153,6 +153,7 @@ namespace PrineZo.Forms
       InstallScreenSections();
       LorleVelToolTips.Attach(this);
       RockMnemonic.Apply(this);
+      dgvRoles.DataBindingComplete += (_, _) => NameRoleColumns();
       LoadRoles();
 
       // The handler is called directly because it is subscribed only below. Edit and Delete
@@ -231,7 +232,14 @@ namespace PrineZo.Forms
             r.IsSystem
           })
           .ToList();
+      NameRoleColumns();
+    }
 
+    // Mono makes the grid's columns again when the window is first shown, so this also runs on
+    // every DataBindingComplete.
+    private void NameRoleColumns()
+    {
+      if (!dgvRoles.Columns.Contains("RoleId")) return;
       // These column names come from the anonymous type's property names above. Renaming a
       // property breaks these lookups.
       dgvRoles.Columns["RoleId"].HeaderText = "ID";
