@@ -110,6 +110,19 @@ namespace PrineZo
         }
 
         /// <summary>
+        /// A household's country and state. Households saved before the household window kept a
+        /// country have a state but no country; such a household is shown in the ministry's
+        /// country, where its state can be found.
+        /// </summary>
+        public void SelectHouseholdRegion(string country, string state)
+        {
+            if (string.IsNullOrWhiteSpace(country) && !string.IsNullOrWhiteSpace(state))
+                SelectSavedOrMinistry(country, state);
+            else
+                SelectCountryAndRegion(country, state);
+        }
+
+        /// <summary>
         /// Sets combos from explicit values, else from <see cref="FormApplicationSettings.UserSettings"/>,
         /// else from ministry defaults.
         /// </summary>

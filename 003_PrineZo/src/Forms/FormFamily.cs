@@ -97,11 +97,7 @@ namespace PrineZo.Forms
             TextBoxAddress.Text = family.Address ?? string.Empty;
             TextBoxApartment.Text = family.ApartmentNumber ?? string.Empty;
             TextBoxCity.Text = family.City ?? string.Empty;
-            // As on People: a state kept without a country (older households) is found in the ministry's country.
-            if (string.IsNullOrWhiteSpace(family.Country) && !string.IsNullOrWhiteSpace(family.State))
-                _countryState.SelectSavedOrMinistry(family.Country, family.State);
-            else
-                _countryState.SelectCountryAndRegion(family.Country, family.State);
+            _countryState.SelectHouseholdRegion(family.Country, family.State);
             TextBoxZip.Text = family.Zip ?? string.Empty;
             TextBoxHomePhone.Text = family.HomePhone ?? string.Empty;
             ListBoxPeople.Items.Clear();

@@ -277,7 +277,7 @@ namespace PrineZo.Forms
             TextBoxPersonCity.Text               = string.IsNullOrWhiteSpace(savedCity)     ? (family.City ?? string.Empty) : savedCity;
             TextBoxPersonZipCode.Text            = string.IsNullOrWhiteSpace(savedZip)      ? (family.Zip ?? string.Empty) : savedZip;
             // An empty country or region string counts as not set, the same as a null selection.
-            SelectHouseholdRegion(
+            _countryStateSelector.SelectHouseholdRegion(
                 savedCountry?.ToString() is { Length: > 0 } c ? c : family.Country,
                 savedState?.ToString() is { Length: > 0 } s ? s : family.State);
             CustomControls.EntryCapitalization.RememberCurrentText(TextBoxPersonLastName,

@@ -64,25 +64,13 @@ namespace PrineZo.Forms {
             EntryCapitalization.RememberCurrentText(TextBoxPersonStreetAddress, TextBoxPersonCity);
             TextBoxPersonAptNum.Text = family.ApartmentNumber;
             TextBoxPersonZipCode.Text = family.Zip;
-            SelectHouseholdRegion(family.Country, family.State);
+            _countryStateSelector.SelectHouseholdRegion(family.Country, family.State);
             // The snapshot is taken after every field is filled, so later edits can be compared
             // against the household's stored address.
             NoteAddressSnapshot();
             // The household name is returned, with null turned into an empty string. Callers use
             // it to fill in the last name.
             return family.FamilyName ?? string.Empty;
-        }
-
-        /// <summary>
-        /// Households saved before the household window kept a country have a state but no country;
-        /// such a household is shown in the ministry's country, where its state can be found.
-        /// </summary>
-        private void SelectHouseholdRegion(string country, string state)
-        {
-            if (string.IsNullOrWhiteSpace(country) && !string.IsNullOrWhiteSpace(state))
-                _countryStateSelector.SelectSavedOrMinistry(country, state);
-            else
-                _countryStateSelector.SelectCountryAndRegion(country, state);
         }
 
         private void PersonName_TextChanged(object sender, EventArgs e)
