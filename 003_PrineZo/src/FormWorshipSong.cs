@@ -262,16 +262,19 @@ namespace PrineZo
             _save.Click += delegate { Save(false); };
             bar.Controls.Add(_save); bar.Controls.Add(help); bar.Controls.Add(close);
             Controls.Add(bar);
-            WorshipChrome.Place(bar, help, close);
-            _save.Location = new Point(Math.Max(0, help.Left - 12 - _save.Width), help.Top);
+            void PlaceButtons()
+            {
+                WorshipChrome.Place(bar, help, close);
+                _save.Location = new Point(Math.Max(0, help.Left - 12 - _save.Width), help.Top);
+            }
+            PlaceButtons();
             help.Anchor = AnchorStyles.Top | AnchorStyles.Left; close.Anchor = AnchorStyles.Top | AnchorStyles.Left; _save.Anchor = AnchorStyles.Top | AnchorStyles.Left;
             // A window the working area cuts narrower lays its title, buttons and body out to the
             // width it has.
             Resize += delegate
             {
                 _header.Controls["LabelTitle"].Width = Math.Max(200, ClientSize.Width - 280);
-                WorshipChrome.Place(bar, help, close);
-                _save.Location = new Point(Math.Max(0, help.Left - 12 - _save.Width), help.Top);
+                PlaceButtons();
                 QueueSeatFooter();
             };
 
