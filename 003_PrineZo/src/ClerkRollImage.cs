@@ -85,11 +85,12 @@ namespace PrineZo
             using Bitmap fixedPage = Upright(bitmap, align.Turns);
             bitmap = fixedPage;
             SlotBox box = ClerkRollRules.MappedBox(align, column, row);
-            // The handwriting area starts just right of the tick box and is about 220 pixels wide
-            // at scale 1, scaled by ScaleX and cut off at the page edge.
-            int left = Math.Clamp(box.X + box.Width, 0, Math.Max(0, bitmap.Width - 1));
+            // The handwriting area starts 4 points right of the tick box, past its border, and runs
+            // 216 points to the column's end, scaled by ScaleX and cut off at the page edge.
+            double scale = align.ScaleX <= 0 ? 1 : align.ScaleX;
+            int left = Math.Clamp(box.X + box.Width + (int)System.Math.Round(4d * scale), 0, Math.Max(0, bitmap.Width - 1));
             int top = Math.Clamp(box.Y, 0, Math.Max(0, bitmap.Height - 1));
-            int wide = Math.Max(1, (int)System.Math.Round(220d * (align.ScaleX <= 0 ? 1 : align.ScaleX)));
+            int wide = Math.Max(1, (int)System.Math.Round(216d * scale));
             wide = Math.Min(wide, Math.Max(1, bitmap.Width - left));
             int high = Math.Max(1, Math.Min(bitmap.Height - top, box.Height));
             return Crop(bitmap, new Rectangle(left, top, wide, high));

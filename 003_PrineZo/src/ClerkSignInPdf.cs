@@ -122,12 +122,15 @@ public static class ClerkSignInPdf
                 continue;
             }
 
-            // Write-in slots print the localized visitor line in place of a name.
-            var name = slot.WriteIn ? visitor : slot.DisplayName;
             column.Item().Height(21).Row(line =>
             {
                 line.ConstantItem(43).Height(16).Border(1).BorderColor("#1C1917");
-                line.RelativeItem().PaddingLeft(4).AlignMiddle().Text(name).FontSize(11);
+                // Write-in slots leave the 16-point strip beside the box, which the scan reads, blank
+                // for the written name, and print the localized visitor line small beneath it.
+                if (slot.WriteIn)
+                    line.RelativeItem().PaddingLeft(4).PaddingTop(16).Text(visitor).FontSize(4);
+                else
+                    line.RelativeItem().PaddingLeft(4).AlignMiddle().Text(slot.DisplayName).FontSize(11);
             });
         }
     }

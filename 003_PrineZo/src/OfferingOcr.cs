@@ -74,7 +74,8 @@ public static class OfferingOcr
     /// <summary>
     /// Suggests the gift amount in recognized text: the first figure written with a dollar sign,
     /// else the first figure with cents. Nothing is suggested when no figure is found. The check number
-    /// is the first line-ending number after "No.", "#" or alone; each line without figures may be a name.
+    /// is the first line-ending number after "No.", "#" or alone; each line without figures may be a name,
+    /// and so may the words before the check number on its line, as a printed check sets them side by side.
     /// </summary>
     public static OfferingOcrResult InterpretRecognizedText(string? text)
     {
@@ -100,13 +101,14 @@ public static class OfferingOcr
 
         decimal? suggested = withSign ?? withCents;
         System.Text.RegularExpressions.Match number = CheckNumberRegex.Match(raw);
+        string beforeNumber = number.Success ? raw.Substring(0, number.Index).Split('\n').Last() : string.Empty;
         return new OfferingOcrResult
         {
             Read = raw.Trim().Length > 0,
             RawText = raw,
             SuggestedAmount = suggested,
             SuggestedCheckNumber = number.Success ? number.Groups[1].Value : string.Empty,
-            SuggestedNames = raw.Split('\n').Select(line => line.Trim()).Where(line => line.Length > 0 && !line.Any(char.IsDigit)).ToList(),
+            SuggestedNames = raw.Split('\n').Append(beforeNumber).Select(line => line.Trim()).Where(line => line.Length > 0 && !line.Any(char.IsDigit)).ToList(),
         };
     }
 }

@@ -615,4 +615,29 @@ public class CalendarDatabaseTests
         Assert.True(ClerkRollRules.TryMatch(visible, 41, out int layoutId, out int page, out bool front, out _), visible);
         Assert.Equal((9, 1, true), (layoutId, page, front));
     }
+
+    [Fact]
+    public void Clerk_sign_in_sheet_reads_a_written_in_visitor_as_the_name_alone()
+    {
+        var people = new[] { new SignInPerson { PersonId = 1, First = "Ada", Last = "Ocrline", Voting = true } };
+        List<SignInSide> sides = ClerkRollRules.Place(people, 41, ClerkRollRules.DefaultWriteInLines);
+        ClerkRollRules.Stamp(sides, 9, 41);
+        byte[] pdf = ClerkSignInPdf.Build("Grace Church", "Business meeting", "March 1, 2026", "Hall", sides, System.Globalization.CultureInfo.InvariantCulture);
+        using var document = PdfiumViewer.PdfDocument.Load(new MemoryStream(pdf));
+        using var scan = new System.Drawing.Bitmap(document.Render(0, 120f, 120f, PdfiumViewer.PdfRenderFlags.None));
+        SignInSlot visitor = sides[0].Slots.First(slot => slot.WriteIn);
+        ClerkRollImage.CodePng(scan, out SheetAlign align);
+        SlotBox box = ClerkRollRules.MappedBox(align, visitor.Column, visitor.Row);
+        using (var pen = System.Drawing.Graphics.FromImage(scan))
+        using (var hand = new System.Drawing.Font("DejaVu Sans", 16f, System.Drawing.GraphicsUnit.Pixel))
+        {
+            pen.FillRectangle(System.Drawing.Brushes.Black, box.X + 5, box.Y + 5, box.Width - 10, box.Height - 10);
+            pen.DrawString("Marguerite Scanvisitor", hand, System.Drawing.Brushes.Black, box.X + box.Width + 10, box.Y + 3);
+        }
+        Assert.Equal(ClerkRollRules.MarkPresent, ClerkRollImage.Read(scan, sides[0], sides[0].Mark).Marks[visitor.Column * 31 + visitor.Row]);
+        object before = AppDomain.CurrentDomain.GetData("APP_CONTEXT_BASE_DIRECTORY");
+        AppDomain.CurrentDomain.SetData("APP_CONTEXT_BASE_DIRECTORY", Path.GetDirectoryName(typeof(ClerkRollOcr).Assembly.Location) + "/");
+        try { Assert.Equal("Marguerite Scanvisitor", ClerkRollOcr.Read(ClerkRollImage.LinePng(scan, align, visitor.Column, visitor.Row))); }
+        finally { AppDomain.CurrentDomain.SetData("APP_CONTEXT_BASE_DIRECTORY", before); }
+    }
 }

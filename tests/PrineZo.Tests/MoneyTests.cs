@@ -561,6 +561,14 @@ public class MoneyTests
         Assert.Equal(125.00m, read.SuggestedAmount);
         Assert.Equal("2318", read.SuggestedCheckNumber);
     }
+
+    [Fact]
+    public void A_check_with_the_name_and_number_side_by_side_offers_the_words_before_the_number_as_a_name()
+    {
+        OfferingOcrResult read = OfferingOcr.InterpretRecognizedText("Delphine Scanmore No. 5318\nPay to the order of Grace Church  $40.00");
+        Assert.Equal("5318", read.SuggestedCheckNumber);
+        Assert.Contains("Delphine Scanmore", read.SuggestedNames);
+    }
 }
 
 // A scratch MariaDB database on this machine (root over the local socket), made empty for one test,
