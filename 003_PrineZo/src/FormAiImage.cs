@@ -91,6 +91,9 @@ public sealed class FormAiImage : Form
         {
             Location = new Point(0, 64),
             Size = new Size(920, 864),
+            // Anchored on all sides, the body ends at the button bar when the window is shorter,
+            // so its last line scrolls into view above the bar rather than under it.
+            Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right,
             AutoScroll = true,
             BackColor = RockTheme.Page,
         };

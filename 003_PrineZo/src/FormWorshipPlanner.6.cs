@@ -116,6 +116,8 @@ namespace PrineZo
 			_status.ForeColor = System.Drawing.Color.Black;
 			_status.BackColor = System.Drawing.Color.FromArgb(0xFF, 0xD2, 0x3F);
 			_status.TextAlign = System.Drawing.ContentAlignment.TopLeft;
+			// A new text may need more or fewer lines, so the window is laid out again.
+			_status.TextChanged += (_, _) => { if (_fittedWindow && !_arrangingShell) { _arrangingShell = true; try { ArrangeShell(); } finally { _arrangingShell = false; } } };
 			body.Controls.Add(_status);
 			_backgroundNote.Name = "LabelBackgroundFetch";
 			_backgroundNote.AutoSize = false;

@@ -178,14 +178,16 @@ namespace PrineZo
             int songW = _tabSongSelect != null ? Math.Max(160, TextWidth(_tabSongSelect) + 28) : 0;
             int reserved = 8 + emailW + (undoW > 0 ? undoW + 8 : 0)
                 + (mediaW > 0 ? mediaW + 8 : 0) + (songW > 0 ? songW + 8 : 0);
+            int statusW = Math.Max(180, width - reserved - 16);
             // Status height grows with the text size and never drops below 56. At 12pt or smaller
-            // it is 68; at 18pt the scale is 1.5, giving 102.
-            int statusH = Math.Max(56, (int)Math.Round(68f *
-                Math.Max(1f, Font.Size / 12f)));
+            // it is 68; at 18pt the scale is 1.5, giving 102. A longer text makes it taller, up to
+            // a quarter of the body, so its last line is not cut.
+            int statusH = Math.Max(Math.Max(56, (int)Math.Round(68f *
+                Math.Max(1f, Font.Size / 12f))), Math.Min(height / 4, TextRenderer.MeasureText(_status.Text,
+                _status.Font, new Size(statusW, int.MaxValue), TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix).Height + 8));
             int actionRows = ActionRowCount(width);
             int actionBlock = actionRows * buttonHeight + (actionRows - 1) * 8;
             int actionTop = height - actionBlock - 8;
-            int statusW = Math.Max(180, width - reserved - 16);
             int noteH = _backgroundNote.Visible && _backgroundNote.Text.Length > 0 ? 36 : 0;
             int lyricH = LyricNoticeHeight(statusW);
             int gap = lyricH > 0 ? 8 : 0;

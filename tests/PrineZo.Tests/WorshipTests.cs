@@ -575,4 +575,34 @@ public class WorshipTests : IDisposable
         folder.SetValue(null, shipped);
         ((System.Collections.IDictionary)typeof(ScriptureLibrary).GetField("Loaded", flags)!.GetValue(null)!).Clear();
     }
+
+    // ---- Planner: the yellow status line holds every line of a long notice ----
+
+    [Fact]
+    public void Planner_status_grows_to_hold_a_long_notice_and_shrinks_back_for_a_short_one()
+    {
+        using var planner = new FormWorshipPlanner(true, null);
+        planner.Show();
+        var status = (System.Windows.Forms.Label)Below(planner).First(control => control.Name == "LabelStatus");
+        status.Text = string.Join(" ", Enumerable.Repeat("No prayer PowerPoint was found for Sunday in LorleVel/Church/PowerPoints/PrayerRequests/.", 8));
+        var needed = System.Windows.Forms.TextRenderer.MeasureText(status.Text, status.Font, new System.Drawing.Size(status.Width, int.MaxValue), System.Windows.Forms.TextFormatFlags.WordBreak | System.Windows.Forms.TextFormatFlags.NoPrefix);
+        Assert.True(status.Height >= needed.Height, status.Height + " < " + needed.Height);
+        status.Text = "Saved";
+        Assert.Equal(68, status.Height);
+        planner.Close();
+    }
+
+    // ---- AI picture window: a shorter window keeps its last line above the button bar ----
+
+    [Fact]
+    public void Ai_picture_body_ends_at_the_button_bar_when_the_window_is_shorter()
+    {
+        using var form = (FormAiImage)Activator.CreateInstance(typeof(FormAiImage), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new object?[] { true, "", null, false }, null)!;
+        form.Show();
+        form.ClientSize = new System.Drawing.Size(form.ClientSize.Width, 800);
+        var body = form.Controls.OfType<System.Windows.Forms.Panel>().First(panel => panel.AutoScroll);
+        var bar = form.Controls.OfType<PrineZo.UI.RockBottomBar>().First();
+        Assert.Equal(bar.Top, body.Bottom);
+        form.Close();
+    }
 }

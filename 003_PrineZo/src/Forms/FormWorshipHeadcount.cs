@@ -442,8 +442,13 @@ namespace PrineZo.Forms
                 return;
             }
 
-            // No parse errors are passed, so an empty result shows the generic nothing-found
-            // message.
+            // Nothing found in the Media Library says so in its own words, not the file import's.
+            if (rows.Count == 0)
+            {
+                OwnedDialog.ShowMessage(this, Strings.Get("Headcount_SuggestNone"), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+
             ConfirmAndSave(rows, Array.Empty<string>());
         }
 
