@@ -32,6 +32,18 @@ namespace PrineZo
     }
     // ── Event handlers ────────────────────────────────────────────────────────
     private void ButtonCloseAnnouncements_Click(object sender, EventArgs e) => Hide();
+
+    protected override void OnFormClosing(FormClosingEventArgs e)
+    {
+        // The shared window only hides when the user closes it, so it can be shown again.
+        if (e.CloseReason == CloseReason.UserClosing && ReferenceEquals(this, _instance))
+        {
+            e.Cancel = true;
+            Hide();
+            return;
+        }
+        base.OnFormClosing(e);
+    }
     private void PictureBoxCreateAnnouncementsIcon_Click(object sender, EventArgs e) => ButtonCreateAnnouncements_Click(sender, e);
     private void PictureBoxViewAnnouncementsIcon_Click(object sender, EventArgs e) => ButtonViewAnnouncements_Click(sender, e);
     private void PictureBoxEmailAnnouncementsIcon_Click(object sender, EventArgs e) => ButtonEmailAnnouncements_Click(sender, e);

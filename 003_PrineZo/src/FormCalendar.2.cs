@@ -449,6 +449,18 @@ namespace PrineZo
             Hide();
         }
 
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            // The shared window only hides when the user closes it, so it can be shown again.
+            if (e.CloseReason == CloseReason.UserClosing && ReferenceEquals(this, _instance))
+            {
+                e.Cancel = true;
+                Hide();
+                return;
+            }
+            base.OnFormClosing(e);
+        }
+
         /// <summary>
         /// Picks the background picture for a month; the Easter month is checked first so it
         /// overrides the season picture.

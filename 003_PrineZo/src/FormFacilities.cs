@@ -94,4 +94,16 @@ public partial class FormFacilities : Form
         FormFacilitiesHelp.Show(this, "Facilities Help", null, "Facilities");
 
     private void ButtonFacilitiesClose_Click(object sender, EventArgs e) => Hide();
+
+    protected override void OnFormClosing(FormClosingEventArgs e)
+    {
+        // The shared window only hides when the user closes it, so it can be shown again.
+        if (e.CloseReason == CloseReason.UserClosing && ReferenceEquals(this, _instance))
+        {
+            e.Cancel = true;
+            Hide();
+            return;
+        }
+        base.OnFormClosing(e);
+    }
 }

@@ -247,6 +247,18 @@ public partial class FormLiveStream : Form
 
     private void ButtonLiveStreamClose_Click(object? sender, EventArgs e) => Close();
 
+    protected override void OnFormClosing(FormClosingEventArgs e)
+    {
+        // The shared window only hides when the user closes it, so it can be shown again.
+        if (e.CloseReason == CloseReason.UserClosing && ReferenceEquals(this, Instance))
+        {
+            e.Cancel = true;
+            Hide();
+            return;
+        }
+        base.OnFormClosing(e);
+    }
+
     /// <summary>Shows the Live Stream window's help: OBS scene switching and the service order.</summary>
     private void ButtonLiveStreamHelp_Click(object? sender, EventArgs e) =>
         HelpForms.FormGeneralHelp.Show(this, Text, Strings.LiveStream_ObsSceneHelp + Environment.NewLine + Environment.NewLine + Strings.LiveStream_ServiceOrderHelp);

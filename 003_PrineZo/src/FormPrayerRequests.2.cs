@@ -536,6 +536,18 @@ public sealed partial class FormPrayerRequests : Form
         Hide();
     }
 
+    protected override void OnFormClosing(FormClosingEventArgs e)
+    {
+        // The shared window only hides when the user closes it, so it can be shown again.
+        if (e.CloseReason == CloseReason.UserClosing && ReferenceEquals(this, _instance))
+        {
+            e.Cancel = true;
+            Hide();
+            return;
+        }
+        base.OnFormClosing(e);
+    }
+
     private void ButtonActivePrayerRequests_Click(object sender, EventArgs e)
     {
         LoadActivePrayerRequests();

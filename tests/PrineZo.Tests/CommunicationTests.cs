@@ -755,4 +755,62 @@ public class CommunicationDatabaseTests
             LocalScratchDatabase.DropDatabase(connection);
         }
     }
+
+    [Fact]
+    public void Configure_Recipients_closed_with_its_Close_button_opens_again()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_recipients_reopen");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                using FormNotifications notifications = FormNotifications.Instance;
+                notifications.Show();
+                var open = (System.Windows.Forms.Button)typeof(FormNotifications).GetField("ButtonConfigureRecipients", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(notifications)!;
+                open.PerformClick();
+                Forms.FormGroupSubscriptions recipients = Forms.FormGroupSubscriptions.Instance;
+                System.Windows.Forms.Application.DoEvents();
+                ((System.Windows.Forms.Button)typeof(Forms.FormGroupSubscriptions).GetField("ButtonClose", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(recipients)!).PerformClick();
+                // The user's close only hides the shared window, so the second click shows it again.
+                Assert.False(recipients.IsDisposed);
+                Assert.False(recipients.Visible);
+                open.PerformClick();
+                Assert.True(recipients.Visible);
+                recipients.Hide();
+            }
+        }
+        finally
+        {
+            LocalScratchDatabase.DropDatabase(connection);
+        }
+    }
+
+    [Fact]
+    public void A_group_saved_in_Show_Groups_stays_selected_with_its_own_fields()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_saved_group_selected");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                NotificationsDatabase.Instance.SaveNotificationGroup(new NotificationsDatabase.NotificationGroup { GroupName = "Alpha Group", Description = "First", IsActive = true });
+                using var groups = new Forms.FormNotificationGroups();
+                groups.Show();
+                T Part<T>(string name) => (T)typeof(Forms.FormNotificationGroups).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(groups)!;
+                Part<System.Windows.Forms.TextBox>("TextBoxGroupName").Text = "Zeta Group";
+                Part<System.Windows.Forms.TextBox>("TextBoxGroupDescription").Text = "Last";
+                Part<System.Windows.Forms.Button>("ButtonSaveGroup").PerformClick();
+                // The rebuilt list would select Alpha Group first; the saved group is selected again.
+                Assert.Equal("Zeta Group", Part<System.Windows.Forms.ComboBox>("ComboBoxAllGroups").SelectedItem);
+                Assert.Equal("Zeta Group", Part<System.Windows.Forms.TextBox>("TextBoxGroupName").Text);
+                Assert.Equal("Last", Part<System.Windows.Forms.TextBox>("TextBoxGroupDescription").Text);
+            }
+        }
+        finally
+        {
+            LocalScratchDatabase.DropDatabase(connection);
+        }
+    }
 }

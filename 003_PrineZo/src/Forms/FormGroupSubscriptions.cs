@@ -340,6 +340,18 @@ namespace PrineZo.Forms
             Close();
         }
 
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            // The shared window only hides when the user closes it, so it can be shown again.
+            if (e.CloseReason == CloseReason.UserClosing && ReferenceEquals(this, Instance))
+            {
+                e.Cancel = true;
+                Hide();
+                return;
+            }
+            base.OnFormClosing(e);
+        }
+
         // Set the flag to indicate unsaved changes when a cell value changes in the DataGridView.
         private void DataGridViewSubscriptions_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {

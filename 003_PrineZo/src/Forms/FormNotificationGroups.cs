@@ -285,10 +285,12 @@ namespace PrineZo.Forms
 
             // Save the notification group
             NotificationsDatabase.Instance.SaveNotificationGroup(group);
-            // The list is rebuilt after the save so a new or renamed group appears and is
-            // selected.
+            // The list is rebuilt after the save so a new group appears; the rebuild selects the
+            // first name, so the saved group is selected again and its fields are shown.
             ComboBoxAllGroups.Items.Clear();
             LoadNotificationGroupsIntoComboBox();
+            int saved = ComboBoxAllGroups.FindStringExact(groupName);
+            if (saved >= 0) ComboBoxAllGroups.SelectedIndex = saved;
         }
 
         /// <summary>
