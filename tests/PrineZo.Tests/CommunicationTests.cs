@@ -769,15 +769,12 @@ public class CommunicationDatabaseTests
                 notifications.Show();
                 var open = (System.Windows.Forms.Button)typeof(FormNotifications).GetField("ButtonConfigureRecipients", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(notifications)!;
                 open.PerformClick();
-                Forms.FormGroupSubscriptions recipients = Forms.FormGroupSubscriptions.Instance;
                 System.Windows.Forms.Application.DoEvents();
-                ((System.Windows.Forms.Button)typeof(Forms.FormGroupSubscriptions).GetField("ButtonClose", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(recipients)!).PerformClick();
-                // The user's close only hides the shared window, so the second click shows it again.
-                Assert.False(recipients.IsDisposed);
-                Assert.False(recipients.Visible);
+                ((System.Windows.Forms.Button)typeof(Forms.FormGroupSubscriptions).GetField("ButtonClose", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(Forms.FormGroupSubscriptions.Instance)!).PerformClick();
+                // The closed window is replaced, so the second click opens one instead of failing.
                 open.PerformClick();
-                Assert.True(recipients.Visible);
-                recipients.Hide();
+                Assert.True(Forms.FormGroupSubscriptions.Instance.Visible);
+                Forms.FormGroupSubscriptions.Instance.Close();
             }
         }
         finally

@@ -481,4 +481,18 @@ public class StreamTests
             foreach (var grand in Below(child)) yield return grand;
         }
     }
+
+    [Fact]
+    public void Live_stream_closed_with_its_close_button_is_only_hidden_and_shows_again()
+    {
+        ChurchDatabaseBootstrap.ApplyStartupSchema();
+        FormLiveStream live = FormLiveStream.Instance;
+        live.Show();
+        ((System.Windows.Forms.Button)Named(live, "ButtonCloseLiveStream")).PerformClick();
+        Assert.False(live.IsDisposed);
+        Assert.False(live.Visible);
+        live.Show();
+        Assert.True(live.Visible);
+        live.Hide();
+    }
 }

@@ -15,9 +15,11 @@ namespace PrineZo.Forms
     public class FormGroupSubscriptions : Form
     {
         /// <summary>
-        /// Singleton instance.
+        /// The one shared window; a closed one is replaced. It is not kept hidden, because Manage
+        /// Associations shows it modally, and under Mono a window shown before is disabled by
+        /// ShowDialog.
         /// </summary>
-        public static FormGroupSubscriptions Instance => lazyInstance.Value;
+        public static FormGroupSubscriptions Instance => _instance == null || _instance.IsDisposed ? _instance = new FormGroupSubscriptions() : _instance;
 
         /// <summary>
         /// Column header wording for Capture language changes inside Settings.
@@ -43,9 +45,7 @@ namespace PrineZo.Forms
             + "Each row is a person already saved on People. Subscriber Name is the name. Email, SMS, and Voice say how that person should receive messages for this group. Leader lets that person post updates on the private group page. A leader is a member of the group even when Email, SMS, and Voice are off." + "\r\n\r\n"
             + "Add New Person is on this window. Save stores the list. Close returns to the screen that opened this window. When a check was changed, Close asks whether to save. A person can be in more than one group.";
 
-        // Lazy singleton instance
-        private static readonly Lazy<FormGroupSubscriptions> lazyInstance =
-            new Lazy<FormGroupSubscriptions>(() => new FormGroupSubscriptions());
+        private static FormGroupSubscriptions _instance;
         
         /// <summary>
         /// Initializes FormGroupSubscriptions UI and event handlers.
@@ -69,8 +69,8 @@ namespace PrineZo.Forms
             // Attach help button handler
             ButtonGroupSubscriptionsHelp.Click += ButtonGroupSubscriptionsHelp_Click;
 
-            // Groups are filled in the constructor. Because this form is a single shared instance,
-            // this runs once, so groups added later do not appear here.
+            // Groups are filled in the constructor, once for each window made, so groups added
+            // while this window stays open or hidden do not appear here.
             LoadGroups();
         }
 
@@ -338,18 +338,6 @@ namespace PrineZo.Forms
             }
 
             Close();
-        }
-
-        protected override void OnFormClosing(FormClosingEventArgs e)
-        {
-            // The shared window only hides when the user closes it, so it can be shown again.
-            if (e.CloseReason == CloseReason.UserClosing && ReferenceEquals(this, Instance))
-            {
-                e.Cancel = true;
-                Hide();
-                return;
-            }
-            base.OnFormClosing(e);
         }
 
         // Set the flag to indicate unsaved changes when a cell value changes in the DataGridView.
