@@ -722,7 +722,7 @@ namespace PrineZo
             // 
             // CalendarDue
             // 
-            this.CalendarDue.Font = new System.Drawing.Font("Segoe UI", 9F);
+            this.CalendarDue.Font = new System.Drawing.Font("Segoe UI", 8.5F);
             this.CalendarDue.Location = new System.Drawing.Point(328, 184);
             this.CalendarDue.MaxSelectionCount = 1;
             this.CalendarDue.Name = "CalendarDue";

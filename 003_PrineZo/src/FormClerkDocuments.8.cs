@@ -39,7 +39,7 @@ public partial class FormClerkDocuments : Form
 		LabelEnd.Size = new Size(220, 22);
 		LabelEnd.TabIndex = 40;
 		LabelEnd.Text = Strings.ClerkDocuments_LabelEnd_Text;
-		CalendarEnd.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
+		CalendarEnd.Font = new Font("Segoe UI", 8.5F, FontStyle.Regular, GraphicsUnit.Point, 0);
 		CalendarEnd.Location = new Point(350, 248);
 		CalendarEnd.MaxSelectionCount = 1;
 		CalendarEnd.Name = "CalendarEnd";
@@ -525,7 +525,7 @@ public partial class FormClerkDocuments : Form
 		LabelMeetingDate.Size = new Size(220, 22);
 		LabelMeetingDate.TabIndex = 67;
 		LabelMeetingDate.Text = Strings.ClerkMeet_LabelDate_Text;
-		CalendarMeetingDate.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
+		CalendarMeetingDate.Font = new Font("Segoe UI", 8.5F, FontStyle.Regular, GraphicsUnit.Point, 0);
 		CalendarMeetingDate.Location = new Point(4, 86);
 		CalendarMeetingDate.MaxSelectionCount = 1;
 		CalendarMeetingDate.Name = "CalendarMeetingDate";
@@ -566,7 +566,7 @@ public partial class FormClerkDocuments : Form
 		CheckMeetingUntil.Text = Strings.ClerkMeet_CheckUntil_Text;
 		ToolTipClerk.SetToolTip(CheckMeetingUntil, Strings.ClerkMeet_CheckUntil_ToolTip);
 		CheckMeetingUntil.CheckedChanged += new EventHandler(CheckMeetingUntil_CheckedChanged);
-		CalendarMeetingUntil.Font = new Font("Segoe UI", 9F, FontStyle.Regular, GraphicsUnit.Point, 0);
+		CalendarMeetingUntil.Font = new Font("Segoe UI", 8.5F, FontStyle.Regular, GraphicsUnit.Point, 0);
 		CalendarMeetingUntil.Location = new Point(348, 86);
 		CalendarMeetingUntil.MaxSelectionCount = 1;
 		CalendarMeetingUntil.Name = "CalendarMeetingUntil";

@@ -479,7 +479,7 @@ namespace PrineZo
 			LabelDate.TabIndex = 21;
 			LabelDate.Text = Strings.ClerkDocuments_LabelDate_Text;
 
-			CalendarDate.Font = new System.Drawing.Font("Segoe UI", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
+			CalendarDate.Font = new System.Drawing.Font("Segoe UI", 8.5F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
 			CalendarDate.Location = new System.Drawing.Point(520, 224);
 			CalendarDate.MaxSelectionCount = 1;
 			CalendarDate.Name = "CalendarDate";
@@ -699,7 +699,7 @@ namespace PrineZo
 			LabelStart.TabIndex = 36;
 			LabelStart.Text = Strings.ClerkDocuments_LabelStart_Text;
 
-			CalendarStart.Font = new System.Drawing.Font("Segoe UI", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
+			CalendarStart.Font = new System.Drawing.Font("Segoe UI", 8.5F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
 			CalendarStart.Location = new System.Drawing.Point(8, 248);
 			CalendarStart.MaxSelectionCount = 1;
 			CalendarStart.Name = "CalendarStart";

@@ -399,11 +399,11 @@ namespace PrineZo
                 control.Location = new Point(16, y);
                 if (control is Label)
                 {
-                    // A height of 0 in MaximumSize leaves the height open. An AutoSize label then
-                    // wraps at ContentWidth and grows downward, so the control's Height is read
-                    // only after its text is set.
-                    control.MaximumSize = new Size(ContentWidth, 0);
-                    control.Width = ContentWidth;
+                    // The label takes the height its text needs when wrapped at ContentWidth (a
+                    // height of 0 leaves it open), so the control's Height is read only after its
+                    // text is set. Mono's AutoSize keeps a label one line high, past the edge.
+                    control.AutoSize = false;
+                    control.Size = new Size(ContentWidth, control.GetPreferredSize(new Size(ContentWidth, 0)).Height);
                 }
                 // Every control is followed by a 10-pixel gap. For example, a 28-pixel label
                 // starting at y 12 puts the next control at 50.

@@ -767,7 +767,7 @@ public class FormOffering : Form
                                 12);
                 DateTimePickerOffering.Name = "DateTimePickerOffering";
                 DateTimePickerOffering.Size =
-                        new Size(360,
+                        new Size(404,
                                 36);
                 DateTimePickerOffering.ValueChanged +=
                         DateTimePickerOffering_ValueChanged;
@@ -775,11 +775,11 @@ public class FormOffering : Form
                         new Font("Segoe UI",
                                 12F);
                 LabelOfferingAccess.Location =
-                        new Point(480,
+                        new Point(516,
                                 16);
                 LabelOfferingAccess.Name = "LabelOfferingAccess";
                 LabelOfferingAccess.Size =
-                        new Size(670,
+                        new Size(634,
                                 32);
                 ConfigureActionButton(
                         ButtonScanEnvelope,

@@ -616,3 +616,37 @@ public class CalendarDatabaseTests
         Assert.Equal((9, 1, true), (layoutId, page, front));
     }
 }
+
+// Screens of the clerk and the website plug-in, drawn as Mono draws them.
+public class CalendarClerkScreenTests
+{
+    [Fact]
+    public void Every_clerk_month_calendar_draws_its_day_numbers()
+    {
+        using var clerk = new FormClerkDocuments();
+        using var settings = new ClerkDocumentsSettingsControl();
+        var calendars = new Control[] { clerk, settings }.SelectMany(All).OfType<MonthCalendar>().ToList();
+        Assert.Equal(6, calendars.Count);
+        foreach (MonthCalendar calendar in calendars)
+        {
+            calendar.Parent!.Controls.Remove(calendar);   // Mono draws only a control that is not hidden in an unshown form
+            using var shot = new Bitmap(calendar.Width, calendar.Height);
+            calendar.DrawToBitmap(shot, new Rectangle(Point.Empty, calendar.Size));
+            // The day rows lie between the month bar and the today line: dark digits must be there.
+            bool digits = Enumerable.Range(0, shot.Width).Any(x => Enumerable.Range(shot.Height / 3, shot.Height / 3).Any(y => shot.GetPixel(x, y).GetBrightness() < 0.3f));
+            Assert.True(digits, calendar.Name + " drew no day numbers");
+        }
+    }
+
+    [Fact]
+    public void The_plugin_steps_wrap_a_long_paragraph_inside_the_column()
+    {
+        using var form = new FormInstallWebsitePlugin();
+        Control what = form.Controls.Find("LabelWhatBody", true).Single();
+        Control why = form.Controls.Find("LabelWhyBody", true).Single();
+        Assert.True(what.Right <= what.Parent!.Width);
+        Assert.True(what.Height > why.Height, "the long paragraph kept one line: " + what.Height);
+    }
+
+    private static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+}

@@ -561,6 +561,23 @@ public class MoneyTests
         Assert.Equal(125.00m, read.SuggestedAmount);
         Assert.Equal("2318", read.SuggestedCheckNumber);
     }
+
+    [Fact]
+    public void The_offering_date_box_shows_the_whole_date_with_its_year_before_the_drop_down_button()
+    {
+        using var form = new FormOffering();
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        var box = (System.Windows.Forms.DateTimePicker)typeof(FormOffering).GetField("DateTimePickerOffering", flags)!.GetValue(form)!;
+        var access = (System.Windows.Forms.Control)typeof(FormOffering).GetField("LabelOfferingAccess", flags)!.GetValue(form)!;
+        // The same date drawn in a box wide enough for anything: where its text ends.
+        using var wide = new System.Windows.Forms.DateTimePicker { Font = box.Font, Format = box.Format, Value = box.Value, Width = 900 };
+        using var shot = new System.Drawing.Bitmap(wide.Width, wide.Height);
+        wide.DrawToBitmap(shot, new System.Drawing.Rectangle(System.Drawing.Point.Empty, wide.Size));
+        int button = System.Windows.Forms.SystemInformation.VerticalScrollBarWidth;
+        int textEnd = Enumerable.Range(0, wide.Width - button - 4).Last(x => Enumerable.Range(4, wide.Height - 8).Any(y => shot.GetPixel(x, y).GetBrightness() < 0.3f));
+        Assert.True(textEnd < box.Width - button, "the date needs " + textEnd + " px; the box leaves " + (box.Width - button));
+        Assert.True(box.Right <= access.Left);
+    }
 }
 
 // A scratch MariaDB database on this machine (root over the local socket), made empty for one test,
