@@ -141,8 +141,8 @@ namespace PrineZo
                 Text = Strings.Get("InstallWebsitePlugin_LinkManual_Text"),
                 AutoSize = false,
                 LinkBehavior = LinkBehavior.HoverUnderline,
-                LinkColor = RockTheme.Header,
-                ActiveLinkColor = RockTheme.Header,
+                LinkColor = RockTheme.HeaderText,
+                ActiveLinkColor = RockTheme.HeaderText,
                 Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point),
                 Location = new Point(16, 16),
                 Size = new Size(460, 40)
