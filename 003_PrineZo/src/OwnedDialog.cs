@@ -215,7 +215,14 @@ namespace PrineZo
                 dialog.StartPosition = FormStartPosition.CenterScreen;
                 dialog.Shown += BringForward;
             }
-            bool centred = form != null && dialog.StartPosition == FormStartPosition.CenterParent, ownerEnabled = form != null && form.Enabled;
+            bool centred = form != null && dialog.StartPosition == FormStartPosition.CenterParent;
+            // Mono's ShowDialog clears Enabled on every open form, hidden shared ones and the dialog
+            // itself too, and gives it back only if the dialog closes, not hides; Windows leaves
+            // Enabled as it was. The dialog is enabled to open and once on screen.
+            Form[] usable = Application.OpenForms.Cast<Form>().Where(open => open.Enabled).ToArray();
+            EventHandler enable = (_, _) => { if (dialog.Visible) dialog.Enabled = true; };
+            dialog.Enabled = true;
+            dialog.VisibleChanged += enable;
             if (centred)
             {
                 // Centred on the owner but kept inside the working area, as Windows does; Mono
@@ -226,10 +233,9 @@ namespace PrineZo
                     Math.Max(area.Top, Math.Min(form.Top + (form.Height - dialog.Height) / 2, area.Bottom - dialog.Height)));
             }
             DialogResult result = form != null ? dialog.ShowDialog(form) : dialog.ShowDialog();
+            dialog.VisibleChanged -= enable;
             if (centred && !dialog.IsDisposed) dialog.StartPosition = FormStartPosition.CenterParent;
-            // Mono can leave the owner disabled once the dialog returns (a dialog closed by
-            // hiding it); Windows gives it back.
-            if (ownerEnabled && !form.IsDisposed) form.Enabled = true;
+            foreach (Form open in usable) if (!open.IsDisposed) open.Enabled = true;
             return result;
         }
 

@@ -415,4 +415,36 @@ public class UiKitTests
         Assert.True(dialog.Top >= Screen.FromControl(owner).WorkingArea.Top, "the dialog opened above the screen at " + dialog.Top);
         owner.Close();
     }
+
+    [Fact]
+    public void A_shared_window_left_disabled_opens_over_a_dialog_and_each_usable_window_is_usable_after_both_hide()
+    {
+        using var main = new Form();
+        using var other = new Form();
+        using var shared = new Form();
+        using var outer = new Form();
+        main.Show();
+        other.Show();
+        shared.Show();
+        shared.Hide();
+        // As Prayer Requests and Visitor do, each window closes by hiding itself.
+        bool sharedUsable = false;
+        string refused = null;
+        shared.VisibleChanged += (_, _) =>
+        {
+            if (shared.Visible) shared.BeginInvoke(new Action(() => { sharedUsable = shared.Enabled; shared.Hide(); }));
+        };
+        outer.Shown += (_, _) => outer.BeginInvoke(new Action(() =>
+        {
+            try { OwnedDialog.ShowDialogInFront(outer, shared); }
+            catch (InvalidOperationException ex) { refused = ex.Message; }
+            outer.Hide();
+        }));
+        OwnedDialog.ShowDialogInFront(main, outer);
+        Assert.Null(refused);
+        Assert.True(sharedUsable, "the shared window did not open over the dialog, or opened disabled");
+        Assert.True(main.Enabled && other.Enabled && shared.Enabled, $"left disabled: main {!main.Enabled}, other {!other.Enabled}, shared {!shared.Enabled}");
+        other.Close();
+        main.Close();
+    }
 }
