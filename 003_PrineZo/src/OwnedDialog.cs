@@ -218,9 +218,10 @@ namespace PrineZo
             bool centred = form != null && dialog.StartPosition == FormStartPosition.CenterParent;
             // Mono's ShowDialog clears Enabled on every open form, hidden shared ones and the dialog
             // itself too, and gives it back only if the dialog closes, not hides; Windows leaves
-            // Enabled as it was. The dialog is enabled to open and once on screen.
+            // Enabled as it was. The dialog is enabled to open and once on screen, where it is also
+            // put in front (Mono shows a shared window again at its old place, behind later ones).
             Form[] usable = Application.OpenForms.Cast<Form>().Where(open => open.Enabled).ToArray();
-            EventHandler enable = (_, _) => { if (dialog.Visible) dialog.Enabled = true; };
+            EventHandler enable = (_, _) => { if (dialog.Visible) { dialog.Enabled = true; dialog.BeginInvoke(new Action(dialog.BringToFront)); } };
             dialog.Enabled = true;
             dialog.VisibleChanged += enable;
             if (centred)
