@@ -199,9 +199,10 @@ namespace PrineZo
 
             string pages = Pick(language, "Page {0} of {1}", "Página {0} de {1}",
                 "Página {0} de {1}", "{0} / {1} 페이지");
-            // The page line comes first and the part name follows, for example "Page 2 of 7  ·
-            // Phone list".
-            return string.Format(CultureInfo.InvariantCulture, pages, page, count) + "  ·  " + name;
+            // The page line comes first and the part name follows on a line of its own, for
+            // example "Page 2 of 7" over "Phone list", so the label between Previous and Next
+            // never breaks a part name.
+            return string.Format(CultureInfo.InvariantCulture, pages, page, count) + "\n" + name;
         }
 
         public static string PreviewNoPdf(string language)

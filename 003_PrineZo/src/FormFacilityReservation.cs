@@ -33,8 +33,10 @@ namespace PrineZo
 
 			DateTimePickerStartDate.Format = DateTimePickerFormat.Short;
 			DateTimePickerEndDate.Format = DateTimePickerFormat.Short;
-			DateTimePickerStartTime.Format = DateTimePickerFormat.Time;
-			DateTimePickerEndTime.Format = DateTimePickerFormat.Time;
+			DateTimePickerStartTime.Format = DateTimePickerFormat.Custom;
+			DateTimePickerEndTime.Format = DateTimePickerFormat.Custom;
+			DateTimePickerStartTime.CustomFormat = "h:mm tt";
+			DateTimePickerEndTime.CustomFormat = "h:mm tt";
 			DateTimePickerStartTime.ShowUpDown = true;
 			DateTimePickerEndTime.ShowUpDown = true;
 

@@ -425,7 +425,6 @@ namespace PrineZo
             FlowPoints.FlowDirection = FlowDirection.TopDown;
             FlowPoints.Location = new System.Drawing.Point(0, 0);
             FlowPoints.Margin = new Padding(0);
-            FlowPoints.MaximumSize = new System.Drawing.Size(980, 0);
             FlowPoints.Name = "FlowPoints";
             FlowPoints.Size = new System.Drawing.Size(980, 0);
             FlowPoints.TabIndex = 0;

@@ -94,7 +94,7 @@ namespace PrineZo
             this.ButtonTeacherEmailListen.BackColor = System.Drawing.Color.WhiteSmoke;
             this.ButtonTeacherEmailListen.FlatAppearance.BorderSize = 0;
             this.ButtonTeacherEmailListen.ForeColor = System.Drawing.Color.White;
-            this.ButtonTeacherEmailListen.Location = new System.Drawing.Point(600, 4);
+            this.ButtonTeacherEmailListen.Location = new System.Drawing.Point(600, 32);
             this.ButtonTeacherEmailListen.Name = "ButtonTeacherEmailListen";
             this.ButtonTeacherEmailListen.CenterText = true;
             this.ButtonTeacherEmailListen.IsLight = true;
@@ -102,7 +102,7 @@ namespace PrineZo
             this.ButtonTeacherEmailListen.AccessibleName = Strings.Teacher_ButtonTeacherEmailListen_AccessibleName;
             this.ButtonTeacherEmailListen.Text = Strings.Teacher_ButtonTeacherEmailListen_Text;
             this.ButtonTeacherEmailListen.Font = new System.Drawing.Font("Segoe UI Semibold", 15F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.ButtonTeacherEmailListen.Size = new System.Drawing.Size(120, 48);
+            this.ButtonTeacherEmailListen.Size = new System.Drawing.Size(120, 36);
             this.ButtonTeacherEmailListen.TabIndex = 236;
             this.ButtonTeacherEmailListen.UseVisualStyleBackColor = false;
             //
@@ -111,7 +111,7 @@ namespace PrineZo
             this.ButtonTeacherPhoneListen.BackColor = System.Drawing.Color.WhiteSmoke;
             this.ButtonTeacherPhoneListen.FlatAppearance.BorderSize = 0;
             this.ButtonTeacherPhoneListen.ForeColor = System.Drawing.Color.White;
-            this.ButtonTeacherPhoneListen.Location = new System.Drawing.Point(110, 4);
+            this.ButtonTeacherPhoneListen.Location = new System.Drawing.Point(110, 32);
             this.ButtonTeacherPhoneListen.Name = "ButtonTeacherPhoneListen";
             this.ButtonTeacherPhoneListen.CenterText = true;
             this.ButtonTeacherPhoneListen.IsLight = true;
@@ -119,7 +119,7 @@ namespace PrineZo
             this.ButtonTeacherPhoneListen.AccessibleName = Strings.Teacher_ButtonTeacherPhoneListen_AccessibleName;
             this.ButtonTeacherPhoneListen.Text = Strings.Teacher_ButtonTeacherPhoneListen_Text;
             this.ButtonTeacherPhoneListen.Font = new System.Drawing.Font("Segoe UI Semibold", 15F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.ButtonTeacherPhoneListen.Size = new System.Drawing.Size(120, 48);
+            this.ButtonTeacherPhoneListen.Size = new System.Drawing.Size(120, 36);
             this.ButtonTeacherPhoneListen.TabIndex = 235;
             this.ButtonTeacherPhoneListen.UseVisualStyleBackColor = false;
             //
@@ -136,7 +136,7 @@ namespace PrineZo
             //
             this.label8.AutoSize = true;
             this.label8.Font = new System.Drawing.Font("Segoe UI", 15.75F, System.Drawing.FontStyle.Bold);
-            this.label8.Location = new System.Drawing.Point(500, 8);
+            this.label8.Location = new System.Drawing.Point(500, 36);
             this.label8.Name = "label8";
             this.label8.Size = new System.Drawing.Size(76, 30);
             this.label8.TabIndex = 23;
@@ -146,7 +146,7 @@ namespace PrineZo
             //
             this.label9.AutoSize = true;
             this.label9.Font = new System.Drawing.Font("Segoe UI", 15.75F, System.Drawing.FontStyle.Bold);
-            this.label9.Location = new System.Drawing.Point(12, 8);
+            this.label9.Location = new System.Drawing.Point(12, 36);
             this.label9.Name = "label9";
             this.label9.Size = new System.Drawing.Size(86, 30);
             this.label9.TabIndex = 21;
@@ -183,7 +183,7 @@ namespace PrineZo
             this.ButtonTeacherLastNameListen.BackColor = System.Drawing.Color.WhiteSmoke;
             this.ButtonTeacherLastNameListen.FlatAppearance.BorderSize = 0;
             this.ButtonTeacherLastNameListen.ForeColor = System.Drawing.Color.White;
-            this.ButtonTeacherLastNameListen.Location = new System.Drawing.Point(560, 4);
+            this.ButtonTeacherLastNameListen.Location = new System.Drawing.Point(630, 34);
             this.ButtonTeacherLastNameListen.Name = "ButtonTeacherLastNameListen";
             this.ButtonTeacherLastNameListen.CenterText = true;
             this.ButtonTeacherLastNameListen.IsLight = true;
@@ -191,7 +191,7 @@ namespace PrineZo
             this.ButtonTeacherLastNameListen.AccessibleName = Strings.Teacher_ButtonTeacherLastNameListen_AccessibleName;
             this.ButtonTeacherLastNameListen.Text = Strings.Teacher_ButtonTeacherLastNameListen_Text;
             this.ButtonTeacherLastNameListen.Font = new System.Drawing.Font("Segoe UI Semibold", 15F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.ButtonTeacherLastNameListen.Size = new System.Drawing.Size(120, 48);
+            this.ButtonTeacherLastNameListen.Size = new System.Drawing.Size(120, 36);
             this.ButtonTeacherLastNameListen.TabIndex = 235;
             this.ButtonTeacherLastNameListen.UseVisualStyleBackColor = false;
             //
@@ -200,7 +200,7 @@ namespace PrineZo
             this.ButtonTeacherFirstNameListen.BackColor = System.Drawing.Color.WhiteSmoke;
             this.ButtonTeacherFirstNameListen.FlatAppearance.BorderSize = 0;
             this.ButtonTeacherFirstNameListen.ForeColor = System.Drawing.Color.White;
-            this.ButtonTeacherFirstNameListen.Location = new System.Drawing.Point(88, 4);
+            this.ButtonTeacherFirstNameListen.Location = new System.Drawing.Point(156, 34);
             this.ButtonTeacherFirstNameListen.Name = "ButtonTeacherFirstNameListen";
             this.ButtonTeacherFirstNameListen.CenterText = true;
             this.ButtonTeacherFirstNameListen.IsLight = true;
@@ -208,7 +208,7 @@ namespace PrineZo
             this.ButtonTeacherFirstNameListen.AccessibleName = Strings.Teacher_ButtonTeacherFirstNameListen_AccessibleName;
             this.ButtonTeacherFirstNameListen.Text = Strings.Teacher_ButtonTeacherFirstNameListen_Text;
             this.ButtonTeacherFirstNameListen.Font = new System.Drawing.Font("Segoe UI Semibold", 15F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.ButtonTeacherFirstNameListen.Size = new System.Drawing.Size(120, 48);
+            this.ButtonTeacherFirstNameListen.Size = new System.Drawing.Size(120, 36);
             this.ButtonTeacherFirstNameListen.TabIndex = 234;
             this.ButtonTeacherFirstNameListen.UseVisualStyleBackColor = false;
             //
@@ -225,7 +225,7 @@ namespace PrineZo
             //
             this.label6.AutoSize = true;
             this.label6.Font = new System.Drawing.Font("Segoe UI", 15.75F, System.Drawing.FontStyle.Bold);
-            this.label6.Location = new System.Drawing.Point(12, 8);
+            this.label6.Location = new System.Drawing.Point(12, 38);
             this.label6.Name = "label6";
             this.label6.Size = new System.Drawing.Size(65, 30);
             this.label6.TabIndex = 17;
@@ -244,7 +244,7 @@ namespace PrineZo
             //
             this.label7.AutoSize = true;
             this.label7.Font = new System.Drawing.Font("Segoe UI", 15.75F, System.Drawing.FontStyle.Bold);
-            this.label7.Location = new System.Drawing.Point(490, 8);
+            this.label7.Location = new System.Drawing.Point(490, 38);
             this.label7.Name = "label7";
             this.label7.Size = new System.Drawing.Size(62, 30);
             this.label7.TabIndex = 19;
@@ -264,9 +264,9 @@ namespace PrineZo
             //
             this.ComboBoxTeachers.Font = new System.Drawing.Font("Segoe UI", 16F);
             this.ComboBoxTeachers.FormattingEnabled = true;
-            this.ComboBoxTeachers.Location = new System.Drawing.Point(98, 15);
+            this.ComboBoxTeachers.Location = new System.Drawing.Point(140, 15);
             this.ComboBoxTeachers.Name = "ComboBoxTeachers";
-            this.ComboBoxTeachers.Size = new System.Drawing.Size(914, 38);
+            this.ComboBoxTeachers.Size = new System.Drawing.Size(840, 38);
             this.ComboBoxTeachers.TabIndex = 222;
             this.ComboBoxTeachers.SelectedIndexChanged += new System.EventHandler(this.ComboBoxTeachers_SelectedIndexChanged);
             //
@@ -467,7 +467,6 @@ namespace PrineZo
             this.PanelBody.Controls.Add(this.ButtonTeacherSave);
             this.PanelBody.Controls.Add(this.label1);
             this.PanelBody.Controls.Add(this.GroupBoxTecherInformation);
-            this.PanelBody.Controls.Add(this.LabelPrayerRequestSelect);
             this.PanelBody.Controls.Add(this.ComboBoxTeachers);
             this.PanelBody.Controls.Add(this.ButtonTeacherAdd);
             this.PanelBody.Controls.Add(this.ButtonTeacherEdit);

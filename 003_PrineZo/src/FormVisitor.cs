@@ -109,8 +109,8 @@ namespace PrineZo
             var address = new GroupBox { Text = Strings.Get("Visitor_GroupBoxPhysicalAddress_Title"), Bounds = new Rectangle(12, 186, 950, 110) };
             Place(address, "Visitor_label16_Text", TextBoxStreet, 20, 28, 450);
             Place(address, "Visitor_label17_Text", TextBoxApartment, 610, 28, 200, 110);
-            Place(address, "Visitor_label18_Text", TextBoxCity, 20, 68, 250);
-            Place(address, "Visitor_label19_Text", TextBoxState, 410, 68, 70, 60);
+            Place(address, "Visitor_label18_Text", TextBoxCity, 20, 68, 170);
+            Place(address, "Visitor_label19_Text", TextBoxState, 330, 68, 150, 60);
             Place(address, "Visitor_label20_Text", TextBoxZip, 560, 68, 100, 40);
             Place(address, "Visitor_Country_Text", TextBoxCountry, 716, 68, 124, 80);
             Controls.Add(address);

@@ -1033,7 +1033,7 @@ namespace PrineZo
             ButtonSectionDuplicate.ForeColor = Color.White;
             ButtonSectionDuplicate.Margin = new Padding(4);
             ButtonSectionDuplicate.Name = "ButtonSectionDuplicate";
-            ButtonSectionDuplicate.Size = new Size(96, 36);
+            ButtonSectionDuplicate.Size = new Size(124, 36);
             ButtonSectionDuplicate.TabIndex = 4;
             ButtonSectionDuplicate.Text = "Duplicate";
             //
@@ -1044,7 +1044,7 @@ namespace PrineZo
             ButtonSectionDelete.ForeColor = Color.White;
             ButtonSectionDelete.Margin = new Padding(4);
             ButtonSectionDelete.Name = "ButtonSectionDelete";
-            ButtonSectionDelete.Size = new Size(88, 36);
+            ButtonSectionDelete.Size = new Size(104, 36);
             ButtonSectionDelete.TabIndex = 5;
             ButtonSectionDelete.Text = "Delete";
             //
@@ -1066,7 +1066,7 @@ namespace PrineZo
             ButtonSectionUndo.ForeColor = Color.White;
             ButtonSectionUndo.Margin = new Padding(4);
             ButtonSectionUndo.Name = "ButtonSectionUndo";
-            ButtonSectionUndo.Size = new Size(96, 36);
+            ButtonSectionUndo.Size = new Size(80, 36);
             ButtonSectionUndo.TabIndex = 7;
             ButtonSectionUndo.Text = "Undo";
             //
@@ -1077,7 +1077,7 @@ namespace PrineZo
             ButtonSectionRedo.ForeColor = Color.White;
             ButtonSectionRedo.Margin = new Padding(4);
             ButtonSectionRedo.Name = "ButtonSectionRedo";
-            ButtonSectionRedo.Size = new Size(88, 36);
+            ButtonSectionRedo.Size = new Size(80, 36);
             ButtonSectionRedo.TabIndex = 8;
             ButtonSectionRedo.Text = "Redo";
             //

@@ -460,4 +460,53 @@ public class ChildrenTests
         Assert.Equal((tess, "Assistant"), (teacher.PersonId, teacher.Role));
         screen.Dispose();
     }
+
+    [Fact]
+    public void The_teacher_window_keeps_its_labels_clear_of_the_Listen_buttons_the_card_titles_and_the_teacher_list()
+    {
+        using var scope = ScratchDatabase("prinezo_children_teacher_layout");
+        // The teachers table is made once per run, so this scratch database needs it made again.
+        typeof(PrineZoDatabase).GetField("_teacherPersonLinkReady", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(PrineZoDatabase.Instance, false);
+        using var teacher = new FormTeacher();
+        teacher.Show();
+        Control Find(string name) => teacher.Controls.Find(name, true).Single();
+        foreach (string card in new[] { "GroupBoxTeacherName", "GroupBoxTeacherContact" })
+        {
+            List<Control> parts = Find(card).Controls.Cast<Control>().ToList();
+            // The card draws its title in the top 32 px.
+            Assert.All(parts, part => Assert.True(part.Top >= 32, part.Name));
+            foreach (Control one in parts)
+                foreach (Control other in parts.Where(other => other != one))
+                    Assert.False(one.Bounds.IntersectsWith(other.Bounds), one.Name + " / " + other.Name);
+        }
+        Assert.True(Find("label1").Right <= Find("ComboBoxTeachers").Left && Find("ComboBoxTeachers").Right <= Find("ButtonTeacherAdd").Left);
+        // The Prayer Requests label that was copied in is not on this window.
+        Assert.Empty(teacher.Controls.Find("LabelPrayerRequestSelect", true));
+    }
+
+    [Fact]
+    public void A_room_reservation_shows_its_start_and_end_times_whole_beside_the_arrows()
+    {
+        using var scope = ScratchDatabase("prinezo_children_reservation_times");
+        using var reservation = new FormFacilityReservation(0);
+        foreach (string name in new[] { "DateTimePickerStartTime", "DateTimePickerEndTime" })
+        {
+            var picker = (DateTimePicker)typeof(FormFacilityReservation).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(reservation)!;
+            string shown = picker.Value.ToString(picker.Format == DateTimePickerFormat.Custom ? picker.CustomFormat : "T");
+            Assert.True(TextRenderer.MeasureText(shown, picker.Font).Width + 2 * SystemInformation.VerticalScrollBarWidth <= picker.Width, shown);
+        }
+    }
+
+    [Fact]
+    public void The_song_editor_Duplicate_section_and_Delete_section_buttons_show_their_whole_names()
+    {
+        using var panel = (UserControl)Activator.CreateInstance(typeof(FormVbs).Assembly.GetType("PrineZo.SongLyricEditorPanel")!)!;
+        foreach (string name in new[] { "ButtonSectionDuplicate", "ButtonSectionDelete" })
+        {
+            var button = (Button)panel.Controls.Find(name, true).Single();
+            // The pill keeps 6 px of its face clear on each side of the words.
+            int words = TextRenderer.MeasureText(button.Text, button.Font, new System.Drawing.Size(int.MaxValue, int.MaxValue), TextFormatFlags.NoPadding | TextFormatFlags.SingleLine).Width;
+            Assert.True(words <= button.Width - 12, button.Text);
+        }
+    }
 }

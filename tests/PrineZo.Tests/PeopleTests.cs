@@ -592,4 +592,37 @@ public class PeopleTests
         }
         finally { DropDatabase(connection); }
     }
+
+    [Fact]
+    public void The_directory_preview_page_line_and_part_name_each_fit_between_Previous_and_Next()
+    {
+        string label = ChurchDirectoryBook.PreviewPageLabel("en", 12, 30, DirectoryPreviewPart.Household);
+        Assert.Equal("Page 12 of 30\n1 household / page", label);
+        // The page label between the two buttons is 148 px wide, in 9 pt.
+        using var font = new System.Drawing.Font("Segoe UI", 9F);
+        foreach (string line in label.Split('\n'))
+            Assert.True(TextRenderer.MeasureText(line, font).Width <= 148, line);
+    }
+
+    [Fact]
+    public void The_visitor_State_box_shows_a_whole_state_and_the_address_boxes_do_not_overlap()
+    {
+        string connection = FreshDatabase("prinezo_test_visitor_state_box");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                using FormVisitor visitor = FormVisitor.Instance;
+                var state = (TextBox)typeof(FormVisitor).GetField("TextBoxState", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(visitor)!;
+                // A household's state is stored as the name and code People lists, such as "Illinois - IL".
+                Assert.True(TextRenderer.MeasureText("Illinois - IL", state.Font).Width < state.ClientSize.Width);
+                List<Control> row = state.Parent!.Controls.Cast<Control>().ToList();
+                foreach (Control one in row)
+                    foreach (Control other in row.Where(other => other != one))
+                        Assert.False(one.Bounds.IntersectsWith(other.Bounds), one.Text + " / " + other.Name);
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
 }

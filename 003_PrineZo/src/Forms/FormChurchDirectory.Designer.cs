@@ -270,9 +270,9 @@ namespace PrineZo.Forms
             // LabelPdfPage
             //
             this.LabelPdfPage.Font = new System.Drawing.Font("Segoe UI", 9F);
-            this.LabelPdfPage.Location = new System.Drawing.Point(112, 470);
+            this.LabelPdfPage.Location = new System.Drawing.Point(108, 466);
             this.LabelPdfPage.Name = "LabelPdfPage";
-            this.LabelPdfPage.Size = new System.Drawing.Size(115, 24);
+            this.LabelPdfPage.Size = new System.Drawing.Size(148, 36);
             this.LabelPdfPage.TabIndex = 2;
             this.LabelPdfPage.Text = PrineZo.Strings.ChurchDirectory_LabelPdfPage_Text;
             this.LabelPdfPage.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
