@@ -33,6 +33,9 @@ namespace PrineZo
             editor.Changed += MarkDirty;
             editor.RemoveRequested += () => RemovePoint(editor);
             editor.DictateRequested += (button, box) => Dictate(button, box);
+            // A point grows with its sub-points, and the sections below it move down with it.
+            int height = editor.Height;
+            editor.SizeChanged += (_, _) => { if (editor.Height == height) return; height = editor.Height; ArrangeSections(); };
             if (point != null) editor.LoadPoint(point);
             FlowPoints.Controls.Add(editor);
             Renumber();

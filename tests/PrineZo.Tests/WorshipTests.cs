@@ -450,6 +450,19 @@ public class WorshipTests : IDisposable
         Assert.Equal("Not of works", sub.Text);
     }
 
+    [Fact]
+    public void Sermon_form_moves_the_conclusion_below_a_point_that_gets_a_sub_point()
+    {
+        using var form = new FormSermonEntry();
+        form.Show();
+        var editor = Below(form).OfType<SermonPointEditor>().First();
+        var add = Below(editor).OfType<System.Windows.Forms.Button>().First(button => button.Text == Strings.SermonPointEditor_ButtonAddSubPoint_Text);
+        var conclusion = Below(form).First(control => control.Name == "LabelConclusion");
+        add.PerformClick();
+        add.PerformClick();
+        Assert.True(add.PointToScreen(System.Drawing.Point.Empty).Y + add.Height <= conclusion.PointToScreen(System.Drawing.Point.Empty).Y);
+    }
+
     // ---- Item fields: a reference the plan cannot read is shown above the fields ----
 
     [Fact]
