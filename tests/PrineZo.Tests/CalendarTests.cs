@@ -600,18 +600,8 @@ public class CalendarDatabaseTests
     [Fact]
     public void Clerk_sign_in_sheet_printed_and_scanned_gives_its_layout_code_back()
     {
-        var people = new[] { new SignInPerson { PersonId = 1, First = "Ada", Last = "Ocrline", Voting = true } };
-        List<SignInSide> sides = ClerkRollRules.Place(people, 41, ClerkRollRules.DefaultWriteInLines);
-        ClerkRollRules.Stamp(sides, 9, 41);
-        byte[] pdf = ClerkSignInPdf.Build("Grace Church", "Business meeting", "March 1, 2026", "Hall", sides, System.Globalization.CultureInfo.InvariantCulture);
-        using var document = PdfiumViewer.PdfDocument.Load(new MemoryStream(pdf));
-        using var scan = new System.Drawing.Bitmap(document.Render(0, 120f, 120f, PdfiumViewer.PdfRenderFlags.None));
-        // Under the console runner the program's folder is the runner's: tessdata/ is beside the tests.
-        object before = AppDomain.CurrentDomain.GetData("APP_CONTEXT_BASE_DIRECTORY");
-        AppDomain.CurrentDomain.SetData("APP_CONTEXT_BASE_DIRECTORY", Path.GetDirectoryName(typeof(ClerkRollOcr).Assembly.Location) + "/");
-        string visible;
-        try { visible = ClerkRollOcr.Read(ClerkRollImage.CodePng(scan, out _)); }
-        finally { AppDomain.CurrentDomain.SetData("APP_CONTEXT_BASE_DIRECTORY", before); }
+        using System.Drawing.Bitmap scan = PrintedSignInSheet(out _);
+        string visible = ReadBesideTests(ClerkRollImage.CodePng(scan, out _));
         Assert.True(ClerkRollRules.TryMatch(visible, 41, out int layoutId, out int page, out bool front, out _), visible);
         Assert.Equal((9, 1, true), (layoutId, page, front));
     }
@@ -619,12 +609,7 @@ public class CalendarDatabaseTests
     [Fact]
     public void Clerk_sign_in_sheet_reads_a_written_in_visitor_as_the_name_alone()
     {
-        var people = new[] { new SignInPerson { PersonId = 1, First = "Ada", Last = "Ocrline", Voting = true } };
-        List<SignInSide> sides = ClerkRollRules.Place(people, 41, ClerkRollRules.DefaultWriteInLines);
-        ClerkRollRules.Stamp(sides, 9, 41);
-        byte[] pdf = ClerkSignInPdf.Build("Grace Church", "Business meeting", "March 1, 2026", "Hall", sides, System.Globalization.CultureInfo.InvariantCulture);
-        using var document = PdfiumViewer.PdfDocument.Load(new MemoryStream(pdf));
-        using var scan = new System.Drawing.Bitmap(document.Render(0, 120f, 120f, PdfiumViewer.PdfRenderFlags.None));
+        using System.Drawing.Bitmap scan = PrintedSignInSheet(out List<SignInSide> sides);
         SignInSlot visitor = sides[0].Slots.First(slot => slot.WriteIn);
         ClerkRollImage.CodePng(scan, out SheetAlign align);
         SlotBox box = ClerkRollRules.MappedBox(align, visitor.Column, visitor.Row);
@@ -635,9 +620,26 @@ public class CalendarDatabaseTests
             pen.DrawString("Marguerite Scanvisitor", hand, System.Drawing.Brushes.Black, box.X + box.Width + 10, box.Y + 3);
         }
         Assert.Equal(ClerkRollRules.MarkPresent, ClerkRollImage.Read(scan, sides[0], sides[0].Mark).Marks[visitor.Column * 31 + visitor.Row]);
+        Assert.Equal("Marguerite Scanvisitor", ReadBesideTests(ClerkRollImage.LinePng(scan, align, visitor.Column, visitor.Row)));
+    }
+
+    // A sign-in sheet for one voting member, built and rendered at 120 dpi as the program scans it.
+    private static System.Drawing.Bitmap PrintedSignInSheet(out List<SignInSide> sides)
+    {
+        var people = new[] { new SignInPerson { PersonId = 1, First = "Ada", Last = "Ocrline", Voting = true } };
+        sides = ClerkRollRules.Place(people, 41, ClerkRollRules.DefaultWriteInLines);
+        ClerkRollRules.Stamp(sides, 9, 41);
+        byte[] pdf = ClerkSignInPdf.Build("Grace Church", "Business meeting", "March 1, 2026", "Hall", sides, System.Globalization.CultureInfo.InvariantCulture);
+        using var document = PdfiumViewer.PdfDocument.Load(new MemoryStream(pdf));
+        return new System.Drawing.Bitmap(document.Render(0, 120f, 120f, PdfiumViewer.PdfRenderFlags.None));
+    }
+
+    // Under the console runner the program's folder is the runner's: tessdata/ is beside the tests.
+    private static string ReadBesideTests(byte[] png)
+    {
         object before = AppDomain.CurrentDomain.GetData("APP_CONTEXT_BASE_DIRECTORY");
         AppDomain.CurrentDomain.SetData("APP_CONTEXT_BASE_DIRECTORY", Path.GetDirectoryName(typeof(ClerkRollOcr).Assembly.Location) + "/");
-        try { Assert.Equal("Marguerite Scanvisitor", ClerkRollOcr.Read(ClerkRollImage.LinePng(scan, align, visitor.Column, visitor.Row))); }
+        try { return ClerkRollOcr.Read(png); }
         finally { AppDomain.CurrentDomain.SetData("APP_CONTEXT_BASE_DIRECTORY", before); }
     }
 }
