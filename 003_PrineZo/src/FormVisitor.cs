@@ -90,7 +90,7 @@ namespace PrineZo
             var name = new GroupBox { Bounds = new Rectangle(12, 8, 950, 172) };
             Place(name, "Visitor_LabelFirstName_Text", TextBoxFirstName, 20, 26, 300);
             Place(name, "Visitor_LabelLastName_Text", TextBoxLastName, 470, 26, 330);
-            Place(name, "Visitor_label2_Text", TextBoxPreferredName, 20, 64, 300);
+            Place(name, "Visitor_label2_Text", TextBoxPreferredName, 20, 64, 300, 180);
             name.Controls.Add(new Label { Text = Strings.Get("Visitor__labelHousehold_Text"), Bounds = AddPersonLayout.HouseholdLabel, TextAlign = ContentAlignment.MiddleLeft });
             ComboBoxHousehold.Name = "ComboBoxHousehold";
             ComboBoxHousehold.Bounds = AddPersonLayout.HouseholdPick;
@@ -109,10 +109,11 @@ namespace PrineZo
             var address = new GroupBox { Text = Strings.Get("Visitor_GroupBoxPhysicalAddress_Title"), Bounds = new Rectangle(12, 186, 950, 110) };
             Place(address, "Visitor_label16_Text", TextBoxStreet, 20, 28, 450);
             Place(address, "Visitor_label17_Text", TextBoxApartment, 610, 28, 200, 110);
-            Place(address, "Visitor_label18_Text", TextBoxCity, 20, 68, 170);
-            Place(address, "Visitor_label19_Text", TextBoxState, 330, 68, 150, 60);
-            Place(address, "Visitor_label20_Text", TextBoxZip, 560, 68, 100, 40);
-            Place(address, "Visitor_Country_Text", TextBoxCountry, 716, 68, 124, 80);
+            // Short labels on this row, so State shows "District of Columbia - DC" and Country "United States - US" whole.
+            Place(address, "Visitor_label18_Text", TextBoxCity, 20, 68, 150, 50);
+            Place(address, "Visitor_label19_Text", TextBoxState, 240, 68, 240, 50);
+            Place(address, "Visitor_label20_Text", TextBoxZip, 550, 68, 90, 36);
+            Place(address, "Visitor_Country_Text", TextBoxCountry, 696, 68, 174, 66);
             Controls.Add(address);
 
             var contact = new Panel { Bounds = new Rectangle(12, 302, 950, 150) };
@@ -155,7 +156,8 @@ namespace PrineZo
             AddButton(this, ButtonTabNext, "ButtonTabNext", "Visitor_ButtonTabNext_Text", new Rectangle(748, 524, 214, 48), (_, _) => MoveFocus(true));
             AddButton(this, ButtonVirtualKeyboard, "ButtonVirtualKeyboard", "Visitor_ButtonVirtualKeyboard_Text", new Rectangle(748, 582, 214, 48), ButtonVirtualKeyboard_Click);
 
-            var stats = new GroupBox { Text = Strings.Get("Visitor_GroupBoxVisitorSelectionAndStats_Title"), Bounds = new Rectangle(975, 8, 447, 650) };
+            // A group box reads "&" as a mnemonic, so it is doubled to show "Selection & Stats" as the help names it.
+            var stats = new GroupBox { Text = Strings.Get("Visitor_GroupBoxVisitorSelectionAndStats_Title").Replace("&", "&&"), Bounds = new Rectangle(975, 8, 447, 650) };
             ListBoxVisitors.Name = "ListBoxVisitors";
             ListBoxVisitors.Bounds = new Rectangle(12, 28, 423, 460);
             ListBoxVisitors.IntegralHeight = false;

@@ -128,7 +128,7 @@ namespace PrineZo.Forms
             Row(LabelHomePhone, TextBoxHomePhone, "HomePhone", "Home phone");
 
             LabelPeople.Name = "LabelPeople";
-            LabelPeople.Text = "People in this household";
+            LabelPeople.Text = "Members";
             LabelPeople.Location = new Point(390, top + 4);
             LabelPeople.Size = new Size(500, 26);
             ListBoxPeople.Name = "ListBoxPeople";

@@ -107,7 +107,7 @@ namespace PrineZo.Forms
                     ListBoxPeople.Items.Add((person.FirstName + " " + person.LastName).Trim());
             }
             ButtonCouples.Enabled = family.FamilyId > 0;
-            LabelPeople.Text = "People in this household: " + ListBoxPeople.Items.Count;
+            LabelPeople.Text = "Members: " + ListBoxPeople.Items.Count;
             ComboBoxMergeTarget.Items.Clear();
             foreach (FamilyDatabase.Family other in _families.Where(other => HouseholdAdmin.CanMerge(family.FamilyId, other.FamilyId)))
                 ComboBoxMergeTarget.Items.Add(new HouseholdItem(other, _counts.TryGetValue(other.FamilyId, out int members) ? members : 0));
