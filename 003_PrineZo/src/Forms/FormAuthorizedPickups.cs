@@ -1390,7 +1390,8 @@ namespace PrineZo.Forms
 			ButtonSaveUpdateAuthorizedPickup.FlatStyle = FlatStyle.Popup;
 			ButtonSaveUpdateAuthorizedPickup.Font = new Font("Segoe UI Semibold", 15f, FontStyle.Regular, GraphicsUnit.Point, 0);
 			ButtonSaveUpdateAuthorizedPickup.ForeColor = Color.White;
-			ButtonSaveUpdateAuthorizedPickup.Location = new Point(56, 38);
+			// Under the Relationship card, left of the pickup lists, so "Save / Update Authorized Pickup" does not cover Relationship.
+			ButtonSaveUpdateAuthorizedPickup.Location = new Point(12, 106);
 			ButtonSaveUpdateAuthorizedPickup.Name = "ButtonSaveUpdateAuthorizedPickup";
 			ButtonSaveUpdateAuthorizedPickup.CenterText = true;
 			ButtonSaveUpdateAuthorizedPickup.IsPrimary = true;
