@@ -994,7 +994,7 @@ namespace PrineZo
             // ButtonChooseDatabase
             //
             ButtonChooseDatabase.Location = new Point(560, 248);
-            ButtonChooseDatabase.Size = new Size(260, 40);
+            ButtonChooseDatabase.Size = new Size(380, 40);
             ButtonChooseDatabase.Font = new Font("Segoe UI Semibold", 12F);
             ButtonChooseDatabase.CenterText = true;
             ButtonChooseDatabase.IsLight = true;
@@ -1030,8 +1030,8 @@ namespace PrineZo
             ButtonDatabaseCopies.IsLight = true;
             ButtonDatabaseCopies.ForeColor = RockTheme.Header;
             ButtonDatabaseCopies.UseVisualStyleBackColor = false;
-            ButtonDatabaseCopies.Text = "Database copies";
-            ButtonDatabaseCopies.AccessibleName = "Database copies";
+            ButtonDatabaseCopies.Text = "Backups";
+            ButtonDatabaseCopies.AccessibleName = "Backups";
             ButtonDatabaseCopies.Name = "ButtonDatabaseCopies";
             ButtonDatabaseCopies.TabIndex = 54;
             ButtonDatabaseCopies.Click += ButtonDatabaseCopies_Click;
