@@ -266,7 +266,7 @@ namespace PrineZo
             ButtonAddSlot.IsLight = true;
             ButtonAddSlot.Location = new Point(636, 126);
             ButtonAddSlot.Name = "ButtonAddSlot";
-            ButtonAddSlot.Size = new Size(200, 48);
+            ButtonAddSlot.Size = new Size(240, 48);
             ButtonAddSlot.TabIndex = 7;
             ButtonAddSlot.Text = Strings.ServingSchedule_ButtonAddSlot_Text;
             ButtonAddSlot.UseVisualStyleBackColor = false;
@@ -323,7 +323,7 @@ namespace PrineZo
             ButtonAssign.IsLight = true;
             ButtonAssign.Location = new Point(636, 238);
             ButtonAssign.Name = "ButtonAssign";
-            ButtonAssign.Size = new Size(200, 48);
+            ButtonAssign.Size = new Size(240, 48);
             ButtonAssign.TabIndex = 10;
             ButtonAssign.Text = Strings.ServingSchedule_ButtonAssign_Text;
             ButtonAssign.UseVisualStyleBackColor = false;
