@@ -360,6 +360,8 @@ namespace PrineZo
             //
             TabsSettings.Dock = DockStyle.Fill;
             TabsSettings.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            // Eight tabs of 130 fit the 1064 wide window, so Diagnostics shows whole.
+            TabsSettings.ItemSize = new Size(130, 48);
             TabsSettings.Name = "TabsSettings";
             TabsSettings.TabIndex = 1;
             TabPageChurch.Controls.Add(GrouBoxMinistryInformation);
