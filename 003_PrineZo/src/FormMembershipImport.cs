@@ -1994,14 +1994,14 @@ namespace PrineZo
             LabelPreviewHelp.ForeColor = RockTheme.Label;
             LabelPreviewHelp.Location = new System.Drawing.Point(24, 8);
             LabelPreviewHelp.Name = "LabelPreviewHelp";
-            LabelPreviewHelp.Size = new System.Drawing.Size(1140, 32);
+            LabelPreviewHelp.Size = new System.Drawing.Size(1140, 64);
             LabelPreviewHelp.Text = Strings.MembershipImport_LabelPreviewHelp_Text;
             //
             // RadioUpdate
             //
             RadioUpdate.Font = new System.Drawing.Font("Segoe UI", 12f);
             RadioUpdate.ForeColor = RockTheme.Label;
-            RadioUpdate.Location = new System.Drawing.Point(24, 52);
+            RadioUpdate.Location = new System.Drawing.Point(24, 84);
             RadioUpdate.Name = "RadioUpdate";
             RadioUpdate.Size = new System.Drawing.Size(280, 32);
             RadioUpdate.Text = Strings.MembershipImport_RadioUpdate_Text;
@@ -2013,7 +2013,7 @@ namespace PrineZo
             RadioSkip.Checked = true;
             RadioSkip.Font = new System.Drawing.Font("Segoe UI", 12f);
             RadioSkip.ForeColor = RockTheme.Label;
-            RadioSkip.Location = new System.Drawing.Point(320, 52);
+            RadioSkip.Location = new System.Drawing.Point(320, 84);
             RadioSkip.Name = "RadioSkip";
             RadioSkip.Size = new System.Drawing.Size(280, 32);
             RadioSkip.Text = Strings.MembershipImport_RadioSkip_Text;
@@ -2026,7 +2026,7 @@ namespace PrineZo
             ButtonSkipRemaining.Font = new System.Drawing.Font("Segoe UI Semibold", 12f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             ButtonSkipRemaining.ForeColor = RockTheme.Header;
             ButtonSkipRemaining.IsLight = true;
-            ButtonSkipRemaining.Location = new System.Drawing.Point(24, 44);
+            ButtonSkipRemaining.Location = new System.Drawing.Point(24, 76);
             ButtonSkipRemaining.Name = "ButtonSkipRemaining";
             ButtonSkipRemaining.Size = new System.Drawing.Size(160, 36);
             ButtonSkipRemaining.Text = Strings.MembershipImport_ButtonSkipRemaining_Text;
@@ -2038,7 +2038,7 @@ namespace PrineZo
             ButtonFillRemaining.Font = new System.Drawing.Font("Segoe UI Semibold", 12f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             ButtonFillRemaining.ForeColor = RockTheme.Header;
             ButtonFillRemaining.IsLight = true;
-            ButtonFillRemaining.Location = new System.Drawing.Point(192, 44);
+            ButtonFillRemaining.Location = new System.Drawing.Point(192, 76);
             ButtonFillRemaining.Name = "ButtonFillRemaining";
             ButtonFillRemaining.Size = new System.Drawing.Size(220, 36);
             ButtonFillRemaining.Text = Strings.MembershipImport_ButtonFillRemaining_Text;
@@ -2050,7 +2050,7 @@ namespace PrineZo
             ButtonOverwriteRemaining.Font = new System.Drawing.Font("Segoe UI Semibold", 12f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             ButtonOverwriteRemaining.ForeColor = RockTheme.Header;
             ButtonOverwriteRemaining.IsLight = true;
-            ButtonOverwriteRemaining.Location = new System.Drawing.Point(420, 44);
+            ButtonOverwriteRemaining.Location = new System.Drawing.Point(420, 76);
             ButtonOverwriteRemaining.Name = "ButtonOverwriteRemaining";
             ButtonOverwriteRemaining.Size = new System.Drawing.Size(200, 36);
             ButtonOverwriteRemaining.Text = Strings.MembershipImport_ButtonOverwriteRemaining_Text;
@@ -2062,9 +2062,9 @@ namespace PrineZo
             ButtonAddNewRemaining.Font = new System.Drawing.Font("Segoe UI Semibold", 12f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             ButtonAddNewRemaining.ForeColor = RockTheme.Header;
             ButtonAddNewRemaining.IsLight = true;
-            ButtonAddNewRemaining.Location = new System.Drawing.Point(628, 44);
+            ButtonAddNewRemaining.Location = new System.Drawing.Point(628, 76);
             ButtonAddNewRemaining.Name = "ButtonAddNewRemaining";
-            ButtonAddNewRemaining.Size = new System.Drawing.Size(160, 36);
+            ButtonAddNewRemaining.Size = new System.Drawing.Size(220, 36);
             ButtonAddNewRemaining.Text = Strings.MembershipImport_ButtonAddNewRemaining_Text;
             ButtonAddNewRemaining.Click += ButtonAddNewRemaining_Click;
             //
@@ -2072,7 +2072,7 @@ namespace PrineZo
             //
             LabelPreviewCounts.Font = new System.Drawing.Font("Segoe UI", 12f, System.Drawing.FontStyle.Bold);
             LabelPreviewCounts.ForeColor = RockTheme.Label;
-            LabelPreviewCounts.Location = new System.Drawing.Point(24, 84);
+            LabelPreviewCounts.Location = new System.Drawing.Point(24, 116);
             LabelPreviewCounts.Name = "LabelPreviewCounts";
             LabelPreviewCounts.Size = new System.Drawing.Size(760, 28);
             LabelPreviewCounts.Text = "";
@@ -2081,7 +2081,7 @@ namespace PrineZo
             //
             CheckBoxCreateMissing.Font = new System.Drawing.Font("Segoe UI", 12f);
             CheckBoxCreateMissing.ForeColor = RockTheme.Label;
-            CheckBoxCreateMissing.Location = new System.Drawing.Point(800, 84);
+            CheckBoxCreateMissing.Location = new System.Drawing.Point(800, 116);
             CheckBoxCreateMissing.Name = "CheckBoxCreateMissing";
             CheckBoxCreateMissing.Size = new System.Drawing.Size(360, 28);
             CheckBoxCreateMissing.Text = Strings.MembershipImport_CheckBoxCreateMissing_Text;
@@ -2091,9 +2091,9 @@ namespace PrineZo
             // GridPreview
             //
             GridPreview.BackgroundColor = RockTheme.Page;
-            GridPreview.Location = new System.Drawing.Point(24, 116);
+            GridPreview.Location = new System.Drawing.Point(24, 148);
             GridPreview.Name = "GridPreview";
-            GridPreview.Size = new System.Drawing.Size(1152, 140);
+            GridPreview.Size = new System.Drawing.Size(1152, 108);
             //
             // LabelTags
             //
@@ -2165,7 +2165,7 @@ namespace PrineZo
             ButtonDownload.IsLight = true;
             ButtonDownload.Location = new System.Drawing.Point(24, 460);
             ButtonDownload.Name = "ButtonDownload";
-            ButtonDownload.Size = new System.Drawing.Size(220, 48);
+            ButtonDownload.Size = new System.Drawing.Size(260, 48);
             ButtonDownload.Text = Strings.MembershipImport_ButtonDownload_Text;
             ButtonDownload.Click += ButtonDownload_Click;
             //
