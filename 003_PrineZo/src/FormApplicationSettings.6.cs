@@ -319,6 +319,15 @@ namespace PrineZo
         }
 
         /// <summary>
+        /// Shows the label printer window, where the printer and label size of visitor and
+        /// child check-in labels are chosen. Its Close only hides it, as voice support's does.
+        /// </summary>
+        void ButtonPrinter_Click(object sender, EventArgs e)
+        {
+            OwnedDialog.ShowOwnedInFront(this, FormLabelPrinter.Instance);
+        }
+
+        /// <summary>
         /// Lets the user enter the LorleVel™ license key; the license form handles its own checks.
         /// </summary>
         void ButtonEnterLicense_Click(object sender, EventArgs e)

@@ -3418,6 +3418,7 @@ namespace PrineZo
             ButtonPrinter.AccessibleName = Strings.Get("ApplicationSettings_ButtonPrinter_Text");
             ButtonPrinter.Name = "ButtonPrinter";
             ButtonPrinter.TabIndex = 244;
+            ButtonPrinter.Click += ButtonPrinter_Click;
             //
             // ButtonEnterLicense
             //

@@ -350,6 +350,19 @@ public class StreamTests
         Assert.False(voice.IsDisposed);
     }
 
+    [Fact]
+    public void App_settings_label_printer_button_shows_the_label_printer_and_its_close_only_hides_it()
+    {
+        using var settings = new FormApplicationSettings();
+        typeof(System.Windows.Forms.Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .Invoke(Named(settings, "ButtonPrinter"), new object[] { EventArgs.Empty });
+        var printer = FormLabelPrinter.Instance;
+        Assert.True(printer.Visible);
+        ((System.Windows.Forms.Button)Named(printer, "ButtonClose")).PerformClick();
+        Assert.False(printer.Visible);
+        Assert.False(printer.IsDisposed);
+    }
+
     // --- Recurring Slides, Save Stream, stream start, headcount and windows that fit the screen -------
 
     [Fact]
