@@ -2064,7 +2064,7 @@ namespace PrineZo
             ButtonAddNewRemaining.IsLight = true;
             ButtonAddNewRemaining.Location = new System.Drawing.Point(628, 44);
             ButtonAddNewRemaining.Name = "ButtonAddNewRemaining";
-            ButtonAddNewRemaining.Size = new System.Drawing.Size(160, 36);
+            ButtonAddNewRemaining.Size = new System.Drawing.Size(200, 36);
             ButtonAddNewRemaining.Text = Strings.MembershipImport_ButtonAddNewRemaining_Text;
             ButtonAddNewRemaining.Click += ButtonAddNewRemaining_Click;
             //
@@ -2165,7 +2165,7 @@ namespace PrineZo
             ButtonDownload.IsLight = true;
             ButtonDownload.Location = new System.Drawing.Point(24, 460);
             ButtonDownload.Name = "ButtonDownload";
-            ButtonDownload.Size = new System.Drawing.Size(220, 48);
+            ButtonDownload.Size = new System.Drawing.Size(260, 48);
             ButtonDownload.Text = Strings.MembershipImport_ButtonDownload_Text;
             ButtonDownload.Click += ButtonDownload_Click;
             //

@@ -70,7 +70,7 @@ namespace PrineZo.Forms
             ButtonClearPicture.Name = "ButtonClearPicture";
             ButtonClearPicture.Size = new System.Drawing.Size(150, 36);
             ButtonClearPicture.TabIndex = 2;
-            ButtonClearPicture.Text = "Clear Picture";
+            ButtonClearPicture.Text = "Clear Form";
             ButtonClearPicture.Click += ButtonClearPicture_Click;
             //
             // ButtonCancel
@@ -79,7 +79,7 @@ namespace PrineZo.Forms
             ButtonCancel.Name = "ButtonCancel";
             ButtonCancel.Size = new System.Drawing.Size(150, 36);
             ButtonCancel.TabIndex = 3;
-            ButtonCancel.Text = "Cancel";
+            ButtonCancel.Text = "Close Without Photo";
             ButtonCancel.Click += ButtonCancel_Click;
             //
             // FormNetworkCamera
