@@ -589,25 +589,25 @@ namespace PrineZo
             this.LabelCalendarId.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point);
             this.LabelCalendarId.Location = new Point(16, 522);
             this.LabelCalendarId.Name = "LabelCalendarId";
-            this.LabelCalendarId.Size = new Size(200, 28);
+            this.LabelCalendarId.Size = new Size(240, 28);
             this.LabelCalendarId.Text = Strings.Get("FacilityEditor_LabelCalendarId_Text");
             //
             // TextBoxCalendarId
             //
             this.PanelBody.Controls.Add(this.TextBoxCalendarId);
             this.TextBoxCalendarId.Font = new Font("Segoe UI", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.TextBoxCalendarId.Location = new Point(220, 520);
+            this.TextBoxCalendarId.Location = new Point(260, 520);
             this.TextBoxCalendarId.Name = "TextBoxCalendarId";
-            this.TextBoxCalendarId.Size = new Size(580, 30);
+            this.TextBoxCalendarId.Size = new Size(440, 30);
             this.TextBoxCalendarId.TabIndex = 27;
             //
             // ButtonSaveCalendarIds
             //
             this.PanelBody.Controls.Add(this.ButtonSaveCalendarIds);
             this.ButtonSaveCalendarIds.Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.ButtonSaveCalendarIds.Location = new Point(820, 520);
+            this.ButtonSaveCalendarIds.Location = new Point(716, 520);
             this.ButtonSaveCalendarIds.Name = "ButtonSaveCalendarIds";
-            this.ButtonSaveCalendarIds.Size = new Size(300, 44);
+            this.ButtonSaveCalendarIds.Size = new Size(404, 44);
             this.ButtonSaveCalendarIds.TabIndex = 28;
             this.ButtonSaveCalendarIds.Text = TextOr("FacilityEditor_ButtonSaveCalendarIds_Text", "Save IDs");
             this.ButtonSaveCalendarIds.Click += new System.EventHandler(this.ButtonSaveCalendarIds_Click);
@@ -618,38 +618,38 @@ namespace PrineZo
             this.LabelPublicCalendarId.Font = new Font("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point);
             this.LabelPublicCalendarId.Location = new Point(16, 574);
             this.LabelPublicCalendarId.Name = "LabelPublicCalendarId";
-            this.LabelPublicCalendarId.Size = new Size(200, 28);
+            this.LabelPublicCalendarId.Size = new Size(240, 28);
             this.LabelPublicCalendarId.Text = Strings.Get("FacilityEditor_LabelPublicCalendarId_Text");
             //
             // TextBoxPublicCalendarId
             //
             this.PanelBody.Controls.Add(this.TextBoxPublicCalendarId);
             this.TextBoxPublicCalendarId.Font = new Font("Segoe UI", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.TextBoxPublicCalendarId.Location = new Point(220, 572);
+            this.TextBoxPublicCalendarId.Location = new Point(260, 572);
             this.TextBoxPublicCalendarId.Name = "TextBoxPublicCalendarId";
-            this.TextBoxPublicCalendarId.Size = new Size(580, 30);
+            this.TextBoxPublicCalendarId.Size = new Size(440, 30);
             this.TextBoxPublicCalendarId.TabIndex = 29;
             //
             // ButtonAuthorizeGoogle
             //
             this.PanelBody.Controls.Add(this.ButtonAuthorizeGoogle);
             this.ButtonAuthorizeGoogle.Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.ButtonAuthorizeGoogle.Location = new Point(820, 572);
+            this.ButtonAuthorizeGoogle.Location = new Point(716, 572);
             this.ButtonAuthorizeGoogle.Name = "ButtonAuthorizeGoogle";
-            this.ButtonAuthorizeGoogle.Size = new Size(146, 44);
+            this.ButtonAuthorizeGoogle.Size = new Size(240, 44);
             this.ButtonAuthorizeGoogle.TabIndex = 30;
-            this.ButtonAuthorizeGoogle.Text = TextOr("FacilityEditor_ButtonAuthorizeGoogle_Text", "Google sign-in");
+            this.ButtonAuthorizeGoogle.Text = TextOr("FacilityEditor_ButtonAuthorizeGoogle_Text", "Authorize Google Calendar");
             this.ButtonAuthorizeGoogle.Click += new System.EventHandler(this.ButtonAuthorizeGoogle_Click);
             //
             // ButtonSignOutGoogle
             //
             this.PanelBody.Controls.Add(this.ButtonSignOutGoogle);
             this.ButtonSignOutGoogle.Font = new Font("Segoe UI Semibold", 13F, FontStyle.Regular, GraphicsUnit.Point);
-            this.ButtonSignOutGoogle.Location = new Point(974, 572);
+            this.ButtonSignOutGoogle.Location = new Point(964, 572);
             this.ButtonSignOutGoogle.Name = "ButtonSignOutGoogle";
-            this.ButtonSignOutGoogle.Size = new Size(146, 44);
+            this.ButtonSignOutGoogle.Size = new Size(156, 44);
             this.ButtonSignOutGoogle.TabIndex = 31;
-            this.ButtonSignOutGoogle.Text = TextOr("FacilityEditor_ButtonSignOutGoogle_Text", "Sign out");
+            this.ButtonSignOutGoogle.Text = TextOr("FacilityEditor_ButtonSignOutGoogle_Text", "Sign Out Google");
             this.ButtonSignOutGoogle.Click += new System.EventHandler(this.ButtonSignOutGoogle_Click);
             //
             // ButtonFacilityEditorHelp
