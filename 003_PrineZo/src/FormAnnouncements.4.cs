@@ -36,13 +36,7 @@ namespace PrineZo
     protected override void OnFormClosing(FormClosingEventArgs e)
     {
         // The shared window only hides when the user closes it, so it can be shown again.
-        if (e.CloseReason == CloseReason.UserClosing && ReferenceEquals(this, _instance))
-        {
-            e.Cancel = true;
-            Hide();
-            return;
-        }
-        base.OnFormClosing(e);
+        if (!OwnedDialog.HideOnUserClose(this, _instance, e)) base.OnFormClosing(e);
     }
     private void PictureBoxCreateAnnouncementsIcon_Click(object sender, EventArgs e) => ButtonCreateAnnouncements_Click(sender, e);
     private void PictureBoxViewAnnouncementsIcon_Click(object sender, EventArgs e) => ButtonViewAnnouncements_Click(sender, e);

@@ -250,13 +250,7 @@ public partial class FormLiveStream : Form
     protected override void OnFormClosing(FormClosingEventArgs e)
     {
         // The shared window only hides when the user closes it, so it can be shown again.
-        if (e.CloseReason == CloseReason.UserClosing && ReferenceEquals(this, Instance))
-        {
-            e.Cancel = true;
-            Hide();
-            return;
-        }
-        base.OnFormClosing(e);
+        if (!OwnedDialog.HideOnUserClose(this, Instance, e)) base.OnFormClosing(e);
     }
 
     /// <summary>Shows the Live Stream window's help: OBS scene switching and the service order.</summary>

@@ -127,6 +127,22 @@ namespace PrineZo
             form.Activate();
         }
 
+        /// <summary>
+        /// For a program's one shared window: a user's close only hides it, so the same window is
+        /// shown again later. True when the close was turned into Hide; other close reasons, and
+        /// any other instance of the window, close normally.
+        /// </summary>
+        public static bool HideOnUserClose(Form form, Form? shared, FormClosingEventArgs e)
+        {
+            if (e.CloseReason != CloseReason.UserClosing || !ReferenceEquals(form, shared))
+            {
+                return false;
+            }
+            e.Cancel = true;
+            form.Hide();
+            return true;
+        }
+
         /// <summary>Modeless, owned by the given window, without taking the focus.</summary>
         public static void ShowNoActivate(IWin32Window owner, Form form)
         {
