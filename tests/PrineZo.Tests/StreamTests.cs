@@ -340,8 +340,7 @@ public class StreamTests
     {
         using var settings = new FormApplicationSettings();
         // Clicked as the button raises it; the settings window itself is not shown here.
-        typeof(System.Windows.Forms.Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
-            .Invoke(Named(settings, "ButtonVoice"), new object[] { EventArgs.Empty });
+        RaiseClick(Named(settings, "ButtonVoice"));
         var voice = FormVoiceSupport.Instance;
         Assert.True(voice.Visible);
         Assert.True(voice.Enabled);
@@ -354,8 +353,7 @@ public class StreamTests
     public void App_settings_label_printer_button_shows_the_label_printer_and_its_close_only_hides_it()
     {
         using var settings = new FormApplicationSettings();
-        typeof(System.Windows.Forms.Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
-            .Invoke(Named(settings, "ButtonPrinter"), new object[] { EventArgs.Empty });
+        RaiseClick(Named(settings, "ButtonPrinter"));
         var printer = FormLabelPrinter.Instance;
         Assert.True(printer.Visible);
         ((System.Windows.Forms.Button)Named(printer, "ButtonClose")).PerformClick();
@@ -478,6 +476,10 @@ public class StreamTests
     // The program's saved settings, changed in memory only so the runner's settings file is left alone.
     private static System.Configuration.ApplicationSettingsBase ProgramSettings =>
         (System.Configuration.ApplicationSettingsBase)typeof(PresentationSoftware).Assembly.GetType("PrineZo.Properties.Settings")!.GetProperty("Default")!.GetValue(null)!;
+
+    private static void RaiseClick(System.Windows.Forms.Control control) =>
+        typeof(System.Windows.Forms.Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .Invoke(control, new object[] { EventArgs.Empty });
 
     private static System.Windows.Forms.Control Named(System.Windows.Forms.Control root, string name) =>
         Below(root).FirstOrDefault(c => c.Name == name) ?? throw new InvalidOperationException("No control named " + name);
