@@ -235,6 +235,8 @@ public class StartCoreTests : IClassFixture<StartCoreChurch>
         Assert.Equal(FirstAdminState.ThisPc, _church.StateBefore);
         Assert.True(_church.AdminUserId > 0, _church.AdminProblem);
         Assert.Equal(FirstAdminState.HasUsers, _church.StateAfter);
+        // The first sign-in after it is offered the guided setup, once.
+        Assert.True(_church.GuidedSetupOffered);
         using (_church.Use())
         {
             Assert.True(ChurchDatabaseBootstrap.CountTables() > 50);
@@ -405,7 +407,8 @@ public sealed class StartCoreChurch : IDisposable
     public string Connection { get; }
     public string SchemaLog { get; } = string.Empty;
     public int AdminUserId { get; }
-    public string AdminProblem { get; } = string.Empty;
+    public string AdminProblem { get; private set; } = string.Empty;
+    public bool GuidedSetupOffered { get; }
     public FirstAdminState StateBefore { get; }
     public FirstAdminState StateAfter { get; }
 
@@ -438,8 +441,41 @@ public sealed class StartCoreChurch : IDisposable
             var roles = new RolesDatabase();
             string pc = FirstAdministrator.ThisPcId();
             StateBefore = roles.ReadFirstAdminState(pc, out _, out _);
-            AdminUserId = roles.CreateFirstAdministrator(pc, "first.admin", "Helen Marlowe", "helen@example.org", "Right-Pass-2026!", out string problem);
-            AdminProblem = problem;
+            // Made as the start makes it: the window FirstAdministrator opens, typed into and sent,
+            // and its closing message answered.
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var typist = new System.Windows.Forms.Timer { Interval = 300 };
+            bool sent = false;
+            typist.Tick += (_, _) =>
+            {
+                Form top = Application.OpenForms.Cast<Form>().Last();
+                var type = typeof(PrineZo.Forms.FormCreateAdminAccount);
+                if (top is not PrineZo.Forms.FormCreateAdminAccount create)
+                {
+                    AdminProblem = string.Join(" ", top.Controls.Cast<Control>().Select(c => c.Text));
+                    ((IButtonControl)top.AcceptButton).PerformClick();
+                    return;
+                }
+                // A refused account is not typed again: the window is left, so the fixture ends.
+                if (sent) { ((Button)type.GetField("ButtonExit", flags)!.GetValue(create)!).PerformClick(); return; }
+                string[] typed = { "first.admin", "Helen Marlowe", "helen@example.org", "Right-Pass-2026!", "Right-Pass-2026!" };
+                string[] boxes = { "TextBoxUserName", "TextBoxFullName", "TextBoxEmail", "TextBoxPassword", "TextBoxConfirm" };
+                for (int i = 0; i < boxes.Length; i++) ((TextBox)type.GetField(boxes[i], flags)!.GetValue(create)!).Text = typed[i];
+                sent = true;
+                // Clicked after this tick returns: the click's own message must let the timer run again.
+                create.BeginInvoke(new Action(((Button)type.GetField("ButtonCreate", flags)!.GetValue(create)!).PerformClick));
+            };
+            typist.Start();
+            FirstAdministrator.EnsureBeforeSignIn(null);
+            typist.Dispose();
+            using (var db = new MySqlConnector.MySqlConnection(Connection))
+            {
+                db.Open();
+                var id = new MySqlConnector.MySqlCommand("SELECT user_id FROM users WHERE username = @name", db);
+                id.Parameters.AddWithValue("@name", "first.admin");
+                AdminUserId = Convert.ToInt32(id.ExecuteScalar() ?? 0);
+            }
+            GuidedSetupOffered = PrineZo.Forms.FormLogin.ConsumeGuidedSetupOffer() && !PrineZo.Forms.FormLogin.ConsumeGuidedSetupOffer();
             StateAfter = roles.ReadFirstAdminState(pc, out _, out _);
         }
     }

@@ -135,6 +135,9 @@ public partial class FormChurchFeatureSetup : Form
             // Width is kept at least 900, the designer width, when the height grows.
             var width = Math.Max(ClientSize.Width, 900);
             ClientSize = new Size(width, bodyHeight);
+            // The window was centred at its designer height before Load, so it is centred again
+            // at the new height; otherwise Continue and Cancel can fall below the screen.
+            CenterToParent();
         }
     }
 

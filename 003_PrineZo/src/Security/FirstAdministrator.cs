@@ -40,12 +40,14 @@ public static class FirstAdministrator
                 using (var form = new FormCreateAdminAccount(pcId))
                 {
                     SignInSplash.CloseAndWait(2000);
+                    StartupSplash.DismissWhenShown(form, true);
                     if (OwnedDialog.ShowDialogInFront(owner, form) != DialogResult.OK || form.CreatedUserName.Length == 0)
                     {
                         SimpleFileLogger.LogInfo("First administrator: the account was not created on " + pcId + ", so sign-in does not open.");
                         return false;
                     }
                     CreatedUserName = form.CreatedUserName;
+                    FormLogin.PrepareAfterFirstAdministrator(CreatedUserName);
                     SimpleFileLogger.LogInfo("First administrator '" + CreatedUserName + "' was created on " + pcId + ".");
                     return true;
                 }
@@ -54,6 +56,7 @@ public static class FirstAdministrator
                 SimpleFileLogger.LogWarning("First administrator: the first-run window is held by " + claimedBy
                     + (claimedAt.HasValue ? " since " + claimedAt.Value.ToString("u", System.Globalization.CultureInfo.InvariantCulture) : string.Empty) + ".", null);
                 SignInSplash.CloseAndWait(2000);
+                StartupSplash.Close();
                 OwnedDialog.ShowMessage(owner, Strings.Get("FirstAdmin_ErrorOtherPc"), Strings.Get("CreateAdminAccount_Form_Text"),
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
