@@ -538,6 +538,35 @@ public partial class FormApplicationSettings : Form
         PanelKiosk.Controls.Add(card);
     }
 
+    // The AI Services speech lists hold the choices in the order DictationEngines and
+    // AnnouncementEngines map, with the texts Voice Support gives its own lists. A choice made
+    // here goes into the AI draft, which Save Settings keeps.
+    private void WireSpeechEngineLists()
+    {
+        object[] engines = { Strings.Get("VoiceSupport_EngineWindows_Text"), Strings.Get("VoiceSupport_EngineProvider_Text") };
+        ComboBoxDictationEngine.Items.AddRange(engines);
+        ComboBoxAnnouncementEngine.Items.AddRange(engines);
+        ComboBoxAnnouncementEngine.Items.Add(Strings.Get("VoiceSupport_EnginePiper_Text"));
+        // Showing the draft's own choice changes nothing, so only a different choice is kept.
+        ComboBoxDictationEngine.SelectedIndexChanged += (_, _) =>
+        {
+            if (ComboBoxDictationEngine.SelectedIndex != DictationEngines.ToCombo(_aiDraft.DictationEngine))
+                _aiDraft.DictationEngine = DictationEngines.FromCombo(ComboBoxDictationEngine.SelectedIndex);
+        };
+        ComboBoxAnnouncementEngine.SelectedIndexChanged += (_, _) =>
+        {
+            if (ComboBoxAnnouncementEngine.SelectedIndex != AnnouncementEngines.ToCombo(_aiDraft.AnnouncementEngine))
+                _aiDraft.AnnouncementEngine = AnnouncementEngines.FromCombo(ComboBoxAnnouncementEngine.SelectedIndex);
+        };
+    }
+
+    /// <summary>Shows the AI draft's speech in and speech out choices in their lists.</summary>
+    private void ShowSpeechEngines()
+    {
+        ComboBoxDictationEngine.SelectedIndex = DictationEngines.ToCombo(_aiDraft.DictationEngine);
+        ComboBoxAnnouncementEngine.SelectedIndex = AnnouncementEngines.ToCombo(_aiDraft.AnnouncementEngine);
+    }
+
     // Voice Support announces a speech choice while this dialog stays open, so
     // each of these boxes is kept in step as it happens. Voice Support owns this
     // announcement, so the dialog only removes the handler when it is disposed.

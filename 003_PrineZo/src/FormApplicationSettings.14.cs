@@ -407,7 +407,9 @@ namespace PrineZo
                 if (error != null)
                 {
                     OwnedDialog.ShowMessage(this, error, title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    FocusBox(_kioskMember);
+                    // The first role box whose own time is refused gets the focus.
+                    FocusBox(Array.Find(new[] { _kioskMember, _kioskVisitor, _kioskStaff, _kioskPastor, _kioskAdmin },
+                        box => box != null && IdleSignOutPolicy.RoleTimeoutError("Role=" + box.Text.Trim()) != null) ?? _kioskMember);
                     return false;
                 }
                 UserSettings.KioskRoleTimeouts = roles;

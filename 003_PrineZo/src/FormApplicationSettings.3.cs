@@ -222,6 +222,7 @@ namespace PrineZo
             ApplyDatabaseCopiesButton();
             PrineZo.UI.RockMnemonic.Apply(this);
             FieldHelpButtons.Attach(this);
+            WireSpeechEngineLists();
             WireVoiceEngineSync();
             ComboBoxMinistryCountry.DropDownStyle = ComboBoxStyle.DropDownList;
             ComboBoxMinistryStateProvince.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -431,23 +432,40 @@ namespace PrineZo
 
         /// <summary>
         /// Adds the kiosk sign-out card under the controls already on the Kiosk page: the
-        /// on-screen keyboard switch, the warning seconds before a kiosk signs out, and whether
-        /// kiosk edits wait for approval.
+        /// on-screen keyboard switch, the time in seconds for each role, the warning seconds
+        /// before a kiosk signs out, whether kiosk edits wait for approval, and the newsletter
+        /// post author, category and default page address.
         /// </summary>
         private void AddKioskIdleSettings()
         {
             Font inputFont = new("Segoe UI", 12F, FontStyle.Regular, GraphicsUnit.Point, 0);
             int cardTop = 16;
             foreach (Control existing in PanelKiosk.Controls) { cardTop = Math.Max(cardTop, existing.Bottom + 20); }
-            RockCardPanel card = new() { Name = "CardKioskIdle", BackColor = RockTheme.Card, Location = new Point(8, cardTop), Size = new Size(990, 200), Title = "Kiosk sign-out" };
+            RockCardPanel card = new() { Name = "CardKioskIdle", BackColor = RockTheme.Card, Location = new Point(8, cardTop), Size = new Size(990, 548), Title = "Kiosk sign-out" };
+            // One row: the label on the left and its box on the right.
+            TextBox Row(string name, string text, int top, int width)
+            {
+                card.Controls.Add(new Label { Name = "Label" + name, AutoSize = false, AutoEllipsis = true, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, top), Size = new Size(600, 28), TextAlign = ContentAlignment.MiddleLeft, Text = text });
+                TextBox box = new() { Name = "TextBox" + name, BackColor = Color.White, ForeColor = Color.Black, Font = inputFont, Location = new Point(630, top), Size = new Size(width, 28) };
+                card.Controls.Add(box);
+                return box;
+            }
             _autoKeyboard = new RockToggle { Name = "ToggleAutoOnScreenKeyboard", AutoSize = false, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 56), Size = new Size(940, 32), Text = "Show the on-screen keyboard when a box is chosen" };
-            Label warningLabel = new() { Name = "LabelKioskWarning", AutoSize = false, AutoEllipsis = true, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 100), Size = new Size(600, 28), TextAlign = ContentAlignment.MiddleLeft, Text = "Seconds of warning before a kiosk signs out" };
-            _kioskWarning = new TextBox { Name = "TextBoxKioskWarning", BackColor = Color.White, ForeColor = Color.Black, Font = inputFont, Location = new Point(630, 100), Size = new Size(80, 28) };
-            _kioskApproval = new CheckBox { Name = "CheckBoxKioskApproval", AutoSize = false, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 144), Size = new Size(940, 32), Text = "Changes made at a kiosk wait for staff approval" };
             card.Controls.Add(_autoKeyboard);
+            _kioskMember = Row("KioskMember", "Member time in seconds", 100, 80);
+            _kioskVisitor = Row("KioskVisitor", "Visitor time in seconds", 144, 80);
+            _kioskStaff = Row("KioskStaff", "Staff time in seconds", 188, 80);
+            _kioskPastor = Row("KioskPastor", "Pastor time in seconds", 232, 80);
+            _kioskAdmin = Row("KioskAdmin", "Admin time in seconds", 276, 80);
+            Label warningLabel = new() { Name = "LabelKioskWarning", AutoSize = false, AutoEllipsis = true, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 320), Size = new Size(600, 28), TextAlign = ContentAlignment.MiddleLeft, Text = "Seconds of warning before a kiosk signs out" };
+            _kioskWarning = new TextBox { Name = "TextBoxKioskWarning", BackColor = Color.White, ForeColor = Color.Black, Font = inputFont, Location = new Point(630, 320), Size = new Size(80, 28) };
+            _kioskApproval = new CheckBox { Name = "CheckBoxKioskApproval", AutoSize = false, BackColor = RockTheme.Card, ForeColor = RockTheme.Label, Font = inputFont, Location = new Point(20, 364), Size = new Size(940, 32), Text = "Changes made at a kiosk wait for staff approval" };
             card.Controls.Add(warningLabel);
             card.Controls.Add(_kioskWarning);
             card.Controls.Add(_kioskApproval);
+            _newsletterAuthor = Row("NewsletterAuthor", "Newsletter post author", 408, 330);
+            _newsletterCategory = Row("NewsletterCategory", "Newsletter post category", 452, 330);
+            _newsletterPageUrl = Row("NewsletterPageUrl", "Newsletter default page address", 496, 330);
             PanelKiosk.Controls.Add(card);
         }
 

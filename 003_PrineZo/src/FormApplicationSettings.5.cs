@@ -269,6 +269,7 @@ namespace PrineZo
             if (!string.IsNullOrWhiteSpace(UserSettings.XaiApiKey)) _aiDraft.SetKey("xai", UserSettings.XaiApiKey);
             _checkReadingWanted = UserSettings.UseGrokVisionForCheckAmounts;
             ShowVisibleAiFields();
+            ShowSpeechEngines();
             ShowCheckReadingSwitch();
             // The Tag holds the saved path even when it is blank, so it never carries a stale path
             // from an earlier load.

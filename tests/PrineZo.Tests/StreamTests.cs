@@ -361,6 +361,55 @@ public class StreamTests
         Assert.False(printer.IsDisposed);
     }
 
+    [Fact]
+    public void App_settings_kiosk_card_refuses_letters_in_a_role_time_and_keeps_good_times_and_the_newsletter_defaults()
+    {
+        using var settings = new FormApplicationSettings();
+        var read = typeof(FormApplicationSettings).GetMethod("ReadKioskIdleSettings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
+        foreach (var (name, text) in new[] { ("TextBoxKioskMember", "45"), ("TextBoxKioskVisitor", "60"), ("TextBoxKioskStaff", "abc"), ("TextBoxKioskPastor", "180"),
+                     ("TextBoxKioskAdmin", "600"), ("TextBoxKioskWarning", "30"), ("TextBoxNewsletterAuthor", " Pastor Ann "), ("TextBoxNewsletterCategory", "News"), ("TextBoxNewsletterPageUrl", "https://church.example/news") })
+            Named(settings, name).Text = text;
+        string before = settings.UserSettings.KioskRoleTimeouts;
+        string refusal = null;
+        // The refusal is answered as a user would, by closing it.
+        using var answer = new System.Windows.Forms.Timer { Interval = 200 };
+        answer.Tick += (_, _) =>
+        {
+            foreach (var open in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToArray())
+                if (open != settings) { refusal = open.Text; open.Close(); }
+        };
+        answer.Start();
+        Assert.False((bool)read.Invoke(settings, null)!);
+        answer.Stop();
+        Assert.Equal(Strings.Get("ApplicationSettings_TabPageKiosk_Text"), refusal);
+        Assert.Equal(before, settings.UserSettings.KioskRoleTimeouts);
+
+        Named(settings, "TextBoxKioskStaff").Text = "200";
+        Assert.True((bool)read.Invoke(settings, null)!);
+        Assert.Equal("Member=45;Visitor=60;Staff=200;Pastor=180;Admin=600", settings.UserSettings.KioskRoleTimeouts);
+        Assert.Equal(new[] { 200 }, Security.IdleSignOutPolicy.SecondsFor(Security.IdleSignOutPolicy.ParseRoles(settings.UserSettings.KioskRoleTimeouts), new[] { "Staff" }, false));
+        Assert.Equal("Pastor Ann", settings.UserSettings.NewsletterPostAuthor);
+        Assert.Equal("News", settings.UserSettings.NewsletterPostCategory);
+        Assert.Equal("https://church.example/news", settings.UserSettings.NewsletterDefaultPageUrl);
+    }
+
+    [Fact]
+    public void App_settings_speech_lists_hold_the_engines_in_order_and_a_choice_goes_into_the_ai_draft()
+    {
+        using var settings = new FormApplicationSettings();
+        var dictation = (System.Windows.Forms.ComboBox)Named(settings, "ComboBoxDictationEngine");
+        var annunciation = (System.Windows.Forms.ComboBox)Named(settings, "ComboBoxAnnouncementEngine");
+        Assert.Equal(new[] { DictationEngines.WindowsLabel, DictationEngines.ProviderLabel }, dictation.Items.Cast<object>().Select(item => item.ToString()));
+        Assert.Equal(new[] { DictationEngines.WindowsLabel, DictationEngines.ProviderLabel, AnnouncementEngines.PiperLabel }, annunciation.Items.Cast<object>().Select(item => item.ToString()));
+        var draft = (AiSetupDraft)typeof(FormApplicationSettings).GetProperty("AiDraft", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(settings)!;
+        dictation.SelectedIndex = 1;
+        annunciation.SelectedIndex = 2;
+        Assert.Equal(DictationEngines.Provider, draft.DictationEngine);
+        Assert.Equal(AnnouncementEngines.Piper, draft.AnnouncementEngine);
+        annunciation.SelectedIndex = 0;
+        Assert.Equal(DictationEngines.Windows, draft.AnnouncementEngine);
+    }
+
     // --- Recurring Slides, Save Stream, stream start, headcount and windows that fit the screen -------
 
     [Fact]
