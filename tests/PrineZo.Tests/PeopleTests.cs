@@ -78,6 +78,22 @@ public class PeopleTests
         Assert.Null(ChurchDirectorySheet.HouseholdPicture(true, new byte[0], 2, portrait));
     }
 
+    [Fact]
+    public void Directory_Address_box_shows_the_person_tip_for_a_person_and_the_family_tip_again_for_a_family()
+    {
+        using var directory = new PrineZo.Forms.FormChurchDirectory();
+        void ShowPanelMode(bool person) => typeof(PrineZo.Forms.FormChurchDirectory).GetMethod("ShowPanelMode", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(directory, new object[] { person });
+        Control address = directory.Controls.Find("CheckBoxIncludeAddress", true).Single();
+        string Tip() => ((ToolTip)typeof(PrineZo.UI.LorleVelToolTips).GetMethod("For", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[] { address })!).GetToolTip(address);
+
+        ShowPanelMode(false);
+        Assert.Equal(Strings.Get("ChurchDirectory_CheckBoxIncludeAddress_ToolTip"), Tip());
+        ShowPanelMode(true);
+        Assert.Equal(Strings.Get("ChurchDirectory_PersonAddress_ToolTip"), Tip());
+        ShowPanelMode(false);
+        Assert.Equal(Strings.Get("ChurchDirectory_CheckBoxIncludeAddress_ToolTip"), Tip());
+    }
+
     // --- Visitor ---------------------------------------------------------------------------------
 
     [Fact]

@@ -577,12 +577,12 @@ Close returns to the main menu.";
             // The tooltip keys are built from this prefix. Both sets of keys, for person and for
             // family, must exist in the strings table.
             string prefix = person ? "ChurchDirectory_Person" : "ChurchDirectory_CheckBoxInclude";
-            LorleVelToolTips.Set(CheckBoxIncludeAddress, prefix + "Address_ToolTip");
-            LorleVelToolTips.Set(CheckBoxIncludePhone, prefix + "Phone_ToolTip");
-            LorleVelToolTips.Set(CheckBoxIncludeEmail, prefix + "Email_ToolTip");
-            LorleVelToolTips.Set(CheckBoxIncludePicture, prefix + "Picture_ToolTip");
+            LorleVelToolTips.Set(CheckBoxIncludeAddress, prefix + "Address_ToolTip", replace: true);
+            LorleVelToolTips.Set(CheckBoxIncludePhone, prefix + "Phone_ToolTip", replace: true);
+            LorleVelToolTips.Set(CheckBoxIncludeEmail, prefix + "Email_ToolTip", replace: true);
+            LorleVelToolTips.Set(CheckBoxIncludePicture, prefix + "Picture_ToolTip", replace: true);
             LorleVelToolTips.Set(ButtonChangePicture,
-                person ? "ChurchDirectory_PersonChangePicture_ToolTip" : "ChurchDirectory_ButtonChangePicture_ToolTip");
+                person ? "ChurchDirectory_PersonChangePicture_ToolTip" : "ChurchDirectory_ButtonChangePicture_ToolTip", replace: true);
         }
 
         private void ShowPersonEntry(DirectoryEntry entry, Person person)
