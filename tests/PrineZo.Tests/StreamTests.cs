@@ -408,6 +408,14 @@ public class StreamTests
         Assert.Equal(AnnouncementEngines.Piper, draft.AnnouncementEngine);
         annunciation.SelectedIndex = 0;
         Assert.Equal(DictationEngines.Windows, draft.AnnouncementEngine);
+        // Saved, a Windows choice is read back as Windows, not as the old Windows default (Piper).
+        AiSetupDraft before = AiSetupDraft.Load();
+        try
+        {
+            draft.Save();
+            Assert.Equal(DictationEngines.Windows, XaiApiKeyStore.ReadAnnouncementChoice());
+        }
+        finally { before.Save(); }
     }
 
     // --- Recurring Slides, Save Stream, stream start, headcount and windows that fit the screen -------

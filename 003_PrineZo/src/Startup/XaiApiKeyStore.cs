@@ -38,6 +38,8 @@ public static class XaiApiKeyStore
         public string ToneNotes { get; set; } = string.Empty;
         public string DictationEngine { get; set; } = DictationEngines.Windows;
         public string AnnouncementEngine { get; set; } = string.Empty;
+        // Set by a save, so a Windows choice made since then is not read as the old default.
+        public bool AnnouncementEngineChosen { get; set; }
     }
 
     /// <summary>The xAI key.</summary>
@@ -73,8 +75,13 @@ public static class XaiApiKeyStore
     /// <summary>The announcement engine exactly as saved; empty until one is chosen.</summary>
     public static string ReadStoredAnnouncementEngine() => Read().AnnouncementEngine ?? string.Empty;
 
-    /// <summary>The announcement engine to use: one never chosen, or Windows, reads as Piper.</summary>
-    public static string ReadAnnouncementChoice() => AnnouncementEngines.MigrateDefault(ReadStoredAnnouncementEngine());
+    /// <summary>The announcement engine to use: one never chosen, or Windows stored before any choice was saved, reads as Piper.</summary>
+    public static string ReadAnnouncementChoice()
+    {
+        Stored stored = Read();
+        string engine = (stored.AnnouncementEngine ?? string.Empty).Trim();
+        return stored.AnnouncementEngineChosen && engine.Length > 0 ? engine : AnnouncementEngines.MigrateDefault(engine);
+    }
 
     public static void SaveDictationEngine(string engine)
     {
@@ -83,7 +90,7 @@ public static class XaiApiKeyStore
 
     public static void SaveAnnouncementEngine(string engine)
     {
-        Update(stored => stored.AnnouncementEngine = (engine ?? string.Empty).Trim());
+        Update(stored => { stored.AnnouncementEngine = (engine ?? string.Empty).Trim(); stored.AnnouncementEngineChosen = true; });
     }
 
     /// <summary>Everything the AI setup page edits, saved together.</summary>
@@ -100,6 +107,7 @@ public static class XaiApiKeyStore
             stored.UseWriting = useWriting;
             stored.DictationEngine = (dictationEngine ?? string.Empty).Trim();
             stored.AnnouncementEngine = (announcementEngine ?? string.Empty).Trim();
+            stored.AnnouncementEngineChosen = true;
             stored.ToneNotes = toneNotes ?? string.Empty;
         });
     }
