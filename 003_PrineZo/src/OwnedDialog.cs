@@ -274,6 +274,9 @@ namespace PrineZo
             }
             if (ownerForm != null)
             {
+                // Windows disposes owned forms with their owner. Mono keeps them, and a hidden one
+                // (a shared window whose Close only hides it) then never shows under a new owner.
+                if (form.Owner != ownerForm) ownerForm.Disposed += (_, _) => { if (form.Owner == null || form.Owner == ownerForm) form.Dispose(); };
                 form.Show(ownerForm);
             }
             else

@@ -339,14 +339,25 @@ public class StreamTests
     public void App_settings_voice_button_shows_voice_support_and_its_close_only_hides_it()
     {
         using var settings = new FormApplicationSettings();
-        // Clicked as the button raises it; the settings window itself is not shown here.
-        RaiseClick(Named(settings, "ButtonVoice"));
+        // Shown, so it owns the voice window; the click is raised as the button raises it.
+        var button = Named(settings, "ButtonVoice");
+        settings.Show();
+        RaiseClick(button);
         var voice = FormVoiceSupport.Instance;
         Assert.True(voice.Visible);
         Assert.True(voice.Enabled);
         ((System.Windows.Forms.Button)Named(voice, "ButtonClose")).PerformClick();
         Assert.False(voice.Visible);
         Assert.False(voice.IsDisposed);
+        // Closing the settings window takes its hidden voice window with it, as Windows does, so a
+        // new settings window shows a voice window again.
+        settings.Dispose();
+        Assert.True(voice.IsDisposed);
+        using var again = new FormApplicationSettings();
+        button = Named(again, "ButtonVoice");
+        again.Show();
+        RaiseClick(button);
+        Assert.True(FormVoiceSupport.Instance.Visible);
     }
 
     [Fact]
