@@ -256,10 +256,10 @@ public static class TithelyChargeParser
             // A field name containing "cent" always means minor units. None of the names currently
             // passed contain it.
             var fromMinor = name.Contains("cent", StringComparison.OrdinalIgnoreCase);
-            // A JSON number with no fraction is taken as minor units: 2700 becomes 27.00, while
-            // 27.5 stays 27.50.
+            // A JSON number written without a decimal point is taken as minor units: 2700 becomes
+            // 27.00, while 27.5 stays 27.50 and 50.00 stays 50.00.
             if (property.ValueKind == JsonValueKind.Number && property.TryGetDecimal(out var number))
-                return ToDollars(number, currency, fromMinor || number == decimal.Truncate(number));
+                return ToDollars(number, currency, fromMinor || (number == decimal.Truncate(number) && !property.GetRawText().Contains('.', StringComparison.Ordinal)));
 
             if (property.ValueKind == JsonValueKind.String)
             {
