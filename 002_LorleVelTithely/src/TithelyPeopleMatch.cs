@@ -130,7 +130,8 @@ namespace LorleVel.Tithely
             string last = NormalizeName(person.LastName);
             if (last.Length == 0) return false;
 
-            bool orderFirstFirst = GivenEquals(scanned[0], first, preferred) && LastAtEnd(normalized, last);   // First Last
+            bool orderFirstFirst = GivenEquals(scanned[0], first, preferred)
+                && (LastAtEnd(normalized, last) || LastAtEnd(WithoutSuffix(normalized), last));   // First Last
             // For example, "LOVELACE ADA M" drops M, so the last token ADA matches the given name
             // and the name starts with "LOVELACE ".
             bool orderLastFirst = GivenEquals(scanned[scanned.Length - 1], first, preferred) && LastAtStart(normalized, last); // Last First
@@ -196,6 +197,15 @@ namespace LorleVel.Tithely
         private static bool LastAtStart(string normalized, string last)
         {
             return normalized == last || normalized.StartsWith(last + " ", StringComparison.Ordinal);
+        }
+
+        // Drops trailing generation suffixes from a normalized name, keeping at least two tokens.
+        private static string WithoutSuffix(string normalized)
+        {
+            string[] tokens = normalized.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            int end = tokens.Length;
+            while (end > 2 && IsGenerationSuffix(tokens[end - 1])) end--;
+            return string.Join(' ', tokens, 0, end);
         }
 
         private static bool IsGenerationSuffix(string token)
