@@ -171,7 +171,7 @@ public static class AiWritingHelp
     // North American numbers, with or without country code and separators. Merge tags use
     // braces, never long digit runs, so they are safe to match as numbers.
     private static readonly Regex PhoneNumber =
-        new(@"(\+\d{1,3}[\s.\-]?)?(\(\d{3}\)|\d{3})[\s.\-]\d{3}[\s.\-]\d{4}\b",
+        new(@"(\+\d{1,3}[\s.\-]?)?(\(\d{3}\)|\d{3})[\s.\-]?\d{3}[\s.\-]?\d{4}\b",
             RegexOptions.Compiled);
 
     /// <summary>
@@ -353,7 +353,12 @@ public static class AiWritingHelp
 
         // The tags the current text already carries. The instruction is checked too, so a
         // tag carried over in "make it friendlier, keep {X}" still has to come back out.
-        string sourceForTags = cleaned.CurrentText + "\n" + cleaned.Instruction;
+        string sourceForTags = cleaned.CurrentText;
+        foreach (string tag in MergeTags(cleaned.Instruction))
+        {
+            if (!CountTags(sourceForTags).ContainsKey(tag))
+                sourceForTags += "\n" + tag;
+        }
         if (!TagsSurvived(sourceForTags, text))
         {
             // One retry that says exactly which tags to keep.
