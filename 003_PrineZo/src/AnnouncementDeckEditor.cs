@@ -167,13 +167,13 @@ public static class AnnouncementDeckEditor
                 SimpleFileLogger.LogWarning("A part of the copied slide was left out because it is not a picture. " + pair.OpenXmlPart.GetType().Name + " in " + sourcePath);
                 continue;
             }
-            ImagePart clone = copy.AddImagePart(image.ContentType);
+            ImagePart clone = copy.AddImagePart(image.ContentType, pair.RelationshipId);
             using (Stream stream = image.GetStream())
                 clone.FeedData(stream);
             string cloneId = copy.GetIdOfPart(clone);
             // Relationship ids are swapped as whole quoted attribute values, so an id such as rId1
-            // is never matched inside rId10. The cloned ids come from the new part, so they can
-            // equal another original id that has not been replaced yet.
+            // is never matched inside rId10. The clones keep their original ids, so a cloned id
+            // never equals another original id that has not been replaced yet.
             xml = xml.Replace("\"" + pair.RelationshipId + "\"", "\"" + cloneId + "\"", StringComparison.Ordinal);
         }
         foreach (ExternalRelationship relationship in original.ExternalRelationships)
