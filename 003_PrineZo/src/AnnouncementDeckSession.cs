@@ -163,9 +163,9 @@ namespace PrineZo
         {
             RequireEdit();
             AnnouncementDeckEditor.SetBackground(WorkingPowerPoint, Index, image);
-            // The preview shows only the background picture. The slide's own content is not drawn
-            // on it until the next render.
-            _pages[Index] = AnnouncementDeckPictures.Cover(image, AnnouncementDeckRenderer.PageWidth, AnnouncementDeckRenderer.PageHeight);
+            // The preview shows the background with the slide's own words on top, so the page
+            // that Save writes into the PDF keeps the slide's content.
+            _pages[Index] = BackgroundPage(image, _pages[Index], WorkingPowerPoint, Index);
             Dirty = true;
         }
 
@@ -220,6 +220,43 @@ namespace PrineZo
                     Directory.Delete(folder, true);
             }
             catch (Exception ex) { SimpleFileLogger.LogWarning("A temporary announcements deck could not be deleted. " + WorkingPowerPoint, ex); }
+        }
+
+        /// <summary>
+        /// The new background covering the page, with the slide's words drawn over it. A slide with
+        /// pictures and no words keeps its page, since its pictures sit in front of the background.
+        /// </summary>
+        private static byte[] BackgroundPage(byte[] image, byte[] page, string powerPointPath, int index)
+        {
+            string text;
+            bool pictures;
+            using (var presentation = DocumentFormat.OpenXml.Packaging.PresentationDocument.Open(powerPointPath, false))
+            {
+                var slide = AnnouncementDeckEditor.Slide(presentation, index).Slide;
+                text = string.Join(Environment.NewLine, slide
+                    .Descendants<DocumentFormat.OpenXml.Drawing.Text>()
+                    .Select(node => node.Text?.Trim() ?? string.Empty)
+                    .Where(value => value.Length > 0));
+                pictures = slide.Descendants<DocumentFormat.OpenXml.Presentation.Picture>().Any();
+            }
+            if (text.Length == 0 && pictures)
+                return page;
+            var cover = AnnouncementDeckPictures.Cover(image, AnnouncementDeckRenderer.PageWidth, AnnouncementDeckRenderer.PageHeight);
+            if (text.Length == 0)
+                return cover;
+            using var source = new MemoryStream(cover, writable: false);
+            using var drawn = new System.Drawing.Bitmap(source);
+            using (var graphics = System.Drawing.Graphics.FromImage(drawn))
+            using (var font = new System.Drawing.Font("Segoe UI", 28, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point))
+            using (var shadow = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(160, 0, 0, 0)))
+            using (var brush = new System.Drawing.SolidBrush(System.Drawing.Color.White))
+            {
+                // The same inset as a text card; a dark copy two pixels down keeps the words
+                // readable on a light picture.
+                graphics.DrawString(text, font, shadow, new System.Drawing.RectangleF(50, 50, drawn.Width - 96, drawn.Height - 96));
+                graphics.DrawString(text, font, brush, new System.Drawing.RectangleF(48, 48, drawn.Width - 96, drawn.Height - 96));
+            }
+            return AnnouncementDeckPictures.Png(drawn);
         }
 
         /// <summary>Writes one picture per slide, full width, in the order given.</summary>
