@@ -7,7 +7,7 @@ namespace PrineZo
     /// <summary>
     /// Decides whether an existing slide still matches new content closely enough to be
     /// carried forward instead of rebuilt: the title must be the same, the date must agree
-    /// when the slide has one, and every line of the new content must appear on the slide.
+    /// when the slide has one, and every line of the new content must appear on the slide, and each slide line in the content.
     /// </summary>
     public static class AnnouncementSlideReuse
     {
@@ -33,6 +33,15 @@ namespace PrineZo
                 // A substring check: a line found anywhere in the old body passes, and line order
                 // is not checked.
                 if (previous.IndexOf(line, StringComparison.OrdinalIgnoreCase) < 0) { return false; }
+            }
+            // Every line on the slide must also appear in the content, so removed or shortened lines
+            // count as changes. Content with no text is skipped, since its slide shows the date
+            // written in its place.
+            var current = Normalize(currentBody);
+            if (current.Length == 0) { return true; }
+            foreach (var line in Lines(previousBody))
+            {
+                if (current.IndexOf(line, StringComparison.OrdinalIgnoreCase) < 0) { return false; }
             }
             return true;
         }
