@@ -79,8 +79,8 @@ namespace PrineZo
             // Wait only briefly for a stuck operation to unwind.
             _queue.CompleteAdding();
             // If the thread is still busy after five seconds, it is left running as a background
-            // thread and the queue is disposed under it.
-            if (!_thread.Join(TimeSpan.FromSeconds(5)))
+            // thread and the queue is left for it; otherwise the queue is disposed.
+            if (_thread.Join(TimeSpan.FromSeconds(5)))
                 _queue.Dispose();
         }
 
