@@ -622,18 +622,18 @@ public static class AnnouncementWeekPlan
         UpcomingEventSlide prayer = null;
         foreach (UpcomingEventSlide upcoming in input.Events)
         {
-            // For each meeting type only the earliest event is used. Later occurrences are not
-            // planned as separate slides.
+            // For each meeting type only the earliest event on or after this Sunday is used, or the
+            // earliest one when none is upcoming. Other occurrences are not planned as separate slides.
             if (upcoming == null || UpcomingEventPlanner.IsWeeklyService(upcoming.Title))
                 continue;
             if (UpcomingEventPlanner.IsDeaconsMeeting(upcoming.Title))
             {
-                if (deacons == null || upcoming.When < deacons.When)
+                if (deacons == null || PreferMeeting(upcoming, deacons, input.Sunday))
                     deacons = upcoming;
             }
             else if (UpcomingEventPlanner.IsPrayerEncounter(upcoming.Title))
             {
-                if (prayer == null || upcoming.When < prayer.When)
+                if (prayer == null || PreferMeeting(upcoming, prayer, input.Sunday))
                     prayer = upcoming;
             }
             else
@@ -682,6 +682,15 @@ public static class AnnouncementWeekPlan
         // unclear.
         AddUnclearSlides(result, seen, used, events, input.Sunday);
         return result;
+    }
+
+    private static bool PreferMeeting(UpcomingEventSlide candidate, UpcomingEventSlide current, DateTime sunday)
+    {
+        bool candidateUpcoming = candidate.When.Date >= sunday.Date;
+        bool currentUpcoming = current.When.Date >= sunday.Date;
+        if (candidateUpcoming != currentUpcoming)
+            return candidateUpcoming;
+        return candidate.When < current.When;
     }
 
     private static List<AnnouncementPlannedSlide> KeepWhenCalendarUnread(AnnouncementWeekInput input, List<AnnouncementSeenSlide> seen, HashSet<int> used)
