@@ -21,12 +21,12 @@ namespace PrineZo
             return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
         }
 
-        /// <summary>True when there is no publisher to compare against, else whether the publishers match.</summary>
+        /// <summary>False when there is no publisher to compare against, else whether the publishers match.</summary>
         public static bool PublisherAccepted(string runningSubject, string downloadedSubject)
         {
             if (Collapse(runningSubject).Length == 0)
             {
-                return true;
+                return false;
             }
 
             return SamePublisher(runningSubject, downloadedSubject);
