@@ -184,12 +184,16 @@ namespace PrineZo
                 }
                 else
                 {
-                    // The child list is passed as a single FIND_IN_SET argument, so it is compared
-                    // as one entry against each stored list.
+                    // Each listed child is taken out of the stored lists one at a time, and rows
+                    // left with no children (or duplicating another row) are deleted.
                     query = @"
+                        UPDATE IGNORE authorized_pickups
+                        SET child_person_ids = TRIM(BOTH ',' FROM REPLACE(CONCAT(',', child_person_ids, ','), CONCAT(',', @childId, ','), ','))
+                        WHERE authorized_person_id = @authId
+                          AND FIND_IN_SET(@childId, child_person_ids) > 0;
                         DELETE FROM authorized_pickups 
                         WHERE authorized_person_id = @authId 
-                          AND FIND_IN_SET(@childIds, child_person_ids) > 0;";
+                          AND (child_person_ids = '' OR FIND_IN_SET(@childId, child_person_ids) > 0);";
                 }
 
                 using (var cmd = new MySqlCommand(query, MelronorConnection))
@@ -197,11 +201,20 @@ namespace PrineZo
                     cmd.Parameters.AddWithValue("@authId", authorizedPersonId);
                     if (!string.IsNullOrWhiteSpace(childPersonIdsCsv))
                     {
-                        cmd.Parameters.AddWithValue("@childIds", childPersonIdsCsv);
+                        var childParam = cmd.Parameters.AddWithValue("@childId", "");
+                        foreach (string childId in childPersonIdsCsv.Split(','))
+                        {
+                            if (string.IsNullOrWhiteSpace(childId)) continue;
+                            childParam.Value = childId.Trim();
+                            cmd.ExecuteNonQuery();
+                        }
                     }
-                    // The number of rows affected is not checked, so the method returns true even
-                    // when nothing was deleted.
-                    cmd.ExecuteNonQuery();
+                    else
+                    {
+                        // The number of rows affected is not checked, so the method returns true even
+                        // when nothing was deleted.
+                        cmd.ExecuteNonQuery();
+                    }
                 }
 
                 PrineZoMain.Instance.PromptForResponse(
