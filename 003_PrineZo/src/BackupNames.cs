@@ -34,6 +34,9 @@ public static class BackupNames {
     if(name.StartsWith("safety-", StringComparison.OrdinalIgnoreCase)) return false;
     var prefix = SanitizeChurch(church) + "-";
     if(!name.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) return false;
+    // The prefix must be followed directly by the time stamp, so that another church whose name
+    // merely begins with this one's name plus "-" does not match.
+    if(!StampAt(name, prefix.Length)) return false;
     // Needed because a church whose sanitized name starts with "webbackup" or "webfiles" would
     // otherwise match the plain prefix as well.
     return !name.StartsWith(WebsitePrefix(church), StringComparison.OrdinalIgnoreCase)
@@ -48,7 +51,8 @@ public static class BackupNames {
   public static bool IsWebsiteCandidate(string path, string church) {
     var name = Path.GetFileName(path ?? string.Empty);
     if(!name.EndsWith(Extension, StringComparison.OrdinalIgnoreCase)) return false;
-    return name.StartsWith(WebsitePrefix(church), StringComparison.OrdinalIgnoreCase);
+    return name.StartsWith(WebsitePrefix(church), StringComparison.OrdinalIgnoreCase)
+      && StampAt(name, WebsitePrefix(church).Length);
   }
 
   public static string WebsiteFilesFileName(string church, DateTime localTime) {
@@ -59,7 +63,16 @@ public static class BackupNames {
   public static bool IsWebsiteFilesCandidate(string path, string church) {
     var name = Path.GetFileName(path ?? string.Empty);
     if(!name.EndsWith(Extension, StringComparison.OrdinalIgnoreCase)) return false;
-    return name.StartsWith(WebsiteFilesPrefix(church), StringComparison.OrdinalIgnoreCase);
+    return name.StartsWith(WebsiteFilesPrefix(church), StringComparison.OrdinalIgnoreCase)
+      && StampAt(name, WebsiteFilesPrefix(church).Length);
+  }
+
+  // Whether the time stamp that the names above write starts at the given place in the file name.
+  static bool StampAt(string name, int start) {
+    const string stampPattern = "yyyy-MM-dd-HHmm";
+    if(name.Length < start + stampPattern.Length + Extension.Length) return false;
+    return DateTime.TryParseExact(name.Substring(start, stampPattern.Length), stampPattern,
+      System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out _);
   }
 
   static string WebsitePrefix(string church) => "webbackup-" + SanitizeChurch(church) + "-";
