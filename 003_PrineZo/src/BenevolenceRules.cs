@@ -466,7 +466,9 @@ namespace PrineZo
             }
             foreach (BenevolenceHistoryEvent item in events)
             {
-                if (item == null)
+                // Submitted lines leave their note off, so their note does not count as shown.
+                if (item == null
+                    || (item.EventType ?? string.Empty).Trim().ToLowerInvariant() == BenevolenceEvent.Submitted)
                 {
                     continue;
                 }
