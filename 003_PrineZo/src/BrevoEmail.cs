@@ -386,7 +386,7 @@ namespace PrineZo
             };
 
             string text = Strings.Offline_EmailQueued;
-            // When the outbox refuses the mail, the same queued text is returned, but as a refusal
+            // When the outbox refuses the mail, a not-saved text is returned as a refusal
             // with NetworkFailure set. Callers must look at Queued, not only at the text, to know
             // if the mail was kept.
             if (MailOutbox.TryEnqueue(queued))
@@ -395,8 +395,9 @@ namespace PrineZo
                 return new BrevoSendResult { Queued = true, Detail = text, FromEmail = fromEmail, FromName = fromName };
             }
 
-            LogOutcome(false, to, fromEmail, string.Empty, text);
-            return Refuse(text, fromEmail, fromName, networkFailure: true);
+            string notSaved = "The message was not sent, and it could not be saved for later sending.";
+            LogOutcome(false, to, fromEmail, string.Empty, notSaved);
+            return Refuse(notSaved, fromEmail, fromName, networkFailure: true);
         }
 
         /// <summary>
