@@ -314,6 +314,7 @@ namespace PrineZo {
                     if (!BumpLine(current.LineId, expectedVersion, userId, userName, line.Notes, tx)) { tx.Rollback(); current = ReadLine(line.LineId, null); return BudgetActionResult.Fail("Conflict", current); }
                     WriteHistory(budget.BudgetId, current.LineId, "AmendmentProposed", current.Name, userId, userName, line.BudgetedAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), tx);
                     tx.Commit();
+                    current.RowVersion = expectedVersion + 1;
                     return BudgetActionResult.Done("Saved", current, 0);
                 }
 
@@ -738,6 +739,8 @@ namespace PrineZo {
                 }
                 WriteHistory(line.BudgetId, lineId, action, line.Name, userId, userName, note, tx);
                 tx.Commit();
+                line.RowVersion = expectedVersion + 1;
+                if (nextStatus == "Adopted") line.BudgetedAmount = amendment.ProposedAmount;
                 return BudgetActionResult.Done("Saved", line, 0);
             }
             catch (Exception ex) { SimpleFileLogger.LogError("Error changing a budget amendment", ex); return BudgetActionResult.Fail("NotFound", null); }
