@@ -25,7 +25,7 @@ public static class CameraMessages
 	public static void Log(string action, CameraException ex)
 	{
 		ArgumentNullException.ThrowIfNull(ex);
-		// Only the message is redacted; the exception object is handed to the logger as it is.
-		SimpleFileLogger.LogWarning($"Network camera: {action} did not work ({ex.Failure}). {ReolinkProtocol.Redact(ex.Message)}", ex);
+		// The message and the full exception text, inner exceptions included, are both redacted before logging.
+		SimpleFileLogger.LogWarning($"Network camera: {action} did not work ({ex.Failure}). {ReolinkProtocol.Redact(ex.Message)}", new Exception(ReolinkProtocol.Redact(ex.ToString())));
 	}
 }
