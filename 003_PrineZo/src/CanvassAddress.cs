@@ -87,7 +87,7 @@ public static class CanvassAddress
 
         string country = string.Empty;
         // At least two parts are required so a one-part address is never taken as only a country.
-        if (parts.Count >= 2 && IsCountryPart(parts[^1], parts[^2]))
+        if (parts.Count >= 2 && IsCountryPart(parts[^1], parts[^2], parts.Count == 2))
         {
             country = parts[^1];
             parts.RemoveAt(parts.Count - 1);
@@ -272,11 +272,14 @@ public static class CanvassAddress
     }
 
     /// <summary>
-    /// Text with digits is never a country. Longer text counts as a country, and a two-letter code
+    /// Text with digits is never a country. Longer text counts as a country only when it names the
+    /// United States, or the part before it is a state code or, not being the street, starts with
+    /// a postal code ("TX 78701", "SW1A 2AA", "10117 Berlin"), so that a city, a spelled-out state
+    /// or a "Suite 200" part is not read as a country; a two-letter code
     /// only when the part before it has a digit or is itself a code, e.g. "TX 78701, US", so that a
     /// final state code is not read as a country.
     /// </summary>
-    private static bool IsCountryPart(string text, string previous)
+    private static bool IsCountryPart(string text, string previous, bool previousIsStreet)
     {
         if (HasDigit(text))
         {
@@ -286,7 +289,10 @@ public static class CanvassAddress
         string trimmed = text.Trim();
         if (trimmed.Length > 2)
         {
-            return true;
+            string prior = (previous ?? string.Empty).Trim();
+            return IsUnitedStates(trimmed) || IsRegionCode(prior)
+                || (TrySplitStatePostal(prior, out string priorState, out _) && priorState.Length > 0)
+                || (!previousIsStreet && HasDigit(prior.Split(' ')[0]));
         }
 
         if (!IsRegionCode(trimmed) || string.IsNullOrWhiteSpace(previous))
