@@ -528,6 +528,10 @@ public static class CanvassNetwork
                     // flight, its replacement stays queued for the next pass.
                     current.RemoveAll(r => batch.Any(b => b.StopId == r.StopId && ReferenceEqualsRow(b, r)));
                     WriteQueue(current);
+                    // If the shortened queue did not reach the file, stop this run instead of
+                    // posting the same batch again straight away.
+                    if (ReadQueue().Count != current.Count)
+                        throw new IOException("Outreach network queue could not be saved after a send.");
                 }
                 sent += batch.Count;
             }
