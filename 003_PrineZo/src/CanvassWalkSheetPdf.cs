@@ -208,7 +208,7 @@ public static class CanvassWalkSheetPdf
     {
         // Each tick is a fixed 12-point empty square, followed by a label that shares the rest of
         // the row with other labels.
-        row.ConstantItem(12).Height(12).AlignMiddle().Border(1).BorderColor(global::QuestPDF.Helpers.Colors.Black);
+        row.ConstantItem(12).AlignMiddle().Width(12).Height(12).Border(1).BorderColor(global::QuestPDF.Helpers.Colors.Black);
         row.RelativeItem().AlignMiddle().PaddingLeft(4).PaddingRight(6).Text(label).FontSize(9);
     }
 
