@@ -317,7 +317,16 @@ public static class CensusNeighborhoods
                 return (new List<CensusNeighborhood>(), CensusProblem.Offline);
             }
 
-            places = ParseShapes(shapes);
+            try
+            {
+                places = ParseShapes(shapes);
+            }
+            catch (JsonException exception)
+            {
+                SimpleFileLogger.LogWarning("Census: the neighborhood shapes could not be read.", exception);
+                return (new List<CensusNeighborhood>(), CensusProblem.Offline);
+            }
+
             if (places.Count >= count)
             {
                 break;
@@ -457,8 +466,18 @@ public static class CensusNeighborhoods
             }
 
             string text = await response.Content.ReadAsStringAsync(cancel).ConfigureAwait(false);
-            // The answer is cached before it is parsed, so a body that later fails to parse is
-            // kept on disk as well.
+            // Only an answer that reads as JSON is cached. Any other body falls back to any
+            // cached copy, like a failed status.
+            try
+            {
+                using JsonDocument check = JsonDocument.Parse(text);
+            }
+            catch (JsonException exception)
+            {
+                SimpleFileLogger.LogWarning("Census: TIGERweb answered with unreadable JSON.", exception);
+                return CachedOrNull(file);
+            }
+
             Save(file, text);
             return text;
         }
