@@ -130,7 +130,7 @@ namespace PrineZo
                     // insert fail unless a person with id 0 exists.
                     cmd.Parameters.AddWithValue("@checkedInBy", checkIn.CheckedInByPersonId);
                     cmd.Parameters.AddWithValue("@checkedOut", checkIn.CheckedOut);
-                    cmd.Parameters.AddWithValue("@checkedOutBy", checkIn.CheckedOutByPersonId);
+                    cmd.Parameters.AddWithValue("@checkedOutBy", checkIn.CheckedOutByPersonId == 0 ? (object)DBNull.Value : checkIn.CheckedOutByPersonId);
                     cmd.Parameters.AddWithValue("@dateIn", checkIn.DateCheckedIn ?? (object)DBNull.Value);
                     cmd.Parameters.AddWithValue("@dateOut", checkIn.DateCheckedOut ?? (object)DBNull.Value);
                     cmd.Parameters.AddWithValue("@roomName", checkIn.RoomName ?? (object)DBNull.Value);
