@@ -87,7 +87,14 @@ namespace PrineZo
 
             // Every refresh rebuilds all rows from scratch, so dismissed or ended alerts never
             // linger.
+            var oldRows = Controls.Cast<Control>().ToList();
             Controls.Clear();
+            foreach (Control control in oldRows)
+            {
+                var font = control is Label label ? label.Font : null;
+                control.Dispose();
+                font?.Dispose();
+            }
             if (active.Count == 0)
             {
                 Height = 0;
@@ -163,7 +170,16 @@ namespace PrineZo
                 SimpleFileLogger.LogError("A dismissed church alert was not saved on this PC.", ex);
             }
 
-            RefreshAlerts();
+            // The rebuild disposes the old rows, this button among them, so it runs once the
+            // click is over.
+            if (IsHandleCreated)
+            {
+                BeginInvoke((Action)RefreshAlerts);
+            }
+            else
+            {
+                RefreshAlerts();
+            }
         }
 
         private void LoadDismissed()
