@@ -92,6 +92,12 @@ namespace PrineZo
             {
                 // A save replaces this church's row and keeps every other church's row in the same
                 // file.
+                var existingPath = PathFor(kind);
+                if (File.Exists(existingPath))
+                {
+                    if (!TryUnprotect(kind, File.ReadAllBytes(existingPath), out var existing, out _)) return false;
+                    ChurchSecretCodec.Deserialize(Encoding.UTF8.GetString(existing));
+                }
                 var rows = ReadRows(kind).Where(row => row.ChurchId != churchId).ToList();
                 // An empty normalized value drops the church's row instead of storing an empty
                 // one.
