@@ -33,6 +33,11 @@ namespace PrineZo
         private readonly object _gate = new object();
         private bool _loaded;
         /// <summary>
+        /// True when church-tenants.json existed but could not be read at load, so the file is not
+        /// written over with the profile-1-only list held in memory.
+        /// </summary>
+        private bool _storeUnreadable;
+        /// <summary>
         /// The last tenant id whose missing connection was logged. It is zero until the first
         /// warning, and zero is never a tenant id in use.
         /// </summary>
@@ -1161,6 +1166,7 @@ namespace PrineZo
         {
             ChurchTenantFile loaded = null;
             bool fileExisted = false;
+            bool readFailed = false;
             try
             {
                 if (File.Exists(StorePath))
@@ -1174,6 +1180,7 @@ namespace PrineZo
             {
                 SimpleFileLogger.LogError("Could not read church profiles. Melronor stays active.", ex);
                 loaded = null;
+                readFailed = true;
                 // When reading or parsing fails, this asks again whether the file exists. A file
                 // that is there but unreadable still counts as existing, so the blank-first-church
                 // branch below is not taken for it.
@@ -1217,6 +1224,7 @@ namespace PrineZo
             // _file, and this avoids a second load if anything in those steps calls back into the
             // store.
             _file = loaded;
+            _storeUnreadable = readFailed && fileExisted;
             _loaded = true;
             // A password is no longer written into church-tenants.json. One still found in the
             // file is written through the protected store when the file is saved again without it.
@@ -1397,6 +1405,11 @@ namespace PrineZo
         {
             try
             {
+                if (_storeUnreadable)
+                {
+                    SimpleFileLogger.LogError("Church profiles were not read, so church-tenants.json was not written.");
+                    return false;
+                }
                 string fullJson = JsonSerializer.Serialize(_file, JsonOptions);
                 string onDisk = ChurchProfileFile.WithoutPasswords(fullJson, out Dictionary<int, string> passwords);
                 List<int> everyTenant = _file.Tenants.Select(tenant => tenant.Id).ToList();
