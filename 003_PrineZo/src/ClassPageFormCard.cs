@@ -120,7 +120,7 @@ namespace PrineZo
                 // Only the first 512K characters are read; the marker is expected near the top,
                 // and a huge page cannot tie up memory.
                 char[] buffer = new char[512 * 1024];
-                int read = reader.Read(buffer, 0, buffer.Length);
+                int read = reader.ReadBlock(buffer, 0, buffer.Length);
                 string body = read > 0 ? new string(buffer, 0, read) : string.Empty;
                 return new GroupPageFetch { Status = (int)response.StatusCode, Body = body, Reached = true };
             }
