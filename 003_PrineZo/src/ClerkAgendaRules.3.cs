@@ -744,7 +744,7 @@ public static partial class ClerkAgendaRules
     {
         // Recomputing QuorumState would let a later save of the attendance screen
         // walk the recorded decision back down to Unconfirmed.
-        return current != QuorumUnconfirmed
+        return current != QuorumUnconfirmed && current != QuorumNotChecked
             ? current
             : QuorumState(rollApproved, votingPresent, needed);
     }
