@@ -383,6 +383,17 @@ namespace PrineZo
                 if (ComboKindTemplate.Items.Count > 0)
                 {
                     ComboKindTemplate.SelectedIndex = 0;
+                    var firstKind = (AgendaKindChoice)ComboKindTemplate.Items[0];
+                    var storedTemplateId = ClerkDocumentsDatabase.Instance.ReadKindTemplate(firstKind.Type.TypeId);
+                    for (var index = 0; index < ComboTemplate.Items.Count; index++)
+                    {
+                        var choice = ComboTemplate.Items[index] as AgendaTemplateChoice;
+                        if (choice != null && choice.Row.TemplateId == storedTemplateId)
+                        {
+                            ComboTemplate.SelectedIndex = index;
+                            break;
+                        }
+                    }
                 }
                 // Preparation options are applied while the filling flag is still set, so the
                 // combos do not run their handlers. The item list is refreshed once at the end.
