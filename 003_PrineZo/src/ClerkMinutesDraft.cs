@@ -55,7 +55,7 @@ namespace PrineZo
                 new RunFonts { Ascii = "Segoe UI", HighAnsi = "Segoe UI" },
                 new FontSize { Val = halfPoints },
                 new FontSizeComplexScript { Val = halfPoints });
-            if (bold) properties.Append(new Bold());
+            if (bold) properties.InsertAt(new Bold(), 1);
             run.Append(properties);
             // Preserve keeps leading and trailing spaces that Word would otherwise drop.
             run.Append(new Text(text) { Space = SpaceProcessingModeValues.Preserve });
