@@ -331,6 +331,7 @@ public static class ClerkPrint
 		// A copy count below 1 is sent as 1.
 		target.Copies = chosen.Copies < 1 ? (short)1 : chosen.Copies;
 		target.Collate = chosen.Collate;
+		target.Duplex = chosen.Duplex;
 		target.PrintToFile = false;
 		target.MinimumPage = 1;
 		target.MaximumPage = Math.Max(1, pages);
