@@ -636,7 +636,7 @@ namespace PrineZo
             // leading zeros in a scanned number make the check fail.
             var signed = "L" + layout.ToString(CultureInfo.InvariantCulture) + "M" + meeting.ToString(CultureInfo.InvariantCulture) + "P" + page.ToString(CultureInfo.InvariantCulture) + "S" + side;
             var expected = CodeCheck(signed);
-            var checkText = token.Substring(checkStart).TrimStart('|', 'C');
+            var checkText = token.Substring(checkStart + (token[checkStart] == '|' ? 2 : 1));
             // Only the first two characters after C are compared. Anything after them is ignored.
             if (checkText.Length < 2 || !string.Equals(checkText.Substring(0, 2), expected, StringComparison.Ordinal)) return false;
             layoutId = layout;
