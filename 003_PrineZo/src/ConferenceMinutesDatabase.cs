@@ -30,7 +30,7 @@ namespace PrineZo
                         minutes TEXT,
                         number_of_attendees INT DEFAULT 0,
                         attendee_person_ids VARCHAR(1000) DEFAULT '',  -- comma-separated Person IDs
-                        audio_file BLOB,
+                        audio_file LONGBLOB,
                         created_at DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
                         updated_at DATETIME ON UPDATE CURRENT_TIMESTAMP,
                         FOREIGN KEY (chairman_person_id) REFERENCES people(PersonId) ON DELETE SET NULL,
@@ -82,7 +82,7 @@ namespace PrineZo
                 minutes TEXT NULL,
                 number_of_attendees INT NULL DEFAULT 0,
                 attendee_person_ids VARCHAR(1000) NULL DEFAULT '',
-                audio_file BLOB NULL,
+                audio_file LONGBLOB NULL,
                 created_at DATETIME NULL DEFAULT CURRENT_TIMESTAMP,
                 updated_at DATETIME NULL)";
         }
@@ -105,7 +105,9 @@ namespace PrineZo
             TryAddColumn(MelronorConnection, "conference_minutes", "minutes", "TEXT NULL");
             TryAddColumn(MelronorConnection, "conference_minutes", "number_of_attendees", "INT NULL DEFAULT 0");
             TryAddColumn(MelronorConnection, "conference_minutes", "attendee_person_ids", "VARCHAR(1000) NULL DEFAULT ''");
-            TryAddColumn(MelronorConnection, "conference_minutes", "audio_file", "BLOB NULL");
+            TryAddColumn(MelronorConnection, "conference_minutes", "audio_file", "LONGBLOB NULL");
+            using (var widenCmd = new MySqlCommand("ALTER TABLE conference_minutes MODIFY audio_file LONGBLOB NULL", MelronorConnection))
+                TryRunSchemaStatement(widenCmd, "Schema step failed while widening conference_minutes.audio_file.");
             TryAddColumn(MelronorConnection, "conference_minutes", "created_at", "DATETIME NULL DEFAULT CURRENT_TIMESTAMP");
             TryAddColumn(MelronorConnection, "conference_minutes", "updated_at", "DATETIME NULL");
 
