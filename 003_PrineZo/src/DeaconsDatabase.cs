@@ -207,7 +207,8 @@ namespace PrineZo
                     UPDATE deacon_assignments SET
                         end_date = COALESCE(@endDate, CURDATE()),
                         updated_at = CURRENT_TIMESTAMP
-                    WHERE assignment_id = @id;";
+                    WHERE assignment_id = @id
+                      AND (end_date IS NULL OR end_date >= CURDATE());";
 
                 using (MySqlCommand command = new(query, MelronorConnection))
                 {
