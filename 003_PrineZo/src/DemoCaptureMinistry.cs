@@ -177,6 +177,7 @@ public static class DemoCaptureMinistry
         }
 
         MinistryPicture? picture;
+        var restoreFailed = false;
         try
         {
             picture = ReadSnapshot();
@@ -203,9 +204,14 @@ public static class DemoCaptureMinistry
         catch (Exception ex)
         {
             SimpleFileLogger.LogError("Could not restore ministry text after screenshot capture.", ex);
+            restoreFailed = true;
         }
 
-        DeleteSnapshot();
+        // The snapshot is kept when restoring failed, so a later RestoreAfterPass can try again.
+        if (!restoreFailed)
+        {
+            DeleteSnapshot();
+        }
 
         // Without the main window there are no screens to reload or refresh.
         if (!PrineZoMain.IsInstanceCreated)
