@@ -26,7 +26,7 @@ public static class DemoCapturePaths
         if (value.Contains("OneDrive", StringComparison.OrdinalIgnoreCase)
             || value.Contains("PrineZo", StringComparison.OrdinalIgnoreCase)
             || value.Contains(@"\Belmont\", StringComparison.OrdinalIgnoreCase)
-            || value.Contains("/Melronor/", StringComparison.OrdinalIgnoreCase)
+            || value.Replace('/', '\\').Contains(@"\Melronor\", StringComparison.OrdinalIgnoreCase)
             || value.Contains(@"\Users\sampleuser", StringComparison.OrdinalIgnoreCase)
             || IsPersonalProfile(value))
         {
