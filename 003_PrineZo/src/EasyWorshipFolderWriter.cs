@@ -12,7 +12,7 @@ public static class EasyWorshipFolderWriter
 {
     /// <summary>
     /// A "00-" prefix sorts ahead of every numbered item, and RemoveOldDecks never deletes it
-    /// because it keeps only deck files.
+    /// because it skips the run sheet by name.
     /// </summary>
     public const string RunSheetName = "00-order-of-service";
 
@@ -146,7 +146,7 @@ public static class EasyWorshipFolderWriter
             .GeneratePdf(path);
     }
 
-    // The folder is rebuilt every time, so a deck that carries a leading position number belongs
+    // The folder is rebuilt every time, so a deck, PDF or video that carries a leading position number belongs
     // to an earlier build and goes — otherwise a smaller service would still show earlier items.
     private static void RemoveOldDecks(string folder)
     {
@@ -161,7 +161,9 @@ public static class EasyWorshipFolderWriter
                 continue;
             }
 
-            if (!WorshipPowerPoint.IsDeck(file))
+            bool isOldPdf = file.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase)
+                && !string.Equals(Path.GetFileNameWithoutExtension(file), RunSheetName, StringComparison.OrdinalIgnoreCase);
+            if (!WorshipPowerPoint.IsDeck(file) && !WorshipVideoRules.IsVideoFile(file) && !isOldPdf)
             {
                 continue;
             }
