@@ -241,7 +241,7 @@ public static class EasyWorshipScheduleBuilder
         {
             // The connection is disposed before zipping so that main.db is complete and closed
             // when it is archived.
-            using (var connection = new SqliteConnection("Data Source=" + database))
+            using (var connection = new SqliteConnection("Data Source=" + database + ";Pooling=False"))
             {
                 connection.Open();
                 using (var command = connection.CreateCommand())
