@@ -53,7 +53,7 @@ public static class EmailBodyInstrumenter
             ? replyLine
             : unsubscribeLead + " " + unsubscribeUrl;
         // An empty footer leaves the body as it was.
-        if (unsub.Length == 0) return current;
+        if (string.IsNullOrEmpty(unsub)) return current;
         if (isHtml)
             return Insert(current, UnsubscribeHtml(unsubscribeUrl, unsubscribeLead, unsubscribeLink, replyLine));
         return current + "\n\n" + unsub;
@@ -108,11 +108,11 @@ public static class EmailBodyInstrumenter
                 break;
             }
             var raw = html.Substring(quote + 1, end - quote - 1);
-            var mapped = Map(raw, clickUrl) ?? raw;
+            var mapped = Map(raw, clickUrl);
             // Copies everything up to and including the opening quote. The closing quote is
             // written again after the mapped value.
             sb.Append(html, at, quote - at + 1);
-            sb.Append(Attribute(mapped));
+            sb.Append(mapped == null ? raw : Attribute(mapped));
             sb.Append(q);
             at = end + 1;
         }
@@ -186,7 +186,7 @@ public static class EmailBodyInstrumenter
             return "<p>" + Encode(lead) + " <a href=\"" + Attribute(url) + "\">"
                    + Encode(link) + "</a></p>";
         }
-        if (replyLine.Length != 0) return "<p>" + Encode(replyLine) + "</p>";
+        if (!string.IsNullOrEmpty(replyLine)) return "<p>" + Encode(replyLine) + "</p>";
         return string.Empty;
     }
 
