@@ -119,7 +119,8 @@ public static class EmailTrackingSync
 
             // A root that is not an object (a bare array) goes straight to the Brevo parser, since
             // TryGetProperty is only tried once the value is an object.
-            string raw = root.TryGetProperty("brevo", out JsonElement wrapped) ? wrapped.GetRawText() : body;
+            string raw = root.ValueKind == JsonValueKind.Object
+                && root.TryGetProperty("brevo", out JsonElement wrapped) ? wrapped.GetRawText() : body;
             var changed = false;
             foreach (EmailProviderEvent parsed in EmailBrevoEvents.Parse(raw))
             {
