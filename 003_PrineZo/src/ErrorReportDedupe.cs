@@ -73,7 +73,7 @@ namespace PrineZo
             var directory = Path.GetDirectoryName(shared);
             // The shared folder must be both creatable and writable; a probe write failing only
             // for this user switches that user to a private store.
-            if (directory == null || !CanWrite(directory)) return perUser;
+            if (directory == null || !CanWrite(directory) || !CanWriteExisting(shared)) return perUser;
 
             return shared;
         }
@@ -88,6 +88,24 @@ namespace PrineZo
                 var probe = Path.Combine(directory, ".write-probe");
                 File.WriteAllText(probe, "ok");
                 File.Delete(probe);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        // A store file left by another user may be read-only for this user even when the folder
+        // accepts new files, so it is opened for writing without changing its contents.
+        static bool CanWriteExisting(string path)
+        {
+            try
+            {
+                if (File.Exists(path))
+                {
+                    using (new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.ReadWrite)) { }
+                }
                 return true;
             }
             catch (Exception)
