@@ -206,6 +206,7 @@ namespace PrineZo
 
             // A subject is one line; an exception message can carry newlines.
             detail = detail.Replace('\r', ' ').Replace('\n', ' ').Trim();
+            detail = ErrorReport.Redact(detail, ConfiguredSecrets()) ?? string.Empty;
             // The detail is limited to 80 characters to keep the subject short; the full subject
             // is cut again at 180 after redaction.
             if (detail.Length > 80) detail = detail.Substring(0, 80);
