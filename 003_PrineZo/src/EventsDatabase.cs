@@ -615,7 +615,7 @@ namespace PrineZo
                     LEFT JOIN facilities_rooms rm ON rm.room_id = e.room_id
                     WHERE e.notification_id IS NULL
                       AND e.start_datetime < @rangeEnd
-                      AND (e.end_datetime IS NULL OR e.end_datetime >= @rangeStart)
+                      AND ((e.end_datetime IS NULL AND e.start_datetime >= @rangeStart) OR e.end_datetime >= @rangeStart)
                     ORDER BY e.start_datetime, e.event_name";
                 using var command = new MySqlCommand(query, MelronorConnection);
                 // The range is whole days: the start is cut to midnight and the end becomes the
