@@ -120,8 +120,8 @@ namespace PrineZo
                         description TEXT,
                         location VARCHAR(150),
                         capacity INT DEFAULT 0,
-                        facility_photo BLOB,
-                        map_image BLOB NULL,
+                        facility_photo LONGBLOB,
+                        map_image LONGBLOB NULL,
                         map_url VARCHAR(500) NULL,
                         is_reservable TINYINT(1) NOT NULL DEFAULT 1,
                         is_active TINYINT(1) NOT NULL DEFAULT 1,
@@ -138,6 +138,11 @@ namespace PrineZo
                 EnsureColumn("facilities", "is_active", "TINYINT(1) NOT NULL DEFAULT 1");
                 EnsureColumn("facilities", "setup_buffer_minutes", "INT NOT NULL DEFAULT 0");
                 EnsureColumn("facilities", "teardown_buffer_minutes", "INT NOT NULL DEFAULT 0");
+                // Tables made with plain BLOB pictures hold only 64 KB, so they are widened.
+                using (MySqlCommand widen = new MySqlCommand("ALTER TABLE facilities MODIFY facility_photo LONGBLOB", MelronorConnection))
+                    TryRunSchemaStatement(widen, "Schema step failed while widening facilities.facility_photo.");
+                using (MySqlCommand widen = new MySqlCommand("ALTER TABLE facilities MODIFY map_image LONGBLOB NULL", MelronorConnection))
+                    TryRunSchemaStatement(widen, "Schema step failed while widening facilities.map_image.");
             }
             catch (Exception ex)
             {
@@ -162,7 +167,7 @@ namespace PrineZo
                         room_number VARCHAR(50),
                         capacity INT DEFAULT 0,
                         description TEXT,
-                        room_photo BLOB,
+                        room_photo LONGBLOB,
                         is_reservable TINYINT(1) NOT NULL DEFAULT 1,
                         is_active TINYINT(1) NOT NULL DEFAULT 1,
                         setup_buffer_minutes INT NOT NULL DEFAULT 0,
@@ -178,6 +183,8 @@ namespace PrineZo
                 EnsureColumn("facilities_rooms", "is_active", "TINYINT(1) NOT NULL DEFAULT 1");
                 EnsureColumn("facilities_rooms", "setup_buffer_minutes", "INT NOT NULL DEFAULT 0");
                 EnsureColumn("facilities_rooms", "teardown_buffer_minutes", "INT NOT NULL DEFAULT 0");
+                using (MySqlCommand widen = new MySqlCommand("ALTER TABLE facilities_rooms MODIFY room_photo LONGBLOB", MelronorConnection))
+                    TryRunSchemaStatement(widen, "Schema step failed while widening facilities_rooms.room_photo.");
             }
             catch (Exception ex)
             {
