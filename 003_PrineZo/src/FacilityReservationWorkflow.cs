@@ -120,11 +120,12 @@ public static class FacilityReservationWorkflow
             reservation.ApprovedAt = DateTime.Now;
             reservation.RejectionReason = null;
             reservation.CancelledAt = null;
-            // Approving always builds a fresh facilities event, so the stored ids are dropped
-            // here. The old event is still deleted below, using the ids on original.
-            reservation.GoogleCalendarId = null;
-            reservation.GoogleEventId = null;
-            reservation.GoogleEventLink = null;
+            // Approving with publishing on builds a fresh facilities event, so the stored ids are
+            // dropped here. The old event is still deleted below, using the ids on original. With
+            // publishing off, Google is not touched, so the stored ids are kept.
+            reservation.GoogleCalendarId = reservation.ShowOnPublicCalendar ? null : original.GoogleCalendarId;
+            reservation.GoogleEventId = reservation.ShowOnPublicCalendar ? null : original.GoogleEventId;
+            reservation.GoogleEventLink = reservation.ShowOnPublicCalendar ? null : original.GoogleEventLink;
             // The public calendar copy is separate, so it survives here and is updated below.
             reservation.PublicGoogleEventId = original.PublicGoogleEventId;
             reservation.PublicGoogleEventLink = original.PublicGoogleEventLink;
@@ -185,12 +186,12 @@ public static class FacilityReservationWorkflow
             (bool removed, string removeError) = await RemoveCalendarEvent(original);
             if (!removed)
             {
-                // The saved row already says Pending, so it is put back to Approved when the old
+                // The saved row already says Pending, so the original row is saved back when the old
                 // facilities event is still on the calendar. That keeps the database and the
                 // calendar agreeing that the booking stands.
-                db.ApplyStatus(reservationId, "Approved", original.ApprovedByUserId, null);
+                db.SaveReservation(original);
                 return (SaveResult.Failed,
-                    WithSignInHint("The Google Calendar event could not be removed, so the reservation stays approved.", removeError));
+                    WithSignInHint("The Google Calendar event could not be removed, so the changes were not saved and the reservation stays approved.", removeError));
             }
 
             // The link is cleared only after the facilities event is confirmed deleted, so the row
