@@ -238,6 +238,8 @@ namespace PrineZo
                 case RemovePickup:
                     return string.Format(System.Globalization.CultureInfo.CurrentCulture,
                         Strings.FamilyInfo_RemovePickupSummary, pickupName, childName);
+                case PickupPhoto:
+                    return pickupName;
                 default:
                     // An unknown kind shows the raw kind text rather than throwing.
                     return draft.Kind;
