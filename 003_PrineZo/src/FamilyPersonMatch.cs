@@ -229,9 +229,13 @@ namespace PrineZo
         public static FamilyAddPlan Plan(string? kind, IReadOnlyList<FamilyPersonHit>? hits,
             FamilyAddDecision choice, int selectedPersonId)
         {
+            // A kind that adds no person inserts nobody whatever the plan, so only a cancel is
+            // kept there.
             if (!AddsPerson(kind) || hits == null || hits.Count == 0)
             {
-                return FamilyAddPlan.Insert();
+                return choice == FamilyAddDecision.Cancel
+                    ? new FamilyAddPlan { Decision = FamilyAddDecision.Cancel }
+                    : FamilyAddPlan.Insert();
             }
 
             // An unknown selected id, or none, keeps the first hit, which Find sorted
