@@ -254,7 +254,7 @@ public static class FieldHelpButtons
         var icons = new List<Button>();
         foreach (Control child in parent.Controls)
         {
-            if (child is Button button && button.Name.StartsWith("FieldHelp_", StringComparison.Ordinal)) icons.Add(button);
+            if (child is Button button && button.Name.StartsWith("FieldHelpInfoIcon_", StringComparison.Ordinal)) icons.Add(button);
             icons.AddRange(FindIcons(child));
         }
         return icons;
