@@ -49,7 +49,7 @@ public partial class FormApplicationSettings : Form
         panel.Controls.Add(_presSoftware);
 
         panel.Controls.Add(LabelAt("PresPc_Folder", 12, 124));
-        _presFolder = PresentationTextBox("TextPresentationFolder", "PresPc_Folder_ToolTip", 280, ClearSavedWidth, 480);
+        _presFolder = PresentationTextBox("TextPresentationFolder", "PresPc_Folder_ToolTip", 280, 120, 480);
         panel.Controls.Add(_presFolder);
         panel.Controls.Add(PresentationBrowse("ButtonPresentationFolder", "PresPc_Browse", "PresPc_Browse_ToolTip", 770, 116, () => BrowseInto(_presFolder)));
 
