@@ -256,6 +256,12 @@ namespace PrineZo
             try
             {
                 Result = await _work(password, progress, _cancel.Token);
+                // The window may have been closed and disposed while the work was running.
+                if (IsDisposed)
+                {
+                    return;
+                }
+
                 LabelStatus.Text = Sentence(Result);
                 // Only these outcomes close the window with OK; failures and verify failures stay
                 // open so the user can read the status and try again.
@@ -380,7 +386,9 @@ namespace PrineZo
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            // Covers the case where the window closes while _cancel is still set.
+            // Covers the case where the window closes while _cancel is still set: the running work
+            // is asked to stop before the source is released.
+            _cancel?.Cancel();
             _cancel?.Dispose();
             base.OnFormClosed(e);
         }
