@@ -363,13 +363,19 @@ namespace PrineZo
             catch (Exception ex)
             {
                 OwnedDialog.ShowMessage(this, "Create calendar overall exception: " + ex.Message, "Church Calendar", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                if (wordDoc != null)
+                try
                 {
-                    wordDoc.Close(ref missing, ref missing, ref missing);
+                    if (wordDoc != null)
+                    {
+                        wordDoc.Close(ref missing, ref missing, ref missing);
+                    }
+                    if (wordApp != null)
+                    {
+                        wordApp.Quit(ref missing, ref missing, ref missing);
+                    }
                 }
-                if (wordApp != null)
+                catch (Exception)
                 {
-                    wordApp.Quit(ref missing, ref missing, ref missing);
                 }
             }
 
@@ -519,7 +525,10 @@ namespace PrineZo
             if (!AppLanguage.TryParseMonthFirst(response, out parsedMonth))
             {
                 // Fall back to .NET's invariant parser (accepts "yyyy-MM-dd" etc.).
-                parsedMonth = DateTime.Parse(response, CultureInfo.InvariantCulture);
+                if (!DateTime.TryParse(response, CultureInfo.InvariantCulture, DateTimeStyles.None, out parsedMonth))
+                {
+                    return;
+                }
             }
 
             var backgroundImage = GetAppropriateBackgroundImagePath(parsedMonth);
@@ -604,6 +613,10 @@ namespace PrineZo
                 }
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
                 HttpResponseMessage response = client.GetAsync(fileUrl).Result;
+                if (response != null && !response.IsSuccessStatusCode)
+                {
+                    return;
+                }
 
                 if (response != null)
                 {
