@@ -148,16 +148,18 @@ namespace PrineZo
             void LayoutBottom()
             {
                 // Help and Close are anchored to the right edge, 140px wide with a 12px gap. The
-                // other buttons keep fixed left positions.
+                // other buttons keep fixed left positions; the lower row's left buttons shrink
+                // together when Help and Close would otherwise cover them.
                 int right = bottom.ClientSize.Width - 16 - 140;
                 int middle = right - 12 - 140;
+                double scale = Math.Min(1.0, (middle - 16 - 3 * 12) / 920.0);
                 _split.Bounds = new Rectangle(16, 8, 340, 48);
                 _print.Bounds = new Rectangle(368, 8, 200, 48);
                 _import.Bounds = new Rectangle(580, 8, 270, 48);
-                _entry.Bounds = new Rectangle(16, 64, 280, 48);
-                _summary.Bounds = new Rectangle(308, 64, 200, 48);
-                _visits.Bounds = new Rectangle(520, 64, 240, 48);
-                network.Bounds = new Rectangle(772, 64, 200, 48);
+                _entry.Bounds = new Rectangle(16, 64, (int)(280 * scale), 48);
+                _summary.Bounds = new Rectangle(_entry.Right + 12, 64, (int)(200 * scale), 48);
+                _visits.Bounds = new Rectangle(_summary.Right + 12, 64, (int)(240 * scale), 48);
+                network.Bounds = new Rectangle(_visits.Right + 12, 64, (int)(200 * scale), 48);
                 _closest.Bounds = new Rectangle(862, 8, 280, 48);
                 help.Bounds = new Rectangle(middle, 64, 140, 48);
                 close.Bounds = new Rectangle(right, 64, 140, 48);
@@ -1053,6 +1055,13 @@ namespace PrineZo
             _name.Text = string.Empty;
             _shapeText = string.Empty;
             LoadReal();
+            _streets.Items.Clear();
+            _stops = new List<CanvassStopRow>();
+            _selectedStreetId = 0;
+            _map.ClearShape();
+            PushPins();
+            ShowProgress(_stops);
+            ApplyAreaStep();
         }
 
         // Pulls the houses inside the saved area from OpenStreetMap, keeps
