@@ -452,7 +452,12 @@ namespace PrineZo
                 SimpleFileLogger.LogWarning("A confirmed canvass door could not be saved.", ex);
                 if (!IsDisposed) _status.Text = Strings.Get("Canvass_LoadFailed");
             }
-            finally { _busy = false; }
+            finally
+            {
+                _busy = false;
+                // The confirm toggle follows the shown door, which the loop may have committed.
+                if (!IsDisposed && _shown >= 0 && _shown < _items.Count) _confirm.Checked = _items[_shown].Door.Confirmed;
+            }
         }
 
         /// <summary>
