@@ -45,6 +45,8 @@ public sealed class FormCanvassVisits : System.Windows.Forms.Form
     /// </summary>
     private List<CanvassVisitReportRow> _all = new();
     private List<CanvassVisitReportRow> _shown = new();
+    /// <summary>The period text of the pickers when _all was loaded, for the PDF header.</summary>
+    private string _period = string.Empty;
     /// <summary>Stops one filter's selection to refresh mid-rebuild and fight the other.</summary>
     private bool _filling;
 
@@ -179,6 +181,8 @@ public sealed class FormCanvassVisits : System.Windows.Forms.Form
         // range.
         System.DateTime from = _from.Value.Date;
         System.DateTime to = _to.Value.Date;
+        string period = _from.Value.ToString("d", System.Globalization.CultureInfo.CurrentCulture)
+            + " – " + _to.Value.ToString("d", System.Globalization.CultureInfo.CurrentCulture);
         // A reversed range is swapped.
         if (to < from)
         {
@@ -198,6 +202,7 @@ public sealed class FormCanvassVisits : System.Windows.Forms.Form
                 return;
             }
             _all = rows;
+            _period = period;
             FillFilters();
             ApplyFilters();
         }
@@ -353,10 +358,9 @@ public sealed class FormCanvassVisits : System.Windows.Forms.Form
     /// </summary>
     private void PrintReport()
     {
-        // The period text comes from the pickers as shown, so a reversed range prints reversed
-        // even though the loaded data was swapped.
-        string period = _from.Value.ToString("d", System.Globalization.CultureInfo.CurrentCulture)
-            + " – " + _to.Value.ToString("d", System.Globalization.CultureInfo.CurrentCulture);
+        // The period text comes from the pickers as they were when the rows were loaded, so a
+        // reversed range prints reversed even though the loaded data was swapped.
+        string period = _period;
         byte[] pdf = CanvassVisitReport.Pdf(ChurchTenantService.Instance.ChurchNameOrDefault, period, _shown,
             (classId, groupId) => OwnerName(classId, groupId));
         // An empty byte array is taken as a failed build and reported in the status line instead
