@@ -93,6 +93,10 @@ namespace PrineZo
             _lastFocusedEditableControl = eventHandlerTextBox;
         }
 
+        // Each box's text length after its last change, so text that arrives whole (spoken or
+        // loaded) can be told from letters typed one at a time.
+        private readonly Dictionary<TextBox, int> _textLengths = new Dictionary<TextBox, int>();
+
         private void TextBox_TextChanged(object? sender, EventArgs e)
         {
             if (sender == null || IsFormClosing)
@@ -101,11 +105,16 @@ namespace PrineZo
             if (sender is not TextBox eventHandlerTextBox)
                 return;
 
-            // Spoken input can include the word "tab". It is removed, wherever it appears and in
-            // any case, and focus moves on as if Tab had been pressed.
-            if (eventHandlerTextBox.Text.IndexOf("tab", StringComparison.OrdinalIgnoreCase) >= 0)
+            _textLengths.TryGetValue(eventHandlerTextBox, out int lengthBefore);
+            _textLengths[eventHandlerTextBox] = eventHandlerTextBox.Text.Length;
+
+            // Spoken input can include the word "tab". It is removed when it stands as a whole
+            // word, in any case, and focus moves on as if Tab had been pressed. A single typed
+            // letter never counts, so typing a name such as "Tabitha" is not cut at "Tab".
+            if (eventHandlerTextBox.Text.Length - lengthBefore > 1
+                && System.Text.RegularExpressions.Regex.IsMatch(eventHandlerTextBox.Text, @"\btab\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
             {
-                eventHandlerTextBox.Text = eventHandlerTextBox.Text.Replace("tab", "", StringComparison.OrdinalIgnoreCase).Trim();
+                eventHandlerTextBox.Text = System.Text.RegularExpressions.Regex.Replace(eventHandlerTextBox.Text, @"\btab\b", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Trim();
 
                 MoveToNext();
             }
@@ -173,6 +182,9 @@ namespace PrineZo
                     // over the form. The method is async void, so the form can close during the
                     // wait.
                     await Task.Delay(3000);
+
+                    if (IsFormClosing || IsDisposed || !Visible)
+                        return;
 
                     ButtonAuthorizedPickups_Click(this, EventArgs.Empty);
                 }
@@ -818,6 +830,8 @@ namespace PrineZo
             TextBoxChildMedical.Text = "";
 
             PictureBoxChild.Image = null;
+            ChildImage = null;
+            ChildImageChanged = false;
             _pictureAuthorizedPickup.Image = null;
             PersonPlaceholder.ShowWhenEmpty(_pictureAuthorizedPickup, null);
 
