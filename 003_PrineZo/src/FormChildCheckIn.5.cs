@@ -170,6 +170,7 @@ namespace PrineZo {
                 _checkedInOnScreen = false;
                 if (_kioskPhoto is not null) _kioskPhoto.Image = null;
                 if (_kioskPhotoEmpty is not null) _kioskPhotoEmpty.Visible = true;
+                if (_kioskPickups is not null) foreach (Control old in _kioskPickups.Controls.Cast<Control>().ToList()) old.Dispose();
                 if (_kioskPickups is not null) _kioskPickups.Controls.Clear();
                 if (_kioskPickupsEmpty is not null) _kioskPickupsEmpty.Visible = true;
                 ShowNurseryActions(false);
@@ -191,6 +192,7 @@ namespace PrineZo {
             // matches the guard in KioskPrintClassMap.
             if (_kioskPrintMap is not null) _kioskPrintMap.Visible = child.SundaySchoolClassId > 0;
             if (_kioskPickups is not null) {
+                foreach (Control old in _kioskPickups.Controls.Cast<Control>().ToList()) old.Dispose();
                 _kioskPickups.Controls.Clear();
                 foreach (var pickup in PrineZoDatabase.Instance.ReturnAuthorizedPickupsFromIDs(child.AuthorizedPickupIds ?? string.Empty, true)) {
                     var card = new Panel { Size = new Size(160, 150), Margin = new Padding(6) };
