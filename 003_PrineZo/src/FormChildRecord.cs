@@ -540,6 +540,14 @@ namespace PrineZo
             _personId = child.PersonId;
             ShowBirth(child.BirthDate);
             SelectGender(child.Gender);
+            ChildDetail detail = PrineZoDatabase.Instance.LoadChildDetail(child.PersonId);
+            if (detail != null)
+            {
+                _allergies.Text = detail.Allergies;
+                _medical.Text = detail.Medical;
+                _grade.Text = detail.GradeOrClass;
+                _room.Text = detail.Room;
+            }
             if (child.FamilyId > 0)
             {
                 FamilyDatabase.Family household = FamilyDatabase.Instance.GetFamilyById(child.FamilyId);
