@@ -313,12 +313,13 @@ public partial class FormClerkDocuments
             _rollPeople.AddRange(merged);
             // A failed save keeps the merged roll on screen and only reports the error, so the
             // reads are not lost from the screen.
-            if (!ClerkDocumentsDatabase.Instance.ReplaceRollEntries(_editingMeetingId, _rollPeople))
+            bool saved = ClerkDocumentsDatabase.Instance.ReplaceRollEntries(_editingMeetingId, _rollPeople);
+            FillWaitingPages();
+            ShowRollList();
+            if (!saved)
             {
                 LabelRollSummary.Text = Strings.Get("ClerkDoc_DatabaseUnavailable");
             }
-            FillWaitingPages();
-            ShowRollList();
         }
     }
 
@@ -463,9 +464,13 @@ public partial class FormClerkDocuments
             existing.WriteIn = PersonRoll.PersonId <= 0;
             existing.ClerkChosen = true;
         }
-        ClerkDocumentsDatabase.Instance.ReplaceRollEntries(_editingMeetingId, _rollPeople);
+        bool saved = ClerkDocumentsDatabase.Instance.ReplaceRollEntries(_editingMeetingId, _rollPeople);
         PersonRoll.ClearPerson();
         ShowRollList();
+        if (!saved)
+        {
+            LabelRollSummary.Text = Strings.Get("ClerkDoc_DatabaseUnavailable");
+        }
     }
 
     private void ButtonRollPresent_Click(object sender, System.EventArgs e)
@@ -575,8 +580,12 @@ public partial class FormClerkDocuments
         item.Person.Present = present;
         item.Person.NeedsLook = false;
         item.Person.ClerkChosen = true;
-        ClerkDocumentsDatabase.Instance.ReplaceRollEntries(_editingMeetingId, _rollPeople);
+        bool saved = ClerkDocumentsDatabase.Instance.ReplaceRollEntries(_editingMeetingId, _rollPeople);
         ShowRollList();
+        if (!saved)
+        {
+            LabelRollSummary.Text = Strings.Get("ClerkDoc_DatabaseUnavailable");
+        }
     }
 
     private bool MayChangeRoll()
@@ -791,9 +800,13 @@ public partial class FormClerkDocuments
             item.Person.PossibleDuplicate = false;
             item.Person.ClerkChosen = true;
         }
-        ClerkDocumentsDatabase.Instance.ReplaceRollEntries(_editingMeetingId, _rollPeople);
+        bool saved = ClerkDocumentsDatabase.Instance.ReplaceRollEntries(_editingMeetingId, _rollPeople);
         PersonRoll.ClearPerson();
         ShowRollList();
+        if (!saved)
+        {
+            LabelRollSummary.Text = Strings.Get("ClerkDoc_DatabaseUnavailable");
+        }
     }
     #endregion
 }
