@@ -204,10 +204,12 @@ namespace PrineZo
                 ForeColor = Color.White,
                 UseVisualStyleBackColor = false,
                 Font = new Font("Segoe UI Semibold", 15F),
-                DialogResult = DialogResult.Retry,
+                DialogResult = DialogResult.None,
                 TabIndex = 0
             };
             LorleVelToolTips.Set(ButtonRetry, "Database_Unreachable_Retry_ToolTip");
+            // Retry runs a probe now; the form closes only when that probe succeeds.
+            ButtonRetry.Click += (s, e) => StartProbe();
 
             // With right-to-left flow, the first control added sits at the far right. Cancel ends
             // up rightmost, with Retry to its left.
@@ -413,6 +415,7 @@ namespace PrineZo
                 // A live server is refusing this login, or something else is
                 // wrong with the church's row. Retrying cannot change any of
                 // that - report it and stop.
+                _timer.Stop();
                 ReportOther(error);
                 // Set explicitly so the caller sees Cancel after a non-retryable error.
                 DialogResult = DialogResult.Cancel;
