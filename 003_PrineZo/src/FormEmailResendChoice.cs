@@ -124,11 +124,11 @@ namespace PrineZo
             Controls.Add(bottom);
             Controls.Add(header);
             RockMnemonic.Apply(this);
-            // Catches closes that did not go through CloseWith. CloseWith sets DialogResult first,
-            // so its result is kept.
+            // Catches closes that did not go through CloseWith. A CloseWith result that sends is
+            // kept, and one that does not send already matches this fallback.
             FormClosing += (_, _) =>
             {
-                if (DialogResult == DialogResult.None && !_result.Send)
+                if (!_result.Send)
                 {
                     _result = new EmailResendDialogResult { Send = !_abortOnSecondary, Plan = null };
                 }
@@ -158,8 +158,8 @@ namespace PrineZo
         private void CloseWith(bool send, EmailResendPlan plan)
         {
             _result = new EmailResendDialogResult { Send = send, Plan = plan };
-            // DialogResult is set before Close so the FormClosing handler sees a value other than
-            // None and keeps this result.
+            // DialogResult is set before Close so the dialog returns a value that matches this
+            // result.
             DialogResult = send ? DialogResult.OK : DialogResult.Cancel;
             Close();
         }
