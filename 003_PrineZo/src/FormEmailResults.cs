@@ -377,10 +377,10 @@ namespace PrineZo
         // is taken through to its last tick.
         private DateTime FromUtc()
         {
-            // Only the date part of the picker is kept. It is then marked as UTC without being
-            // converted, so the day boundary is the calendar day the volunteer picked, not a
-            // shifted one.
-            return DateTime.SpecifyKind(DateFrom.Value.Date, DateTimeKind.Utc);
+            // Only the date part of the picker is kept. It is read as local time and then
+            // converted to UTC, so the day boundary is the local calendar day the volunteer
+            // picked, not a shifted one.
+            return DateTime.SpecifyKind(DateFrom.Value.Date, DateTimeKind.Local).ToUniversalTime();
         }
 
         private DateTime ToUtc()
@@ -388,7 +388,7 @@ namespace PrineZo
             // Adding one day and taking back one tick keeps the whole To day and nothing of the
             // next. A To day of the 5th ends at 23:59:59.9999999 on the 5th, so sends made late
             // that evening still count.
-            return DateTime.SpecifyKind(DateTo.Value.Date.AddDays(1).AddTicks(-1), DateTimeKind.Utc);
+            return DateTime.SpecifyKind(DateTo.Value.Date.AddDays(1).AddTicks(-1), DateTimeKind.Local).ToUniversalTime();
         }
 
         private static string KindName(EmailSendKind kind)
