@@ -27,6 +27,9 @@ public sealed class FormFeedbackReport : Form
     // A sample window is only shown for screenshots; sending does nothing.
     private readonly bool _sample;
 
+    // True while the messages are being sent, so a second press of Send is ignored.
+    private bool _sending;
+
     private readonly Label _typeLabel;
     private readonly ComboBox _type;
     private readonly Label _titleLabel;
@@ -561,7 +564,7 @@ public sealed class FormFeedbackReport : Form
     {
         // A sample window only exists for screenshots, so sending must never mail or store
         // anything.
-        if (_sample)
+        if (_sample || _sending)
         {
             return;
         }
@@ -645,6 +648,7 @@ public sealed class FormFeedbackReport : Form
             return;
         }
 
+        _sending = true;
         UseWaitCursor = true;
         bool anyQueued = false;
         bool anyFailed = false;
@@ -677,6 +681,7 @@ public sealed class FormFeedbackReport : Form
             // The wait cursor is cleared even if a send throws; such an exception is not caught
             // here and leaves the dialog open.
             UseWaitCursor = false;
+            _sending = false;
         }
 
         // Queued counts as a successful hand-off: the report is kept for a later retry rather
