@@ -306,6 +306,7 @@ namespace PrineZo
                 ? _sampleService.Visible(query, _sampleActor, true, DateTime.Today)
                 : FollowUpTaskApp.Visible(query, DateTime.Today);
             _visible = rows.ToList();
+            int keepId = _selectedId;
             _list.BeginUpdate();
             _list.Items.Clear();
             foreach (FollowUpTaskRecord row in _visible)
@@ -319,7 +320,7 @@ namespace PrineZo
                 // Re-selects the task that was selected before the reload, found by id. Selecting
                 // an item raises SelectedIndexChanged, which refreshes _selectedId and the
                 // history.
-                if (row.TaskId == _selectedId) item.Selected = true;
+                if (row.TaskId == keepId) item.Selected = true;
             }
             _list.EndUpdate();
             // If the previous task is no longer in this bucket or filter, the first row is
