@@ -109,7 +109,8 @@ namespace PrineZo
             // them right now" - show that as the current set so the
             // team sees what it covers and can keep or trim it.
             if (serviceNames != null && serviceNames.Count > 0
-                && (current == null || current.Services.Count == 0))
+                && (current == null || current.Services == null
+                    || current.Services.Count == 0))
                 _services.Text = string.Join(", ", serviceNames);
             if (current != null)
             {
@@ -329,8 +330,9 @@ namespace PrineZo
             // Items[...] assignment leaves the checked state with the position, not the item, so
             // both states are read first and written back crosswise; without this a ticked kind
             // would swap its tick onto its neighbour.
-            _list.SetItemChecked(at, other);
-            _list.SetItemChecked(to, keep);
+            // The untick is written first so the six-tick limit never refuses the tick.
+            if (other) { _list.SetItemChecked(to, keep); _list.SetItemChecked(at, other); }
+            else { _list.SetItemChecked(at, other); _list.SetItemChecked(to, keep); }
             // Moving the selection with the row lets repeated clicks keep moving the same kind.
             _list.SelectedIndex = to;
         }
