@@ -244,7 +244,8 @@ namespace PrineZo
                 ToggleProgress.Checked = campaign.ShowProgress;
 
                 // Runs after the flag is set so the fund box can fall back to this drive's fund.
-                // When the box already holds a pick, that pick still wins over the drive's fund.
+                // The previous pick is cleared first so the drive's own fund is shown.
+                ComboBoxFund.SelectedIndex = -1;
                 FillFunds();
                 DateTimePickerStartsOn.Value = DefaultPledgeStart(campaign);
             }
