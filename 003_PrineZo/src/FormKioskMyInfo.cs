@@ -87,6 +87,7 @@ namespace PrineZo
             StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = false;
             MinimizeBox = false;
+            KeyPreview = true;
             AutoScaleDimensions = new SizeF(96F, 96F);
             AutoScaleMode = AutoScaleMode.Dpi;
             ClientSize = new Size(980, 720);
@@ -365,6 +366,10 @@ namespace PrineZo
             _listEmail.Checked = family.IncludeEmailInDirectory;
             _listPicture.Checked = family.IncludePictureInDirectory;
             }
+            _address.Enabled = gotFamily;
+            _city.Enabled = gotFamily;
+            _state.Enabled = gotFamily;
+            _zip.Enabled = gotFamily;
 
             try
             {
