@@ -777,8 +777,11 @@ namespace PrineZo
                 {
                     foreach (ManagementObject job in searcher.Get())
                     {
-                        string jobPrinter = job["PrinterName"]?.ToString() ?? "";
-                        // A job with no PrinterName reads as empty, so it never matches a selected
+                        // Name has the form "printer, job id"; the printer part is the text before
+                        // the last comma.
+                        string jobName = job["Name"]?.ToString() ?? "";
+                        string jobPrinter = jobName.LastIndexOf(',') > 0 ? jobName.Substring(0, jobName.LastIndexOf(',')) : "";
+                        // A job with no printer part reads as empty, so it never matches a selected
                         // printer.
                         if (jobPrinter.Equals(printerName, StringComparison.OrdinalIgnoreCase))
                         {
