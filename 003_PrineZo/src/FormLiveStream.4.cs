@@ -31,7 +31,7 @@ namespace PrineZo
         private async void ButtonOpenPowerPoints_Click(object sender, EventArgs e)
         {
             // The Forms mailbox is downloaded first; when the church mailbox has the same address
-            // it is skipped below, so one mailbox is never fetched twice.
+            // and the Forms one was fetched, it is skipped below, so one mailbox is never fetched twice.
             var pptMailbox = FormsMailboxLogin.ForActiveChurch();
             if (pptMailbox.IsReady)
             {
@@ -47,7 +47,7 @@ namespace PrineZo
                 if (!pptMailbox.IsReady)
                     OwnedDialog.ShowMessage(this, Strings.Get("LiveStream_PptMailboxMissing"), "Live Stream", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
-            else if (!string.Equals(live.Address, pptMailbox.Address, StringComparison.OrdinalIgnoreCase))
+            else if (!pptMailbox.IsReady || !string.Equals(live.Address, pptMailbox.Address, StringComparison.OrdinalIgnoreCase))
             {
                 await DownloadLatestPowerPointsFromEmailAsync(live.Address, live.Password, LiveStreamMailboxRole.Church);
             }
