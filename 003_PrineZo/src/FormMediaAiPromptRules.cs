@@ -512,6 +512,7 @@ public class FormMediaAiPromptRules : Form
 		// 
 		this.TextBoxStyles.Font = new System.Drawing.Font("Segoe UI", 12F);
 		this.TextBoxStyles.Location = new System.Drawing.Point(24, 352);
+		this.TextBoxStyles.AcceptsReturn = true;
 		this.TextBoxStyles.Multiline = true;
 		this.TextBoxStyles.Name = "TextBoxStyles";
 		this.TextBoxStyles.Size = new System.Drawing.Size(920, 64);
