@@ -403,8 +403,9 @@ namespace PrineZo
 
         protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
         {
-            // _awaitingBarLayout stays set after base scaling finishes. Only FinishScaleLayout
-            // clears it, so ArrangeBar and OnResize wait until the control sizes have settled.
+            // _awaitingBarLayout stays set after base scaling finishes. With a handle, only
+            // FinishScaleLayout clears it, so ArrangeBar and OnResize wait until the control sizes
+            // have settled.
             _scalingBar = true;
             _awaitingBarLayout = true;
             try { base.ScaleControl(factor, specified); }
@@ -419,9 +420,10 @@ namespace PrineZo
                     (int)Math.Round(_previewRightMargin * factor.Width));
             }
 
-            // Without a handle nothing is queued, so _awaitingBarLayout stays true and ArrangeBar
-            // does nothing until a later scale has a handle.
+            // Without a handle nothing can be queued, so the flag is cleared here; base scaling
+            // has already finished and later layout calls arrange the bar.
             if (IsHandleCreated) { BeginInvoke(new Action(FinishScaleLayout)); }
+            else { _awaitingBarLayout = false; }
         }
 
         private void FinishScaleLayout()
