@@ -663,13 +663,13 @@ namespace PrineZo
         }
 
         /// <summary>
-        /// The range is worked out over every tile, hidden ones included, from the current anchor
+        /// The range is worked out over the visible tiles only, from the current anchor
         /// to id.
         /// </summary>
         private void SelectRange(int id)
         {
             List<int> visible = new List<int>();
-            foreach (ThumbCard card in _cards) visible.Add(card.ItemId);
+            foreach (ThumbCard card in _cards) if (card.Visible) visible.Add(card.ItemId);
             _selectedIds.Clear();
             foreach (int visibleId in MediaGridSelection.Range(visible, _selectedId, id))
                 _selectedIds.Add(visibleId);
