@@ -18,6 +18,8 @@ namespace PrineZo
     public sealed class FormMediaWebSearch : Form
     {
         private int _lastId;
+        private bool _adding;
+        private bool _closed;
         private const string HelpText =
             "Web search\r\n\r\n" +
             "Use a picture only when the church has the right to use it.\r\n\r\n" +
@@ -230,6 +232,7 @@ namespace PrineZo
             };
             LorleVelToolTips.Set(close, "MediaWebSearch_ButtonClose_ToolTip");
             close.Click += (_, _) => Close();
+            FormClosed += (_, _) => _closed = true;
             footer.Controls.Add(close);
             footer.Controls.Add(add);
             footer.Controls.Add(help);
@@ -327,6 +330,7 @@ namespace PrineZo
 
         private async Task AddAsync()
         {
+            if (_adding) return;
             // Checked again here because Add can be reached in ways other than the enabled state
             // set by the TextChanged handler.
             if (!MediaTagText.HasAny(_tags.Text))
@@ -367,7 +371,10 @@ namespace PrineZo
                 return;
             }
 
+            _adding = true;
             var (bytes, mimeType, error) = await MediaImageSearch.DownloadAsync(address, CancellationToken.None);
+            _adding = false;
+            if (_closed) return;
             // An empty error string means the download succeeded.
             if (error.Length > 0)
             {
