@@ -213,6 +213,10 @@ namespace PrineZo
             this.Controls.Add(footer);
             this.Controls.Add(header);
 
+            // Typing and mouse use on any child control also count as activity.
+            this.KeyPreview = true;
+            this.WatchActivity(this);
+
             // All three sign-in boxes open the on-screen keyboard, since a kiosk may have no
             // physical keyboard.
             foreach (Control box in new Control[] { this._user, this._password, this._code })
@@ -485,7 +489,7 @@ namespace PrineZo
         /// </summary>
         private void Reload()
         {
-            if (this._loading || !this._history.Visible || this._off.Visible)
+            if (this._loading || (!this._sample && !this._history.Visible) || this._off.Visible)
             {
                 return;
             }
@@ -796,6 +800,16 @@ namespace PrineZo
         {
             this._last = DateTime.UtcNow;
             base.OnKeyDown(e);
+        }
+
+        private void WatchActivity(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                child.MouseMove += (_, __) => this._last = DateTime.UtcNow;
+                child.MouseDown += (_, __) => this._last = DateTime.UtcNow;
+                this.WatchActivity(child);
+            }
         }
 
         private static List<OfferingDatabase.OfferingGift> SampleGifts()
