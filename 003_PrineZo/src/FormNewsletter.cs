@@ -52,6 +52,8 @@ public sealed class FormNewsletter : Form
     private string _snapshot = string.Empty;
     private bool _loading = true;
     private int _sectionIndex = -1;
+    private bool _leaveConfirmed;
+    private bool _busy;
     private List<NewsletterEventLine> _events = new();
     private List<string> _prayers = new();
 
@@ -95,7 +97,7 @@ public sealed class FormNewsletter : Form
         _test = MakePill(Strings.Newsletter_ButtonTest_Text, "Newsletter_ButtonTest_ToolTip");
         _test.Click += (_, _) => SendTestAsync();
         _send = MakePill(Strings.Newsletter_ButtonSend_Text, "Newsletter_ButtonSend_ToolTip", primary: true);
-        _send.Click += (_, _) => SendNewsletterAsync();
+        _send.Click += async (_, _) => await SendNewsletterAsync();
         _close = MakePill(Strings.Newsletter_ButtonClose_Text, "Newsletter_ButtonClose_ToolTip");
         _close.Click += (_, _) => CloseScreen();
         bar.Controls.AddRange(new Control[] { _help, _save, _reset, _preview, _test, _send, _close });
@@ -572,8 +574,9 @@ public sealed class FormNewsletter : Form
         {
             return;
         }
-        // A set DialogResult tells OnFormClosing that leaving has already been confirmed, so the
+        // _leaveConfirmed tells OnFormClosing that leaving has already been confirmed, so the
         // question is not asked twice.
+        _leaveConfirmed = true;
         DialogResult = DialogResult.Cancel;
         Close();
     }
@@ -595,9 +598,13 @@ public sealed class FormNewsletter : Form
 
     protected override void OnFormClosing(FormClosingEventArgs e)
     {
-        // DialogResult is still None only when the window is closed another way, such as its
+        // _leaveConfirmed is still false only when the window is closed another way, such as its
         // title-bar button, so only then is the unsaved-changes question asked here.
-        if (DialogResult == DialogResult.None && IsDirty() && !ConfirmLeave())
+        if (_busy)
+        {
+            e.Cancel = true;
+        }
+        else if (!_leaveConfirmed && IsDirty() && !ConfirmLeave())
         {
             e.Cancel = true;
         }
@@ -1016,10 +1023,20 @@ public sealed class FormNewsletter : Form
 
     private void SetBusy(bool busy)
     {
-        // Reset, the section controls and Close stay usable while a send is running.
+        // Reset, the template and section controls and Close are not usable while a send is running.
+        _busy = busy;
         _send.Enabled = !busy;
         _test.Enabled = !busy;
         _save.Enabled = !busy;
+        _reset.Enabled = !busy;
+        _close.Enabled = !busy;
+        foreach (Control? card in new[] { _templates.Parent, _sections.Parent, _body.Parent })
+        {
+            if (card != null)
+            {
+                card.Enabled = !busy;
+            }
+        }
         UseWaitCursor = busy;
     }
 
