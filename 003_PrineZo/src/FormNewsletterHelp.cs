@@ -129,6 +129,7 @@ namespace PrineZo
             // design width.
             close.SetBounds(760, 10, 140, 44);
             close.Click += ButtonNewsletterHelpClose_Click;
+            FormClosed += (_, __) => FormVoiceSupport.Instance.StopSpeaking();
 
             bottom.Controls.Add(_annunciate);
             bottom.Controls.Add(manual);
