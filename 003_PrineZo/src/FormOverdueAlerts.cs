@@ -119,7 +119,7 @@ namespace PrineZo
                     Panel row = this.BuildRow(index);
                     // Rows are stacked at fixed ROW_HEIGHT spacing; each row is 4 pixels shorter,
                     // leaving a gap. For example, step 3 (index 2) starts at y = 224.
-                    row.Location = new Point(0, index * ROW_HEIGHT);
+                    row.Location = new Point(this.PanelSteps.AutoScrollPosition.X, index * ROW_HEIGHT + this.PanelSteps.AutoScrollPosition.Y);
                     // Rows are at least 900 pixels wide even when the panel is narrower; the panel
                     // scrolls instead.
                     row.Width = Math.Max(900, this.PanelSteps.ClientSize.Width - 8);
