@@ -517,7 +517,9 @@ namespace PrineZo {
             // The month-first form is tried first. The invariant culture is the second attempt for
             // any other typed form.
             if (!AppLanguage.TryParseMonthFirst(prayerDateText, out DateTime slideDateValue)) {
-                slideDateValue = DateTime.Parse(prayerDateText, CultureInfo.InvariantCulture);
+                if (!DateTime.TryParse(prayerDateText, CultureInfo.InvariantCulture, DateTimeStyles.None, out slideDateValue)) {
+                    return;
+                }
             }
             // The file name carries the date as "MMM dd yyyy", with no comma, while the slide text
             // uses "MMM dd, yyyy".
