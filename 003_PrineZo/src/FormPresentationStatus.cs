@@ -25,6 +25,11 @@ namespace PrineZo
         /// </summary>
         bool _busy;
         /// <summary>
+        /// Set while the combo selection is changed in code, so that change is not saved as a
+        /// staff choice.
+        /// </summary>
+        bool _filling;
+        /// <summary>
         /// True only for the screenshot instance. That instance never reads files, never pulls and
         /// never starts the timer.
         /// </summary>
@@ -97,8 +102,8 @@ namespace PrineZo
                 Font = new Font("Segoe UI", 14F)
             };
             LorleVelToolTips.Set(_services, "PresStatus_Service_ToolTip");
-            // Setting SelectedIndex in code also raises this event, so refilling the list writes
-            // the choice back to the state file too.
+            // Setting SelectedIndex in code also raises this event. _filling is set then, so only a
+            // staff pick writes the choice to the state file.
             _services.SelectedIndexChanged += (_, _) => RememberChoice();
             _latest = new RockPillButton
             {
@@ -250,6 +255,9 @@ namespace PrineZo
                     ShowOffline(state, Strings.Get("PresStatus_NoPackage"));
                     return;
                 }
+                _filling = true;
+                try { _services.SelectedIndex = _packages.IndexOf(chosen); }
+                finally { _filling = false; }
                 // Hashes are compared ignoring case, so upper-case and lower-case hex of the same
                 // hash count as equal.
                 bool updated = !string.Equals(chosen.Sha256, state.Sha256, StringComparison.OrdinalIgnoreCase);
@@ -284,6 +292,11 @@ namespace PrineZo
                 }
                 PaintState(Strings.Get("PresStatus_Updating"), false);
                 var downloaded = await PresentationPackageClient.DownloadAsync(baseUrl, secret.Token, chosen.Id);
+                // Staff may pick another service while the download runs. That choice is kept in
+                // every save below.
+                var latest = PresentationPcFile.LoadState();
+                state.ChosenServiceDate = latest.ChosenServiceDate;
+                state.ChosenServiceName = latest.ChosenServiceName;
                 var data = downloaded.Item1;
                 var signature = downloaded.Item2;
                 var sha256 = downloaded.Item3;
@@ -415,7 +428,9 @@ namespace PrineZo
             int index = 0;
             // Runs to the end of the list, so the last package with a matching label wins.
             for (int i = 0; i < _packages.Count; i++) if (string.Equals(LabelOf(_packages[i]), selected, StringComparison.Ordinal)) index = i;
-            _services.SelectedIndex = index;
+            _filling = true;
+            try { _services.SelectedIndex = index; }
+            finally { _filling = false; }
         }
 
         /// <summary>
@@ -446,6 +461,7 @@ namespace PrineZo
         {
             // Guards against -1 (nothing selected) and against indexes from a list filled before
             // _packages was replaced.
+            if (_filling) return;
             if (_services.SelectedIndex < 0 || _services.SelectedIndex >= _packages.Count) return;
             var item = _packages[_services.SelectedIndex];
             var state = PresentationPcFile.LoadState();
@@ -506,8 +522,9 @@ namespace PrineZo
             var settings = PresentationPcFile.LoadSettings();
             // Prefers the "current" subfolder. If that subfolder is missing, the service folder
             // itself is opened. If neither exists, nothing happens.
-            string root = string.IsNullOrWhiteSpace(settings.ServiceFolder) ? string.Empty : Path.Combine(settings.ServiceFolder, "current");
-            string folder = Directory.Exists(root) ? root : settings.ServiceFolder;
+            string baseFolder = string.IsNullOrWhiteSpace(settings.ServiceFolder) ? Path.Combine(PrineZoDataFolder.MachineDirectory, "presentation-service") : settings.ServiceFolder;
+            string root = Path.Combine(baseFolder, "current");
+            string folder = Directory.Exists(root) ? root : baseFolder;
             if (string.IsNullOrWhiteSpace(folder) || !Directory.Exists(folder)) return;
             try { System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(folder) { UseShellExecute = true }); }
             catch (Exception ex) { SimpleFileLogger.LogError("The service folder was not opened.", ex); }
