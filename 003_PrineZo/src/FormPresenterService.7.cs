@@ -270,7 +270,7 @@ namespace PrineZo
         {
             if (args.Button != MouseButtons.Left) return;
             _splitting = true;
-            _splitDragX = args.X;
+            _splitDragX = _splitter.PointToScreen(args.Location).X;
             // The column width at mouse-down is remembered so the drag adds only the mouse
             // movement. This avoids drift from repeated layouts.
             _splitDragOrder = _order.Width;
@@ -282,7 +282,7 @@ namespace PrineZo
             if (!_splitting) return;
             // 280 px is the narrowest the order column may be dragged. The same floor is passed to
             // PresenterOrderWidth.Choose.
-            _orderColumnWidth = Math.Max(280, _splitDragOrder + (args.X - _splitDragX));
+            _orderColumnWidth = Math.Max(280, _splitDragOrder + (_splitter.PointToScreen(args.Location).X - _splitDragX));
             LayoutChrome();
         }
 
