@@ -260,6 +260,8 @@ namespace PrineZo
         {
             if (_loadingOverride) return;
             _followSession.PauseOnOverride = _overrideMode.SelectedIndex == 1;
+            _followSettings.Override = _followSession.PauseOnOverride ? "pause" : "off";
+            PresenterAutoFollowSettings.Save(_followSettings);
         }
 
         /// <summary>
