@@ -456,8 +456,14 @@ namespace PrineZo
                 }
                 _saved = true;
                 _file.Text = RestrictedDocumentText.Get("Restricted_Replaced");
-                // A placeholder row is added at the top. It has no matching _versionRows entry.
-                _versions.Items.Insert(0, RestrictedDocumentText.Get("Restricted_Replaced"));
+                // The version list is reloaded so list positions still match _versionRows.
+                _versionRows.Clear();
+                _versions.Items.Clear();
+                _versionRows.AddRange(_store.Versions(_actor, _id));
+                foreach (RestrictedVersionRow v in _versionRows)
+                    _versions.Items.Add("v" + v.Number.ToString() + "  " + v.UploadedAt.ToString("yyyy-MM-dd") + "  " + v.FileName);
+                if (_versions.Items.Count > 0)
+                    _versions.SelectedIndex = 0;
             }
         }
 
