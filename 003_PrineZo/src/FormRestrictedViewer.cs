@@ -212,6 +212,11 @@ public sealed class FormRestrictedViewer : Form
 	private void PrintDocument()
 	{
 		if (!_allowPrint) return;
+		if (_page.Image is null)
+		{
+			OwnedDialog.ShowMessage(this, RestrictedDocumentText.Get("Restricted_NotPdf") + " " + _fileName, Text);
+			return;
+		}
 		// Each print is prepared again with the "print" action so the store can refuse it
 		// separately from viewing.
 		if (!_store.TryPrepare(_actor, _documentId, _version, "print", out RestrictedFileResult? file, out string problem) || file is null)
