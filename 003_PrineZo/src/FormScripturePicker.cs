@@ -360,7 +360,9 @@ namespace PrineZo
         private static string BookOf(string typed)
         {
             string rest = (typed ?? string.Empty).Trim();
-            string best = "John";
+            if (rest.StartsWith("Scripture:", StringComparison.OrdinalIgnoreCase))
+                rest = rest["Scripture:".Length..].TrimStart();
+            string best = string.Empty;
             foreach (var book in ScriptureLibrary.Books)
             {
                 // The trailing space stops a name from matching mid-word. Among several matching
@@ -368,7 +370,7 @@ namespace PrineZo
                 if (rest.StartsWith(book + " ", StringComparison.OrdinalIgnoreCase) && book.Length > best.Length)
                     best = book;
             }
-            return best;
+            return best.Length > 0 ? best : "John";
         }
 
         private Label LabelOf(string name, string text, bool bold) => new()
