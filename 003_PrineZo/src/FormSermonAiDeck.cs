@@ -458,9 +458,10 @@ namespace PrineZo
                 // The file is read through a stream opened with FileShare.ReadWrite, so a file
                 // another process is writing can still be read here.
                 using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                    _preview.Image = System.Drawing.Image.FromStream(stream);
+                using (var loaded = System.Drawing.Image.FromStream(stream))
+                    _preview.Image = new Bitmap(loaded);
             }
-            catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or InvalidOperationException)
+            catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or InvalidOperationException or ArgumentException)
             {
                 _preview.Image = null;
             }
