@@ -82,7 +82,7 @@ namespace PrineZo
 
             _formats.Location = new Point(16, 80);
             _formats.Size = new Size(240, 468);
-            _formats.SelectedIndexChanged += (_, _) => ShowSelected();
+            _formats.SelectedIndexChanged += (_, _) => { if (!_filling) ShowSelected(); };
 
             var add = Pill(Strings.SermonFormatDesigner_New, new Point(16, 556), new Size(240, 36), false, "SermonFormatDesigner_ButtonAddFormat_ToolTip");
             add.Click += (_, _) => NewFormat();
@@ -103,7 +103,7 @@ namespace PrineZo
             var sectionsLabel = Caption(Strings.SermonFormatDesigner_Sections, 272, 136);
             _sections.Location = new Point(272, 160);
             _sections.Size = new Size(360, 180);
-            _sections.SelectedIndexChanged += (_, _) => ShowSection();
+            _sections.SelectedIndexChanged += (_, _) => { if (!_filling) ShowSection(); };
             var addSection = Pill(Strings.SermonFormatDesigner_AddSection, new Point(272, 348), new Size(170, 36), false, "SermonFormatDesigner_ButtonAddSection_ToolTip");
             addSection.Click += (_, _) => AddSection();
             var removeSection = Pill(Strings.SermonFormatDesigner_RemoveSection, new Point(450, 348), new Size(182, 36), false, "SermonFormatDesigner_ButtonRemoveSection_ToolTip");
@@ -275,7 +275,9 @@ namespace PrineZo
                 int selected = _sections.SelectedIndex;
                 // An empty label would leave a blank row in the list, so the row shows the section
                 // key instead while the stored label stays empty.
+                _filling = true;
                 _sections.Items[selected] = section.Label.Length == 0 ? section.Key : section.Label;
+                _filling = false;
             }
             if (_type.SelectedItem is TypeChoice type) section.Type = type.Type;
             if (_layout.SelectedItem is LayoutChoice layout) section.Layout = layout.Layout;
@@ -360,6 +362,7 @@ namespace PrineZo
 
         void RemoveFormat()
         {
+            if (!UserContext.CanUpdate("SermonNotes")) return;
             var format = Current(); if (format == null || format.BuiltIn) return;
             var choice = PrineZoMain.Instance.PromptForResponse(
                 "Sermon",
@@ -414,7 +417,9 @@ namespace PrineZo
             int i = _formats.SelectedIndex; var format = Current();
             if (i < 0 || format == null) return;
             // The list row is replaced with the bare name, without the " *" marker used by Reload.
+            _filling = true;
             _formats.Items[i] = format.Name;
+            _filling = false;
         }
 
         /// <summary>
