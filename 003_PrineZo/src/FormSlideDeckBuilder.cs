@@ -252,6 +252,7 @@ namespace PrineZo
                 }
             }
             Persist();
+            BindSlides(index);
             // A warning from the picker is shown in place of the plain success text.
             Say(string.IsNullOrEmpty(result.Warning) ? Strings.Get("SlideDeckBuilder_PictureUpdated") : result.Warning);
         }
