@@ -174,8 +174,8 @@ public class FormSlideFiles : Form
         var result = FormSlideImageSource.Show(this, request);
         // A media id wins over a location. When the picker returns neither, the slide's previous
         // picture is kept.
-        if (result.MediaId is { } id) row.Values["picture"] = id.ToString(CultureInfo.InvariantCulture);
-        else if (result.Location.Length > 0) row.Values["picture"] = result.Location;
+        if (result.MediaId is { } id) row.Values[slot.Name] = id.ToString(CultureInfo.InvariantCulture);
+        else if (result.Location.Length > 0) row.Values[slot.Name] = result.Location;
         if (result.Warning.Length > 0) OwnedDialog.ShowMessage(this, result.Warning, Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
     }
 
@@ -230,7 +230,7 @@ public class FormSlideFiles : Form
             {
                 var choice = FormPromptResponse.Show(
                     Text,
-                    slide.Warnings.First(warning => warning.Length > 0),
+                    SermonDateWarning(),
                     Strings.Get("SlideFiles_UseAnyway"),
                     false,
                     "",
@@ -277,6 +277,12 @@ public class FormSlideFiles : Form
         SaveManifest();
         Rebuild();
     }
+
+    string SermonDateWarning() => _sermon is { Date: { } sermonDate }
+        ? SlideTexts.SermonDate(
+            sermonDate.ToString("MMM d", CultureInfo.CurrentCulture),
+            _target.ToString("MMM d", CultureInfo.CurrentCulture))
+        : string.Empty;
 
     bool SermonDateMismatch(SlideDeckSlide slide)
     {
