@@ -413,6 +413,7 @@ public sealed class FormSongArrangements : Form {
 	}
 
 	void SaveCurrent() {
+		if (_sample) return;
 		if (string.IsNullOrWhiteSpace(_name.Text)) {
 			_status.Text = Strings.Get("Arrangement_NeedName");
 			return;
@@ -498,7 +499,12 @@ public sealed class FormSongArrangements : Form {
 		// GetFileName removes any folder part of the stored name, so the write stays inside this
 		// folder. A later file with the same name overwrites the earlier copy.
 		string path = Path.Combine(folder, Path.GetFileName(content.Value.Item1));
-		File.WriteAllBytes(path, content.Value.Item3);
+		try {
+			File.WriteAllBytes(path, content.Value.Item3);
+		} catch (IOException) {
+			_status.Text = Strings.Get("Arrangement_SaveFailed");
+			return;
+		}
 		// UseShellExecute is required so the file opens in its default viewer instead of being
 		// started as a program.
 		Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
