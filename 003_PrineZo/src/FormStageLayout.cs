@@ -657,9 +657,12 @@ internal sealed class FormStageLayout : Form
             // backward step becomes the last page here.
             _chordPages = Math.Max(1, pages.Count);
             _chordPage = Math.Clamp(_chordPage, 0, _chordPages - 1);
-            var page = pages[_chordPage];
-            content.CurrentBody = page.Body ?? string.Empty;
-            content.CurrentChords = page.StageChords ?? string.Empty;
+            if (pages.Count > 0)
+            {
+                var page = pages[_chordPage];
+                content.CurrentBody = page.Body ?? string.Empty;
+                content.CurrentChords = page.StageChords ?? string.Empty;
+            }
         }
         else
         {
