@@ -66,6 +66,7 @@ public class FormSundaySchoolClassCount : Form
 
         var classes = SundaySchoolClassCountDatabase.Instance.ListForEntry(date, personId, all);
         PanelRows.Controls.Clear();
+        foreach (var old in _rows) old.Dispose();
         _rows.Clear();
         int top = 0;
         var missing = new List<string>();
