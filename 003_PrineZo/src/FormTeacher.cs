@@ -131,14 +131,14 @@ namespace PrineZo
                 _linkedPersonId = full.PersonId;
                 // A directory pick starts a new teacher: the loaded id is cleared, so Save adds a
                 // record linked to this person. The loop below sets the id back if a listed
-                // teacher already carries this PersonId. It does that by selecting the row, which
-                // runs ComboBoxTeachers_SelectedIndexChanged.
+                // teacher already carries this PersonId, and selects that row.
                 _loadedTeacherId = 0;
                 for (var i = 0; i < ComboBoxTeachers.Items.Count; i++)
                 {
                     if (ComboBoxTeachers.Items[i] is FormChildCheckIn.Teacher t &&
                         t.PersonId == full.PersonId)
                     {
+                        _loadedTeacherId = t.Id;
                         ComboBoxTeachers.SelectedIndex = i;
                         break;
                     }
