@@ -152,8 +152,8 @@ namespace PrineZo
                         need);
                 }
                 // An empty queue shows its own message, and a successful load clears any earlier
-                // error. Because Reload runs after every action, this also replaces the result
-                // message set just before it.
+                // error. Because Reload runs after every action, the action handlers put their
+                // result message back afterwards.
                 LabelStatus.Text = gifts.Count == 0 ? Strings.Tithely_NoUnmatched : string.Empty;
             }
             catch (Exception exc)
@@ -184,7 +184,7 @@ namespace PrineZo
             string error = OfferingDatabase.Instance.AssignTithelyGift(giftId, person.PersonId);
             // An empty string from the database call means success; any other text is shown to the
             // user as it stands.
-            LabelStatus.Text = error.Length == 0 ? Strings.Tithely_AssignOk : error;
+            string result = error.Length == 0 ? Strings.Tithely_AssignOk : error;
             // The picked person is cleared only on success, so after a failure the same person can
             // be tried again without searching.
             if (error.Length == 0)
@@ -193,6 +193,8 @@ namespace PrineZo
             // Reload runs on success and on failure, so the list always shows the database state.
             // A matched gift drops out of the queue and the selection returns to the first row.
             Reload();
+            if (LabelStatus.Text != Strings.Tithely_SyncFailed)
+                LabelStatus.Text = result;
         }
 
         private void ButtonMoveFund_Click(object sender, EventArgs e)
@@ -205,9 +207,11 @@ namespace PrineZo
 
             int giftId = Convert.ToInt32(GridReview.SelectedRows[0].Cells["GiftId"].Value, CultureInfo.InvariantCulture);
             string error = OfferingDatabase.Instance.MoveTithelyGiftFund(giftId, fund.FundId);
-            LabelStatus.Text = error.Length == 0 ? Strings.Tithely_FundOk : error;
+            string result = error.Length == 0 ? Strings.Tithely_FundOk : error;
 
             Reload();
+            if (LabelStatus.Text != Strings.Tithely_SyncFailed)
+                LabelStatus.Text = result;
         }
 
         private void ButtonHelp_Click(object sender, EventArgs e)
