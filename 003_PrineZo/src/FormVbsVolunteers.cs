@@ -168,12 +168,14 @@ public class FormVbsVolunteers : Form
 
     private void Reload()
     {
+        // The chosen volunteer is found again by id, since a newly added name can move the rows.
+        var selected = _people.SelectedIndex >= 0 && _people.SelectedIndex < _volunteers.Count ? _volunteers[_people.SelectedIndex].VolunteerId : 0;
         _volunteers = PrineZoDatabase.Instance.ListVbsVolunteers(_eventId);
         _assignments = PrineZoDatabase.Instance.ListVbsAssignments(_eventId);
-        ShowLists();
+        ShowLists(selected);
     }
 
-    private void ShowLists()
+    private void ShowLists(int selected = 0)
     {
         _people.Items.Clear();
         foreach (var item in _volunteers)
@@ -190,11 +192,12 @@ public class FormVbsVolunteers : Form
         {
             _days.Items.Add(item.ServeDate.ToString("yyyy-MM-dd") + "  " + item.VolunteerName + "  " + VbsRole.Label(item.RoleCode));
         }
-        // Selects the first volunteer only when nothing is selected, so a reload keeps the user's
-        // current choice.
+        // Selects the volunteer chosen before the reload when still listed, else the first one,
+        // so a reload keeps the user's current choice.
         if (_people.Items.Count > 0 && _people.SelectedIndex < 0)
         {
-            _people.SelectedIndex = 0;
+            var index = selected > 0 ? _volunteers.FindIndex(item => item.VolunteerId == selected) : -1;
+            _people.SelectedIndex = index >= 0 ? index : 0;
         }
         ShowBackground();
     }
