@@ -346,6 +346,7 @@ namespace PrineZo
             if (Visible)
             {
                 // Record the keyboard as shown and size it for the display it lands on.
+                TopMost = true;
                 KioskOnScreenKeyboard.NoteShown();
                 // Resizes and, because the form is now visible, also places it at the bottom.
                 ApplySavedSize();
@@ -355,7 +356,7 @@ namespace PrineZo
             // The windowed keyboard hides itself; drop it from focus reporting and
             // give the login panel its cut-back width and height back.
             KioskOnScreenKeyboard.NoteHidden();
-            // TopMost is dropped on hide; the constructor is the only place here that sets it.
+            // TopMost is dropped on hide and set again when the keyboard is next shown.
             TopMost = false;
             if (IncomingForm != null && !IncomingForm.IsDisposed)
                 PrineZo.UI.LoginKeyboardClearance.Restore(IncomingForm);
@@ -400,8 +401,8 @@ namespace PrineZo
                 Font previous = control.Font;
                 control.Font = next;
                 // Design fonts are kept for the next rescale and are never disposed here; only the
-                // scaled font this one replaces is.
-                if (!ReferenceEquals(previous, design)) previous.Dispose();
+                // scaled font this one replaces is, unless it was inherited from the parent.
+                if (!ReferenceEquals(previous, design) && !ReferenceEquals(previous, control.Parent?.Font)) previous.Dispose();
             }
         }
 
