@@ -151,7 +151,7 @@ namespace PrineZo
                 if (_email)
                 {
                     VisitorWelcomeSendOutcome outcome = await VisitorWelcomeTransport
-                        .SendEmailAsync(_row.Email, subject, body, isHtml: true,
+                        .SendEmailAsync(_row.Email, subject, body, isHtml: false,
                             personId: _row.PersonId, displayName: who, externalRef: "follow-up")
                         .ConfigureAwait(true);
                     Finish(outcome.Accepted, outcome.Detail);
