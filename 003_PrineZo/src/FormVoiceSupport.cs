@@ -186,6 +186,11 @@ namespace PrineZo
         static readonly System.Threading.SemaphoreSlim PiperLookup = new(1, 1);
 
         /// <summary>
+        /// Counts voice loads, so only the latest one may replace the provider.
+        /// </summary>
+        int _voiceLoadGeneration = 0;
+
+        /// <summary>
         /// The instance is built when the type is first used. Instance makes a new one only after
         /// this one has been disposed.
         /// </summary>
@@ -1123,6 +1128,8 @@ namespace PrineZo
                 return false;
             }
 
+            int _generation = Interlocked.Increment(ref _voiceLoadGeneration);
+
             VoiceProgramLocation.Probe _found = await FindPiperAsync();
             string? _executablePath = _found.ExecutablePath;
 
@@ -1201,6 +1208,12 @@ namespace PrineZo
                     SimpleFileLogger.LogError(
                         $"Voice support: the files for voice {voiceKey} were not found in {_bundledVoicesDir} or {downloadedVoicesDir}.");
                     FailLoad("Voice Setup", "The selected voice could not be loaded.");
+                    return false;
+                }
+
+                // A newer load has started meanwhile, so this older voice is not put in use.
+                if (_generation != Volatile.Read(ref _voiceLoadGeneration))
+                {
                     return false;
                 }
 
