@@ -1670,6 +1670,11 @@ public sealed class FormWebsiteApproval : Form
                 payload.Groups.Add("All");
             }
 
+            // Approve, Reject and Mark done are disabled while delivery runs, so a second click
+            // cannot send the notification again. ShowSelected in finally turns them back on.
+            _approve.Enabled = false;
+            _reject.Enabled = false;
+            _done.Enabled = false;
             try
             {
                 if (CloudNotificationSettings.IsEnabled())
@@ -1695,6 +1700,13 @@ public sealed class FormWebsiteApproval : Form
                 SimpleFileLogger.LogError("An approved notification could not be sent.", ex);
                 PrineZoMain.Instance.PromptForResponse(Strings.Get("WebsiteApproval_Form_Text"), "The notification was not sent, so it is still waiting.", "Continue");
                 return;
+            }
+            finally
+            {
+                if (!IsDisposed)
+                {
+                    ShowSelected();
+                }
             }
         }
 
