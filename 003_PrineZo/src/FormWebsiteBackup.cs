@@ -172,7 +172,11 @@ namespace PrineZo
                     Checked = ListLocations.GetItemChecked(i)
                 });
             }
-            WebsiteBackupScheduleStore.TrySave(ChurchTenantService.Instance.ActiveTenantId, schedule);
+            if (!WebsiteBackupScheduleStore.TrySave(ChurchTenantService.Instance.ActiveTenantId, schedule))
+            {
+                MessageBox.Show(this, "The website backup schedule could not be saved.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
             // The status line is built from the values just entered, not read back from the store.
             LabelLast.Text = WebsiteBackupWork.StatusLine(schedule);
         }
