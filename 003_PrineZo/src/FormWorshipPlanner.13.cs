@@ -505,13 +505,13 @@ namespace PrineZo
             MarkClean(current.ServiceDate, current.ServiceName);
             // If the live line no longer exists in the reloaded plan, the presenter is blanked
             // instead of showing whatever now sits at the old row. When nothing was on air
-            // (oldInstance is -1), the presenter is not republished here.
+            // (oldInstance is -1), the presenter still gets the reloaded lines with none live.
             int liveIndex = liveId > 0 ? _items.FindIndex(item => item.ItemId == liveId) : -1;
             if (oldInstance >= 0 && liveIndex < 0)
             {
                 PublishPresenter(-1, 0, true);
             }
-            else if (oldInstance >= 0)
+            else
             {
                 PublishPresenter(liveIndex, oldSlide, false);
             }
