@@ -92,6 +92,7 @@ namespace PrineZo
                         // The page's song is restored before the line points at it; if the restore
                         // fails the line keeps its current song.
                         if (!RestoreRemovedSong(sameTitle)) { _ccliStamp = SongCcliLibraryStamp.RestoreFailed; return; }
+                        KeepSongOnList(sameTitle);
                         item.SongId = sameTitle.SongId;
                         return;
                     }
@@ -450,6 +451,7 @@ namespace PrineZo
             _lyricImportSongId = song.SongId;
             _lyricImportNumber = number;
             _lyricImportHop = false;
+            _songSelectQueryOverride = null;
             // The number is escaped because it is placed straight into the URL path.
             _songSelectAddressOverride = "https://songselect.ccli.com/songs/" + Uri.EscapeDataString(number);
             ShowView("songselect");
@@ -578,9 +580,15 @@ namespace PrineZo
             }
             if (!_sample)
             {
-                // A false return from SaveSong is not checked here, so only an exception counts as
-                // a failed save.
-                try { WorshipPlannerDatabase.Instance.SaveSong(song); }
+                // A false return from SaveSong, like an exception, counts as a failed save.
+                try
+                {
+                    if (!WorshipPlannerDatabase.Instance.SaveSong(song))
+                    {
+                        SimpleFileLogger.LogWarning("Could not save the SongSelect lyrics.");
+                        return false;
+                    }
+                }
                 catch (Exception ex)
                 {
                     SimpleFileLogger.LogError("Could not save the SongSelect lyrics.", ex);
