@@ -140,12 +140,12 @@ namespace PrineZo
 			removeItem.IsLight = false; removeItem.IsDanger = true;
 			var clearAll = AddButton(body, "ButtonClearAll", "Worship_ClearAll", "Worship_ClearAll_ToolTip", (_, _) => ClearAllItems(), 296, 632, 120);
 			clearAll.IsLight = false; clearAll.IsDanger = true;
-			AddButton(body, "ButtonMoveUp", "Worship_MoveUp", "Worship_ButtonMoveUp_ToolTip", (_, _) => Move(-1), 300, 632, 110);
-			AddButton(body, "ButtonMoveDown", "Worship_MoveDown", "Worship_ButtonMoveDown_ToolTip", (_, _) => Move(1), 418, 632, 130);
-			var present = AddButton(body, "ButtonPresent", "Presenter_Open", "Presenter_Open_ToolTip", (_, _) => PresentService(), 556, 632, 160);
+			AddButton(body, "ButtonMoveUp", "Worship_MoveUp", "Worship_ButtonMoveUp_ToolTip", (_, _) => Move(-1), 424, 632, 110);
+			AddButton(body, "ButtonMoveDown", "Worship_MoveDown", "Worship_ButtonMoveDown_ToolTip", (_, _) => Move(1), 542, 632, 130);
+			var present = AddButton(body, "ButtonPresent", "Presenter_Open", "Presenter_Open_ToolTip", (_, _) => PresentService(), 680, 632, 160);
 			PaintView(present);
-			_buildMain = AddButton(body, "ButtonBuildNow", "Worship_BuildEasy", "Worship_BuildNow_ToolTip", (_, _) => BuildCurrent(), 794, 632, 230, true);
-			var save = AddButton(body, "ButtonSave", "Worship_Save", "Worship_ButtonSave_ToolTip", (_, _) => SaveClicked(), 1032, 632, 140);
+			_buildMain = AddButton(body, "ButtonBuildNow", "Worship_BuildEasy", "Worship_BuildNow_ToolTip", (_, _) => BuildCurrent(), 848, 632, 230, true);
+			var save = AddButton(body, "ButtonSave", "Worship_Save", "Worship_ButtonSave_ToolTip", (_, _) => SaveClicked(), 1086, 632, 140);
 			PaintSave(save);
 		}
 		/// <summary>
