@@ -440,8 +440,22 @@ namespace PrineZo
             // NavigationCompleted handler does not resume this method while the browser is still
             // raising its event.
             TaskCompletionSource<bool> done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            void Done(object sender, CoreWebView2NavigationCompletedEventArgs e) =>
-                done.TrySetResult(e.IsSuccess);
+            ulong? navigationId = null;
+            void Started(object sender, CoreWebView2NavigationStartingEventArgs e)
+            {
+                if (navigationId == null)
+                {
+                    navigationId = e.NavigationId;
+                }
+            }
+            void Done(object sender, CoreWebView2NavigationCompletedEventArgs e)
+            {
+                if (navigationId == e.NavigationId)
+                {
+                    done.TrySetResult(e.IsSuccess);
+                }
+            }
+            core.NavigationStarting += Started;
             core.NavigationCompleted += Done;
             try
             {
@@ -449,6 +463,7 @@ namespace PrineZo
             }
             catch (Exception exception)
             {
+                core.NavigationStarting -= Started;
                 core.NavigationCompleted -= Done;
                 SimpleFileLogger.LogWarning($"SongSelect lyrics could not open the song page. {exception.Message}");
                 return false;
@@ -460,6 +475,7 @@ namespace PrineZo
             Task finished = await Task.WhenAny(done.Task, Task.Delay(TimeSpan.FromSeconds(25))).ConfigureAwait(true);
             // The handler is removed on every path after Navigate, so later loads of the same
             // browser never complete an old wait.
+            core.NavigationStarting -= Started;
             core.NavigationCompleted -= Done;
             if (_lyricFetchClosed || IsDisposed || !ReferenceEquals(finished, done.Task))
             {
