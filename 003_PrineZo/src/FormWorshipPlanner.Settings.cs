@@ -53,7 +53,10 @@ namespace PrineZo
             {
                 settings.Services.Add(name);
             }
-            settings.Save();
+            if (!_sample)
+            {
+                settings.Save();
+            }
             if (!_service.Items.Contains(name))
             {
                 _service.Items.Add(name);
