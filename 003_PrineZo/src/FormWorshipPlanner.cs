@@ -235,6 +235,7 @@ namespace PrineZo
             // Reset before opening so the close callback can tell whether any clip was placed
             // during this session.
             _chosenInserted = false;
+            _chosenPlaced.Clear();
             _insertAt = -1;
             _status.Text = Strings.Get("Worship_ChosenClipStatus");
             FormChosenClips.Open(ActionForm, OnChosenClipFile, OnChosenClipClosed);
