@@ -17,6 +17,8 @@ namespace PrineZo
         private readonly DateTimePicker _to = new DateTimePicker();
         private readonly ListView _list = new ListView();
         private readonly List<WorshipPresentTotal> _rows = new List<WorshipPresentTotal>();
+        private DateTime _loadedFrom;
+        private DateTime _loadedTo;
 
         public FormWorshipRange(bool sample)
         {
@@ -107,6 +109,8 @@ namespace PrineZo
             // Cleared before either branch, so reloading replaces rows instead of appending to the
             // previous result.
             _rows.Clear();
+            _loadedFrom = _to.Value.Date < _from.Value.Date ? _to.Value.Date : _from.Value.Date;
+            _loadedTo = _to.Value.Date < _from.Value.Date ? _from.Value.Date : _to.Value.Date;
             // Sample mode ignores the chosen dates and always shows the same four made-up rows.
             if (_sample)
             {
@@ -160,9 +164,8 @@ namespace PrineZo
                 return;
             }
 
-            // The dates go in unswapped, straight from the pickers, while _rows comes from the
-            // last load.
-            byte[] pdf = WorshipRollReports.BuildRangePdf(_from.Value.Date, _to.Value.Date, _rows);
+            // The dates and _rows both come from the last load, with the range in order.
+            byte[] pdf = WorshipRollReports.BuildRangePdf(_loadedFrom, _loadedTo, _rows);
             SundaySchoolPrint.Offer(this, pdf, Text, "worship-present-counts.pdf");
         }
 
