@@ -94,8 +94,8 @@ namespace PrineZo
         }
 
         /// <summary>
-        /// Rebuilds _songs and the grid together, in the same order. Selected relies on grid row N
-        /// being _songs[N].
+        /// Rebuilds _songs and the grid together, in the same order. Each grid row carries its
+        /// song in Tag, which Selected reads.
         /// </summary>
         private void Reload()
         {
@@ -113,7 +113,7 @@ namespace PrineZo
                 // A song with no LastUsed shows the localized "never used" text rather than an
                 // empty cell.
                 string last = song.LastUsed.HasValue ? song.LastUsed.Value.ToString("MMM d, yyyy", CultureInfo.CurrentCulture) : Strings.Get("Worship_NeverUsed");
-                _grid.Rows.Add(song.Title, song.Author, song.CcliNumber, song.SongKey, last);
+                _grid.Rows[_grid.Rows.Add(song.Title, song.Author, song.CcliNumber, song.SongKey, last)].Tag = song;
                 // A licence number that is null, empty or only whitespace counts as missing. The
                 // song's title is then listed in the warning.
                 if (string.IsNullOrWhiteSpace(song.CcliNumber)) missing.Add(song.Title);
@@ -125,10 +125,9 @@ namespace PrineZo
 
         private WorshipSong Selected()
         {
-            // CurrentRow is null when the grid has no rows. Any index outside _songs gives null,
+            // CurrentRow is null when the grid has no rows. A row without a song gives null,
             // so callers must handle "nothing selected".
-            int row = _grid.CurrentRow == null ? -1 : _grid.CurrentRow.Index;
-            return row >= 0 && row < _songs.Count ? _songs[row] : null;
+            return _grid.CurrentRow == null ? null : _grid.CurrentRow.Tag as WorshipSong;
         }
 
         private void Edit(WorshipSong song)
