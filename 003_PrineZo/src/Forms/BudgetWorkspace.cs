@@ -30,6 +30,8 @@ public class BudgetWorkspace : UserControl
     private bool _canEdit;
     private bool _canApprove;
     private bool _canAdopt;
+    // True while the fiscal toggle or start month holds a change that has not been saved yet.
+    private bool _yearDirty;
 
     public BudgetWorkspace()
     {
@@ -166,17 +168,26 @@ public class BudgetWorkspace : UserControl
         }
         // The dates come from the controls as they are now, not from the saved budget, so toggling
         // fiscal or changing the year shows its range before anything is saved.
+        _yearDirty = false;
         ResetDatesToYear();
         RefreshBudget(silent: true);
     }
 
     private void NumericMonth_ValueChanged(object? sender, EventArgs e)
     {
+        if (!_loading)
+        {
+            _yearDirty = true;
+        }
         LabelMonthName.Text = MonthName((int)NumericMonth.Value);
     }
 
     private void ToggleFiscal_CheckedChanged(object? sender, EventArgs e)
     {
+        if (!_loading)
+        {
+            _yearDirty = true;
+        }
         var locked = _budget is not null && BudgetRules.IsLocked(_budget.Status);
         // The month is only editable for a fiscal year; a calendar year always starts in January.
         NumericMonth.Enabled = _canEdit && !locked && ToggleFiscal.Checked;
@@ -199,6 +210,7 @@ public class BudgetWorkspace : UserControl
             kind, (int)NumericMonth.Value, userId, userName);
 
         Tell(BudgetMessages.For(result.Code));
+        _yearDirty = false;
         RefreshBudget(silent: true);
     }
 
@@ -452,11 +464,20 @@ public class BudgetWorkspace : UserControl
         // from refreshing again in a loop.
         _loading = true;
 
-        ToggleFiscal.Checked = _budget.YearKind == "Fiscal";
-        // A stored month outside 1–12 is shown as January.
-        int month = _budget.FiscalStartMonth is >= 1 and <= 12 ? _budget.FiscalStartMonth : 1;
-        NumericMonth.Value = month;
-        LabelMonthName.Text = MonthName(month);
+        // Unsaved year settings are kept, so a refresh does not undo them before Save. A budget
+        // that has been locked meanwhile can no longer take them, so it shows its stored settings.
+        if (BudgetRules.IsLocked(_budget.Status))
+        {
+            _yearDirty = false;
+        }
+        if (!_yearDirty)
+        {
+            ToggleFiscal.Checked = _budget.YearKind == "Fiscal";
+            // A stored month outside 1–12 is shown as January.
+            int month = _budget.FiscalStartMonth is >= 1 and <= 12 ? _budget.FiscalStartMonth : 1;
+            NumericMonth.Value = month;
+            LabelMonthName.Text = MonthName(month);
+        }
 
         var (yearFrom, yearTo) = BudgetRules.YearRange(_budget.Year, _budget.YearKind, _budget.FiscalStartMonth);
         // The user's dates are kept while they fall inside the budget year, so a refresh does not
