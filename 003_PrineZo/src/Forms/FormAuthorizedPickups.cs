@@ -327,6 +327,7 @@ namespace PrineZo.Forms
 				? new List<PeopleDatabase.Person>()
 				: PeopleDatabase.Instance.SearchPeopleByNamePrefix(first, last));
 			ComboBoxAuthorizedPickups.SelectedIndexChanged += (_, _) => UpdateAuthorizedPickupFields();
+			ComboBoxAuthorizedPickups.SelectionChangeCommitted += (_, _) => SelectedAuthorizedPickupId = PickupIdFromComboItem(ComboBoxAuthorizedPickups.SelectedItem);
 		}
 
 		private void PickupMatchSelected(object? sender, EventArgs e)
@@ -391,6 +392,7 @@ namespace PrineZo.Forms
 			// used. If both are missing, ShowWhenEmpty shows the placeholder.
 			PictureBoxAuthorizedPickup.Image = photo ?? PrineZoDatabase.Instance.PersonPortraitImage(personId);
 			PictureBoxAuthorizedPickup.SizeMode = PictureBoxSizeMode.Zoom;
+			PictureBoxAuthorizedPickup.Visible = true;
 			_authorizedPickupImage = PictureBoxAuthorizedPickup.Image;
 			PersonPlaceholder.ShowWhenEmpty(PictureBoxAuthorizedPickup, PickupPlaceholder(personId));
 		}
@@ -539,17 +541,28 @@ namespace PrineZo.Forms
 			_lastFocusedEditableControl = textBox;
 		}
 
+		// Each box's text length after its last change, so text that arrives whole (spoken or
+		// loaded) can be told from letters typed one at a time.
+		private readonly Dictionary<TextBox, int> _textLengths = new Dictionary<TextBox, int>();
+
 		private void TextBox_TextChanged(object? sender, EventArgs e)
 		{
 			if (sender == null || IsFormClosing)
 				return;
 
-			// Any "tab" typed or dictated into a box, in any case, is removed and acts like the
-			// Next button.
-			if ((sender as TextBox)?.Text.IndexOf("tab", StringComparison.OrdinalIgnoreCase) >= 0)
+			if (sender is TextBox box)
 			{
-				(sender as TextBox)!.Text = (sender as TextBox)!.Text.Replace("tab", "", StringComparison.OrdinalIgnoreCase).Trim();
-				MoveToNext();
+				_textLengths.TryGetValue(box, out int lengthBefore);
+				_textLengths[box] = box.Text.Length;
+
+				// The word "tab" dictated into a box, in any case, is removed and acts like the Next
+				// button. A single typed letter never counts, so a name such as "Tabitha" is not cut.
+				if (box.Text.Length - lengthBefore > 1
+					&& System.Text.RegularExpressions.Regex.IsMatch(box.Text, @"\btab\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+				{
+					box.Text = System.Text.RegularExpressions.Regex.Replace(box.Text, @"\btab\b", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Trim();
+					MoveToNext();
+				}
 			}
 
 			// Adding / editing another person only gets real once a name is in both boxes. Show
@@ -653,7 +666,8 @@ namespace PrineZo.Forms
 				Phone = TextBoxAuthorizedPickupPhone.Text,
 				Email = TextBoxAuthorizedPickupEmail.Text,
 				Photo = PictureBoxAuthorizedPickup.Image,
-				PersonId = _pickupPersonId
+				PersonId = _pickupPersonId,
+				ChildIDs = _childId > 0 ? _childId.ToString() : string.Empty
 			};
 
 			SelectedAuthorizedPickupId = PrineZoDatabase.Instance.AddAuthorizedPickup(pickup);
@@ -667,6 +681,8 @@ namespace PrineZo.Forms
 
 			// The child's list is written before the combos are rebuilt from the database, so the
 			// reload already contains the new pickup.
+			if (!ComboContainsPickup(ComboBoxAuthorizedPickups, SelectedAuthorizedPickupId))
+				ComboBoxAuthorizedPickups.Items.Add(new PickupListItem { Id = SelectedAuthorizedPickupId, Label = (pickup.FirstName + " " + pickup.LastName).Trim() });
 			PersistChildPickupList();
 			UpdateAuthorizedPickupComboBox();
 			SelectPickupListItem(ComboBoxAuthorizedPickups, SelectedAuthorizedPickupId);
@@ -685,7 +701,7 @@ namespace PrineZo.Forms
 
 			foreach (var item in PickupLabels(pickups))
 				ComboBoxAllAuthorizedPickups.Items.Add(item);
-			ComboBoxAllAuthorizedPickups.SelectedIndex = 0;
+			ComboBoxAllAuthorizedPickups.SelectedIndex = -1;
 		}
 
 		private void UpdateAuthorizedPickupFields()
@@ -1021,6 +1037,8 @@ namespace PrineZo.Forms
 			ButtonAuthorizedPickupDelete.Visible = false;
 			ComboBoxAuthorizedPickups.Text = "";
 			ComboBoxAuthorizedPickups.SelectedIndex = -1;
+			ComboBoxAllAuthorizedPickups.SelectedIndex = -1;
+			SelectedAuthorizedPickupId = 0;
 			ComboBoxAuthorizedPickupRelationship.Text = "";
 			ComboBoxAuthorizedPickupRelationship.SelectedIndex = -1;
 			Utilities.Instance.ResetControlValueChangedFlag();
@@ -1062,6 +1080,7 @@ namespace PrineZo.Forms
 				PictureBoxAuthorizedPickup.Image = _authorizedPickupImage;
 				// A fresh capture fills the box. A loaded photo uses Zoom instead.
 				PictureBoxAuthorizedPickup.SizeMode = PictureBoxSizeMode.StretchImage;
+				PictureBoxAuthorizedPickup.Visible = true;
 				_authorizedPickupImageChanged = true;
 				// Index 7 is ButtonAuthorizedPickupsClose in the list built in MainForm_Load.
 				// Reordering or lengthening _tabOrder changes where focus lands after a photo is
