@@ -509,6 +509,9 @@ namespace PrineZo.Forms
                 _completedOn.Checked = false;
                 _expiresOn.Checked = false;
                 _trainingOn.Checked = false;
+                SelectCode(_trainingStatus, "not_started");
+                _trainingCompletedOn.Checked = false;
+                _trainingExpiresOn.Checked = false;
                 _notes.Text = string.Empty;
                 // A null record gives the summary for someone with no check on file yet.
                 _attention.Text = BackgroundCheckRules.PersonSummary(null, true, DateTime.Today, CurrentSettings());
