@@ -153,15 +153,15 @@ namespace PrineZo.Forms
             LabelDate.ForeColor = UI.RockTheme.Label;
             LabelDate.Location = new Point(16, 32);
             LabelDate.Name = "LabelDate";
-            LabelDate.Size = new Size(420, 32);
+            LabelDate.Size = new Size(60, 32);
             LabelDate.Text = Strings.Get("Bulletin_LabelDate_Text");
             LabelDate.TextAlign = ContentAlignment.MiddleLeft;
 
             DateService.Font = new Font("Segoe UI", 12F);
             DateService.Format = DateTimePickerFormat.Long;
-            DateService.Location = new Point(150, 34);
+            DateService.Location = new Point(80, 34);
             DateService.Name = "DateService";
-            DateService.Size = new Size(460, 32);
+            DateService.Size = new Size(296, 32);
 
             LabelPaper.Font = new Font("Segoe UI", 12F);
             LabelPaper.ForeColor = UI.RockTheme.Label;
