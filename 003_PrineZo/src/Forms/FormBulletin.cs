@@ -157,9 +157,13 @@ namespace PrineZo.Forms
 
             try
             {
-                // The sheet is archived before the printer dialog, so it is kept even if printing
-                // is then cancelled or fails.
-                ArchiveFinished(pdf, content.DateLine);
+                // For a user with edit rights, the sheet is archived before the printer dialog, so
+                // it is kept even if printing is then cancelled or fails.
+                if (CanEdit())
+                {
+                    ArchiveFinished(pdf, content.DateLine);
+                }
+
                 PdfSheetPrint.ChoosePrinterAndPrint(this, pdf, DuplexSentence(content.Format), DuplexOf(content.Format));
             }
             catch (Exception ex)
