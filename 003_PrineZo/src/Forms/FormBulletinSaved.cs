@@ -68,7 +68,7 @@ namespace PrineZo.Forms
             this.GridDates.Columns.Add("Date", Strings.Get("Bulletin_ColumnDate"));
             foreach (DateTime date in this._dates)
             {
-                this.GridDates.Rows.Add(date.ToString("dddd, MMMM d, yyyy", System.Globalization.CultureInfo.CurrentCulture));
+                this.GridDates.Rows[this.GridDates.Rows.Add(date.ToString("dddd, MMMM d, yyyy", System.Globalization.CultureInfo.CurrentCulture))].Tag = date;
             }
             // With no saved bulletins every date action is turned off; Email is forced off here
             // even when the user may update.
@@ -110,10 +110,10 @@ namespace PrineZo.Forms
 
         private void Choose(BulletinSavedAction action)
         {
-            int index = this.GridDates.CurrentRow?.Index ?? -1;
-            // The grid shows one row per entry of _dates in the same order and users cannot add or
-            // delete rows, so a row index maps straight to its date; the range check covers having
-            // no current row.
+            int index = this.GridDates.CurrentRow?.Tag is DateTime rowDate ? this._dates.IndexOf(rowDate) : -1;
+            // The grid shows one row per entry of _dates and users cannot add or delete rows; each
+            // row carries its own date in Tag, so sorting does not change which date it maps to; the
+            // range check covers having no current row.
             if (index < 0 || index >= this._dates.Count)
             {
                 OwnedDialog.ShowMessage(this, Strings.Get("Bulletin_PickDate"), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
