@@ -205,7 +205,7 @@ namespace PrineZo.Forms
         {
             int index = GridItems.CurrentRow?.Index ?? -1;
             int target = index + delta;
-            if (index < 0 || target < 0 || target >= _items.Count)
+            if (index < 0 || index >= _items.Count || target < 0 || target >= _items.Count)
             {
                 return;
             }
