@@ -226,6 +226,7 @@ namespace PrineZo.Forms
             TextBoxCurrentPassword.Name = "TextBoxCurrentPassword";
             TextBoxCurrentPassword.Size = new Size(400, 43);
             TextBoxCurrentPassword.TabIndex = 0;
+            TextBoxCurrentPassword.UseSystemPasswordChar = true;
             // 
             // label2
             // 
@@ -247,6 +248,7 @@ namespace PrineZo.Forms
             TextBoxNewPassword.Name = "TextBoxNewPassword";
             TextBoxNewPassword.Size = new Size(400, 43);
             TextBoxNewPassword.TabIndex = 1;
+            TextBoxNewPassword.UseSystemPasswordChar = true;
             // 
             // label3
             // 
@@ -267,6 +269,7 @@ namespace PrineZo.Forms
             TextBoxNewPasswordConfirm.Name = "TextBoxNewPasswordConfirm";
             TextBoxNewPasswordConfirm.Size = new Size(400, 43);
             TextBoxNewPasswordConfirm.TabIndex = 2;
+            TextBoxNewPasswordConfirm.UseSystemPasswordChar = true;
             // 
             // RockBottomBar
             // 
