@@ -116,6 +116,8 @@ namespace PrineZo.Forms
 
         void FillSample()
         {
+            _steps = System.Array.Empty<CredentialStep>();
+            _index = 0;
             LabelFeature.Text = "Monthly Calendar";
             LabelService.Text = "Google Calendar";
             LabelGroup.Text = "Google Calendar";
