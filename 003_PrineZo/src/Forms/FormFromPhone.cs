@@ -387,6 +387,15 @@ namespace PrineZo.Forms
             {
                 // Closed between the check and this - nothing to tell anyone.
             }
+            catch (OperationCanceledException)
+            {
+                // Closed while the poll was awaited, or the request timed out - the next tick tries again.
+            }
+            catch (HttpRequestException exception)
+            {
+                // The website could not be reached this time; the next tick tries again.
+                SimpleFileLogger.LogWarning("From Phone: the church website photo session could not be polled.", exception);
+            }
             finally
             {
                 // Reset in finally, so a failed or cancelled poll does not block every later tick.
