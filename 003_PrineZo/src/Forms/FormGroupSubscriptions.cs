@@ -38,6 +38,8 @@ namespace PrineZo.Forms
 
         private string _initialGroupToSelect;
         private bool _subscriptionsChanged;
+        private string _loadedGroupName;
+        private bool _revertingGroup;
 
         private const string SubscriptionsHelpText =
             "Subscriptions" + "\r\n\r\n"
@@ -98,6 +100,7 @@ namespace PrineZo.Forms
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
+            _subscriptionsChanged = false;
 
             // Set initial group if provided
             if (!string.IsNullOrEmpty(_initialGroupToSelect) && ComboBoxGroups.Items.Count > 0)
@@ -143,6 +146,7 @@ namespace PrineZo.Forms
         // Loads the subscription list and checkbox states for the current group.
         private void LoadSubscriptions()
         {
+            _loadedGroupName = ComboBoxGroups.SelectedItem?.ToString();
             DataGridViewSubscriptions.Rows.Clear();
 
             // The people table is created if needed before reading, so reading on a new database
@@ -291,7 +295,20 @@ namespace PrineZo.Forms
 
         private void ComboBoxGroups_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (_revertingGroup) return;
+            if (_subscriptionsChanged && _loadedGroupName != null && _loadedGroupName != ComboBoxGroups.SelectedItem?.ToString())
+            {
+                string response = PrineZoMain.Instance.PromptForResponse("Unsaved Changes", $"There are unsaved changes for group {_loadedGroupName}. Do you want to save them?", "Yes", false, "", "No", false, "Cancel", false);
+                if (response == "Cancel" || (response == "Yes" && !SaveGroupSubscriptions(_loadedGroupName)))
+                {
+                    _revertingGroup = true;
+                    ComboBoxGroups.SelectedItem = _loadedGroupName;
+                    _revertingGroup = false;
+                    return;
+                }
+            }
             LoadSubscriptions();
+            _subscriptionsChanged = false;
         }
 
         // Save button: persists the current group's subscription settings from the grid.
