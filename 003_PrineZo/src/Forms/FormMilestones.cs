@@ -1047,6 +1047,7 @@ public class FormMilestones : Form
         // rather than clearing it.
         _announceOnSunday = true;
         _announcementSunday = sunday;
+        LoadMilestones(_editingId, false);
         var text = sunday.ToString("MMMM d, yyyy", CultureInfo.CurrentCulture);
         OwnedDialog.ShowMessage(
             this,
@@ -1079,6 +1080,7 @@ public class FormMilestones : Form
 
         _slideRequested = true;
         _slideDeck = type.SlideDeck;
+        LoadMilestones(_editingId, false);
         var which = string.Equals(type.SlideDeck, "Memorial", StringComparison.Ordinal)
             ? Strings.Get("Milestones_SlideMemorial")
             : Strings.Get("Milestones_SlideWelcome");
@@ -1157,11 +1159,14 @@ public class FormMilestones : Form
             }
 
             // After the write, the calendar, reservation and public event ids are copied from
-            // current into the editor fields. This lets the next save keep them, so later writes
-            // update the same entries instead of creating new ones.
-            _calendarEventId = current.CalendarEventId;
-            _reservationId = current.ReservationId;
-            _publicEventId = current.PublicGoogleEventId ?? string.Empty;
+            // current into the editor fields when the editor still shows that record. This lets the
+            // next save keep them, so later writes update the same entries instead of creating new ones.
+            if (_editingId == current.Id)
+            {
+                _calendarEventId = current.CalendarEventId;
+                _reservationId = current.ReservationId;
+                _publicEventId = current.PublicGoogleEventId ?? string.Empty;
+            }
 
             var summary = Strings.Get(result.Updated ? "Milestones_CalendarUpdated" : "Milestones_CalendarSaved");
             // When the room was not checked, the summary says so, so the user knows no booking was
