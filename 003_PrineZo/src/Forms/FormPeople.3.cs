@@ -180,9 +180,11 @@ public partial class FormPeople : Form
         // before it touches the list.
         if (InvokeRequired) { BeginInvoke(new Action(() => OnSharedPeople(area))); return; }
 
-        // Passing 0 here clears the selection after a shared refresh. It does not keep the current
-        // person.
-        FillEveryoneList(0);
+        // A shared refresh reads the list again from the database and keeps the current person
+        // selected. It is skipped while this person has unsaved edits, since reloading the person
+        // would drop them; the save reloads the list.
+        if (_isDirty) return;
+        _ = ReloadDirectoryAsync();
     }
 
     /// <summary>
