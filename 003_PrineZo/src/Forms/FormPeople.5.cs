@@ -479,7 +479,7 @@ namespace PrineZo.Forms {
         }
 
         private void ButtonMemberInvite_Click(object sender, EventArgs e) {
-            if (!PrineZo.Security.UserContext.CanUpdate("Members")) {
+            if (!PrineZo.Security.UserContext.CanUpdate("Members") && !ScreenAccessRuntime.Has("People", ScreenAccessLevel.Send)) {
                 OwnedDialog.ShowMessage(this, Strings.MemberInvite_NeedPermission, Strings.MemberInvite_Title,
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
