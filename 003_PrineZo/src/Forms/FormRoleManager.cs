@@ -531,11 +531,15 @@ namespace PrineZo.Forms
       ApplyFollowUpDefaults();
       ApplySecondStepDefault();
       ApplyTaskPermissionDefault();
-      // Ticking admin forces every screen to Send straight away. Unticking does not restore the
-      // earlier levels.
+      // Ticking admin forces every screen to Send straight away. Unticking reloads the role's
+      // levels and lets the level toggles be changed again.
       if (chkIsAdmin.Checked)
       {
         ForceAdministratorLevels();
+      }
+      else if (ReferenceEquals(sender, chkIsAdmin))
+      {
+        BindScreenLevels(_editingRole.HasValue ? _editingRole.Value.RoleId : 0);
       }
     }
 
