@@ -219,9 +219,10 @@ namespace PrineZo.Forms
 
             try
             {
-                _originalImage?.Dispose();
                 // Image.FromFile keeps the file open for as long as the image lives.
-                _originalImage = Image.FromFile(choice.Path);
+                Image loadedImage = Image.FromFile(choice.Path);
+                _originalImage?.Dispose();
+                _originalImage = loadedImage;
                 _imagePath = choice.Path;
 
                 // File images are shown at their full size; the zoom buttons
@@ -426,6 +427,7 @@ namespace PrineZo.Forms
                 // The form keeps its own copy and disposes the dialog's image, so only one owner
                 // holds each image.
                 _originalImage = new Bitmap(capturedImage);
+                _imagePath = null;
                 ResetView();
                 _imageChanged = true;
                 capturedImage.Dispose();
