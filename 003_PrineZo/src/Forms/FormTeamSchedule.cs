@@ -390,10 +390,10 @@ public partial class FormTeamSchedule : Form
             Post = SelectedPosition()
         });
 
-        // The picker is cleared only after the person is added, so a refused or duplicate choice
+        // The picker is cleared only after the person is added and saved, so a refused or duplicate choice
         // stays selected for correction.
-        _personPicker.ClearPerson();
         SaveSelectedSunday();
+        if (_servers.Exists(server => server.PersonId == person.Value.PersonId)) _personPicker.ClearPerson();
     }
 
     private void ButtonRemoveServer_Click(object sender, System.EventArgs e)
@@ -423,6 +423,7 @@ public partial class FormTeamSchedule : Form
         if (!TeamsDatabase.Instance.ReplaceDate(_teamId, currentSunday, _servers))
         {
             OwnedDialog.ShowMessage(this, Strings.TeamSetup_Database_Text, _teamName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            ShowServersForSelectedSunday(CurrentMonth());
             return;
         }
 
