@@ -694,8 +694,9 @@ public partial class FormTeamSetup : Form
         // The new baseline is taken before the reload starts, so IsDirty is false when the reload
         // arrives and the team is redrawn.
         _baseline = Capture();
-        // Reload so the saved rows are shown back.
-        BeginLoad(_shownId);
+        // Reload so the saved rows are shown back. No id is passed, so the reload keeps whichever
+        // team is shown when it lands.
+        BeginLoad(0);
         return true;
     }
 
