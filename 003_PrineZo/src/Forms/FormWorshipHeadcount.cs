@@ -22,6 +22,8 @@ namespace PrineZo.Forms
 
         private WorshipServiceRecord _loaded;
 
+        private int _showSavedVersion;
+
         private FormWorshipHeadcountReport _screenshotReport;
 
         private IContainer components;
@@ -107,6 +109,7 @@ namespace PrineZo.Forms
             // Runs when the form is built and again after each change of date, service or campus,
             // save, import or backfill. The screen shows the local record, so the same date,
             // service and campus always show the same values.
+            int version = ++_showSavedVersion;
             DateTime sunday = DateTimePickerSunday.Value.Date;
             string key = SelectedService();
             string campus = SelectedCampus();
@@ -123,6 +126,11 @@ namespace PrineZo.Forms
                 try
                 {
                     int? posted = await WorshipHeadcountSync.TryReadAsync(sunday);
+                    if (version != _showSavedVersion)
+                    {
+                        return;
+                    }
+
                     if (posted.HasValue)
                     {
                         // The posted count is stored first and then read back, so the fields show
@@ -133,6 +141,10 @@ namespace PrineZo.Forms
                 }
                 catch (Exception)
                 {
+                    if (version != _showSavedVersion)
+                    {
+                        return;
+                    }
                 }
             }
 
