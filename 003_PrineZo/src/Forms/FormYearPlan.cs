@@ -348,7 +348,17 @@ namespace PrineZo.Forms
                     return;
                 }
 
-                File.WriteAllBytes(dialog.FileName, pdf);
+                try
+                {
+                    File.WriteAllBytes(dialog.FileName, pdf);
+                }
+                catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException)
+                {
+                    SimpleFileLogger.LogError("Could not save the year plan PDF.", exception);
+                    this.Tell(Strings.Get("YearPlan_PdfFailed"));
+                    return;
+                }
+
                 this.Tell(Strings.Get("YearPlan_PdfSaved"));
             }
         }
@@ -526,6 +536,9 @@ namespace PrineZo.Forms
         // Fills the list, grouped by the month each item starts in.
         private void FillList()
         {
+            int? selectedId = this.ListViewItems.SelectedItems.Count > 0 && this.ListViewItems.SelectedItems[0].Tag is int id
+                ? id
+                : (int?)null;
             this.ListViewItems.BeginUpdate();
             this.ListViewItems.Items.Clear();
             this.ListViewItems.Groups.Clear();
@@ -560,6 +573,10 @@ namespace PrineZo.Forms
                     : string.Empty;
                 entry.SubItems.Add((item.ChangedByName ?? string.Empty) + when);
                 this.ListViewItems.Items.Add(entry);
+                if (selectedId == item.ItemId)
+                {
+                    entry.Selected = true;
+                }
             }
 
             this.ListViewItems.EndUpdate();
