@@ -55,6 +55,33 @@ namespace DirectShowLib
         public Guid majorType;
         public Guid subType;
         public Guid formatType;
+        public IntPtr formatPtr;
+    }
+
+    // The video format block a connected media type points at; the bitmap header sits after the two
+    // rectangles, the two rates and the frame time (48 bytes).
+    [StructLayout(LayoutKind.Explicit)]
+    public class VideoInfoHeader
+    {
+        [FieldOffset(48)] public BitmapInfoHeader BmiHeader;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct BitmapInfoHeader
+    {
+        public int Size;
+        public int Width;
+        public int Height;
+    }
+
+    public static class DsUtils
+    {
+        public static void FreeAMMediaType(AMMediaType mediaType)
+        {
+            if (mediaType.formatPtr != IntPtr.Zero)
+                Marshal.FreeCoTaskMem(mediaType.formatPtr);
+            mediaType.formatPtr = IntPtr.Zero;
+        }
     }
 
     public class DsDevice
@@ -125,6 +152,7 @@ namespace DirectShowLib
     {
         int SetOneShot(bool OneShot);
         int SetMediaType(AMMediaType pType);
+        int GetConnectedMediaType(AMMediaType pType);
         int SetBufferSamples(bool BufferThem);
         int SetCallback(ISampleGrabberCB pCallback, int WhichMethodToCallback);
     }

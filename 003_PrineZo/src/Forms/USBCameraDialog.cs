@@ -18,6 +18,9 @@ namespace PrineZo.Forms
         private IVideoWindow videoWindow;
         private IBasicVideo basicVideo;
         private ISampleGrabber sampleGrabber;
+        // Frame size the sample grabber negotiated, read once the stream is rendered.
+        private int grabberWidth;
+        private int grabberHeight;
         private Bitmap lastFrame;
         private System.Windows.Forms.Timer _softwarePreview;
         private object frameLock = new object();
@@ -133,6 +136,10 @@ namespace PrineZo.Forms
 
                 // Render the stream: capture -> sample grabber -> [overlay renderer | null renderer]
                 captureGraph.RenderStream(PinCategory.Preview, MediaType.Video, captureFilter, (IBaseFilter)sampleGrabber, renderer);
+                // The graph holds its own references to these filters.
+                Marshal.ReleaseComObject(captureFilter);
+                Marshal.ReleaseComObject(renderer);
+                GetGrabberVideoSize(sampleGrabber, out grabberWidth, out grabberHeight);
 
                 // basicVideo is set before the graph runs because BufferCB reads the frame size
                 // from it.
@@ -342,11 +349,49 @@ namespace PrineZo.Forms
                 NoteCameraLoss(ex);
             }
 
+            // Release the graph objects so the camera device is freed now
+            if (sampleGrabber != null)
+                Marshal.ReleaseComObject(sampleGrabber);
+            if (captureGraph != null)
+                Marshal.ReleaseComObject(captureGraph);
+            if (filterGraph != null)
+                Marshal.ReleaseComObject(filterGraph);
+            mediaControl = null;
+            videoWindow = null;
+            basicVideo = null;
+            sampleGrabber = null;
+            captureGraph = null;
+            filterGraph = null;
+
             // Dispose of any captured frame
             lock (frameLock)
             {
                 lastFrame?.Dispose();
                 lastFrame = null;
+            }
+        }
+
+        // Reads the frame size from the sample grabber's connected media type.
+        private static bool GetGrabberVideoSize(ISampleGrabber grabber, out int width, out int height)
+        {
+            width = 0;
+            height = 0;
+            if (grabber == null)
+                return false;
+
+            AMMediaType mt = new AMMediaType();
+            try
+            {
+                if (grabber.GetConnectedMediaType(mt) < 0 || mt.formatType != FormatType.VideoInfo || mt.formatPtr == IntPtr.Zero)
+                    return false;
+                VideoInfoHeader vih = (VideoInfoHeader)Marshal.PtrToStructure(mt.formatPtr, typeof(VideoInfoHeader));
+                width = vih.BmiHeader.Width;
+                height = Math.Abs(vih.BmiHeader.Height);
+                return width > 0 && height > 0;
+            }
+            finally
+            {
+                DsUtils.FreeAMMediaType(mt);
             }
         }
 
@@ -649,9 +694,10 @@ namespace PrineZo.Forms
                 // Retrieve the current video format to get width and height
                 if (parent.basicVideo != null)
                 {
-                    // Width and height are read on every frame from the graph rather than cached,
-                    // so a change in the negotiated size is picked up on the next callback.
-                    parent.basicVideo.GetVideoSize(out int width, out int height);
+                    // The size the grabber negotiated; the graph is asked only when it gave none.
+                    int width = parent.grabberWidth, height = parent.grabberHeight;
+                    if (width <= 0 || height <= 0)
+                        parent.basicVideo.GetVideoSize(out width, out height);
 
                     // Calculate stride (row size in bytes, aligned to 4-byte boundary)
                     int stride = width * 3;
