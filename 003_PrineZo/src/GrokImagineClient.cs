@@ -49,7 +49,17 @@ namespace PrineZo
                 throw new ArgumentException("Save path is required", nameof(savePath));
             }
 
-            string? imageUrl = await CallGrokImagineGenerateApiAsync(prompt, aspectRatio, model, showDialog);
+            string? imageUrl;
+            try
+            {
+                imageUrl = await CallGrokImagineGenerateApiAsync(prompt, aspectRatio, model, showDialog);
+            }
+            catch (Exception ex)
+            {
+                LastFailure = ex.Message;
+                SimpleFileLogger.LogWarning("Grok Imagine did not return a picture. " + ex.Message);
+                return null;
+            }
             if (string.IsNullOrWhiteSpace(imageUrl))
             {
                 // Keeps the more specific reason CallImagineApiAsync may already have set, such as
