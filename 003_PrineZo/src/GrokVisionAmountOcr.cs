@@ -39,7 +39,7 @@ public static class GrokVisionAmountOcr
     // Strict gift-amount token: $123.45, 123.45, a whole dollar with two decimals, or a written "hundred dollars"-style count.
     // A bare digit run only counts as a dollar count when the model spells out "dollars", so a stray check- or routing-number digit is rejected.
     private static readonly Regex MoneyTokenRegex = new(
-        @"(?<![\d.-])(?:\$\s*\d{1,3}(?:,\d{3})*(?:\.\d{1,2})?|\d{1,3}(?:,\d{3})*\.\d{2}|\d{1,6}(?=\s+dollars\b))",
+        @"(?<![\d.-])(?:\$\s*(?:\d{1,3}(?:,\d{3})+|\d+)(?:\.\d{1,2})?|\d{1,3}(?:,\d{3})*\.\d{2}|(?:\d{1,3}(?:,\d{3})+|\d{1,6})(?=\s+dollars\b))",
         RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
     // Matches the "00/100" cents fraction written on the legal-amount line.
