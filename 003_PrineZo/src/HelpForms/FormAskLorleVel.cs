@@ -186,6 +186,8 @@ namespace PrineZo.HelpForms
                 // The earlier turns are passed without this question, and the exchange is added
                 // only after a good answer, so a failed ask leaves no half turn in the history.
                 AskLorleVelResult result = await AskLorleVelClient.AskAsync(question, _turns);
+                // The window can be closed while the reply is awaited; its controls are gone then.
+                if (IsDisposed) return;
                 if (!result.Ok)
                 {
                     LabelStatus.Text = "Ask LorleVel™ did not answer.";
@@ -212,7 +214,7 @@ namespace PrineZo.HelpForms
                 // Runs on failure, on an exception and on the early return after an error, so Ask
                 // never stays disabled.
                 _busy = false;
-                ButtonAsk.Enabled = true;
+                if (!IsDisposed) ButtonAsk.Enabled = true;
             }
         }
 
