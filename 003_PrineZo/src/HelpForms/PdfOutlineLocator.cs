@@ -236,7 +236,12 @@ public static class PdfOutlineLocator
                 ParseXrefChain();
                 // A chain that parses but whose root does not load as a dictionary counts as a
                 // failure, not a success.
-                return CatalogLoads();
+                if (CatalogLoads())
+                {
+                    return true;
+                }
+
+                ClearIndex();
             }
             catch (InvalidDataException)
             {
@@ -1890,7 +1895,14 @@ public static class PdfOutlineLocator
                 }
             }
 
-            return new PdfString(Encoding.Latin1.GetString(bytes.ToArray()));
+            byte[] raw = bytes.ToArray();
+            // A FE FF mark means UTF-16 big-endian; without one the bytes are read as Latin-1.
+            if (raw.Length >= 2 && raw[0] == 0xFE && raw[1] == 0xFF)
+            {
+                return new PdfString(Encoding.BigEndianUnicode.GetString(raw, 2, raw.Length - 2));
+            }
+
+            return new PdfString(Encoding.Latin1.GetString(raw));
         }
 
         private double ReadNumber()
