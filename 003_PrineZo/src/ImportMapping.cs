@@ -149,8 +149,8 @@ public static class ImportMappingStore
                     continue;
                 }
 
-                // A null choice is stored as "Ignore", which IsSkip treats as an explicit skip.
-                bucket[key] = item.Value ?? "Ignore";
+                // A null choice is stored as blank, which Load reads back as unset.
+                bucket[key] = item.Value ?? string.Empty;
             }
         }
 
