@@ -388,9 +388,9 @@ public sealed partial class ImportPlan
             if (row.DuplicateKey.Length > 0 && (duplicate || row.Action != "Skip")) seen.Add(row.DuplicateKey);
         }
         NewFunds = newFunds;
-        // Problems is rebuilt from the rows every time, which removes any entries added earlier
-        // outside this method.
-        Problems.Clear();
+        // Row problems are rebuilt from the rows every time; ignored-column entries added by Build
+        // are kept.
+        Problems.RemoveAll(problem => problem.Result != "Ignored column");
         foreach (ImportRowPlan row in Rows)
         {
             if (row.Action == "Skip" || row.Warnings.Count > 0)
