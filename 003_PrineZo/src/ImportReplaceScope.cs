@@ -163,8 +163,12 @@ public static class ImportReplaceScope
             if (replace) steps.Add(Step("church_events", CalendarSelect(), CalendarDelete()));
             break;
 
-         // Every other kind, including Sermons, falls here, so a Replace request for Sermons would
-         // still plan to clear membership and anniversaries.
+         case ImportKind.Sermons:
+            // Sermons touch no table listed here, so Replace plans no steps, matching CountSql.
+            warning = "Add to existing leaves what is already on file. A match uses the choice on that row.";
+            break;
+
+         // Every other kind falls here and plans to clear membership and anniversaries.
          default:
             warning = replace
                ? "Replace removes church membership rows and anniversary rows, then writes them again from this file. People and households stay, because giving, classes, serving, attendance, and other records use them. A person already on file still uses the choice on that row for name, phone, and address."
