@@ -29,6 +29,11 @@ public static class KioskOnScreenKeyboard
     [DllImport("user32.dll")]
     private static extern int GetSystemMetrics(int nIndex);
 
+    [DllImport("user32.dll")]
+    private static extern nint GetFocus();
+
+    private static nint _lastFocus;
+
     private static bool _appKeyboardShown;
     private static bool _windowsKeyboardShown;
     private static bool _launchedOsk;
@@ -67,8 +72,8 @@ public static class KioskOnScreenKeyboard
                 return false;
             }
 
-            // Focus moves from Tab or code are caught here, and these can either show or hide the
-            // keyboard.
+            // Focus moves from Tab or code are caught when the message loop goes idle, and these
+            // can either show or hide the keyboard.
             if (m.Msg == WmSetFocus)
             {
                 KioskOnScreenKeyboard.FollowFocus(m.HWnd);
@@ -458,6 +463,7 @@ public static class KioskOnScreenKeyboard
         try
         {
             Application.AddMessageFilter(new TextFieldKeyboardFilter());
+            Application.Idle += FollowFocusWhenIdle;
             // Set only after success, so a failed install can be tried again later.
             _filterInstalled = true;
         }
@@ -492,6 +498,21 @@ public static class KioskOnScreenKeyboard
         catch (Exception exception)
         {
             SimpleFileLogger.LogError("The on-screen keyboard could not follow the text field.", exception);
+        }
+    }
+
+    private static void FollowFocusWhenIdle(object? sender, EventArgs e)
+    {
+        var focus = GetFocus();
+        if (focus == _lastFocus)
+        {
+            return;
+        }
+
+        _lastFocus = focus;
+        if (focus != nint.Zero)
+        {
+            FollowFocus(focus);
         }
     }
 
