@@ -203,7 +203,10 @@ public static class KioskSinglePcGuard
             // Successfully taking the token means no session holds it; it is released right away
             // so a new kiosk can claim it.
             using var session = new Mutex(false, SessionMutexName);
-            if (session.WaitOne(0))
+            bool free;
+            try { free = session.WaitOne(0); }
+            catch (AbandonedMutexException) { free = true; }
+            if (free)
             {
                 session.ReleaseMutex();
                 return false;
@@ -254,7 +257,10 @@ public static class KioskSinglePcGuard
         try
         {
             using var guard = new Mutex(false, name);
-            if (guard.WaitOne(0))
+            bool free;
+            try { free = guard.WaitOne(0); }
+            catch (AbandonedMutexException) { free = true; }
+            if (free)
             {
                 guard.ReleaseMutex();
                 return false;
