@@ -71,6 +71,15 @@ public class KioskTabManager : IDisposable
     }
 
     /// <summary>
+    /// Marks Tab as an input key so KeyDown is raised instead of dialog navigation
+    /// </summary>
+    private void Control_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+    {
+        if (e.KeyCode == Keys.Tab)
+            e.IsInputKey = true;
+    }
+
+    /// <summary>
     /// Registers specific controls for tab navigation in kiosk applications
     /// </summary>
     /// <param name="controls">Array of input controls to include in tab navigation</param>
@@ -85,6 +94,7 @@ public class KioskTabManager : IDisposable
             // list, which is now the only source of order.
             control.TabStop = false; // Prevent standard tab handling
             control.Enter += Control_Enter;
+            control.PreviewKeyDown += Control_PreviewKeyDown;
         }
     }
 
@@ -184,12 +194,14 @@ public class KioskTabManager : IDisposable
         if (_tabOrder.Count == 0) return;
 
         var currentField = GetCurrentInputField();
-        // GetCurrentInputField falls back to the first field, so currentField is null only when
-        // the list is empty, which the guard above already excludes.
+        // GetCurrentInputField returns null when no registered field has focus, so navigation
+        // then starts at the first field.
         var currentIndex = currentField != null ? _tabOrder.IndexOf(currentField) : -1;
         // Worked numbers: with 4 fields and no current field, currentIndex -1 gives (−1+1+4)%4 =
         // 0, the first field; from index 3 it gives (3+1+4)%4 = 0, wrapping to the start.
         var nextIndex = (currentIndex + 1 + _tabOrder.Count) % _tabOrder.Count;
+        for (int i = 0; i < _tabOrder.Count && !_tabOrder[nextIndex].CanFocus; i++)
+            nextIndex = (nextIndex + 1) % _tabOrder.Count;
         MoveToField(_tabOrder[nextIndex]);
     }
 
@@ -207,6 +219,8 @@ public class KioskTabManager : IDisposable
         // From index 0 with 4 fields this gives (0−1+4)%4 = 3, the last field; adding Count keeps
         // the left operand non-negative, since C# % keeps the sign of the dividend.
         var prevIndex = (currentIndex - 1 + _tabOrder.Count) % _tabOrder.Count;
+        for (int i = 0; i < _tabOrder.Count && !_tabOrder[prevIndex].CanFocus; i++)
+            prevIndex = (prevIndex - 1 + _tabOrder.Count) % _tabOrder.Count;
         MoveToField(_tabOrder[prevIndex]);
     }
 
@@ -231,8 +245,8 @@ public class KioskTabManager : IDisposable
         // Allow the host form to reposition keyboard / popups
         BeforeMoveToControl?.Invoke(target);
 
-        // SafeFocus skips targets that cannot focus, so a hidden or disabled field makes the move
-        // a no-op instead of skipping to the following field.
+        // SafeFocus skips targets that cannot focus; the callers already step past hidden or
+        // disabled fields when a focusable one exists.
         SafeFocus(target);
     }
 
@@ -250,8 +264,8 @@ public class KioskTabManager : IDisposable
         // Find the deepest focusable control that has actual focus
         var focusedField = FindLastFocusedInputField(_form);
 
-        // If no tabbable field has focus, start with first field
-        return focusedField ?? (_tabOrder.Count > 0 ? _tabOrder[0] : null);
+        // If no tabbable field has focus, report none so navigation starts from either end
+        return focusedField;
     }
 
     /// <summary>
@@ -316,6 +330,7 @@ public class KioskTabManager : IDisposable
             // Only Enter handlers are removed; TabStop stays false on registered controls after
             // disposal.
             control.Enter -= Control_Enter;
+            control.PreviewKeyDown -= Control_PreviewKeyDown;
         }
     }
 }
