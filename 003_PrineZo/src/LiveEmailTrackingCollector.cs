@@ -257,7 +257,7 @@ public sealed class LiveEmailTrackingCollector : IEmailTrackingCollector
 
             return list;
         }
-        catch (JsonException)
+        catch (Exception ex) when (ex is JsonException || ex is InvalidOperationException)
         {
             return Array.Empty<EmailTrackPending>();
         }
