@@ -302,7 +302,7 @@ public class Utilities
 			if (ctrl is TextBox tb) tb.SelectAll();
 			else if (ctrl is ComboBox combo && combo.DropDownStyle != ComboBoxStyle.DropDownList)
 				combo.SelectAll();
-			else if (ctrl is ComboBox cb)
+			else if (ctrl is ComboBox cb && cb.SelectedIndex < 0 && cb.Items.Count > 0)
 				cb.SelectedIndex = 0;
 		}));
 
@@ -428,7 +428,7 @@ public class Utilities
         public void ForgetChoice()
         {
             PendingNew = false;
-            PendingFamilyId = 0;
+            PendingFamilyId = LoadedFamilyId;
         }
 
         /// <summary>
