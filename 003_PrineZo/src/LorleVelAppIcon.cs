@@ -221,12 +221,15 @@ internal static class LorleVelAppIcon
 	private static Icon IconFor(int pixels)
 	{
 		int frame = Nearest(pixels);
-		if (Icons.TryGetValue(frame, out var cached))
-			return cached;
-		using var stream = new MemoryStream(IconBytes, writable: false);
-		var icon = new Icon(stream, frame, frame);
-		Icons[frame] = icon;
-		return icon;
+		lock (Icons)
+		{
+			if (Icons.TryGetValue(frame, out var cached))
+				return cached;
+			using var stream = new MemoryStream(IconBytes, writable: false);
+			var icon = new Icon(stream, frame, frame);
+			Icons[frame] = icon;
+			return icon;
+		}
 	}
 
 	/// <summary>
