@@ -814,8 +814,8 @@ public static class LyricFollow
             }
         }
 
-        // When no later slide is sung, this returns current + 1.
-        return current + 1;
+        // When no later slide is sung, this returns count.
+        return count;
     }
 
     /// <summary>
