@@ -1325,7 +1325,7 @@ namespace PrineZo
                     queued.SubmittedBy,
                     queued.Notes,
                     tags,
-                    queued.Source,
+                    queued.Source == "File" ? null : queued.Source,
                     queued.SourceUrl);
             }
             else
