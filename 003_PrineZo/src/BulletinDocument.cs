@@ -503,7 +503,7 @@ namespace PrineZo
         {
             RunProperties runProperties = new RunProperties(new FontSize { Val = size });
 
-            if (bold) runProperties.Append(new Bold());
+            if (bold) runProperties.InsertAt(new Bold(), 0);
 
             // Spacing is in twentieths of a point: 120 puts 6 pt before every paragraph.
             ParagraphProperties properties = new ParagraphProperties(new SpacingBetweenLines { Before = "120" });
