@@ -379,7 +379,7 @@ public static class SermonDeckLayout
     /// </summary>
     public static Paragraph Paragraph(string text, bool bold, bool italic, string size, string before, bool center)
     {
-        var properties = new RunProperties(new FontSize { Val = size });
+        var properties = new RunProperties();
         if (bold)
         {
             properties.Append(new Bold());
@@ -388,6 +388,7 @@ public static class SermonDeckLayout
         {
             properties.Append(new Italic());
         }
+        properties.Append(new FontSize { Val = size });
 
         var paragraphProperties = new ParagraphProperties(new SpacingBetweenLines { Before = before });
         if (center)
