@@ -180,16 +180,15 @@ namespace PrineZo
                     UPDATE trustee_assignments SET
                         end_date = COALESCE(@endDate, CURDATE()),
                         updated_at = CURRENT_TIMESTAMP
-                    WHERE assignment_id = @id;";
+                    WHERE assignment_id = @id
+                      AND (end_date IS NULL OR end_date >= CURDATE());";
 
                 using var cmd = new MySqlConnector.MySqlCommand(query, MelronorConnection);
                 cmd.Parameters.AddWithValue("@id", assignmentId);
                 cmd.Parameters.AddWithValue("@endDate", endDate ?? (object)DBNull.Value);
 
                 int rows = cmd.ExecuteNonQuery();
-                // Zero rows means no assignment has this id. The WHERE clause does not look at
-                // end_date, so calling this on a term that has already ended overwrites its end
-                // date.
+                // Zero rows means no assignment has this id, or its term has already ended.
                 if (rows == 0)
                 {
                     OwnedDialog.ShowMessage("Term not found or already ended.", "Warning", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
