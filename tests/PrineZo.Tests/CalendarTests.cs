@@ -231,6 +231,15 @@ public class CalendarTests
             role.SetValue(null, false);
         }
     }
+
+    [Fact]
+    public void Clerk_sign_in_header_whose_check_starts_with_C_is_read_back()
+    {
+        // Layout 19, meeting 199, page 1 front sums to check C0: "SW|L19M199P1SF|CC0".
+        string code = ClerkRollRules.SideCode(19, 199, 1, true);
+        Assert.True(ClerkRollRules.TryMatch(code, 199, out int layoutId, out int page, out bool front, out _), code);
+        Assert.Equal((19, 1, true), (layoutId, page, front));
+    }
 }
 
 // The facility map placer edits copies of the pins; a click on the picture moves the active pin.
