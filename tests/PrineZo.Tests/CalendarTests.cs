@@ -651,6 +651,27 @@ public class CalendarDatabaseTests
         try { return ClerkRollOcr.Read(png); }
         finally { AppDomain.CurrentDomain.SetData("APP_CONTEXT_BASE_DIRECTORY", before); }
     }
+
+    [Fact]
+    public void Whole_church_event_without_an_end_is_listed_on_its_own_day_only()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_open_ended_event");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                EventsDatabase.Instance.CreateChurchEventsTable();
+                Run(connection, "INSERT INTO church_events (event_name, start_datetime, end_datetime) VALUES ('Potluck', '2026-01-04 12:00:00', NULL)");
+                Assert.Equal("Potluck", EventsDatabase.Instance.ListWholeChurchEvents(new DateTime(2026, 1, 4), new DateTime(2026, 1, 4)).Single().EventName);
+                Assert.Empty(EventsDatabase.Instance.ListWholeChurchEvents(new DateTime(2026, 3, 1), new DateTime(2026, 3, 31)));
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
 }
 
 // Screens of the clerk and the website plug-in, drawn as Mono draws them.
