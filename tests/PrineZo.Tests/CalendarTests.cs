@@ -672,6 +672,26 @@ public class CalendarDatabaseTests
             DropDatabase(connection);
         }
     }
+
+    [Fact]
+    public void Conference_minutes_keep_an_audio_recording_larger_than_64_KB()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_minutes_audio");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                new ConferenceMinutesDatabase().CreateConferenceMinutesTable();
+                Run(connection, "INSERT INTO conference_minutes (meeting_date, audio_file) VALUES ('2026-03-01', REPEAT('a', 100000))");
+                Assert.Equal("100000", Scalar(connection, "SELECT LENGTH(audio_file) FROM conference_minutes"));
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
 }
 
 // Screens of the clerk and the website plug-in, drawn as Mono draws them.
