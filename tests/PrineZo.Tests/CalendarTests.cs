@@ -692,6 +692,34 @@ public class CalendarDatabaseTests
             DropDatabase(connection);
         }
     }
+
+    [Fact]
+    public void Facility_photo_larger_than_64_KB_fits_in_a_table_made_with_plain_blob()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_facility_photo");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                var facilities = new FacilitiesDatabase();
+                facilities.CreateFacilityRoomsTable();
+                // Tables made before the pictures were widened.
+                Run(connection, "ALTER TABLE facilities MODIFY facility_photo BLOB");
+                Run(connection, "ALTER TABLE facilities_rooms MODIFY room_photo BLOB");
+                facilities.CreateFacilitiesTable();
+                facilities.CreateFacilityRoomsTable();
+                Run(connection, "INSERT INTO facilities (facility_name, facility_photo) VALUES ('Annex', REPEAT('a', 100000))");
+                Run(connection, "INSERT INTO facilities_rooms (facility_id, room_name, room_photo) VALUES (1, 'Nursery', REPEAT('b', 100000))");
+                Assert.Equal("100000", Scalar(connection, "SELECT LENGTH(facility_photo) FROM facilities"));
+                Assert.Equal("100000", Scalar(connection, "SELECT LENGTH(room_photo) FROM facilities_rooms"));
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
 }
 
 // Screens of the clerk and the website plug-in, drawn as Mono draws them.
