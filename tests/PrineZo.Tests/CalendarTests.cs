@@ -720,6 +720,43 @@ public class CalendarDatabaseTests
             DropDatabase(connection);
         }
     }
+
+    [Fact]
+    public void Saving_the_agenda_settings_keeps_the_template_stored_for_the_first_meeting_kind()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_kind_template");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                Security.UserContext.Set(new Security.CurrentUser(1, 0, "clerk.admin", null, "Administrator", true, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>()));
+                try
+                {
+                    var clerk = ClerkDocumentsDatabase.Instance;
+                    List<ClerkAgendaTemplateRow> templates = clerk.ListAgendaTemplates();
+                    int other = templates.Count > 1 ? templates[1].TemplateId : clerk.CopyAgendaTemplate(templates[0].TemplateId, "Short agenda");
+                    ClerkDocumentTypeRow kind = clerk.ListTypes().First(t => t.IsMeetingKind && t.IsActive);
+                    Assert.True(clerk.SetKindTemplate(kind.TypeId, other));
+
+                    // Settings opened, only the notice days changed, then saved.
+                    using var settings = new ClerkDocumentsSettingsControl();
+                    settings.Reload();
+                    ((NumericUpDown)settings.Controls.Find("NumericNoticeDays", true).Single()).Value = 9;
+                    typeof(ClerkDocumentsSettingsControl).GetMethod("ButtonSaveAgenda_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(settings, new object[] { settings, EventArgs.Empty });
+                    Assert.Equal(other, clerk.ReadKindTemplate(kind.TypeId));
+                }
+                finally
+                {
+                    Security.UserContext.Clear();
+                }
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
 }
 
 // Screens of the clerk and the website plug-in, drawn as Mono draws them.
