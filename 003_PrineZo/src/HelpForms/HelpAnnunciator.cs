@@ -23,6 +23,7 @@ namespace PrineZo.HelpForms
             public string Original = string.Empty;
             public string Resting = string.Empty;
             public Label Title;
+            public bool Watched;
         }
 
         /// <summary>
@@ -62,6 +63,18 @@ namespace PrineZo.HelpForms
             ShowStatus(button, PreparingStatus);
             SetCaption(button, StopCaption);
             SetEnabled(button, true);
+
+            // Reading stops when the window is closed any way, such as by its title-bar box, not
+            // only through its own Close button.
+            Form window = button.FindForm();
+            if (window != null && !hold.Watched)
+            {
+                hold.Watched = true;
+                window.FormClosed += (_, __) =>
+                {
+                    if (IsBusy(button)) FormVoiceSupport.Instance.StopSpeaking();
+                };
+            }
 
             FormVoiceSupport.Instance.Say(
                 helpText,
