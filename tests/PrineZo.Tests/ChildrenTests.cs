@@ -509,4 +509,28 @@ public class ChildrenTests
             Assert.True(words <= button.Width - 12, button.Text);
         }
     }
+
+    [Fact]
+    public void Picking_the_listed_teachers_own_person_from_the_matches_and_saving_keeps_one_teacher()
+    {
+        using var scope = ScratchDatabase("prinezo_children_teacher_repick");
+        typeof(PrineZoDatabase).GetField("_teacherPersonLinkReady", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(PrineZoDatabase.Instance, false);
+        ChurchDatabaseBootstrap.ApplyStartupSchema();
+        // Adding and saving a teacher each show a notice.
+        using var answer = AnswerNotices();
+        int ann = PrineZoDatabase.Instance.CreateSundaySchoolGuest("Ann", "Teachwell", "555-0100");
+        Assert.True(PrineZoDatabase.Instance.AddTeacher("Ann", "Teachwell", "555-0100", "ann@example.org", ann) > 0);
+        using var teacher = new FormTeacher();
+        teacher.Show();
+        // Ann is listed and selected; the user picks Ann from the name matches, fills the phone
+        // and email her person record lacks, and saves.
+        object contact = typeof(FormTeacher).GetField("_contact", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(teacher)!;
+        var matches = (ListBox)contact.GetType().GetField("_matches", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(contact)!;
+        matches.Items.Add(PeopleDatabase.Instance.GetPersonById(ann, true));
+        matches.SelectedIndex = 0;
+        ((TextBox)teacher.Controls.Find("TextBoxTeacherPhone", true).Single()).Text = "555-0100";
+        ((TextBox)teacher.Controls.Find("TextBoxTeacherEmail", true).Single()).Text = "ann@example.org";
+        ((Button)teacher.Controls.Find("ButtonTeacherSave", true).Single()).PerformClick();
+        Assert.Equal(ann, Assert.Single(PrineZoDatabase.Instance.ReturnAllTeachers()).PersonId);
+    }
 }
