@@ -533,4 +533,31 @@ public class ChildrenTests
         ((Button)teacher.Controls.Find("ButtonTeacherSave", true).Single()).PerformClick();
         Assert.Equal(ann, Assert.Single(PrineZoDatabase.Instance.ReturnAllTeachers()).PersonId);
     }
+
+    [Fact]
+    public void Assigning_a_day_to_a_later_volunteer_keeps_that_volunteer_chosen()
+    {
+        using var scope = ScratchDatabase("prinezo_children_vbs_volunteers");
+        var db = PrineZoDatabase.Instance;
+        int eventId = db.SaveVbsEvent(new VbsEventDraft { Name = "Summer VBS" });
+        foreach (string name in new[] { "Ann Abbot", "Zed Young" })
+            Assert.True(db.InsertVbsVolunteer(new VbsVolunteerDraft { EventId = eventId, Name = name, RoleCode = VbsRole.Teacher }) > 0);
+        Security.UserContext.Set(new Security.CurrentUser(1, 0, "office.admin", null, "Administrator", true, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>()));
+        try
+        {
+            using var form = new FormVbsVolunteers(eventId);
+            form.Show();
+            // Shown loads the volunteers.
+            Application.DoEvents();
+            var people = (ListBox)form.Controls.Find("ListVolunteers", true).Single();
+            people.SelectedIndex = 1;
+            ((Button)form.Controls.Find("ButtonAssignDay", true).Single()).PerformClick();
+            Assert.Equal("Zed Young", Assert.Single(db.ListVbsAssignments(eventId)).VolunteerName);
+            Assert.Equal(1, people.SelectedIndex);
+        }
+        finally
+        {
+            Security.UserContext.Clear();
+        }
+    }
 }
