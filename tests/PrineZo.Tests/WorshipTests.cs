@@ -618,4 +618,14 @@ public class WorshipTests : IDisposable
         Assert.Equal(bar.Top, body.Bottom);
         form.Close();
     }
+
+    // ---- Scripture picker: it opens on the book the plan's scripture box names ----
+
+    [Fact]
+    public void Scripture_picker_opens_on_a_short_typed_book_after_the_Scripture_label()
+    {
+        using var picker = new FormScripturePicker(null, "Scripture: Mark 2:1-5");
+        var book = picker.Controls.Find("ComboScriptureBook", true).OfType<System.Windows.Forms.ComboBox>().Single();
+        Assert.Equal("Mark", book.Text);
+    }
 }
