@@ -628,4 +628,21 @@ public class WorshipTests : IDisposable
         var book = picker.Controls.Find("ComboScriptureBook", true).OfType<System.Windows.Forms.ComboBox>().Single();
         Assert.Equal("Mark", book.Text);
     }
+
+    // ---- Songs window: after sorting, Edit and Delete act on the song the chosen row shows ----
+
+    [Fact]
+    public void Song_list_sorted_by_title_edits_the_song_on_the_chosen_row()
+    {
+        using var songs = new FormWorshipSongs(true);
+        songs.Show();
+        var grid = (System.Windows.Forms.DataGridView)songs.Controls.Find("GridSongs", true).Single();
+        // A click on the Title header, twice: Z to A puts How Great Thou Art on the first row.
+        grid.Sort(grid.Columns["Title"], System.ComponentModel.ListSortDirection.Descending);
+        grid.CurrentCell = grid.Rows[0].Cells[0];
+        var chosen = (WorshipSong)typeof(FormWorshipSongs).GetMethod("Selected", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(songs, null)!;
+        Assert.Equal("How Great Thou Art", grid.Rows[0].Cells[0].Value);
+        Assert.Equal("How Great Thou Art", chosen.Title);
+        songs.Close();
+    }
 }
