@@ -560,4 +560,40 @@ public class ChildrenTests
             Security.UserContext.Clear();
         }
     }
+
+    [Fact]
+    public void A_new_pickup_saved_for_a_child_is_on_that_childs_pickup_list()
+    {
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        // The children and pickup tables are made once per database object, so this scratch
+        // database needs them made again, and the next database after it too.
+        void TablesNotReady()
+        {
+            foreach (string ready in new[] { "_childrenTableReady", "_authorizedPickupTableReady" })
+                typeof(PrineZoDatabase).GetField(ready, flags)!.SetValue(PrineZoDatabase.Instance, false);
+        }
+        TablesNotReady();
+        using var scope = ScratchDatabase("prinezo_children_new_pickup");
+        using var leave = new System.ComponentModel.Component();
+        leave.Disposed += (_, _) => TablesNotReady();
+        ChurchDatabaseBootstrap.ApplyStartupSchema();
+        var db = PrineZoDatabase.Instance;
+        int childId = db.AddChild(new PrineZoDatabase.Child { ChildFirstName = "Ada", ChildLastName = "Brooks", CreationDate = DateTime.Now });
+        Assert.True(childId > 0);
+        using var pickups = new PrineZo.Forms.FormAuthorizedPickups("Ada", "Brooks", "4711", childId);
+        pickups.Show();
+        T Field<T>(string name) => (T)typeof(PrineZo.Forms.FormAuthorizedPickups).GetField(name, flags)!.GetValue(pickups)!;
+        Field<TextBox>("TextBoxAuthorizedPickupFirstName").Text = "Dana";
+        Field<TextBox>("TextBoxAuthorizedPickupLastName").Text = "Brooks";
+        Field<TextBox>("TextBoxAuthorizedPickupPhone").Text = "(555) 555-0142";
+        Field<TextBox>("TextBoxAuthorizedPickupEmail").Text = "dana.brooks@example.org";
+        Field<PictureBox>("PictureBoxAuthorizedPickup").Image = new System.Drawing.Bitmap(16, 16);
+
+        // The "added" notice is answered as a user would, by closing it.
+        using var answer = AnswerNotices();
+        typeof(PrineZo.Forms.FormAuthorizedPickups).GetMethod("ButtonSaveUpdateAuthorizedPickup_Click", flags)!.Invoke(pickups, new object?[] { null, EventArgs.Empty });
+        Assert.True(pickups.SelectedAuthorizedPickupId > 0);
+        Assert.Equal(pickups.SelectedAuthorizedPickupId.ToString(), db.ReturnChildById(childId, false).AuthorizedPickupIds);
+        pickups.Close();
+    }
 }
