@@ -586,6 +586,24 @@ public class MoneyTests
         Assert.True(textEnd < box.Width - button, "the date needs " + textEnd + " px; the box leaves " + (box.Width - button));
         Assert.True(box.Right <= access.Left);
     }
+
+    [Fact]
+    public void Budget_fiscal_year_choice_not_yet_saved_survives_the_refresh_tick()
+    {
+        using (MariaScratch.Use("r5_money_budget_year"))
+        {
+            ExpensesDatabase.Instance.EnsureSchema();
+            using var workspace = new PrineZo.Forms.BudgetWorkspace();
+            workspace.RefreshBudget(silent: true);
+            var fiscal = (PrineZo.UI.RockToggle)typeof(PrineZo.Forms.BudgetWorkspace).GetField("ToggleFiscal", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(workspace)!;
+            Assert.False(fiscal.Checked);
+
+            // The treasurer turns on the fiscal year; the timer refreshes before Save is clicked.
+            fiscal.Checked = true;
+            workspace.RefreshBudget(silent: true);
+            Assert.True(fiscal.Checked);
+        }
+    }
 }
 
 // A scratch MariaDB database on this machine (root over the local socket), made empty for one test,
