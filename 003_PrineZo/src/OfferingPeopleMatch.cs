@@ -259,7 +259,8 @@ public static class OfferingPeopleMatch
             return false;
 
         // Given name first and family name last, or the reverse.
-        bool lastFirst = GivenEquals(scannedTokens[0], first, preferred) && LastAtEnd(normalized, last);
+        bool lastFirst = GivenEquals(scannedTokens[0], first, preferred)
+            && (LastAtEnd(normalized, last) || LastAtEnd(WithoutSuffix(normalized), last));
         bool lastKept = GivenEquals(scannedTokens[scannedTokens.Length - 1], first, preferred) && LastAtStart(normalized, last);
         return lastFirst || lastKept;
     }
@@ -322,6 +323,16 @@ public static class OfferingPeopleMatch
             significant.RemoveAt(significant.Count - 1);
 
         return significant.ToArray();
+    }
+
+    // Drops trailing generation suffixes from a normalized name, keeping at least two words.
+    static string WithoutSuffix(string normalized)
+    {
+        string[] tokens = normalized.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        int end = tokens.Length;
+        while (end > 2 && IsGenerationSuffix(tokens[end - 1]))
+            end--;
+        return string.Join(' ', tokens, 0, end);
     }
 
     static bool IsGenerationSuffix(string token)
