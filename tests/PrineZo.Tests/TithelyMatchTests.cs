@@ -61,4 +61,18 @@ public class TithelyMatchTests
             Assert.Equal(new[] { "Refunded", "Recorded" }, gifts.OrderBy(gift => gift.TithelyTransactionId).Select(gift => gift.GiftStatus));
         }
     }
+
+    [Fact]
+    public void Charge_amount_written_with_a_decimal_point_is_read_in_dollars()
+    {
+        var charges = TithelyChargeParser.ParseList("{\"data\":[{\"charge_id\":\"ch_9\",\"amount\":50.00,\"currency\":\"USD\"},{\"charge_id\":\"ch_10\",\"amount\":2700,\"currency\":\"USD\"}]}", out string error);
+        Assert.Equal("", error);
+        Assert.Equal(new decimal?[] { 50m, 27m }, charges.Select(charge => charge.Amount));
+    }
+
+    [Fact]
+    public void Donor_name_ending_in_a_generation_suffix_matches_the_person_stored_without_it()
+    {
+        Assert.Equal(1, TithelyPeopleMatch.Match("", "", "Ann Lee Jr", People));
+    }
 }
