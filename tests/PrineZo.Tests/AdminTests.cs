@@ -417,4 +417,39 @@ public class AdminTests
         Assert.Contains("amyhelper", mail.Body);
         Assert.Contains("3 days", mail.Body);
     }
+
+    [Fact]
+    public void Backup_cleanup_for_one_church_leaves_the_backups_of_a_church_whose_name_starts_with_it()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "admin-retention-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        try
+        {
+            var now = new System.DateTime(2026, 10, 11, 2, 0, 0);
+            string grace = Path.Combine(folder, BackupNames.FileName("Grace", now));
+            string hill = Path.Combine(folder, BackupNames.FileName("Grace-Hill", now.AddDays(-1)));
+            foreach (string file in new[] { grace, hill })
+                File.WriteAllText(file, "x");
+            File.SetLastWriteTime(grace, now);
+            File.SetLastWriteTime(hill, now.AddDays(-1));
+
+            DatabaseBackupService.ApplyRetention(folder, "Grace", 1, 0, 0, null);
+
+            Assert.True(File.Exists(grace));
+            Assert.True(File.Exists(hill));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
+    public async Task Ai_writing_accepts_an_answer_that_keeps_a_tag_the_instruction_also_names()
+    {
+        var request = new AiWritingRequest { Instruction = "Make it warmer and keep {FirstName}", CurrentText = "Hi {FirstName}, see you Sunday." };
+        var outcome = await AiWritingHelp.CompleteAsync(request, (_, _) => Task.FromResult(AskLorleVelResult.Answer("Hi {FirstName}, we would love to see you Sunday!")), true, true);
+        Assert.True(outcome.Ok);
+        Assert.Equal("Hi {FirstName}, we would love to see you Sunday!", outcome.Text);
+    }
 }
