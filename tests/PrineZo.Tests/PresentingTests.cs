@@ -534,4 +534,38 @@ public class PresentingTests
         Assert.True(LorleVel.HostedDb.PresentationPcSoftware.IsAutomaticFolder("  "));
         Assert.False(LorleVel.HostedDb.PresentationPcSoftware.IsAutomaticFolder("D:\\Sunday"));
     }
+
+    [Fact]
+    public void Week_plan_updates_the_deacons_meeting_slide_for_the_coming_meeting_when_the_last_one_is_past()
+    {
+        var sunday = new DateTime(2026, 10, 18);
+        var plan = AnnouncementWeekPlan.Build(new AnnouncementWeekInput
+        {
+            Sunday = sunday,
+            Events = new[]
+            {
+                new UpcomingEventSlide { Key = "past", Title = "Deacons Meeting", When = sunday.AddDays(-7).AddHours(18) },
+                new UpcomingEventSlide { Key = "next", Title = "Deacons Meeting", When = sunday.AddDays(7).AddHours(18) },
+            }
+        });
+        AnnouncementPlannedSlide meeting = plan.Single(slide => slide.Kind == AnnouncementSlideKind.DeaconsMeeting);
+        Assert.False(meeting.Hidden);
+    }
+
+    [Fact]
+    public void New_slide_background_keeps_the_slide_words_on_the_page_that_is_saved()
+    {
+        using var session = AnnouncementDeckSession.Sample();
+        byte[] picture;
+        using (var bitmap = new System.Drawing.Bitmap(64, 36))
+        {
+            using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+                graphics.Clear(System.Drawing.Color.SeaGreen);
+            picture = AnnouncementDeckPictures.Png(bitmap);
+        }
+
+        session.SetBackground(picture);
+
+        Assert.NotEqual(AnnouncementDeckPictures.Cover(picture, AnnouncementDeckRenderer.PageWidth, AnnouncementDeckRenderer.PageHeight), session.CurrentPage);
+    }
 }
