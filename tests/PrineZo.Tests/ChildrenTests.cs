@@ -596,4 +596,12 @@ public class ChildrenTests
         Assert.Equal(pickups.SelectedAuthorizedPickupId.ToString(), db.ReturnChildById(childId, false).AuthorizedPickupIds);
         pickups.Close();
     }
+
+    [Fact]
+    public void Benevolence_history_shows_the_request_notes_that_the_submitted_step_also_carries()
+    {
+        var submitted = new BenevolenceHistoryEvent { EventType = BenevolenceEvent.Submitted, OccurredAt = new System.DateTime(2026, 10, 5), ActorName = "Dana", Amount = 120m, Note = "Rent is due Friday." };
+        string history = BenevolenceRules.FormatHistory(new[] { submitted }, "Rent is due Friday.");
+        Assert.Contains("Rent is due Friday.", history);
+    }
 }
