@@ -645,4 +645,14 @@ public class WorshipTests : IDisposable
         Assert.Equal("How Great Thou Art", chosen.Title);
         songs.Close();
     }
+
+    [Fact]
+    public void Scripture_library_counts_the_last_chapter_of_proverbs_and_the_real_verses_of_the_prophets()
+    {
+        Assert.Equal(31, ScriptureLibrary.Chapters("Proverbs"));
+        Assert.Equal(31, ScriptureLibrary.Verses("Proverbs", 31));
+        Assert.Equal(42, ScriptureLibrary.Verses("2 Chronicles", 6));
+        Assert.Equal(13, ScriptureLibrary.Verses("Isaiah", 6));
+        Assert.Equal(64, ScriptureLibrary.Verses("Jeremiah", 51));
+    }
 }
