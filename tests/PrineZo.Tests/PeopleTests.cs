@@ -641,4 +641,13 @@ public class PeopleTests
         }
         finally { DropDatabase(connection); }
     }
+
+    [Fact]
+    public void Canvass_lookup_of_a_us_street_and_city_asks_the_census_first()
+    {
+        CanvassLookupStep first = CanvassAddress.Plan("12 Oak St, Springfield", "US").First();
+        Assert.True(first.Census);
+        Assert.True(CanvassAddress.Plan("12 Oak St, Springfield, Illinois", "US").First().Census);
+        Assert.False(CanvassAddress.Plan("1 High St, London, SW1A 2AA, United Kingdom", "US").First().Census);
+    }
 }
