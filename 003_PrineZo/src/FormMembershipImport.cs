@@ -409,10 +409,13 @@ namespace PrineZo
                 return;
             }
             // Headers are keyed without regard to case. When two columns share a heading, the
-            // later row's field wins.
+            // later row's field wins. A column with no choice yet is left out, so it is not stored
+            // as skipped.
             Dictionary<string, MembershipField> map = new Dictionary<string, MembershipField>(StringComparer.OrdinalIgnoreCase);
-            foreach ((string header, MembershipField field) in ReadMapping())
-                map[header] = field;
+            List<(string Header, MembershipField Field)> read = ReadMapping();
+            for (int i = 0; i < read.Count; i++)
+                if (!string.IsNullOrWhiteSpace(Convert.ToString(GridMap.Rows[i].Cells["Field"].Value)))
+                    map[read[i].Header] = read[i].Field;
 
             try
             {
@@ -966,10 +969,10 @@ namespace PrineZo
             foreach (DataGridViewRow row in GridMap.Rows)
             {
                 string header = Convert.ToString(row.Cells["CsvColumn"].Value) ?? string.Empty;
-                // An empty Field cell is read as "Skip this column" before the caption is parsed
-                // for this type.
-                string caption = Convert.ToString(row.Cells["Field"].Value) ?? "Skip this column";
-                result.Add((header, ImportCatalog.ParseCaption(_kind, caption)));
+                // An empty Field cell has no choice yet; it is passed on as null, which the store
+                // keeps as unset rather than as "Skip this column".
+                string caption = Convert.ToString(row.Cells["Field"].Value);
+                result.Add((header, string.IsNullOrWhiteSpace(caption) ? null : ImportCatalog.ParseCaption(_kind, caption)));
             }
             return result;
         }
