@@ -216,15 +216,18 @@ internal static class LorleVelAppIcon
     private static Icon IconFor(int pixels)
     {
         var size = Nearest(pixels);
-        if (Icons.TryGetValue(size, out var existing))
+        lock (Icons)
         {
-            return existing;
-        }
+            if (Icons.TryGetValue(size, out var existing))
+            {
+                return existing;
+            }
 
-        using var source = new MemoryStream(IconBytes!, writable: false);
-        var icon = new Icon(source, size, size);
-        Icons[size] = icon;
-        return icon;
+            using var source = new MemoryStream(IconBytes!, writable: false);
+            var icon = new Icon(source, size, size);
+            Icons[size] = icon;
+            return icon;
+        }
     }
 
     private static int Scale(int pixelsAt96Dpi, int dpi)
