@@ -604,6 +604,16 @@ public class MoneyTests
             Assert.True(fiscal.Checked);
         }
     }
+
+    [Fact]
+    public void Grok_amount_reply_reads_a_thousand_dollar_figure_written_without_commas_whole()
+    {
+        // Commentary around the figure, as the model sometimes answers.
+        Assert.True(GrokVisionAmountOcr.TryParseAmountReply("I read $1250.00 on the courtesy line.", out decimal signed));
+        Assert.Equal(1250.00m, signed);
+        Assert.True(GrokVisionAmountOcr.TryParseAmountReply("The check is for 1,500 dollars.", out decimal counted));
+        Assert.Equal(1500m, counted);
+    }
 }
 
 // A scratch MariaDB database on this machine (root over the local socket), made empty for one test,
