@@ -650,4 +650,38 @@ public class PeopleTests
         Assert.True(CanvassAddress.Plan("12 Oak St, Springfield, Illinois", "US").First().Census);
         Assert.False(CanvassAddress.Plan("1 High St, London, SW1A 2AA, United Kingdom", "US").First().Census);
     }
+
+    [Fact]
+    public void Typing_in_the_household_box_without_choosing_one_keeps_the_person_in_their_household_on_save()
+    {
+        string connection = FreshDatabase("prinezo_test_people_household_typed");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family
+                {
+                    FamilyName = "Ashgrove", Address = "5 Mill Rd", City = "Springfield", State = "IL", Zip = "62704",
+                }, out _);
+                int tamsin = PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person
+                {
+                    FamilyId = familyId, FirstName = "Tamsin", LastName = "Ashgrove", Gender = "Female", CellPhone = "", Email = "", Comments = "",
+                }, out List<PeopleDatabase.Person> _, forceNew: true);
+
+                using var people = new PrineZo.Forms.FormPeople();
+                people.Show();
+                var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                typeof(PrineZo.Forms.FormPeople).GetMethod("LoadPerson", flags)!.Invoke(people, new object[] { tamsin });
+                // A few letters typed into the household box, then no household chosen from the list.
+                var pick = (ComboBox)typeof(PrineZo.Forms.FormPeople).GetField("_householdPick", flags)!.GetValue(people)!;
+                pick.Text = "Qx";
+                typeof(PrineZo.Forms.FormPeople).GetMethod("HouseholdPick_TextUpdate", flags)!.Invoke(people, new object[] { pick, EventArgs.Empty });
+                typeof(PrineZo.Forms.FormPeople).GetMethod("SaveSelectedPersonChangesToDatabase", flags)!.Invoke(people, new object[] { null! });
+
+                Assert.Equal(familyId, PeopleDatabase.Instance.GetPersonById(tamsin, false).FamilyId);
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
 }
