@@ -452,4 +452,37 @@ public class AdminTests
         Assert.True(outcome.Ok);
         Assert.Equal("Hi {FirstName}, we would love to see you Sunday!", outcome.Text);
     }
+
+    [Fact]
+    public void Role_ticked_admin_then_unticked_before_saving_gets_its_own_screen_levels_back()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_role_admin_untick");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                var roles = new RolesDatabase();
+                int roleId = roles.CreateRole("Ushers", "", false);
+                Assert.True(roleId > 0);
+                Assert.True(roles.SaveScreenAccess(roleId, Security.ScreenAccessMap.All(Security.ScreenAccessLevel.View)));
+
+                using var form = new PrineZo.Forms.FormRoleManager();
+                form.Show();
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                var type = typeof(PrineZo.Forms.FormRoleManager);
+                var grid = (System.Windows.Forms.DataGridView)type.GetField("dgvRoles", flags)!.GetValue(form)!;
+                grid.CurrentCell = grid.Rows.Cast<System.Windows.Forms.DataGridViewRow>()
+                    .Single(row => System.Convert.ToInt32(row.Cells["RoleId"].Value) == roleId).Cells["Name"];
+                type.GetMethod("BtnEditRole_Click", flags)!.Invoke(form, new object[] { form, System.EventArgs.Empty });
+                var admin = (System.Windows.Forms.CheckBox)type.GetField("chkIsAdmin", flags)!.GetValue(form)!;
+                admin.Checked = true;
+                admin.Checked = false;
+
+                var levels = (Dictionary<string, Security.ScreenAccessLevel>)type.GetMethod("CurrentScreenLevels", flags)!.Invoke(form, null)!;
+                Assert.All(levels.Values, level => Assert.Equal(Security.ScreenAccessLevel.View, level));
+            }
+        }
+        finally { LocalScratchDatabase.DropDatabase(connection); }
+    }
 }
