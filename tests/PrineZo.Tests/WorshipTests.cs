@@ -655,4 +655,16 @@ public class WorshipTests : IDisposable
         Assert.Equal(13, ScriptureLibrary.Verses("Isaiah", 6));
         Assert.Equal(64, ScriptureLibrary.Verses("Jeremiah", 51));
     }
+
+    // ---- Lyric follow: the last sung slide of a set, with a skipped card after it ----
+
+    [Fact]
+    public void Lyric_follow_completes_on_the_last_sung_slide_when_only_skipped_cards_follow()
+    {
+        var slides = new[] { "Amazing grace how sweet the sound\nThat saved a wretch like me", "I once was lost but now am found" };
+        var skip = new[] { false, true };
+        LyricReading read = LyricFollow.Read(slides, skip, 0, "that saved a wretch like me", 1);
+        Assert.True(read.Complete);
+        Assert.Equal(0, read.Slide);
+    }
 }
