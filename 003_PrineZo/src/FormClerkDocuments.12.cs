@@ -286,10 +286,14 @@ namespace PrineZo
                 _rollPeople.Clear();
                 _rollPeople.AddRange(merged);
                 // The whole roll is rewritten from the merged list, so the stored entries match
-                // what is on screen.
-                ClerkDocumentsDatabase.Instance.ReplaceRollEntries(_editingMeetingId, _rollPeople);
+                // what is on screen; a failed save is reported after the roll refresh.
+                bool saved = ClerkDocumentsDatabase.Instance.ReplaceRollEntries(_editingMeetingId, _rollPeople);
                 FillWaitingPages();
                 ShowRollList();
+                if (!saved)
+                {
+                    LabelRollSummary.Text = Strings.Get("ClerkDoc_DatabaseUnavailable");
+                }
             }
         }
 
