@@ -604,4 +604,39 @@ public class ChildrenTests
         string history = BenevolenceRules.FormatHistory(new[] { submitted }, "Rent is due Friday.");
         Assert.Contains("Rent is due Friday.", history);
     }
+
+    [Fact]
+    public void A_child_picked_by_name_keeps_the_allergies_and_medical_notes_stored_for_them_when_saved()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_child_record_pick");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                // The children table is made once a process; this fresh database needs it made again.
+                typeof(PrineZoDatabase).GetField("_childrenTableReady", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(PrineZoDatabase.Instance, false);
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Pickedchild" }, out _);
+                int ada = PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person { FamilyId = familyId, FirstName = "Ada", LastName = "Pickedchild", FamilyRole = "Child", BirthDate = new DateTime(2018, 3, 7) }, out _, forceNew: true);
+                Assert.True(PrineZoDatabase.Instance.SaveChildDetail(new ChildDetail { PersonId = ada, Allergies = "peanuts", Medical = "inhaler", GradeOrClass = "2", Room = "Room 2" }));
+
+                using var record = new FormChildRecord(0, 0, 0);
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                var names = (PrineZo.CustomControls.PersonNameContactControl)typeof(FormChildRecord).GetField("_childNames", flags)!.GetValue(record)!;
+                // Staff pick Ada from the name matches, as a click in the match list does.
+                typeof(PrineZo.CustomControls.PersonNameContactControl).GetMethod("ApplyChosenPerson", flags)!.Invoke(names, new object[] { PeopleDatabase.Instance.GetPersonById(ada, true) });
+                typeof(FormChildRecord).GetMethod("ApplyChosenChild", flags)!.Invoke(record, null);
+                typeof(FormChildRecord).GetMethod("SaveRecord", flags)!.Invoke(record, null);
+                Assert.Equal(DialogResult.OK, record.DialogResult);
+
+                ChildDetail stored = PrineZoDatabase.Instance.LoadChildDetail(ada);
+                Assert.Equal("peanuts", stored.Allergies);
+                Assert.Equal("inhaler", stored.Medical);
+            }
+        }
+        finally
+        {
+            LocalScratchDatabase.DropDatabase(connection);
+        }
+    }
 }
