@@ -397,6 +397,23 @@ public class StartCoreTests : IClassFixture<StartCoreChurch>
         Assert.NotNull(UserPasswordRules.Rejection(false, false, "x", 0));
         Assert.Equal("Long-Enough-2026!", UserPasswordRules.PasswordToStore(false, false, "Long-Enough-2026!"));
     }
+
+    [Fact]
+    public void Retry_on_the_reconnect_prompt_while_the_database_is_still_down_is_not_taken_as_reconnected()
+    {
+        // Nothing answers on port 9 of this machine, so the church database stays down.
+        using var prompt = new FormDatabaseReconnect("Server=127.0.0.1;Port=9;User ID=prinezo;Password=none;Database=lorlevel_down;Connection Timeout=2");
+        var close = new System.Windows.Forms.Timer { Interval = 3000 };
+        close.Tick += (_, _) => { close.Stop(); prompt.Close(); };
+        prompt.Shown += (_, _) =>
+        {
+            ((System.Windows.Forms.IButtonControl)prompt.AcceptButton).PerformClick();
+            close.Start();
+        };
+        System.Windows.Forms.DialogResult result = prompt.ShowDialog();
+        close.Dispose();
+        Assert.Equal(System.Windows.Forms.DialogResult.Cancel, result);
+    }
 }
 
 // A church database of its own on this machine's MariaDB, made empty and started the way the
