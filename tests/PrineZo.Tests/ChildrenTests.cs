@@ -639,4 +639,20 @@ public class ChildrenTests
             LocalScratchDatabase.DropDatabase(connection);
         }
     }
+
+    [Fact]
+    public void Check_in_keeps_words_that_hold_the_letters_tab_in_allergies_and_medical_notes()
+    {
+        using var checkIn = new FormChildCheckIn();
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        TextBox Box(string name) => (TextBox)typeof(FormChildCheckIn).GetField(name, flags)!.GetValue(checkIn)!;
+        TextBox allergies = Box("TextBoxChildAllergies");
+        allergies.Text = "Vegetable oil";
+        Assert.Equal("Vegetable oil", allergies.Text);
+        // Typed one letter at a time, the note passes through "Tab" on its way.
+        TextBox medical = Box("TextBoxChildMedical");
+        foreach (char letter in "Tablets at noon")
+            medical.Text += letter;
+        Assert.Equal("Tablets at noon", medical.Text);
+    }
 }
