@@ -97,6 +97,22 @@ namespace PrineZo
         // loaded) can be told from letters typed one at a time.
         private readonly Dictionary<TextBox, int> _textLengths = new Dictionary<TextBox, int>();
 
+        // Removes the word "tab" from spoken input, when it stands as a whole word, in any case,
+        // and says whether it was there. A single typed letter never counts, so typing a name such
+        // as "Tabitha" is not cut at "Tab". lengths holds the box's text length after its last change.
+        internal static bool RemoveSpokenTab(TextBox box, Dictionary<TextBox, int> lengths)
+        {
+            lengths.TryGetValue(box, out int lengthBefore);
+            lengths[box] = box.Text.Length;
+
+            if (box.Text.Length - lengthBefore <= 1
+                || !System.Text.RegularExpressions.Regex.IsMatch(box.Text, @"\btab\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                return false;
+
+            box.Text = System.Text.RegularExpressions.Regex.Replace(box.Text, @"\btab\b", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Trim();
+            return true;
+        }
+
         private void TextBox_TextChanged(object? sender, EventArgs e)
         {
             if (sender == null || IsFormClosing)
@@ -105,19 +121,10 @@ namespace PrineZo
             if (sender is not TextBox eventHandlerTextBox)
                 return;
 
-            _textLengths.TryGetValue(eventHandlerTextBox, out int lengthBefore);
-            _textLengths[eventHandlerTextBox] = eventHandlerTextBox.Text.Length;
-
-            // Spoken input can include the word "tab". It is removed when it stands as a whole
-            // word, in any case, and focus moves on as if Tab had been pressed. A single typed
-            // letter never counts, so typing a name such as "Tabitha" is not cut at "Tab".
-            if (eventHandlerTextBox.Text.Length - lengthBefore > 1
-                && System.Text.RegularExpressions.Regex.IsMatch(eventHandlerTextBox.Text, @"\btab\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
-            {
-                eventHandlerTextBox.Text = System.Text.RegularExpressions.Regex.Replace(eventHandlerTextBox.Text, @"\btab\b", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Trim();
-
+            // Spoken input can include the word "tab". It is removed, and focus moves on as if Tab
+            // had been pressed.
+            if (RemoveSpokenTab(eventHandlerTextBox, _textLengths))
                 MoveToNext();
-            }
         }
 
         private async void TextBox_Leave(object? sender, EventArgs e)

@@ -550,20 +550,10 @@ namespace PrineZo.Forms
 			if (sender == null || IsFormClosing)
 				return;
 
-			if (sender is TextBox box)
-			{
-				_textLengths.TryGetValue(box, out int lengthBefore);
-				_textLengths[box] = box.Text.Length;
-
-				// The word "tab" dictated into a box, in any case, is removed and acts like the Next
-				// button. A single typed letter never counts, so a name such as "Tabitha" is not cut.
-				if (box.Text.Length - lengthBefore > 1
-					&& System.Text.RegularExpressions.Regex.IsMatch(box.Text, @"\btab\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
-				{
-					box.Text = System.Text.RegularExpressions.Regex.Replace(box.Text, @"\btab\b", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Trim();
-					MoveToNext();
-				}
-			}
+			// The word "tab" dictated into a box, in any case, is removed and acts like the Next
+			// button (the same rule as Child Check-in's).
+			if (sender is TextBox box && FormChildCheckIn.RemoveSpokenTab(box, _textLengths))
+				MoveToNext();
 
 			// Adding / editing another person only gets real once a name is in both boxes. Show
 			// Save/Update then, not only on the way back out of the boxes.
