@@ -220,10 +220,9 @@ namespace PrineZo
             {
                 // Both tables have level_id, created_at and updated_at columns, and ma.* and al.*
                 // keep both copies. Reading by name gives the same column to the auth and the
-                // level, so the two CreatedAt and UpdatedAt pairs below may not come from their
-                // own table.
+                // level, so the level's timestamps are also selected under their own aliases.
                 string query = @"
-                    SELECT ma.*, al.*
+                    SELECT ma.*, al.*, al.created_at AS level_created_at, al.updated_at AS level_updated_at
                     FROM member_authorization ma
                     INNER JOIN authorization_levels al ON ma.level_id = al.level_id
                     WHERE ma.person_id = @personId
@@ -255,8 +254,8 @@ namespace PrineZo
                                 LevelId = reader.GetInt32("level_id"),
                                 LevelName = reader.GetString("level_name"),
                                 LevelDescription = reader.IsDBNull(reader.GetOrdinal("level_description")) ? null : reader.GetString("level_description"),
-                                CreatedAt = reader.GetDateTime("created_at"),
-                                UpdatedAt = reader.IsDBNull(reader.GetOrdinal("updated_at")) ? null : reader.GetDateTime("updated_at")
+                                CreatedAt = reader.GetDateTime("level_created_at"),
+                                UpdatedAt = reader.IsDBNull(reader.GetOrdinal("level_updated_at")) ? null : reader.GetDateTime("level_updated_at")
                             };
 
                             authorizations.Add((level, auth));
