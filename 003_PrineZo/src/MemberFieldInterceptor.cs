@@ -42,10 +42,15 @@ namespace PrineZo
         private static void Prepare(MySqlCommand __instance)
         {
             // Nested calls made while rewriting or decrypting set SuppressRewrite so they run
-            // unchanged. Stored procedures and other non-text commands are left alone.
+            // unchanged. Stored procedures and other non-text commands are left alone. Neither
+            // keeps the keys and filters of an earlier command.
             if (MemberFieldSession.SuppressRewrite.Value || __instance.Connection == null ||
                 __instance.CommandType != CommandType.Text)
+            {
+                MemberFieldSession.Keys.Value = null;
+                MemberFieldSession.Filters.Value = null;
                 return;
+            }
 
             // Session state is cleared so keys and filters from an earlier protected command
             // cannot act on this connection's reader.
@@ -81,8 +86,9 @@ namespace PrineZo
                 return;
             }
 
-            MemberFieldSession.Keys.Value = keys;
+            // Set after the schema read, whose own suppressed query clears the session state.
             var schema = MemberFieldSchemaCache.Get(__instance.Connection);
+            MemberFieldSession.Keys.Value = keys;
             var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             foreach (MySqlParameter parameter in __instance.Parameters)
                 values[parameter.ParameterName] = parameter.Value;
