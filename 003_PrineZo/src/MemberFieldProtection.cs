@@ -177,7 +177,8 @@ public static class MemberFieldProtection
             {
                 using var update = new MySqlCommand(
                     "UPDATE " + table + " SET " + column + " = @cipher" +
-                    BlindSet(change) + " WHERE " + column + " = @old", connection);
+                    BlindSet(change) + " WHERE " + column + " = @old AND BINARY CONVERT(" +
+                    column + " USING utf8mb4) = BINARY CONVERT(@old USING utf8mb4)", connection);
                 update.Parameters.AddWithValue("@cipher",
                     MemberFieldCipher.Encrypt(value, keys));
                 update.Parameters.AddWithValue("@old", value);
