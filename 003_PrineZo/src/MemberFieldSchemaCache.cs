@@ -9,10 +9,12 @@ namespace PrineZo;
 public static class MemberFieldSchemaCache
 {
     /// <summary>
-    /// A plain Dictionary with no lock; concurrent Get calls for a new database can race on it.
+    /// A plain Dictionary; every read and write of it is taken under Gate.
     /// </summary>
     private static readonly Dictionary<string, MemoryMemberSchema> Cache
         = new(StringComparer.OrdinalIgnoreCase);
+
+    private static readonly object Gate = new();
 
     public static IMemberSchema Get(MySqlConnection connection)
     {
@@ -21,7 +23,10 @@ public static class MemberFieldSchemaCache
         // database, not of the connection.
         var key = connection.Database ?? string.Empty;
         // A null database name maps to the empty-string key, shared by all such connections.
-        if (Cache.TryGetValue(key, out var cached)) return cached;
+        lock (Gate)
+        {
+            if (Cache.TryGetValue(key, out var cached)) return cached;
+        }
 
         // The previous value is saved and restored in finally, so a caller that already suppressed
         // rewriting keeps that after the call.
@@ -46,12 +51,15 @@ public static class MemberFieldSchemaCache
             // Cached only after the whole read succeeds; an exception leaves nothing cached, so
             // the next call retries.
             var schema = new MemoryMemberSchema(columns);
-            Cache[key] = schema;
+            lock (Gate) Cache[key] = schema;
             return schema;
         }
         finally { MemberFieldSession.SuppressRewrite.Value = saved; }
     }
 
     /// <summary>Call after anything that changes the schema (an upgrade).</summary>
-    public static void Forget(string? database) => Cache.Remove(database ?? string.Empty);
+    public static void Forget(string? database)
+    {
+        lock (Gate) Cache.Remove(database ?? string.Empty);
+    }
 }
