@@ -60,7 +60,17 @@ namespace PrineZo
                 milestone.Notes, location);
             // The public calendar is not touched when the church event fails to save, so the
             // website never lists an event this program lacks.
-            if (eventId <= 0) return new Result { RoomChecked = room };
+            if (eventId <= 0)
+            {
+                if (room)
+                {
+                    milestone.ReservationId = reservationId;
+                    MilestonesDatabase.Instance.SetCalendarLinks(milestone.Id,
+                        milestone.CalendarEventId, reservationId,
+                        milestone.PublicGoogleEventId ?? string.Empty);
+                }
+                return new Result { RoomChecked = room };
+            }
 
             bool publish = MilestoneCalendarPlan.PublishesToPublicWebsite(milestone.PublishToPublicCalendar);
             string publicId = milestone.PublicGoogleEventId ?? string.Empty;

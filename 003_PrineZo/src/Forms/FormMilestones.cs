@@ -1153,10 +1153,6 @@ public class FormMilestones : Form
             var location = MilestoneCatalog.LocationText(current.OffCampus, current.OffCampusPlace, current.FacilityName, current.RoomName);
             var title = MilestoneCatalog.EventTitle(typeName, current.Names);
             var result = await MilestoneCalendarWriter.Write(current, title, location, Describe(current));
-            if (!result.Saved)
-            {
-                return;
-            }
 
             // After the write, the calendar, reservation and public event ids are copied from
             // current into the editor fields when the editor still shows that record. This lets the
@@ -1166,6 +1162,11 @@ public class FormMilestones : Form
                 _calendarEventId = current.CalendarEventId;
                 _reservationId = current.ReservationId;
                 _publicEventId = current.PublicGoogleEventId ?? string.Empty;
+            }
+
+            if (!result.Saved)
+            {
+                return;
             }
 
             var summary = Strings.Get(result.Updated ? "Milestones_CalendarUpdated" : "Milestones_CalendarSaved");
