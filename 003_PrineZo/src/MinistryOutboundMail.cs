@@ -874,7 +874,7 @@ namespace PrineZo
                 {
                     return last;
                 }
-                if (last.Accepted)
+                if (Went(last))
                 {
                     sentCount++;
                 }
