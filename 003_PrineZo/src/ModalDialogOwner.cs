@@ -68,7 +68,7 @@ namespace PrineZo
         }
 
         public static bool IsUsable(ModalWindowState state) =>
-            state.Alive && state.Visible && state.Modal && state.Enabled;
+            state.Alive && state.Visible && state.Enabled;
 
         private static ModalWindowState StateOf(Form? form)
         {
