@@ -460,6 +460,10 @@ namespace PrineZo
         public static void EnsureSetupChoice(System.Windows.Forms.IWin32Window owner)
         {
             if (HasUserChoice) return;   // already chosen - never ask; the word is applied by ApplySaved
+            // Without an account settings file the choice is kept for the machine, so a word this
+            // dialog saved in the data folder also counts as already chosen; the installer's copy
+            // beside the program does not.
+            if (!StorePerUser(UserSettingsFileExists()) && File.Exists(PrineZoDataFolder.NewestExisting(MachineFileName))) return;
 
             // The dialog opens with the machine's language, or English, already selected.
             using var dlg = new FormSetupLanguage(EffectiveCode(null, ReadMachine()));
