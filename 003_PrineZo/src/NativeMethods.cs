@@ -13,7 +13,7 @@ namespace PrineZo
 
         /// DWM_NCRP_DISABLED turns off non-client rendering, which drops the
         /// pop-up's shadow.
-        private const int DWM_NCRP_DISABLED = 2;
+        private const int DWM_NCRP_DISABLED = 1;
 
         [DllImport("uxtheme.dll", CharSet = CharSet.Unicode)]
         public static extern int SetWindowTheme(nint hWnd, string subApp, string subId);
