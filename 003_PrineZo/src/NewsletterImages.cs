@@ -70,6 +70,8 @@ public static class NewsletterImages
 			using (var graphics = Graphics.FromImage(output))
 			{
 				graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+				// JPEG has no transparency, so transparent areas are laid on white.
+				graphics.Clear(Color.White);
 				graphics.DrawImage(source, 0, 0, outWidth, outHeight);
 			}
 
