@@ -33,12 +33,15 @@ public static class NewsletterStore
     public static NewsletterTemplate Save(string? filePath, NewsletterTemplate template)
     {
         ArgumentNullException.ThrowIfNull(template);
-        // An unreadable file is treated as empty, so saving then overwrites every other stored
-        // template.
-        FileModel model = ReadFile(filePath) ?? new FileModel();
+        // A missing file is treated as empty; a file that exists but cannot be read stops the
+        // save, so the other stored templates are kept.
+        FileModel? existing = ReadFile(filePath);
+        if (existing == null && !string.IsNullOrWhiteSpace(filePath) && File.Exists(filePath))
+            throw new IOException("The newsletter templates file could not be read.");
+        FileModel model = existing ?? new FileModel();
         SavedTemplate? current = Find(model, template.Key);
-        // Version continues from the stored one, e.g. stored 3 makes 4; a missing or unreadable
-        // file restarts at 1.
+        // Version continues from the stored one, e.g. stored 3 makes 4; a missing file
+        // restarts at 1.
         int version = current == null ? 1 : current.Version + 1;
 
         SavedTemplate replacement = ToSaved(template, version);
