@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using NAudio.Wave;
 using NAudio.Lame;
+using NAudio.Utils;
 
 namespace PrineZo
 {
@@ -106,7 +107,7 @@ namespace PrineZo
             // Create an in-memory WAV stream containing the silence
             WaveFormat format = new WaveFormat(sampleRate, bytesPerSample * 8, channels);
             MemoryStream wavOut = new MemoryStream();
-            using (WaveFileWriter writer = new WaveFileWriter(wavOut, format))
+            using (WaveFileWriter writer = new WaveFileWriter(new IgnoreDisposeStream(wavOut), format))
             {
                 writer.Write(silencePcm, 0, silencePcm.Length);
                 writer.Flush();
