@@ -99,7 +99,7 @@ public static class NurseryEmailSchedule
             // Messages with no usable body are skipped even when their subject matches, so an
             // empty newer reply cannot hide an older schedule.
             if (message is null || !MatchesMonth(message.Subject, deckDate, message.Received)
-                || string.IsNullOrWhiteSpace(message.Body))
+                || string.IsNullOrWhiteSpace(message.Body) || ScheduleText(message.Body).Length == 0)
             {
                 continue;
             }
