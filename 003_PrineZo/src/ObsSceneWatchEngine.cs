@@ -245,7 +245,7 @@ namespace PrineZo
                                         // skipped. Only the last poke in a burst evaluates, so a
                                         // quick run of slide events leads to one read after the
                                         // quiet time.
-                                        Task earliest = await Task.WhenAny(_signal.WaitAsync(cancellationToken), listener).ConfigureAwait(false);
+                                        Task earliest = await Task.WhenAny(_signal.WaitAsync(session_cancel.Token), listener).ConfigureAwait(false);
                                         if (earliest != listener)
                                         {
                                             generation = Volatile.Read(ref _generation);
@@ -585,9 +585,13 @@ namespace PrineZo
         {
             try
             {
-                Task signal = _signal.WaitAsync(cancellationToken);
-                Task timeout = Task.Delay(delay, cancellationToken);
-                await Task.WhenAny(signal, timeout).ConfigureAwait(false);
+                using (CancellationTokenSource wait_cancel = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken))
+                {
+                    Task signal = _signal.WaitAsync(wait_cancel.Token);
+                    Task timeout = Task.Delay(delay, wait_cancel.Token);
+                    await Task.WhenAny(signal, timeout).ConfigureAwait(false);
+                    wait_cancel.Cancel();
+                }
             }
             catch (OperationCanceledException)
             {
