@@ -177,6 +177,9 @@ public static class ObsWebSocketConnect
 
 	private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
+	private static readonly object HandlerGate = new();
+	private static Task _handlerChain = Task.CompletedTask;
+
 	public static void Connect(OBSWebsocket obs, string url, string password)
 	{
 		if (TestRun.IsActive)
@@ -260,7 +263,15 @@ public static class ObsWebSocketConnect
 	{
 		// Handlers run off the socket's thread, and their faults are routed to ObservedTasks, not
 		// lost.
-		Task run = Task.Run<object>(() => method.Invoke(obs, new object[] { obs, value }));
+		// Each handler is chained after the previous one, so messages are handled one at a time
+		// and in the order they arrived.
+		Task run;
+		lock (HandlerGate)
+		{
+			run = _handlerChain.ContinueWith(_ => method.Invoke(obs, new object[] { obs, value }),
+				CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default);
+			_handlerChain = run;
+		}
 		ObservedTasks.Observe(run);
 	}
 
@@ -486,6 +497,9 @@ public static class ObsWebSocketSettings
 			// setting only when that fails.
 			if (!AppSettingsSecretStore.TryPut(PasswordKey, value))
 				Properties.Settings.Default[PasswordKey] = value;
+			else
+				// The secret store now holds the password, so an older plain copy must not win.
+				Properties.Settings.Default[PasswordKey] = "";
 			// Saved in both cases, because TryPut failing leaves the value only in the plain
 			// setting.
 			Properties.Settings.Default.Save();
