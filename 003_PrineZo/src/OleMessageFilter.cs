@@ -57,6 +57,10 @@ public sealed class OleMessageFilter : IOleMessageFilter
     [ThreadStatic]
     private static DateTime _firstRejectUtc;
 
+    /// <summary>When the last rejection came; a call made after it is a new call.</summary>
+    [ThreadStatic]
+    private static DateTime _lastRejectUtc;
+
     /// <summary>
     /// Installs the filter on this thread if it is an STA. Returns a scope that is safe
     /// to dispose exactly once. When the thread is not an STA, or the filter could not
@@ -159,14 +163,20 @@ public sealed class OleMessageFilter : IOleMessageFilter
     int IOleMessageFilter.RetryRejectedCall(IntPtr hTaskCallee, int dwTickCount, int dwRejectType)
     {
         // Without a pushed deadline, the budget starts at the first rejection of this streak and
-        // is kept in _firstRejectUtc for later rejections.
+        // is kept in _firstRejectUtc for later rejections of the same call.
         var retryUntilUtc = _retryUntilUtc;
         if (retryUntilUtc == default)
         {
-            if (_firstRejectUtc == default)
+            // dwTickCount counts from when the call was made, so a call made after the last
+            // rejection is a new call with a budget of its own. The 100ms allow for the clocks'
+            // coarse steps; the backoff before a retry is 200ms or more.
+            var nowUtc = DateTime.UtcNow;
+            if (_firstRejectUtc == default || nowUtc.AddMilliseconds(-dwTickCount) > _lastRejectUtc.AddMilliseconds(100))
             {
-                _firstRejectUtc = DateTime.UtcNow;
+                _firstRejectUtc = nowUtc;
+                _attempt = 0;
             }
+            _lastRejectUtc = nowUtc;
             retryUntilUtc = _firstRejectUtc + PowerPointCom.RetryBudget;
         }
 
