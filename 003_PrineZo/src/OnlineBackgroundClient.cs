@@ -63,7 +63,7 @@ public static class OnlineBackgroundClient
             await File.WriteAllTextAsync(manifestPath, text, cancellationToken).ConfigureAwait(false);
             return Snapshot(parsed, false);
         }
-        catch (OperationCanceledException)
+        catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
         {
             // Cancellation is passed on to the caller instead of being reported as offline.
             throw;
@@ -112,7 +112,7 @@ public static class OnlineBackgroundClient
             if (!await WritePartAsync(asset, partPath, handler, progress, cancellationToken).ConfigureAwait(false))
                 return Failed(OnlineBackgroundDownloadProblem.Network);
         }
-        catch (OperationCanceledException)
+        catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
         {
             return Failed(OnlineBackgroundDownloadProblem.Canceled);
         }
