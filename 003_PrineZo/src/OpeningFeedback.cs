@@ -20,7 +20,7 @@ internal static class OpeningFeedback
         bool showFeedback = true,
         bool restoreWhenVisible = false)
     {
-        if (host == null || button == null) return;
+        if (host == null || button == null) { open(resolveForm()); return; }
         // Without feedback, or with a disposed button, the form is resolved and opened with
         // nothing changed.
         if (!showFeedback || button.IsDisposed)
