@@ -133,6 +133,7 @@ namespace PrineZo
             // Applies the new setup at once and announces it, without waiting for the next timer
             // tick.
             ApplyStaff(null, true);
+            if (_staffTimer != null && !IsPublicRole && !IsPresentationRole) _staffTimer.Start();
         }
 
         public static void ResetThisPc()
@@ -357,7 +358,7 @@ namespace PrineZo
                 SnapStaffWindows(host, plan);
                 // Staff is moved onto its first monitor only on announced passes; the
                 // once-a-second ticks never pull the window back after the user moves it.
-                if (plan.StaffUsesPrimary && plan.PrimaryBounds.Width > 0) host.PlaceOnRoleMonitor(plan.PrimaryBounds);
+                if (plan.StaffUsesPrimary && plan.PrimaryBounds.Width > 0) { if (announce) host.PlaceOnRoleMonitor(plan.PrimaryBounds); }
                 else if (plan.StaffMonitors.Count > 0 && announce) MoveStaffOnto(host, plan.StaffMonitors[0]);
             }
             if (announce) Announce(plan, host != null ? (Form)host : _ui);
