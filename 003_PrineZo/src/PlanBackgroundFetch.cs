@@ -170,7 +170,7 @@ namespace PrineZo
                 string url = Http(row?.SourceUrl);
                 string checksum = string.Empty;
                 long bytes = 0;
-                if (asset != null && Same(asset.FileName, name))
+                if (asset != null)
                 {
                     if (url.Length == 0)
                     {
