@@ -48,11 +48,10 @@ public sealed class PowerPointSta : IDisposable
         _queue.CompleteAdding();
         // Joining from the STA thread itself would block, because that thread is the one being
         // waited for.
-        if (Thread.CurrentThread != _thread)
+        if (Thread.CurrentThread != _thread && _thread.Join(TimeSpan.FromSeconds(2)))
         {
-            _thread.Join(TimeSpan.FromSeconds(2));
+            _queue.Dispose();
         }
-        _queue.Dispose();
     }
 
     private void Run()
