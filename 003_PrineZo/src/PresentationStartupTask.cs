@@ -67,7 +67,7 @@ public static class PresentationStartupTask
         {
             Directory.CreateDirectory(folder);
             var path = Path.Combine(folder, "task.xml");
-            File.WriteAllText(path, xml);
+            File.WriteAllText(path, xml, Encoding.Unicode);
             var psi = new ProcessStartInfo
             {
                 FileName = "schtasks.exe",
