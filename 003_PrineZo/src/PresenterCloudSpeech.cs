@@ -103,7 +103,7 @@ public static class PresenterCloudSpeech
                 _ => await DeepgramAsync((apiKey ?? string.Empty).Trim(), wav, cancellationToken).ConfigureAwait(false)
             };
         }
-        catch (OperationCanceledException)
+        catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
         {
             // Cancellation is passed on so the caller can tell a stop from a failed answer.
             throw;
