@@ -208,6 +208,7 @@ internal sealed class PresenterSlideBoard : Control
         }
         _picture?.Dispose();
         _picture = null;
+        _stillPath = string.Empty;
         Invalidate();
         // The cover is resynced before any early return, so a veil follows the new slide even when
         // no video plays.
@@ -262,6 +263,8 @@ internal sealed class PresenterSlideBoard : Control
     {
         _picture?.Dispose();
         _picture = null;
+        _stillPath = string.Empty;
+        _words = string.Empty;
         _look = null;
         _caption = string.Empty;
         _credit = string.Empty;
