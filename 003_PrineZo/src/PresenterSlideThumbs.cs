@@ -385,12 +385,22 @@ public static class PresenterSlideThumbs
 
         // A deck with no PDF beside it uses its exported PNG.
         var png = PngPath(face);
+        // A plain picture file stands as its own still.
+        if (png.Length == 0 && Deck(face).Length == 0 && File.Exists(face.Path)) png = face.Path;
         if (png.Length == 0) return null;
 
         // The copy detaches the bitmap from the file, so the PNG is not kept locked once the
         // stream closes.
-        using var file = Image.FromFile(png);
-        return new Bitmap(file);
+        try
+        {
+            using var file = Image.FromFile(png);
+            return new Bitmap(file);
+        }
+        catch (OutOfMemoryException)
+        {
+            // A file that is not a picture shows its slide number instead.
+            return null;
+        }
     }
 
     /// <summary>The face's own PDF, or the PDF beside its deck; empty when there is none.</summary>
