@@ -565,9 +565,9 @@ namespace PrineZo
 
                 while (reader.Read())
                 {
-                    // Each summary is read without a NULL check, so the list holds one entry per
+                    // A NULL summary is read as an empty string, so the list holds one entry per
                     // row in table order.
-                    prayerRequests.Add(reader.GetString(0));
+                    prayerRequests.Add(reader.IsDBNull(0) ? string.Empty : reader.GetString(0));
                 }
 
                 reader.Close();
@@ -577,6 +577,8 @@ namespace PrineZo
                 SimpleFileLogger.LogError("Get all prayer requests summaries from database Error", ex);
                 OwnedDialog.ShowMessage("Get all prayer requests summaries from database Error: " + ex.Message);
             }
+
+            DisconnectFromMySqlDatabase();
 
             return prayerRequests;
         }
@@ -603,7 +605,7 @@ namespace PrineZo
 
                 while (reader.Read())
                 {
-                    prayerRequests.Add(reader.GetString(0));
+                    prayerRequests.Add(reader.IsDBNull(0) ? string.Empty : reader.GetString(0));
                 }
 
                 reader.Close();
