@@ -212,7 +212,7 @@ namespace PrineZo
 
             try
             {
-                string query = "INSERT INTO birthdays (first_name, last_name, birth_date, include_in_calendar) VALUES (@firstName, @lastName, @birthDate, @includeInCalendar) ON DUPLICATE KEY UPDATE birth_date = VALUES(birth_date), include_in_calendar = VALUES(include_in_calendar);";
+                string query = "UPDATE birthdays SET birth_date = @birthDate, include_in_calendar = @includeInCalendar WHERE first_name = @firstName AND last_name = @lastName; INSERT INTO birthdays (first_name, last_name, birth_date, include_in_calendar) SELECT @firstName, @lastName, @birthDate, @includeInCalendar FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM birthdays WHERE first_name = @firstName AND last_name = @lastName);";
                 MySqlCommand command = new MySqlCommand(query, MelronorConnection);
                 command.Parameters.AddWithValue("@firstName", firstName);
                 command.Parameters.AddWithValue("@lastName", lastName);
@@ -240,7 +240,7 @@ namespace PrineZo
 
             try
             {
-                string query = "INSERT INTO anniversaries (last_name, first_name_husband, first_name_wife, anniversary_date, include_in_calendar) VALUES (@lastName, @husbandFirstName, @wifeFirstName, @anniversaryDate, @includeInCalendar) ON DUPLICATE KEY UPDATE anniversary_date = VALUES(anniversary_date), include_in_calendar = VALUES(include_in_calendar);";
+                string query = "UPDATE anniversaries SET anniversary_date = @anniversaryDate, include_in_calendar = @includeInCalendar WHERE last_name = @lastName AND first_name_husband = @husbandFirstName AND first_name_wife = @wifeFirstName; INSERT INTO anniversaries (last_name, first_name_husband, first_name_wife, anniversary_date, include_in_calendar) SELECT @lastName, @husbandFirstName, @wifeFirstName, @anniversaryDate, @includeInCalendar FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM anniversaries WHERE last_name = @lastName AND first_name_husband = @husbandFirstName AND first_name_wife = @wifeFirstName);";
                 MySqlCommand command = new MySqlCommand(query, MelronorConnection);
                 command.Parameters.AddWithValue("@lastName", lastName);
                 command.Parameters.AddWithValue("@husbandFirstName", husbandFirstName);
