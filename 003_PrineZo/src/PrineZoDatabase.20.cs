@@ -247,12 +247,14 @@ namespace PrineZo
 
 			try
 			{
+				using var transaction = MelronorConnection.BeginTransaction();
 				using (var delete = new MySqlCommand(
 					"DELETE FROM sunday_school_class_meetings WHERE class_id = @classId;", MelronorConnection))
 				{
 					// Existing meetings are deleted before the new ones are inserted, and the two
-					// steps are not in a transaction. A failure partway through leaves the class
-					// with only the meetings inserted so far.
+					// steps share one transaction. A failure partway through rolls back and leaves
+					// the class with its earlier meetings.
+					delete.Transaction = transaction;
 					delete.Parameters.AddWithValue("@classId", classId);
 					delete.ExecuteNonQuery();
 
@@ -274,6 +276,7 @@ namespace PrineZo
 								"(class_id, day_of_week, start_minutes, end_minutes, sort_order) " +
 								"VALUES (@classId, @day, @start, @end, @sort);", MelronorConnection))
 							{
+								insert.Transaction = transaction;
 								insert.Parameters.AddWithValue("@classId", classId);
 								insert.Parameters.AddWithValue("@day", meeting.Day);
 								insert.Parameters.AddWithValue("@start", meeting.StartMinutes);
@@ -286,6 +289,7 @@ namespace PrineZo
 						}
 					}
 
+					transaction.Commit();
 					return true;
 				}
 			}
@@ -659,16 +663,19 @@ namespace PrineZo
                     WHERE NOT EXISTS (
                         SELECT 1 FROM sunday_school_enrollment e
                         WHERE e.person_id = p.PersonId AND e.status = 'Active')
-                    ORDER BY f.FamilyName, p.LastName, p.FirstName
-                    LIMIT 300;",
+                    ORDER BY f.FamilyName, p.LastName, p.FirstName;",
 					MelronorConnection))
 				using (var reader = command.ExecuteReader())
 				{
 					while (reader.Read())
 					{
-						// The 300-row LIMIT in the query is applied before the age filter, so the
-						// result can hold fewer than 300 people even when more would match the age
-						// range.
+						// The 300-person limit is applied here after the age filter, so people
+						// matching the age range are not dropped by rows that fail it.
+						if (people.Count >= 300)
+						{
+							break;
+						}
+
 						var birthDate = reader.IsDBNull(reader.GetOrdinal("BirthDate"))
 							? (DateTime?)null
 							: reader.GetDateTime("BirthDate");
