@@ -481,10 +481,15 @@ namespace PrineZo
                     cmd.Parameters.AddWithValue("@group", groupId > 0 ? (object)groupId : DBNull.Value);
                     cmd.Parameters.AddWithValue("@number", matchingNumber);
                     cmd.ExecuteNonQuery();
-                    // The passed number is returned even when the row kept an older code, so the
-                    // caller may show a code that differs from the stored one if the child was
-                    // already checked in.
-                    return matchingNumber;
+                    // The stored code is read back and returned, so a child who was already checked
+                    // in reports the code the row kept rather than the passed number.
+                    using (MySqlCommand read = new MySqlCommand("SELECT matching_number FROM vbs_attendance WHERE session_id=@session AND child_id=@child;", MelronorConnection))
+                    {
+                        read.Parameters.AddWithValue("@session", sessionId);
+                        read.Parameters.AddWithValue("@child", childId);
+                        object value = read.ExecuteScalar();
+                        return value != null && value != DBNull.Value ? Convert.ToInt32(value) : matchingNumber;
+                    }
                 }
             }
             catch (Exception ex)
