@@ -294,7 +294,8 @@ public partial class PrineZoDatabase
         using var command = new MySqlConnector.MySqlCommand("SELECT person_id FROM visitor_followup WHERE followup_id=@id", PrineZoDatabase.MelronorConnection);
         command.Parameters.AddWithValue("@id", followUpId);
         // A missing row or a NULL person_id both give 0.
-        return System.Convert.ToInt32(command.ExecuteScalar() ?? 0);
+        object value = command.ExecuteScalar();
+        return (value == null || value == System.DBNull.Value) ? 0 : System.Convert.ToInt32(value);
     }
     /// <summary>
     /// Blank channel becomes "follow-up" and blank kind becomes "attempt"; a null note or actor is
