@@ -453,6 +453,8 @@ namespace PrineZo
 
             TimeZoneInfo easternTimeZone = TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time");
 
+            rangeStart = DateTime.SpecifyKind(rangeStart, DateTimeKind.Unspecified);
+            rangeEnd = DateTime.SpecifyKind(rangeEnd, DateTimeKind.Unspecified);
             Google.Apis.Calendar.v3.EventsResource.ListRequest listRequest = service.Events.List(calendarId);
             listRequest.TimeMinDateTimeOffset = new DateTimeOffset(rangeStart, easternTimeZone.GetUtcOffset(rangeStart));
             listRequest.TimeMaxDateTimeOffset = new DateTimeOffset(rangeEnd, easternTimeZone.GetUtcOffset(rangeEnd));
