@@ -385,6 +385,10 @@ namespace PrineZo
                 pdfPathFile = Path.Combine(pdfPathFile ?? directory ?? Path.GetTempPath(),
                     "LastAnnouncementPdf.txt");
 
+            var pointerDirectory = Path.GetDirectoryName(pdfPathFile);
+            if (!string.IsNullOrEmpty(pointerDirectory))
+                Directory.CreateDirectory(pointerDirectory);
+
             File.WriteAllText(pdfPathFile, pdfFilePath);
         }
 
