@@ -399,6 +399,11 @@ namespace PrineZo
                     resolved.VisibleChanged -= onVisible;
                 }
 
+                if (resolved != null && !resolved.IsDisposed)
+                {
+                    resolved.UseWaitCursor = resolvedCursor;
+                }
+
                 // This runs whether open succeeds or throws, so the caption, enabled state and
                 // cursors always return to what they were before the click. If onVisible already
                 // restored them, the restored flag makes this call do nothing.
