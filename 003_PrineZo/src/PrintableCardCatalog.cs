@@ -100,6 +100,7 @@ namespace PrineZo
             // appear and the designer opens.
             try
             {
+                unreadablePath = null;
                 var path = PathForChurch();
                 if (File.Exists(path))
                 {
@@ -109,6 +110,7 @@ namespace PrineZo
             }
             catch
             {
+                unreadablePath = PathForChurch();
                 cards = new List<PrintableCard>();
             }
 
@@ -151,6 +153,12 @@ namespace PrineZo
 
             var path = PathForChurch();
             Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+            // A file that could not be read at load is copied aside before it is replaced.
+            if (unreadablePath == path && File.Exists(path))
+            {
+                File.Copy(path, path + "." + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + ".bak", false);
+                unreadablePath = null;
+            }
             File.WriteAllText(path, JsonSerializer.Serialize(all, Json));
         }
 
@@ -1392,5 +1400,7 @@ namespace PrineZo
         }
 
         private static readonly JsonSerializerOptions Json = new() { WriteIndented = true };
+
+        private static string? unreadablePath;
     }
 }
