@@ -252,7 +252,17 @@ namespace PrineZo
         public static Uri Endpoint(string host, int port, string path)
         {
             string address = host;
-            // A "host:port" string from TryNormalizeHost would also be bracketed here.
+            // A port written in the host string is dropped; the port argument is used instead.
+            int bracketEnd = address.LastIndexOf(']');
+            if (address.StartsWith('[') && bracketEnd > 0)
+            {
+                address = address.Substring(0, bracketEnd + 1);
+            }
+            else if (address.IndexOf(':') >= 0 && address.IndexOf(':') == address.LastIndexOf(':'))
+            {
+                address = address.Substring(0, address.IndexOf(':'));
+            }
+
             if (address.Contains(':') && !address.StartsWith('['))
             {
                 address = "[" + address + "]";
