@@ -26,6 +26,7 @@ namespace PrineZo {
 		/// drained one loop pass at a time.
 		/// </summary>
 		readonly SemaphoreSlim _signal = new(0);
+		Task _wakeup = null;
 		string _lastKey = null;
 
 		public ProPresenterSlideLogEngine(Func<ProPresenterSlideLogRuntime> readRuntime, Func<ProPresenterSlideLogRuntime, IProPresenterApi> open,
@@ -109,7 +110,7 @@ namespace PrineZo {
 					var listen = Listen(api, wake.Token);
 					try {
 						while (!cancellationToken.IsCancellationRequested && !listen.IsCompleted) {
-							var wakeup = _signal.WaitAsync(cancellationToken);
+							var wakeup = NextWakeup(cancellationToken);
 							// The two-second timer only re-checks the switch and connection; only
 							// a poke records a slide.
 							var fallback = Task.Delay(TimeSpan.FromSeconds(2), cancellationToken);
@@ -119,7 +120,10 @@ namespace PrineZo {
 							// A different host or port signature, or a switch turned off, drops
 							// this connection so the outer loop reopens or idles.
 							if (!SameConnection(runtime, current) || !ProPresenterSlideLog.ShouldWatch(current.ProPresenterSelected, current.Enabled)) break;
-							if (completed == wakeup) await Record(api, cancellationToken).ConfigureAwait(false);
+							if (wakeup.IsCompleted) {
+								_wakeup = null;
+								await Record(api, cancellationToken).ConfigureAwait(false);
+							}
 						}
 					} catch (OperationCanceledException) {
 						return;
@@ -195,10 +199,18 @@ namespace PrineZo {
 		static bool SameConnection(ProPresenterSlideLogRuntime left, ProPresenterSlideLogRuntime right) =>
 			string.Equals(left.Signature, right.Signature, StringComparison.Ordinal);
 
+		Task NextWakeup(CancellationToken cancellationToken) {
+			// An unfinished wait, or one whose poke was not yet acted on, is reused, so no
+			// abandoned wait can take a later poke. A cancelled one belongs to an ended run.
+			if (_wakeup == null || _wakeup.IsCanceled || _wakeup.IsFaulted) _wakeup = _signal.WaitAsync(cancellationToken);
+			return _wakeup;
+		}
+
 		async Task Wait(TimeSpan delay, CancellationToken cancellationToken) {
-			var wakeup = _signal.WaitAsync(cancellationToken);
+			var wakeup = NextWakeup(cancellationToken);
 			var fallback = Task.Delay(delay, cancellationToken);
 			await Task.WhenAny(wakeup, fallback).ConfigureAwait(false);
+			if (wakeup.IsCompleted) _wakeup = null;
 		}
 
 		static async Task Delay(TimeSpan delay, CancellationToken cancellationToken) {
