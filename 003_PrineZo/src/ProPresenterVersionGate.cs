@@ -26,6 +26,7 @@ namespace PrineZo
             {
                 using JsonDocument doc = JsonDocument.Parse(versionJson);
                 JsonElement root = doc.RootElement;
+                if (root.ValueKind != JsonValueKind.Object) return false;
 
                 // The API version may be reported as a number (e.g. 7.17) or a string.
                 if (TryApiVersion(root, out int api, out _) && api >= 1) return true;
