@@ -362,6 +362,7 @@ namespace PrineZo
             if (string.IsNullOrWhiteSpace(job.SnapshotId)) return ResticWorkResult.Fail("snapshot");
             var place = FindPlace(job);
             if (place is null) return ResticWorkResult.Fail("places");
+            await ConnectNetworkAsync(job, place).ConfigureAwait(false);
             var directory = Path.Combine(Path.GetTempPath(), "lorlevel-restic-export-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(directory);
             try
