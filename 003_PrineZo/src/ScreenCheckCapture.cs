@@ -17,9 +17,19 @@ public static class ScreenCheckCapture
         }
 
         // The target folder is created first; a bare file name saves into the current directory.
-        Directory.CreateDirectory(Path.GetDirectoryName(path) ?? ".");
+        Directory.CreateDirectory(Path.GetDirectoryName(path) is { Length: > 0 } folder ? folder : ".");
+        using var window = new Bitmap(Math.Max(1, form.Width), Math.Max(1, form.Height));
+        form.DrawToBitmap(window, new Rectangle(0, 0, window.Width, window.Height));
+        Point windowOrigin = form.Parent?.PointToScreen(form.Location) ?? form.Location;
+        Point clientOrigin = form.PointToScreen(Point.Empty);
+        // .NET draws the title bar and borders too, so the client area is cut out at its offset;
+        // Mono draws the client area alone, from the corner.
+        Point offset = Type.GetType("Mono.Runtime") == null ? new Point(windowOrigin.X - clientOrigin.X, windowOrigin.Y - clientOrigin.Y) : Point.Empty;
         using var bitmap = new Bitmap(width, height);
-        form.DrawToBitmap(bitmap, new Rectangle(0, 0, width, height));
+        using (var graphics = Graphics.FromImage(bitmap))
+        {
+            graphics.DrawImage(window, new Rectangle(offset.X, offset.Y, window.Width, window.Height));
+        }
         bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
     }
 }
