@@ -41,7 +41,11 @@ public static class ScriptureListenProbe
                 }, cancellationToken);
                 // Waits at most OpenLimit for the device to start; a hung open surfaces as
                 // TimeoutException carrying the device id.
-                if (!start.Wait(OpenLimit)) throw new TimeoutException(deviceId);
+                if (!start.Wait(OpenLimit))
+                {
+                    start.ContinueWith(_ => ScriptureCaptureHub.Unlisten(owner), TaskScheduler.Default);
+                    throw new TimeoutException(deviceId);
+                }
                 // Rethrows any failure from Listen itself once it has finished within the limit.
                 start.GetAwaiter().GetResult();
             }, cancellationToken).ConfigureAwait(false);
