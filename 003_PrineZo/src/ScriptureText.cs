@@ -40,9 +40,16 @@ public static class ScriptureText
     if (trimmed.StartsWith("\"", StringComparison.Ordinal) &&
         trimmed.EndsWith("\"", StringComparison.Ordinal))
     {
-      // A malformed quoted body throws JsonException here, because this call sits outside the try
-      // below.
-      string one = JsonSerializer.Deserialize<string>(trimmed);
+      // A malformed quoted body yields "Not found.", the same as any other unusable body.
+      string one;
+      try
+      {
+        one = JsonSerializer.Deserialize<string>(trimmed);
+      }
+      catch (JsonException)
+      {
+        return "Not found.";
+      }
       return NormalizeVerse(one);
     }
 
