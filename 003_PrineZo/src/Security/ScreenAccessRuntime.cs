@@ -128,7 +128,7 @@ public static class ScreenAccessRuntime
         {
             return;
         }
-        TryLoadGuest();
+        UseGuest();
     }
 
     private static void TryLoadGuest()
