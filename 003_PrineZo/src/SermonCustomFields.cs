@@ -83,6 +83,7 @@ namespace PrineZo
                     // Comparing by reference keeps blocks with equal contents apart.
                     int number = _rows.Count(row => ReferenceEquals(row.Block, captured)) + 1;
                     AddRow(captured, number, null, true);
+                    _flow.Controls.SetChildIndex(_rows[_rows.Count - 1].Panel, _flow.Controls.GetChildIndex(add));
                     RefreshRemove();
                     _changed();
                 };
