@@ -191,11 +191,12 @@ public static class SermonFormatDeck
         string date)
     {
         System.Collections.Generic.List<SermonDocumentBlock> blocks = [];
-        AddDocument(blocks, "title", title);
-        AddDocument(blocks, "scripture", scripture);
+        System.Collections.Generic.IReadOnlyList<SermonSlidePlan> slides = Slides(definition, answers, title, scripture, string.Empty);
+        AddDocument(blocks, "title", slides[0].Heading);
+        AddDocument(blocks, "scripture", slides[0].Body);
         AddDocument(blocks, "date", date);
         // The opening slide is skipped because title and scripture were already added above.
-        foreach (SermonSlidePlan slide in System.Linq.Enumerable.Skip(Slides(definition, answers, title, scripture, string.Empty), 1))
+        foreach (SermonSlidePlan slide in System.Linq.Enumerable.Skip(slides, 1))
         {
             AddDocument(blocks, "heading", slide.Heading);
             AddDocument(blocks, "body", slide.Body);
