@@ -252,6 +252,7 @@ namespace PrineZo
     {
         private readonly string _path;
         private readonly object _gate = new object();
+        private bool _readFailed;
 
         public SermonFormatCatalog(string path)
         {
@@ -294,6 +295,7 @@ namespace PrineZo
             lock (_gate)
             {
                 List<SermonFormatDefinition> formats = Read();
+                if (_readFailed) return false;
                 int existing = formats.FindIndex(item => item.Key.Equals(cleaned.Key, StringComparison.OrdinalIgnoreCase));
                 // Same key, ignoring case, replaces the earlier entry in place so its position in
                 // the list is kept.
@@ -334,17 +336,21 @@ namespace PrineZo
 
         private List<SermonFormatDefinition> Read()
         {
+            _readFailed = false;
             try
             {
                 if (!File.Exists(_path)) return new List<SermonFormatDefinition>();
+                string text = File.ReadAllText(_path);
+                if (!string.IsNullOrWhiteSpace(text)) using (JsonDocument.Parse(text)) { }
                 // Entries flagged builtIn are ignored in a church file so it cannot add bundled
                 // templates.
-                return SermonFormatLibrary.Parse(File.ReadAllText(_path)).Where(format => !format.BuiltIn).ToList();
+                return SermonFormatLibrary.Parse(text).Where(format => !format.BuiltIn).ToList();
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is JsonException)
             {
-                // An unreadable file reads as empty; a Save after this rewrites the file with only
-                // the new format.
+                // An unreadable file reads as empty; a Save after this refuses to write so the
+                // file is not replaced.
+                _readFailed = true;
                 return new List<SermonFormatDefinition>();
             }
         }
