@@ -12,7 +12,7 @@ namespace PrineZo
     public static class SermonNotesPdfMatch
     {
         /// <summary>
-        /// Each date is tried as abbreviated-month tokens with and without a zero-padded day and
+        /// Each date is tried as abbreviated- and full-month tokens with and without a zero-padded day and
         /// comma, in both the current and invariant cultures. For 5 July 2026 the invariant tokens
         /// include "Jul 05, 2026" and "Jul 5 2026". The name only has to contain a token,
         /// case-insensitively.
@@ -23,7 +23,8 @@ namespace PrineZo
             // reads as empty and never matches.
             string name = Path.GetFileName(fileName ?? string.Empty);
             if (name.Length == 0) return false;
-            string[] formats = { "MMM dd, yyyy", "MMM d, yyyy", "MMM dd yyyy", "MMM d yyyy" };
+            string[] formats = { "MMM dd, yyyy", "MMM d, yyyy", "MMM dd yyyy", "MMM d yyyy",
+                "MMMM dd, yyyy", "MMMM d, yyyy", "MMMM dd yyyy", "MMMM d yyyy" };
             var cultures = new[] { System.Globalization.CultureInfo.CurrentCulture, System.Globalization.CultureInfo.InvariantCulture };
             foreach (var culture in cultures)
                 foreach (string format in formats)
