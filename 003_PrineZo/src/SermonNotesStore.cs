@@ -22,6 +22,10 @@ namespace PrineZo
         /// cannot interleave with another call on the same instance.
         /// </summary>
         private readonly object _gate = new object();
+        /// <summary>
+        /// Set by Read when the file exists but could not be read, so Save does not overwrite it.
+        /// </summary>
+        private bool _readFailed;
 
         public SermonNotesStore(string path)
         {
@@ -48,6 +52,7 @@ namespace PrineZo
                 // Read yields an empty model when the file is missing or cannot be parsed. The
                 // rewrite then holds only the rows present in that model.
                 FileModel data = Read();
+                if (_readFailed) return false;
                 string key = Key(serviceDate);
                 SermonRow row = data.Sermons.FirstOrDefault(item => item.ServiceDate == key);
                 if (row == null)
@@ -189,6 +194,7 @@ namespace PrineZo
         /// </summary>
         private FileModel Read()
         {
+            _readFailed = false;
             try
             {
                 string path = PrineZoDataFolder.ResolveReadPath(_path);
@@ -197,6 +203,7 @@ namespace PrineZo
             }
             catch (Exception ex) when (ex is IOException or JsonException or UnauthorizedAccessException)
             {
+                _readFailed = ex is not JsonException;
                 return new FileModel();
             }
         }
