@@ -16,6 +16,7 @@ public static class SermonVerseAdded
     private static readonly object Gate = new();
     private static string? _folder;
     private static int? _tenant;
+    private static bool _loadFailed;
 
     public static void UseFolder(string? folder) =>
         _folder = string.IsNullOrWhiteSpace(folder) ? null : folder;
@@ -48,6 +49,7 @@ public static class SermonVerseAdded
             try
             {
                 var rows = Load();
+                if (_loadFailed) return false;
                 var key = Key(serviceDate);
                 if (!rows.TryGetValue(key, out var list) || list is null)
                 {
@@ -78,6 +80,7 @@ public static class SermonVerseAdded
             try
             {
                 var rows = Load();
+                if (_loadFailed) return false;
                 var key = Key(serviceDate);
                 if (rows.TryGetValue(key, out var list) && list is not null)
                 {
@@ -110,6 +113,7 @@ public static class SermonVerseAdded
 
     private static Dictionary<string, List<string>> Load()
     {
+        _loadFailed = false;
         try
         {
             var path = FilePath();
@@ -122,8 +126,8 @@ public static class SermonVerseAdded
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or JsonException)
         {
-            // A failed read returns empty, so a following Add writes a file holding only the new
-            // date.
+            // A failed read returns empty and is flagged, so Add and Remove do not write it back.
+            _loadFailed = true;
             return new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         }
     }
