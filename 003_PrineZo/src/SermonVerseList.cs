@@ -257,7 +257,7 @@ public static class SermonVerseList
             // written rather than being thrown away, so the writer's wording
             // survives, and the reader moves on to the next separator.
             int end = i;
-            while (end < lower.Length && lower[end] != ';') end++;
+            while (end < lower.Length && lower[end] != ';' && lower[end] != ',' && lower[end] != '\n') end++;
             var chunk = field.Substring(start, Math.Max(0, end - start))
                              .Trim(' ', ',', ';', '\r', '\n', '\t');
             if (LooksLikeReference(chunk))
@@ -266,7 +266,7 @@ public static class SermonVerseList
             }
 
             // Reading always moves forward from here. Either end passed at least one character, or
-            // it sits at a semicolon that SkipGap will step over. That keeps the loop from
+            // it sits at a separator that SkipGap will step over. That keeps the loop from
             // stalling on one spot.
             i = end;
         }
@@ -337,6 +337,7 @@ public static class SermonVerseList
         if (StartsWithVerseMark(text, i))
         {
             while (i < text.Length && text[i] == 'v') i++;
+            if (i < text.Length && text[i] == 's') i++;
             if (i < text.Length && text[i] == '.') i++;
             i = SkipSpaces(text, i);
 
@@ -857,12 +858,17 @@ public static class SermonVerseList
         }
 
         int letters = 0;
-        // At most three v's are counted, and a run of three is refused. "v" and "vv" (and "vs." is
-        // not matched here) mark a verse, but a word like "vvv..." does not.
+        // At most three v's are counted, and a run of three is refused. "v", "vv" and "vs" mark a
+        // verse, but a word like "vvv..." does not.
         while (i < text.Length && text[i] == 'v' && letters < 3) { letters++; i++; }
         if (letters < 1 || letters > 2)
         {
             return false;
+        }
+
+        if (i < text.Length && text[i] == 's')
+        {
+            i++;
         }
 
         if (i < text.Length && text[i] == '.')
