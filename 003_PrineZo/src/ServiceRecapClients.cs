@@ -51,7 +51,7 @@ namespace PrineZo
                     default: return await AssemblyAsync(apiKey.Trim(), bytes, cancellationToken).ConfigureAwait(false);
                 }
             }
-            catch (OperationCanceledException)
+            catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
             {
                 // Cancellation is rethrown so the caller can tell a user cancel apart from a
                 // provider failure. Every other exception collapses into the generic failure code.
@@ -76,7 +76,17 @@ namespace PrineZo
             string lastError = "Recap_MakeBackupFailed";
             foreach (string url in urls)
             {
-                (byte[] bytes, string error) = await ReadCappedAsync(url, cap, cancellationToken).ConfigureAwait(false);
+                byte[] bytes = null;
+                string error = "Recap_MakeBackupFailed";
+                try
+                {
+                    (bytes, error) = await ReadCappedAsync(url, cap, cancellationToken).ConfigureAwait(false);
+                }
+                catch (Exception ex) when (ex is HttpRequestException || ex is System.IO.IOException
+                    || (ex is OperationCanceledException && !cancellationToken.IsCancellationRequested))
+                {
+                    // A network error or the client timeout moves on to the next rendition.
+                }
                 if (bytes != null && bytes.Length > 0) return (bytes, string.Empty);
                 // A too-large answer stops the whole download instead of trying the next
                 // rendition, since the later renditions in the list would not be smaller.
@@ -349,7 +359,7 @@ namespace PrineZo
                     }
                 }
             }
-            catch (OperationCanceledException)
+            catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
             {
                 // Cancellation propagates to the caller. Network and timeout errors become
                 // "failed".
