@@ -106,7 +106,7 @@ namespace PrineZo
             }
             catch (Exception ex) when (ex is IOException || ex is JsonException || ex is UnauthorizedAccessException)
             {
-                return new List<ServiceRecapRecord>();
+                throw;
             }
         }
 
