@@ -158,8 +158,9 @@ namespace PrineZo
                 var json = SettingsFile.SerializeForBackup(data, ExtraProviderKeys());
                 return System.Text.Encoding.UTF8.GetBytes(json);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                SimpleFileLogger.LogWarning("Database copy: App settings could not be captured for the backup.", ex);
                 return Array.Empty<byte>();
             }
         }
