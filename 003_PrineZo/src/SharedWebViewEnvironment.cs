@@ -112,12 +112,14 @@ public static class SharedWebViewEnvironment
         string spare;
         lock (Gate)
         {
-            // Only one move is made. Once on the spare, a second folder-in-use error returns false
-            // so the caller does not loop between folders.
-            if (!IsFolderInUse(ex) || _onSpare || string.IsNullOrEmpty(_folder)) return false;
+            if (!IsFolderInUse(ex) || string.IsNullOrEmpty(_folder)) return false;
 
             // The retry path saw the same failure later. Use the spare it already set.
             if (failed != null && !ReferenceEquals(_creating, failed)) return true;
+
+            // Only one move is made. Once on the spare, a second folder-in-use error returns false
+            // so the caller does not loop between folders.
+            if (_onSpare) return false;
 
             inUse = _folder;
             // Trailing slashes are trimmed so the suffix joins the folder name. For example
