@@ -359,7 +359,7 @@ public static class SimpleFileLogger
             {
                 var file = TodayLogPath;
                 var entry =
-                    $"[{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff}] INFO: {message}{Environment.NewLine}" +
+                    $"[{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff}] INFO: {ErrorReport.Redact(message, null)}{Environment.NewLine}" +
                     $"--------------------------------------------------{Environment.NewLine}";
                 SharedLogFile.Append(file, entry);
             }
