@@ -227,8 +227,8 @@ namespace PrineZo
         }
 
         /// <summary>
-        /// Read, replace, then write the whole file. If the read fails, the write goes ahead with
-        /// only this church and drops all the others. The return value is TryWriteText's result.
+        /// Read, replace, then write the whole file. If the read fails, nothing is written and
+        /// false is returned. Otherwise the return value is TryWriteText's result.
         /// </summary>
         public static bool Save(MediaAiPromptChurch church)
         {
@@ -242,7 +242,7 @@ namespace PrineZo
             }
             catch (System.IO.IOException)
             {
-                all = new();
+                return false;
             }
             // Removing by ChurchId first keeps one entry per church. Null entries are discarded
             // while at it.
