@@ -302,6 +302,11 @@ namespace PrineZo
             // The first content line's indent sets the root level, so a file that is indented
             // throughout still parses.
             SlideYamlNode node = ParseBlock(lines, ref index, lines[0].Indent, errors);
+            if (index < lines.Count)
+            {
+                errors.Add(SlideDiagnostic.Error("V-19", lines[index].Number,
+                    "Line " + lines[index].Number + ": indent by 2 spaces."));
+            }
             // A top level that is a list rather than a map has no usable root and is reported as a
             // missing name.
             SlideYamlMap root = node as SlideYamlMap;
@@ -403,6 +408,11 @@ namespace PrineZo
                     // The inner map is parsed from its own line list, so its index starts at zero
                     // and the outer index has already moved past it.
                     items.Add(ParseMap(inner, ref innerIndex, innerIndent, errors));
+                    if (innerIndex < inner.Count)
+                    {
+                        errors.Add(SlideDiagnostic.Error("V-19", inner[innerIndex].Number,
+                            "Line " + inner[innerIndex].Number + ": indent by 2 spaces."));
+                    }
                     continue;
                 }
                 items.Add(ParseFlow(rest, line.Number, errors));
@@ -469,7 +479,8 @@ namespace PrineZo
                 return false;
             }
             int colon = text.IndexOf(':');
-            return colon > 0 && !text.Substring(0, colon).Contains(' ', StringComparison.Ordinal);
+            return colon > 0 && (colon == text.Length - 1 || text[colon + 1] == ' ')
+                && !text.Substring(0, colon).Contains(' ', StringComparison.Ordinal);
         }
 
         private static SlideYamlNode ParseFlow(string text, int line, List<SlideDiagnostic> errors)
