@@ -683,7 +683,7 @@ public static class SlideOneOffStore
         var text = new System.Text.StringBuilder();
         text.AppendLine("format: slide/1");
         // A slide with an empty title uses its id as the descriptor name.
-        text.Append("name: ").AppendLine(Quote(slide.Title.Length == 0 ? slide.Id : slide.Title));
+        text.Append("name: ").AppendLine(Quote(OneLine(slide.Title.Length == 0 ? slide.Id : slide.Title)));
         text.AppendLine("fields:");
         text.AppendLine("  - name: title");
         text.AppendLine("    type: text");
