@@ -30,11 +30,12 @@ namespace PrineZo
 
         /// <summary>
         /// Called at the start of List and Save so the tables exist before they are read. Both
-        /// statements use IF NOT EXISTS and the migration skips songs that already have an
-        /// arrangement, so running this repeatedly adds nothing new.
+        /// statements use IF NOT EXISTS and the migration runs only when the arrangements table
+        /// is first created, so running this repeatedly adds nothing new.
         /// </summary>
         public void EnsureOn(MySqlConnection connection)
         {
+            bool arrangementsCreated = TableExists(connection, "worship_song_arrangements") == false;
             Execute(connection, @"CREATE TABLE IF NOT EXISTS worship_song_arrangements (
                 arrangement_id INT NOT NULL AUTO_INCREMENT,
                 song_id INT NOT NULL,
@@ -67,7 +68,10 @@ namespace PrineZo
             PrineZoDatabase.TryAddColumn(connection, "worship_plan_items", "arrangement_id", "INT NOT NULL DEFAULT 0");
             // Must run after the arrangements table is created, because the migration inserts into
             // it.
-            MigrateDefaults(connection);
+            if (arrangementsCreated)
+            {
+                MigrateDefaults(connection);
+            }
         }
 
         /// <summary>
@@ -397,7 +401,7 @@ namespace PrineZo
         }
 
         /// <summary>
-        /// Runs every time EnsureOn does; the NOT EXISTS test keeps it from adding a second default
+        /// Runs only when EnsureOn has just created the arrangements table; the NOT EXISTS test keeps it from adding a second default
         /// to a song that already has any arrangement.
         /// </summary>
         private static void MigrateDefaults(MySqlConnection connection)
@@ -429,6 +433,16 @@ namespace PrineZo
                 Bpm = reader.IsDBNull(reader.GetOrdinal("bpm")) ? (int?)null : reader.GetInt32("bpm"),
                 Notes = reader.IsDBNull(reader.GetOrdinal("notes")) ? string.Empty : reader.GetString("notes")
             };
+        }
+
+        private static bool TableExists(MySqlConnection connection, string table)
+        {
+            using (MySqlCommand cmd = new MySqlCommand(
+                "SELECT COUNT(*) FROM information_schema.tables WHERE table_schema = DATABASE() AND table_name = @name;", connection))
+            {
+                cmd.Parameters.AddWithValue("@name", table);
+                return Convert.ToInt64(cmd.ExecuteScalar()) > 0;
+            }
         }
 
         private static void Execute(MySqlConnection connection, string sql)
