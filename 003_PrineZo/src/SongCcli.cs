@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace PrineZo
@@ -62,9 +63,9 @@ namespace PrineZo
                 SongCcliOwnership.AlreadyStoresThisNumber(editing.SongId, storedNumber, number))
                 return SongCcliEditorResult.Save(null);
 
-            // The editing song's own id is left out of the search, so a song is never its own
-            // holder.
-            WorshipSong? holder = SongCcliOwnership.FindHolder(library, number, editing.Title, editing.SongId, readStored);
+            // The editing song's own id and the editing object itself are left out of the search,
+            // so a song is never its own holder.
+            WorshipSong? holder = SongCcliOwnership.FindHolder(library?.Where(s => !ReferenceEquals(s, editing)), number, editing.Title, editing.SongId, readStored);
             SongCcliPlan plan = SongCcliOwnership.Plan(holder, editing.Title);
 
             // Nobody else uses it: store it here.
