@@ -488,7 +488,7 @@ public static class SongStageChart
         if (StageChordChoice.IsChordsOnly(mode)) return stage;
         var lines = new List<string>();
         string[] lyricRows = words.Replace("\r\n", "\n", System.StringComparison.Ordinal).Replace('\r', '\n').Split('\n', System.StringSplitOptions.None);
-        string[] chordRows = stage.Split('\n', System.StringSplitOptions.None);
+        string[] chordRows = StageRows(chords);
         // Walks the longer of the two so trailing chords with no lyric line still show and extra
         // lyric lines still show.
         for (int i = 0, count = System.Math.Max(lyricRows.Length, chordRows.Length); i < count; i++)
@@ -578,7 +578,7 @@ public static class SongStageChart
         if (!HasChords(page.StageChords)) { yield return page; yield break; }
         int boxWidth = System.Math.Max(1, width);
         int boxHeight = System.Math.Max(1, height);
-        string[] chords = Lines(ForStage(page.StageChords)).ToArray();
+        string[] chords = StageRows(page.StageChords);
         // A lyric-free page splits on its chord rows alone, since its body is never shown.
         string[] words = page.LyricFree ? System.Array.Empty<string>() : Lines(page.Body).ToArray();
         int count = System.Math.Max(chords.Length, words.Length);
@@ -729,6 +729,15 @@ public static class SongStageChart
         while (last >= first && rows[last].Length == 0) last--;
         if (last < first) return string.Empty;
         return string.Join('\n', rows.GetRange(first, last - first + 1));
+    }
+
+    // The chord rows with markers removed and trailing blank rows dropped; leading blank rows
+    // stay so each row keeps its place beside its lyric line.
+    internal static string[] StageRows(string chords)
+    {
+        var rows = Lines(chords).Select(line => Unmark(line).TrimEnd()).ToList();
+        while (rows.Count > 0 && rows[^1].Length == 0) rows.RemoveAt(rows.Count - 1);
+        return rows.ToArray();
     }
 
     // A marked row opens, after any indent, with the row marker.

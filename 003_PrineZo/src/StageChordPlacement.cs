@@ -276,9 +276,10 @@ namespace PrineZo
             string lyrics, string? chords, Font lyricFont, Font chordFont, int width)
         {
             var lyricLines = Lines(lyrics);
-            // The chord text goes through SongStageChart.ForStage before it is split; line n of
-            // the chords pairs with lyric line n, and the shorter list is padded with empty lines.
-            var chordLines = Lines(SongStageChart.ForStage(chords));
+            // The chord text goes through SongStageChart.StageRows, which keeps leading blank rows;
+            // line n of the chords pairs with lyric line n, and the shorter list is padded with
+            // empty lines.
+            var chordLines = SongStageChart.StageRows(chords);
             int lines = Math.Max(lyricLines.Length, chordLines.Length);
             int span = Math.Max(1, width);
             int lyricHeight = Math.Max(1, lyricFont.Height);
