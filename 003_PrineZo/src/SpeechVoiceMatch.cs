@@ -72,9 +72,14 @@ public static class SpeechVoiceMatch
             return "pt-BR";
         }
 
-        // Any language without an entry here, English included, prefers en-US, which fits only
-        // English voices in Choose.
-        return "en-US";
+        // English prefers en-US; any other language without an entry here prefers its own code.
+        if (string.Equals(language, "en", StringComparison.OrdinalIgnoreCase)
+            || language.StartsWith("en-", StringComparison.OrdinalIgnoreCase))
+        {
+            return "en-US";
+        }
+
+        return language;
     }
 
     private static bool CultureMatches(string culture, string language)
