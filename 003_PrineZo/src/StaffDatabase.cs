@@ -194,7 +194,8 @@ namespace PrineZo
                     UPDATE staff_assignments SET
                         date_terminated = COALESCE(@termDate, CURDATE()),
                         updated_at = CURRENT_TIMESTAMP
-                    WHERE assignment_id = @id;";
+                    WHERE assignment_id = @id
+                      AND date_terminated IS NULL;";
 
                 using (MySqlCommand command = new MySqlCommand(query, PrineZoDatabase.MelronorConnection))
                 {
