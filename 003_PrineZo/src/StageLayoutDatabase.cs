@@ -49,7 +49,14 @@ namespace PrineZo
                 {
                     return;
                 }
-                EnsureOn(MelronorConnection);
+                try
+                {
+                    EnsureOn(MelronorConnection);
+                }
+                finally
+                {
+                    DisconnectFromMySqlDatabase();
+                }
             }
         }
 
@@ -263,6 +270,10 @@ namespace PrineZo
                 Rollback(transaction);
                 SimpleFileLogger.LogError("Could not save the stage layouts.", ex);
                 return StageLayoutSaveResult.Failed;
+            }
+            finally
+            {
+                DisconnectFromMySqlDatabase();
             }
         }
 
