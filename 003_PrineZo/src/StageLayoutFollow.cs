@@ -73,6 +73,7 @@ public sealed class StageLayoutFollow
     public void NoteSave()
     {
         Interlocked.Increment(ref _generation);
+        _cached = null;
         Volatile.Write(ref _pending, Idle);
     }
 
