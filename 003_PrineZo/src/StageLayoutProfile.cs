@@ -21,6 +21,7 @@ namespace PrineZo
         public int NextSizePt { get; set; } = DefaultNextPt;
         public int CurrentChordSizePt { get; set; } = DefaultChordPt;
         public int NextChordSizePt { get; set; } = DefaultChordPt;
+        [JsonConverter(typeof(WholeNumberConverter))]
         public int NextSizePercent { get; set; } = 80;
         public bool NextBold { get; set; } = true;
         public bool SectionCapitals { get; set; } = true;
@@ -201,8 +202,8 @@ namespace PrineZo
             {
                 var whole = p.NextSizePercent;
                 // The raw stored value is preferred so a fractional percent such as 72.5 still
-                // counts, rounding away from zero to 73; the deserialized property keeps the class
-                // default when the JSON number is not a whole int.
+                // counts, rounding away from zero to 73; the deserialized property is rounded the
+                // same way when the JSON number is not a whole int.
                 if (TryProperty(root, nameof(NextSizePercent), out var pct) && TryWhole(pct, out var f))
                 {
                     whole = f;
@@ -290,6 +291,31 @@ namespace PrineZo
             return false;
         }
 
+        private sealed class WholeNumberConverter : JsonConverter<int>
+        {
+            public override int Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+            {
+                if (reader.TokenType != JsonTokenType.Number)
+                {
+                    throw new JsonException();
+                }
+                if (reader.TryGetInt32(out var value))
+                {
+                    return value;
+                }
+                if (reader.TryGetDouble(out var real))
+                {
+                    return (int)Math.Round(real, MidpointRounding.AwayFromZero);
+                }
+                throw new JsonException();
+            }
+
+            public override void Write(Utf8JsonWriter writer, int value, JsonSerializerOptions options)
+            {
+                writer.WriteNumberValue(value);
+            }
+        }
+
         /// <summary>
         /// Compares how two presets look, ignoring storage identity and save time; two nulls are
         /// not considered the same.
@@ -310,6 +336,7 @@ namespace PrineZo
         private static string LookStamp(StageLayoutProfile profile)
         {
             var copy = profile.Copy();
+            copy.Id = string.Empty;
             copy.RowId = 0;
             copy.UpdatedUnix = 0;
             return JsonSerializer.Serialize(copy);
