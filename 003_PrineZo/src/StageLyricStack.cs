@@ -128,7 +128,7 @@ namespace PrineZo
 
         private void FitLyricFont()
         {
-            if (!LabelStageLyrics.Visible)
+            if (!_placeChords && !LabelStageLyrics.Visible)
             {
                 return;
             }
