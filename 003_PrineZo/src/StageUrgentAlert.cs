@@ -385,6 +385,13 @@ namespace PrineZo
                         "The urgent alert was blank.");
                     return;
                 }
+                string alert = string.Empty;
+                string problem;
+                if (row.Action == StageUrgentAlertLog.Show && !StageUrgentAlert.TryPrepare(row.Message, out alert, out problem))
+                {
+                    PrineZoDatabase.Instance.FinishStageUrgentAlert(row.AlertId, StageUrgentAlertLog.Failed, problem);
+                    return;
+                }
                 string host;
                 // A blank host fails the row here without any attempt to connect.
                 if (!ProPresenterClient.TryNormalizeHost(ProPresenterSettings.Host, out host))
@@ -400,7 +407,7 @@ namespace PrineZo
                     // Blocking on the result is fine here because this runs on a timer thread, not
                     // the UI thread.
                     if (row.Action == StageUrgentAlertLog.Clear) client.ClearStageMessageAsync().GetAwaiter().GetResult();
-                    else client.ShowStageMessageAsync(row.Message).GetAwaiter().GetResult();
+                    else client.ShowStageMessageAsync(alert).GetAwaiter().GetResult();
                     // A blank actor falls back to the row's source as the only
                     // name available for the log.
                     string finished = StageUrgentAlertLog.FinishedStatus(row.Action);
@@ -410,7 +417,7 @@ namespace PrineZo
                     string person = string.IsNullOrWhiteSpace(row.Actor) ? row.Source : row.Actor;
                     if (row.Action == StageUrgentAlertLog.Clear)
                         SimpleFileLogger.LogInfo("Urgent stage alert cleared by " + person + " from the " + row.Source + ".");
-                    else SimpleFileLogger.LogInfo("Urgent stage alert shown \"" + row.Message + "\" by "
+                    else SimpleFileLogger.LogInfo("Urgent stage alert shown \"" + alert + "\" by "
                         + person + " from the " + row.Source + ".");
                 }
             }
