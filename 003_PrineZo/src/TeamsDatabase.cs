@@ -796,6 +796,11 @@ public class TeamsDatabase : PrineZoDatabase
             return 0;
         }
 
+        if (string.IsNullOrWhiteSpace(team.Description))
+        {
+            team.Description = cleaned;
+        }
+
         var seen = new HashSet<int>();
         var members = new List<TeamMember>();
         if (personIds is not null)
@@ -2317,6 +2322,12 @@ public class TeamsDatabase : PrineZoDatabase
         // empty one (ListTeams gives null rather than an empty list).
         for (var attempt = 1; attempt <= 2; attempt++)
         {
+            if (attempt == 1)
+            {
+                // Each read first asks for the optional columns again, so columns added since are read.
+                _omitOptionalTeamColumns = false;
+            }
+
             var connected = false;
             try
             {
@@ -2336,8 +2347,8 @@ public class TeamsDatabase : PrineZoDatabase
             }
             catch (Exception exception) when (attempt == 1 && MysqlResultRead.IsMissingResultColumn(exception))
             {
-                // This matches the missing-column branch in Roster. Later column lists leave out
-                // every optional column, and clearing _ready makes the next Ensure try adding the
+                // This matches the missing-column branch in Roster. The retry's column list leaves
+                // out every optional column, and clearing _ready makes the next Ensure try adding the
                 // columns again before the retry.
                 _omitOptionalTeamColumns = true;
                 _ready = false;
@@ -2394,9 +2405,9 @@ public class TeamsDatabase : PrineZoDatabase
             parts.Add(Qualify(alias, column));
         }
 
-        // Optional columns are listed only when SchemaMemory confirms each one. Once a
-        // missing-column error has been seen, none of them are listed, and ReadTeam falls back to
-        // defaults for them.
+        // Optional columns are listed only when SchemaMemory confirms each one. After a
+        // missing-column error, none of them are listed until the next ReadTeams call starts, and
+        // ReadTeam falls back to defaults for them.
         if (!_omitOptionalTeamColumns)
         {
             foreach (var column in TeamOptionalColumns)
