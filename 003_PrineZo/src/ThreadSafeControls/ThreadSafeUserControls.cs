@@ -1091,8 +1091,8 @@ namespace ThreadSafeControls
         }
 
         /// <summary>
-        /// Returns the row at the given index, or null during shutdown. SharedRow can hand back a
-        /// row instance that is shared between rows, so treat it as read-only. An index outside the
+        /// Returns the row at the given index, or null during shutdown. The indexer unshares the
+        /// row, so the returned instance belongs to that index alone. An index outside the
         /// rows collection throws.
         /// </summary>
         public static DataGridViewRow ReadAttributeThreadSafe(DataGridView view, int row)
@@ -1106,7 +1106,7 @@ namespace ThreadSafeControls
                 }
                 else
                 {
-                    rw = view.Rows.SharedRow(row);
+                    rw = view.Rows[row];
                 }
             return rw;
         }
