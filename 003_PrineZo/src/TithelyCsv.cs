@@ -163,23 +163,17 @@ public static class TithelyCsv
             "yyyy-MM-dd", "yyyy-MM-dd HH:mm:ss", "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ssZ",
             "M/d/yyyy", "M/d/yy", "MM/dd/yyyy", "M-d-yyyy", "MMMM d, yyyy", "MMM d, yyyy", "d MMM yyyy"
         };
-        // Exact formats are tried first, then invariant parsing, then the PC's culture, so an
+        // The written date of an ISO timestamp is taken first, so a zone or offset never moves it
+        // to another day; then exact formats, then invariant parsing, then the PC's culture, so an
         // ambiguous date such as 03/04/2024 reads as month first before local settings apply.
-        if (DateTime.TryParseExact(text, exactFormats, DateTimeFormatInfo.InvariantInfo,
+        if ((text.Length >= 10 && DateTime.TryParseExact(text[..10], "yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo,
+                DateTimeStyles.None, out date))
+            || DateTime.TryParseExact(text, exactFormats, DateTimeFormatInfo.InvariantInfo,
                 DateTimeStyles.AllowWhiteSpaces | DateTimeStyles.AssumeLocal, out date)
             || DateTime.TryParse(text, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.AllowWhiteSpaces, out date)
             || DateTime.TryParse(text, DateTimeFormatInfo.CurrentInfo, DateTimeStyles.AllowWhiteSpaces, out date))
         {
             // The time of day is dropped, so gifts on the same day compare equal.
-            date = date.Date;
-            return true;
-        }
-
-        // Last resort for timestamps no pattern covers, such as "2024-05-01T10:00:00.123+02:00":
-        // only the first ten characters are read as the date.
-        if (text.Length >= 10 && DateTime.TryParseExact(text[..10], "yyyy-MM-dd", DateTimeFormatInfo.InvariantInfo,
-                DateTimeStyles.None, out date))
-        {
             date = date.Date;
             return true;
         }
