@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace PrineZo.UI;
@@ -22,6 +23,10 @@ public static class PlainDateFormat
     /// </summary>
     private static int _suspend;
     /// <summary>
+    /// Latest pattern per picker, read by the ValueChanged hook.
+    /// </summary>
+    private static readonly ConditionalWeakTable<DateTimePicker, string> _patterns = new();
+    /// <summary>
     /// True while Paint() is writing to a picker.
     /// </summary>
     public static bool Suspended => _suspend > 0;
@@ -34,10 +39,11 @@ public static class PlainDateFormat
     {
         if (picker is null || picker.IsDisposed || string.IsNullOrEmpty(pattern)) return;
         picker.Format = DateTimePickerFormat.Custom;
+        _patterns.AddOrUpdate(picker, pattern);
         Paint(picker, pattern);
         // Each call adds another handler and none is ever removed, so Apply should run once per
         // picker; Repaint changes the spelling without adding one.
-        picker.ValueChanged += (_, _) => Paint(picker, pattern);
+        picker.ValueChanged += (_, _) => Paint(picker, _patterns.TryGetValue(picker, out var current) ? current : pattern);
     }
 
     /// <summary>
@@ -48,6 +54,7 @@ public static class PlainDateFormat
     {
         if (picker is null || picker.IsDisposed || string.IsNullOrEmpty(pattern)) return;
         picker.Format = DateTimePickerFormat.Custom;
+        _patterns.AddOrUpdate(picker, pattern);
         Paint(picker, pattern);
     }
 
