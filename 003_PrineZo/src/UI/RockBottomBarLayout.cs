@@ -360,7 +360,8 @@ public static class RockBottomBarLayout
             int limit = tucked ? rightLimit : barWidth - margin;
             // A pill at the start of a line never wraps. If it is too wide, it is clipped below
             // instead, so the loop can never emit an empty line.
-            if (left > margin && left + visible > limit)
+            // On the first line beside the pinned pill, a pill that does not fit moves down whole.
+            if ((left > margin || (tucked && pinned >= 0)) && left + visible > limit)
             {
                 y += rowHeight + rowGap;
                 left = margin;
@@ -428,16 +429,27 @@ public static class RockBottomBarLayout
         int rowY = rest.Count == 0 ? margin : y;
         if (rest.Count > 0 && left > margin && left + total > innerLimit) rowY += rowHeight + rowGap;
 
+        // Lines of the cluster are counted from the bottom, so the close pill stays bottom-right.
+        int lines = 0;
+        int[] lineOf = new int[cluster.Count];
+        for (int i = cluster.Count - 1, r = barWidth - margin; i >= 0; i--)
+        {
+            if (r < barWidth - margin && r - widths[i] < margin) { lines++; r = barWidth - margin; }
+            lineOf[i] = lines;
+            r -= widths[i] + gap;
+        }
+
         int right = barWidth - margin;
         // Placed right to left, so the close pill takes the right margin first and the others
         // stack leftward.
         for (int i = cluster.Count - 1; i >= 0; i--)
         {
+            if (i < cluster.Count - 1 && lineOf[i] != lineOf[i + 1]) right = barWidth - margin;
             int visible = Math.Min(widths[i], Math.Max(1, right - margin));
             int start = right - visible;
             // Start is clamped at the left margin.
             if (start < margin) start = margin;
-            used[cluster[i]] = new Rectangle(start, rowY, visible, used[cluster[i]].Height);
+            used[cluster[i]] = new Rectangle(start, rowY + (lines - lineOf[i]) * (rowHeight + rowGap), visible, used[cluster[i]].Height);
             right = start - gap;
         }
 
