@@ -44,6 +44,8 @@ public sealed class RockTabStrip : Control
         set
         {
             _panelColor = value;
+            foreach (var tab in _tabs)
+                tab.PanelColor = value;
             Invalidate(true);
         }
     }
@@ -118,6 +120,14 @@ public sealed class RockTabStrip : Control
         using var pen = new Pen(RockTheme.Header, 2);
         var baselineY = Math.Max(0, Height - 2);
         e.Graphics.DrawLine(pen, 0, baselineY, Width, baselineY);
+    }
+
+    protected override bool IsInputKey(Keys keyData)
+    {
+        var key = keyData & Keys.KeyCode;
+        if (key is Keys.Left or Keys.Right or Keys.Up or Keys.Down)
+            return true;
+        return base.IsInputKey(keyData);
     }
 
     protected override void OnKeyDown(KeyEventArgs e)
