@@ -486,7 +486,8 @@ public static partial class TextBoxMic
 
         /// <summary>
         /// Leaves the button its own strip in front of the box: a box sized by a layout panel gets a
-        /// wider left margin once, any other box is moved right and narrowed by the button's room.
+        /// wider left margin once, a docked box in a plain container widens that container's left
+        /// padding once, any other box is moved right and narrowed by the button's room.
         /// </summary>
         void MakeRoom()
         {
@@ -498,8 +499,17 @@ public static partial class TextBoxMic
             {
                 if (_expectedWidth < 0)
                 {
-                    Padding margin = _box.Margin;
-                    _box.Margin = new Padding(margin.Left + reserve, margin.Top, margin.Right, margin.Bottom);
+                    if (_box.Dock != DockStyle.None && _box.Parent != null && !(_box.Parent is TableLayoutPanel || _box.Parent is FlowLayoutPanel))
+                    {
+                        // Docking in a plain container ignores the margin but honours the container's padding.
+                        Padding padding = _box.Parent.Padding;
+                        _box.Parent.Padding = new Padding(padding.Left + reserve, padding.Top, padding.Right, padding.Bottom);
+                    }
+                    else
+                    {
+                        Padding margin = _box.Margin;
+                        _box.Margin = new Padding(margin.Left + reserve, margin.Top, margin.Right, margin.Bottom);
+                    }
                     // Zero marks the margin as already widened, so later events never add the
                     // reserve a second time.
                     _expectedWidth = 0;
