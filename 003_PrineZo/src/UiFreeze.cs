@@ -34,6 +34,7 @@ public sealed class UiFreezeClock
     private DateTime _graceUntil;
     private bool _waiting;
     private long _pingId;
+    private long _earlyAckId;
     private DateTime _pingUtc;
     private DateTime _lastPingUtc;
     private bool _frozen;
@@ -108,8 +109,12 @@ public sealed class UiFreezeClock
             _asleep = false;
             Disarm();
             // Grace counts from the resume time. With the default 20 s, a resume at t keeps pings
-            // and evaluation paused until t + 20 s.
-            _graceUntil = utc + _resumeGrace;
+            // and evaluation paused until t + 20 s, or longer while a Hold is in force.
+            var until = utc + _resumeGrace;
+            if (until > _graceUntil)
+            {
+                _graceUntil = until;
+            }
         }
     }
 
@@ -185,7 +190,8 @@ public sealed class UiFreezeClock
     {
         lock (_gate)
         {
-            _waiting = true;
+            // The window may have answered this ping before it was noted here.
+            _waiting = id != _earlyAckId;
             _pingId = id;
             _pingUtc = utc;
             _lastPingUtc = utc;
@@ -212,7 +218,9 @@ public sealed class UiFreezeClock
         {
             if (!_waiting || id != _pingId)
             {
-                // A late answer to an earlier ping, or one disarmed by a resume.
+                // A late answer to an earlier ping, one disarmed by a resume, or one that came
+                // before NotePingSent.
+                _earlyAckId = id;
                 return;
             }
 
