@@ -2887,6 +2887,7 @@ namespace PrineZo
             using (MySqlCommand cmd = new MySqlCommand(@"
                 SELECT u.user_id, u.person_id, u.username, u.password_salted_hash, u.is_active,
                        u.failed_login_attempts, u.lockout_until, u.role_id, u.website_sign_in,
+                       u.must_change_password, u.sign_in_password_expires_at,
                        r.name AS role_name, IFNULL(r.is_admin, 0) AS is_admin
                 FROM users u
                 LEFT JOIN roles r ON r.role_id = u.role_id
@@ -2921,6 +2922,8 @@ namespace PrineZo
                         ? null
                         : Security.LoginLockout.FromDatabase(reader.GetDateTime("lockout_until"));
                     bool websiteSignIn = ReadOptionalBool(reader, "website_sign_in", true);
+                    bool mustChange = ReadMustChangePassword(reader);
+                    DateTime? passwordExpiresAt = ReadSignInPasswordExpiry(reader);
                     string roleName = reader.IsDBNull(reader.GetOrdinal("role_name"))
                         ? string.Empty
                         : reader.GetString("role_name");
@@ -2968,6 +2971,12 @@ namespace PrineZo
                         return Fail(failure.Locked && failure.LockoutUntilUtc.HasValue
                             ? Security.LoginLockout.Message(failure.LockoutUntilUtc.Value)
                             : "That user name or password is not right.");
+                    }
+
+                    // A temporary password past its expiry is refused, as in ValidateLogin.
+                    if (SignInPassword.IsExpired(mustChange, passwordExpiresAt, DateTime.Now))
+                    {
+                        return Fail(Strings.SignInMail_Expired);
                     }
 
                     // A correct password alone does not reset the failure count. SignInForKiosk
