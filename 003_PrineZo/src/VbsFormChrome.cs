@@ -177,10 +177,12 @@ internal static class VbsFormChrome
 		{
 			return true;
 		}
-		// The current culture is tried first, so under a dot-decimal locale "1,250" reads as 1250
-		// and not as 1.25.
-		if (!decimal.TryParse(trimmed, System.Globalization.NumberStyles.Currency, System.Globalization.CultureInfo.CurrentCulture, out decimal amount)
-			&& !decimal.TryParse(trimmed, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out amount))
+		// The current culture is tried first without group separators, then the invariant culture,
+		// then the current culture with group separators, so under a dot-decimal locale "1,250"
+		// reads as 1250 and not as 1.25.
+		if (!decimal.TryParse(trimmed, System.Globalization.NumberStyles.Currency & ~System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentCulture, out decimal amount)
+			&& !decimal.TryParse(trimmed, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out amount)
+			&& !decimal.TryParse(trimmed, System.Globalization.NumberStyles.Currency, System.Globalization.CultureInfo.CurrentCulture, out amount))
 		{
 			return false;
 		}
