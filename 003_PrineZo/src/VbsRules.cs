@@ -258,8 +258,9 @@ namespace PrineZo
             // The candidate's own earlier copy is excluded by BlockId, so moving a block isn't
             // reported as clashing with its old slot.
             if (existing != null) all.AddRange(existing.Where(block => block.BlockId != candidate.BlockId));
+            int before = Conflicts(all).Count;
             all.Add(candidate);
-            return Conflicts(all).Count > 0;
+            return Conflicts(all).Count > before;
         }
 
         private static bool Overlaps(VbsBlockDraft left, VbsBlockDraft right)
