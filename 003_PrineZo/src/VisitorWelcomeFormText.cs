@@ -85,7 +85,7 @@ public static class VisitorWelcomeFormText {
 
    static string Line(string text, params string[] labels) {
       foreach (var label in labels) {
-         var match = new Regex("^\\s*" + Regex.Escape(label) + "\\s*:\\s*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Multiline).Match(text);
+         var match = new Regex("^\\s*" + Regex.Escape(label) + "[ \\t]*:[ \\t]*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Multiline).Match(text);
          if (match.Success) {
             return match.Groups[1].Value.Trim();
          }
@@ -98,7 +98,7 @@ public static class VisitorWelcomeFormText {
    }
 
    static string ThoughtsBlock(string text) {
-      var first = new Regex("^\\s*Thoughts\\s*:\\s*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Multiline).Match(text);
+      var first = new Regex("^\\s*Thoughts[ \\t]*:[ \\t]*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Multiline).Match(text);
       if (!first.Success) {
          return string.Empty;
       }
