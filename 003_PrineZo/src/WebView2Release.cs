@@ -39,7 +39,7 @@ namespace PrineZo
                 return;
 
             Bound.Add(form, form);
-            form.FormClosing += OnFormClosing;
+            form.FormClosed += OnFormClosed;
         }
 
         public static void DetachChildren(Control root)
@@ -90,7 +90,7 @@ namespace PrineZo
                 Bind(view.FindForm());
         }
 
-        private static void OnFormClosing(object sender, FormClosingEventArgs e)
+        private static void OnFormClosed(object sender, FormClosedEventArgs e)
         {
             if (sender is Form form)
                 DetachChildren(form);
