@@ -139,9 +139,17 @@ namespace PrineZo
                     // Total is re-read from each chunk, so the loop follows the latest size the
                     // website reports.
                     total = chunk.Total;
-                    // An empty chunk ends the loop even below the total, avoiding an endless loop
-                    // on a website that stops sending.
-                    if (chunk.Bytes.Length == 0) break;
+                    // An empty chunk ends the loop, avoiding an endless loop on a website that
+                    // stops sending; below the total it fails the download.
+                    if (chunk.Bytes.Length == 0)
+                    {
+                        if (offset < total)
+                        {
+                            SimpleFileLogger.LogWarning("Database copy: the website archive ended before its full size.");
+                            return Fail("The website archive ended before its full size.");
+                        }
+                        break;
+                    }
                     await output.WriteAsync(chunk.Bytes, cancellationToken).ConfigureAwait(false);
                     offset += chunk.Bytes.Length;
                 } while (offset < total);
