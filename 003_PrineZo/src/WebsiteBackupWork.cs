@@ -143,9 +143,13 @@ public static class WebsiteBackupWork
                     // The total is taken from every piece, so the last reply wins if the website
                     // reports a different size later on.
                     total = piece.Total;
-                    // An empty piece ends the download even if fewer than total bytes came, so a
-                    // total that is too high cannot make this loop spin forever.
+                    // An empty piece ends the download, so a total that is too high cannot make
+                    // this loop spin forever; if fewer than total bytes came, the run fails.
                     if (piece.Bytes.Length == 0) {
+                        if (at < total) {
+                            SimpleFileLogger.WriteWarning("Website backup: the archive ended before its reported size.");
+                            return Note(write_folder, 0, "failed", "code:websitefile");
+                        }
                         break;
                     }
                     await temp_stream.WriteAsync(piece.Bytes, cancellationToken).ConfigureAwait(false);
