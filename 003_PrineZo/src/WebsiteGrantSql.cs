@@ -157,6 +157,9 @@ namespace PrineZo
             {
                 return Array.Empty<string>();
             }
+            database = database.Trim();
+            user = user.Trim();
+            host = host.Trim();
             if (catalog?.Website?.Tables == null)
             {
                 return Array.Empty<string>();
@@ -184,7 +187,7 @@ namespace PrineZo
             {
                 statements.Add(
                     "GRANT " + sitePrivileges
-                    + " ON `" + database + "`.* TO " + account + ";");
+                    + " ON `" + database.Replace("_", "\\_") + "`.* TO " + account + ";");
             }
 
             // FLUSH PRIVILEGES goes at the end only when at least one GRANT was made, so an empty
@@ -317,7 +320,7 @@ namespace PrineZo
                 {
                     continue;
                 }
-                string target = on.Substring(0, dot);
+                string target = on.Substring(0, dot).Replace("\\_", "_");
                 string name = on.Substring(dot + 1);
                 // Grants on another database are ignored; with no database given, every one is
                 // kept.

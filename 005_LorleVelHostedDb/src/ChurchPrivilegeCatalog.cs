@@ -98,7 +98,8 @@ public static class ChurchPrivilegeCatalog
             }
         }
         // The schema-wide grant always comes last, after the table grants in catalog order.
-        statements.Add("GRANT " + WebsiteSchemaPrivileges + " ON `" + quotedDatabase + "`.* TO " + quotedAccount);
+        // On the database level '_' is a wildcard, so it is escaped to name this database only.
+        statements.Add("GRANT " + WebsiteSchemaPrivileges + " ON `" + quotedDatabase.Replace("_", "\\_") + "`.* TO " + quotedAccount);
         return statements;
     }
 

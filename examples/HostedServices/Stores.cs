@@ -74,6 +74,8 @@ internal sealed class MariaChurchAdmin : IChurchDatabaseAdmin
 
     private static string Account(string user) => "'" + user.Replace("'", "''") + "'@'%'";
     private static string Name(string database) => "`" + database.Replace("`", "``") + "`";
+    // Database-level grants read '_' as a wildcard, so it is escaped to name this database only.
+    private static string Grantable(string database) => Name(database.Replace("_", "\\_"));
 
     private Task Run(params string[] statements)
     {
@@ -110,12 +112,12 @@ internal sealed class MariaChurchAdmin : IChurchDatabaseAdmin
     }
 
     public Task SetReadOnlyAsync(string database, string user, string websiteUser, CancellationToken cancellationToken)
-        => Run("REVOKE ALL PRIVILEGES, GRANT OPTION FROM " + Account(user), "GRANT SELECT ON " + Name(database) + ".* TO " + Account(user),
-               "REVOKE ALL PRIVILEGES, GRANT OPTION FROM " + Account(websiteUser), "GRANT SELECT ON " + Name(database) + ".* TO " + Account(websiteUser));
+        => Run("REVOKE ALL PRIVILEGES, GRANT OPTION FROM " + Account(user), "GRANT SELECT ON " + Grantable(database) + ".* TO " + Account(user),
+               "REVOKE ALL PRIVILEGES, GRANT OPTION FROM " + Account(websiteUser), "GRANT SELECT ON " + Grantable(database) + ".* TO " + Account(websiteUser));
 
     public async Task RestoreWriteAsync(string database, string user, string websiteUser, CancellationToken cancellationToken)
     {
-        await Run("GRANT " + ChurchPrivilegeCatalog.AppDatabasePrivileges + " ON " + Name(database) + ".* TO " + Account(user));
+        await Run("GRANT " + ChurchPrivilegeCatalog.AppDatabasePrivileges + " ON " + Grantable(database) + ".* TO " + Account(user));
         await ApplyWebsiteGrantsAsync(database, websiteUser, cancellationToken);
     }
 
@@ -127,7 +129,7 @@ internal sealed class MariaChurchAdmin : IChurchDatabaseAdmin
     public Task GrantUserAsync(string database, string user, string password, CancellationToken cancellationToken)
     {
         Program.Exec(_server, "CREATE USER IF NOT EXISTS " + Account(user) + " IDENTIFIED BY @password", ("@password", password));
-        return Run("GRANT " + ChurchPrivilegeCatalog.AppDatabasePrivileges + " ON " + Name(database) + ".* TO " + Account(user));
+        return Run("GRANT " + ChurchPrivilegeCatalog.AppDatabasePrivileges + " ON " + Grantable(database) + ".* TO " + Account(user));
     }
 
     // Backups and restores are not part of this example.
