@@ -691,6 +691,7 @@ namespace PrineZo
                 }
             }
             Invalidate();
+            RequestRender();
         }
 
         private void Release()
