@@ -72,7 +72,7 @@ namespace PrineZo
             }
             // Invariant culture is tried first, so "1.5" always means one and a half; the current
             // culture is only a fallback for input such as "1,5".
-            if (!decimal.TryParse(typed, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal value)
+            if (!decimal.TryParse(typed, NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out decimal value)
                 && !decimal.TryParse(typed, NumberStyles.Number, CultureInfo.CurrentCulture, out value))
             {
                 return false;
