@@ -180,7 +180,7 @@ namespace PrineZo
             // Every field that changes the drawing is part of the key. For example a 160 by 90
             // card ends in "160x90", so each size is cached on its own.
             return model.Mode + "|" + model.Kind + "|" + model.Path + "|" + stamp + "|" + model.Seconds.ToString(CultureInfo.InvariantCulture) + "|" +
-                   model.Title + "|" + model.Message + "|" + look.BackgroundKind + "|" + look.Background + "|" +
+                   model.Title + "|" + model.Detail + "|" + model.Message + "|" + look.BackgroundKind + "|" + look.Background + "|" +
                    lookFile + "|" + lookStamp + "|" + width.ToString(CultureInfo.InvariantCulture) + "x" + height.ToString(CultureInfo.InvariantCulture);
         }
 
