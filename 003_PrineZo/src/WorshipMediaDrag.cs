@@ -150,6 +150,9 @@ public static class WorshipMediaDrag
             }
         }
 
+        // Encoded rows already carry their own paths, so the drop list adds nothing to them.
+        bool fromEncoded = rows.Count > 0;
+
         // The legacy id array is used only when the encoded format gave no rows.
         if (rows.Count == 0 && ids is not null)
         {
@@ -162,7 +165,7 @@ public static class WorshipMediaDrag
             }
         }
 
-        if (paths is null || paths.Length == 0)
+        if (paths is null || paths.Length == 0 || fromEncoded)
         {
             return rows;
         }
