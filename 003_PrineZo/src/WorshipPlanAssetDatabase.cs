@@ -46,7 +46,7 @@ namespace PrineZo
             // An empty reference means nothing was stored and the file has no hash.
             if (p.Length == 0 || !File.Exists(p)) return new PlanAssetRef();
             string sha = (sha256 ?? string.Empty).Trim().ToLowerInvariant();
-            // A supplied hash is trusted only by its length. Anything other than 64 characters
+            // A supplied hash is accepted by its length and checked against the bytes stored. Anything other than 64 characters
             // makes the file be hashed here, and an unreadable file yields an empty hash.
             if (sha.Length != 64) sha = Hash(p);
             if (sha.Length != 64) return new PlanAssetRef();
@@ -79,7 +79,8 @@ namespace PrineZo
                     command.ExecuteNonQuery();
                     assetId = (int)command.LastInsertedId;
                 }
-                WriteChunks(assetId, p);
+                if (!string.Equals(WriteHashedChunks(assetId, p), sha, StringComparison.Ordinal))
+                    throw new InvalidDataException("A worship plan file did not match its SHA-256 while it was stored: " + sha);
                 return new PlanAssetRef { AssetId = assetId, Sha256 = sha, FileName = name };
             }
             catch (Exception exception)
@@ -288,6 +289,20 @@ namespace PrineZo
             // FileShare.ReadWrite lets a file that another program still has open be stored.
             using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 WriteChunks(assetId, stream);
+        }
+
+        /// <summary>
+        /// Writes the chunks of a file and returns the SHA-256 of exactly the bytes written.
+        /// </summary>
+        private string WriteHashedChunks(int assetId, string path)
+        {
+            using (FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (SHA256 hasher = SHA256.Create())
+            using (CryptoStream stream = new CryptoStream(file, hasher, CryptoStreamMode.Read))
+            {
+                WriteChunks(assetId, stream);
+                return Convert.ToHexString(hasher.Hash).ToLowerInvariant();
+            }
         }
 
         private void WriteChunks(int assetId, byte[] bytes)
