@@ -144,10 +144,10 @@ public static class WorshipPreview
       "moment" => "description", "placeholder" => "what", "camera" => "source",
       _ => string.Empty
     };
-    // Kinds without a named field show the scripture reference as their body.
-    if (key.Length == 0)
+    // Kinds without a named field, other than songs, show the scripture reference as their body.
+    if (key.Length == 0 && kind != "song")
       return (item.Scripture ?? string.Empty).Trim();
-    var text = WorshipItemCapture.Get(item.ItemJson, key).Trim();
+    var text = key.Length == 0 ? string.Empty : WorshipItemCapture.Get(item.ItemJson, key).Trim();
     if (kind == "scripture")
     {
       var reference = (item.Scripture ?? string.Empty).Trim();
