@@ -424,8 +424,13 @@ namespace PrineZo
             }
             MatchCollection dates = DatePattern.Matches(text);
             MatchCollection attendance = AttendancePattern.Matches(text);
+            int previousEnd = 0;
             foreach (Match match in attendance)
             {
+                // Service words are read no further back than the end of the count before, so an
+                // earlier service's label is not read for this one.
+                int after = previousEnd;
+                previousEnd = match.Index + match.Length;
                 int count;
                 if (!WorshipHeadcountRules.TryParse(match.Groups[1].Value, out count))
                 {
@@ -442,19 +447,22 @@ namespace PrineZo
                 }
                 // The context window runs from 40 characters before the earlier of the date and
                 // the count to 80 characters past the count's end. It is clamped to the text
-                // bounds. Service words and the online figure are searched only inside this
-                // window.
+                // bounds. The online figure is searched only inside this window, and service
+                // words only in the part of it that ends with the count and starts after the count
+                // before.
                 int start = Math.Max(0, Math.Min(datePos, match.Index) - 40);
                 int end = Math.Min(text.Length, Math.Max(datePos, match.Index) + match.Length + 80);
                 string context = text.Substring(start, end - start);
+                int serviceStart = Math.Max(start, after);
+                string serviceContext = text.Substring(serviceStart, match.Index + match.Length - serviceStart);
                 string service = "sunday-morning";
                 // "evening" is checked before "wednesday", so a window containing both is treated
                 // as the Sunday evening service.
-                if (context.Contains("evening", StringComparison.OrdinalIgnoreCase))
+                if (serviceContext.Contains("evening", StringComparison.OrdinalIgnoreCase))
                 {
                     service = "sunday-evening";
                 }
-                else if (context.Contains("wednesday", StringComparison.OrdinalIgnoreCase))
+                else if (serviceContext.Contains("wednesday", StringComparison.OrdinalIgnoreCase))
                 {
                     service = "wednesday";
                 }
