@@ -58,7 +58,7 @@ public static class WorshipSlideExport
                 {
                     loop = ReadTimingOnSta(path, clock);
                 }
-                catch (Exception ex) when (ex is COMException or InvalidCastException or FileNotFoundException or IOException)
+                catch (Exception ex) when (ex is COMException or InvalidCastException or FileNotFoundException or IOException or UnauthorizedAccessException)
                 {
                     error = ex;
                 }
@@ -102,7 +102,7 @@ public static class WorshipSlideExport
             {
                 looped = ExportOnSta(path, folder, written, times, limit);
             }
-            catch (Exception ex) when (ex is COMException or InvalidCastException or FileNotFoundException or IOException)
+            catch (Exception ex) when (ex is COMException or InvalidCastException or FileNotFoundException or IOException or UnauthorizedAccessException)
             {
                 error = ex;
             }
