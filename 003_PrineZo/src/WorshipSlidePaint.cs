@@ -345,7 +345,7 @@ namespace PrineZo
         {
             using (var path = new System.Drawing.Drawing2D.GraphicsPath())
             {
-                var emPx = System.Math.Max(1f, font.Size);
+                var emPx = System.Math.Max(1f, font.SizeInPoints * graphics.DpiY / 72f);
                 try
                 {
                     path.AddString(credit, font.FontFamily, (int)font.Style, emPx, box, format);
