@@ -90,7 +90,7 @@ public static class WorshipSlideText
     {
         // Our slides only: never more lines than a reader can take at a glance, whatever the
         // authored text had to say; a hand break (a divider mark) wins over the wrapping.
-        var pages = new List<WorshipSlidePage>(SplitLyrics(text, maxLines, int.MaxValue));
+        var pages = new List<WorshipSlidePage>(SplitLyrics(text, maxLines, maxLines));
         HymnalCards.Insert(pages, title, text);
         return pages;
     }
