@@ -108,7 +108,7 @@ namespace PrineZo
                 if (line.Length == 0)
                 {
                     // One break between blocks; none at the start or stacked up.
-                    if (clean.Length > 0 && clean[clean.Length - 1] != '\n') clean.AppendLine();
+                    if (NeedsBreak(clean)) clean.AppendLine();
                     continue;
                 }
 
@@ -119,7 +119,7 @@ namespace PrineZo
                 {
                     // A blank line before the heading is added only when something came earlier,
                     // so the result never starts with a break.
-                    if (clean.Length > 0) clean.AppendLine();
+                    if (NeedsBreak(clean)) clean.AppendLine();
                     clean.AppendLine(SongLyricCards.StoredHeading(SongLyricCards.DisplayLabel(line)));
                     continue;
                 }
@@ -129,7 +129,7 @@ namespace PrineZo
                 string label;
                 if (WorshipSlideText.TrySection(line, out label))
                 {
-                    if (clean.Length > 0) clean.AppendLine();
+                    if (NeedsBreak(clean)) clean.AppendLine();
                     clean.AppendLine(label);
                     continue;
                 }
@@ -270,6 +270,12 @@ namespace PrineZo
                 : ext.Equals(".png", StringComparison.OrdinalIgnoreCase) || ext.Equals(".jpg", StringComparison.OrdinalIgnoreCase) || ext.Equals(".jpeg", StringComparison.OrdinalIgnoreCase) || ext.Equals(".gif", StringComparison.OrdinalIgnoreCase) || ext.Equals(".webp", StringComparison.OrdinalIgnoreCase) ? "picture"
                 : "slides";
             return new WorshipPreviewModel { Mode = mode, Kind = "song", Title = title, Path = path };
+        }
+
+        private static bool NeedsBreak(StringBuilder clean)
+        {
+            string text = clean.ToString();
+            return text.Length > 0 && !text.EndsWith(Environment.NewLine + Environment.NewLine, StringComparison.Ordinal);
         }
 
         private static string CcliLine(string number)
