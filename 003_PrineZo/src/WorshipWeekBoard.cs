@@ -63,7 +63,11 @@ sealed class WorshipWeekBoard : Panel
             });
             WorshipWeekRow[] chips = columns[column].Rows;
             for (int row = 0; row < chips.Length; row++)
-                panel.Controls.Add(Chip(chips[row], row));
+            {
+                RockPillButton chip = Chip(chips[row], row);
+                chip.Width = Math.Max(40, width - 20);
+                panel.Controls.Add(chip);
+            }
             Controls.Add(panel);
         }
     }
