@@ -431,6 +431,9 @@ namespace PrineZo
             // it now stands.
             return YearPlanActionResult.Fail("Conflict", ReadItemById(itemId));
           }
+          // Matches the row_version + 1 in UpdateItem, so the caller can save again with this
+          // version.
+          item.RowVersion = expectedVersion + 1;
           // Two audit rows, one for the decision and one for the calendar write, both inside the
           // transaction so neither exists without the other.
           WriteAudit(item.PlanId, item.ItemId, "Approve", userId, userName, null, transaction);
@@ -759,6 +762,9 @@ namespace PrineZo
             transaction.Rollback();
             return YearPlanActionResult.Fail("Conflict", ReadItemById(itemId));
           }
+          // Matches the row_version + 1 in UpdateItem, so the caller can save again with this
+          // version.
+          item.RowVersion = expectedVersion + 1;
           // The note is written as a comment in the same transaction, so a sent-back item always
           // carries its reason in its conversation.
           if (!string.IsNullOrWhiteSpace(note))
@@ -1201,17 +1207,19 @@ namespace PrineZo
         {
           BindReservation(command, item, userId, userName);
           command.Parameters.AddWithValue("@id", item.PublishedReservationId);
-          // The update's row count is not checked, so a linked reservation that no longer exists
-          // gets only a new space row.
-          command.ExecuteNonQuery();
-          // Repoint the room row at the proper facility in case the proposal was moved.
-          using (var spaceCmd = new MySqlCommand("DELETE FROM facility_reservation_spaces WHERE reservation_id = @id;", MelronorConnection, tx))
+          // When the linked reservation is gone, the update touches no row and a new reservation
+          // is made instead, and its new id replaces the old link.
+          if (command.ExecuteNonQuery() > 0)
           {
-            spaceCmd.Parameters.AddWithValue("@id", item.PublishedReservationId);
-            spaceCmd.ExecuteNonQuery();
+            // Repoint the room row at the proper facility in case the proposal was moved.
+            using (var spaceCmd = new MySqlCommand("DELETE FROM facility_reservation_spaces WHERE reservation_id = @id;", MelronorConnection, tx))
+            {
+              spaceCmd.Parameters.AddWithValue("@id", item.PublishedReservationId);
+              spaceCmd.ExecuteNonQuery();
+            }
+            InsertSpace(item.PublishedReservationId.Value, item, tx);
+            return item.PublishedReservationId.Value;
           }
-          InsertSpace(item.PublishedReservationId.Value, item, tx);
-          return item.PublishedReservationId.Value;
         }
       }
       const string Insert = @"
