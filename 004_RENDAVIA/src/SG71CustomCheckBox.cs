@@ -198,11 +198,13 @@ namespace RENDAVIA
             };
 
             // Listen for global color changes
-            SG71Theme.ColorChanged += (s, e) =>
-            {
-                _checkedColor = SG71Theme.PrimaryColor;
-                Invalidate();
-            };
+            SG71Theme.ColorChanged += OnThemeColorChanged;
+        }
+
+        private void OnThemeColorChanged(object sender, EventArgs e)
+        {
+            _checkedColor = SG71Theme.PrimaryColor;
+            Invalidate();
         }
 
         protected override void OnMouseEnter(EventArgs e)
@@ -394,9 +396,13 @@ namespace RENDAVIA
 
         protected override void Dispose(bool disposing)
         {
-            // The timer is the only resource held directly. The theme subscription is not removed
+            // The timer is the only resource held directly. The theme subscription is removed
             // here.
-            if (disposing) _animTimer?.Dispose();
+            if (disposing)
+            {
+                SG71Theme.ColorChanged -= OnThemeColorChanged;
+                _animTimer?.Dispose();
+            }
             base.Dispose(disposing);
         }
     }
