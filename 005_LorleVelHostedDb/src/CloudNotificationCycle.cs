@@ -141,7 +141,16 @@ public static class CloudNotificationCycle
                 {
                     continue;
                 }
-                if (await SendAsync(secrets, database, transport, payload, cancellationToken).ConfigureAwait(false))
+                bool sent;
+                try
+                {
+                    sent = await SendAsync(secrets, database, transport, payload, cancellationToken).ConfigureAwait(false);
+                }
+                catch (Exception)
+                {
+                    sent = false;
+                }
+                if (sent)
                 {
                     await database.TryMarkDispatchAsync(item.Id, CloudNoticePayload.Sending, CloudNoticePayload.Sent, cancellationToken).ConfigureAwait(false);
                     pass.Sent++;
@@ -149,7 +158,7 @@ public static class CloudNotificationCycle
                 else
                 {
                     // Put it back so the next pass can try again.
-                    await database.TryMarkDispatchAsync(item.Id, CloudNoticePayload.Sending, CloudNoticePayload.Pending, cancellationToken).ConfigureAwait(false);
+                    await database.TryMarkDispatchAsync(item.Id, CloudNoticePayload.Sending, CloudNoticePayload.Pending, CancellationToken.None).ConfigureAwait(false);
                     pass.Error = "A notification could not be sent.";
                 }
             }
