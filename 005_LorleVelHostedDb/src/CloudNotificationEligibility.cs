@@ -101,14 +101,16 @@ public static class CloudNotificationEligibility
         {
             return true;
         }
+        var any = false;
         foreach (var address in addresses)
         {
-            if (!IsPrivateAddress(address))
+            any = true;
+            if (IsPrivateAddress(address))
             {
-                return false;
+                return true;
             }
         }
-        return true;
+        return !any;
     }
 
     public static bool IsPrivateAddress(IPAddress address)
