@@ -85,7 +85,7 @@ public static class MemberFieldMigrationPlan
     private static bool IsWideText(string? dataType)
     {
         var value = (dataType ?? string.Empty).Trim().ToLowerInvariant();
-        return value is "text" or "mediumtext" or "longtext" or "tinytext" or "json";
+        return value is "text" or "mediumtext" or "longtext" or "json";
     }
 
     /// <summary>
