@@ -8,20 +8,20 @@ public static class MemberFieldSql
 {
     private static readonly Regex LeadingWord = new(@"^[A-Za-z]+", RegexOptions.CultureInvariant);
     private static readonly Regex LikePattern = new(
-        @"(?<col>(?:`?[A-Za-z_][\w]*`?\s*\.\s*)?`?[A-Za-z_][\w]*`?)\s+LIKE\s+(?<rhs>@\w+|'(?:''|[^'])*')",
+        @"(?<col>(?:`?[A-Za-z_][\w]*`?\s*\.\s*)?`?[A-Za-z_][\w]*`?)\s+(?<not>NOT\s+)?LIKE\s+(?<rhs>@\w+|'(?:''|[^'])*')",
         RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
     private static readonly Regex LowerTrim = new(
-        @"LOWER\s*\(\s*TRIM\s*\(\s*(?:IFNULL\s*\(\s*)?(?<col>(?:`?[A-Za-z_][\w]*`?\s*\.\s*)?`?[A-Za-z_][\w]*`?)(?:\s*,\s*(?:''|""""))?\s*\)+\s*=\s*LOWER\s*\(\s*(?:TRIM\s*\(\s*)?(?<rhs>@\w+|'(?:''|[^'])*')\s*\)+",
+        @"LOWER\s*\(\s*TRIM\s*\(\s*(?:IFNULL\s*\(\s*)?(?<col>(?:`?[A-Za-z_][\w]*`?\s*\.\s*)?`?[A-Za-z_][\w]*`?)(?:\s*,\s*(?:''|""""))?\s*\)+\s*=\s*LOWER\s*\(\s*(?<trim>TRIM\s*\(\s*)?(?<rhs>@\w+|'(?:''|[^'])*')\s*\)(?(trim)\s*\))",
         RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
     private static readonly Regex Equality = new(
         @"(?<col>(?:`?[A-Za-z_][\w]*`?\s*\.\s*)?`?[A-Za-z_][\w]*`?)\s*(?<op>=)\s*(?<rhs>@\w+|'(?:''|[^'])*'|-?\d+(?:\.\d+)?)",
         RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
     /// <summary>
-    /// The non-greedy groups end at the first ')', so a value holding a parenthesis can cut the
-    /// value list short.
+    /// The column group ends at the first ')'; the value group skips quoted text and balanced
+    /// parentheses, so a function call stays inside the value list.
     /// </summary>
     private static readonly Regex InsertShape = new(
-        @"\bINSERT\s+(?:IGNORE\s+)?INTO\s+`?(?<table>[A-Za-z_][\w]*)`?\s*\((?<cols>.*?)\)\s*VALUES\s*\((?<vals>.*?)\)",
+        @"\b(?:INSERT|REPLACE)\s+(?:IGNORE\s+)?INTO\s+`?(?<table>[A-Za-z_][\w]*)`?\s*\((?<cols>.*?)\)\s*VALUES\s*\((?<vals>(?:'(?:''|\\.|[^'\\])*'|[^()']|\((?<depth>)|\)(?<-depth>))*(?(depth)(?!)))\)",
         RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.CultureInvariant);
     private static readonly Regex UpdateSet = new(
         @"\bSET\b(?<set>.*?)(?=\bWHERE\b|$)",
@@ -206,7 +206,7 @@ public static class MemberFieldSql
     {
         return LikePattern.Replace(sql, match =>
         {
-            if (!TryInformation(match.Groups["col"].Value, schema, out _, out var column, out _))
+            if (match.Groups["not"].Success || !TryInformation(match.Groups["col"].Value, schema, out _, out var column, out _))
             {
                 return match.Value;
             }
