@@ -173,38 +173,46 @@ public static class ServicePackageArchive
             return false;
         }
 
-        using var output = new MemoryStream();
-        using (var archive = new ZipArchive(output, ZipArchiveMode.Create, leaveOpen: true))
+        try
         {
-            long total = 0;
-            foreach (var (name, fullPath) in entries)
+            using var output = new MemoryStream();
+            using (var archive = new ZipArchive(output, ZipArchiveMode.Create, leaveOpen: true))
             {
-                var bytes = File.ReadAllBytes(fullPath);
-                total += bytes.Length;
-                // Files are read one at a time and the total is checked after each read, so the
-                // last file read can go past 4 GiB before the refusal happens.
-                if (total > MaxUncompressedBytes)
+                long total = 0;
+                foreach (var (name, fullPath) in entries)
                 {
-                    error = "The service folder is too large.";
-                    return false;
+                    var bytes = File.ReadAllBytes(fullPath);
+                    total += bytes.Length;
+                    // Files are read one at a time and the total is checked after each read, so the
+                    // last file read can go past 4 GiB before the refusal happens.
+                    if (total > MaxUncompressedBytes)
+                    {
+                        error = "The service folder is too large.";
+                        return false;
+                    }
+
+                    // The hash is taken from the same bytes that are written into the zip, so TryUnzip
+                    // can check each file exactly.
+                    manifest.Files[name] = ServicePackageCrypto.Sha256Hex(bytes);
+                    using var stream = archive.CreateEntry(name, CompressionLevel.Optimal).Open();
+                    stream.Write(bytes);
                 }
 
-                // The hash is taken from the same bytes that are written into the zip, so TryUnzip
-                // can check each file exactly.
-                manifest.Files[name] = ServicePackageCrypto.Sha256Hex(bytes);
-                using var stream = archive.CreateEntry(name, CompressionLevel.Optimal).Open();
-                stream.Write(bytes);
+                // The manifest is written after every file has been hashed, so Files is complete when
+                // it is serialized.
+                using var manifestStream = archive.CreateEntry("manifest.json", CompressionLevel.Optimal).Open();
+                var manifestBytes = JsonSerializer.SerializeToUtf8Bytes(manifest, JsonOptions);
+                manifestStream.Write(manifestBytes);
             }
 
-            // The manifest is written after every file has been hashed, so Files is complete when
-            // it is serialized.
-            using var manifestStream = archive.CreateEntry("manifest.json", CompressionLevel.Optimal).Open();
-            var manifestBytes = JsonSerializer.SerializeToUtf8Bytes(manifest, JsonOptions);
-            manifestStream.Write(manifestBytes);
+            zip = output.ToArray();
+            return true;
         }
-
-        zip = output.ToArray();
-        return true;
+        catch (IOException)
+        {
+            error = "The service folder is too large.";
+            return false;
+        }
     }
 
     /// <summary>Unzip one package into its folder and check it against its own manifest. Refuses the
@@ -223,6 +231,7 @@ public static class ServicePackageArchive
 
         Directory.CreateDirectory(destination);
         var root = Path.GetFullPath(destination);
+        var sawManifest = false;
         try
         {
             using var input = new MemoryStream(zip, writable: false);
@@ -282,6 +291,7 @@ public static class ServicePackageArchive
                 // Files already in the destination are overwritten. Files already there are also
                 // hashed later if the manifest names them.
                 entry.ExtractToFile(destinationPath, overwrite: true);
+                sawManifest |= string.Equals(entryName, "manifest.json", StringComparison.OrdinalIgnoreCase);
             }
         }
         catch (InvalidDataException)
@@ -293,7 +303,7 @@ public static class ServicePackageArchive
         // This is read from disk after extraction, so it is the manifest.json that came out of
         // this zip.
         var manifestPath = Path.Combine(root, "manifest.json");
-        if (!File.Exists(manifestPath))
+        if (!sawManifest || !File.Exists(manifestPath))
         {
             error = "The package has no manifest.";
             return false;
