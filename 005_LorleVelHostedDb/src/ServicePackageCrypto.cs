@@ -74,7 +74,8 @@ public static class ServicePackageCrypto
         plain = Array.Empty<byte>();
         error = string.Empty;
         // 32 bytes is the shortest possible blob: 4 + 12 + 16 with an empty ciphertext.
-        if (blob is null || blob.Length < Magic.Length + 12 + 16 || wrappedKey is null || churchKey is null)
+        if (blob is null || blob.Length < Magic.Length + 12 + 16 || wrappedKey is null
+            || wrappedKey.Length < 12 + 16 || churchKey is null)
         {
             error = "The package is incomplete.";
             return false;
