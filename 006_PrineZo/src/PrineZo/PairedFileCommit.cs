@@ -150,6 +150,7 @@ public static class PairedFileCommit
         {
             // Undo every name that was swapped, newest first, so the directory
             // ends up holding the set it held before.
+            var keptBackups = new HashSet<string>();
             for (var index = committed.Count - 1; index >= 0; index--)
             {
                 var item = committed[index];
@@ -169,6 +170,7 @@ public static class PairedFileCommit
                 }
                 catch (Exception)
                 {
+                    keptBackups.Add(backup);
                 }
             }
 
@@ -176,7 +178,10 @@ public static class PairedFileCommit
             foreach (var item in committed)
             {
                 var backup = item.Backup;
-                DeleteQuiet(backup);
+                if (!keptBackups.Contains(backup))
+                {
+                    DeleteQuiet(backup);
+                }
             }
 
             return false;
