@@ -153,6 +153,18 @@ public class ChildrenTests
     }
 
     [Fact]
+    public void Vbs_schedule_with_a_clash_already_in_it_still_takes_a_block_that_double_books_nothing()
+    {
+        DateTime day = new DateTime(2026, 6, 15);
+        VbsBlockDraft Block(int id, int from, string room, string teacher) => new VbsBlockDraft
+        {
+            BlockId = id, BlockDate = day, Start = TimeSpan.FromHours(from), End = TimeSpan.FromHours(from + 1), RoomName = room, TeacherName = teacher
+        };
+        var blocks = new List<VbsBlockDraft> { Block(1, 9, "Room 4", "Ada"), Block(2, 9, "Room 4", "Ben") };
+        Assert.False(VbsRules.HasConflict(blocks, Block(3, 13, "Hall", "Cy")));
+    }
+
+    [Fact]
     public void A_vbs_message_takes_a_typed_i_and_closes_on_its_ok_button()
     {
         // Under Mono its own message box threw on the letter i, which ended every open VBS dialog.
