@@ -165,6 +165,23 @@ public class ChildrenTests
     }
 
     [Fact]
+    public void A_vbs_fee_typed_with_a_dot_reads_as_dollars_and_cents_under_a_comma_locale()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            object[] args = { "12.50", 0 };
+            Assert.True((bool)typeof(FormVbs).Assembly.GetType("PrineZo.VbsFormChrome")!.GetMethod("TryCents")!.Invoke(null, args)!);
+            Assert.Equal(1250, args[1]);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void A_vbs_message_takes_a_typed_i_and_closes_on_its_ok_button()
     {
         // Under Mono its own message box threw on the letter i, which ended every open VBS dialog.
