@@ -591,6 +591,16 @@ public class ChildrenTests
     }
 
     [Fact]
+    public void A_vbs_child_checked_in_again_gets_back_the_code_already_on_their_tag()
+    {
+        using var scope = ScratchDatabase("prinezo_children_vbs_checkin");
+        var db = PrineZoDatabase.Instance;
+        Assert.Equal(4711, db.CheckInVbsChild(1, 7, 0, 4711));
+        // Checked in a second time before any check-out, the child keeps the first code.
+        Assert.Equal(4711, db.CheckInVbsChild(1, 7, 0, 5822));
+    }
+
+    [Fact]
     public void A_new_pickup_saved_for_a_child_is_on_that_childs_pickup_list()
     {
         var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
