@@ -106,6 +106,15 @@ public class PeopleTests
         Assert.Equal(VisitorFollowUpPolicy.Reopened, VisitorFollowUpPolicy.Decide(true, null, true));
     }
 
+    [Fact]
+    public void A_welcome_form_mail_with_a_blank_email_keeps_the_next_line_out_of_it()
+    {
+        VisitorWelcomeCapture capture = VisitorWelcomeFormText.Parse(
+            "First name: Mara\nLast name: Quince\nEmail:\nPhone: 555-0142\nOK to email: no\n", new DateTime(2026, 5, 3))!;
+        Assert.Equal(string.Empty, capture.Email);
+        Assert.Equal("555-0142", capture.Phone);
+    }
+
     // --- Membership import -------------------------------------------------------------------
 
     [Fact]
