@@ -315,6 +315,24 @@ public class PeopleTests
     }
 
     [Fact]
+    public void A_neighborhood_visit_follow_up_marked_done_is_kept_in_its_history()
+    {
+        string connection = FreshDatabase("prinezo_test_canvass_followup_done");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                // A follow-up opened from a canvass stop carries no person.
+                int followUp = PrineZoDatabase.Instance.OpenCanvassFollowUp(12, "Mara", "12 Oak St", "555-0142", DateTime.Now);
+                Assert.True(followUp > 0);
+                Assert.True(PrineZoDatabase.Instance.MarkVisitorFollowUpDone(followUp, "Dana", "Left a card", DateTime.Now, "visit"));
+                Assert.Contains(PrineZoDatabase.Instance.ListVisitorFollowUpHistory(followUp), row => row.Kind == "done");
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
+
+    [Fact]
     public void Visitor_desk_stores_the_how_heard_key_and_the_new_household_address_and_lists_the_visitor()
     {
         string connection = FreshDatabase("prinezo_test_visitor_desk");
