@@ -298,6 +298,43 @@ public class StreamTests
         }
     }
 
+    [Fact]
+    public async Task Slide_log_records_a_slide_change_after_logging_was_switched_off_a_while()
+    {
+        bool on = false;
+        string slide = "Verse 1";
+        var stored = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        var engine = new ProPresenterSlideLogEngine(
+            () => new ProPresenterSlideLogRuntime { ProPresenterSelected = true, Enabled = Volatile.Read(ref on) },
+            _ => new SlideLogApi(() => slide),
+            draft => { stored.Enqueue(draft.SlideLabel); return true; }, null, TimeSpan.FromMilliseconds(50));
+        using var stop = new CancellationTokenSource();
+        var run = engine.RunAsync(stop.Token);
+        // Idle passes while logging is off, then on: the slide on screen is logged at once.
+        await Task.Delay(500);
+        Volatile.Write(ref on, true);
+        for (int i = 0; i < 60 && !stored.Contains("Verse 1"); i++) await Task.Delay(50);
+        // A change reported by the update stream is logged well before the two-second re-check.
+        slide = "Chorus";
+        engine.Poke();
+        for (int i = 0; i < 30 && !stored.Contains("Chorus"); i++) await Task.Delay(50);
+        stop.Cancel();
+        await run;
+        Assert.Equal(new[] { "Verse 1", "Chorus" }, stored.ToArray());
+    }
+
+    private sealed class SlideLogApi(Func<string> slide) : IProPresenterApi
+    {
+        public Task<string> GetVersionNameAsync(CancellationToken cancellationToken) => Task.FromResult("7.9");
+        public Task<ProPresenterSlideSnapshot> ReadSlideAsync(CancellationToken cancellationToken) =>
+            Task.FromResult(new ProPresenterSlideSnapshot { PresentationName = "Amazing Grace", Label = slide() });
+        public Task ListenAsync(Func<CancellationToken, Task> onWake, CancellationToken cancellationToken) =>
+            Task.Delay(Timeout.Infinite, cancellationToken);
+        public Task<string> GetAsync(string relativePath, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public Task<int> PostJsonAsync(string relativePath, string json, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public ValueTask DisposeAsync() => default;
+    }
+
     // --- ProPresenter Setup, Live Stream and App Settings: the windows a user opens ------------------
 
     [Fact]
