@@ -260,6 +260,13 @@ public class StreamTests
             await Assert.ThrowsAnyAsync<System.Exception>(() => closed.TestConnectionAsync());
     }
 
+    [Fact]
+    public void ProPresenter_host_typed_with_its_port_still_gives_an_address()
+    {
+        Assert.True(ProPresenterClient.TryNormalizeHost("http://192.168.1.20:1025/", out string host));
+        Assert.Equal(new Uri("http://192.168.1.20:1025/version"), ProPresenterClient.Endpoint(host, 1025, ProPresenterClient.VersionPath));
+    }
+
     // --- Slide log: what the slide log service writes and the slide log window lists -------------
 
     [Fact]
