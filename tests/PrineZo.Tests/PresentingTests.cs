@@ -414,6 +414,26 @@ public class PresentingTests
     }
 
     [Fact]
+    public void Picture_card_shows_the_picture_itself()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "presenter-picture-" + Guid.NewGuid().ToString("N") + ".png");
+        using (var picture = new Bitmap(160, 90))
+        {
+            using (var graphics = Graphics.FromImage(picture)) graphics.Clear(Color.Red);
+            picture.Save(file, ImageFormat.Png);
+        }
+        try
+        {
+            using var card = (Bitmap)PresenterSlideThumbs.Render(new PresenterSlideFace { Mode = "picture", Path = file }, 64, 36);
+            Assert.Equal(Color.Red.ToArgb(), card.GetPixel(32, 18).ToArgb());
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
     public void Stage_view_shows_the_next_slide_words_inside_the_item_and_the_next_song_and_countdown()
     {
         var lines = new[]
