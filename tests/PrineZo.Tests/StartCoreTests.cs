@@ -334,6 +334,27 @@ public class StartCoreTests : IClassFixture<StartCoreChurch>
     }
 
     [Fact]
+    public void Screen_check_saves_a_window_under_a_bare_file_name_in_the_current_folder()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "screen-check-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        string before = Environment.CurrentDirectory;
+        using var form = new System.Windows.Forms.Form { ClientSize = new System.Drawing.Size(120, 80) };
+        form.Show();
+        try
+        {
+            Environment.CurrentDirectory = folder;
+            ScreenCheckCapture.Save(form, "people.png");
+            Assert.True(File.Exists(Path.Combine(folder, "people.png")));
+        }
+        finally
+        {
+            Environment.CurrentDirectory = before;
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void Access_rules_hide_a_button_a_user_may_not_use_and_leave_one_its_own_screen_hid()
     {
         var admin = new CurrentUser(1, 1, "walk.admin", null, "Administrator", true, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>());
