@@ -417,6 +417,24 @@ public class UiKitTests
     }
 
     [Fact]
+    public void A_browser_view_outlives_a_close_that_was_cancelled_and_goes_when_its_window_closes()
+    {
+        using var form = new Form();
+        var view = new Microsoft.Web.WebView2.WinForms.WebView2();
+        form.Controls.Add(view);
+        WebView2Release.Watch(view);
+        form.Show();
+        // As a window asking about unsaved changes does when the answer is Cancel.
+        bool keepOpen = true;
+        form.FormClosing += (_, e) => e.Cancel = keepOpen;
+        form.Close();
+        Assert.False(view.IsDisposed, "the browser view was closed while its window stayed open");
+        keepOpen = false;
+        form.Close();
+        Assert.True(view.IsDisposed);
+    }
+
+    [Fact]
     public void A_shared_window_left_disabled_opens_over_a_dialog_and_each_usable_window_is_usable_after_both_hide()
     {
         using var main = new Form();
