@@ -185,6 +185,30 @@ public class UiKitTests
     }
 
     [Fact]
+    public void Bottom_bar_moves_a_pill_without_room_beside_the_primary_or_in_the_close_cluster_down_whole()
+    {
+        // No close pill: the wide primary keeps the first line, the other pill goes below it.
+        var primary = RockBottomBarLayout.Plan(300, 96, new Pill[]
+        {
+            new(12, 12, 120, 36, 100, false),
+            new(144, 12, 200, 36, 100, true),
+        });
+        Assert.Equal(120, primary.Bounds[0].Width);
+        Assert.False(primary.Bounds[0].IntersectsWith(primary.Bounds[1]));
+
+        // Primary, help and close wider than the bar: the cluster takes two lines, close last.
+        var cluster = RockBottomBarLayout.Plan(300, 96, new Pill[]
+        {
+            new(12, 12, 120, 36, 100, true),
+            new(144, 12, 120, 36, 100, false, Help: true),
+            new(276, 12, 120, 36, 100, false, Close: true),
+        });
+        Assert.All(cluster.Bounds, b => Assert.Equal(120, b.Width));
+        Assert.False(cluster.Bounds[0].IntersectsWith(cluster.Bounds[1]) || cluster.Bounds[1].IntersectsWith(cluster.Bounds[2]));
+        Assert.Equal((300 - 12, cluster.Bounds.Max(b => b.Bottom)), (cluster.Bounds[2].Right, cluster.Bounds[2].Bottom));
+    }
+
+    [Fact]
     public void Bottom_bar_slides_the_right_edge_pill_with_a_wider_bar_and_scales_by_dpi()
     {
         Pill[] pills =
