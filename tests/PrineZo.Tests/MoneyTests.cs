@@ -472,6 +472,13 @@ public class MoneyTests
     }
 
     [Fact]
+    public void Tithely_csv_gift_date_is_the_day_written_in_a_timestamp_with_an_offset()
+    {
+        Assert.True(TithelyCsv.TryParseGiftDate("2026-12-13T00:30:00.000+02:00", out DateTime date));
+        Assert.Equal(new DateTime(2026, 12, 13), date);
+    }
+
+    [Fact]
     public async System.Threading.Tasks.Task Accountant_summary_fields_are_saved_and_nothing_is_sent_off_the_export_day()
     {
         using (MariaScratch.Use("r5_money_summary"))
