@@ -509,6 +509,23 @@ public class CommunicationTests
         }
     }
 
+    [Fact]
+    public void Newsletter_wording_save_leaves_a_templates_file_it_cannot_read_as_it_was()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "prinezo-newsletter-templates-" + Guid.NewGuid().ToString("N") + ".json");
+        const string damaged = "{\"Templates\":[{\"Key\":\"weekly\",\"Subject\":\"Kept\"";
+        File.WriteAllText(path, damaged);
+        try
+        {
+            Assert.Throws<IOException>(() => NewsletterStore.Save(path, new NewsletterTemplate { Key = NewsletterTemplateKey.Monthly, Subject = "January" }));
+            Assert.Equal(damaged, File.ReadAllText(path));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
     // --- Windows opened from Notifications, Sunday School and App Settings' WordPress tab ----------
 
     [Fact]
