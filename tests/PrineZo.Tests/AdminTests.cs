@@ -334,6 +334,27 @@ public class AdminTests
         }
     }
 
+    [Fact]
+    public void Info_line_in_the_daily_log_hides_a_password_like_the_other_lines()
+    {
+        string logs = Path.Combine(Path.GetTempPath(), "admin-info-log-" + System.Guid.NewGuid().ToString("N"));
+        SimpleFileLogger.UseFolder(logs);
+        try
+        {
+            string log = SimpleFileLogger.TodayLogPath;
+            SimpleFileLogger.LogInfo("Mailbox opened with password=Hunter2026");
+            for (int i = 0; i < 50 && !(File.Exists(log) && File.ReadAllText(log).Contains("Mailbox opened")); i++) Thread.Sleep(100);
+            string text = File.ReadAllText(log);
+            Assert.Contains("Mailbox opened", text);
+            Assert.DoesNotContain("Hunter2026", text);
+        }
+        finally
+        {
+            SimpleFileLogger.UseFolder(string.Empty);
+            if (Directory.Exists(logs)) Directory.Delete(logs, true);
+        }
+    }
+
     // --- Field help: the file App Settings reads on Load ------------------------------------------
 
     [Fact]
