@@ -178,6 +178,21 @@ public class StartCoreTests : IClassFixture<StartCoreChurch>
         Assert.Equal(PrineZo.Security.IdleKind.None, PrineZo.Security.IdleSignOutPolicy.Decide(false, true, true, false, Array.Empty<int>(), 15, 0, 60).Kind);
         Assert.Equal(PrineZo.Security.IdleKind.None, PrineZo.Security.IdleSignOutPolicy.Decide(true, false, false, true, new[] { 60 }, 0, 30, 0).Kind);
     }
+
+    [Fact]
+    public void Freeze_clock_stays_held_through_a_sleep_and_takes_an_answer_that_came_before_the_ping_was_noted()
+    {
+        var start = new DateTime(2026, 12, 13, 9, 0, 0, DateTimeKind.Utc);
+        var held = new UiFreezeClock();
+        held.Hold();
+        held.NoteResume(start);
+        Assert.False(held.ShouldPing(start.AddMinutes(5)));
+
+        var quick = new UiFreezeClock();
+        quick.NoteAck(start, 1);
+        quick.NotePingSent(start, 1);
+        Assert.Equal(UiFreezeNotice.None, quick.Evaluate(start.AddSeconds(20)).Notice);
+    }
     [Fact]
     public void About_window_puts_each_part_of_the_version_line_on_its_own_line()
     {
