@@ -426,6 +426,33 @@ public class AdminTests
         }
     }
 
+    // The kiosk refuses a temporary password past its expiry, as the program's own sign-in does.
+    [Fact]
+    public void Kiosk_sign_in_accepts_a_temporary_password_only_until_it_expires()
+    {
+        string connection = LocalScratchDatabase.FreshDatabase("prinezo_test_kiosk_expiry");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Kioskpeople" }, out _);
+                int amy = PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person { FamilyId = familyId, FirstName = "Amy", LastName = "Kioskpeople" }, out _, forceNew: true);
+                var users = new UsersDatabase();
+                int userId = users.CreateUser(amy, "amykiosk", "Amy-Kiosk-2026!", showSuccessMessage: false);
+
+                Assert.True(users.SetSignInPassword(userId, "amykioskpeople", System.DateTime.Now.AddHours(1)));
+                Assert.True(users.CheckPasswordForKiosk("amykiosk", "amykioskpeople").Ok);
+                Assert.True(users.SetSignInPassword(userId, "amykioskpeople", System.DateTime.Now.AddHours(-1)));
+                Assert.False(users.CheckPasswordForKiosk("amykiosk", "amykioskpeople").Ok);
+            }
+        }
+        finally
+        {
+            LocalScratchDatabase.DropDatabase(connection);
+        }
+    }
+
     [Fact]
     public void Sign_in_mail_needs_an_email_and_a_name_and_tells_the_user_name_and_how_long_the_password_lasts()
     {
