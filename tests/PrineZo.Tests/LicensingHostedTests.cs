@@ -125,6 +125,31 @@ public class LicensingHostedTests
             MemberFieldSql.Rewrite("ALTER TABLE people ADD Email TEXT", null, schema, Keys).Sql);
     }
 
+    // A REPLACE writes member values as an INSERT does, and a function call earlier in the value
+    // list keeps the later member value and its blind index in their own places.
+    [Fact]
+    public void Sql_rewrite_seals_a_replace_and_a_member_value_written_after_a_function_call()
+    {
+        var schema = MemoryMemberSchema.Of(
+            ("people", "PersonID", "int"),
+            ("people", "Email", "varchar"),
+            ("people", "bidx_Email", "char"));
+        foreach (var (sql, expected) in new[]
+        {
+            ("REPLACE INTO people (PersonID, Email) VALUES (@id, @email)",
+             "REPLACE INTO people (PersonID, Email, bidx_Email) VALUES (@id, @email, @bidx_Email)"),
+            ("INSERT INTO people (PersonID, Email) VALUES (GREATEST(@id, 1), @email)",
+             "INSERT INTO people (PersonID, Email, bidx_Email) VALUES (GREATEST(@id, 1), @email, @bidx_Email)"),
+        })
+        {
+            var written = MemberFieldSql.Rewrite(sql, new Dictionary<string, object> { ["@id"] = 7, ["@email"] = "ann@example.org" }, schema, Keys);
+
+            Assert.Equal(expected, written.Sql);
+            Assert.True(MemberFieldCipher.IsEnvelope((string)written.Parameters["@email"]));
+            Assert.Equal("ann@example.org", MemberFieldCipher.Decrypt((string)written.Parameters["@email"], Keys));
+        }
+    }
+
     // ---- Presentation service package -------------------------------------------------------
 
     [Fact]
