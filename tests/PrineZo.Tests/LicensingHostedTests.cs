@@ -667,6 +667,47 @@ public class LicensingHostedTests
         Assert.Equal("Notification keys are incomplete.", Run(new CloudProviderSecrets()).Error);
     }
 
+    // A transport whose first e-mail send throws, as on a network error.
+    private sealed class FirstEmailThrows : ICloudTransport
+    {
+        private readonly ICloudTransport _inner;
+        private bool _thrown;
+        public FirstEmailThrows(ICloudTransport inner) => _inner = inner;
+        public System.Threading.Tasks.Task<bool> SendEmailAsync(CloudEmailRequest request, System.Threading.CancellationToken cancellationToken)
+        {
+            if (!_thrown) { _thrown = true; throw new IOException("The network is down."); }
+            return _inner.SendEmailAsync(request, cancellationToken);
+        }
+        public System.Threading.Tasks.Task<bool> SendSmsAsync(CloudTwilioRequest request, System.Threading.CancellationToken cancellationToken) => _inner.SendSmsAsync(request, cancellationToken);
+        public System.Threading.Tasks.Task<bool> SendVoiceAsync(CloudTwilioRequest request, System.Threading.CancellationToken cancellationToken) => _inner.SendVoiceAsync(request, cancellationToken);
+    }
+
+    // A send that throws puts its request back for the next pass; the other approved request is
+    // still sent.
+    [Fact]
+    public void Cloud_notification_cycle_puts_a_request_whose_send_throws_back_to_pending_and_sends_the_rest()
+    {
+        var church = new CloudChurch();
+        foreach (var text in new[] { "Closed for snow.", "Choir at six." })
+        {
+            var payload = new CloudNoticePayload { PinOk = true, CloudDispatch = CloudNoticePayload.Pending, Groups = { "Prayer Chain" }, MessageText = text };
+            church.Rows.Add(new CloudPendingSend { Id = church.Rows.Count + 1, PayloadJson = payload.ToJson() });
+        }
+        var secrets = new CloudProviderSecrets
+        {
+            BrevoApiKey = "k", SenderEmail = "office@grace.example", SenderName = "Grace", TwilioAccountSid = "AC1", TwilioAuthToken = "t",
+            TwilioFrom = "+15550100", MailboxHost = "mail", MailboxUser = "forms@grace.example", MailboxPassword = "p", NotificationPin = "4321",
+        };
+        var transport = new FirstEmailThrows(church);
+        CloudNotificationPass Run() => CloudNotificationCycle.RunAsync(secrets, church, church, transport, Now, default).GetAwaiter().GetResult();
+
+        Assert.Equal(1, Run().Sent);
+        Assert.Equal(CloudNoticePayload.Pending, CloudNoticePayload.FromJson(church.Rows[0].PayloadJson).CloudDispatch);
+        // The next pass sends the request that was put back.
+        Assert.Equal(1, Run().Sent);
+        Assert.All(church.Rows, row => Assert.Equal(CloudNoticePayload.Sent, CloudNoticePayload.FromJson(row.PayloadJson).CloudDispatch));
+    }
+
     // ---- SymeVo: the database on this PC -----------------------------------------------------
 
     [Fact]
