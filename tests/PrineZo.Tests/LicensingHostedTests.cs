@@ -825,6 +825,46 @@ public class MemberFieldDatabaseTests
         });
     }
 
+    // The one-time conversion seals every stored row: a LIKE search run just before it filters
+    // nothing there, and in a table without a key, values that differ only in case keep their own.
+    [Fact]
+    public void Encrypting_stored_rows_after_a_like_search_seals_every_row_and_keeps_values_differing_in_case()
+    {
+        WithProtectedDatabase((connection, database, keys, recovery) =>
+        {
+            Assert.True(MemberFieldKeyStore.TrySaveRecovery(database, recovery, keys));
+            MemberFieldSession.SuppressRewrite.Value = true;
+            try
+            {
+                Exec(connection, "INSERT INTO people (LastName) VALUES ('Lee'), ('Okafor')",
+                    "CREATE TABLE visitors (Email VARCHAR(512))",
+                    "INSERT INTO visitors (Email) VALUES ('Ann@example.org'), ('ann@example.org')");
+            }
+            finally { MemberFieldSession.SuppressRewrite.Value = false; }
+            using var db = new MySqlConnector.MySqlConnection(connection);
+            db.Open();
+            var search = new MySqlConnector.MySqlCommand("SELECT LastName FROM people WHERE LastName LIKE @name", db);
+            search.Parameters.AddWithValue("@name", "le%");
+            using (var reader = search.ExecuteReader())
+                while (reader.Read()) { }
+
+            Assert.Equal(4, MemberFieldProtection.EncryptStoredRows(db));
+
+            MemberFieldSession.SuppressDecrypt.Value = true;
+            try
+            {
+                var stored = new List<string>();
+                foreach (string sql in new[] { "SELECT LastName FROM people", "SELECT Email FROM visitors" })
+                    using (var reader = new MySqlConnector.MySqlCommand(sql, db).ExecuteReader())
+                        while (reader.Read()) stored.Add(reader.GetString(0));
+                Assert.All(stored, value => Assert.True(MemberFieldCipher.IsEnvelope(value), value));
+                Assert.Equal(new[] { "Ann@example.org", "Lee", "Okafor", "ann@example.org" },
+                    stored.Select(value => MemberFieldCipher.Decrypt(value, keys)).OrderBy(value => value, StringComparer.Ordinal));
+            }
+            finally { MemberFieldSession.SuppressDecrypt.Value = false; }
+        });
+    }
+
     // A database of its own, opted in on this PC with a fresh key, the hooks installed as at start;
     // afterwards the opt-in, the hooks and the database are taken away again.
     private static void WithProtectedDatabase(Action<string, string, MemberFieldKeys, string> body)
