@@ -53,6 +53,13 @@ public class WorshipTests : IDisposable
         Assert.Equal("Capo 2", SongKeys.WithStored(" Capo 2 ").Last());
     }
 
+    [Fact]
+    public void Song_lyrics_keep_blank_line_blocks_apart_so_each_verse_gets_its_own_card()
+    {
+        string lyrics = WorshipSongContent.FormatLyrics("Amazing grace\nHow sweet the sound\n\nT'was grace\nThat taught my heart");
+        Assert.Equal(2, WorshipSlideText.SplitLyrics(lyrics).Count);
+    }
+
     // ---- Scripture: references a plan line accepts ----
 
     [Fact]
