@@ -101,6 +101,14 @@ public class WorshipTests : IDisposable
         Assert.NotEqual(string.Empty, ScriptureQuotation.Warning("esv", 0, 25, 25));
     }
 
+    [Fact]
+    public void Sermon_verse_list_reads_a_reference_after_an_unreadable_line_and_a_vs_mark()
+    {
+        var rows = SermonVerseList.ParseWritten("Sermon series 4\nJohn 3:16, vs. 18");
+        Assert.Equal(new[] { "Sermon series 4", "John 3:16", "John 3:18" }, rows.Select(row => row.Display));
+        Assert.True(rows[2].Parsed);
+    }
+
     // ---- Sermon notes: which notes a service uses when there is an in-app draft and an email ----
 
     [Fact]
