@@ -125,6 +125,13 @@ public class WorshipTests : IDisposable
         Assert.Equal(SermonBodyOrigin.None, SermonBodyChoice.Pick(true, today.AddDays(-3), false, null, false, today));
     }
 
+    [Fact]
+    public void Sermon_notes_pdf_is_found_by_a_full_month_name_in_its_file_name()
+    {
+        Assert.True(SermonNotesPdfMatch.FileNameMatches("July 5, 2026.pdf", new DateTime(2026, 7, 5)));
+        Assert.False(SermonNotesPdfMatch.FileNameMatches("July 12, 2026.pdf", new DateTime(2026, 7, 5)));
+    }
+
     // ---- Bulletin: the order of service comes from the plan, and a template back into a plan ----
 
     [Fact]
