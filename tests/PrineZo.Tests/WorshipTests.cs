@@ -132,6 +132,27 @@ public class WorshipTests : IDisposable
         Assert.False(SermonNotesPdfMatch.FileNameMatches("July 12, 2026.pdf", new DateTime(2026, 7, 5)));
     }
 
+    [Fact]
+    public void Sermon_format_save_leaves_a_catalog_file_it_cannot_read_as_it_is()
+    {
+        string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "formats-" + Guid.NewGuid().ToString("N") + ".json");
+        SermonFormatDefinition Format(string key) => new SermonFormatDefinition { Key = key, Sections = { new SermonFormatSection { Key = "point", Type = SermonSectionType.Point } } };
+        try
+        {
+            var catalog = new SermonFormatCatalog(path);
+            Assert.True(catalog.Save(Format("first")));
+            // A half-written file reads as nothing; saving then would keep only the new format.
+            string damaged = System.IO.File.ReadAllText(path).TrimEnd().TrimEnd('}');
+            System.IO.File.WriteAllText(path, damaged);
+            Assert.False(catalog.Save(Format("second")));
+            Assert.Equal(damaged, System.IO.File.ReadAllText(path));
+        }
+        finally
+        {
+            System.IO.File.Delete(path);
+        }
+    }
+
     // ---- Bulletin: the order of service comes from the plan, and a template back into a plan ----
 
     [Fact]
