@@ -335,6 +335,22 @@ public class WorshipTests : IDisposable
         Assert.False(WorshipVideoRules.IncludeFileInPackage(true, 1, 2 * 1024 * 1024));
         Assert.Equal("03 Call to worship.mp4", WorshipVideoRules.FileName(3, "Call to worship", @"D:\x\clip.mp4"));
     }
+
+    [Fact]
+    public void Fade_seconds_typed_with_a_decimal_comma_read_as_one_and_a_half()
+    {
+        var before = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.True(WorshipFadeItem.TryParseSeconds("1,5", out decimal seconds));
+            Assert.Equal(1.5m, seconds);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = before;
+        }
+    }
     // ---- Against the sample database (lorlevel_test_run), as the program opens it ----
 
     private static readonly Lazy<bool> Sample = new Lazy<bool>(() =>
