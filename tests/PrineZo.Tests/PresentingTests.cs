@@ -355,6 +355,13 @@ public class PresentingTests
     }
 
     [Fact]
+    public void Stage_chords_stay_over_their_own_line_when_the_first_line_has_none()
+    {
+        Assert.Equal("Amazing grace\nG      C\nHow sweet the sound",
+            SongStageChart.StageText("Amazing grace\nHow sweet the sound", "\nG      C", "lyrics"));
+    }
+
+    [Fact]
     public void Fallback_slide_is_kept_in_its_file_and_a_damaged_file_reads_as_blank()
     {
         string file = Path.Combine(Path.GetTempPath(), "presenting-fallback-" + Guid.NewGuid().ToString("N") + ".json");
