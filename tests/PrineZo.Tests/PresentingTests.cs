@@ -362,6 +362,16 @@ public class PresentingTests
     }
 
     [Fact]
+    public void Stored_stage_layout_with_a_fractional_next_size_percent_still_reads()
+    {
+        var read = StageLayoutProfile.TryReadStored("{\"Name\":\"Side\",\"CurrentSizePt\":60,\"NextSizePercent\":72.5}");
+        Assert.NotNull(read);
+        Assert.Equal("Side", read!.Name);
+        // 73 percent of 60 points, rounded.
+        Assert.Equal(44, read.NextSizePt);
+    }
+
+    [Fact]
     public void Fallback_slide_is_kept_in_its_file_and_a_damaged_file_reads_as_blank()
     {
         string file = Path.Combine(Path.GetTempPath(), "presenting-fallback-" + Guid.NewGuid().ToString("N") + ".json");
