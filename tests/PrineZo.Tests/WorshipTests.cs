@@ -60,6 +60,15 @@ public class WorshipTests : IDisposable
         Assert.Equal(2, WorshipSlideText.SplitLyrics(lyrics).Count);
     }
 
+    [Fact]
+    public void Song_without_a_built_deck_previews_its_key_and_ccli_number()
+    {
+        var item = new WorshipPlanItem { Kind = "song", Title = "Amazing Grace", SongKey = "G", CcliNumber = "22025" };
+        var model = WorshipPreview.Describe(item, "", "Amazing Grace", _ => false);
+        Assert.Equal("text", model.Mode);
+        Assert.Equal("G 22025", model.Message);
+    }
+
     // ---- Scripture: references a plan line accepts ----
 
     [Fact]
