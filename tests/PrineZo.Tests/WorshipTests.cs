@@ -265,6 +265,19 @@ public class WorshipTests : IDisposable
         Assert.True(WorshipServiceHeadcountRules.ShouldReplaceOnline(false, false));
     }
 
+    [Fact]
+    public void Headcount_slide_text_gives_each_count_the_service_named_in_its_own_section()
+    {
+        var rows = WorshipServiceHeadcountRules.ReadSlideText(
+            "Dec 6, 2026\nMorning worship\nAttendance: 142\nEvening service\nAttendance: 38", "slide");
+        Assert.Equal(new[] { "sunday-morning", "sunday-evening" }, rows.Select(row => row.ServiceKey));
+        Assert.Equal(new[] { 142, 38 }, rows.Select(row => row.InPerson));
+        // The other way round, the evening's name is not read for the morning count after it.
+        rows = WorshipServiceHeadcountRules.ReadSlideText(
+            "Dec 6, 2026\nEvening service\nAttendance: 38\nMorning worship\nAttendance: 142", "slide");
+        Assert.Equal(new[] { "sunday-evening", "sunday-morning" }, rows.Select(row => row.ServiceKey));
+    }
+
     // ---- CCLI report: song uses across finalized services ----
 
     [Fact]
