@@ -447,6 +447,19 @@ public class WorshipTests : IDisposable
     }
 
     [Fact]
+    public void Removing_every_arrangement_of_a_keyed_song_leaves_none_on_the_next_list()
+    {
+        Assert.True(Sample.Value);
+        var song = new WorshipSong { Title = "Keyed " + Guid.NewGuid().ToString("N"), SongKey = "G" };
+        Assert.True(WorshipPlannerDatabase.Instance.SaveSong(song));
+        var arrangements = SongArrangementDatabase.Instance;
+        Assert.True(arrangements.Save(new SongArrangement { SongId = song.SongId, Name = "Acoustic", SongKey = "G" }));
+        foreach (var row in arrangements.List(song.SongId))
+            Assert.True(arrangements.Remove(row.ArrangementId));
+        Assert.Empty(arrangements.List(song.SongId));
+    }
+
+    [Fact]
     public void Headcount_is_saved_per_service_and_a_record_without_a_count_is_refused()
     {
         Assert.True(Sample.Value);
