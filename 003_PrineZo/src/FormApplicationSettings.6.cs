@@ -245,17 +245,9 @@ namespace PrineZo
             if (UserSettings == null) return;
             Properties.Settings.Default.ObsStudioPath = UserSettings.ObsStudioPath ?? "";
             Properties.Settings.Default.OpenLpPath = UserSettings.OpenLpPath ?? "";
-            // The OBS password goes to the protected store when it accepts it, and the plain
-            // setting is then cleared so an older copy there cannot win; it holds the password
-            // only when the store refuses.
-            if (!AppSettingsSecretStore.TryPut("ObsWebSocketPassword", UserSettings.ObsWebSocketPassword))
-            {
-                Properties.Settings.Default.ObsWebSocketPassword = UserSettings.ObsWebSocketPassword ?? "";
-            }
-            else
-            {
-                Properties.Settings.Default.ObsWebSocketPassword = "";
-            }
+            // The OBS password goes to the protected store when it accepts it; the plain setting
+            // is written only when the store refuses, and is cleared otherwise.
+            ObsWebSocketSettings.PutPassword(UserSettings.ObsWebSocketPassword);
             Properties.Settings.Default.ExternalProgramsOfferDone = UserSettings.ExternalProgramsOfferDone;
             Properties.Settings.Default.OfficeComponentsWarningDone = UserSettings.OfficeComponentsWarningDone;
             Properties.Settings.Default.Save();

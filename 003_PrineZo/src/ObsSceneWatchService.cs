@@ -476,6 +476,15 @@ public static class ObsWebSocketSettings
 		SavePassword(password);
 	}
 
+	/// <summary>
+	/// The secret store first, the plain setting only when that fails. Once the store holds the
+	/// password, the plain setting is cleared so that an older copy there cannot win.
+	/// </summary>
+	internal static void PutPassword(string password)
+	{
+		Properties.Settings.Default[PasswordKey] = AppSettingsSecretStore.TryPut(PasswordKey, password) ? "" : password ?? "";
+	}
+
 	/// <summary>Save only the password.</summary>
 	public static void SavePassword(string password)
 	{
@@ -493,13 +502,8 @@ public static class ObsWebSocketSettings
 		}
 		else
 		{
-			// The form is not open: the secret store first, the plain
-			// setting only when that fails.
-			if (!AppSettingsSecretStore.TryPut(PasswordKey, value))
-				Properties.Settings.Default[PasswordKey] = value;
-			else
-				// The secret store now holds the password, so an older plain copy must not win.
-				Properties.Settings.Default[PasswordKey] = "";
+			// The form is not open: the password is put here directly.
+			PutPassword(value);
 			// Saved in both cases, because TryPut failing leaves the value only in the plain
 			// setting.
 			Properties.Settings.Default.Save();
