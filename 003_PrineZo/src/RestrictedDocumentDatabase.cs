@@ -537,8 +537,7 @@ public sealed class RestrictedDocumentDatabase : PrineZoDatabase, IRestrictedDoc
             return false;
         }
         var target = vault.CategoryOf(draft.CategoryId);
-        // Moving to another category needs a manage grant there too.
-        if (target == null || (target.Id != document.CategoryId && !RestrictedDocumentRules.CanManage(actor, new RestrictedAccess { CategoryGrants = target.Grants }))) return false;
+        if (target == null || !RestrictedDocumentRules.MayMoveTo(actor, document.CategoryId, target.Id, target.Grants)) return false;
         title = title.Length <= 255 ? title : title[..255];
         // The audience is compared before the new values are written.
         bool audienceChanged = !RestrictedDocumentRules.SameAudience(document.ViewerScope, document.ViewerRoleIds, draft.ViewerScope, draft.ViewerRoleIds);

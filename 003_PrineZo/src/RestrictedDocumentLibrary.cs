@@ -436,7 +436,7 @@ public sealed class RestrictedDocumentLibrary : IRestrictedDocumentStore
         // Moving a document to a category that does not exist is refused with "denied", and
         // nothing has been changed at that point.
         var target = _categories.FirstOrDefault(category => category.Id == draft.CategoryId);
-        if (target == null || (target.Id != document.CategoryId && !RestrictedDocumentRules.CanManage(actor, new RestrictedAccess { CategoryGrants = target.Grants })))
+        if (target == null || !RestrictedDocumentRules.MayMoveTo(actor, document.CategoryId, target.Id, target.Grants))
             return false;
         document.CategoryId = draft.CategoryId;
         document.Title = title.Length <= 255 ? title : title[..255];

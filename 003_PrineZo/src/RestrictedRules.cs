@@ -336,6 +336,12 @@ namespace PrineZo
             return false;
         }
 
+        // A document may stay in its category; moving it to another needs a manage grant there.
+        public static bool MayMoveTo(RestrictedActor actor, int fromCategoryId, int toCategoryId, IReadOnlyList<RestrictedGrant> toGrants)
+        {
+            return toCategoryId == fromCategoryId || CanManage(actor, new RestrictedAccess { CategoryGrants = toGrants });
+        }
+
         public static bool CanEditCategory(RestrictedActor actor, IReadOnlyList<RestrictedGrant> grants)
         {
             if (actor == null || actor.UserId <= 0) return false;
