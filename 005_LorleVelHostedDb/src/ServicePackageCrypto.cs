@@ -150,6 +150,8 @@ public static class ServicePackageCrypto
     /// </summary>
     public static byte[] UnwrapKey(byte[] wrapped, byte[] churchKey)
     {
+        // A wrapped key shorter than its nonce and tag fails as a wrong key does.
+        if (wrapped.Length < 12 + 16) throw new CryptographicException("The wrapped key is too short.");
         var nonce = wrapped.AsSpan(0, 12).ToArray();
         var tag = wrapped.AsSpan(12, 16).ToArray();
         var ciphertext = wrapped.AsSpan(28).ToArray();

@@ -546,7 +546,7 @@ FROM package_uploads WHERE id = $id AND church_id = $church";
             {
                 System.Security.Cryptography.CryptographicOperations.ZeroMemory(ServicePackageCrypto.UnwrapKey(wrapped, key));
             }
-            catch (Exception ex) when (ex is System.Security.Cryptography.CryptographicException or ArgumentOutOfRangeException)
+            catch (System.Security.Cryptography.CryptographicException)
             {
                 error = "The package key does not match this church.";
                 return string.Empty;
