@@ -7,7 +7,7 @@ using MySqlConnector;
 
 namespace HostedServices;
 
-// Sets the hosted services of 005 going on MariaDB, one after another, as their code joins them:
+// Sets the hosted services of LorleVel.HostedDb going on MariaDB, one after another, as their code joins them:
 // a licence sale, Stripe webhooks for a hosted church, a cloud notification cycle, retention and
 // the service package store. Outside hosts (Brevo, Twilio, the forms mailbox, Stripe's own API)
 // are stand-ins that write what they are sent to the outbox folder; Stripe's API answers "unpaid".

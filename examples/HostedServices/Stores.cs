@@ -5,7 +5,7 @@ using MySqlConnector;
 
 namespace HostedServices;
 
-// What the hosted services read and write through interfaces that 005 leaves to its host, kept
+// What the hosted services read and write through interfaces that LorleVel.HostedDb leaves to its host, kept
 // here on MariaDB: the churches and restore jobs (one JSON row each), the server work on a
 // church's database and its users, and the church database's form queue and notification groups
 // (the tables the program itself reads).

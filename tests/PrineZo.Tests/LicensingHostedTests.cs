@@ -11,7 +11,7 @@ using Xunit;
 
 namespace PrineZo.Tests;
 
-// The licensing, hosted-database and Tithe.ly parts (001, 002, 005): member-field encryption, the
+// The licensing, hosted-database and Tithe.ly parts (LorleVel.Licensing, LorleVel.Tithely, LorleVel.HostedDb): member-field encryption, the
 // presentation service package, support numbers, the Tithe.ly import plan and Stripe webhooks.
 public class LicensingHostedTests
 {
@@ -201,7 +201,7 @@ public class LicensingHostedTests
         Assert.Equal("The package is not a LorleVel service package.", error);
     }
 
-    // ---- Licence documents (001) -------------------------------------------------------------
+    // ---- Licence documents (LorleVel.Licensing) ------------------------------------------------
 
     private static readonly LicenseKeyMaterial KeyMaterial = LicenseKeyStore.Generate();
 
@@ -714,8 +714,8 @@ public class LicensingHostedTests
     public void SymeVo_ships_a_complete_download_pin_and_finds_this_machines_running_mariadb_as_its_database_service()
     {
         var root = new DirectoryInfo(Path.GetDirectoryName(typeof(LicensingHostedTests).Assembly.Location)!);
-        while (root != null && !Directory.Exists(Path.Combine(root.FullName, "006_PrineZo"))) root = root.Parent;
-        var pinPath = Path.Combine(root!.FullName, "006_PrineZo", PrineZo.MariaDbPin.FileName);
+        while (root != null && !Directory.Exists(Path.Combine(root.FullName, "SymeVo"))) root = root.Parent;
+        var pinPath = Path.Combine(root!.FullName, "SymeVo", PrineZo.MariaDbPin.FileName);
         Assert.True(PrineZo.MariaDbPin.Load(pinPath).IsComplete());
         // A pin pointing anywhere but the MariaDB archive is refused.
         var other = Path.Combine(Path.GetTempPath(), "lic-pin-" + Guid.NewGuid().ToString("N") + ".json");

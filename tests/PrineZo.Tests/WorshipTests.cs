@@ -672,7 +672,7 @@ public class WorshipTests : IDisposable
         var folder = typeof(ScriptureLibrary).GetProperty("Folder", flags)!;
         object shipped = folder.GetValue(null)!;
         // The files the PrineZo build wrote beside PrineZo.exe (.ci/scripture).
-        folder.SetValue(null, System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(WorshipTests).Assembly.Location)!, "..", "..", "..", "..", "003_PrineZo", "bin", "Debug", "Scripture")));
+        folder.SetValue(null, System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(WorshipTests).Assembly.Location)!, "..", "..", "..", "..", "PrineZo", "bin", "Debug", "Scripture")));
         ((System.Collections.IDictionary)typeof(ScriptureLibrary).GetField("Loaded", flags)!.GetValue(null)!).Clear();
         string kjv = ScriptureLibrary.Words("kjv", "Song of Songs", 1, 1, 2), web = ScriptureLibrary.Words("web", "Song of Songs", 1, 1, 2);
         Assert.NotEmpty(kjv);
