@@ -47,7 +47,7 @@ public static class DeveloperSettingsStore
 
     public static bool TrySaveGrokLaunch(string? value, string? path = null)
     {
-        if (!BrasaNiaLaunch.IsAllowedSetting(value)) return false;
+        if (!GrokLaunchRules.IsAllowedSetting(value)) return false;
         var file = Read(path);
         file.GrokLaunch = (value ?? string.Empty).Trim();
         return Write(file, path);

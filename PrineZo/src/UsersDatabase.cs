@@ -1012,7 +1012,7 @@ namespace PrineZo
 
         /// <summary>
         /// Saves the Grok account for a user. The value is normalised before it is stored, and
-        /// whether the change is permitted is decided by BrasaNiaLaunch, not by the caller.
+        /// whether the change is permitted is decided by GrokLaunchRules, not by the caller.
         /// </summary>
         public bool TrySaveGrokAccount(
             bool actorIsDeveloper,
@@ -1027,12 +1027,12 @@ namespace PrineZo
 
             // The permission check runs before normalising or touching the database. A refused
             // call never connects.
-            if (!BrasaNiaLaunch.CanEditAccount(actorIsDeveloper, actorUserId, targetUserId, fromManageDevelopers))
+            if (!GrokLaunchRules.CanEditAccount(actorIsDeveloper, actorUserId, targetUserId, fromManageDevelopers))
             {
                 return false;
             }
 
-            if (!BrasaNiaLaunch.TryNormalizeAccount(account, out stored))
+            if (!GrokLaunchRules.TryNormalizeAccount(account, out stored))
             {
                 return false;
             }

@@ -217,22 +217,22 @@ public class StartCoreTests : IClassFixture<StartCoreChurch>
     [Fact]
     public void Grok_account_is_set_only_by_a_developer_and_launch_settings_name_a_program_or_address()
     {
-        Assert.True(BrasaNiaLaunch.CanEditAccount(true, 5, 5, false));
-        Assert.True(BrasaNiaLaunch.CanEditAccount(true, 5, 9, true));
-        Assert.False(BrasaNiaLaunch.CanEditAccount(true, 5, 9, false));
-        Assert.False(BrasaNiaLaunch.CanEditAccount(false, 5, 5, false));
-        Assert.False(BrasaNiaLaunch.CanEditAccount(true, 5, 0, true));
+        Assert.True(GrokLaunchRules.CanEditAccount(true, 5, 5, false));
+        Assert.True(GrokLaunchRules.CanEditAccount(true, 5, 9, true));
+        Assert.False(GrokLaunchRules.CanEditAccount(true, 5, 9, false));
+        Assert.False(GrokLaunchRules.CanEditAccount(false, 5, 5, false));
+        Assert.False(GrokLaunchRules.CanEditAccount(true, 5, 0, true));
 
-        Assert.True(BrasaNiaLaunch.TryNormalizeAccount("  someone@example.org ", out string stored));
+        Assert.True(GrokLaunchRules.TryNormalizeAccount("  someone@example.org ", out string stored));
         Assert.Equal("someone@example.org", stored);
-        Assert.True(BrasaNiaLaunch.TryNormalizeAccount("   ", out stored));
+        Assert.True(GrokLaunchRules.TryNormalizeAccount("   ", out stored));
         Assert.Equal(string.Empty, stored);
-        Assert.False(BrasaNiaLaunch.TryNormalizeAccount("two words", out _));
+        Assert.False(GrokLaunchRules.TryNormalizeAccount("two words", out _));
 
-        Assert.Equal(BrasaNiaKind.Url, BrasaNiaLaunch.KindOf("https://grok.com"));
-        Assert.Equal(BrasaNiaKind.Missing, BrasaNiaLaunch.KindOf("grok"));
-        Assert.True(BrasaNiaLaunch.IsAllowedSetting(""));
-        Assert.False(BrasaNiaLaunch.IsAllowedSetting("ftp://grok.com"));
+        Assert.Equal(GrokLaunchKind.Url, GrokLaunchRules.KindOf("https://grok.com"));
+        Assert.Equal(GrokLaunchKind.Missing, GrokLaunchRules.KindOf("grok"));
+        Assert.True(GrokLaunchRules.IsAllowedSetting(""));
+        Assert.False(GrokLaunchRules.IsAllowedSetting("ftp://grok.com"));
     }
 
     [Fact]

@@ -8,24 +8,24 @@ namespace PrineZo
     /// address) and the Grok account a user's row may carry. A Grok account can grant developer
     /// rights (<see cref="DeveloperGrantSources"/>), so only a developer may set one.
     /// </summary>
-    public static class BrasaNiaLaunch
+    public static class GrokLaunchRules
     {
         /// <summary>The longest account kept; an email address is at most 254 characters.</summary>
         public const int MaxAccountLength = 254;
 
         /// <summary>What a saved launch setting names. Blank is Missing.</summary>
-        public static BrasaNiaKind KindOf(string? value)
+        public static GrokLaunchKind KindOf(string? value)
         {
             string text = (value ?? string.Empty).Trim();
             if (text.Length == 0)
-                return BrasaNiaKind.Missing;
+                return GrokLaunchKind.Missing;
             if (Uri.TryCreate(text, UriKind.Absolute, out Uri? uri)
                 && (uri.Scheme == Uri.UriSchemeHttps || uri.Scheme == Uri.UriSchemeHttp)
                 && !string.IsNullOrEmpty(uri.Host))
-                return BrasaNiaKind.Url;
+                return GrokLaunchKind.Url;
             if (IsProgramPath(text))
-                return BrasaNiaKind.Application;
-            return BrasaNiaKind.Missing;
+                return GrokLaunchKind.Application;
+            return GrokLaunchKind.Missing;
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace PrineZo
         public static bool IsAllowedSetting(string? value)
         {
             string text = (value ?? string.Empty).Trim();
-            return text.Length == 0 || KindOf(text) != BrasaNiaKind.Missing;
+            return text.Length == 0 || KindOf(text) != GrokLaunchKind.Missing;
         }
 
         /// <summary>

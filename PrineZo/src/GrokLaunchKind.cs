@@ -3,7 +3,7 @@ namespace PrineZo;
 /// <summary>
 /// Missing is 0, so a default kind reads as Missing.
 /// </summary>
-public enum BrasaNiaKind
+public enum GrokLaunchKind
 {
     Missing,
     Application,
