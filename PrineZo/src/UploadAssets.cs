@@ -1,7 +1,7 @@
 namespace PrineZo;
 
 /// <summary>
-/// One step of a chunked transfer of a stored slide asset (Issue 76 Slice G3).
+/// One step of a chunked transfer of a stored slide asset.
 /// </summary>
 public sealed class PlanAssetNotice
 {
@@ -29,12 +29,12 @@ public sealed class PlanAssetNotice
     public long SourceTicks { get; init; }
 
     /// <summary>
-    /// The library revision last read for this service item's picture (Issue 76 Slice G3).
+    /// The library revision last read for this service item's picture.
     /// </summary>
     public int Revision { get; init; }
 
     /// <summary>
-    /// Which step of the transfer this is (Issue 76 Slice G3).
+    /// Which step of the transfer this is.
     /// </summary>
     public int Sequence { get; init; }
 
@@ -46,7 +46,7 @@ public sealed class PlanAssetNotice
 
 /// <summary>
 /// One server-owned asset as the planned-slides surface names it: its storage id and the
-/// digest its stored copy is checked against (Issue 76 Slice G3).
+/// digest its stored copy is checked against.
 /// </summary>
 public sealed class PlanAssetRef
 {
