@@ -14,7 +14,6 @@ using Graphics = System.Drawing.Graphics;
 using Image = System.Drawing.Image;
 using Rectangle = System.Drawing.Rectangle;
 using Size = System.Drawing.Size;
-using SystemEvents = System.EventArgs;
 
 namespace PrineZo {
     /// <summary>
@@ -186,7 +185,7 @@ namespace PrineZo {
             }
         }
 
-        protected override void OnShown(SystemEvents e) {
+        protected override void OnShown(EventArgs e) {
             base.OnShown(e);
             // Centred again once shown, because DPI auto-scaling may have changed Size since the
             // constructor centred it.
