@@ -458,10 +458,10 @@ public partial class PrineZoDatabase
             using (var command = new MySqlConnector.MySqlCommand("SELECT followup_id FROM visitor_followup WHERE canvass_stop_id=@stop AND status <> 'call_done' ORDER BY followup_id DESC LIMIT 1", PrineZoDatabase.MelronorConnection))
             {
                 command.Parameters.AddWithValue("@stop", stopId);
-                object obj2 = command.ExecuteScalar();
-                if (obj2 != null && obj2 != DBNull.Value)
+                object existingId = command.ExecuteScalar();
+                if (existingId != null && existingId != DBNull.Value)
                 {
-                    return System.Convert.ToInt32(obj2);
+                    return System.Convert.ToInt32(existingId);
                 }
             }
             // Canvass rows carry no person_id; name, place and phone are kept on the row itself

@@ -174,8 +174,8 @@ CREATE TABLE IF NOT EXISTS sign_in_unlock_log (
             {
                 // The SQL already filters on the database clock. The lock is checked again here
                 // against the application's UTC clock, and rows that fail both checks are skipped.
-                var lock0 = reader.IsDBNull(2) ? (DateTime?)null : LoginLockout.FromDatabase(reader.GetDateTime(2));
-                var locked = LoginLockout.IsActive(lock0, DateTime.UtcNow);
+                var lockedUntil = reader.IsDBNull(2) ? (DateTime?)null : LoginLockout.FromDatabase(reader.GetDateTime(2));
+                var locked = LoginLockout.IsActive(lockedUntil, DateTime.UtcNow);
                 var needed = Flag(reader, 6);
                 // A confirmed second step clears the requirement even when the role demands one,
                 // matching the SQL condition (totp_confirmed NULL or 0).
@@ -207,7 +207,7 @@ CREATE TABLE IF NOT EXISTS sign_in_unlock_log (
                     UserId = reader.GetInt32(0),
                     Name = name,
                     Locked = locked,
-                    LockoutUntilUtc = locked ? lock0 : null,
+                    LockoutUntilUtc = locked ? lockedUntil : null,
                     NeedsSecondStep = required,
                     DaysLeft = required ? SignInSecuritySettings.DaysLeft(started, now, settings.GraceDays) : 0
                 });

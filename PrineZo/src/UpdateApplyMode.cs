@@ -250,10 +250,10 @@ public static class UpdateApplyMode
                            "/LANG=" + signal.Language + " \"/LOG=" + setupLog + "\" /LORLEVELREOPEN=1";
 
         WriteStatus(program, signal, "installing", "Installing " + manifest.VersionText + ".");
-        string self2 = Environment.ProcessPath ?? Path.Combine(program, "PrineZo.exe");
+        string exeToUnlock = Environment.ProcessPath ?? Path.Combine(program, "PrineZo.exe");
         // On success the folder keeps reopen.json with no marker. LorleVel is then reopened by the
         // reopen mode, or by the unfinished check once the file is 20 minutes old.
-        if (!UpdateInstallerHandoff.Start(installer, setupArgs, self2, stage, false, stage))
+        if (!UpdateInstallerHandoff.Start(installer, setupArgs, exeToUnlock, stage, false, stage))
         {
             // Nothing is replaced, so the copies opened again are still running the installed version.
             ReopenFolder(stage);
