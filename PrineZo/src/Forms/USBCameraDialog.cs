@@ -148,7 +148,7 @@ namespace PrineZo.Forms
                 {
                     videoWindow = (IVideoWindow)filterGraph;
                     videoWindow.put_Owner(pictureBox.Handle);
-                    videoWindow.put_WindowStyle((WindowStyle)(WindowStyle.Child | WindowStyle.ClipChildren));
+                    videoWindow.put_WindowStyle(WindowStyle.Child | WindowStyle.ClipChildren);
                     videoWindow.SetWindowPosition(0, 0, pictureBox.Width, pictureBox.Height);
                 }
                 else
