@@ -199,8 +199,7 @@ namespace PrineZo
             if (wasUpdated == true)
                 PrineZoMain.Instance.PromptForResponse("Database Response", "Birthday for " + name1 + " updated successfully.", "Continue", false, "", "", false);
 
-            bool result = wasAdded || wasUpdated;
-            return result;
+            return wasAdded || wasUpdated;
         }
 
         public void AddOrUpdateBirthday(string firstName, string lastName, DateTime birthDate, bool includeInCalendar)

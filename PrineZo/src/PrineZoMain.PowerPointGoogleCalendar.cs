@@ -264,8 +264,7 @@ namespace PrineZo
                 HttpResponseMessage response = await httpClient.PostAsync("/v1/chat/completions", content);
                 response.EnsureSuccessStatusCode();
 
-                string result = await response.Content.ReadAsStringAsync();
-                return result;
+                return await response.Content.ReadAsStringAsync();
             }
             catch (HttpRequestException e)
             {

@@ -497,8 +497,7 @@ namespace PrineZo
             string version = assembly.GetName().Version?.ToString() ?? "?.?.?.?";
             DateTime buildDateTimeUtc = BuildInfo.GetBuildDate();
             string fileVersion = System.Diagnostics.FileVersionInfo.GetVersionInfo(assembly.Location).FileVersion;
-            string versionInfo = $"Version: {version} Built: {buildDateTimeUtc} File version: {fileVersion}";
-            return versionInfo;
+            return $"Version: {version} Built: {buildDateTimeUtc} File version: {fileVersion}";
         }
 
         private async void MainForm_Load(object sender, EventArgs e)

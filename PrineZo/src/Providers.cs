@@ -73,8 +73,7 @@ namespace PrineZo
         public async Task<System.Drawing.Image> GenerateImageAsync(string apiKey, string prompt, string savePath)
         {
             GrokImagineClient imagine = new GrokImagineClient(apiKey);
-            System.Drawing.Image generated = await imagine.GenerateAndDownloadImageAsync(prompt, savePath);
-            return generated;
+            return await imagine.GenerateAndDownloadImageAsync(prompt, savePath);
         }
 
         // Grok Imagine offers the shapes and both depths.
@@ -111,17 +110,15 @@ namespace PrineZo
             string model = string.Equals(quality, "high", StringComparison.OrdinalIgnoreCase)
                 ? "grok-imagine-image-quality" : "grok-imagine-image";
             GrokImagineClient imagine = new GrokImagineClient(apiKey);
-            System.Drawing.Image generated = await imagine.GenerateAndDownloadImageAsync(
+            return await imagine.GenerateAndDownloadImageAsync(
                 prompt, savePath, string.IsNullOrWhiteSpace(aspectRatio) ? "16:9" : aspectRatio, model, true);
-            return generated;
         }
 
         public async Task<ImagineEditResult> EditImageAsync(string apiKey, System.Drawing.Image source,
             string editPrompt, string savePath)
         {
             GrokImagineClient imagine = new GrokImagineClient(apiKey);
-            ImagineEditResult result = await imagine.EditImageAsync(source, editPrompt, savePath);
-            return result;
+            return await imagine.EditImageAsync(source, editPrompt, savePath);
         }
 
         public Task<string> TranscribeAsync(string apiKey, byte[] wav)
