@@ -111,11 +111,11 @@ public static class SimpleFileLogger
             // The random name keeps two processes probing at once from colliding, and CreateNew
             // fails rather than reuse a file that is already there.
             var probe = Path.Combine(directory, ".write-probe-" + Guid.NewGuid().ToString("N"));
-            using (var _ = new FileStream(probe, FileMode.CreateNew, FileAccess.Write, FileShare.None))
+            using (var stream = new FileStream(probe, FileMode.CreateNew, FileAccess.Write, FileShare.None))
             {
                 // Writing one byte checks real write access, not just whether the file can be
                 // created.
-                _.WriteByte(0x6f);
+                stream.WriteByte(0x6f);
             }
 
             File.Delete(probe);
