@@ -1,130 +1,416 @@
-using System;
+using System.Globalization;
 using System.IO;
+
 namespace PrineZo;
+
 /// <summary>
-/// Each Show path prefers the existing PDF; each Build path prefers the existing PowerPoint. Every
-/// path is empty when its file is missing.
+/// Finds the service decks by the dates in their file names — the exact date first,
+/// then any date in the same week, then an undated deck.pptx.
 /// </summary>
-public sealed class WorshipDeckFiles
+public static class WorshipDeckLocator
 {
-    public WorshipDecks Located { get; init; } = new();
-    public string AnnouncePdf { get; init; } = string.Empty;
-    public string PrayerPdf { get; init; } = string.Empty;
-    public string SermonPdf { get; init; } = string.Empty;
-    public string SermonExpected { get; init; } = string.Empty;
-    public string PrayerExpected { get; init; } = string.Empty;
-    public string AnnounceShow { get; init; } = string.Empty;
-    public string PrayerShow { get; init; } = string.Empty;
-    public string SermonShow { get; init; } = string.Empty;
-    public string AnnounceBuild { get; init; } = string.Empty;
-    public string PrayerBuild { get; init; } = string.Empty;
-    public string SermonBuild { get; init; } = string.Empty;
-}
-
-/// <summary>Resolves the announcement, prayer and sermon decks and their PDFs for one service date.</summary>
-public static class WorshipDeckResolve
-{
-    public static WorshipDeckFiles Load(DateTime serviceDate, string announcementsFolder, string prayerFolder, string sermonFolder, string notesFolder, string mediaRoot)
+    public static WorshipDecks Find(
+        DateTime serviceDate,
+        string announcementsFolder,
+        string prayerFolder,
+        string sermonFolder,
+        string mediaRoot,
+        string? sermonNotesFolder = null,
+        IList<string>? searched = null)
     {
-        var located = WorshipDeckLocator.Find(serviceDate, announcementsFolder, prayerFolder, sermonFolder, mediaRoot, notesFolder);
-        var sermonPdf = WorshipDeckPdfs.Find("speaker", serviceDate, located.Sermon, sermonFolder, notesFolder, out var sermonNote);
-        var prayerPdf = WorshipDeckPdfs.Find("prayer", serviceDate, located.Prayer, prayerFolder, notesFolder, out var prayerNote);
-        // Announcements pass no note, so no expected announcements path is recorded.
-        var announcePdf = WorshipDeckPdfs.Find("announcements", serviceDate, located.Announcements, announcementsFolder, notesFolder);
-        return new WorshipDeckFiles
+        var log = new List<string>
         {
-            Located = located,
-            AnnouncePdf = Existing(announcePdf),
-            PrayerPdf = Existing(prayerPdf),
-            SermonPdf = Existing(sermonPdf),
-            SermonExpected = sermonNote ?? string.Empty,
-            PrayerExpected = prayerNote ?? string.Empty,
-            AnnounceShow = Show(announcePdf, located.Announcements),
-            PrayerShow = Show(prayerPdf, located.Prayer),
-            SermonShow = Show(sermonPdf, located.Sermon),
-            AnnounceBuild = Build(located.Announcements, announcePdf),
-            PrayerBuild = Build(located.Prayer, prayerPdf),
-            SermonBuild = Build(located.Sermon, sermonPdf)
+            FormattableString.Invariant($"Service date {serviceDate:yyyy-MM-dd} week {WeekStart(serviceDate):yyyy-MM-dd} through {WeekEnd(serviceDate):yyyy-MM-dd}")
         };
-    }
 
-    /// <summary>Copies the plan for a build, giving each generated item the deck kind its source names.</summary>
-    public static WorshipPlan ForBuild(WorshipPlan plan, System.Collections.Generic.IReadOnlyList<GeneratedDeckDefinition> decks)
-    {
-        var planResult = new WorshipPlan();
-        // A null plan yields an empty plan rather than null.
-        if (plan == null) return planResult;
-        planResult.PlanId = plan.PlanId;
-        planResult.ServiceDate = plan.ServiceDate;
-        planResult.ServiceName = plan.ServiceName;
-        planResult.Done = plan.Done;
-        planResult.CountCopies = plan.CountCopies;
-        planResult.CountStreaming = plan.CountStreaming;
-        planResult.CountOther = plan.CountOther;
-        planResult.SeriesJson = plan.SeriesJson ?? string.Empty;
-        if (plan.Items == null) return planResult;
-        foreach (var item in plan.Items)
+        var decks = new WorshipDecks
         {
-            if (item == null) continue;
-            var resolved = new WorshipPlanItem
+            Announcements = First(announcementsFolder, serviceDate, "Gen_Ppt_AnnouncementsFile", "announcements", mediaRoot, log),
+            Prayer = First(prayerFolder, serviceDate, "Gen_Ppt_PrayerFile", "prayers", mediaRoot, log),
+            Sermon = First(sermonFolder, serviceDate, "Gen_Ppt_SermonFile", "sermons", mediaRoot, log),
+
+            // The sermon notes PDF lives in its own folder, separate from the sermon slides.
+            SermonPdf = FindSermonPdf(serviceDate, sermonNotesFolder, sermonFolder, log)
+        };
+
+        // The caller's list receives the same lines that go to the log file.
+        if (searched != null)
+        {
+            foreach (string line in log)
             {
-                ItemId = item.ItemId,
-                SortOrder = item.SortOrder,
-                Kind = item.Kind,
-                Title = item.Title,
-                Note = item.Note,
-                SongId = item.SongId,
-                PersonId = item.PersonId,
-                Scripture = item.Scripture,
-                SongKey = item.SongKey,
-                ArrangementId = item.ArrangementId,
-                CcliNumber = item.CcliNumber,
-                StartTime = item.StartTime,
-                Video = item.Video,
-                ItemJson = item.ItemJson,
-                GeneratedDeckId = item.GeneratedDeckId,
-                DurationSeconds = item.DurationSeconds
-            };
-            // Only generated items are remapped; other kinds keep their original kind string
-            // unchanged.
-            if (WorshipItemKinds.Normalize(resolved.Kind) == "generated")
-            {
-                var source = WorshipGeneratedDeckMatch.SourceFor(resolved.Kind, resolved.Title, resolved.GeneratedDeckId, decks);
-                // Each recognised source maps to a deck kind, e.g. "check-email" becomes
-                // "speaker". Any other source leaves the kind as generated.
-                if (source.Equals("check-email", StringComparison.OrdinalIgnoreCase)) resolved.Kind = "speaker";
-                else if (source.Equals("prayer", StringComparison.OrdinalIgnoreCase)) resolved.Kind = "prayer";
-                else if (source.Equals("calendar", StringComparison.OrdinalIgnoreCase)) resolved.Kind = "announcements";
+                searched.Add(line);
             }
-            // Null items are dropped, so the result can have fewer items than the input.
-            planResult.Items.Add(resolved);
         }
-        return planResult;
+
+        SimpleFileLogger.LogInfo("Worship deck search. " + string.Join(" | ", log));
+
+        return decks;
     }
-
-    /// <summary>Preview what audiences saw. Prefer the PDF when the church deck has one.</summary>
-    public static string Show(string pdf, string powerPoint) => string.IsNullOrWhiteSpace(Existing(pdf)) ? Existing(powerPoint) : Existing(pdf);
-
-    /// <summary>Returns what Preview would open for the local deck and its shared cache copy, else the local path.</summary>
-    public static string KeepExisting(string local, string cache) => WorshipDeckPreviewSource.Choose(local, string.Empty, cache) is { OpenPath: { Length: > 0 } path }
-        ? path
-        : (local ?? string.Empty).Trim();
-
-    /// <summary>Use only a current PDF with the same slide deck. A stale PDF reflects an edit that Show did not include.</summary>
-    public static string PdfNextTo(string primary, string alternate)
-    {
-        // An older or missing PDF returns empty so a caller rebuilds instead of showing outdated
-        // slides. The alternate argument is not consulted.
-        if (!WorshipDeckPreviewSource.PdfIsCurrent(primary)) return string.Empty;
-        return WorshipDeckPdfFile.Beside(primary);
-    }
-
-    /// <summary>Reuse a saved deck.</summary>
-    public static string Build(string powerPoint, string pdf) => string.IsNullOrWhiteSpace(Existing(powerPoint)) ? Existing(pdf) : Existing(powerPoint);
 
     /// <summary>
-    /// Paths are trimmed before the existence check; a missing file yields empty, never the
-    /// original path.
+    /// The Monday-to-Sunday week one church date belongs to, so a search can cover
+    /// the whole week rather than one exact date.
     /// </summary>
-    private static string Existing(string path) { var trimmed = (path ?? string.Empty).Trim(); return trimmed.Length > 0 && File.Exists(trimmed) ? trimmed : string.Empty; }
+    public static DateTime WeekStart(DateTime serviceDate)
+    {
+        DateTime day = serviceDate.Date;
+
+        // Forward to the week's Sunday, then back six days to its Monday.
+        int daysToSunday = ((int)DayOfWeek.Sunday - (int)day.DayOfWeek + 7) % 7;
+
+        return day.AddDays(daysToSunday).AddDays(-6);
+    }
+
+    public static DateTime WeekEnd(DateTime serviceDate) => WeekStart(serviceDate).AddDays(6);
+
+    /// <summary>Names the file stamps the decks use for a given date — "Jun 07 2026", "2026-06-07", "6-7-2026".</summary>
+    public static bool NameMatchesDate(string fileName, DateTime serviceDate)
+    {
+        string name = Path.GetFileName(fileName ?? string.Empty);
+
+        // "~$" names are the lock files Office leaves beside open documents.
+        if (name.Length == 0 || name.StartsWith("~$", StringComparison.Ordinal))
+        {
+            return false;
+        }
+
+        // Sermon notes PDFs have their own naming.
+        if (SermonNotesPdfMatch.FileNameMatches(name, serviceDate))
+        {
+            return true;
+        }
+
+        foreach (string stamp in Stamps(serviceDate))
+        {
+            if (name.Contains(stamp, StringComparison.OrdinalIgnoreCase))
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    public static bool NameMatchesWeek(string fileName, DateTime serviceDate)
+    {
+        // This tries all seven days, Monday to Sunday, so any date stamped in the week matches.
+        for (DateTime day = WeekStart(serviceDate); day <= WeekEnd(serviceDate); day = day.AddDays(1))
+        {
+            if (NameMatchesDate(fileName, day))
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    private static string First(string folder, DateTime serviceDate, string formatKey, string purpose, string mediaRoot, List<string> log)
+    {
+        log.Add($"{formatKey} folder {(string.IsNullOrWhiteSpace(folder) ? "(blank)" : folder)}");
+
+        // Exact-name files first.
+        string exact = Exact(folder, serviceDate, formatKey);
+
+        if (exact.Length > 0)
+        {
+            log.Add($"Exact file {exact}");
+
+            return exact;
+        }
+
+        // Then anything from this week — a one-file-per-date folder, or a dated name off by a day or two.
+        string hit = NewestMatching(folder, serviceDate, log);
+
+        if (hit.Length > 0)
+        {
+            return hit;
+        }
+
+        // Then the slide library under the media root.
+        if (string.IsNullOrWhiteSpace(mediaRoot))
+        {
+            log.Add($"No media root for {purpose}");
+
+            return string.Empty;
+        }
+
+        string slideFolder = SlideLibraryLayout.DeckFolder(purpose, serviceDate, mediaRoot);
+        log.Add($"Slide library {slideFolder}");
+
+        return NewestMatching(slideFolder, serviceDate, log);
+    }
+
+    /// <summary>The newest .pptx in the folder from this week — dated name first, week name second, deck.pptx last.</summary>
+    public static string NewestMatching(string folder, DateTime serviceDate)
+        => NewestMatching(folder, serviceDate, null);
+
+    private static string NewestMatching(string folder, DateTime serviceDate, List<string>? log)
+    {
+        if (string.IsNullOrWhiteSpace(folder))
+        {
+            log?.Add("Skipped a blank folder.");
+
+            return string.Empty;
+        }
+
+        if (!Directory.Exists(folder))
+        {
+            log?.Add($"Folder does not exist: {folder}");
+
+            return string.Empty;
+        }
+
+        log?.Add($"Listing PowerPoint files in {folder}");
+
+        string dated = string.Empty;
+        string weekly = string.Empty;
+        string fallback = string.Empty;
+        DateTime datedWrite = DateTime.MinValue;
+        DateTime weeklyWrite = DateTime.MinValue;
+        DateTime fallbackWrite = DateTime.MinValue;
+
+        string[] files;
+
+        try
+        {
+            files = Directory.GetFiles(folder, "*.pptx");
+        }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+        {
+            log?.Add($"Could not list {folder}. {ex.Message}");
+
+            return string.Empty;
+        }
+
+        foreach (string file in files)
+        {
+            string name = Path.GetFileName(file);
+
+            // Files with this template's name are never picked, even when they sit in a dated
+            // folder.
+            if (name.StartsWith("~$", StringComparison.Ordinal) || string.Equals(name, "DefaultAnnouncementsTemplate.pptx", StringComparison.OrdinalIgnoreCase))
+            {
+                log?.Add($"Skipped {file}");
+
+                continue;
+            }
+
+            // The last write time breaks a tie between files of the same rank.
+            DateTime write = File.GetLastWriteTime(file);
+
+            if (NameMatchesDate(name, serviceDate))
+            {
+                log?.Add($"Exact date name {file}");
+
+                // Within a rank, the newest write time wins. A dated match always beats a weekly
+                // one, however old it is.
+                if (dated.Length == 0 || write > datedWrite)
+                {
+                    dated = file;
+                    datedWrite = write;
+                }
+            }
+            else if (NameMatchesWeek(name, serviceDate))
+            {
+                log?.Add($"Same week name {file}");
+
+                if (weekly.Length == 0 || write > weeklyWrite)
+                {
+                    weekly = file;
+                    weeklyWrite = write;
+                }
+            }
+            else if (string.Equals(name, "deck.pptx", StringComparison.OrdinalIgnoreCase) && (fallback.Length == 0 || write > fallbackWrite))
+            {
+                log?.Add($"Undated deck.pptx {file}");
+
+                fallback = file;
+                fallbackWrite = write;
+            }
+            else
+            {
+                log?.Add($"Not this week {file}");
+            }
+        }
+
+        string chosen = dated.Length > 0 ? dated : weekly.Length > 0 ? weekly : fallback;
+
+        log?.Add(chosen.Length == 0 ? $"No PowerPoint chosen in {folder}" : $"Chose {chosen}");
+
+        return chosen;
+    }
+
+    public static string[] Stamps(DateTime serviceDate)
+    {
+        var stamps = new List<string>();
+
+        // Month names come in both the current culture and the invariant culture, so English-named
+        // files still match under another locale. AddStamp drops duplicates case-insensitively.
+        foreach (CultureInfo culture in new[] { CultureInfo.CurrentCulture, CultureInfo.InvariantCulture })
+        {
+            AddStamp(stamps, serviceDate.ToString("MMM dd yyyy", culture));
+            AddStamp(stamps, serviceDate.ToString("MMM d yyyy", culture));
+            AddStamp(stamps, serviceDate.ToString("MMM dd, yyyy", culture));
+            AddStamp(stamps, serviceDate.ToString("MMM d, yyyy", culture));
+        }
+
+        AddStamp(stamps, serviceDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+        // This has no leading zeros. For example, June 7 2026 gives "6-7-2026".
+        AddStamp(stamps, serviceDate.ToString("M-d-yyyy", CultureInfo.InvariantCulture));
+
+        return stamps.ToArray();
+    }
+
+    private static void AddStamp(List<string> stamps, string stamp)
+    {
+        if (stamp.Length == 0)
+        {
+            return;
+        }
+
+        foreach (string existing in stamps)
+        {
+            if (string.Equals(existing, stamp, StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+        }
+
+        stamps.Add(stamp);
+    }
+
+    private static string Exact(string folder, DateTime serviceDate, string formatKey)
+    {
+        if (string.IsNullOrWhiteSpace(folder) || !Directory.Exists(folder))
+        {
+            return string.Empty;
+        }
+
+        string format = Strings.Get(formatKey);
+        // The numbered format gets the stamp as {0} and the copy number as {1}.
+        string numbered = Strings.Get("Gen_Ppt_AnnouncementsFileN");
+
+        foreach (string stamp in Stamps(serviceDate))
+        {
+            string dated = string.Format(CultureInfo.CurrentCulture, format, stamp);
+            string full = Path.Combine(folder, dated);
+
+            if (File.Exists(full))
+            {
+                return full;
+            }
+
+            if (formatKey != "Gen_Ppt_AnnouncementsFile")
+            {
+                continue;
+            }
+
+            // Only announcements try numbered copies 2 to 12. The first file found wins, with no
+            // check of write times.
+            for (int copy = 2; copy <= 12; copy++)
+            {
+                string numberedName = string.Format(CultureInfo.CurrentCulture, numbered, stamp, copy);
+                string numberedFull = Path.Combine(folder, numberedName);
+
+                if (File.Exists(numberedFull))
+                {
+                    return numberedFull;
+                }
+            }
+        }
+
+        return string.Empty;
+    }
+
+    private static string FindSermonPdf(DateTime serviceDate, string? notesFolder, string sermonFolder, List<string> log)
+    {
+        // Both folders are logged up front, even when the notes search succeeds on the first one.
+        foreach (string? folder in new[] { notesFolder, sermonFolder })
+        {
+            log.Add(string.IsNullOrWhiteSpace(folder) ? "Sermon notes folder is blank." : $"Sermon PDF folder {folder}");
+        }
+
+        // The notes folder first, the sermon folder second.
+        string exact = SermonNotesPdfMatch.FirstMatch(
+            [notesFolder, sermonFolder],
+            serviceDate,
+            folder => ListPdfs(folder, log));
+
+        if (!string.IsNullOrEmpty(exact))
+        {
+            log.Add($"Sermon PDF {exact}");
+
+            return exact;
+        }
+
+        // The week fallback checks the notes folder first and uses the sermon folder only when the
+        // notes folder has nothing.
+        string fromNotes = NewestPdfInWeek(notesFolder, serviceDate, log);
+
+        return fromNotes.Length > 0 ? fromNotes : NewestPdfInWeek(sermonFolder, serviceDate, log);
+    }
+
+    private static string NewestPdfInWeek(string? folder, DateTime serviceDate, List<string> log)
+    {
+        string best = string.Empty;
+        DateTime bestWhen = DateTime.MinValue;
+
+        foreach (string file in ListPdfs(folder, log))
+        {
+            string name = Path.GetFileName(file);
+
+            if (!NameMatchesWeek(name, serviceDate))
+            {
+                log.Add($"PDF not this week {file}");
+
+                continue;
+            }
+
+            DateTime when = File.GetLastWriteTime(file);
+
+            log.Add($"PDF in the service week {file}");
+
+            if (best.Length == 0 || when > bestWhen)
+            {
+                best = file;
+                bestWhen = when;
+            }
+        }
+
+        if (best.Length > 0)
+        {
+            log.Add($"Chose sermon PDF {best}");
+        }
+
+        return best;
+    }
+
+    private static IEnumerable<string> ListPdfs(string? folder, List<string> log)
+    {
+        if (string.IsNullOrWhiteSpace(folder))
+        {
+            // A blank folder is skipped without a log line, because FindSermonPdf has already
+            // logged it.
+            return [];
+        }
+
+        if (!Directory.Exists(folder))
+        {
+            log.Add($"PDF folder does not exist: {folder}");
+
+            return [];
+        }
+
+        try
+        {
+            return Directory.GetFiles(folder, "*.pdf");
+        }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+        {
+            log.Add($"Could not list PDFs in {folder}. {ex.Message}");
+
+            return [];
+        }
+    }
 }
