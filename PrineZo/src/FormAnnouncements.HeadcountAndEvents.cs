@@ -6,7 +6,6 @@ using System;
 using System.Windows.Forms;
 using PrineZo;
 using static PrineZo.PrineZoMain;
-using Tasks = System.Threading.Tasks.Task;
 using System.IO;
 using Microsoft.Office.Core;
 using Microsoft.Win32;
@@ -402,7 +401,7 @@ namespace PrineZo
                         bool kept = await ReviewKeyAsync(pptPresentation, key, () =>
                         {
                             ApplyUpcomingEventCaption(pptPresentation, reviewedAt, sourceTitle, sourceBody);
-                            return Tasks.CompletedTask;
+                            return Task.CompletedTask;
                         });
                         // A cancelled review stops carrying at once. The counts so far are
                         // returned, and the caller checks _reviewCancelled.
@@ -488,7 +487,7 @@ namespace PrineZo
             finally { if (slide != null) Marshal.ReleaseComObject(slide); }
         }
 
-        static async Tasks TryApplyEventBackgroundAsync(Microsoft.Office.Interop.PowerPoint.Presentation pptPresentation,
+        static async Task TryApplyEventBackgroundAsync(Microsoft.Office.Interop.PowerPoint.Presentation pptPresentation,
             int slideNumber, UpcomingEventSlide calendarEvent)
         {
             if (!AiServices.ImagesEnabled()) return;
