@@ -335,18 +335,18 @@ public static class WebsiteFormCatalog
 
         foreach ((int id, string name) in facilities)
         {
-            var rockNorm = PrayerJunkFlags.Normalize(name);
+            var normalized = PrayerJunkFlags.Normalize(name);
             // Blank names are skipped, because an empty string is contained in every string.
-            if (rockNorm.Length == 0)
+            if (normalized.Length == 0)
                 continue;
-            if (string.Equals(rockNorm, wanted, StringComparison.Ordinal))
+            if (string.Equals(normalized, wanted, StringComparison.Ordinal))
             {
                 best = id;
                 break;
             }
 
-            if (wanted.Contains(rockNorm, StringComparison.Ordinal)
-                || rockNorm.Contains(wanted, StringComparison.Ordinal))
+            if (wanted.Contains(normalized, StringComparison.Ordinal)
+                || normalized.Contains(wanted, StringComparison.Ordinal))
             {
                 partialId = id;
                 partialCount++;
