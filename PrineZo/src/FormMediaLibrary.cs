@@ -246,10 +246,10 @@ namespace PrineZo
                     Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
-            _statusLine(saved);
+            ShowBulkRightsSaved(saved);
         }
 
-        private void _statusLine(int saved)
+        private void ShowBulkRightsSaved(int saved)
         {
             OwnedDialog.ShowMessage(this,
                 string.Format(CultureInfo.CurrentCulture, Strings.Get("Media_BulkRightsSaved"), saved),
