@@ -220,7 +220,7 @@ namespace PrineZo
                     bareCounts.Add(count.Value);
             }
 
-            int? inPerson2 = fromInPersonLine;
+            int? inPerson = fromInPersonLine;
             int? viewers = fromViewersLine;
 
             // Bare numbers pair with the labels still waiting, in the order
@@ -230,18 +230,18 @@ namespace PrineZo
             // in person 48. Surplus numbers are ignored.
             foreach (bool isInPersonLabel in isInPerson)
             {
-                if (isInPersonLabel && inPersonCount(inPerson2)) continue;
-                if (!isInPersonLabel && uniqueViewers(viewers)) continue;
+                if (isInPersonLabel && inPersonKnown(inPerson)) continue;
+                if (!isInPersonLabel && viewersKnown(viewers)) continue;
                 if (next >= bareCounts.Count) break;
-                if (isInPersonLabel) inPerson2 = bareCounts[next];
+                if (isInPersonLabel) inPerson = bareCounts[next];
                 else viewers = bareCounts[next];
                 next++;
             }
 
-            return (inPerson2, viewers);
+            return (inPerson, viewers);
 
-            static bool inPersonCount(int? value) => value != null;
-            static bool uniqueViewers(int? value) => value != null;
+            static bool inPersonKnown(int? value) => value != null;
+            static bool viewersKnown(int? value) => value != null;
         }
 
         /// <summary>
