@@ -483,6 +483,6 @@ public sealed class MediaCollection
             Key = MapsKey, Name = "Maps & diagrams",
             Tags = new[] { "map", "diagram" }, SortOrder = 13,
         },
-        new MediaCollection { Key = ChosenKey, Name = "The Chosen", Tags = new[] { "The Chosen" }, SortOrder = 14 },
+        new MediaCollection { Key = ChosenKey, Name = "The Chosen", Tags = new[] { "The Chosen" }, SortOrder = ChosenSortOrder },
     };
 }

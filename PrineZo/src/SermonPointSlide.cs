@@ -31,14 +31,14 @@ namespace PrineZo
         /// <summary>
         /// Line spacing as a multiple of the font size; 1.2 at 30 pt gives 36 pt lines.
         /// </summary>
-        public float LineSpacing { get; init; } = 1.2f;
+        public float LineSpacing { get; init; } = SermonPointSlide.LineHeightFactor;
         /// <summary>
         /// One more than the zero-based index of the verse reference in Text; 0 means no verse.
         /// VerseLength counts its characters.
         /// </summary>
         public int VerseStart { get; init; }
         public int VerseLength { get; init; }
-        public float VerseSize { get; init; } = 32f;
+        public float VerseSize { get; init; } = SermonPointSlide.VerseFontSize;
     }
 
     /// <summary>
@@ -50,7 +50,7 @@ namespace PrineZo
     public sealed class SermonPointFrame
     {
         public IReadOnlyList<SermonSlideParagraph> Paragraphs { get; init; } = Array.Empty<SermonSlideParagraph>();
-        public float BodyFontSize { get; init; } = 30f;
+        public float BodyFontSize { get; init; } = SermonPointSlide.MinorFontSize;
         public bool Continuation { get; init; }
         /// <summary>
         /// Sum of ParagraphHeight over the paragraphs, using the body width the frame was planned

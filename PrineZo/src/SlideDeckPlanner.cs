@@ -64,7 +64,7 @@ public sealed class SlideDeckSlide
 public sealed class SlideDeckPlan
 {
     public DateTime TargetSunday { get; init; }
-    public int CalendarWeeks { get; init; } = 4;
+    public int CalendarWeeks { get; init; } = SlideDeckPlanner.DefaultWeeks;
     public List<SlideDeckSlide> Slides { get; } = new();
     public List<SlideDeckSlide> Dropped { get; } = new();
     public List<SlideMatchDecision> Decisions { get; } = new();
@@ -77,7 +77,7 @@ public sealed class SlideDeckManifest
     public string Format { get; set; } = "deck/1";
     public string TargetSunday { get; set; } = string.Empty;
     public string Purpose { get; set; } = "announcements";
-    public int CalendarWeeks { get; set; } = 4;
+    public int CalendarWeeks { get; set; } = SlideDeckPlanner.DefaultWeeks;
     public List<SlideDeckManifestSlide> Slides { get; set; } = new();
 }
 
@@ -95,7 +95,7 @@ public sealed class SlideDeckManifestSlide
 public sealed class SlideDeckRequest
 {
     public DateTime TargetSunday { get; init; }
-    public int CalendarWeeks { get; init; } = 4;
+    public int CalendarWeeks { get; init; } = SlideDeckPlanner.DefaultWeeks;
     public string Purpose { get; init; } = "announcements";
     public IReadOnlyList<SlideDescriptor> Descriptors { get; init; } = Array.Empty<SlideDescriptor>();
     public SlideDeckManifest? Prior { get; init; }
