@@ -454,9 +454,8 @@ namespace PrineZo
 
             string eventKey = AnnouncementPreviewPlan.EventKey(calendarEvent.Key);
             await PaintEventSlideContentAsync(pptPresentation, insertAt, calendarEvent, eventKey);
-            bool kept = await ReviewKeyAsync(pptPresentation, eventKey, () => RebuildEventSlideAsync(pptPresentation, eventKey, calendarEvent),
+            return await ReviewKeyAsync(pptPresentation, eventKey, () => RebuildEventSlideAsync(pptPresentation, eventKey, calendarEvent),
                 null);
-            return kept;
         }
 
         static void PaintEventSlide(Microsoft.Office.Interop.PowerPoint.Presentation pptPresentation, int slideNumber,

@@ -190,14 +190,13 @@ namespace PrineZo
         {
             // A new line is built rather than the old one changed, so the list entry is swapped
             // whole. Any field not listed here is not carried over to the copy.
-            var copy = new PresenterLine {
+            return new PresenterLine {
                 Title = line.Title, Kind = line.Kind, Model = line.Model, TypeName = line.TypeName,
                 Detail = line.Detail, Badge = line.Badge, BadgeBack = line.BadgeBack, BadgeFore = line.BadgeFore,
                 Clock = line.Clock, Header = line.Header, ItemId = line.ItemId, PlanId = line.PlanId,
                 // Choosing the global wait stores null, so the song then follows later changes to the
                 // global value.
                 FollowDelaySeconds = useGlobal ? null : FollowAdvanceDelay.Clamp(seconds) };
-            return copy;
         }
         void ConfirmClose()
         {

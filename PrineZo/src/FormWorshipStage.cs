@@ -210,8 +210,7 @@ namespace PrineZo
                 "Amazing Grace", "22025", string.Empty, string.Empty,
                 "Amazing grace, how sweet the sound\nThat saved a wretch like me",
                 _ => false, 1, "John Newton");
-            FormWorshipStage stage = new FormWorshipStage(model, true);
-            return stage;
+            return new FormWorshipStage(model, true);
         }
 
         /// <summary>Opens the viewer on the video countdown, for checking the full screen look.</summary>

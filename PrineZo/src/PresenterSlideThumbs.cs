@@ -532,8 +532,7 @@ public static class PresenterSlideThumbs
 
         // The copy is made before the rendered image and the document are disposed by their using
         // statements.
-        var upright = new Bitmap(rendered);
-        return upright;
+        return new Bitmap(rendered);
     }
 
     private static Image NumberCard(int number, int width, int height)
