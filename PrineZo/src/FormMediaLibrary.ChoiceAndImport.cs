@@ -658,13 +658,13 @@ namespace PrineZo
 				return;
 			}
 			int panelBottom = PanelBody.ClientSize.Height - gap;
-			// Despite the name this is the grid width, for example 800 minus 260 gives 540.
-			int gridRight2 = gridRight - gridLeft;
+			// The grid width, for example 800 minus 260 gives 540.
+			int gridWidth = gridRight - gridLeft;
 			int filterTop = TextBoxSearch.Bottom + gap;
-			filterTop = PlaceFilterRow(gridLeft, gridRight2, filterTop, gap);
+			filterTop = PlaceFilterRow(gridLeft, gridWidth, filterTop, gap);
 			int gridHeight = Math.Max(120, panelBottom - filterTop);
-			FlowThumbs.SetBounds(gridLeft, filterTop, gridRight2, gridHeight);
-			LabelEmpty.SetBounds(gridLeft + 16, filterTop + 16, Math.Max(80, gridRight2 - 32), 72);
+			FlowThumbs.SetBounds(gridLeft, filterTop, gridWidth, gridHeight);
+			LabelEmpty.SetBounds(gridLeft + 16, filterTop + 16, Math.Max(80, gridWidth - 32), 72);
 			// The preview card only grows to reach the panel bottom here, never shrinks.
 			int panelHeight = Math.Max(CardEditor.Height, panelBottom - CardEditor.Top);
 			if (panelHeight > CardEditor.Height)

@@ -69,14 +69,14 @@ public static class SlideNameMatch
     /// equals the slide's name or one of its aliases.</summary>
     public static bool IsExact(string title, SlideDescriptor slide)
     {
-        var title0 = Normalize(title);
+        var normalizedTitle = Normalize(title);
         // A title that normalizes to nothing is never exact, even against a name that also
         // normalizes to nothing.
-        if (title0.Length == 0) return false;
-        if (title0 == Normalize(slide.Name)) return true;
+        if (normalizedTitle.Length == 0) return false;
+        if (normalizedTitle == Normalize(slide.Name)) return true;
         foreach (var alias in slide.Aliases)
         {
-            if (title0 == Normalize(alias)) return true;
+            if (normalizedTitle == Normalize(alias)) return true;
         }
 
         return false;

@@ -32,27 +32,27 @@ namespace PrineZo
 		{
 			// The parameters let the existing-file check and the process launch be substituted;
 			// null falls back to the real file system and process start.
-			Func<string, bool> fileExists0 = fileExists ?? File.Exists;
-			Func<string, string, bool> start0 = start ?? StartProcess;
+			Func<string, bool> exists = fileExists ?? File.Exists;
+			Func<string, string, bool> launch = start ?? StartProcess;
 			string systemDirectory = Environment.SystemDirectory;
 			string multiDigiMon = Path.Combine(systemDirectory, "MultiDigiMon.exe");
-			if (fileExists0(multiDigiMon))
+			if (exists(multiDigiMon))
 			{
 				// A tool that exists but fails to start does not end the search; the next one is
 				// tried.
-				if (start0(multiDigiMon, "-touch")) return null;
+				if (launch(multiDigiMon, "-touch")) return null;
 			}
 
 			string controlExe = Path.Combine(systemDirectory, "control.exe");
-			if (fileExists0(controlExe))
+			if (exists(controlExe))
 			{
-				if (start0(controlExe, "/name Microsoft.TabletPCSettings")) return null;
+				if (launch(controlExe, "/name Microsoft.TabletPCSettings")) return null;
 			}
 
 			string tabletPcCpl = Path.Combine(systemDirectory, "tabletpc.cpl");
-			if (fileExists0(tabletPcCpl))
+			if (exists(tabletPcCpl))
 			{
-				if (start0(tabletPcCpl, "")) return null;
+				if (launch(tabletPcCpl, "")) return null;
 			}
 
 			return UnavailableMessage;

@@ -41,18 +41,18 @@ public static class WorshipDeckPresence
 
         // Source names are matched after trimming and without regard to case, so " Calendar " maps
         // to the announcements deck.
-        string source0 = (source ?? string.Empty).Trim();
-        if (source0.Equals("check-email", StringComparison.OrdinalIgnoreCase))
+        string trimmedSource = (source ?? string.Empty).Trim();
+        if (trimmedSource.Equals("check-email", StringComparison.OrdinalIgnoreCase))
         {
             return Sermon;
         }
 
-        if (source0.Equals(Prayer, StringComparison.OrdinalIgnoreCase))
+        if (trimmedSource.Equals(Prayer, StringComparison.OrdinalIgnoreCase))
         {
             return Prayer;
         }
 
-        if (source0.Equals("calendar", StringComparison.OrdinalIgnoreCase))
+        if (trimmedSource.Equals("calendar", StringComparison.OrdinalIgnoreCase))
         {
             return Announcements;
         }

@@ -215,17 +215,17 @@ public static class WorshipMediaPlace
         }
         else
         {
-            Rectangle library2 = LibraryBeside(work, worship.Bounds, library.Size, library.MinimumSize);
-            Rectangle owner = OwnerClearOf(work, worship.Bounds, library2);
+            Rectangle libraryBounds = LibraryBeside(work, worship.Bounds, library.Size, library.MinimumSize);
+            Rectangle owner = OwnerClearOf(work, worship.Bounds, libraryBounds);
             // The library is placed again beside the moved board, because the first placement used
             // the board's old bounds.
             if (owner != worship.Bounds)
             {
-                library2 = LibraryBeside(work, owner, library.Size, library.MinimumSize);
+                libraryBounds = LibraryBeside(work, owner, library.Size, library.MinimumSize);
             }
 
-            pair = new Pair(owner, library2,
-                !owner.IntersectsWith(library2));
+            pair = new Pair(owner, libraryBounds,
+                !owner.IntersectsWith(libraryBounds));
         }
 
         // The library is set first and the board last, so the board ends up in front and active.
