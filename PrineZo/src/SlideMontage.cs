@@ -97,7 +97,7 @@ public static class SlideMontage
             // Version 1 has 64-bit creation and modification times, which move timescale to offset
             // 24 and make the duration 64 bits.
             timescale = ReadU32(data, at + 24);
-            duration = (long)ReadU64(data, at + 28);
+            duration = ReadU64(data, at + 28);
         }
         else
         {
