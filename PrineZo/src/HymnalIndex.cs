@@ -5,7 +5,7 @@ using System.Text;
 namespace PrineZo;
 
 /// <summary>
-/// Matches the planned hymn to the pasted copyright index (advisory only, issue 77).
+/// Matches the planned hymn to the pasted copyright index (advisory only).
 ///
 /// The index is a CSV export whose header row names its <c>entry</c>, <c>type</c> and
 /// <c>hymn_number</c> columns. A song is matched first by its title and then by the
@@ -126,7 +126,7 @@ public sealed class HymnalIndex
             }
 
             // Only an entry that names the hymn itself can title its number, so a
-            // verse can never read as the hymn's title (reviewer, issue 77).
+            // verse can never read as the hymn's title.
             if (hit.IsTitle && !titles.ContainsKey(hymnNumber))
             {
                 titles[hymnNumber] = printed;
@@ -144,8 +144,8 @@ public sealed class HymnalIndex
     }
 
     /// <summary>
-    /// Case, spacing and punctuation folded away before comparing (reviewer,
-    /// issue 77). Underscores, bullets and dashes count as punctuation so a slide
+    /// Case, spacing and punctuation folded away before comparing.
+    /// Underscores, bullets and dashes count as punctuation so a slide
     /// title like <c>Nothing_But_the_BlooD</c> matches the entry it is built from.
     /// Quotes and apostrophes, straight or curly, opening or closing, are dropped
     /// without leaving a word break.
@@ -188,8 +188,8 @@ public sealed class HymnalIndex
     }
 
     /// <summary>
-    /// The first verse of the lyric, which is one line per slide (reviewer issue
-    /// 77). A section label is not part of the verse.
+    /// The first verse of the lyric, which is one line per slide.
+    /// A section label is not part of the verse.
     /// </summary>
     public static string FirstVerseLine(string? lyrics)
     {
@@ -226,8 +226,7 @@ public sealed class HymnalIndex
     }
 
     /// <summary>
-    /// The card for a matched hymn, from the template in Worship settings
-    /// (reviewer, issue 77).
+    /// The card for a matched hymn, from the template in Worship settings.
     /// </summary>
     public string Card(HymnalEntry? hit, string template)
     {
@@ -237,8 +236,7 @@ public sealed class HymnalIndex
         }
 
         // The book's own title for the number, which is normally what the
-        // congregation calls the hymn and can differ from the copy in a song pack
-        // (Issue 77 library review).
+        // congregation calls the hymn and can differ from the copy in a song pack.
         string title = _titles.TryGetValue(hit.Number, out string? booksTitle) && booksTitle.Length > 0
             ? booksTitle : hit.Entry;
 

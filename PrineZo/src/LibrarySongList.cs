@@ -6,14 +6,13 @@ namespace PrineZo;
 /// <para>A row is a row of the song library, keyed by song id, so two songs may share a
 /// title and are offered as two rows that say which is which. A song that is only a title,
 /// with no lyric or attribution, and that matches a plan line or a service template line is
-/// a stored placeholder and is not offered (Issue 77).</para>
+/// a stored placeholder and is not offered.</para>
 /// </summary>
 public static class LibrarySongList
 {
     /// <summary>
     /// True when a song has any lyric or attribution. A row without one is the title
-    /// stored apart from the library, not a song the librarian entered (issue critique,
-    /// Issue 77).
+    /// stored apart from the library, not a song the librarian entered.
     /// </summary>
     public static bool HasLibraryBody(WorshipSong? song)
     {
@@ -30,7 +29,7 @@ public static class LibrarySongList
 
     /// <summary>
     /// Title groups holding two or more songs, each with its song ids in order, the groups
-    /// sorted by title (critique, Issue 77).
+    /// sorted by title.
     /// </summary>
     public static IReadOnlyList<LibrarySongTitleGroup> SharedTitles(IEnumerable<WorshipSong> songs)
     {
@@ -244,7 +243,7 @@ public static class LibrarySongList
             row => (row.CcliNumber ?? string.Empty).Trim(), ccli);
 
         // When the whole group shares the number, the byline is added to tell the
-        // rows apart (critique, Issue 77).
+        // rows apart.
         if (ccli.Length > 0 && author.Length > 0 && ccliIsSplit)
         {
             // The format strings take the title as {0}, followed by the CCLI number and/or the
