@@ -397,10 +397,10 @@ namespace PrineZo
             // With no day chosen, the build day is Saturday, (int)DayOfWeek.Saturday = 6.
             int day = _buildDay.SelectedIndex >= 0 ? _buildDay.SelectedIndex : (int)DayOfWeek.Saturday;
             // Form values are read here, outside the delegate, and the delegate uses these copies.
-            bool at6 = _saturday.Checked;
+            bool saturdayAtSix = _saturday.Checked;
             SavePlanner(delegate(WorshipPlannerSettings settings)
             {
-                settings.SaturdayAtSix = at6;
+                settings.SaturdayAtSix = saturdayAtSix;
                 settings.BuildDay = day;
                 settings.BuildMinute = minute;
             });

@@ -474,7 +474,7 @@ public static class SermonVerseList
         }
 
         // A bare number after a chapter in hand is a verse of it, or a verse range: "3-4".
-        int second2 = a;
+        int lastVerse = a;
         int afterFirstSpace = SkipSpaces(text, i);
         if (afterFirstSpace < text.Length && text[afterFirstSpace] == '-')
         {
@@ -488,7 +488,7 @@ public static class SermonVerseList
                 // so "5-4:2" gives verse 5 and then a separate 4:2.
                 if (after >= text.Length || text[after] != ':')
                 {
-                    second2 = b;
+                    lastVerse = b;
                     i = afterDash;
                 }
                 else
@@ -498,7 +498,7 @@ public static class SermonVerseList
             }
         }
 
-        if (!AddRange(parts, book, chapter, a, chapter, second2))
+        if (!AddRange(parts, book, chapter, a, chapter, lastVerse))
         {
             return false;
         }

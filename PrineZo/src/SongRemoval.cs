@@ -58,18 +58,18 @@ public static class SongRemoval
 	    {
 	        return list;
 	    }
-	    DateTime today2 = today.Date;
+	    DateTime todayDate = today.Date;
 	    HashSet<string> dupes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 	    foreach (SongPlanUse use in uses)
 	    {
 	        // Compared by calendar day, so a service later today still blocks the removal.
-	        if (!(use.ServiceDate.Date < today2))
+	        if (!(use.ServiceDate.Date < todayDate))
 	        {
 	            string trimmedName = (use.ServiceName ?? string.Empty).Trim();
 	            // The key is the day plus the trimmed name, joined by a unit separator so the two
 	            // parts cannot run together. Names that differ only in case count as one plan.
-	            string frp = use.ServiceDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "\u001F" + trimmedName;
-	            if (dupes.Add(frp))
+	            string planKey = use.ServiceDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "\u001F" + trimmedName;
+	            if (dupes.Add(planKey))
 	            {
 	                // The stored copy keeps only the date part and the trimmed name.
 	                list.Add(new SongPlanUse(use.ServiceDate.Date, trimmedName));

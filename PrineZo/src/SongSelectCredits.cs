@@ -57,9 +57,9 @@ public static class SongSelectCredits
         // Nothing dropped means the caller gets the original text exactly, with its own line
         // endings and untrimmed, rather than the normalized form.
         if (!moved) return new Lift(source, string.Empty, string.Empty, string.Empty, string.Empty);
-        var kept2 = new List<string>(lines.Length);
-        for (var i = 0; i < lines.Length; i++) if (!drop[i]) kept2.Add(lines[i]);
-        return new Lift(string.Join('\n', kept2).Trim(), CopyrightOf(removed), AuthorsOf(removed), SongNumberOf(removed), string.Join('\n', removed));
+        var keptLines = new List<string>(lines.Length);
+        for (var i = 0; i < lines.Length; i++) if (!drop[i]) keptLines.Add(lines[i]);
+        return new Lift(string.Join('\n', keptLines).Trim(), CopyrightOf(removed), AuthorsOf(removed), SongNumberOf(removed), string.Join('\n', removed));
     }
 
     public static string WithoutLyricCredits(string? text)

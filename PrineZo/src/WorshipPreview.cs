@@ -156,9 +156,9 @@ public static class WorshipPreview
     }
     if (kind == "song")
     {
-      var key2 = (item.SongKey ?? string.Empty).Trim();
+      var songKey = (item.SongKey ?? string.Empty).Trim();
       var ccli = (item.CcliNumber ?? string.Empty).Trim();
-      return (key2.Length == 0 ? string.Empty : key2 + " ") + ccli;
+      return (songKey.Length == 0 ? string.Empty : songKey + " ") + ccli;
     }
     return text.Length > 0 ? text : (item.Scripture ?? string.Empty).Trim();
   }
