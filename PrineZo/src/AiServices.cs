@@ -92,8 +92,7 @@ namespace PrineZo
 
             IAiProvider provider = Active();
             // The key is read again at call time, not cached.
-            System.Drawing.Image image = await provider.GenerateImageAsync(ReadActiveKey(), prompt, savePath);
-            return image;
+            return await provider.GenerateImageAsync(ReadActiveKey(), prompt, savePath);
         }
 
         /// <summary>Makes one image at a chosen aspect ratio and quality, the two the Imagine Studio's boards choose.</summary>
@@ -103,8 +102,7 @@ namespace PrineZo
             // capability and key check.
             if (!ImagesEnabled()) return null;
             IAiProvider provider = Active();
-            System.Drawing.Image image = await provider.GenerateImageAsync(ReadActiveKey(), prompt, savePath, aspectRatio, quality);
-            return image;
+            return await provider.GenerateImageAsync(ReadActiveKey(), prompt, savePath, aspectRatio, quality);
         }
 
         /// <summary>

@@ -205,8 +205,7 @@ namespace PrineZo
                     var address = await popup.Task.ConfigureAwait(true);
                     if (address.Length > 0)
                     {
-                        var body = await ReadPopupAsync(core, address).ConfigureAwait(true);
-                        return body;
+                        return await ReadPopupAsync(core, address).ConfigureAwait(true);
                     }
                 }
                 // Only a failed request is logged here. A request that simply found nothing ends
@@ -901,8 +900,7 @@ namespace PrineZo
                 return string.Empty;
             // Only the first key of a pair is sent, with ASCII signs. For example, "A♭/G♯" becomes
             // "Ab".
-            var primary = normalized.Split('/')[0].Trim().Replace('♯', '#').Replace('♭', 'b');
-            return primary;
+            return normalized.Split('/')[0].Trim().Replace('♯', '#').Replace('♭', 'b');
         }
 
         private static string Payload(string? raw)
