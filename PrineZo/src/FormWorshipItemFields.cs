@@ -636,9 +636,9 @@ namespace PrineZo
                 Location = new Point(12, y),
                 DecimalPlaces = 1,
                 Increment = 0.5M,
-                Minimum = 0.5M,
-                Maximum = 60,
-                Value = (decimal)choice.Seconds,
+                Minimum = WorshipFadeItem.MinimumSeconds,
+                Maximum = WorshipFadeItem.MaximumSeconds,
+                Value = choice.Seconds,
                 BackColor = Color.White,
                 ForeColor = Color.Black
             };
