@@ -129,8 +129,8 @@ namespace PrineZo
 
             RockHeaderBar header = RestrictedDocumentChrome.Header(title);
             RockBottomBar bar = new RockBottomBar { Dock = DockStyle.Bottom, Height = 72 };
-            Label f1 = new Label { Name = "LabelDocumentTitle", Text = RestrictedDocumentText.Get("Restricted_DocumentName"), Font = new Font("Segoe UI", 11F), ForeColor = RockTheme.Label, Location = new Point(24, 66), Size = new Size(240, 20) };
-            Label f3 = new Label { Name = "LabelNotes", Text = RestrictedDocumentText.Get("Restricted_Notes"), Font = new Font("Segoe UI", 11F), ForeColor = RockTheme.Label, Location = new Point(560, 66), Size = new Size(240, 20) };
+            Label nameTitle = new Label { Name = "LabelDocumentTitle", Text = RestrictedDocumentText.Get("Restricted_DocumentName"), Font = new Font("Segoe UI", 11F), ForeColor = RockTheme.Label, Location = new Point(24, 66), Size = new Size(240, 20) };
+            Label notesTitle = new Label { Name = "LabelNotes", Text = RestrictedDocumentText.Get("Restricted_Notes"), Font = new Font("Segoe UI", 11F), ForeColor = RockTheme.Label, Location = new Point(560, 66), Size = new Size(240, 20) };
             _title.Name = "TextBoxTitle"; _title.Location = new Point(24, 88); _title.Size = new Size(520, 32); _title.Font = new Font("Segoe UI", 14F);
             _notes.Name = "TextBoxNotes"; _notes.Location = new Point(560, 88); _notes.Size = new Size(616, 64); _notes.Multiline = true; _notes.Font = new Font("Segoe UI", 12F);
             _setReview.Name = "ToggleSetReviewDate"; _setReview.Text = RestrictedDocumentText.Get("Restricted_SetReviewDate"); _setReview.Location = new Point(24, 136); _setReview.Size = new Size(520, 48);
@@ -194,8 +194,8 @@ namespace PrineZo
             bar.Controls.Add(help);
             bar.Controls.Add(close);
             Controls.Add(header);
-            Controls.Add(f1);
-            Controls.Add(f3);
+            Controls.Add(nameTitle);
+            Controls.Add(notesTitle);
             Controls.Add(_title);
             Controls.Add(_notes);
             Controls.Add(_setReview);
