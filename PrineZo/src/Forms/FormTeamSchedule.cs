@@ -144,8 +144,8 @@ public partial class FormTeamSchedule : Form
                 plan.MatchList.Width,
                 plan.MatchList.Height,
                 plan.MatchList.Top - plan.Picker.Bottom);
-            (PanelBody.Controls["ButtonBlockouts"] as Control)?.SetBounds(plan.Blockouts.X, plan.Blockouts.Y, plan.Blockouts.Width, plan.Blockouts.Height);
-            (PanelBody.Controls["ButtonSuggest"] as Control)?.SetBounds(plan.Suggest.X, plan.Suggest.Y, plan.Suggest.Width, plan.Suggest.Height);
+            PanelBody.Controls["ButtonBlockouts"]?.SetBounds(plan.Blockouts.X, plan.Blockouts.Y, plan.Blockouts.Width, plan.Blockouts.Height);
+            PanelBody.Controls["ButtonSuggest"]?.SetBounds(plan.Suggest.X, plan.Suggest.Y, plan.Suggest.Width, plan.Suggest.Height);
             HostedListContrast.Apply(ListBoxSundays);
             HostedListContrast.Apply(ListBoxServers);
             LabelMonth.ForeColor = RockTheme.Label;
