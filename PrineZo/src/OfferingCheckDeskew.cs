@@ -166,7 +166,7 @@ namespace PrineZo
             double residual = NormalizeDegrees(-frame.LongDegrees);
             // Results are kept only from 0.5 to 32 degrees. Smaller values are noise, and larger
             // ones belong to the steep diagonal path.
-            if (System.Math.Abs(residual) < 0.5) return 0;
+            if (System.Math.Abs(residual) < MinimumFineDegrees) return 0;
             if (System.Math.Abs(residual) > ResidualLimitDegrees) return 0;
             return residual;
         }
@@ -245,7 +245,7 @@ namespace PrineZo
             double targetLongSide = frame.LongDegrees >= 0 ? 90 : -90;
             double rotateBy = NormalizeDegrees(targetLongSide - frame.LongDegrees);
             // Under half a degree, the ink is reused unrotated to avoid needless float round off.
-            scored = System.Math.Abs(rotateBy) < 0.5
+            scored = System.Math.Abs(rotateBy) < MinimumFineDegrees
                 ? ink
                 : RotatePoints(ink, rotateBy, frame.CenterX, frame.CenterY);
             return true;
@@ -291,7 +291,7 @@ namespace PrineZo
                 double angle = MeasureLineAngle(ink);
                 // The result is kept only if its magnitude is from 0.5 to 32 degrees.
                 // MeasureLineAngle itself can return anything up to 89.
-                if (System.Math.Abs(angle) < 0.5 || System.Math.Abs(angle) > ResidualLimitDegrees) return 0;
+                if (System.Math.Abs(angle) < MinimumFineDegrees || System.Math.Abs(angle) > ResidualLimitDegrees) return 0;
                 return angle;
             }
         }
@@ -363,7 +363,7 @@ namespace PrineZo
                 double total = right > left + 2
                     ? NormalizeDegrees(measured + 180)
                     : NormalizeDegrees(measured);
-                if (System.Math.Abs(total) < 0.5)
+                if (System.Math.Abs(total) < MinimumFineDegrees)
                 {
                     alreadyUpright = true;
                     return true;
@@ -447,7 +447,7 @@ namespace PrineZo
                 bits.Add("rotated " + cardinal.ToString(System.Globalization.CultureInfo.InvariantCulture) + " degrees clockwise");
             // Fine turns under half a degree are left out of the text. The amount is given with
             // one decimal, so -3.04 reads "leveled by 3.0 degrees counter-clockwise".
-            if (System.Math.Abs(leveling.FineClockwiseDegrees) >= 0.5)
+            if (System.Math.Abs(leveling.FineClockwiseDegrees) >= MinimumFineDegrees)
             {
                 string side = leveling.FineClockwiseDegrees > 0 ? "clockwise" : "counter-clockwise";
                 string amount = System.Math.Abs(leveling.FineClockwiseDegrees).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture);
@@ -489,7 +489,7 @@ namespace PrineZo
             // The flipped fix must win by more than 40 points. A score gain of that size usually
             // comes from the MICR band or the amount box.
             double picked = secondRank > firstRank + 40 ? second : first;
-            if (System.Math.Abs(picked) < 0.5)
+            if (System.Math.Abs(picked) < MinimumFineDegrees)
             {
                 alreadyUpright = true;
                 return true;
@@ -656,7 +656,7 @@ namespace PrineZo
             // edge band test.
             double tilt = SmallLevelDegrees(ink, requireMargin: false);
             System.Drawing.PointF[] scored = ink;
-            if (System.Math.Abs(tilt) >= 0.5)
+            if (System.Math.Abs(tilt) >= MinimumFineDegrees)
             {
                 double cx = 0;
                 double cy = 0;
@@ -737,7 +737,7 @@ namespace PrineZo
                     refined = degrees;
                 }
             }
-            if (System.Math.Abs(refined) >= 15.5 || System.Math.Abs(refined) < 0.5) return 0;
+            if (System.Math.Abs(refined) >= 15.5 || System.Math.Abs(refined) < MinimumFineDegrees) return 0;
             // With the margin required, the refined score must reach 1.8 times the level score.
             if (requireMargin && (baseline <= 0 || refinedScore < baseline * FineScoreMargin)) return 0;
             return refined;
@@ -1101,7 +1101,7 @@ namespace PrineZo
             if (upright && bestCardinal != 0 && best < uprightScore * CardinalWinMargin) return false;
             // A best result of no turn with under half a degree of tilt is reported as no
             // measurement.
-            if (bestCardinal == 0 && System.Math.Abs(bestFine) < 0.5) return false;
+            if (bestCardinal == 0 && System.Math.Abs(bestFine) < MinimumFineDegrees) return false;
             cardinal = bestCardinal;
             fine = bestFine;
             return true;
@@ -1218,7 +1218,7 @@ namespace PrineZo
                     refined = degrees;
                 }
             }
-            if (refinedScore < baseline * FineScoreMargin || System.Math.Abs(refined) < 0.5) return 0;
+            if (refinedScore < baseline * FineScoreMargin || System.Math.Abs(refined) < MinimumFineDegrees) return 0;
             return refined;
         }
 
