@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.Security.Cryptography;
 using MySqlConnector;
-using Rock = PrineZo.Strings;
 
 namespace PrineZo;
 
@@ -850,7 +849,7 @@ public class TeamsDatabase : PrineZoDatabase
         if (cleaned.Length == 0)
         {
             // A blank name gets the default new-team text instead of being refused.
-            cleaned = Rock.TeamSetup_NewName_Text;
+            cleaned = Strings.TeamSetup_NewName_Text;
         }
 
         if (cleaned.Length > 120)
@@ -1373,7 +1372,7 @@ public class TeamsDatabase : PrineZoDatabase
                     {
                         // A blank name, or one that looks like a contact detail, is shown as a
                         // generic member label instead of being dropped.
-                        name = Rock.TeamMessage_Member_Text;
+                        name = Strings.TeamMessage_Member_Text;
                     }
 
                     result.Add(new PersonChoice { PersonId = id, Name = name });
@@ -1591,7 +1590,7 @@ public class TeamsDatabase : PrineZoDatabase
                 var name = PersonName(reader);
                 if (name.Length == 0 || RecurringSlideRegistry.IsContactDetail(name))
                 {
-                    name = Rock.TeamMessage_Member_Text;
+                    name = Strings.TeamMessage_Member_Text;
                 }
 
                 result.Add(new AvailabilityAnswer
@@ -2524,12 +2523,12 @@ public class TeamsDatabase : PrineZoDatabase
     {
         return key switch
         {
-            "nursery" => Rock.Nursery_Form_Text,
-            "security" => Rock.Security_Form_Text,
-            "deacons" => Rock.Deacon_Form_Text,
-            "trustees" => Rock.Trustee_Form_Text,
-            "staff" => Rock.Staff_Form_Text,
-            "military" => Rock.Military_Form_Text,
+            "nursery" => Strings.Nursery_Form_Text,
+            "security" => Strings.Security_Form_Text,
+            "deacons" => Strings.Deacon_Form_Text,
+            "trustees" => Strings.Trustee_Form_Text,
+            "staff" => Strings.Staff_Form_Text,
+            "military" => Strings.Military_Form_Text,
             _ => key
         };
     }
