@@ -11,9 +11,7 @@ using ThreadSafeControls;
 using PrineZo.Security;
 using PrineZo.UI;
 using Application = Microsoft.Office.Interop.PowerPoint.Application;
-using Column = System.Windows.Forms.ColumnHeader;
 using FontStyle = System.Drawing.FontStyle;
-using OpenXmlPowerPointDocument = DocumentFormat.OpenXml.Packaging.PresentationDocument;
 using Rectangle = System.Drawing.Rectangle;
 using Shape = DocumentFormat.OpenXml.Presentation.Shape;
 
