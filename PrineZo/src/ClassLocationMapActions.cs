@@ -59,11 +59,10 @@ namespace PrineZo
                 return sheet;
             }
 
-            var ss = onScreen;
-            if (ss.HasValue)
+            if (onScreen.HasValue)
             {
                 // A null teacher list is treated as having no teachers.
-                var fresh = ClassLocationMaps.FromScreen(ss.Value, teachersOnScreen ?? Array.Empty<string>());
+                var fresh = ClassLocationMaps.FromScreen(onScreen.Value, teachersOnScreen ?? Array.Empty<string>());
                 GroupPageProbe.Apply(owner, fresh);
                 return fresh;
             }
