@@ -197,8 +197,7 @@ public partial class FormChildCheckIn : Form
 		var pageResult = PageParentResult(sent, failed);
 
 		// After the text is out, ask the stage display to show this family's pickup code.
-		var promptResult = await AskProPresenterAfterTextAsync(pickupCode).ConfigureAwait(true);
-		var staffNote = promptResult;
+		var staffNote = await AskProPresenterAfterTextAsync(pickupCode).ConfigureAwait(true);
 		if (!string.IsNullOrWhiteSpace(staffNote))
 			pageResult = pageResult + " " + staffNote;
 
