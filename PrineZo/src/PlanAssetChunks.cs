@@ -2,7 +2,7 @@ namespace PrineZo;
 
 /// <summary>
 /// How a stored slide asset is cut into bounded chunks and joined again, so no
-/// single message has to hold a whole file (Issue 76 Slice G3).
+/// single message has to hold a whole file.
 /// </summary>
 public static class PlanAssetChunks
 {
