@@ -131,11 +131,11 @@ public partial class FormClerkDocuments : Form
 		{
 			_syncingDate = true;
 			DateTime selectionStart = CalendarDate.SelectionStart;
-			int num = (int)NumericYear.Value;
+			int year = (int)NumericYear.Value;
 			// The day is cut to the month length in the new year: 2024-02-29 with year 2023 gives
 			// 2023-02-28.
-			int num2 = Math.Min(selectionStart.Day, DateTime.DaysInMonth(num, selectionStart.Month));
-			DateTime dateTime = new DateTime(num, selectionStart.Month, num2);
+			int day = Math.Min(selectionStart.Day, DateTime.DaysInMonth(year, selectionStart.Month));
+			DateTime dateTime = new DateTime(year, selectionStart.Month, day);
 			CalendarDate.SelectionStart = dateTime;
 			CalendarDate.SelectionEnd = dateTime;
 			_syncingDate = false;
@@ -205,16 +205,16 @@ public partial class FormClerkDocuments : Form
 	{
 		ClerkDocumentTypeRow clerkDocumentTypeRow = SelectedType();
 		// With no type chosen, the meeting and member fields stay shown.
-		bool flag = clerkDocumentTypeRow == null || ClerkDocumentCatalog.ShowsMeeting(clerkDocumentTypeRow.Code, clerkDocumentTypeRow.RequiresMeeting);
-		bool flag2 = clerkDocumentTypeRow == null || ClerkDocumentCatalog.ShowsMember(clerkDocumentTypeRow.Code, clerkDocumentTypeRow.RequiresMember);
+		bool showsMeeting = clerkDocumentTypeRow == null || ClerkDocumentCatalog.ShowsMeeting(clerkDocumentTypeRow.Code, clerkDocumentTypeRow.RequiresMeeting);
+		bool showsMember = clerkDocumentTypeRow == null || ClerkDocumentCatalog.ShowsMember(clerkDocumentTypeRow.Code, clerkDocumentTypeRow.RequiresMember);
 		// A member name is passed only if the member picker is shown and a person is picked.
 		string memberName = (PersonMember.Visible && PersonMember.PersonId > 0) ? PersonMember.DisplayName.Trim() : string.Empty;
-		ApplyDraft(ClerkDocumentCatalog.AfterKindChange(CurrentDraft(), clerkDocumentTypeRow?.Code, clerkDocumentTypeRow?.Label, flag, flag2, memberName));
+		ApplyDraft(ClerkDocumentCatalog.AfterKindChange(CurrentDraft(), clerkDocumentTypeRow?.Code, clerkDocumentTypeRow?.Label, showsMeeting, showsMember, memberName));
 		// The fields are shown or hidden after the draft is applied, so the draft sees the old
 		// visibility.
-		LabelMeeting.Visible = flag;
-		TextMeeting.Visible = flag;
-		PersonMember.Visible = flag2;
+		LabelMeeting.Visible = showsMeeting;
+		TextMeeting.Visible = showsMeeting;
+		PersonMember.Visible = showsMember;
 	}
 
 	private void ApplySuggestedTitle()
@@ -235,7 +235,7 @@ public partial class FormClerkDocuments : Form
 	{
 		// An empty code keeps the current type selected across the reload; when no row matches,
 		// the first row is chosen.
-		string text = ((selectCode.Length != 0) ? selectCode : (SelectedType()?.Code ?? string.Empty));
+		string keepCode = ((selectCode.Length != 0) ? selectCode : (SelectedType()?.Code ?? string.Empty));
 		ComboType.Items.Clear();
 		IReadOnlyList<ClerkDocumentTypeRow> readOnlyList = ClerkDocumentsDatabase.Instance.ListTypes();
 		foreach (ClerkDocumentTypeRow item in readOnlyList)
@@ -248,7 +248,7 @@ public partial class FormClerkDocuments : Form
 		int selectedIndex = 0;
 		for (int i = 0; i < ComboType.Items.Count; i++)
 		{
-			if (ComboType.Items[i] is TypeChoice typeChoice && string.Equals(typeChoice.Row.Code, text, StringComparison.Ordinal))
+			if (ComboType.Items[i] is TypeChoice typeChoice && string.Equals(typeChoice.Row.Code, keepCode, StringComparison.Ordinal))
 			{
 				selectedIndex = i;
 				break;
@@ -268,7 +268,7 @@ public partial class FormClerkDocuments : Form
 
 	private void ReloadKindFilter(string selectCode)
 	{
-		string text = ((selectCode.Length == 0) ? SelectedKindCode() : selectCode);
+		string keepCode = ((selectCode.Length == 0) ? SelectedKindCode() : selectCode);
 		_filling = true;
 		ComboKind.Items.Clear();
 		// The first entry, built from null, is the all-kinds filter, and it is the default when no
@@ -285,7 +285,7 @@ public partial class FormClerkDocuments : Form
 		int selectedIndex = 0;
 		for (int i = 0; i < ComboKind.Items.Count; i++)
 		{
-			if (ComboKind.Items[i] is KindChoice kindChoice && string.Equals(kindChoice.Code, text, StringComparison.Ordinal))
+			if (ComboKind.Items[i] is KindChoice kindChoice && string.Equals(kindChoice.Code, keepCode, StringComparison.Ordinal))
 			{
 				selectedIndex = i;
 				break;
@@ -305,8 +305,8 @@ public partial class FormClerkDocuments : Form
 			return string.Empty;
 		}
 		// The approval date is written as month/day/year, no matter what the culture is.
-		string text = row.ApprovedAt.Value.Month.ToString() + "/" + row.ApprovedAt.Value.Day.ToString() + "/" + row.ApprovedAt.Value.Year;
-		string text2 = string.Empty;
+		string approvedOn = row.ApprovedAt.Value.Month.ToString() + "/" + row.ApprovedAt.Value.Day.ToString() + "/" + row.ApprovedAt.Value.Year;
+		string meetingLabel = string.Empty;
 		if (row.ApprovedInMeetingId > 0)
 		{
 			int count = ComboFindMeeting.Items.Count;
@@ -316,16 +316,16 @@ public partial class FormClerkDocuments : Form
 				// listed, the shorter approved line is used.
 				if (ComboFindMeeting.Items[i] is FindMeetingChoice findMeetingChoice && findMeetingChoice.MeetingId == row.ApprovedInMeetingId)
 				{
-					text2 = findMeetingChoice.Label;
+					meetingLabel = findMeetingChoice.Label;
 					break;
 				}
 			}
 		}
-		if (text2.Length == 0)
+		if (meetingLabel.Length == 0)
 		{
-			return string.Format(Strings.Get("ClerkClose_ApprovedLine"), text);
+			return string.Format(Strings.Get("ClerkClose_ApprovedLine"), approvedOn);
 		}
-		return string.Format(Strings.Get("ClerkClose_ApprovedWith"), text, text2);
+		return string.Format(Strings.Get("ClerkClose_ApprovedWith"), approvedOn, meetingLabel);
 	}
 
 	private void ReloadDocuments(int selectId)
@@ -369,12 +369,12 @@ public partial class FormClerkDocuments : Form
 
 	private void SetFilterRange()
 	{
-		int year = (int)NumericYearStart.Minimum;
-		int year2 = (int)NumericYearEnd.Maximum;
+		int startYear = (int)NumericYearStart.Minimum;
+		int endYear = (int)NumericYearEnd.Maximum;
 		// The filter starts out as the whole year range: Jan 1 of the lowest start year to Dec 31
 		// of the highest end year.
-		SetCalendar(CalendarStart, NumericYearStart, ref _syncingStart, new DateTime(year, 1, 1));
-		SetCalendar(CalendarEnd, NumericYearEnd, ref _syncingEnd, new DateTime(year2, 12, 31));
+		SetCalendar(CalendarStart, NumericYearStart, ref _syncingStart, new DateTime(startYear, 1, 1));
+		SetCalendar(CalendarEnd, NumericYearEnd, ref _syncingEnd, new DateTime(endYear, 12, 31));
 		_filterReady = true;
 	}
 
@@ -391,9 +391,9 @@ public partial class FormClerkDocuments : Form
 	private static DateTime ChosenDay(MonthCalendar calendar, NumericUpDown yearBox)
 	{
 		DateTime selectionStart = calendar.SelectionStart;
-		int num = (int)yearBox.Value;
-		int day = Math.Min(selectionStart.Day, DateTime.DaysInMonth(num, selectionStart.Month));
-		return new DateTime(num, selectionStart.Month, day);
+		int year = (int)yearBox.Value;
+		int day = Math.Min(selectionStart.Day, DateTime.DaysInMonth(year, selectionStart.Month));
+		return new DateTime(year, selectionStart.Month, day);
 	}
 
 	private static void SetCalendar(MonthCalendar calendar, NumericUpDown yearBox, ref bool syncing, DateTime day)
@@ -409,9 +409,9 @@ public partial class FormClerkDocuments : Form
 	{
 		syncing = true;
 		DateTime selectionStart = calendar.SelectionStart;
-		int num = (int)yearBox.Value;
-		int day = Math.Min(selectionStart.Day, DateTime.DaysInMonth(num, selectionStart.Month));
-		DateTime dateTime = new DateTime(num, selectionStart.Month, day);
+		int year = (int)yearBox.Value;
+		int day = Math.Min(selectionStart.Day, DateTime.DaysInMonth(year, selectionStart.Month));
+		DateTime dateTime = new DateTime(year, selectionStart.Month, day);
 		calendar.SelectionStart = dateTime;
 		calendar.SelectionEnd = dateTime;
 		syncing = false;
@@ -452,8 +452,8 @@ public partial class FormClerkDocuments : Form
 		int attachmentId = ((ListFiles.SelectedItem is PartChoice partChoice) ? partChoice.Part.AttachmentId : 0);
 		// With an attachment picked, that attachment is read; otherwise the document's main file
 		// is read.
-		bool num = ((attachmentId <= 0) ? ClerkDocumentsDatabase.Instance.TryReadFile(filedChoice.Row.DocumentId, out file, out var detail) : ClerkDocumentsDatabase.Instance.TryReadPart(filedChoice.Row.DocumentId, attachmentId, out file, out detail));
-		if (!num)
+		bool read = ((attachmentId <= 0) ? ClerkDocumentsDatabase.Instance.TryReadFile(filedChoice.Row.DocumentId, out file, out var detail) : ClerkDocumentsDatabase.Instance.TryReadPart(filedChoice.Row.DocumentId, attachmentId, out file, out detail));
+		if (!read)
 		{
 			// A failure detail from the database is shown as a string key; without one a general
 			// open-failed text is shown.
@@ -465,7 +465,7 @@ public partial class FormClerkDocuments : Form
 
 	private void RefreshPrint()
 	{
-		bool flag = false;
+		bool canPrint = false;
 		if (!MayPrintDocuments())
 		{
 			ButtonPrint.Enabled = false;
@@ -475,14 +475,14 @@ public partial class FormClerkDocuments : Form
 		{
 			string fileName = ((_mainFileName.Length > 0) ? _mainFileName : Path.GetFileName(_filePath));
 			// There is something to print if bytes were read in or a path was chosen.
-			bool flag2 = (_mainBytes != null && _mainBytes.Length != 0) || _filePath.Length > 0;
-			flag = flag2 && ClerkPrint.CanPrint(fileName);
+			bool hasFile = (_mainBytes != null && _mainBytes.Length != 0) || _filePath.Length > 0;
+			canPrint = hasFile && ClerkPrint.CanPrint(fileName);
 		}
 		else if (TabsClerk.SelectedTab == TabPageFind && ListFiled.SelectedItem is FiledChoice filedChoice)
 		{
-			flag = ClerkPrint.CanPrint(filedChoice.Row.OriginalFileName);
+			canPrint = ClerkPrint.CanPrint(filedChoice.Row.OriginalFileName);
 		}
-		ButtonPrint.Enabled = flag;
+		ButtonPrint.Enabled = canPrint;
 	}
 
 	private static bool MayPrintDocuments()
@@ -547,8 +547,8 @@ public partial class FormClerkDocuments : Form
 			ShowFindStatus((detail.Length == 0) ? "ClerkFind_OpenFailed" : detail);
 			return;
 		}
-		List<ClerkDocumentFile> list = new List<ClerkDocumentFile> { file };
-		List<string> list2 = new List<string>();
+		List<ClerkDocumentFile> files = new List<ClerkDocumentFile> { file };
+		List<string> skipped = new List<string>();
 		if (includeAttachments)
 		{
 			foreach (ClerkDocumentPart item in ClerkDocumentsDatabase.Instance.ListParts(filedChoice.Row.DocumentId))
@@ -561,27 +561,27 @@ public partial class FormClerkDocuments : Form
 				}
 				// An attachment that can't be printed, can't be read or reads as empty is skipped
 				// and named in the status line instead of stopping the print.
-				if (!ClerkPrint.CanPrint(item.FileName) || !ClerkDocumentsDatabase.Instance.TryReadPart(filedChoice.Row.DocumentId, item.AttachmentId, out var file2, out var _) || file2.Data.Length == 0)
+				if (!ClerkPrint.CanPrint(item.FileName) || !ClerkDocumentsDatabase.Instance.TryReadPart(filedChoice.Row.DocumentId, item.AttachmentId, out var part, out var _) || part.Data.Length == 0)
 				{
 					if (item.FileName.Length > 0)
 					{
-						list2.Add(item.FileName);
+						skipped.Add(item.FileName);
 					}
 				}
 				else
 				{
-					list.Add(file2);
+					files.Add(part);
 				}
 			}
 		}
 		// Skipped names are shown only when PrintFiles returns true; on false it has already shown
 		// its own message.
-		if (PrintFiles(list, out var failed))
+		if (PrintFiles(files, out var failed))
 		{
-			list2.AddRange(failed);
-			if (list2.Count > 0)
+			skipped.AddRange(failed);
+			if (skipped.Count > 0)
 			{
-				ShowFindNamed("ClerkPrint_Skipped", string.Join(", ", list2));
+				ShowFindNamed("ClerkPrint_Skipped", string.Join(", ", skipped));
 			}
 		}
 	}
@@ -621,12 +621,12 @@ public partial class FormClerkDocuments : Form
 	private bool PrintFiles(IReadOnlyList<ClerkDocumentFile> files, out List<string> failed)
 	{
 		failed = new List<string>();
-		List<(string Path, string Folder, string Name)> list = new List<(string, string, string)>();
+		List<(string Path, string Folder, string Name)> queued = new List<(string, string, string)>();
 		foreach (ClerkDocumentFile file in files)
 		{
 			if (!ClerkPrint.CanPrint(file.FileName))
 			{
-				if (list.Count == 0 && failed.Count == 0)
+				if (queued.Count == 0 && failed.Count == 0)
 				{
 					ReportPrint("ClerkPrint_NoApp");
 					// Only the first file decides whether nothing at all is printable; once any
@@ -640,12 +640,12 @@ public partial class FormClerkDocuments : Form
 				}
 				continue;
 			}
-			string text = WriteTempCopy(file);
-			if (text.Length == 0)
+			string copyPath = WriteTempCopy(file);
+			if (copyPath.Length == 0)
 			{
 				// As above, a temp-copy failure aborts the whole job only when it hits the first
 				// file, otherwise the file is only listed as failed.
-				if (list.Count == 0 && failed.Count == 0)
+				if (queued.Count == 0 && failed.Count == 0)
 				{
 					ReportPrint("ClerkFind_OpenFailed");
 					return false;
@@ -657,60 +657,60 @@ public partial class FormClerkDocuments : Form
 			}
 			else
 			{
-				list.Add((text, Path.GetDirectoryName(text) ?? string.Empty, file.FileName));
+				queued.Add((copyPath, Path.GetDirectoryName(copyPath) ?? string.Empty, file.FileName));
 			}
 		}
-		if (list.Count == 0)
+		if (queued.Count == 0)
 		{
 			return false;
 		}
 		// The print dialog is asked once, against the first queued file, and its settings are then
 		// reused for every file in the list.
-		ClerkPrint.Choice num = ClerkPrint.Ask(this, list[0].Path, out var dialog);
-		if (num == ClerkPrint.Choice.Cancelled)
+		ClerkPrint.Choice choice = ClerkPrint.Ask(this, queued[0].Path, out var dialog);
+		if (choice == ClerkPrint.Choice.Cancelled)
 		{
 			// A cancel removes every temp copy written so far, since nothing was sent to the
 			// printer.
-			foreach (var item in list)
+			foreach (var item in queued)
 			{
 				string folder = item.Folder;
 				TryDeleteFolder(folder);
 			}
 			return false;
 		}
-		if (num != ClerkPrint.Choice.Chosen || dialog == null)
+		if (choice != ClerkPrint.Choice.Chosen || dialog == null)
 		{
-			foreach (var item2 in list)
+			foreach (var item in queued)
 			{
-				string folder2 = item2.Folder;
+				string folder2 = item.Folder;
 				TryDeleteFolder(folder2);
 			}
 			ReportPrint("ClerkPrint_Dialog");
 			return false;
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < queued.Count; i++)
 		{
-			var (path, folder3, name) = list[i];
+			var (path, folder, name) = queued[i];
 			// Only the first file passes true for the last argument, so the first send is treated
 			// differently from the rest.
 			if (ClerkPrint.TrySend(dialog, path, i == 0))
 			{
-				if (folder3.Length > 0)
+				if (folder.Length > 0)
 				{
 					// A sent file's folder is kept until later because the printer may still be
 					// reading the copy; the folders in _tempFolders are removed elsewhere.
-					_tempFolders.Add(folder3);
+					_tempFolders.Add(folder);
 				}
 				continue;
 			}
-			TryDeleteFolder(folder3);
+			TryDeleteFolder(folder);
 			// If the first file fails to send, the job stops, and the temp copies of the files not
 			// yet sent are deleted too.
 			if (i == 0)
 			{
-				for (int j = i + 1; j < list.Count; j++)
+				for (int j = i + 1; j < queued.Count; j++)
 				{
-					TryDeleteFolder(list[j].Folder);
+					TryDeleteFolder(queued[j].Folder);
 				}
 				ReportPrintNamed("ClerkPrint_Printer", name);
 				return false;
@@ -817,17 +817,17 @@ public partial class FormClerkDocuments : Form
 		{
 			// Every copy goes into its own new folder under a shared temp folder, so same-named
 			// files never overwrite each other and the whole folder can be deleted at once.
-			string text = Path.Combine(Path.GetTempPath(), "LorleVelClerk", Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(text);
-			string text2 = RestrictedDocumentRules.SafeFileName(file.FileName);
+			string folder = Path.Combine(Path.GetTempPath(), "LorleVelClerk", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			string fileName = RestrictedDocumentRules.SafeFileName(file.FileName);
 			// A file name that comes out empty after cleaning falls back to "document".
-			if (text2.Length == 0)
+			if (fileName.Length == 0)
 			{
-				text2 = "document";
+				fileName = "document";
 			}
-			string text3 = Path.Combine(text, text2);
-			File.WriteAllBytes(text3, file.Data);
-			return text3;
+			string copyPath = Path.Combine(folder, fileName);
+			File.WriteAllBytes(copyPath, file.Data);
+			return copyPath;
 		}
 		catch (Exception ex)
 		{
@@ -854,17 +854,17 @@ public partial class FormClerkDocuments : Form
 
 	private void ShowPdf(ClerkDocumentFile file)
 	{
-		string text = WriteTempCopy(file);
-		if (text.Length == 0)
+		string copyPath = WriteTempCopy(file);
+		if (copyPath.Length == 0)
 		{
 			ShowStatus("ClerkFind_OpenFailed");
 			return;
 		}
 		// The PDF viewer is modal, so the temp folder can be deleted as soon as it closes.
-		string folder = Path.GetDirectoryName(text) ?? string.Empty;
+		string folder = Path.GetDirectoryName(copyPath) ?? string.Empty;
 		try
 		{
-			using PrineZo.HelpForms.FormPdfViewer formPdfViewer = new PrineZo.HelpForms.FormPdfViewer(text, file.Title);
+			using PrineZo.HelpForms.FormPdfViewer formPdfViewer = new PrineZo.HelpForms.FormPdfViewer(copyPath, file.Title);
 			OwnedDialog.ShowDialogInFront(this, formPdfViewer);
 		}
 		finally
@@ -880,36 +880,36 @@ public partial class FormClerkDocuments : Form
 			ShowStatus("ClerkFile_BadType");
 			return;
 		}
-		string text = WriteTempCopy(file);
-		if (text.Length == 0)
+		string copyPath = WriteTempCopy(file);
+		if (copyPath.Length == 0)
 		{
 			ShowStatus("ClerkFind_OpenFailed");
 			return;
 		}
-		string text2 = Path.GetDirectoryName(text) ?? string.Empty;
+		string folder = Path.GetDirectoryName(copyPath) ?? string.Empty;
 		string message = string.Format(Strings.Get("ClerkFind_ConfirmOpen"), file.FileName);
 		if (OwnedDialog.ShowMessage(this, message, Strings.ClerkDoc_ConfirmTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
 		{
 			// If the user says no, the copy is deleted right away; after a launch the folder is
 			// kept, since the outside app may still have the file open.
-			TryDeleteFolder(text2);
+			TryDeleteFolder(folder);
 			return;
 		}
 		try
 		{
-			Process.Start(new ProcessStartInfo(text)
+			Process.Start(new ProcessStartInfo(copyPath)
 			{
 				UseShellExecute = true
 			});
-			if (text2.Length > 0)
+			if (folder.Length > 0)
 			{
-				_tempFolders.Add(text2);
+				_tempFolders.Add(folder);
 			}
 		}
 		catch (Exception ex)
 		{
 			SimpleFileLogger.LogError("A clerk file could not be opened.", ex);
-			TryDeleteFolder(text2);
+			TryDeleteFolder(folder);
 			ShowStatus("ClerkFind_OpenFailed");
 		}
 	}
@@ -969,8 +969,8 @@ public partial class FormClerkDocuments : Form
 		{
 			// The file size cap goes in as the second format value, in whole megabytes; for
 			// example 10485760 bytes gives 10.
-			int num = (int)(_capBytes / 1048576L);
-			LabelStatus.Text = string.Format(CultureInfo.CurrentCulture, text, name, num.ToString(CultureInfo.InvariantCulture));
+			int capMegabytes = (int)(_capBytes / 1048576L);
+			LabelStatus.Text = string.Format(CultureInfo.CurrentCulture, text, name, capMegabytes.ToString(CultureInfo.InvariantCulture));
 		}
 		else
 		{
@@ -980,8 +980,8 @@ public partial class FormClerkDocuments : Form
 
 	private void LoadCap()
 	{
-		int num = ClerkDocumentsDatabase.Instance.ReadAttachmentCapMegabytes();
-		_capBytes = ClerkDocumentCatalog.ClampTotalCapMegabytes(num);
+		int megabytes = ClerkDocumentsDatabase.Instance.ReadAttachmentCapMegabytes();
+		_capBytes = ClerkDocumentCatalog.ClampTotalCapMegabytes(megabytes);
 	}
 
 	private void ShowFindStatus(string key)
@@ -994,8 +994,8 @@ public partial class FormClerkDocuments : Form
 		string text = Strings.Get(key);
 		if (name.Length > 0 && text.Contains("{0}", StringComparison.Ordinal))
 		{
-			int num = (int)(_capBytes / 1048576L);
-			SetFindStatus(string.Format(CultureInfo.CurrentCulture, text, name, num.ToString(CultureInfo.InvariantCulture)));
+			int capMegabytes = (int)(_capBytes / 1048576L);
+			SetFindStatus(string.Format(CultureInfo.CurrentCulture, text, name, capMegabytes.ToString(CultureInfo.InvariantCulture)));
 		}
 		else
 		{

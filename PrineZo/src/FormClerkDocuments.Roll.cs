@@ -640,10 +640,10 @@ public partial class FormClerkDocuments
         _rollPeople.Sort((left, right) =>
         {
             // Entries needing a look sort first, then by name ignoring case.
-            int flag = right.NeedsLook.CompareTo(left.NeedsLook);
-            if (flag != 0)
+            int order = right.NeedsLook.CompareTo(left.NeedsLook);
+            if (order != 0)
             {
-                return flag;
+                return order;
             }
             return string.Compare(left.Name, right.Name, System.StringComparison.OrdinalIgnoreCase);
         });
