@@ -673,8 +673,7 @@ public partial class FormClerkDocuments : Form
 			// printer.
 			foreach (var item in queued)
 			{
-				string folder = item.Folder;
-				TryDeleteFolder(folder);
+				TryDeleteFolder(item.Folder);
 			}
 			return false;
 		}
@@ -682,8 +681,7 @@ public partial class FormClerkDocuments : Form
 		{
 			foreach (var item in queued)
 			{
-				string folder2 = item.Folder;
-				TryDeleteFolder(folder2);
+				TryDeleteFolder(item.Folder);
 			}
 			ReportPrint("ClerkPrint_Dialog");
 			return false;
