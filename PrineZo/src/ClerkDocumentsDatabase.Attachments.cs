@@ -467,15 +467,15 @@ namespace PrineZo
                     string stored = MemberFieldRead.Text(command);
                     // 104857600 bytes is 100 MiB, the total used when no cap row exists, the value
                     // is not a whole number, or the read fails.
-                    if (string.IsNullOrWhiteSpace(stored)) return 104857600L;
+                    if (string.IsNullOrWhiteSpace(stored)) return ClerkDocumentCatalog.DefaultTotalCapBytes;
                     return long.TryParse(stored, NumberStyles.Integer, CultureInfo.InvariantCulture, out long cap)
-                        ? ClerkDocumentCatalog.ClampTotalCapBytes(cap) : 104857600L;
+                        ? ClerkDocumentCatalog.ClampTotalCapBytes(cap) : ClerkDocumentCatalog.DefaultTotalCapBytes;
                 }
             }
             catch (Exception ex)
             {
                 SimpleFileLogger.LogError("The clerk attachment total could not be read.", ex);
-                return 104857600L;
+                return ClerkDocumentCatalog.DefaultTotalCapBytes;
             }
         }
 

@@ -149,7 +149,7 @@ namespace PrineZo
     /// Attachment size cap in bytes: 104857600 = 100 × 1024 × 1024, that is 100 MiB. LoadCap runs
     /// in the constructor and may replace it.
     /// </summary>
-    private long _capBytes = 104857600L;
+    private long _capBytes = ClerkDocumentCatalog.DefaultTotalCapBytes;
     private bool _meetingsUpcoming = true;
     private string _calendarEventKey = string.Empty;
     private List<ClerkAgendaRules.CalendarHit> _calendarHits = new List<ClerkAgendaRules.CalendarHit>();
