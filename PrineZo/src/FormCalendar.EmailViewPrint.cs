@@ -726,7 +726,7 @@ public partial class FormCalendar : Form
                 (NotificationsDatabase.Instance.ListGroupChoices(), EventsDatabase.Instance.ListChurchEventsForEditor()));
             FormChurchEvents editor = new();
             editor.Bind(groups, events);
-            return (Form)editor;
+            return editor;
         }, form =>
         {
             if (form == null)

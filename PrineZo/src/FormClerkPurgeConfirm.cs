@@ -25,17 +25,17 @@ public partial class FormClerkPurgeConfirm : Form
         RockMnemonic.Apply(this);
 
         ButtonDelete.SetChromeFace(Color.FromArgb(220, 38, 38));
-        ((Control)ButtonDelete).ForeColor = Color.White;
+        ButtonDelete.ForeColor = Color.White;
         ButtonCancel.IsPrimary = false;
         ButtonCancel.SetChromeFace(Color.FromArgb(226, 232, 240));
-        ((Control)ButtonCancel).ForeColor = RockTheme.Label;
+        ButtonCancel.ForeColor = RockTheme.Label;
 
         // Checks the still-empty box, so Delete always starts disarmed, whatever the designer set.
         ApplyWord();
     }
 
     /// <summary>What the Clerk typed; the caller checks it with ClerkPurgeConfirm.AcceptsWord.</summary>
-    public string TypedWord => ((Control)TextConfirm).Text;
+    public string TypedWord => TextConfirm.Text;
 
     /// <summary>
     /// Name the document. The prompt must say WHAT is going, because arming the
@@ -43,7 +43,7 @@ public partial class FormClerkPurgeConfirm : Form
     /// </summary>
     public void SetDocument(string title, string date)
     {
-        ((Control)LabelPrompt).Text = string.Format(
+        LabelPrompt.Text = string.Format(
             System.Globalization.CultureInfo.CurrentCulture,
             Strings.Get("ClerkPurge_LabelPrompt"),
             title ?? string.Empty,
@@ -70,7 +70,7 @@ public partial class FormClerkPurgeConfirm : Form
 
     private void ApplyWord()
     {
-        ((Control)ButtonDelete).Enabled = ClerkPurgeConfirm.AcceptsWord(((Control)TextConfirm).Text);
+        ButtonDelete.Enabled = ClerkPurgeConfirm.AcceptsWord(TextConfirm.Text);
     }
 
     private void ButtonDelete_Click(object sender, EventArgs e)
@@ -78,7 +78,7 @@ public partial class FormClerkPurgeConfirm : Form
         // Enabled already says it; this repeats it so the invariant — the only
         // route to the delete is through the typed word — does not rest on the
         // property alone.
-        if (!ClerkPurgeConfirm.AcceptsWord(((Control)TextConfirm).Text))
+        if (!ClerkPurgeConfirm.AcceptsWord(TextConfirm.Text))
         {
             // The Delete button was enabled without a valid word, so re-sync it and leave
             // DialogResult unset, keeping the dialog open.
