@@ -95,7 +95,7 @@ namespace PrineZo
                 byte[] ciphertext = blob.AsSpan(nonceSize + tagSize).ToArray();
                 byte[] plaintext = new byte[ciphertext.Length];
 
-                using AesGcm gcm = new AesGcm(Derive(secret), 16);
+                using AesGcm gcm = new AesGcm(Derive(secret), tagSize);
                 // Decrypt throws on a wrong secret or altered bytes, which reads as empty. A
                 // changed database password therefore makes stored keys read as empty.
                 gcm.Decrypt(nonce, ciphertext, tag, plaintext);
