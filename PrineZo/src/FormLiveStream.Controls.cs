@@ -2,7 +2,7 @@ using PrineZo.UI;
 
 namespace PrineZo;
 
-/// <summary>The controls FormLiveStream's InitializeComponent (FormLiveStream.2.cs) makes.</summary>
+/// <summary>The controls FormLiveStream's InitializeComponent (FormLiveStream.InitializeComponent.cs) makes.</summary>
 partial class FormLiveStream
 {
     private RockHeaderBar RockHeaderBar;
