@@ -386,7 +386,7 @@ namespace PrineZo
         public const int ReadableTitleMin = 11;
         /// <summary>
         /// Purpose and contact type share this 8 pt floor; ClampPoints, Normalize and FitLayout all
-        /// use the literal 8.
+        /// use it.
         /// </summary>
         public const int ReadableBodyMin = 8;
 
@@ -452,7 +452,7 @@ namespace PrineZo
         /// above 72.
         /// </summary>
         private static (int title, int purpose, int contact) ClampPoints(int title, int purpose, int contact) =>
-            (Math.Clamp(title, ReadableTitleMin, 72), Math.Clamp(purpose, 8, 72), Math.Clamp(contact, 8, 72));
+            (Math.Clamp(title, ReadableTitleMin, 72), Math.Clamp(purpose, ReadableBodyMin, 72), Math.Clamp(contact, ReadableBodyMin, 72));
 
         // Type, the code's reach, and whether this trim puts the code on the left. An exact trim uses
         // its own row; any other size takes the row nearest in area.
@@ -768,8 +768,8 @@ namespace PrineZo
             var spec = TypeSpec(card.Width, card.Height);
             var left = spec.Left || card.Layout == "left";
             var title = Math.Clamp(card.TitlePt, ReadableTitleMin, 72);
-            var purpose = Math.Clamp(card.PurposePt, 8, 72);
-            var contact = Math.Clamp(card.ContactPt, 8, 72);
+            var purpose = Math.Clamp(card.PurposePt, ReadableBodyMin, 72);
+            var contact = Math.Clamp(card.ContactPt, ReadableBodyMin, 72);
             var name = contact;
             var maxEdge = 0.12f;
             // Available space is the short side less 0.12 on each edge, never less than 0.45.
@@ -798,9 +798,9 @@ namespace PrineZo
             }
 
             // Fine-grained steps so a trim is not jumped straight to the code floor.
-            contact = ShrinkRole(contact, 8, size => { contact = size; name = size; return Fits(); });
+            contact = ShrinkRole(contact, ReadableBodyMin, size => { contact = size; name = size; return Fits(); });
             name = contact;
-            purpose = ShrinkRole(purpose, 8, size => { purpose = size; return Fits(); });
+            purpose = ShrinkRole(purpose, ReadableBodyMin, size => { purpose = size; return Fits(); });
             title = ShrinkRole(title, ReadableTitleMin, size => { title = size; return Fits(); });
 
             var fits = Fits();
@@ -1372,8 +1372,8 @@ namespace PrineZo
             // Points below the floors are replaced by the size's row instead of being raised to
             // the floor, then capped at 72.
             if (card.TitlePt < ReadableTitleMin) card.TitlePt = type.Title;
-            if (card.PurposePt < 8) card.PurposePt = type.Purpose;
-            if (card.ContactPt < 8) card.ContactPt = type.Contact;
+            if (card.PurposePt < ReadableBodyMin) card.PurposePt = type.Purpose;
+            if (card.ContactPt < ReadableBodyMin) card.ContactPt = type.Contact;
             card.TitlePt = Math.Min(72, card.TitlePt);
             card.PurposePt = Math.Min(72, card.PurposePt);
             card.ContactPt = Math.Min(72, card.ContactPt);
