@@ -1236,8 +1236,7 @@ public sealed partial class AnnouncementLiveSession
                 || planned.Kind == AnnouncementSlideKind.Deacon
                 || planned.Kind == AnnouncementSlideKind.Event))
         {
-            string error = await TryCompose(number, planned);
-            return error;
+            return await TryCompose(number, planned);
         }
         else
         {

@@ -1021,8 +1021,7 @@ namespace PrineZo
 
         public async Task<Dictionary<string, VoiceModel>> GetAvailableVoicesAsync()
         {
-            var _models = await PiperDownloader.GetHuggingFaceModelList();
-            return _models;
+            return await PiperDownloader.GetHuggingFaceModelList();
         }
 
         public async Task<List<string>> GetAvailableVoiceKeysAsync()

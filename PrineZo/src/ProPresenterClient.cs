@@ -423,8 +423,7 @@ namespace PrineZo
                     return null;
                 }
 
-                string body = await response.Content.ReadAsStringAsync(limit.Token).ConfigureAwait(false);
-                return body;
+                return await response.Content.ReadAsStringAsync(limit.Token).ConfigureAwait(false);
             }
             catch (Exception) when (!cancellationToken.IsCancellationRequested)
             {
@@ -443,8 +442,7 @@ namespace PrineZo
                 {
                     return null;
                 }
-                var bytes = await response.Content.ReadAsByteArrayAsync(limit.Token).ConfigureAwait(false);
-                return bytes;
+                return await response.Content.ReadAsByteArrayAsync(limit.Token).ConfigureAwait(false);
             }
             catch (Exception) when (!cancellationToken.IsCancellationRequested)
             {
@@ -467,8 +465,7 @@ namespace PrineZo
                     return null;
                 }
 
-                string body = await response.Content.ReadAsStringAsync(limit.Token).ConfigureAwait(false);
-                return body;
+                return await response.Content.ReadAsStringAsync(limit.Token).ConfigureAwait(false);
             }
             catch (Exception) when (!cancellationToken.IsCancellationRequested)
             {
