@@ -386,12 +386,12 @@ public static class AiWritingHelp
                 return AiWritingOutcome.Stopped(AiWritingStop.SmsLong, Strings.AiWriting_SmsLong_Text);
         }
 
-        string notice2 = stripped ? Strings.AiWriting_Stripped_Text : string.Empty;
+        string strippedNotice = stripped ? Strings.AiWriting_Stripped_Text : string.Empty;
         // An empty answer passes the SMS check with a count of 0, so it is caught here.
         if (text.Length == 0)
             return AiWritingOutcome.Stopped(AiWritingStop.Failed, Strings.AiWriting_Failed_Text);
 
-        return AiWritingOutcome.Ready(text, notice2);
+        return AiWritingOutcome.Ready(text, strippedNotice);
     }
 
     /// <summary>The one entry point the window uses.</summary>

@@ -292,9 +292,9 @@ namespace PrineZo
 				LabelCameraStatus.ForeColor = RockTheme.Danger;
 				LabelCameraStatus.Text = Camera.CameraMessages.FriendlyText(ex.Failure);
 			}
-			catch (OperationCanceledException ex2)
+			catch (OperationCanceledException ex)
 			{
-				SimpleFileLogger.LogWarning("App Settings: camera Test Connection to " + connection.Address + " took longer than 30 seconds.", ex2);
+				SimpleFileLogger.LogWarning("App Settings: camera Test Connection to " + connection.Address + " took longer than 30 seconds.", ex);
 				LabelCameraStatus.ForeColor = RockTheme.Danger;
 				LabelCameraStatus.Text = Camera.CameraMessages.FriendlyText(Camera.CameraFailure.Timeout);
 			}

@@ -35,7 +35,7 @@ namespace PrineZo
                 if (TryAppVersion(root, out int major, out int minor) && NewEnough(major, minor)) return true;
 
                 // The host description carries the version inside free text.
-                if (TryDescribedVersion(root, out int m2, out int mi2) && NewEnough(m2, mi2)) return true;
+                if (TryDescribedVersion(root, out int describedMajor, out int describedMinor) && NewEnough(describedMajor, describedMinor)) return true;
             }
             catch (JsonException)
             {

@@ -432,7 +432,7 @@ namespace PrineZo
         public static string ActiveStreamKey(string id)
         {
             string pc = StreamKey(id);
-            string sp = "";
+            string secret = "";
             string streamKeySetting = StreamKeySettingName(id);
             try
             {
@@ -443,16 +443,16 @@ namespace PrineZo
                     Dictionary<string, string> shipped = AppSettingsSecretStore.ReadSettings();
                     string v;
                     if (shipped.TryGetValue(streamKeySetting, out v))
-                        sp = v ?? "";
+                        secret = v ?? "";
                 }
             }
             catch (Exception)
             {
                 // A failure here counts as blank, so the remaining sources still decide.
-                sp = "";
+                secret = "";
             }
 
-            string up = "";
+            string openForm = "";
             try
             {
                 var f = FormApplicationSettings.Instance;
@@ -463,28 +463,28 @@ namespace PrineZo
                     switch (streamKeySetting)
                     {
                         case "YouTubeStreamKey":
-                            up = f.UserSettings.YouTubeStreamKey;
+                            openForm = f.UserSettings.YouTubeStreamKey;
                             break;
                         case "FacebookStreamKey":
-                            up = f.UserSettings.FacebookStreamKey;
+                            openForm = f.UserSettings.FacebookStreamKey;
                             break;
                         case "VimeoStreamKey":
-                            up = f.UserSettings.VimeoStreamKey;
+                            openForm = f.UserSettings.VimeoStreamKey;
                             break;
                         default:
-                            up = f.UserSettings.MuxStreamKey;
+                            openForm = f.UserSettings.MuxStreamKey;
                             break;
                     }
-                    up = up ?? "";
+                    openForm = openForm ?? "";
                 }
             }
             catch (Exception)
             {
                 // Any failure reading the form counts as blank instead of stopping the lookup.
-                up = "";
+                openForm = "";
             }
 
-            return StreamCredentialCheck.ResolveStreamKey(pc, sp, up);
+            return StreamCredentialCheck.ResolveStreamKey(pc, secret, openForm);
         }
 
         /// <summary>Saved stream key for the provider, or empty.</summary>
