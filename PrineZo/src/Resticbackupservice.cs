@@ -117,8 +117,7 @@ namespace PrineZo
                 // whole folder, so the save and the archive go out as one copy.
                 if (wantWebsite && !string.IsNullOrWhiteSpace(job.ExtraFile) && File.Exists(job.ExtraFile))
                 {
-                    var epiconfig = Path.Combine(directory, "lorlevel-website.zip");
-                    File.Copy(job.ExtraFile, epiconfig, true);
+                    File.Copy(job.ExtraFile, Path.Combine(directory, "lorlevel-website.zip"), true);
                     archive = true;
                     target = directory;
                 }
