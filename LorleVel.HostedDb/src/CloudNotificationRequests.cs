@@ -1,22 +1,62 @@
+using System.Net.Http.Headers;
 using System.Text.Json;
 
 namespace LorleVel.HostedDb;
 
-/// <summary>An e-mail send request with its API key and JSON body.</summary>
-public sealed class CloudEmailRequest
+public static class CloudNotificationRequests
 {
-    public string ApiKey { get; set; } = string.Empty;
-    public string Json { get; set; } = string.Empty;
-}
+    public const string BrevoUrl = "https://api.brevo.com/v3/smtp/email";
 
-/// <summary>A request to Twilio's API, with its account credentials, address and form body.</summary>
-public sealed class CloudTwilioRequest
-{
+    public static CloudEmailRequest Email(
+        CloudProviderSecrets secrets, string subject, IReadOnlyList<string> recipients, string body)
+    {
+        var safeRecipients = new List<object>();
+        foreach (var piece in recipients)
+        {
+            // At most 300 non-blank recipients go into one request; blank entries do not count
+            // toward the limit and later ones are dropped.
+            if (safeRecipients.Count >= 300) { break; }
+            var value = (piece ?? string.Empty).Trim();
+            if (value.Length > 0) { safeRecipients.Add(new { email = value }); }
+        }
+        var json = JsonSerializer.Serialize(new
+        {
+            sender = new { name = secrets.SenderName, email = secrets.SenderEmail },
+            to = safeRecipients,
+            subject,
+            htmlContent = body ?? string.Empty
+        });
+        return new CloudEmailRequest { ApiKey = secrets.BrevoApiKey, Json = json };
+    }
+
     /// <summary>
-    /// The auth token travels alongside the SID as the account credentials for the request.
+    /// Every form value is URL-escaped, so '+' in phone numbers survives as %2B.
     /// </summary>
-    public string AccountSid { get; set; } = string.Empty;
-    public string AuthToken { get; set; } = string.Empty;
-    public string Url { get; set; } = string.Empty;
-    public string Form { get; set; } = string.Empty;
+    public static CloudTwilioRequest Sms(CloudProviderSecrets secrets, string to, string body)
+        => new()
+        {
+            AccountSid = secrets.TwilioAccountSid,
+            AuthToken = secrets.TwilioAuthToken,
+            Url = "https://api.twilio.com/2010-04-01/Accounts/" + Uri.EscapeDataString(secrets.TwilioAccountSid) + "/Messages.json",
+            Form = "To=" + Uri.EscapeDataString(to) + "&From=" + Uri.EscapeDataString(secrets.TwilioFrom) + "&Body=" + Uri.EscapeDataString(body ?? string.Empty)
+        };
+
+    public static CloudTwilioRequest Voice(CloudProviderSecrets secrets, string to, string message)
+    {
+        // The Studio flow receives the text and number as a JSON object in the Parameters field.
+        var parameters = JsonSerializer.Serialize(new Dictionary<string, string>
+        {
+            ["message_text"] = message ?? string.Empty,
+            ["contact_phone"] = to
+        });
+        return new CloudTwilioRequest
+        {
+            AccountSid = secrets.TwilioAccountSid,
+            AuthToken = secrets.TwilioAuthToken,
+            Url = "https://studio.twilio.com/v2/Flows/" + Uri.EscapeDataString(secrets.TwilioFlowSid) + "/Executions",
+            Form = "To=" + Uri.EscapeDataString(to)
+                + "&From=" + Uri.EscapeDataString(secrets.TwilioFrom)
+                + "&Parameters=" + Uri.EscapeDataString(parameters)
+        };
+    }
 }
