@@ -3,7 +3,7 @@ using System.Drawing;
 namespace PrineZo;
 
 /// <summary>
-/// #938: pure row-stack arithmetic for the service page's feature mount. The stack places rows
+/// Pure row-stack arithmetic for the service page's feature mount. The stack places rows
 /// top-down by each row's own measured height and does no Windows Forms work: every rectangle
 /// in, every rectangle out.
 /// </summary>
@@ -26,7 +26,7 @@ public static class ServiceFeatureRowLayout
     /// <summary>The narrowest a toggle may be before a trailing button stacks beneath it.</summary>
     public const int MinToggle = 280;
 
-    /// <summary>Scales a 96-DPI design pixel to the working monitor's DPI (#559: never below 96).</summary>
+    /// <summary>Scales a 96-DPI design pixel to the working monitor's DPI (never below 96).</summary>
     public static int Scale(int designPixels, int dpi)
     {
         // Below 96 DPI the design size is used unchanged. Example: 20 at 144 DPI gives 30.
