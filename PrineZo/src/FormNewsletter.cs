@@ -12,13 +12,13 @@ using PrineZo.UI;
 
 namespace PrineZo;
 
-// The church's monthly newsletter (DEV-556).
+// The church's monthly newsletter.
 //
 // A staff member edits the wording of a template, chooses the groups to send
 // it to, and sends. Every person in those groups receives one email, built
 // with their own merge fields.
 
-/// <summary>The monthly newsletter editor (DEV-556).</summary>
+/// <summary>The monthly newsletter editor.</summary>
 public sealed class FormNewsletter : Form
 {
     public const int DesignWidth = 1240;
@@ -220,7 +220,7 @@ public sealed class FormNewsletter : Form
         FormNewsletterHelp.ShowForCurrentUser(this);
     }
 
-    /// <summary>Shows the current newsletter as recipients will see it (DEV-561).</summary>
+    /// <summary>Shows the current newsletter as recipients will see it.</summary>
     private void ButtonPreviewNewsletter_Click(object? sender, EventArgs e)
     {
         WriteCurrentSection();
@@ -293,7 +293,7 @@ public sealed class FormNewsletter : Form
 
     private void LoadPrayers()
     {
-        // Only prayer requests approved for sharing (DEV-414).
+        // Only prayer requests approved for sharing.
         _prayers = new List<string>();
         try
         {
@@ -871,7 +871,7 @@ public sealed class FormNewsletter : Form
 
     private static NewsletterMergeFields ChurchFields()
     {
-        // {StaffName} is the signed-in staff member (DEV-556 / DEV-447). Every
+        // {StaffName} is the signed-in staff member. Every
         // other field comes from the church.
         string staffName = string.Empty;
         NewsletterRecipient? sender = CurrentRecipient();

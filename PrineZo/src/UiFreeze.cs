@@ -3,12 +3,12 @@ using System;
 namespace PrineZo;
 
 /// <summary>
-/// Turns a UI heartbeat into freeze notices when the window stops responding (ADMIN-207).
+/// Turns a UI heartbeat into freeze notices when the window stops responding.
 ///
 /// The watchdog pings the window from a thread of its own; the clock decides when an
 /// unanswered ping counts as a freeze (fifteen seconds by default), when to say the
 /// window is still frozen, and when it answered again. A sleep, a resume, or a debugger
-/// breaking in is indistinguishable from a frozen window from a ping's side (NANNIE-114),
+/// breaking in is indistinguishable from a frozen window from a ping's side,
 /// so those pause the clock until the window is answering again.
 ///
 /// No Windows types, no system clock, no logger: the watchdog reads the time and supplies the
@@ -26,7 +26,7 @@ public sealed class UiFreezeClock
     private readonly TimeSpan _freezeAfter;
     private readonly TimeSpan _stillFrozenAfter;
     private readonly TimeSpan _resumeGrace;
-    // Computers sleep with the program open (NANNIE-114). While asleep the ping thread
+    // Computers sleep with the program open. While asleep the ping thread
     // parks, and any ping posted just before the power event could be answered only
     // after the clock already paused, so the gap is held back rather than reported.
     private bool _debugger;
@@ -144,7 +144,7 @@ public sealed class UiFreezeClock
 
     /// <summary>
     /// A foreground moment that may keep the window busy on purpose and must not raise
-    /// false freeze dialogs (NANNIE-114, ADMIN-199). The clock is disarmed and stays
+    /// false freeze dialogs. The clock is disarmed and stays
     /// paused until Release, so a ping from before the moment is not counted against it.
     /// </summary>
     public void Hold()

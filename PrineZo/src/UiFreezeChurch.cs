@@ -24,7 +24,7 @@ public static class UiFreezeReport
     /// <summary>
     /// The active church as its name and id. Before sign-in, and on a kiosk that has
     /// no church id, the key falls back to the church name: it is the throttle key,
-    /// and an unresolved church still needs the same cap (ADMIN-207, HANG-127).
+    /// and an unresolved church still needs the same cap.
     /// </summary>
     public static UiFreezeChurch ReadChurch()
     {
@@ -101,7 +101,7 @@ public static class UiFreezeReport
     /// <summary>
     /// The key a freeze shares with the same role at the same church: one cap per role,
     /// so several PCs of one role at one church cannot between them flood the
-    /// mailbox (HANG-127).
+    /// mailbox.
     /// </summary>
     public static string Throttle(string churchKey, string role)
     {
@@ -113,7 +113,7 @@ public static class UiFreezeReport
         return "UiFreeze|" + church + "|" + who;
     }
 
-    /// <summary>True when a freeze with the same key already went out today (UTC), so reports never double (ADMIN-203).</summary>
+    /// <summary>True when a freeze with the same key already went out today (UTC), so reports never double.</summary>
     public static bool AlreadySentToday(string churchKey, string role, DateTime utc) =>
         ErrorReportDedupe.AlreadySent(Throttle(churchKey, role), utc);
 
@@ -141,7 +141,7 @@ public static class UiFreezeReport
 
     /// <summary>
     /// The "restarted" report: the UI stayed frozen and the program was restarted,
-    /// either chosen by staff or on its own on an unattended PC (ADMIN-207).
+    /// either chosen by staff or on its own on an unattended PC.
     /// </summary>
     public static string RestartText(
         string role, string version, string church, string churchKey, string arguments,
@@ -189,7 +189,7 @@ public static class UiFreezeReport
     private static void AppendStacks(System.Collections.Generic.List<string> lines, string? stacks)
     {
         // When several threads are traced this block holds each of them under its
-        // managed thread id (HANG-148).
+        // managed thread id.
         lines.Add("Stacks:");
         lines.Add(string.IsNullOrWhiteSpace(stacks) ? "(none)" : stacks!.Trim());
     }
@@ -214,7 +214,7 @@ public static class UiFreezeReport
 }
 
 /// <summary>
-/// The arguments a replacement process is started with after a UI freeze (ADMIN-207).
+/// The arguments a replacement process is started with after a UI freeze.
 /// </summary>
 public readonly record struct UiFreezeRestartPlan(System.Collections.Generic.IReadOnlyList<string> Arguments);
 
@@ -223,7 +223,7 @@ public static class UiFreezeRestart
     /// <summary>
     /// The flag a replacement process looks for to wait on the process that asked for
     /// it. Without the wait the new process could open while the frozen one is still
-    /// exiting (ADMIN-207).
+    /// exiting.
     /// </summary>
     public const string ReplaceFlag = "--replace-after";
 

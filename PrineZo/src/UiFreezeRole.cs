@@ -3,11 +3,11 @@ using System;
 namespace PrineZo;
 
 /// <summary>
-/// The role wording a UI freeze wears in its report (ADMIN-207).
+/// The role wording a UI freeze wears in its report.
 ///
 /// The wall calendar and the presentation display are PCs left running unattended,
 /// so they restart on their own when their window stops responding, without asking
-/// anybody (ROLE-019).
+/// anybody.
 ///
 /// Every other role keeps asking: a staff member may be mid-save, and the freeze report
 /// already put the choice in front of the person at the PC.
@@ -64,7 +64,7 @@ public static class UiFreezeRole
         return !RestartsOnItsOwn(role);
     }
 
-    /// <summary>True for the roles that restart on a frozen UI without asking (ADMIN-207, ROLE-019).</summary>
+    /// <summary>True for the roles that restart on a frozen UI without asking.</summary>
     public static bool RestartsOnItsOwn(string role)
     {
         // After trimming, the comparison is exact and case-sensitive. A null role, or any other

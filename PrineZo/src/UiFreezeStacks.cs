@@ -6,7 +6,7 @@ using Microsoft.Diagnostics.Runtime;
 namespace PrineZo;
 
 /// <summary>
-/// Captures every managed thread's stack from the watchdog thread (HANG-127).
+/// Captures every managed thread's stack from the watchdog thread.
 /// </summary>
 /// <remarks>
 /// The watchdog's own stack cannot show where the UI thread is stuck. ClrMD reads a
@@ -67,7 +67,7 @@ public static class UiFreezeStacks
 
     /// <summary>
     /// Formats the managed threads into one block, each headed by its managed and OS
-    /// thread ids (HANG-148).
+    /// thread ids.
     /// </summary>
     public static string Format(ClrRuntime runtime)
     {
