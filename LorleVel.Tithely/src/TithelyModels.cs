@@ -39,10 +39,10 @@ namespace LorleVel.Tithely
 
     public static class TithelySchedule
     {
-        /// <summary>GP-1: pull window in days — rolling, 32 days (Spec 04 #9).</summary>
+        /// <summary>Pull window in days — rolling, 32 days.</summary>
         public const int LookbackDays = 32;
 
-        /// <summary>GP-1: pageSize=100 (Spec 04 #9).</summary>
+        /// <summary>pageSize=100.</summary>
         public const int PageSize = 100;
 
         // Gift-level status values.
@@ -50,7 +50,7 @@ namespace LorleVel.Tithely
         public const string StatusRefunded = "Refunded";
         public const string StatusVoided = "Voided";
 
-        /// <summary>A sync slot is 02:00-02:10 America/New_York (GP-1).</summary>
+        /// <summary>A sync slot is 02:00-02:10 America/New_York.</summary>
         public static bool IsTimerWindow(DateTimeOffset utcNow)
         {
             DateTime eastern = EasternTime(utcNow);
@@ -70,7 +70,7 @@ namespace LorleVel.Tithely
             return eastern.Hour == 2 && eastern.Minute >= 10 && eastern.Minute < 20;
         }
 
-        /// <summary>Eastern-date marker: each sync slot runs at most once per day (GP-1).</summary>
+        /// <summary>Eastern-date marker: each sync slot runs at most once per day.</summary>
         public static string EasternDate(DateTimeOffset utcNow)
         {
             // The date is taken in Eastern time, not UTC. A run at 01:30 UTC on March 2 is still
@@ -78,7 +78,7 @@ namespace LorleVel.Tithely
             return EasternTime(utcNow).ToString("yyyy-MM-dd");
         }
 
-        /// <summary>Spec 04 Open: admin Email notice banner "on second consecutive failure."</summary>
+        /// <summary>Admin Email notice banner "on second consecutive failure."</summary>
         public static bool ShouldNotifyAdmin(int consecutiveFailures, bool noticeAlreadySent)
         {
             // This is true only at exactly two failures. At three or more failures, or after a
@@ -112,7 +112,7 @@ namespace LorleVel.Tithely
     }
 
     // ---------------------------------------------------------------------
-    // Pure planner (RULE-E-1)
+    // Pure planner
     // ---------------------------------------------------------------------
 
     /// <summary>A refund/void that should zero a previously-imported gift.</summary>
@@ -291,7 +291,7 @@ namespace LorleVel.Tithely
         }
 
         // ------------------------------------------------------------------
-        // Fund bridge (D1.5): maps by name onto the church's own catalog
+        // Fund bridge: maps by name onto the church's own catalog
         // and falls back to General (flagged, never dropped).
         // ------------------------------------------------------------------
 

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace LorleVel.Tithely
 {
     /// <summary>
-    /// The read-only enforcement layer (HR-54, RULE-E-4): a handler wrapped
+    /// The read-only enforcement layer: a handler wrapped
     /// by <see cref="Guard"/> lets only GET charges-list and GET
     /// charges/{id} through. A POST/PATCH/DELETE — or any non-charges
     /// path — cannot be sent: the handler throws before a socket opens.
@@ -60,7 +60,7 @@ namespace LorleVel.Tithely
             return TryChargeId(normalized, out _);
         }
 
-        /// <summary>GP-2: a bounded charge identifier, never the reserved
+        /// <summary>A bounded charge identifier, never the reserved
         /// charges-list segment.</summary>
         public static bool TryChargeId(string path, out string chargeId)
         {
@@ -129,7 +129,7 @@ namespace LorleVel.Tithely
 
             protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
-                // Method check here, before any socket opens (HR-54).
+                // Method check here, before any socket opens.
                 TithelyReadOnly.EnsureListOrRetrieve(request.Method, request.RequestUri);
                 // This is reached only when the guard has not thrown. Refused requests raise
                 // InvalidOperationException and never reach the inner handler.
