@@ -38,7 +38,7 @@ public static class NewsletterContent
 		var lines = new List<NewsletterEventLine>();
 		// A limit of zero or less returns nothing, with no error.
 		if (rows == null || limit < 1) return lines;
-		var culture2 = culture ?? System.Globalization.CultureInfo.CurrentCulture;
+		var shownCulture = culture ?? System.Globalization.CultureInfo.CurrentCulture;
 
 		// Upcoming ones first. An event with no start at all sorts last and is still shown by name.
 		var upcoming = new List<EventsDatabase.ChurchEventEditorRow>();
@@ -62,7 +62,7 @@ public static class NewsletterContent
 			// An event with no start gets an empty time, which EventLines then leaves out of the
 			// line.
 			var when = row.StartDateTime.HasValue
-				? row.StartDateTime.Value.ToString("dddd, MMMM d, yyyy, h:mm tt", culture2)
+				? row.StartDateTime.Value.ToString("dddd, MMMM d, yyyy, h:mm tt", shownCulture)
 				: string.Empty;
 			lines.Add(new NewsletterEventLine((row.EventName ?? string.Empty).Trim(), when, (row.PlaceLine ?? string.Empty).Trim()));
 		}

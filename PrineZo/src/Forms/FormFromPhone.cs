@@ -500,11 +500,11 @@ namespace PrineZo.Forms
             string network = _listener?.NetworkHint ?? string.Empty;
             // With no network hint, the line naming this computer's network is left out and only
             // the same-Wi-Fi line remains.
-            string network1 = network.Length == 0
+            string networkLine = network.Length == 0
                 ? string.Empty
                 : string.Format(CultureInfo.CurrentCulture, Strings.Get("PhonePhoto_ThisComputerNetwork"), network) + " ";
 
-            return network1 + Strings.Get("PhonePhoto_SameWifi");
+            return networkLine + Strings.Get("PhonePhoto_SameWifi");
         }
 
         private void OnPageOpened()

@@ -80,11 +80,11 @@ public static class ScheduleHostLayout
             // A wide instruction area uses two text columns; a narrow one uses three lines of
             // wrapped text and a taller row.
             int columns = suggestRight >= HostedPageScale.Scale(700, chrome.Dpi) ? 2 : 3;
-            int row12 = Math.Max(
+            int instructionsHeight = Math.Max(
                 HostedPageScale.Scale(columns == 2 ? 48 : 72, chrome.Dpi),
                 chrome.Line12 * columns + chrome.Gap);
-            instructionsRect = new Rectangle(left, idy, suggestRight, row12);
-            int suggestHeight = Math.Max(row12, suggestLine);
+            instructionsRect = new Rectangle(left, idy, suggestRight, instructionsHeight);
+            int suggestHeight = Math.Max(instructionsHeight, suggestLine);
             // The suggest button is anchored to the right edge, and blockouts sits to its left
             // with a fixed gap.
             suggestRect = new Rectangle(right - suggestWidth, idy, suggestWidth, suggestLine);

@@ -1380,24 +1380,24 @@ namespace PrineZo.UI
             cardWidth = System.Math.Max(1, cardWidth);
             cardHeight = System.Math.Max(1, cardHeight);
             const int inset = 12;
-            const int statusGap = 8;
+            const int buttonGap = 8;
             // The status line starts 48 px down on a card at least 140 tall, otherwise 28.
             int addHeight = cardHeight >= 140 ? 48 : 28;
-            int statusGap2 = System.Math.Min(28, System.Math.Max(18, cardHeight / 8));
+            int statusHeight = System.Math.Min(28, System.Math.Max(18, cardHeight / 8));
             // The add button is a quarter of the card height, held between 32 and 40.
             int add = System.Math.Min(40, System.Math.Max(32, cardHeight / 4));
             int addWidth = System.Math.Min(
                 System.Math.Max(108, addTextWidth + 28), System.Math.Max(72, cardWidth - inset * 2));
 
             const int followUpGap = 8;
-            int listTop = addHeight + statusGap2 + 6;
+            int listTop = addHeight + statusHeight + 6;
             int addY = cardHeight - followUpGap - add;
             // The add button goes under the list only if the list keeps at least 24 px and the
             // button ends inside the card. For a card 200 high, listTop is 48 + 25 + 6 = 79 and
             // addY is 152, so it fits, and the list is 152 - 6 - 79 = 67 high.
             bool addFits = addY >= listTop + ScreenMargin && !(addY + add > cardHeight - 2);
 
-            var status = new Rectangle(inset, addHeight, System.Math.Max(AddressListChrome, cardWidth - inset * 2), statusGap2);
+            var status = new Rectangle(inset, addHeight, System.Math.Max(AddressListChrome, cardWidth - inset * 2), statusHeight);
             if (status.Bottom > listTop)
             {
                 // The status is trimmed so it ends 2 px above the list, but it keeps 14 px.
@@ -1429,11 +1429,11 @@ namespace PrineZo.UI
 
             // The list keeps at least 24 px of width, and the button follows after an 8 px gap.
             int listWidth = System.Math.Max(
-                ScreenMargin, cardWidth - inset * 2 - addWidth - statusGap);
+                ScreenMargin, cardWidth - inset * 2 - addWidth - buttonGap);
             int sideListHeight = System.Math.Max(add, System.Math.Min(
                 cardHeight - 2 - splitTop, System.Math.Max(add, cardHeight / 3)));
             var sideList = new Rectangle(inset, splitTop, listWidth, sideListHeight);
-            var sideAdd = new Rectangle(inset + listWidth + statusGap, splitTop, addWidth, add);
+            var sideAdd = new Rectangle(inset + listWidth + buttonGap, splitTop, addWidth, add);
 
             // never let the button run off the card's right edge
             if (sideAdd.Right > cardWidth - 4)
