@@ -509,8 +509,7 @@ public static class MemberFieldSql
         // "O'Brien".
         if (trimmed.Length >= 2 && trimmed.StartsWith('\''))
         {
-            var inner = trimmed[1..^1].Replace("''", "'", StringComparison.Ordinal);
-            return inner;
+            return trimmed[1..^1].Replace("''", "'", StringComparison.Ordinal);
         }
         if (decimal.TryParse(trimmed, NumberStyles.Number, CultureInfo.InvariantCulture, out var number))
         {

@@ -47,8 +47,7 @@ public static class FacilityReservationMail
                 ? Strings.Gen_Email_FacilityUpdatedBody
                 : Strings.Gen_Email_FacilityNewBody;
 
-        NoticeResult nr = await SendAsync(recipients, subject, intro, reservation, null);
-        return nr;
+        return await SendAsync(recipients, subject, intro, reservation, null);
     }
 
     public static Task<NoticeResult> NotifyApprovedAsync(
@@ -112,10 +111,9 @@ public static class FacilityReservationMail
             return default;
         }
 
-        NoticeResult nr = await SendAsync(
+        return await SendAsync(
             new System.Collections.Generic.List<string> { email },
             subject, intro, reservation, reason);
-        return nr;
     }
 
     private static async Task<NoticeResult> SendAsync(

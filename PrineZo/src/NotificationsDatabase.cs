@@ -492,12 +492,12 @@ namespace PrineZo
                 }
                 finally
                 {
-                    if (reader != null) ((IDisposable)reader).Dispose();
+                    if (reader != null) reader.Dispose();
                 }
             }
             finally
             {
-                if (query != null) ((IDisposable)query).Dispose();
+                if (query != null) query.Dispose();
             }
         }
 

@@ -338,8 +338,7 @@ public class RockPillButton : Button
         int padding = (int)Math.Round(10f * scale);
         int iconLane = _icon is not null ? (int)Math.Round(20f * scale) : 0;
         // Example at scale 1 with an icon and an 80 px label: 10 + 80 + 10 + 20 + 6 = 126 px wide.
-        int width2 = padding + label.Width + padding + iconLane + (int)Math.Round(6f * scale);
-        return new Size(width2, height);
+        return new Size(padding + label.Width + padding + iconLane + (int)Math.Round(6f * scale), height);
     }
 
     protected override void OnPaintBackground(PaintEventArgs pevent)
