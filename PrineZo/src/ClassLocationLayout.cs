@@ -105,10 +105,10 @@ public static class ClassLocationLayout
 
         string path = GroupPageKinds.PublicPath("sunday-school", classId);
 
-        string base0 = HttpOrigin(wordPressSite);
-        if (base0.Length > 0)
+        string origin = HttpOrigin(wordPressSite);
+        if (origin.Length > 0)
         {
-            return base0 + path;
+            return origin + path;
         }
 
         string fallback = HttpOrigin(churchWebsite);
