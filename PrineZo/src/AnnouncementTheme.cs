@@ -12,7 +12,7 @@ namespace PrineZo
         // Controls and the NQA badge.
         public static readonly Color Ink = Color.FromArgb(15, 23, 42);
         /// <summary>
-        /// Gold and Muted are shared accents; the shown code gives them no single role.
+        /// Gold and Muted are shared accents with no single role.
         /// </summary>
         public static readonly Color Gold = Color.FromArgb(196, 163, 90);
         // The two white cards: the announcement list (left) and the exception

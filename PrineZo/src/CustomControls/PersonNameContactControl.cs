@@ -1340,8 +1340,7 @@ namespace PrineZo.CustomControls
 
             /// <summary>
             /// The list answers a mouse click without becoming active, so the caret box keeps
-            /// keyboard focus through a tap; the message numbers are the ones the existing comment
-            /// names.
+            /// keyboard focus through a tap.
             /// </summary>
             protected override void WndProc(ref Message m)
             {

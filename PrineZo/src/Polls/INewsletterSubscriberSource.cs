@@ -3,8 +3,7 @@ namespace PrineZo.Polls;
 public interface INewsletterSubscriberSource
 {
     /// <summary>
-    /// Callers should check this before reading subscribers, since the shown code gives no rule for
-    /// a disconnected source.
+    /// Callers should check this before reading subscribers.
     /// </summary>
     bool IsConnected { get; }
 
