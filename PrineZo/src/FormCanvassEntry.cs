@@ -52,7 +52,7 @@ public sealed class FormCanvassEntry : Form
         var header = new RockHeaderBar
         {
             Dock = DockStyle.Top,
-            Height = (int)(48F)
+            Height = 48
         };
         header.Controls.Add(new Label
         {
@@ -67,7 +67,7 @@ public sealed class FormCanvassEntry : Form
         var bottom = new RockBottomBar
         {
             Dock = DockStyle.Bottom,
-            Height = (int)(72F)
+            Height = 72
         };
         var save = Pill("ButtonSaveThisDoor", Strings.Get("Canvass_SaveDoor"), "Canvass_SaveDoor_ToolTip", delegate
         {
@@ -91,9 +91,9 @@ public sealed class FormCanvassEntry : Form
         bottom.Resize += delegate
         {
             var right = bottom.ClientSize.Width - 16;
-            help.Bounds = new Rectangle(right - 140 - 12 - 140, (int)(12F), (int)(140F), (int)(48F));
-            close.Bounds = new Rectangle(right - 140, (int)(12F), (int)(140F), (int)(48F));
-            save.Bounds = new Rectangle((int)(16F), (int)(12F), (int)(220F), (int)(48F));
+            help.Bounds = new Rectangle(right - 140 - 12 - 140, 12, 140, 48);
+            close.Bounds = new Rectangle(right - 140, 12, 140, 48);
+            save.Bounds = new Rectangle(16, 12, 220, 48);
         };
         _list.Name = "ListWalkSheetStops";
         _list.Dock = DockStyle.Fill;
@@ -105,7 +105,7 @@ public sealed class FormCanvassEntry : Form
         var left = new Panel
         {
             Dock = DockStyle.Left,
-            Width = (int)(360F),
+            Width = 360,
             Padding = new Padding(12)
         };
         left.Controls.Add(_list);
@@ -123,21 +123,21 @@ public sealed class FormCanvassEntry : Form
         _church.Name = "ToggleHasChurchHome";
         _church.Text = Strings.Get("Canvass_HasChurchHome");
         _church.Font = new Font("Segoe UI Semibold", 14F);
-        _church.Height = (int)(48F);
+        _church.Height = 48;
         _consent.Name = "ToggleConsentToContact";
         _consent.Text = Strings.Get("Canvass_Consent");
         _consent.Font = new Font("Segoe UI Semibold", 14F);
-        _consent.Height = (int)(48F);
+        _consent.Height = 48;
         LorleVelToolTips.Set(_church, "Canvass_HasChurchHome_ToolTip");
         LorleVelToolTips.Set(_consent, "Canvass_Consent_ToolTip");
         var names = new Panel
         {
             Name = "PanelEntryNames",
-            Height = (int)(84F),
+            Height = 84,
             Dock = DockStyle.Top
         };
         _people.Name = "PersonPicker";
-        _people.PlaceNamesOnly(names, 0, (int)(0F), 520);
+        _people.PlaceNamesOnly(names, 0, 0, 520);
         // The name picker follows its panel's size but is never made narrower than 360 or shorter
         // than 76.
         names.Resize += delegate
@@ -169,14 +169,14 @@ public sealed class FormCanvassEntry : Form
         fields.Controls.Add(Box(_interests));
         fields.Controls.Add(Label("LabelVisitNote", Strings.Get("Canvass_Note")));
         _note.Width = 520;
-        _note.Height = (int)(64F);
+        _note.Height = 64;
         fields.Controls.Add(_note);
         fields.Controls.Add(Label("LabelPrayerRequest", Strings.Get("Canvass_PrayerLine")));
         fields.Controls.Add(Box(_prayer));
         _status.Name = "LabelEntryStatus";
         _status.Dock = DockStyle.Bottom;
-        _status.Height = (int)(40F);
-        _status.Padding = new Padding(16, (int)(8F), 16, (int)(8F));
+        _status.Height = 40;
+        _status.Padding = new Padding(16, 8, 16, 8);
         _status.Text = Strings.Get("Canvass_KeyHint");
         // Docked controls are laid out from the last one added to the first. Adding the Fill panel
         // first and the header last makes the header and bottom bar take the outer edges, then the

@@ -603,7 +603,7 @@ namespace PrineZo.Forms {
             };
             pick.SetChromeFace(Color.White);
             LorleVelToolTips.Set(pick, "People_DeathPick_ToolTip", false);
-            ((Control)pick).Click += (_, _) => PickDeathDate();
+            pick.Click += (_, _) => PickDeathDate();
 
             _deathHint = new Label {
                 Name = "LabelDeathHint",
