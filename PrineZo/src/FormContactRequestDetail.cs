@@ -66,8 +66,7 @@ namespace PrineZo {
         /// </summary>
         public static bool Show(Form owner, PrineZoDatabase.ContactRequest request) {
             using FormContactRequestDetail form = new FormContactRequestDetail(request);
-            bool saved = OwnedDialog.Show(owner, form) == DialogResult.OK;
-            return saved;
+            return OwnedDialog.Show(owner, form) == DialogResult.OK;
         }
 
         void ButtonMarkReviewed_Click(object? sender, EventArgs e) {

@@ -532,8 +532,7 @@ public partial class FormPeople : Form {
         int dpi = card.DeviceDpi < 96 ? 96 : card.DeviceDpi;
         // Scales a 34 px title inset from 96 DPI; for example, at 144 DPI it is 51 px. DPI below
         // 96 is treated as 96.
-        int topInset = Math.Max(1, (int)Math.Round(34f * (dpi / 96f)));
-        return topInset;
+        return Math.Max(1, (int)Math.Round(34f * (dpi / 96f)));
     }
 
     private void SizePeoplePill(RockPillButton button, bool reserveBadge) {
