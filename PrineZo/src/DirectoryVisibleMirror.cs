@@ -495,9 +495,9 @@ public static class DirectoryDelta
             locality = locality.Length == 0 ? zipValue : locality + " " + zipValue;
         }
 
-        string country2 = Collapse(country);
+        string countryLine = Collapse(country);
         var lines = new List<string>();
-        foreach (string candidate in new[] { street, locality, country2 })
+        foreach (string candidate in new[] { street, locality, countryLine })
         {
             if (candidate.Length > 0)
             {

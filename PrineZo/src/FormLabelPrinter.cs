@@ -489,12 +489,12 @@ namespace PrineZo
             if (xIndex <= 0 || xIndex >= cleaned.Length - 1)
                 return false;
 
-            string q3SizeWidth = cleaned.Substring(0, xIndex);
-            string q3SizeHeight = cleaned.Substring(xIndex + 1);
+            string widthText = cleaned.Substring(0, xIndex);
+            string heightText = cleaned.Substring(xIndex + 1);
 
             // The parse uses the current culture. Metric keys fail at this step because their
             // height part keeps the "mm" suffix, for example "30mm".
-            if (float.TryParse(q3SizeWidth, out float x) && float.TryParse(q3SizeHeight, out float y))
+            if (float.TryParse(widthText, out float x) && float.TryParse(heightText, out float y))
             {
                 widthHundredths = (int)Math.Round(x * 100f);
                 heightHundredths = (int)Math.Round(y * 100f);

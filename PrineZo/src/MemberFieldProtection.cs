@@ -189,13 +189,13 @@ public static class MemberFieldProtection
         }
 
         // Key columns plus the value; each row is then updated by its key values.
-        string select2 =
+        string columnList =
             string.Join(", ", keyColumns.Select(Quote)) + ", " + column;
         // All rows are read into memory before updating, because the reader holds the connection
         // and no other command can run on it while it is open.
         var rows = new List<(object[] Keys, string Plain)>();
         using (var select = new MySqlCommand(
-                   "SELECT " + select2 + " FROM " + table, connection))
+                   "SELECT " + columnList + " FROM " + table, connection))
         using (MySqlDataReader reader = select.ExecuteReader())
             while (reader.Read())
             {

@@ -796,13 +796,13 @@ namespace PrineZo
             SimpleFileLogger.LogInfo(line);
 
             // Acceptance by Brevo is reported as accepted, not as delivered.
-            string text2 = result.Accepted
+            string userText = result.Accepted
                 ? AcceptedText(messageId, size)
                 : (string.IsNullOrWhiteSpace(result.Detail) ? "Brevo did not accept the message." : result.Detail);
             return new SendOutcome
             {
                 Accepted = result.Accepted,
-                UserText = text2,
+                UserText = userText,
                 QueueId = messageId,
                 MessageId = messageId,
                 From = fromEmail,

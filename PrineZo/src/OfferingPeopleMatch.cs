@@ -190,8 +190,8 @@ public static class OfferingPeopleMatch
             score += 50;
 
         // Matches the display form, in which a preferred name replaces the first name.
-        string person2 = Normalize(DisplayName(person));
-        if (person2 == scannedKey)
+        string displayKey = Normalize(DisplayName(person));
+        if (displayKey == scannedKey)
             score += 40;
 
         // A scanned middle initial that agrees with the person's middle name scores

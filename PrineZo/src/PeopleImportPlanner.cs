@@ -50,16 +50,16 @@ public static class PeopleImportPlanner
         var pendingDates = new Dictionary<string, DateTime?>(StringComparer.Ordinal);
         // Anniversaries run before birthdays and each list in id order, which fixes which row of a
         // repeated name is planned as new and which as a repeat.
-        foreach (var source2 in source.Anniversaries.OrderBy(row => row.Id))
+        foreach (var anniversary in source.Anniversaries.OrderBy(row => row.Id))
         {
-            var row = PlanAnniversary(source2, byLast, links, source.FamilyAnniversaries, pendingDates);
+            var row = PlanAnniversary(anniversary, byLast, links, source.FamilyAnniversaries, pendingDates);
             // Rows lacking the names needed to match are counted rather than planned.
             if (row is null) plan.RowsWithoutName++;
             else plan.Rows.Add(row);
         }
-        foreach (var source2 in source.Birthdays.OrderBy(row => row.Id))
+        foreach (var birthday in source.Birthdays.OrderBy(row => row.Id))
         {
-            var row = PlanBirthday(source2, byLast, links, pendingDates);
+            var row = PlanBirthday(birthday, byLast, links, pendingDates);
             if (row is null) plan.RowsWithoutName++;
             else plan.Rows.Add(row);
         }
