@@ -559,8 +559,8 @@ namespace PrineZo
                     """, connection, transaction);
                 // Names are trimmed and cut to 255 characters; a blank name is stored as an empty
                 // string, not NULL.
-                insert.Parameters.AddWithValue("@first", (object?)Trim(Text(row, "FirstName"), 255));
-                insert.Parameters.AddWithValue("@last", (object?)Trim(Text(row, "LastName"), 255));
+                insert.Parameters.AddWithValue("@first", Trim(Text(row, "FirstName"), 255));
+                insert.Parameters.AddWithValue("@last", Trim(Text(row, "LastName"), 255));
                 insert.Parameters.AddWithValue("@birth", (object?)birth ?? DBNull.Value);
                 insert.Parameters.AddWithValue("@allergies", Trim(Text(row, "Allergies"), 255));
                 insert.Parameters.AddWithValue("@medical", Trim(Text(row, "Medical"), 255));
