@@ -40,21 +40,21 @@ public partial class FormClerkPurgeConfirm
         RockBottomBar = new RockBottomBar();
         ButtonDelete = new RockPillButton();
         ButtonCancel = new RockPillButton();
-        ((Control)RockHeaderBar).SuspendLayout();
+        RockHeaderBar.SuspendLayout();
         PanelBody.SuspendLayout();
-        ((Control)RockBottomBar).SuspendLayout();
+        RockBottomBar.SuspendLayout();
         SuspendLayout();
         //
         // RockHeaderBar
         //
-        ((Control)RockHeaderBar).BackColor = RockTheme.Header;
-        ((Control)RockHeaderBar).Controls.Add(LabelPageTitle);
-        ((Control)RockHeaderBar).Dock = DockStyle.Top;
-        ((Control)RockHeaderBar).ForeColor = RockTheme.HeaderText;
-        ((Control)RockHeaderBar).Location = new Point(0, 0);
-        ((Control)RockHeaderBar).Name = "RockHeaderBar";
-        ((Control)RockHeaderBar).Size = new Size(760, 64);
-        ((Control)RockHeaderBar).TabIndex = 0;
+        RockHeaderBar.BackColor = RockTheme.Header;
+        RockHeaderBar.Controls.Add(LabelPageTitle);
+        RockHeaderBar.Dock = DockStyle.Top;
+        RockHeaderBar.ForeColor = RockTheme.HeaderText;
+        RockHeaderBar.Location = new Point(0, 0);
+        RockHeaderBar.Name = "RockHeaderBar";
+        RockHeaderBar.Size = new Size(760, 64);
+        RockHeaderBar.TabIndex = 0;
         //
         // LabelPageTitle
         //
@@ -115,43 +115,43 @@ public partial class FormClerkPurgeConfirm
         //
         // RockBottomBar
         //
-        ((Control)RockBottomBar).BackColor = RockTheme.Header;
-        ((Control)RockBottomBar).Controls.Add(ButtonDelete);
-        ((Control)RockBottomBar).Controls.Add(ButtonCancel);
-        ((Control)RockBottomBar).Dock = DockStyle.Bottom;
-        ((Control)RockBottomBar).Location = new Point(0, 260);
-        ((Control)RockBottomBar).Name = "RockBottomBar";
-        ((Control)RockBottomBar).Size = new Size(760, 72);
-        ((Control)RockBottomBar).TabIndex = 2;
+        RockBottomBar.BackColor = RockTheme.Header;
+        RockBottomBar.Controls.Add(ButtonDelete);
+        RockBottomBar.Controls.Add(ButtonCancel);
+        RockBottomBar.Dock = DockStyle.Bottom;
+        RockBottomBar.Location = new Point(0, 260);
+        RockBottomBar.Name = "RockBottomBar";
+        RockBottomBar.Size = new Size(760, 72);
+        RockBottomBar.TabIndex = 2;
         //
         // ButtonDelete
         //
         ButtonDelete.CenterText = true;
-        ((Control)ButtonDelete).Enabled = false;
-        ((Control)ButtonDelete).Font = new Font("Segoe UI Semibold", 15F, FontStyle.Regular, GraphicsUnit.Point, 0);
-        ((Control)ButtonDelete).ForeColor = Color.White;
+        ButtonDelete.Enabled = false;
+        ButtonDelete.Font = new Font("Segoe UI Semibold", 15F, FontStyle.Regular, GraphicsUnit.Point, 0);
+        ButtonDelete.ForeColor = Color.White;
         ButtonDelete.IsDanger = true;
-        ((Control)ButtonDelete).Location = new Point(16, 12);
-        ((Control)ButtonDelete).Name = "ButtonDelete";
-        ((Control)ButtonDelete).Size = new Size(220, 48);
-        ((Control)ButtonDelete).TabIndex = 3;
-        ((Control)ButtonDelete).Text = Strings.ClerkPurge_ButtonDelete_Text;
+        ButtonDelete.Location = new Point(16, 12);
+        ButtonDelete.Name = "ButtonDelete";
+        ButtonDelete.Size = new Size(220, 48);
+        ButtonDelete.TabIndex = 3;
+        ButtonDelete.Text = Strings.ClerkPurge_ButtonDelete_Text;
         ToolTipPurge.SetToolTip(ButtonDelete, Strings.ClerkPurge_ButtonDelete_ToolTip);
-        ((Control)ButtonDelete).Click += ButtonDelete_Click;
+        ButtonDelete.Click += ButtonDelete_Click;
         //
         // ButtonCancel
         //
         ButtonCancel.CenterText = true;
-        ((Control)ButtonCancel).Font = new Font("Segoe UI Semibold", 15F, FontStyle.Regular, GraphicsUnit.Point, 0);
-        ((Control)ButtonCancel).ForeColor = RockTheme.Label;
+        ButtonCancel.Font = new Font("Segoe UI Semibold", 15F, FontStyle.Regular, GraphicsUnit.Point, 0);
+        ButtonCancel.ForeColor = RockTheme.Label;
         ButtonCancel.IsPrimary = false;
-        ((Control)ButtonCancel).Location = new Point(524, 12);
-        ((Control)ButtonCancel).Name = "ButtonCancel";
-        ((Control)ButtonCancel).Size = new Size(220, 48);
-        ((Control)ButtonCancel).TabIndex = 0;
-        ((Control)ButtonCancel).Text = Strings.ClerkPurge_ButtonCancel_Text;
+        ButtonCancel.Location = new Point(524, 12);
+        ButtonCancel.Name = "ButtonCancel";
+        ButtonCancel.Size = new Size(220, 48);
+        ButtonCancel.TabIndex = 0;
+        ButtonCancel.Text = Strings.ClerkPurge_ButtonCancel_Text;
         ToolTipPurge.SetToolTip(ButtonCancel, Strings.ClerkPurge_ButtonCancel_ToolTip);
-        ((Control)ButtonCancel).Click += ButtonCancel_Click;
+        ButtonCancel.Click += ButtonCancel_Click;
         //
         // FormClerkPurgeConfirm
         //
@@ -172,10 +172,10 @@ public partial class FormClerkPurgeConfirm
         Name = "FormClerkPurgeConfirm";
         StartPosition = FormStartPosition.CenterParent;
         Text = Strings.ClerkPurge_Form_Text;
-        ((Control)RockHeaderBar).ResumeLayout(false);
+        RockHeaderBar.ResumeLayout(false);
         PanelBody.ResumeLayout(false);
         PanelBody.PerformLayout();
-        ((Control)RockBottomBar).ResumeLayout(false);
+        RockBottomBar.ResumeLayout(false);
         ResumeLayout(false);
     }
 }
