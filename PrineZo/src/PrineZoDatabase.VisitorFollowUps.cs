@@ -11,7 +11,7 @@ public partial class PrineZoDatabase
         {
             return 0;
         }
-        var source = new System.Collections.Generic.List<int>();
+        var personIds = new System.Collections.Generic.List<int>();
         try
         {
             // Due means not yet done and either never snoozed or snoozed to a time at or before
@@ -26,7 +26,7 @@ public partial class PrineZoDatabase
                 {
                     // A NULL person_id is read as 0 so it can still pass through the active-person
                     // check below.
-                    source.Add(reader.IsDBNull(0) ? 0 : reader.GetInt32(0));
+                    personIds.Add(reader.IsDBNull(0) ? 0 : reader.GetInt32(0));
                 }
             }
         }
@@ -46,15 +46,15 @@ public partial class PrineZoDatabase
         // The activity filter runs in memory after the query, so the count equals the rows that
         // pass PersonStatus.IsActive, not the number of rows the query returned.
         var deceased = PeopleDatabase.Instance.ListDeceasedPersonIds();
-        int num = 0;
-        foreach (int item in source)
+        int activeCount = 0;
+        foreach (int item in personIds)
         {
             if (PersonStatus.IsActive(item, deceased))
             {
-                num++;
+                activeCount++;
             }
         }
-        return num;
+        return activeCount;
     }
     public bool MarkVisitorFollowUpDone(int followUpId, string byName, string note, System.DateTime now, string channel)
     {
@@ -67,14 +67,14 @@ public partial class PrineZoDatabase
         {
             // A blank or whitespace channel is stored as "follow-up"; any other value is trimmed,
             // and the same value goes to both the row and the history entry.
-            string str = (string.IsNullOrWhiteSpace(channel) ? "follow-up" : channel.Trim());
+            string channelName = (string.IsNullOrWhiteSpace(channel) ? "follow-up" : channel.Trim());
             // Marking done also clears any snooze, so a done row never keeps a pending
             // snooze_until or snooze_kind.
             using var command = new MySqlConnector.MySqlCommand("UPDATE visitor_followup SET status='call_done', call_done_at=@now, call_done_by=@by, call_note=@note, snooze_until=NULL, snooze_kind=NULL, done_channel=@channel WHERE followup_id=@id", PrineZoDatabase.MelronorConnection);
             command.Parameters.AddWithValue("@now", now);
             command.Parameters.AddWithValue("@by", byName ?? string.Empty);
             command.Parameters.AddWithValue("@note", note ?? string.Empty);
-            command.Parameters.AddWithValue("@channel", str);
+            command.Parameters.AddWithValue("@channel", channelName);
             command.Parameters.AddWithValue("@id", followUpId);
             // The affected-row count is not used, because the existence check below decides the
             // result even when the row already held these same values.
@@ -88,7 +88,7 @@ public partial class PrineZoDatabase
             int personId = this.FollowUpPersonId(followUpId);
             // The history entry is written after the update and outside any transaction, so a
             // failure here leaves the row marked done with no history entry and returns false.
-            this.InsertFollowUpHistory(followUpId, personId, str, "done", note, byName, now);
+            this.InsertFollowUpHistory(followUpId, personId, channelName, "done", note, byName, now);
             return true;
         }
         catch (System.Exception ex)
@@ -115,19 +115,18 @@ public partial class PrineZoDatabase
         try
         {
             // When the highlight text comes back empty, "date" is stored as the snooze kind.
-            string str = VisitorFollowUpPlan.Highlight(kind, until);
-            if (str.Length == 0)
+            string snoozeKind = VisitorFollowUpPlan.Highlight(kind, until);
+            if (snoozeKind.Length == 0)
             {
-                str = "date";
+                snoozeKind = "date";
             }
             // Done rows are never snoozed; the status guard makes the update touch zero rows, so
             // the method returns false for them as well as for unknown ids.
             using var command = new MySqlConnector.MySqlCommand("UPDATE visitor_followup SET status='snoozed', snooze_until=@until, snooze_kind=@kind WHERE followup_id=@id AND status <> 'call_done'", PrineZoDatabase.MelronorConnection);
             command.Parameters.AddWithValue("@until", until);
-            command.Parameters.AddWithValue("@kind", str);
+            command.Parameters.AddWithValue("@kind", snoozeKind);
             command.Parameters.AddWithValue("@id", followUpId);
-            int num = command.ExecuteNonQuery();
-            return num > 0;
+            return command.ExecuteNonQuery() > 0;
         }
         catch (System.Exception ex)
         {
@@ -388,8 +387,8 @@ public partial class PrineZoDatabase
     private static VisitorWelcomeTemplate ReadStep(MySqlConnector.MySqlDataReader reader)
     {
         // A NULL send_hour means no fixed send time; the minute then falls back to 0.
-        int? num = ReadNullableInt(reader, "send_hour");
-        int? num2 = ReadNullableInt(reader, "send_minute");
+        int? sendHour = ReadNullableInt(reader, "send_hour");
+        int? sendMinute = ReadNullableInt(reader, "send_minute");
         return new VisitorWelcomeTemplate
         {
             Channel = ReadString(reader, "channel"),
@@ -398,7 +397,7 @@ public partial class PrineZoDatabase
             Body = ReadString(reader, "body"),
             TemplateVersion = Math.Max(1, ReadInt(reader, "template_version")),
             IsCustom = ReadBool(reader, "is_custom", fallback: false),
-            Timing = new VisitorWelcomeStepTiming(ReadInt(reader, "step_number"), ReadBool(reader, "enabled", fallback: true), ReadInt(reader, "delay_days"), ReadInt(reader, "delay_hours"), ReadString(reader, "anchor"), num.HasValue, num ?? 0, num2 ?? 0)
+            Timing = new VisitorWelcomeStepTiming(ReadInt(reader, "step_number"), ReadBool(reader, "enabled", fallback: true), ReadInt(reader, "delay_days"), ReadInt(reader, "delay_hours"), ReadString(reader, "anchor"), sendHour.HasValue, sendHour ?? 0, sendMinute ?? 0)
         };
     }
     private static void BindEnrollment(MySqlConnector.MySqlCommand command, VisitorWelcomeEnrollment enrollment)
