@@ -422,7 +422,7 @@ namespace PrineZo
         {
             // The success prompt appears only after disconnecting, and only when the delete did
             // not throw.
-            bool flag = false;
+            bool deleted = false;
 
             if (!ConnectToMySqlDatabase(ConnectionAuthorization)) return;
 
@@ -432,7 +432,7 @@ namespace PrineZo
                 MySqlCommand mySqlCommand = new MySqlCommand(text, MelronorConnection);
                 mySqlCommand.Parameters.AddWithValue("@prayerRequestID", prayerRequestID);
                 mySqlCommand.ExecuteNonQuery();
-                flag = true;
+                deleted = true;
             }
             catch (Exception ex)
             {
@@ -442,7 +442,7 @@ namespace PrineZo
 
             DisconnectFromMySqlDatabase();
 
-            if (flag)
+            if (deleted)
             {
                 PrineZoMain.Instance.PromptForResponse("Database Response", "Prayer request deleted successfully.", "Continue");
             }
