@@ -29,7 +29,7 @@ namespace PrineZo
         /// <summary>
         /// Writes the church's data to a .swbak file: dumps every table, names the copy, and writes it with the
         /// file's own step. A file only counts once it has been read back and verified; a copy that fails its
-        /// own check is deleted so nothing later reads it as real (U2-05).
+        /// own check is deleted so nothing later reads it as real.
         /// </summary>
         public static async Task<BackupWorkResult> BackupAsync(
             string connectionString,
@@ -795,7 +795,7 @@ namespace PrineZo
             return false;
         }
 
-        /// <summary>The sentence a restore reports, so the tab and the log name what happened the same way (U2-02).</summary>
+        /// <summary>The sentence a restore reports, so the tab and the log name what happened the same way.</summary>
         public static string RestoreSentence(BackupWorkResult result)
         {
             // The website check comes first because a website refusal is kind Failed and would

@@ -64,7 +64,7 @@ namespace PrineZo.Forms
             ButtonSaveDraft = new PrineZo.UI.RockPillButton();
             ButtonOpenDraft = new PrineZo.UI.RockPillButton();
             ButtonArchive = new PrineZo.UI.RockPillButton();
-            // The fixed button bar (Nothing-Looks-Different RT-971): Preview, Save, Print, Word, Email,
+            // The fixed button bar: Preview, Save, Print, Word, Email,
             // Help, Close at the bottom, not a side column.
             RockBottomBar = new PrineZo.UI.RockBottomBar();
             ButtonPreview = new PrineZo.UI.RockPillButton();

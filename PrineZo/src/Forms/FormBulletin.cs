@@ -269,7 +269,7 @@ namespace PrineZo.Forms
             IReadOnlyList<DateTime> archived;
             try
             {
-                // Bulletins are per location now (RT-1009); null lists the sheets no matter where they were made.
+                // Bulletins are per location now; null lists the sheets no matter where they were made.
                 archived = BulletinLibrary.ArchivedDates(null);
             }
             catch (Exception ex)

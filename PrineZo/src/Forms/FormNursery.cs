@@ -18,8 +18,8 @@ public partial class FormNursery : Form
     private readonly Dictionary<int, string> _names = new();
     private bool _monthLoaded;
     private readonly CustomControls.PersonNameContactControl _personPicker = new();
-    // Docking the hosted picker rebuilds its layout (a relayout); repeating it at an unchanged size spun forever
-    // (RU041). Allow it only when the body size (and its scale) actually changes. _arrangedFor starts Empty, so
+    // Docking the hosted picker rebuilds its layout (a relayout); repeating it at an unchanged size spun forever.
+    // Allow it only when the body size (and its scale) actually changes. _arrangedFor starts Empty, so
     // the first arrange always runs.
     private bool _arranging;
     private Size _arrangedFor;
@@ -35,7 +35,7 @@ public partial class FormNursery : Form
             return;
         }
         // Add Person applies the person chosen in the picker. A name-only picker, so a contact or email does not
-        // show in the results (RU048).
+        // show in the results.
         _personPicker.ActivePeopleOnly = true;
         _personPicker.PlaceNamesOnly(PanelBody, 320, 484, 560);
         // While _loading is true the month and year setters below do not each reload; LoadMonth
@@ -54,11 +54,11 @@ public partial class FormNursery : Form
         }
         BlockoutSchedule.PlaceOpenButton(PanelBody, ListBoxServers, _personPicker, this, SelectedBlockoutPerson);
         RotationSuggestButton.Place(PanelBody, ButtonSuggest_Click);
-        // Restack for the host's real (scaled) client area; RU041. The month, year, and Sunday/Servers lists
+        // Restack for the host's real (scaled) client area. The month, year, and Sunday/Servers lists
         // stretch with the window.
         PanelBody.Resize += (_, _) => ArrangeHosted();
         ArrangeHosted();
-        // RU044 — Nursery is the one Scheduling page with no Assigned toggle (one person per
+        // Nursery is the one Scheduling page with no Assigned toggle (one person per
         // Sunday, managed from the Servers group), so View-only is applied here on its own.
         TeamsEditAccess.ApplyViewOnly(this);
     }
@@ -66,7 +66,7 @@ public partial class FormNursery : Form
     /// <summary>
     /// Places a window's contents for the live, scaled body. The body resizes while the window opens, animates, and can
     /// be moved to a screen with another scale, so this runs on each resize and restacks only when the space can hold a
-    /// usable layout (RU041).
+    /// usable layout.
     /// </summary>
     private void ArrangeHosted()
     {
@@ -309,7 +309,7 @@ public partial class FormNursery : Form
     // works off the selected Sunday rather than the focused control.
     private void ButtonSuggest_Click(object? sender, EventArgs e)
     {
-        if (TeamsEditAccess.Block(this)) return; // View-only (RU044).
+        if (TeamsEditAccess.Block(this)) return; // View-only.
         if (!_monthLoaded || ListBoxSundays.SelectedIndex < 0 || ListBoxSundays.SelectedIndex >= _sundays.Count)
         {
             OwnedDialog.ShowMessage(this, Strings.Get("Rotation_NeedSunday"), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -344,7 +344,7 @@ public partial class FormNursery : Form
 
     private void ButtonAddServer_Click(object sender, EventArgs e)
     {
-        if (TeamsEditAccess.Block(this)) return; // View-only (RU044).
+        if (TeamsEditAccess.Block(this)) return; // View-only.
         if (!_monthLoaded || ListBoxSundays.SelectedIndex < 0 || ListBoxSundays.SelectedIndex >= _sundays.Count)
         {
             return;
@@ -381,7 +381,7 @@ public partial class FormNursery : Form
 
     private void ButtonRemoveServer_Click(object sender, EventArgs e)
     {
-        if (TeamsEditAccess.Block(this)) return; // View-only (RU044).
+        if (TeamsEditAccess.Block(this)) return; // View-only.
         var index = ListBoxServers.SelectedIndex;
         if (!_monthLoaded || index < 0 || index >= _serverIds.Count || ListBoxSundays.SelectedIndex < 0)
         {
