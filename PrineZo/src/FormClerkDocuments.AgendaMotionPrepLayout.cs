@@ -7,7 +7,7 @@ namespace PrineZo
 {
     partial class FormClerkDocuments : Form
     {
-        private void InitializeComponentPart3()
+        private void InitializeAgendaMotionPrepLayout()
         {
             // ========================================
             // TEXT MEETING PLACE

@@ -710,9 +710,9 @@ namespace PrineZo
 
 			LabelYearStart.Font = new System.Drawing.Font("Segoe UI", 12F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
 			LabelYearStart.ForeColor = UI.RockTheme.Label;
-			InitializeComponentPart2();
-			InitializeComponentPart3();
-			InitializeComponentPart4();
+			InitializeFileFindMeetingsLayout();
+			InitializeAgendaMotionPrepLayout();
+			InitializePrepRollCloseLayout();
 		}
 		#endregion Windows Forms Designer generated code
 	}

@@ -11,7 +11,7 @@ public partial class FormClerkDocuments : Form
 	/// Year boxes set Maximum before Value, since NumericUpDown's default cap of 100 would reject
 	/// 2026.
 	/// </summary>
-	private void InitializeComponentPart2()
+	private void InitializeFileFindMeetingsLayout()
 	{
 		// Year entry (range 1900..2200) ---------------
 		LabelYearStart.Location = new Point(244, 248);

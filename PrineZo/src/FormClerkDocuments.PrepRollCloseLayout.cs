@@ -13,7 +13,7 @@ namespace PrineZo
         /// Sets up the prep, roll and close tabs; the ResumeLayout and EndInit calls must stay
         /// last.
         /// </summary>
-        private void InitializeComponentPart4()
+        private void InitializePrepRollCloseLayout()
         {
             this.ButtonPrepAddFile.Click += new System.EventHandler(this.ButtonPrepAddFile_Click);
             this.ButtonPrepUseFile.CenterText = true;
