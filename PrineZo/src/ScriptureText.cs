@@ -63,8 +63,10 @@ public static class ScriptureText
     }
     catch (JsonException)
     {
-      // Any parse failure yields the same "Not found." text as empty input, so callers see one
-      // message for every unusable body.
+      // A body that is not a JSON object is plain verse text and is normalized as one verse; a
+      // malformed JSON object yields the same "Not found." text as empty input.
+      if (!trimmed.StartsWith("{", StringComparison.Ordinal))
+        return NormalizeVerse(trimmed);
       return "Not found.";
     }
 

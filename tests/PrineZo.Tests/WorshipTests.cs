@@ -761,4 +761,13 @@ public class WorshipTests : IDisposable
         Assert.True(read.Complete);
         Assert.Equal(0, read.Slide);
     }
+
+    // ---- Scripture text: a plain-text reply is shown as its verse ----
+
+    [Fact]
+    public void Scripture_text_shows_a_plain_text_body_on_one_line()
+    {
+        Assert.Equal("In the beginning God created the heaven and the earth.",
+            ScriptureText.FromBibleApiJson("In the beginning God created\\nthe heaven and the earth.\r\n", "kjv"));
+    }
 }
