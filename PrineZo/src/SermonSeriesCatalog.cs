@@ -17,6 +17,7 @@ public sealed class SermonSeriesCatalog
     /// share it.
     /// </summary>
     private readonly object _gate = new();
+    private bool _readFailed;
 
     public SermonSeriesCatalog(string path) => _path = path ?? string.Empty;
 
@@ -59,6 +60,7 @@ public sealed class SermonSeriesCatalog
         lock (_gate)
         {
             var file = Read();
+            if (_readFailed) return false;
             var match = file.Series.FirstOrDefault(item =>
                 name.Equals(item.Name?.Trim(), StringComparison.OrdinalIgnoreCase));
             // An existing series of that name is updated in place; otherwise one is appended, so
@@ -75,11 +77,12 @@ public sealed class SermonSeriesCatalog
     }
 
     /// <summary>
-    /// A missing, unreadable or malformed file reads as an empty catalog, so the next save replaces
-    /// it.
+    /// A missing, unreadable or malformed file reads as an empty catalog; after an unreadable or
+    /// malformed one, Save refuses to write so the file is not replaced.
     /// </summary>
     private FileModel Read()
     {
+        _readFailed = false;
         try
         {
             var readPath = PrineZoDataFolder.ResolveReadPath(_path);
@@ -89,6 +92,7 @@ public sealed class SermonSeriesCatalog
         }
         catch (Exception ex) when (ex is IOException or JsonException or UnauthorizedAccessException)
         {
+            _readFailed = true;
             return new FileModel();
         }
     }

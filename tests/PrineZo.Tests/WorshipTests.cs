@@ -770,4 +770,26 @@ public class WorshipTests : IDisposable
         Assert.Equal("In the beginning God created the heaven and the earth.",
             ScriptureText.FromBibleApiJson("In the beginning God created\\nthe heaven and the earth.\r\n", "kjv"));
     }
+
+    // ---- Sermon series: a series file it cannot read is not overwritten ----
+
+    [Fact]
+    public void Sermon_series_save_leaves_a_series_file_it_cannot_read_as_it_is()
+    {
+        string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "series-" + Guid.NewGuid().ToString("N") + ".json");
+        try
+        {
+            var catalog = new SermonSeriesCatalog(path);
+            Assert.True(catalog.Save(new SermonSeriesRecord { Name = "Advent" }));
+            // A half-written file reads as nothing; saving then would keep only the new series.
+            string damaged = System.IO.File.ReadAllText(path).TrimEnd().TrimEnd('}');
+            System.IO.File.WriteAllText(path, damaged);
+            Assert.False(catalog.Save(new SermonSeriesRecord { Name = "Lent" }));
+            Assert.Equal(damaged, System.IO.File.ReadAllText(path));
+        }
+        finally
+        {
+            System.IO.File.Delete(path);
+        }
+    }
 }
