@@ -39,22 +39,21 @@ namespace PrineZo
         }
 
         /// <summary>
-        /// Alias lookup runs on the lowercased text with its spaces kept, and space removal applies
-        /// only to the fallback. So "Gen" gives "genesis" and "Song of Songs" gives "songofsongs",
-        /// but "1 Sam" gives "1sam", which is not a table key, so callers get -1. Only spaces are
-        /// stripped: "Gen." or a tab-separated name falls through unchanged and is not found. A
-        /// null book throws NullReferenceException from ToLowerInvariant, and an empty string is
-        /// neither an alias nor a key, so it yields -1.
+        /// Alias lookup and the fallback both run on the lowercased text with its spaces removed.
+        /// So "Gen" gives "genesis", "Song of Songs" gives "songofsongs" and "1 Sam" gives
+        /// "1samuel". Only spaces are stripped: "Gen." or a tab-separated name falls through
+        /// unchanged and is not found. A null book throws NullReferenceException from
+        /// ToLowerInvariant, and an empty string is neither an alias nor a key, so it yields -1.
         /// </summary>
         private static string Norm(string b) =>
-            _aliases.TryGetValue(b.ToLowerInvariant(), out var n) ? n : b.ToLowerInvariant().Replace(" ", "");
+            _aliases.TryGetValue(b.ToLowerInvariant().Replace(" ", ""), out var n) ? n : b.ToLowerInvariant().Replace(" ", "");
 
         /// <summary>
         /// Each value here must equal a _table key exactly (lowercase, no spaces), because Norm
         /// returns it without further change and _table compares case-sensitively. A key is matched
-        /// against input that still contains its spaces, so a key written with a space would match
-        /// spaced input. Entries that map a name to itself return the same text the fallback would,
-        /// so removing one changes no result.
+        /// against input with its spaces removed, so a key written with a space would never match.
+        /// Entries that map a name to itself return the same text the fallback would, so removing
+        /// one changes no result.
         /// </summary>
         private static readonly Dictionary<string, string> _aliases =
             new(StringComparer.OrdinalIgnoreCase)

@@ -792,4 +792,13 @@ public class WorshipTests : IDisposable
             System.IO.File.Delete(path);
         }
     }
+
+    // ---- Scripture library: a short book name typed with a space after its number ----
+
+    [Fact]
+    public void Scripture_library_knows_a_numbered_book_abbreviation_typed_with_a_space()
+    {
+        Assert.Equal(31, ScriptureLibrary.Chapters("1 Sam"));
+        Assert.Equal(27, ScriptureLibrary.Verses("2 Kgs", 9));
+    }
 }
