@@ -137,8 +137,8 @@ namespace PrineZo
             _repeatable.Name = "ToggleRepeatable";
             _repeatable.Text = Strings.SermonFormatDesigner_Repeatable;
             _repeatable.Font = new Font("Segoe UI Semibold", 16F);
-            // This shares the vertical band of the layout caption and combo box above it.
-            _repeatable.Location = new Point(272, 548);
+            // This sits below the layout combo box, so neither it nor its caption covers the toggle.
+            _repeatable.Location = new Point(272, 616);
             _repeatable.Size = new Size(360, 48);
             _repeatable.CheckedChanged += (_, _) => ApplySection(false);
 

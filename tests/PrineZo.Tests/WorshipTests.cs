@@ -801,4 +801,15 @@ public class WorshipTests : IDisposable
         Assert.Equal(31, ScriptureLibrary.Chapters("1 Sam"));
         Assert.Equal(27, ScriptureLibrary.Verses("2 Kgs", 9));
     }
+
+    // ---- Format designer: the repeatable toggle is not hidden behind the layout box ----
+
+    [Fact]
+    public void Format_designer_repeatable_toggle_is_covered_by_no_other_control()
+    {
+        string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "formats-" + Guid.NewGuid().ToString("N") + ".json");
+        using var designer = new FormSermonFormatDesigner(new SermonFormatCatalog(path));
+        var toggle = designer.Controls["ToggleRepeatable"];
+        Assert.DoesNotContain(designer.Controls.Cast<System.Windows.Forms.Control>(), control => control != toggle && control.Bounds.IntersectsWith(toggle.Bounds));
+    }
 }
