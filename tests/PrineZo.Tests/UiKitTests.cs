@@ -58,6 +58,44 @@ public class UiKitTests
         }
     }
 
+    // A toggle tree used the way the directory screen uses it: a press on a node's switch reaches
+    // the tree's own handler.
+    private sealed class ToggleTree : RockToggleTree
+    {
+        public void ClickSwitch(TreeNode node) =>
+            OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, node.Bounds.Left + 4, node.Bounds.Top + node.Bounds.Height / 2, 0));
+    }
+
+    [Fact]
+    public void Toggle_tree_reports_each_toggle_once_and_a_cancelled_one_not_at_all()
+    {
+        using var form = new Form { Size = new Size(300, 200) };
+        var tree = new ToggleTree { Dock = DockStyle.Fill };
+        var node = tree.Nodes.Add("Smith family");
+        form.Controls.Add(tree);
+        form.Show();
+        try
+        {
+            var afterChecks = 0;
+            var cancel = false;
+            tree.BeforeCheck += (_, e) => e.Cancel = cancel;
+            tree.AfterCheck += (_, _) => afterChecks++;
+
+            tree.ClickSwitch(node);
+            Assert.True(node.Checked);
+            Assert.Equal(1, afterChecks);
+
+            cancel = true;
+            tree.ClickSwitch(node);
+            Assert.True(node.Checked);
+            Assert.Equal(1, afterChecks);
+        }
+        finally
+        {
+            form.Close();
+        }
+    }
+
     [Fact]
     public void Card_panel_draws_its_title_in_the_title_band_only_when_it_has_one()
     {

@@ -56,11 +56,10 @@ public class RockToggleTree : TreeView
         // the default tree handling.
         if (node is not null && SwitchBounds(node).Contains(e.Location))
         {
+            // The Checked setter raises BeforeCheck and AfterCheck itself, and skips the change
+            // when BeforeCheck cancels it.
             node.Checked = !node.Checked;
             SelectedNode = node;
-            // AfterCheck is raised here with ByMouse so handlers can tell mouse toggles from
-            // keyboard ones.
-            OnAfterCheck(new TreeViewEventArgs(node, TreeViewAction.ByMouse));
             Invalidate();
             return;
         }
