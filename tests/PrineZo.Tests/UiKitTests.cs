@@ -58,12 +58,13 @@ public class UiKitTests
         }
     }
 
-    // A toggle tree used the way the directory screen uses it: a press on a node's switch reaches
-    // the tree's own handler.
+    // A toggle tree used the way the directory screen uses it: a press on a node's switch and a
+    // space on the selected node reach the tree's own handlers.
     private sealed class ToggleTree : RockToggleTree
     {
         public void ClickSwitch(TreeNode node) =>
             OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, node.Bounds.Left + 4, node.Bounds.Top + node.Bounds.Height / 2, 0));
+        public void PressSpace() => OnKeyDown(new KeyEventArgs(Keys.Space));
     }
 
     [Fact]
@@ -84,11 +85,15 @@ public class UiKitTests
             tree.ClickSwitch(node);
             Assert.True(node.Checked);
             Assert.Equal(1, afterChecks);
+            tree.PressSpace();
+            Assert.False(node.Checked);
+            Assert.Equal(2, afterChecks);
 
             cancel = true;
             tree.ClickSwitch(node);
-            Assert.True(node.Checked);
-            Assert.Equal(1, afterChecks);
+            tree.PressSpace();
+            Assert.False(node.Checked);
+            Assert.Equal(2, afterChecks);
         }
         finally
         {

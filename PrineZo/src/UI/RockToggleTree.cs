@@ -71,8 +71,8 @@ public class RockToggleTree : TreeView
     {
         if (e.KeyCode == Keys.Space && SelectedNode is not null)
         {
+            // As with a click, the Checked setter raises BeforeCheck and AfterCheck itself.
             SelectedNode.Checked = !SelectedNode.Checked;
-            OnAfterCheck(new TreeViewEventArgs(SelectedNode, TreeViewAction.ByKeyboard));
             Invalidate();
             e.Handled = true;
             // Suppressing the key press keeps the space from reaching the tree as a typed
