@@ -39,7 +39,7 @@ namespace RENDAVIA
         /// The control that will be used to initiate dragging.
         /// </summary>
         [Browsable(false)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public Control TargetControl
         {
             get => _targetControl;
@@ -72,7 +72,7 @@ namespace RENDAVIA
         /// The form that will be dragged. If not set, will use the form containing TargetControl.
         /// </summary>
         [Browsable(false)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public Form DragForm
         {
             get => _dragForm;
@@ -97,8 +97,8 @@ namespace RENDAVIA
             {
                 _targetControlName = value;
                 // The lookup runs only when the component is sited, which in practice means inside
-                // a designer. At run time this setter only stores the name, and TargetControl must
-                // be set from code.
+                // a designer. At run time this setter only stores the name; the control it found is
+                // written by the designer as TargetControl, which hooks it at run time.
                 if (!string.IsNullOrEmpty(value) && Site != null)
                 {
                     // Find the control by name at design time
