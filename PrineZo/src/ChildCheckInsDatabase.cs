@@ -126,9 +126,9 @@ namespace PrineZo
                 {
                     cmd.Parameters.AddWithValue("@childId", checkIn.ChildPersonId);
                     cmd.Parameters.AddWithValue("@checkedIn", checkIn.CheckedIn);
-                    // Zero is sent as is, so with the foreign key to people a zero id makes the
-                    // insert fail unless a person with id 0 exists.
-                    cmd.Parameters.AddWithValue("@checkedInBy", checkIn.CheckedInByPersonId);
+                    // Zero is "nobody" and is stored as NULL, which the foreign key to people
+                    // allows.
+                    cmd.Parameters.AddWithValue("@checkedInBy", checkIn.CheckedInByPersonId == 0 ? (object)DBNull.Value : checkIn.CheckedInByPersonId);
                     cmd.Parameters.AddWithValue("@checkedOut", checkIn.CheckedOut);
                     cmd.Parameters.AddWithValue("@checkedOutBy", checkIn.CheckedOutByPersonId == 0 ? (object)DBNull.Value : checkIn.CheckedOutByPersonId);
                     cmd.Parameters.AddWithValue("@dateIn", checkIn.DateCheckedIn ?? (object)DBNull.Value);

@@ -694,4 +694,26 @@ public class ChildrenTests
             medical.Text += letter;
         Assert.Equal("Tablets at noon", medical.Text);
     }
+
+    [Fact]
+    public void A_check_in_with_nobody_as_checked_in_by_is_saved_as_no_person()
+    {
+        using var scope = ScratchDatabase("prinezo_children_checkin_by_nobody");
+        FamilyDatabase.Instance.CreateFamiliesTableWithoutHeadFk();
+        PeopleDatabase.Instance.CreatePeopleTable();
+        int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Brooks" }, out _);
+        int personId = PeopleDatabase.Instance.AddPerson(new PeopleDatabase.Person { FamilyId = familyId, FirstName = "Ada", LastName = "Brooks" }, out _, forceNew: true);
+        // The "checked in" notice, or the error box a refused insert shows, is closed as a user would.
+        using var answer = new System.Windows.Forms.Timer { Interval = 200 };
+        answer.Tick += (_, _) =>
+        {
+            foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                if (open.Modal) open.Close();
+        };
+        answer.Start();
+        var history = new ChildCheckInsDatabase();
+        int id = history.RecordChildCheckIn(new ChildCheckInsDatabase.ChildCheckIn { ChildPersonId = personId, CheckedIn = true, DateCheckedIn = DateTime.Now });
+        Assert.True(id > 0);
+        Assert.Equal(0, Assert.Single(history.GetCurrentlyCheckedInChildren()).CheckIn.CheckedInByPersonId);
+    }
 }
