@@ -65,10 +65,11 @@ public static class NurseryEmailSchedule
         // An abbreviated month counts when a '.' or a space follows it.
         var month = deckDate.ToString("MMMM", CultureInfo.InvariantCulture);
         var abbrev = deckDate.ToString("MMM", CultureInfo.InvariantCulture);
-        // Matching is by substring, so "May " also matches inside a longer word ending in "may".
-        return subject.Contains(month, StringComparison.OrdinalIgnoreCase)
-            || subject.Contains(abbrev + ".", StringComparison.OrdinalIgnoreCase)
-            || subject.Contains(abbrev + " ", StringComparison.OrdinalIgnoreCase);
+        // The month must start a word, and the full name must also end one, so "may" inside or
+        // ending a longer word does not count.
+        return Regex.IsMatch(subject, @"(?<![a-z])" + month + "(?![a-z])", RegexOptions.IgnoreCase)
+            || Regex.IsMatch(subject, @"(?<![a-z])" + abbrev + @"\.", RegexOptions.IgnoreCase)
+            || Regex.IsMatch(subject, @"(?<![a-z])" + abbrev + " ", RegexOptions.IgnoreCase);
     }
 
     private static int? SubjectYear(string? subject)

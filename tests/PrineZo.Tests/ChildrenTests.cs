@@ -716,4 +716,15 @@ public class ChildrenTests
         Assert.True(id > 0);
         Assert.Equal(0, Assert.Single(history.GetCurrentlyCheckedInChildren()).CheckIn.CheckedInByPersonId);
     }
+
+    [Fact]
+    public void A_nursery_schedule_subject_names_May_only_as_a_word_of_its_own()
+    {
+        DateTime may = new DateTime(2026, 5, 3);
+        Assert.True(NurseryEmailSchedule.MatchesMonth("Nursery Schedule - May 2026", may));
+        Assert.True(NurseryEmailSchedule.MatchesMonth("Nursery Schedule for May. 2026", may));
+        // April's schedule, whose room name holds the letters "may", is not May's.
+        Assert.False(NurseryEmailSchedule.MatchesMonth("Nursery Schedule - April 2026, Mayfield Room", may));
+        Assert.False(NurseryEmailSchedule.MatchesMonth("Nursery Schedule - April 2026 (dismay)", may));
+    }
 }
