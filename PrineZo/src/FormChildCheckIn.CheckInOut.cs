@@ -880,9 +880,10 @@ namespace PrineZo
                 return;
             }
 
-            // The child is deleted by first and last name, so every child with the same trimmed
-            // name may be affected.
-            PrineZoDatabase.Instance.DeleteChild(firstName, lastName);
+            // Only the edited child is deleted, by its ID, so another child with the same name
+            // stays.
+            if (PrineZoDatabase.Instance.DeleteChildById(_editingChildId))
+                PrineZoMain.Instance.PromptForResponse("Child Removed", firstName + " " + lastName + " removed from database.", "Continue", false, "", "", false, "", false);
 
             UpdateChildComboBox();
 

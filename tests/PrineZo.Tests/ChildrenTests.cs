@@ -727,4 +727,35 @@ public class ChildrenTests
         Assert.False(NurseryEmailSchedule.MatchesMonth("Nursery Schedule - April 2026, Mayfield Room", may));
         Assert.False(NurseryEmailSchedule.MatchesMonth("Nursery Schedule - April 2026 (dismay)", may));
     }
+
+    [Fact]
+    public void Deleting_a_child_on_check_in_removes_only_that_child_not_another_of_the_same_name()
+    {
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        void TablesNotReady()
+        {
+            foreach (string ready in new[] { "_childrenTableReady", "_authorizedPickupTableReady" })
+                typeof(PrineZoDatabase).GetField(ready, flags)!.SetValue(PrineZoDatabase.Instance, false);
+        }
+        TablesNotReady();
+        using var scope = ScratchDatabase("prinezo_children_delete_one");
+        using var leave = new System.ComponentModel.Component();
+        leave.Disposed += (_, _) => TablesNotReady();
+        ChurchDatabaseBootstrap.ApplyStartupSchema();
+        var db = PrineZoDatabase.Instance;
+        int first = db.AddChild(new PrineZoDatabase.Child { ChildFirstName = "Ada", ChildLastName = "Brooks", CreationDate = DateTime.Now });
+        int second = db.AddChild(new PrineZoDatabase.Child { ChildFirstName = "Ada", ChildLastName = "Brooks", CreationDate = DateTime.Now });
+        Assert.True(first > 0 && second > first);
+
+        using var checkIn = new FormChildCheckIn();
+        ((PrineZo.CustomControls.PersonNameContactControl)typeof(FormChildCheckIn).GetField("_childNames", flags)!.GetValue(checkIn)!).SuppressLookup = true;
+        ((TextBox)typeof(FormChildCheckIn).GetField("TextBoxChildFirstName", flags)!.GetValue(checkIn)!).Text = "Ada";
+        ((TextBox)typeof(FormChildCheckIn).GetField("TextBoxChildLastName", flags)!.GetValue(checkIn)!).Text = "Brooks";
+        typeof(FormChildCheckIn).GetField("_editingChildId", flags)!.SetValue(checkIn, first);
+        // The "Remove Child" question is closed, which answers its first button, Yes.
+        using var answer = AnswerNotices();
+        typeof(FormChildCheckIn).GetMethod("DeleteChild", flags)!.Invoke(checkIn, null);
+        Assert.True(db.ReturnChildById(first, false).ID <= 0);
+        Assert.Equal(second, db.ReturnChildById(second, false).ID);
+    }
 }
