@@ -97,19 +97,20 @@ namespace PrineZo
         // loaded) can be told from letters typed one at a time.
         private readonly Dictionary<TextBox, int> _textLengths = new Dictionary<TextBox, int>();
 
-        // Removes the word "tab" from spoken input, when it stands as a whole word, in any case,
-        // and says whether it was there. A single typed letter never counts, so typing a name such
-        // as "Tabitha" is not cut at "Tab". lengths holds the box's text length after its last change.
+        // Removes the word "tab" from spoken input, when it stands alone between spaces, in any
+        // case, and says whether it was there, so "tab.smith@example.org" keeps its letters. A
+        // single typed letter never counts, so typing a name such as "Tabitha" is not cut at
+        // "Tab". lengths holds the box's text length after its last change.
         internal static bool RemoveSpokenTab(TextBox box, Dictionary<TextBox, int> lengths)
         {
             lengths.TryGetValue(box, out int lengthBefore);
             lengths[box] = box.Text.Length;
 
             if (box.Text.Length - lengthBefore <= 1
-                || !System.Text.RegularExpressions.Regex.IsMatch(box.Text, @"\btab\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                || !System.Text.RegularExpressions.Regex.IsMatch(box.Text, @"(?<!\S)tab(?!\S)", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                 return false;
 
-            box.Text = System.Text.RegularExpressions.Regex.Replace(box.Text, @"\btab\b", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Trim();
+            box.Text = System.Text.RegularExpressions.Regex.Replace(box.Text, @"(?<!\S)tab(?!\S)", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Trim();
             return true;
         }
 

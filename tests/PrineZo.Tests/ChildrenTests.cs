@@ -696,6 +696,32 @@ public class ChildrenTests
     }
 
     [Fact]
+    public void A_pickup_email_filled_in_whole_keeps_the_letters_tab_and_a_spoken_tab_still_moves_on()
+    {
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        void TablesNotReady()
+        {
+            foreach (string ready in new[] { "_childrenTableReady", "_authorizedPickupTableReady" })
+                typeof(PrineZoDatabase).GetField(ready, flags)!.SetValue(PrineZoDatabase.Instance, false);
+        }
+        TablesNotReady();
+        using var scope = ScratchDatabase("prinezo_children_pickup_tab");
+        using var leave = new System.ComponentModel.Component();
+        leave.Disposed += (_, _) => TablesNotReady();
+        ChurchDatabaseBootstrap.ApplyStartupSchema();
+        using var answer = AnswerNotices();
+        using var pickups = new PrineZo.Forms.FormAuthorizedPickups("Ada", "Brooks", "4711");
+        pickups.Show();
+        TextBox Box(string name) => (TextBox)typeof(PrineZo.Forms.FormAuthorizedPickups).GetField(name, flags)!.GetValue(pickups)!;
+        // An email arrives whole when a saved pickup is picked from the list.
+        Box("TextBoxAuthorizedPickupEmail").Text = "tab.smith@example.org";
+        Assert.Equal("tab.smith@example.org", Box("TextBoxAuthorizedPickupEmail").Text);
+        Box("TextBoxAuthorizedPickupFirstName").Text = "Dana tab";
+        Assert.Equal("Dana", Box("TextBoxAuthorizedPickupFirstName").Text);
+        pickups.Close();
+    }
+
+    [Fact]
     public void A_check_in_with_nobody_as_checked_in_by_is_saved_as_no_person()
     {
         using var scope = ScratchDatabase("prinezo_children_checkin_by_nobody");
