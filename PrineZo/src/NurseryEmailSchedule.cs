@@ -65,11 +65,12 @@ public static class NurseryEmailSchedule
         // An abbreviated month counts when a '.' or a space follows it.
         var month = deckDate.ToString("MMMM", CultureInfo.InvariantCulture);
         var abbrev = deckDate.ToString("MMM", CultureInfo.InvariantCulture);
-        // The month must start a word, and the full name must also end one, so "may" inside or
-        // ending a longer word does not count.
-        return Regex.IsMatch(subject, @"(?<![a-z])" + month + "(?![a-z])", RegexOptions.IgnoreCase)
-            || Regex.IsMatch(subject, @"(?<![a-z])" + abbrev + @"\.", RegexOptions.IgnoreCase)
-            || Regex.IsMatch(subject, @"(?<![a-z])" + abbrev + " ", RegexOptions.IgnoreCase);
+        // The month must start a word with its capital, and the full name must also end one, so
+        // "may" inside a longer word, or as the word "may" in another month's subject, does not count.
+        string start = @"(?<![a-z])(?-i:" + month[0] + ")";
+        return Regex.IsMatch(subject, start + month.Substring(1) + "(?![a-z])", RegexOptions.IgnoreCase)
+            || Regex.IsMatch(subject, start + abbrev.Substring(1) + @"\.", RegexOptions.IgnoreCase)
+            || Regex.IsMatch(subject, start + abbrev.Substring(1) + " ", RegexOptions.IgnoreCase);
     }
 
     private static int? SubjectYear(string? subject)

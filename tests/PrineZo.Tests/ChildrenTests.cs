@@ -752,6 +752,7 @@ public class ChildrenTests
         // April's schedule, whose room name holds the letters "may", is not May's.
         Assert.False(NurseryEmailSchedule.MatchesMonth("Nursery Schedule - April 2026, Mayfield Room", may));
         Assert.False(NurseryEmailSchedule.MatchesMonth("Nursery Schedule - April 2026 (dismay)", may));
+        Assert.False(NurseryEmailSchedule.MatchesMonth("Nursery Schedule - June 2026, times may change", may));
     }
 
     [Fact]
