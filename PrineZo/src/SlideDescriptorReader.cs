@@ -99,12 +99,12 @@ public static class SlideDescriptorReader
         };
 
         // The missing-file check comes after the inner context is built, but it uses only the
-        // name. Line 0 means the problem belongs to no line of the file.
+        // path. Line 0 means the problem belongs to no line of the file.
         if (!File.Exists(path))
         {
             return new SlideDocument
             {
-                Issues = [SlideDiagnostic.Error("V-20", 0, SlideTexts.Purpose(name))],
+                Issues = [SlideDiagnostic.Error("V-21", 0, string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.Get("Worship_FileNotFound"), path))],
             };
         }
 

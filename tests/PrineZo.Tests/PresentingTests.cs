@@ -514,6 +514,15 @@ public class PresentingTests
         Assert.Equal(EdidMatchQuality.None, EdidMatcher.Compare(saved, EdidIdentity.Create("DEL", "P2419H", "ABC123", "DP-1")));
     }
 
+    [Fact]
+    public void Slide_file_that_is_not_there_is_reported_missing_not_as_out_of_its_purpose_folder()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "prinezo-gone-" + Guid.NewGuid().ToString("N"), "slides", "announcements", "welcome.slide");
+        var issue = Assert.Single(SlideDescriptorReader.ReadFile(path).Issues);
+        Assert.NotEqual("V-20", issue.Id);
+        Assert.Contains(path, issue.Message);
+    }
+
     // --- PC displays -----------------------------------------------------------------------
 
     [Fact]
