@@ -24,6 +24,8 @@ namespace PrineZo
         /// the process.
         /// </summary>
         private static readonly SemaphoreSlim PageDraw = new SemaphoreSlim(1, 1);
+        /// <summary>Most page bitmaps kept at once; pages on screen are kept even past it.</summary>
+        private const int CachedPages = 24;
         private readonly VScrollBar _bar;
         private readonly Dictionary<int, Bitmap> _cache = new Dictionary<int, Bitmap>();
         private readonly LinkedList<int> _cacheOrder = new LinkedList<int>();
@@ -191,6 +193,7 @@ namespace PrineZo
             if (_cache.TryGetValue(index, out var current) && ReferenceEquals(current, bitmap))
             {
                 _cache.Remove(index);
+                _cacheOrder.Remove(index);
             }
             try
             {
@@ -438,8 +441,8 @@ namespace PrineZo
 
         private async Task RenderAheadAsync(int generation)
         {
-            // Pages in view plus two spare are drawn first; the rest of the deck follows in order
-            // so that later scrolling finds pages already cached.
+            // Pages in view plus two spare are drawn first; the rest of the deck follows in order,
+            // while the cache has room, so that later scrolling finds pages already cached.
             var visible = WorshipDeckPageLayout.PagesToDraw(_boxes, _offset, ClientSize.Height, lookahead: 2);
             var wanted = new HashSet<int>(visible);
             foreach (int index in visible)
@@ -456,7 +459,7 @@ namespace PrineZo
                 {
                     continue;
                 }
-                if (generation != _generation || IsDisposed)
+                if (generation != _generation || IsDisposed || _cache.Count >= CachedPages)
                 {
                     return;
                 }
@@ -578,6 +581,13 @@ namespace PrineZo
             }
             _cache[index] = bitmap;
             _cacheOrder.AddLast(index);
+            // Past the limit the oldest page off screen is dropped, so a long deck does not keep
+            // every page's bitmap at once.
+            int drop = WorshipDeckPageLayout.PageToDrop(_cacheOrder, new HashSet<int>(WorshipDeckPageLayout.PagesToDraw(_boxes, _offset, ClientSize.Height, lookahead: 2)), CachedPages);
+            if (drop >= 0 && _cache.TryGetValue(drop, out var old))
+            {
+                DropPage(drop, old);
+            }
         }
 
         private static Bitmap CopyBitmap(Bitmap source)

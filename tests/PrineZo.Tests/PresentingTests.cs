@@ -523,6 +523,50 @@ public class PresentingTests
         Assert.Contains(path, issue.Message);
     }
 
+    [Fact]
+    public void Deck_view_of_a_long_deck_keeps_only_some_page_pictures()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "prinezo-deck-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        string pdf = Path.Combine(folder, "long.pdf");
+        try
+        {
+            using (var document = new PdfSharp.Pdf.PdfDocument())
+            {
+                for (int i = 0; i < 40; i++)
+                {
+                    var page = document.AddPage();
+                    using var graphics = PdfSharp.Drawing.XGraphics.FromPdfPage(page);
+                    graphics.DrawRectangle(PdfSharp.Drawing.XBrushes.Navy, 0, 0, page.Width.Point, page.Height.Point);
+                }
+                document.Save(pdf);
+            }
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var type = typeof(WorshipDeckViewport).Assembly.GetType("PrineZo.WorshipDeckPages")!;
+            using var pages = (Control)Activator.CreateInstance(type, "DeckPages")!;
+            var pace = (DeckRenderPace)type.GetField("_pace", flags)!.GetValue(pages)!;
+            var cache = (System.Collections.IDictionary)type.GetField("_cache", flags)!.GetValue(pages)!;
+            void Settle(Action start)
+            {
+                // The render loop runs on the pool; a pass is over once pages are kept and it is no longer busy.
+                Task.Run(start).Wait();
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                while (watch.Elapsed < TimeSpan.FromSeconds(120) && (pace.Busy || cache.Count == 0))
+                {
+                    Thread.Sleep(5);
+                }
+            }
+            Settle(() => type.GetMethod("Open")!.Invoke(pages, new object[] { pdf }));
+            int kept = cache.Count;
+            Assert.InRange(kept, 3, 39);
+            // Scrolling to the last page draws it and lets an older page go, so the count holds.
+            Settle(() => type.GetMethod("SetOffset", flags)!.Invoke(pages, new object[] { int.MaxValue }));
+            Assert.True(cache.Contains(39));
+            Assert.Equal(kept, cache.Count);
+        }
+        finally { Directory.Delete(folder, true); }
+    }
+
     // --- PC displays -----------------------------------------------------------------------
 
     [Fact]
