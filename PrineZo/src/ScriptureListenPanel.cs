@@ -1089,8 +1089,24 @@ namespace PrineZo
 
         private void BindCards()
         {
+            var retired = new List<Control>();
+            foreach (Control control in _cards.Controls)
+            {
+                retired.Add(control);
+            }
             _cards.SuspendLayout();
             _cards.Controls.Clear();
+            foreach (var control in retired)
+            {
+                // Each card's label and buttons own the font BuildCard gave them.
+                var fonts = new List<Font>();
+                foreach (Control child in control.Controls)
+                {
+                    fonts.Add(child.Font);
+                }
+                control.Dispose();
+                fonts.ForEach(font => font.Dispose());
+            }
             try
             {
                 if (_queue.Waiting.Count == 0)

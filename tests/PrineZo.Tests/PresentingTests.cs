@@ -567,6 +567,19 @@ public class PresentingTests
         finally { Directory.Delete(folder, true); }
     }
 
+    [Fact]
+    public void Live_scripture_cards_rebuilt_let_go_of_the_old_cards_and_their_fonts()
+    {
+        using var panel = new ScriptureListenPanel(true);
+        panel.AcceptTranscript("Turn to John chapter three verse sixteen");
+        var cards = panel.Controls.Find("PanelScriptureCards", true).Single();
+        var old = cards.Controls.Cast<Control>().First();
+        var font = old.Controls.Cast<Control>().First().Font;
+        panel.AcceptTranscript("and Romans chapter eight verse twenty-eight");
+        Assert.True(old.IsDisposed);
+        Assert.Throws<ArgumentException>(() => font.GetHeight());
+    }
+
     // --- PC displays -----------------------------------------------------------------------
 
     [Fact]
