@@ -109,15 +109,13 @@ namespace EmailListener
                     IMailFolder inbox = client.Inbox;
                     await inbox.OpenAsync(FolderAccess.ReadWrite, token);
 
-                    // Initial pass for notifications that arrived before idling.
-                    await ProcessAllUnreadAsync(inbox, token, onlyProcessLatest: true);
-
                     // Idle until the message count changes.
                     doneCts = new CancellationTokenSource();
 
                     // This handler captures the local doneCts and ends IDLE on the first count
                     // change; the check avoids cancelling twice when several changes arrive before
-                    // IDLE returns.
+                    // IDLE returns. It is attached before the initial pass, so mail that arrives
+                    // during that pass ends the IDLE at once rather than being missed.
                     inbox.CountChanged += (s, e) =>
                     {
                         if (doneCts != null && !doneCts.IsCancellationRequested)
@@ -127,6 +125,9 @@ namespace EmailListener
                     {
                         Console.WriteLine($"Flags changed for index {e.Index}");
                     };
+
+                    // Initial pass for notifications that arrived before idling.
+                    await ProcessAllUnreadAsync(inbox, token, onlyProcessLatest: true);
 
                     // IDLE ends either when doneCts fires (new mail) or when the loop token fires
                     // (stop); only the loop token leads to an OperationCanceledException that
