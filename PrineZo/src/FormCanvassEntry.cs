@@ -356,12 +356,10 @@ public sealed class FormCanvassEntry : Form
             if (result.Ok && !_sample && steps.Length > 0 && !await Task.Run(() => CanvassDatabase.Instance.SaveOutreach(stopId, steps)))
                 _status.Text = Strings.Get("Canvass_StepsNotSaved");
             // On success the form advances only when a later stop exists. On the last stop the
-            // fields keep their values. Changing the index raises ShowStop, which loads note,
-            // steps and result for the new stop. The clears that follow then wipe the other
-            // fields, and the note as well.
+            // fields keep their values. The fields are cleared first; changing the index then
+            // raises ShowStop, which loads note, steps and result for the new stop.
             if (result.Ok && _list.SelectedIndex >= 0 && _list.SelectedIndex < _list.Items.Count - 1)
             {
-                _list.SelectedIndex++;
                 _phone.Clear();
                 _email.Clear();
                 _home.Clear();
@@ -370,6 +368,7 @@ public sealed class FormCanvassEntry : Form
                 _note.Clear();
                 _church.Checked = false;
                 _consent.Checked = false;
+                _list.SelectedIndex++;
                 _list.Focus();
             }
         }

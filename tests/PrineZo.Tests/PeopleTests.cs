@@ -164,6 +164,33 @@ public class PeopleTests
         Assert.False(CanvassSteps.AllowNext(2, false, true, true));
         Assert.False(CanvassSteps.AllowNext(CanvassSteps.Count, true, true, true));
     }
+
+    // A walk sheet of two stops on Oak St, the second with a note kept from an earlier visit.
+    private static FormCanvassEntry WalkSheet() => new FormCanvassEntry(true, new[]
+    {
+        new CanvassStopRow { StopId = 1, Street = "Oak St", Address = "12" },
+        new CanvassStopRow { StopId = 2, Street = "Oak St", Address = "14", Note = "Dog in the yard" },
+    });
+
+    // Saves the selected door the way Save This Door does, and waits for the save to finish.
+    private static void SaveDoor(FormCanvassEntry entry)
+    {
+        typeof(FormCanvassEntry).GetMethod("SaveCurrent", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(entry, null);
+        FieldInfo busy = typeof(FormCanvassEntry).GetField("_busy", BindingFlags.NonPublic | BindingFlags.Instance)!;
+        for (DateTime until = DateTime.Now.AddSeconds(20); (bool)busy.GetValue(entry)! && DateTime.Now < until;)
+            Application.DoEvents();
+    }
+
+    private static T CanvassPart<T>(FormCanvassEntry entry, string name) => (T)typeof(FormCanvassEntry).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(entry)!;
+
+    [Fact]
+    public void Saving_a_door_moves_to_the_next_stop_showing_that_stops_own_note()
+    {
+        using FormCanvassEntry entry = WalkSheet();
+        SaveDoor(entry);
+        Assert.Equal(1, CanvassPart<ListBox>(entry, "_list").SelectedIndex);
+        Assert.Equal("Dog in the yard", CanvassPart<TextBox>(entry, "_note").Text);
+    }
     // --- On this machine's MariaDB: the saves the People and Import screens make ------------------
 
     [Fact]
