@@ -366,6 +366,7 @@ public sealed class FormCanvassEntry : Form
                 _interests.Clear();
                 _prayer.Clear();
                 _note.Clear();
+                _people.ClearPerson();
                 _church.Checked = false;
                 _consent.Checked = false;
                 _list.SelectedIndex++;

@@ -191,6 +191,17 @@ public class PeopleTests
         Assert.Equal(1, CanvassPart<ListBox>(entry, "_list").SelectedIndex);
         Assert.Equal("Dog in the yard", CanvassPart<TextBox>(entry, "_note").Text);
     }
+
+    [Fact]
+    public void Saving_a_door_with_a_chosen_person_leaves_no_one_chosen_for_the_next_door()
+    {
+        using FormCanvassEntry entry = WalkSheet();
+        var picker = CanvassPart<PrineZo.CustomControls.PersonNameContactControl>(entry, "_people");
+        picker.ShowPerson(new PeopleDatabase.Person { PersonId = 41, FirstName = "Ann", LastName = "Lee" });
+        SaveDoor(entry);
+        Assert.Equal(1, CanvassPart<ListBox>(entry, "_list").SelectedIndex);
+        Assert.Equal((0, "", ""), (picker.PersonId, picker.FirstName, picker.LastName));
+    }
     // --- On this machine's MariaDB: the saves the People and Import screens make ------------------
 
     [Fact]
