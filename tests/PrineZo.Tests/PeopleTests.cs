@@ -749,4 +749,37 @@ public class PeopleTests
         }
         finally { DropDatabase(connection); }
     }
+
+    [Fact]
+    public void A_website_request_for_the_household_on_the_card_leaves_the_edits_the_user_keeps()
+    {
+        string connection = FreshDatabase("prinezo_test_people_request_keep_edits");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                int familyId = FamilyDatabase.Instance.AddFamily(new FamilyDatabase.Family { FamilyName = "Marlowe" }, out _);
+                using var people = new PrineZo.Forms.FormPeople();
+                people.Show();
+                people.BeginNewPersonInHousehold(familyId);
+                people.TextBoxPersonFirstName.Text = "Edith";
+                // The request opens for the same household; asked whether to start another person,
+                // the user answers Cancel to keep the unsaved entry.
+                using var answer = new System.Windows.Forms.Timer { Interval = 200 };
+                answer.Tick += (_, _) =>
+                {
+                    foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                        if (open is FormPromptResponse) open.DialogResult = DialogResult.Abort;
+                };
+                answer.Start();
+                bool began = (bool)typeof(PrineZo.Forms.FormPeople).GetMethod("BeginNewPersonFromRequest", BindingFlags.NonPublic | BindingFlags.Instance)!
+                    .Invoke(people, new object[] { "Wren", "Marlowe", "wren@example.org", "", familyId })!;
+                answer.Stop();
+                Assert.False(began);
+                Assert.Equal("Edith", people.TextBoxPersonFirstName.Text);
+            }
+        }
+        finally { DropDatabase(connection); }
+    }
 }

@@ -298,16 +298,16 @@ namespace PrineZo.Forms {
             people.BeginNewPersonInHousehold(familyId);
         }
 
-        public void BeginNewPersonInHousehold(int familyId)
+        public bool BeginNewPersonInHousehold(int familyId)
         {
-            if (familyId <= 0 || IsDisposed) return;
+            if (familyId <= 0 || IsDisposed) return false;
             // The user must agree to drop the current entry before the form is cleared.
-            if (!ConfirmStartAnotherPerson()) return;
+            if (!ConfirmStartAnotherPerson()) return false;
 
             // Reads the household straight from the database rather than the cache, and stops if
             // it no longer exists; the fresh row replaces the cached one, which FillAddress reads.
             FamilyDatabase.Family hh = FamilyDatabase.Instance.GetFamilyById(familyId);
-            if (hh.FamilyId <= 0) return;
+            if (hh.FamilyId <= 0) return false;
             if (_familiesById != null) _familiesById[hh.FamilyId] = hh;
             ClearForm();
             _newHousehold = false;
@@ -328,6 +328,7 @@ namespace PrineZo.Forms {
             HighlightRequired();
             ShowPersonPhoto();
             TextBoxPersonFirstName.Focus();
+            return true;
         }
 
         private void ShowPersonDetailsForScreenshot_Click(object sender, EventArgs e)

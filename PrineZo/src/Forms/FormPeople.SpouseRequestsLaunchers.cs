@@ -125,11 +125,9 @@ namespace PrineZo.Forms
             if (IsDisposed) return false;
             if (familyId > 0)
             {
-                BeginNewPersonInHousehold(familyId);
                 // BeginNewPersonInHousehold can decline, for example when the user keeps unsaved
-                // work; the family id not changing is the only sign of that, and the request then
-                // gets no callbacks.
-                if (_familyId != familyId) return false;
+                // work, and the request then gets no callbacks.
+                if (!BeginNewPersonInHousehold(familyId)) return false;
             }
             else
             {
