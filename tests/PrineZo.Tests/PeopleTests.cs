@@ -94,6 +94,33 @@ public class PeopleTests
         Assert.Equal(Strings.Get("ChurchDirectory_CheckBoxIncludeAddress_ToolTip"), Tip());
     }
 
+    [Fact]
+    public void Selecting_a_family_whose_picture_read_fails_finishes_with_no_picture_on_file()
+    {
+        using var directory = new PrineZo.Forms.FormChurchDirectory();
+        Type entryType = typeof(PrineZo.Forms.FormChurchDirectory).GetNestedType("DirectoryEntry", BindingFlags.NonPublic)!;
+        object entry = Activator.CreateInstance(entryType)!;
+        entryType.GetField("Family")!.SetValue(entry, new FamilyDatabase.Family { FamilyId = 7, FamilyName = "Quill" });
+        PropertyInfo picture = entryType.GetProperty("HouseholdPicture")!;
+        Exception? crash = null;
+        System.Threading.ThreadExceptionEventHandler caught = (_, e) => crash = e.Exception;
+        Application.ThreadException += caught;
+        try
+        {
+            // A connection string the driver refuses makes the household picture read throw.
+            using (PrineZoDatabase.UseConnection("Server=127.0.0.1;Not An Option=1"))
+            {
+                typeof(PrineZo.Forms.FormChurchDirectory).GetMethod("ShowPortrait", BindingFlags.NonPublic | BindingFlags.Instance)!
+                    .Invoke(directory, new object?[] { entry, null });
+                for (DateTime until = DateTime.Now.AddSeconds(10); picture.GetValue(entry) == null && crash == null && DateTime.Now < until;)
+                    Application.DoEvents();
+            }
+        }
+        finally { Application.ThreadException -= caught; }
+        Assert.Null(crash);
+        Assert.Equal(Array.Empty<byte>(), (byte[]?)picture.GetValue(entry));
+    }
+
     // --- Visitor ---------------------------------------------------------------------------------
 
     [Fact]

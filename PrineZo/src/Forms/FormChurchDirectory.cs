@@ -1295,8 +1295,20 @@ Close returns to the main menu.";
             // on file.
             if (DirectoryPhotoPlan.PanelNeedsHousehold(entry.HouseholdPicture) && familyId > 0)
             {
-                FamilyDatabase.HouseholdPicture picture = await Task.Run(
-                    () => FamilyDatabase.Instance.GetHouseholdPicture(familyId)).ConfigureAwait(true);
+                FamilyDatabase.HouseholdPicture picture;
+                try
+                {
+                    picture = await Task.Run(
+                        () => FamilyDatabase.Instance.GetHouseholdPicture(familyId)).ConfigureAwait(true);
+                }
+                catch (Exception ex)
+                {
+                    SimpleFileLogger.LogWarning(
+                        $"Church directory: the household picture for family ID {familyId} could " +
+                        "not be read, so the placeholder shows.", ex);
+                    picture = null;
+                }
+
                 // A newer selection replaced this one while the picture was read, so this result
                 // is not painted.
                 if (IsDisposed || generation != _portraitGeneration)
@@ -1319,7 +1331,19 @@ Close returns to the main menu.";
                 entry.People.Count == 1 ? PersonDirectoryRules.Portrait(entry.People[0]) : Array.Empty<byte>(),
                 onlyPersonId))
             {
-                byte[] portrait = await Task.Run(() => PeopleDatabase.Instance.GetPersonPortrait(onlyPersonId)).ConfigureAwait(true);
+                byte[] portrait;
+                try
+                {
+                    portrait = await Task.Run(() => PeopleDatabase.Instance.GetPersonPortrait(onlyPersonId)).ConfigureAwait(true);
+                }
+                catch (Exception ex)
+                {
+                    SimpleFileLogger.LogWarning(
+                        $"Church directory: the portrait for person ID {onlyPersonId} could " +
+                        "not be read, so the placeholder shows.", ex);
+                    portrait = null;
+                }
+
                 if (IsDisposed || generation != _portraitGeneration)
                 {
                     return;
