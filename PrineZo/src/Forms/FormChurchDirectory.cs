@@ -923,6 +923,13 @@ Close returns to the main menu.";
             DirectoryEntry page = part == DirectoryPreviewPart.Household && householdIndex >= 0 && householdIndex < households
                 ? published[householdIndex]
                 : null;
+            // The worker gets its own copy of the household, so the photos it reads go into that
+            // copy and never into the People list the window reads and changes meanwhile.
+            if (page != null)
+            {
+                page = new DirectoryEntry { Family = page.Family, HouseholdPicture = page.HouseholdPicture, IncludeHouseholdPicture = page.IncludeHouseholdPicture };
+                page.People.AddRange(published[householdIndex].People);
+            }
 
             // A phone-list page passes no household at all, so the picture is of the phone list
             // and not of whichever household happened to be selected last.
