@@ -486,10 +486,11 @@ public sealed partial class ClerkDocumentsDatabase : PrineZoDatabase {
 	}
 
 	/// <summary>
-	/// Records confirmation with its quorum details and returns false without writing when the
-	/// motion is unsaved, writing is not allowed, or no user is signed in.
+	/// Records confirmation with its quorum details, filed against the given agenda item, and
+	/// returns false without writing when the motion is unsaved, writing is not allowed, or no user
+	/// is signed in.
 	/// </summary>
-	public bool ConfirmMotion(ClerkMotionRow stored, int quorum, int? present, int? needed) {
+	public bool ConfirmMotion(ClerkMotionRow stored, int agendaItemId, int quorum, int? present, int? needed) {
 		if (stored == null || stored.MotionId <= 0 || stored.MeetingId <= 0)
 			return false;
 		if (!FilerMayWrite(out _) || !EnsureSchema() || !Open())
@@ -534,11 +535,22 @@ public sealed partial class ClerkDocumentsDatabase : PrineZoDatabase {
 			if (command.ExecuteNonQuery() <= 0)
 				return false;
 
+			// The motion is filed against the agenda item the clerk picked, which can differ from
+			// the one it was stored on.
+			using (var move = new MySqlCommand(@"
+				UPDATE clerk_meeting_motions SET agenda_item_id = @item
+				WHERE motion_id = @motion AND meeting_id = @meeting;", MelronorConnection)) {
+				move.Parameters.AddWithValue("@item", agendaItemId);
+				move.Parameters.AddWithValue("@motion", stored.MotionId);
+				move.Parameters.AddWithValue("@meeting", stored.MeetingId);
+				move.ExecuteNonQuery();
+			}
+
 			// The minutes approval runs only after the confirmation is stored.
 			ApplyMinutesApproval(new ClerkMotionEdit {
 				MotionId = stored.MotionId,
 				MeetingId = stored.MeetingId,
-				AgendaItemId = stored.AgendaItemId,
+				AgendaItemId = agendaItemId,
 				ParentMotionId = stored.ParentMotionId,
 				Confirmed = snapshot.Confirmed
 			}, snapshot.Result, stored.MotionId);

@@ -292,7 +292,7 @@ public partial class FormClerkDocuments : Form
 
         if (stored != null)
         {
-            if (!ClerkDocumentsDatabase.Instance.ConfirmMotion(stored, quorumState, quorumPresent, quorumNeeded))
+            if (!ClerkDocumentsDatabase.Instance.ConfirmMotion(stored, agendaItemId, quorumState, quorumPresent, quorumNeeded))
             {
                 LabelCloseStatus.Text = Strings.Get("ClerkMeet_SaveFailed");
                 return;

@@ -424,6 +424,55 @@ public class CalendarDatabaseTests
     }
 
     [Fact]
+    public void Confirming_a_stored_motion_on_the_close_tab_files_it_on_the_agenda_item_picked_there()
+    {
+        string connection = FreshDatabase("prinezo_test_calendar_close_confirm");
+        try
+        {
+            using (PrineZoDatabase.UseConnection(connection))
+            {
+                ChurchDatabaseBootstrap.ApplyStartupSchema();
+                Security.UserContext.Set(new Security.CurrentUser(1, 0, "clerk.admin", null, "Administrator", true, new List<ViewModels.UserManagerViewModel.ModulePermissionItem>()));
+                try
+                {
+                    var clerk = ClerkDocumentsDatabase.Instance;
+                    ClerkDocumentTypeRow kind = clerk.ListTypes().First(t => t.IsMeetingKind);
+                    Assert.True(clerk.SaveMeeting(new ClerkMeetingEdit { KindTypeId = kind.TypeId, MeetingDate = new DateTime(2027, 2, 7), Place = "Chapel" }, out string key, out int meeting), key);
+                    Assert.True(clerk.AddManualAgendaItem(meeting, "Roof repair"));
+                    Assert.True(clerk.AddManualAgendaItem(meeting, "Parking lot"));
+                    List<ClerkAgendaItemRow> agenda = clerk.ListMeetingAgenda(meeting);
+                    int roof = agenda.Single(i => i.Title == "Roof repair").ItemId;
+                    int parking = agenda.Single(i => i.Title == "Parking lot").ItemId;
+                    Assert.True(clerk.SaveMotion(new ClerkMotionEdit { MeetingId = meeting, AgendaItemId = roof, OriginalText = "Move to fix the roof", Confirmed = false }, out int motion));
+
+                    // The clerk picks the stored suggestion, moves it to the parking lot in the combo and confirms.
+                    using var form = new FormClerkDocuments();
+                    var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                    typeof(FormClerkDocuments).GetField("_editingMeetingId", flags)!.SetValue(form, meeting);
+                    typeof(FormClerkDocuments).GetMethod("ReloadClose", flags)!.Invoke(form, null);
+                    var suggestions = (ListBox)form.Controls.Find("ListCloseSuggestions", true).Single();
+                    suggestions.SelectedIndex = suggestions.Items.Cast<object>().ToList().FindIndex(o => o.ToString()!.Contains("Move to fix the roof"));
+                    var items = (ComboBox)form.Controls.Find("ComboCloseItem", true).Single();
+                    items.SelectedIndex = items.Items.Cast<object>().ToList().FindIndex(o => o.ToString()!.Contains("Parking lot"));
+                    typeof(FormClerkDocuments).GetMethod("ButtonCloseConfirm_Click", flags)!.Invoke(form, new object[] { form, EventArgs.Empty });
+
+                    ClerkMotionRow confirmed = clerk.ListMeetingMotions(meeting).Single(m => m.MotionId == motion);
+                    Assert.True(confirmed.Confirmed);
+                    Assert.Equal(parking, confirmed.AgendaItemId);
+                }
+                finally
+                {
+                    Security.UserContext.Clear();
+                }
+            }
+        }
+        finally
+        {
+            DropDatabase(connection);
+        }
+    }
+
+    [Fact]
     public void Birthday_backfill_links_names_across_the_people_and_birthdays_collations_of_a_unicode_church_database()
     {
         string connection = FreshDatabase("prinezo_test_calendar_person_link");
