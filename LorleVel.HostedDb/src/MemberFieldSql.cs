@@ -210,6 +210,12 @@ public static class MemberFieldSql
             {
                 return match.Value;
             }
+            // The filter can only narrow the rows the SQL returns, so it cannot stand in for a LIKE
+            // beside an OR, nor for one that a LIMIT counts rows past; such statements are refused.
+            if (UnderOr(sql, match.Index) || IndexOfWord(sql, "LIMIT") >= 0)
+            {
+                throw new MemberFieldException("Member field encryption cannot apply LIKE beside OR or with LIMIT.");
+            }
             filters.Add(new MemberFieldLikeFilter
             {
                 Column = column,
@@ -658,5 +664,41 @@ public static class MemberFieldSql
         var match = Regex.Match(sql, @"\b" + word + @"\b",
             RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
         return match.Success ? match.Index : -1;
+    }
+
+    /// <summary>
+    /// Whether an OR stands in the same parentheses as the text at the index or in any that hold
+    /// them; an OR in quoted text or in parentheses beside them does not count.
+    /// </summary>
+    private static bool UnderOr(string sql, int at)
+    {
+        var depths = new int[sql.Length];
+        var depth = 0;
+        var single = false;
+        for (var i = 0; i < sql.Length; i++)
+        {
+            if (sql[i] == '\'')
+            {
+                single = !single;
+            }
+            else if (!single && (sql[i] == '(' || sql[i] == ')'))
+            {
+                depth += sql[i] == '(' ? 1 : -1;
+            }
+            depths[i] = single ? -1 : depth;
+        }
+        foreach (Match word in Regex.Matches(sql, @"\bOR\b", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant))
+        {
+            var low = int.MaxValue;
+            for (var i = Math.Min(at, word.Index); i <= Math.Max(at, word.Index); i++)
+            {
+                if (depths[i] >= 0) low = Math.Min(low, depths[i]);
+            }
+            if (depths[word.Index] == low)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 }

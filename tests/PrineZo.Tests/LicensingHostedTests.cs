@@ -125,6 +125,25 @@ public class LicensingHostedTests
             MemberFieldSql.Rewrite("ALTER TABLE people ADD Email TEXT", null, schema, Keys).Sql);
     }
 
+    // A member LIKE read back as a filter can only narrow what the SQL returns: beside an OR, or
+    // under a LIMIT, it would drop rows the statement asked for, so such a SELECT is refused.
+    [Fact]
+    public void Sql_rewrite_refuses_a_member_like_beside_an_or_or_under_a_limit()
+    {
+        var schema = MemoryMemberSchema.Of(("people", "PersonID", "int"), ("people", "LastName", "varchar"));
+        var values = new Dictionary<string, object> { ["@name"] = "Le%", ["@id"] = 7 };
+
+        Assert.Throws<MemberFieldException>(() => MemberFieldSql.Rewrite(
+            "SELECT * FROM people WHERE LastName LIKE @name OR PersonID = @id", values, schema, Keys));
+        Assert.Throws<MemberFieldException>(() => MemberFieldSql.Rewrite(
+            "SELECT * FROM people WHERE LastName LIKE @name ORDER BY PersonID LIMIT 1", values, schema, Keys));
+        // An OR in parentheses of its own leaves the LIKE narrowing every row.
+        var select = MemberFieldSql.Rewrite(
+            "SELECT * FROM people WHERE (PersonID = @id OR PersonID = 8) AND LastName LIKE @name", values, schema, Keys);
+        Assert.Equal("SELECT * FROM people WHERE (PersonID = @id OR PersonID = 8) AND 1=1", select.Sql);
+        Assert.Equal("LastName", Assert.Single(select.LikeFilters).Column);
+    }
+
     // A REPLACE writes member values as an INSERT does, and a function call earlier in the value
     // list keeps the later member value and its blind index in their own places.
     [Fact]
