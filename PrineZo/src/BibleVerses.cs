@@ -45,8 +45,11 @@ namespace PrineZo
         /// unchanged and is not found. A null book throws NullReferenceException from
         /// ToLowerInvariant, and an empty string is neither an alias nor a key, so it yields -1.
         /// </summary>
-        private static string Norm(string b) =>
-            _aliases.TryGetValue(b.ToLowerInvariant().Replace(" ", ""), out var n) ? n : b.ToLowerInvariant().Replace(" ", "");
+        private static string Norm(string b)
+        {
+            string key = b.ToLowerInvariant().Replace(" ", "");
+            return _aliases.TryGetValue(key, out var n) ? n : key;
+        }
 
         /// <summary>
         /// Each value here must equal a _table key exactly (lowercase, no spaces), because Norm

@@ -1089,11 +1089,7 @@ namespace PrineZo
 
         private void BindCards()
         {
-            var retired = new List<Control>();
-            foreach (Control control in _cards.Controls)
-            {
-                retired.Add(control);
-            }
+            var retired = _cards.Controls.Cast<Control>().ToList();
             _cards.SuspendLayout();
             _cards.Controls.Clear();
             foreach (var control in retired)
